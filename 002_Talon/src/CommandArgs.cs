@@ -1,0 +1,11 @@
+namespace Talon
+{
+    /// <summary>
+    /// Cancel lets a handler stop the command; Arguments carries its inputs.
+    /// </summary>
+    public class CommandArgs
+    {
+        public bool Cancel;
+        public object[] Arguments;
+    }
+}

@@ -1,0 +1,7 @@
+namespace Talon;
+
+public class SelectionInfo
+{
+    public string SettingIdentifier   = null;
+    public string SelectedItemId = null;
+}

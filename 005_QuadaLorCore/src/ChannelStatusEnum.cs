@@ -1,0 +1,13 @@
+namespace QuadaLor.Core
+{
+    /// <summary>
+    /// Per-channel link state, ending with missed-trace warning and error levels.
+    /// </summary>
+    public enum ChannelStatusEnum
+    {
+        Connected,
+        NotConnected,
+        MissedTracesForWarningLevel,
+        MissedTracesInaRowBeforeError,
+    }
+}

@@ -1,0 +1,11 @@
+namespace QuadaLor.Core
+{
+    /// <summary>
+    /// Reconstructed entries get a suffix in WheelInfo.DisplayName.
+    /// </summary>
+    public enum ConfigurationTypeEnum
+    {
+        FromDefinition,
+        Reconstructed
+    }
+}

@@ -1,0 +1,12 @@
+namespace QuadaLor.Core
+{
+    /// <summary>
+    /// Units for the vertical axis.
+    /// </summary>
+    public enum DepthScaleEnum
+    {
+        Time,
+        Depth,
+        Trace
+    }
+}

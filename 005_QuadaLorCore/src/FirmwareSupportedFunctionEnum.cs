@@ -1,0 +1,10 @@
+namespace QuadaLor.Core
+{
+    public enum FirmwareSupportedFunctionEnum
+    {
+        /// <summary>
+        /// Feature keys checked against the firmware a receiver runs.
+        /// </summary>
+        SetHardwareConfig
+    }
+}

@@ -1,0 +1,10 @@
+namespace QuadaLor.Core
+{
+    public enum FirmwareVersionFormatEnum
+    {
+        /// <summary>
+        /// Version read from the last four hex digits.
+        /// </summary>
+        HexFourLastDigits
+    }
+}

@@ -1,0 +1,11 @@
+namespace QuadaLor.Core.NET.Events
+{
+    /// <summary>
+    /// Names the kind of message an event carries.
+    /// </summary>
+    public enum MessageEventTypeEnum
+    {
+        Battery = 0,
+        AddMarker = 1,
+    }
+}

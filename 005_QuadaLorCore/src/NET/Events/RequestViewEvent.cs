@@ -1,0 +1,11 @@
+using Prism.Events;
+
+namespace QuadaLor.Core.NET.Events
+{
+    /// <summary>
+    /// Payload is the name of the view requested.
+    /// </summary>
+    public class RequestViewEvent : PubSubEvent<string>
+    {
+    }
+}

@@ -1,0 +1,15 @@
+namespace QuadaLor.Core
+{
+    /// <summary>
+    /// OkButEmpty and NotAllPropertiesCouldBeRead are partial outcomes and are neither Ok nor
+    /// Error.
+    /// </summary>
+    public enum SuccessEnum
+    {
+        Ok = 0,
+        Warning = 1,
+        Error = 2,
+        OkButEmpty = 3,
+        NotAllPropertiesCouldBeRead = 4,
+    }
+}

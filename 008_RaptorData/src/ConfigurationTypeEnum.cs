@@ -1,0 +1,11 @@
+namespace RaptorData
+{
+    public enum ConfigurationTypeEnum
+    {
+        /// <summary>
+        /// Reconstructed wheels get a " (reconstructed)" suffix in WheelInfo.DisplayName.
+        /// </summary>
+        FromDefinition,
+        Reconstructed
+    }
+}

@@ -1,0 +1,11 @@
+namespace RaptorData
+{
+    public enum GpsConnectionMethodEnum
+    {
+        /// <summary>
+        /// The values are explicit, so they stay stable when stored as numbers.
+        /// </summary>
+        MasterReceiver = 0,
+        PcSerialPort = 1
+    }
+}
