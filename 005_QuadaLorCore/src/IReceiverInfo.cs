@@ -12,14 +12,6 @@ namespace QuadaLor.Core
     /// </summary>
     public interface IReceiverInfo
     {
-        /// <summary>
-        /// Numeric production-line codes exchanged with the receiver; any code other than master or
-        /// slave maps to Other.
-        /// </summary>
-        const int ProductionLineForOtherReceiver = 1;
-        const int ProductionLineForMasterReceiver = 101;
-        const int ProductionLineForSlaveReceiver = 100;
-
         event PropertyChangedEventHandler PropertyChanged;
 
         bool TrigCancelled { get; set; }
@@ -112,33 +104,49 @@ namespace QuadaLor.Core
         string WarningMessage { get; set; }
         bool WheelConnector { get; }
         ushort WheelId { get; set; }
+    }
+
+    /// <summary>
+    /// The production-line codes and conversions of IReceiverInfo (static members, which an
+    /// interface cannot hold on net48).
+    /// </summary>
+    public static class ReceiverInfoProductionLine
+    {
+        /// <summary>
+        /// Numeric production-line codes exchanged with the receiver; any code other than master or
+        /// slave maps to Other.
+        /// </summary>
+        public const int ProductionLineForOtherReceiver = 1;
+        public const int ProductionLineForMasterReceiver = 101;
+        public const int ProductionLineForSlaveReceiver = 100;
+
         /// <summary>
         /// Maps the enum to its wire value; unknown enum values fall back to the code for other
         /// receivers.
         /// </summary>
-        static int GetProductionLineValue(ReceiverProductionLineEnum prodLine)
+        public static int GetProductionLineValue(ReceiverProductionLineEnum prodLine)
         {
             switch (prodLine)
             {
                 case ReceiverProductionLineEnum.Master:
-                    return IReceiverInfo.ProductionLineForMasterReceiver;
+                    return ProductionLineForMasterReceiver;
                 case ReceiverProductionLineEnum.Slave:
-                    return IReceiverInfo.ProductionLineForSlaveReceiver;
+                    return ProductionLineForSlaveReceiver;
                 default:
-                    return IReceiverInfo.ProductionLineForOtherReceiver;
+                    return ProductionLineForOtherReceiver;
             }
         }
         /// <summary>
         /// Inverse of GetProductionLineValue; any unrecognised number, including zero, becomes
         /// Other, so the round trip is lossy for unknown codes.
         /// </summary>
-        static ReceiverProductionLineEnum GetProductionLineFromValue(uint prodLine)
+        public static ReceiverProductionLineEnum GetProductionLineFromValue(uint prodLine)
         {
             switch (prodLine)
             {
-                case IReceiverInfo.ProductionLineForMasterReceiver:
+                case ProductionLineForMasterReceiver:
                     return ReceiverProductionLineEnum.Master;
-                case IReceiverInfo.ProductionLineForSlaveReceiver:
+                case ProductionLineForSlaveReceiver:
                     return ReceiverProductionLineEnum.Slave;
                 default:
                     return ReceiverProductionLineEnum.Other;

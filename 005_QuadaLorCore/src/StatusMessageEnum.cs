@@ -1,5 +1,4 @@
 using NLog;
-using QuadaLor.Core.ClassExtensions;
 
 namespace QuadaLor.Core
 {

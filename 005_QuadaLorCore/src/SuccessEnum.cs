@@ -11,5 +11,9 @@ namespace QuadaLor.Core
         Error = 2,
         OkButEmpty = 3,
         NotAllPropertiesCouldBeRead = 4,
+        /// <summary>
+        /// No outcome yet (MeasureEventArgs.ResultState takes the first outcome written after it).
+        /// </summary>
+        NotSet = -1,
     }
 }

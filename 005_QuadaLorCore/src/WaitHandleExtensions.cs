@@ -38,7 +38,7 @@ namespace QuadaLor.Core
             Task<bool> t = tcs.Task;
             // Runs on every outcome because of CancellationToken.None. It releases both the wait
             // registration and the token registration.
-            _ = t.ContinueWith(task => { _ = rwh.Unregister(null); _ = ctr.Unregister(); }, CancellationToken.None);
+            _ = t.ContinueWith(task => { _ = rwh.Unregister(null); ctr.Dispose(); }, CancellationToken.None);
 
             return t;
         }
