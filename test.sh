@@ -19,17 +19,18 @@ TESTS=tests/Talon.Tests/bin/Debug/net48/Talon.Tests.dll
 
 # The runner prints a summary line per assembly ("Total: N, Errors: N, Failed: N, Skipped: N, Time: ...")
 # and exits non-zero when a test fails.
+LOG=$(mktemp)
 set +e
-xvfb-run -a mono "$RUNNER" "$TESTS" -noshadow -noappdomain -parallel none 2>&1 | tee test-output.log
+xvfb-run -a mono "$RUNNER" "$TESTS" -noshadow -noappdomain -parallel none 2>&1 | tee "$LOG"
 status=${PIPESTATUS[0]}
 set -e
 
-summary=$(grep -E "^=== TEST EXECUTION SUMMARY ===" -A 3 test-output.log | grep -E "Total: [0-9]+" | tail -1 || true)
+summary=$(grep -E "^=== TEST EXECUTION SUMMARY ===" -A 3 "$LOG" | grep -E "Total: [0-9]+" | tail -1 || true)
 total=$(sed -nE 's/.*Total: ([0-9]+).*/\1/p' <<<"$summary")
 failed=$(sed -nE 's/.*Failed: ([0-9]+).*/\1/p' <<<"$summary")
 errors=$(sed -nE 's/.*Errors: ([0-9]+).*/\1/p' <<<"$summary")
 skipped=$(sed -nE 's/.*Skipped: ([0-9]+).*/\1/p' <<<"$summary")
-rm -f test-output.log
+rm -f "$LOG"
 if [ -z "$total" ]; then
     echo "no test summary from the runner (exit $status)"
     exit 1

@@ -29,7 +29,7 @@ namespace QuadaLor.Core
                 // Folder name comes from the entry assembly, so each host program logs to its own
                 // directory.
                 AssemblyName assemblyName = Assembly.GetEntryAssembly().GetName();
-                return $"{Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData)}\\{assemblyName.Name}\\log files\\log.txt";
+                return Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData), assemblyName.Name, "log files", "log.txt");
             }
         }
 

@@ -117,7 +117,7 @@ namespace QuadaLor.Core {
             if (assembly != null)
             {
                 var an = assembly.GetName();
-                var fileName = $"{Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData)}\\{an.Name}\\log files\\log.txt";
+                var fileName = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData), an.Name, "log files", "log.txt");
                 var path = Path.GetDirectoryName(fileName);
 
                 // If directory does not exist, create it.
