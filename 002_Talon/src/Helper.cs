@@ -126,7 +126,7 @@ namespace Talon
 
         public static string GetGpsLevelName(GpsFixLevelsEnum gpsLevel)
         {
-            ResourceManager resourceManager = new ResourceManager("QuadaLor.Language.Resources", Assembly.GetAssembly(typeof(QuadaLor.Language.Resources)));
+            ResourceManager resourceManager = new ResourceManager("Talon.Resources", Assembly.GetAssembly(typeof(QuadaLor.Language.Resources)));
             // The key is built from the enum name. A missing key makes GetString return null,
             // leaving only "(Level n)".
             return resourceManager.GetString(string.Format("GpsFixState_{0}_Text", gpsLevel)) + string.Format("(Level {0})", (int)gpsLevel);
@@ -134,7 +134,7 @@ namespace Talon
 
         public static string GetUnitSystemName(UnitSystemEnum unitSystem)
         {
-            ResourceManager resourceManager = new ResourceManager("QuadaLor.Language.Resources", Assembly.GetAssembly(typeof(QuadaLor.Language.Resources)));
+            ResourceManager resourceManager = new ResourceManager("Talon.Resources", Assembly.GetAssembly(typeof(QuadaLor.Language.Resources)));
             return resourceManager.GetString(string.Format("UnitSystem_{0}_Text", unitSystem));
         }
 
