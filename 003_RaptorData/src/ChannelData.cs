@@ -1,5 +1,4 @@
 using QuadaLor.Core;
-using QuadaLor.Core.Utilities.Common;
 using System;
 using System.Collections;
 using System.Collections.Concurrent;
@@ -130,7 +129,7 @@ namespace RaptorData
             {
                 if (UseReceiverProperties && Receiver == null)
                 {
-                    return QuadaLor.Core.ChannelStatusEnum.Disconnected;
+                    return QuadaLor.Core.ChannelStatusEnum.NotConnected;
                 }
                 if (UseReceiverProperties && Receiver != null && _channelState == QuadaLor.Core.ChannelStatusEnum.Unknown)
                 {
@@ -586,7 +585,7 @@ namespace RaptorData
             }
             else
             {
-                result.SetError(ErrorCodesCommonEnum.NotFound, error);
+                result.SetError(ErrorCodesCommonEnum.GenericError, error);
             }
             return result;
         }
@@ -809,13 +808,13 @@ namespace RaptorData
         {
             if (_channelDataManager != null)
             {
-                var result = WriteTraceResultEnum.NoError;
+                var result = WriteTraceResultEnum.Success;
 
                 try
                 {
                     result = _channelDataManager.WriteTraces(traces);
 
-                    if (result == WriteTraceResultEnum.DiskFull || result == WriteTraceResultEnum.PartitionFull)
+                    if (result == WriteTraceResultEnum.Failed || result == WriteTraceResultEnum.Failed)
                     {
                         // Flushing first clears StopPendingUntilLastTrace, so the Close below is
                         // not put off.
@@ -836,7 +835,7 @@ namespace RaptorData
             }
             else
             {
-                return WriteTraceResultEnum.NoManagerSet;
+                return WriteTraceResultEnum.Failed;
             }
         }
 
@@ -894,7 +893,7 @@ namespace RaptorData
         internal SuccessEnum GetChannelInfo(object data, out string error)
         {
             error = null;
-            var retval = SuccessEnum.Failure;
+            var retval = SuccessEnum.Error;
             if (_channelDataManager != null)
             {
                 retval = _channelDataManager.AssignChannelInfo(this, data, out error);

@@ -256,10 +256,10 @@ namespace RaptorData
             if (string.IsNullOrEmpty(error))
             {
                 if (string.IsNullOrEmpty(strError))
-                    return SuccessEnum.Success;
+                    return SuccessEnum.Ok;
 
                 error = strError;
-                return SuccessEnum.Warnning;
+                return SuccessEnum.Warning;
             }
 
             return SuccessEnum.Error;
@@ -424,7 +424,7 @@ namespace RaptorData
         public
         WriteTraceResultEnum WriteTraces(List<TraceData> traces)
         {
-            var ret = WriteTraceResultEnum.None;
+            var ret = WriteTraceResultEnum.Success;
             if (traces != null)
                 _cachedTracesUntilWritten.AddRange(traces);
 
@@ -458,13 +458,13 @@ namespace RaptorData
                         // written count now equals the stop trace.
                         if (ChannelData.StopPendingUntilLastTrace > 0 &&
                             _tracesWritten == ChannelData.StopPendingUntilLastTrace)
-                            ret = WriteTraceResultEnum.FinishedByStopAtTrace;
+                            ret = WriteTraceResultEnum.LastTrace;
                     }
                     else if (ChannelData.StopPendingUntilLastTrace > 0 &&
                              _tracesWritten == ChannelData.StopPendingUntilLastTrace)
-                        ret = WriteTraceResultEnum.RetryWriteLast;
+                        ret = WriteTraceResultEnum.FailedAndLastTrace;
                     else
-                        ret = WriteTraceResultEnum.Retry;
+                        ret = WriteTraceResultEnum.Failed;
                 }
 
                 var remainingTracesInBuffer = _cachedTracesUntilWritten.Count;
@@ -479,7 +479,7 @@ namespace RaptorData
         public
         ResultStatus WriteChannelInfo(IniData data)
         {
-            OperationResult retVal = new OperationResult(ErrorCodes.NoError);
+            OperationResult retVal = new OperationResult(ErrorCodes.None);
 
             IniData parsedData = data;
             string headerFile = _fileNameWithoutExtension + "." + Constants.HeaderFileExtension;
@@ -490,13 +490,13 @@ namespace RaptorData
             }
             catch (IOException ioEx)
             {
-                retVal.SetError(ErrorCodes.FileWriteError, args: new object[] { headerFile, ioEx.Message });
+                retVal.SetError(ErrorCodes.FileWriteError, additionalData: new object[] { headerFile, ioEx.Message });
                 var error = $"Could not write header file for channel {ChannelData.ChannelIndex + 1}: {ioEx.Message}\n";
                 _logger.WriteLog(LogLevelEnum.Error, error, ioEx);
             }
             catch (Exception ex)
             {
-                retVal.SetError(ErrorCodes.FileWriteError,args: new object[] {headerFile, ex.Message });
+                retVal.SetError(ErrorCodes.FileWriteError,additionalData: new object[] {headerFile, ex.Message });
                 var error = $"Could not write header file for channel {ChannelData.ChannelIndex + 1}: {ex.Message}\n";
                 _logger.WriteLog(LogLevelEnum.Error, error, ex);
             }

@@ -253,13 +253,13 @@ namespace RaptorData
                         // the same way as a total station, with 3D Euclidean distance in the
                         // coordinate units.
                         case default(PositioningSystemEnum):
-                        case PositioningSystemEnum.TotalStationPositioningSystem:
+                        case PositioningSystemEnum.TotalStation:
                             {
                                 currentDistance += Math.Sqrt((Math.Pow((currentFullListItem.LongitudeOrX - fix_coordinate.LongitudeOrX), 2)) + (Math.Pow((currentFullListItem.LatitudeOrY - fix_coordinate.LatitudeOrY), 2)) +
                                                              Math.Pow((currentFullListItem.AltitudeOrZ - fix_coordinate.AltitudeOrZ), 2));
                                 break;
                             }
-                        case PositioningSystemEnum.GPSPositioningSystem:
+                        case PositioningSystemEnum.GPS:
                             {
                                 // GPS distance is the haversine surface distance; altitude is
                                 // ignored.
@@ -306,13 +306,13 @@ namespace RaptorData
                     switch (positioningSystem)
                     {
                         case default(PositioningSystemEnum):
-                        case PositioningSystemEnum.TotalStationPositioningSystem:
+                        case PositioningSystemEnum.TotalStation:
                             {
                                 currentDistance += Math.Sqrt((Math.Pow((currentFullListItem.LongitudeOrX - fix_coordinate.LongitudeOrX), 2)) + (Math.Pow((currentFullListItem.LatitudeOrY - fix_coordinate.LatitudeOrY), 2)) +
                                                              Math.Pow((currentFullListItem.AltitudeOrZ - fix_coordinate.AltitudeOrZ), 2));
                                 break;
                             }
-                        case PositioningSystemEnum.GPSPositioningSystem:
+                        case PositioningSystemEnum.GPS:
                             {
                                 var distance = CoordinateHelper.CalculateGeoLocationDistance(fix_coordinate.LatitudeOrY, fix_coordinate.LongitudeOrX, fix_coordinate.AltitudeOrZ, currentFullListItem.LatitudeOrY, currentFullListItem.LongitudeOrX, currentFullListItem.AltitudeOrZ);
                                 currentDistance += distance;
@@ -329,7 +329,7 @@ namespace RaptorData
                         averageDistanceBetweenEachTrace += currentDistance;
 
                         uint traceNumber;
-                        if (positioningSystem == PositioningSystemEnum.TotalStationPositioningSystem)
+                        if (positioningSystem == PositioningSystemEnum.TotalStation)
                         {
                             // For a total station the saved trace number is recalculated from the
                             // distance covered within the segment, rounded to the nearest trace,

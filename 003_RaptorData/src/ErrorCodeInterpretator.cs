@@ -28,7 +28,7 @@ namespace RaptorData
                         return "File version error. No additional data given";
                 case ErrorCodes.FileWriteError:
                     return string.Format("Write error for file {0}: {1}!", additionalData[0], additionalData[1]);
-                case ErrorCodes.ParseError:
+                case ErrorCodes.InvalidValueRead:
                     // The three entries must be, in order, a PropertyTypeEnum, a string value and
                     // a string file name; any other type throws InvalidCastException.
                     PropertyTypeEnum property = (PropertyTypeEnum)additionalData[0];
@@ -66,7 +66,7 @@ namespace RaptorData
                 case ErrorCodes.FileReadError:
                     numberOfFields = 2;
                     break;
-                case ErrorCodes.ParseError:
+                case ErrorCodes.InvalidValueRead:
                     numberOfFields = 3;
                     break;
                 default:

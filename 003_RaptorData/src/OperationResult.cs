@@ -6,15 +6,15 @@ namespace RaptorData {
     /// with no status message.
     /// </summary>
     class OperationResult : ResultStatus {
-        public OperationResult(ErrorCodes errorCode = ErrorCodes.NoError,
-                               string error = null) : base((int)errorCode, error, StatusMessageEnum.None)
+        public OperationResult(ErrorCodes errorCode = ErrorCodes.None,
+                               string error = null) : base((int)errorCode, error, StatusMessageEnum.Ok)
         {
         }
         /// <summary>
         /// The readable message is built from the error code plus any extra data, so callers pass
         /// only the code.
         /// </summary>
-        public void SetError(ErrorCodes errorCode, object[] additionalData = null) {
+        public void SetError(ErrorCodes errorCode, params object[] additionalData) {
             string message = ErrorCodeInterpretator.GetErrorMessage(errorCode, additionalData);
             base.SetError((int)errorCode, message);
         }
@@ -24,7 +24,7 @@ namespace RaptorData {
         /// <summary>
         /// Works like the non-generic SetError, but leaves the result value as it is.
         /// </summary>
-        public void SetError(ErrorCodes errorCode, object[] additionalData = null) {
+        public void SetError(ErrorCodes errorCode, params object[] additionalData) {
             string message = ErrorCodeInterpretator.GetErrorMessage(errorCode, additionalData);
             base.SetError((int)errorCode, message);
         } 

@@ -44,11 +44,11 @@ namespace RaptorData
 
             // Only the data validation status is cleared, so earlier entries of other kinds stay
             // in place.
-            workProject.ProjectStatus.Clear(ClearEnum.DataValidation);
+            workProject.ProjectStatus.Clear(ClearEnum.OnlyCurrentMeasureStatus);
             ChannelHeaderData headerInfo = null;
             if (Project.ProjectDirectory == null)
             {
-                success.SetError(ErrorCodesCommonEnum.InvalidValue, "No project directory is set. Select a project folder and try again!");
+                success.SetError(ErrorCodesCommonEnum.GenericError, "No project directory is set. Select a project folder and try again!");
             }
             if (Project != null && Directory.Exists(Project.ProjectDirectory))
             {   
@@ -73,7 +73,7 @@ namespace RaptorData
                             }
                             else
                             {
-                                success.SetError(ErrorCodesCommonEnum.InvalidValue, otherStatus.Error);
+                                success.SetError(ErrorCodesCommonEnum.GenericError, otherStatus.Error);
                             }
                         }
                     }
@@ -82,7 +82,7 @@ namespace RaptorData
                     ResultStatus<MapObjectList> mapObjectStatus = ReadMapObjects();
                     if (mapObjectStatus.IsError)
                     {
-                        success.SetError(ErrorCodesCommonEnum.InvalidValue, mapObjectStatus.Error);
+                        success.SetError(ErrorCodesCommonEnum.GenericError, mapObjectStatus.Error);
                     }
                     else
                     {
@@ -119,7 +119,7 @@ namespace RaptorData
                             }
                             else
                             {
-                                success.SetError(ErrorCodesCommonEnum.InvalidValue, errorString);
+                                success.SetError(ErrorCodesCommonEnum.GenericError, errorString);
                             }
 
                             // now verify that all channels are available
@@ -179,13 +179,13 @@ namespace RaptorData
                                                                     // from the read channels
                         }
 
-                        if (headerInfo != null && headerInfo.DataValidationStatus == SuccessEnum.Failed)
+                        if (headerInfo != null && headerInfo.DataValidationStatus == SuccessEnum.Error)
                         {
-                            success.SetError(ErrorCodesCommonEnum.InvalidValue, headerInfo.DataValidationStatusMessage);
+                            success.SetError(ErrorCodesCommonEnum.GenericError, headerInfo.DataValidationStatusMessage);
                         }
                         if (success.IsSuccess)
                         {
-                            if (!irpFileRead && headerInfo != null && headerInfo.DataValidationStatus != SuccessEnum.Success)
+                            if (!irpFileRead && headerInfo != null && headerInfo.DataValidationStatus != SuccessEnum.Ok)
                             {
                                 _logger.WriteLog(LogLevelEnum.Warning, headerInfo.DataValidationStatusMessage);
                             }
@@ -194,7 +194,7 @@ namespace RaptorData
                             // first. This keeps repeated reads from piling up FromFile entries,
                             // including the one added at the end of
                             // FindOrCreateChannelConfigurationFromCurrentData.
-                            CoreService.DefinedChannelConfigurations.RemoveAll(c => c.ConfigurationType == ConfigurationTypeEnum.FromFile);
+                            CoreService.DefinedChannelConfigurations.RemoveAll(c => c.ConfigurationType == ConfigurationTypeEnum.Reconstructed);
                             swathNumber = GetSwathNumberFromFileName(headerFile);
                             List<ChannelData> currentChannels = null;
                             OperationResult<List<ChannelHeaderData>> result;
@@ -221,7 +221,7 @@ namespace RaptorData
 
                             if(workProject.TriggerSourceType == TriggerSourceEnum.Wheel)
                             {
-                                WheelInfo wheelInHeaderFile = new WheelInfo(Guid.Empty, ConfigurationTypeEnum.FromFile) {
+                                WheelInfo wheelInHeaderFile = new WheelInfo(Guid.Empty, ConfigurationTypeEnum.Reconstructed) {
                                     Name = headerInfo.ChannelData.WheelName,
                                     Calibration = headerInfo.ChannelData.WheelCalibration
                                 };
@@ -241,7 +241,7 @@ namespace RaptorData
                                 else
                                 {
                                     // no wheel with wheel name defined, create a new wheel config
-                                    wheelInHeaderFile.ConfigurationType = ConfigurationTypeEnum.FromFile;
+                                    wheelInHeaderFile.ConfigurationType = ConfigurationTypeEnum.Reconstructed;
                                     CoreService.DefinedWheels.Add(wheelInHeaderFile);
                                     if (_project.WheelConfiguration == null)
                                     {
@@ -271,7 +271,7 @@ namespace RaptorData
                         else if (channelConfigurationFromIrpFile == null && success.IsSuccess)
                         {
                             // when both channel configuration objects are null --> error by definition
-                            success.SetError(ErrorCodesCommonEnum.InvalidValue, "No channel config could be read from header files!");
+                            success.SetError(ErrorCodesCommonEnum.GenericError, "No channel config could be read from header files!");
                         }
                     }
                     else
@@ -286,7 +286,7 @@ namespace RaptorData
                                 string noDotExt = extension.Substring(1);
                                 if (!ProjectFileExtensions.Contains(noDotExt))
                                 {
-                                    success.SetError(ErrorCodesCommonEnum.GeneralError, MessageStringResource.Error_ProjectDirectoryIsNotEmpty_Text
+                                    success.SetError(ErrorCodesCommonEnum.GenericError, MessageStringResource.Error_ProjectDirectoryIsNotEmpty_Text
                                         + "\nFound files with file extension ." + noDotExt);
                                     break;
                                 }
@@ -300,7 +300,7 @@ namespace RaptorData
                 }
                 catch (Exception ex)
                 {
-                    success.SetError(ErrorCodesCommonEnum.InvalidValue, "Settings could not be read. Error message:" + ex.Message);
+                    success.SetError(ErrorCodesCommonEnum.GenericError, "Settings could not be read. Error message:" + ex.Message);
                 }
             }
 
@@ -308,9 +308,9 @@ namespace RaptorData
             // it only produced a warning in the log.
             if(success.IsSuccess)
             {
-                if(headerInfo != null && headerInfo.DataValidationStatus != SuccessEnum.Success)
+                if(headerInfo != null && headerInfo.DataValidationStatus != SuccessEnum.Ok)
                 {
-                    success.SetError(ErrorCodesCommonEnum.InvalidValue, headerInfo.DataValidationStatusMessage);
+                    success.SetError(ErrorCodesCommonEnum.GenericError, headerInfo.DataValidationStatusMessage);
                 }
                 else if(headerInfo == null)
                 {
@@ -396,7 +396,7 @@ namespace RaptorData
                                                         else
                                                         {
                                                             // only area features are supported
-                                                            objectType = (value == 1) ? MapObjectTypeEnum.Area : MapObjectTypeEnum.Line;
+                                                            objectType = (value == 1) ? MapObjectTypeEnum.Point : MapObjectTypeEnum.Line;
                                                         }
                                                         break;
 
@@ -474,7 +474,7 @@ namespace RaptorData
                                                     // so 500 becomes 0.5. Zero or negative values keep
                                                     // the definition's own value.
                                                     case 5:
-                                                        if (mapObjectDef.MapObjectType == MapObjectTypeEnum.Area)
+                                                        if (mapObjectDef.MapObjectType == MapObjectTypeEnum.Point)
                                                         {
                                                             if (CoreService.TryConvertToDoubleFromInvariantCulture(data[i], out dValue))
                                                             {
@@ -824,7 +824,7 @@ namespace RaptorData
                 {
                     // Requires at least one channel, since runs and ADC frequency come from
                     // channels[0]. Sixteen channels give the name "16 ch.T".
-                    channelConfig = new ChannelConfigurationForArray(Guid.Empty, ConfigurationTypeEnum.FromFile) {
+                    channelConfig = new ChannelConfigurationForArray(Guid.Empty, ConfigurationTypeEnum.Reconstructed) {
                         Name = $"{channels.Count} ch.T",
                         Runs = channels[0].Runs,
                         AdcFrequency = channels[0].AdcFrequency

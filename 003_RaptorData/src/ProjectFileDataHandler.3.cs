@@ -29,11 +29,11 @@ namespace RaptorData
 
                     // Reaching here means the file is not open or not writable. Both this case and
                     // an exception end in a false return.
-                    _logger.WriteLog(LogLevelEnum.ERR, $"Cannot write gps data {gpsData}");
+                    _logger.WriteLog(LogLevelEnum.Error, $"Cannot write gps data {gpsData}");
                 }
                 catch (Exception exception)
                 {
-                    _logger.WriteLog(LogLevelEnum.FTL, "Write GPS file failed: " + exception.Message, exception);
+                    _logger.WriteLog(LogLevelEnum.Error, "Write GPS file failed: " + exception.Message, exception);
                 }
             }
             return false;
@@ -63,7 +63,7 @@ namespace RaptorData
                 }
                 catch (Exception exception)
                 {
-                    _logger.WriteLog(LogLevelEnum.FTL, "Gps Raw file write error " + exception.Message, exception);
+                    _logger.WriteLog(LogLevelEnum.Error, "Gps Raw file write error " + exception.Message, exception);
                 }
             }
         }
@@ -77,7 +77,7 @@ namespace RaptorData
                 // The marker is flagged as written only after its line has been flushed. If the
                 // file is not open or not writable, false is returned and the state is left
                 // unchanged.
-                mi.State = MarkerInfo.StateEnum.WRITTEN_TO_FILE;
+                mi.State = MarkerInfo.StateEnum.Written;
                 return true;
             }
 
@@ -223,7 +223,7 @@ namespace RaptorData
                     catch (Exception exception)
                     {
                         error = $"Object feature save error with file {fileToWritePoint}. Error:{exception.Message}";
-                        _logger.WriteLog(LogLevelEnum.FTL, error, exception);
+                        _logger.WriteLog(LogLevelEnum.Error, error, exception);
                     }
                 }
 
@@ -287,7 +287,7 @@ namespace RaptorData
                     }
                     else
                     {
-                        _logger.WriteLog(LogLevelEnum.ERR,
+                        _logger.WriteLog(LogLevelEnum.Error,
                             "Object features definition file name is empty!");
                     }
 
@@ -325,7 +325,7 @@ namespace RaptorData
                 }
                 catch (Exception exception)
                 {
-                    _logger.WriteLog(LogLevelEnum.FTL, "Error during handling of map object definitions for " + (forCombinedData ? "combined" : "project") + " data:"  + exception.Message);
+                    _logger.WriteLog(LogLevelEnum.Error, "Error during handling of map object definitions for " + (forCombinedData ? "combined" : "project") + " data:"  + exception.Message);
                 }
             }
 
@@ -337,7 +337,7 @@ namespace RaptorData
         /// </summary>
         public ResultStatus WriteProjectSettings()
         {
-            var result = new OperationResult(ErrorCodes.NoError);
+            var result = new OperationResult(ErrorCodes.None);
 
             var filename = Path.Combine(_project.ProjectDirectory, _project.Name) +
                            ".irp";
@@ -376,7 +376,7 @@ namespace RaptorData
             catch (Exception exception)
             {
                 result.SetError(ErrorCodes.ProjectSettingsCouldNotBeWritten, exception.Message);
-                _logger.WriteLog(LogLevelEnum.FTL, "Could not write to project setting file. Error:" + exception.Message, exception);
+                _logger.WriteLog(LogLevelEnum.Error, "Could not write to project setting file. Error:" + exception.Message, exception);
             }
             finally
             {
@@ -423,13 +423,13 @@ namespace RaptorData
                 else
                 {
                     error = $"Directory {folder} doesn't exist when writing map object definition file. No file is written!";
-                    Logger.WriteLog(LogLevelEnum.FTL, error);
+                    Logger.WriteLog(LogLevelEnum.Error, error);
                 }
             }
             catch (Exception exception)
             {
                 error = $"Could not save map object definitions. Error:{exception.Message}";
-                Logger.WriteLog(LogLevelEnum.FTL, error, exception);
+                Logger.WriteLog(LogLevelEnum.Error, error, exception);
             }
             finally
             {
@@ -460,7 +460,7 @@ namespace RaptorData
             catch (Exception exception)
             {
                 var errorMessage = $"Could not write temperatur to file. Error:{exception.Message}";
-                _logger.WriteLog(LogLevelEnum.FTL, errorMessage, exception);
+                _logger.WriteLog(LogLevelEnum.Error, errorMessage, exception);
             }
             finally
             {
@@ -496,7 +496,7 @@ namespace RaptorData
                 }
                 catch (Exception exception)
                 {
-                    _logger.WriteLog(LogLevelEnum.FTL, "Trace and battery voltage file write error " + exception.Message, exception);
+                    _logger.WriteLog(LogLevelEnum.Error, "Trace and battery voltage file write error " + exception.Message, exception);
                 }
             }
         }
@@ -526,7 +526,7 @@ namespace RaptorData
                 }
                 catch (Exception exception)
                 {
-                    _logger.WriteLog(LogLevelEnum.FTL, "Trace and wheel ticks file write error " + exception.Message, exception);
+                    _logger.WriteLog(LogLevelEnum.Error, "Trace and wheel ticks file write error " + exception.Message, exception);
                 }
             }
         }
@@ -578,7 +578,7 @@ namespace RaptorData
             catch (Exception exception)
             {
                 error = "Trace and coordinate file write error:" + exception.Message;
-                _logger.WriteLog(LogLevelEnum.FTL, error, exception);
+                _logger.WriteLog(LogLevelEnum.Error, error, exception);
             }
             return string.IsNullOrEmpty(error);
         }
@@ -616,7 +616,7 @@ namespace RaptorData
                 }
                 else
                 {
-                    _logger.WriteLog(LogLevelEnum.FTL, "search pattern for total station setups is empty!");
+                    _logger.WriteLog(LogLevelEnum.Error, "search pattern for total station setups is empty!");
                 }
 
                 var totalStationToWrite = _project.TotalStationSetups.Where((o, i) => totalStationSetupsAlreadyExisting.Contains(i + 1) == false).ToList();
@@ -653,12 +653,12 @@ namespace RaptorData
                                 // Each failing file overwrites error, so after the loop it holds
                                 // only the last failure. The remaining setups are still attempted.
                                 error = $"Total station reference point file: File {filename} failed with error {exception.Message}";
-                                _logger.WriteLog(LogLevelEnum.FTL, error, exception);
+                                _logger.WriteLog(LogLevelEnum.Error, error, exception);
                             }
                         }
                         else
                         {
-                            _logger.WriteLog(LogLevelEnum.FTL, "Total station setup file name is empty!");
+                            _logger.WriteLog(LogLevelEnum.Error, "Total station setup file name is empty!");
                         }
                     }
                 }
@@ -731,12 +731,12 @@ namespace RaptorData
                     {
                         error =
                             $"Could not make a backup of the time file {traceAndTimeFile}. Error:{exception.Message}";
-                        _logger.WriteLog(LogLevelEnum.FTL, error, exception);
+                        _logger.WriteLog(LogLevelEnum.Error, error, exception);
                     }
                 }
                 else
                 {
-                    _logger.WriteLog(LogLevelEnum.FTL, "trace and time data file in WriteTraceNumberAndTimeList has an empty name!");
+                    _logger.WriteLog(LogLevelEnum.Error, "trace and time data file in WriteTraceNumberAndTimeList has an empty name!");
                 }
 
                 // A failed backup stops the rewrite, so the existing file is not overwritten.
@@ -754,7 +754,7 @@ namespace RaptorData
                     {
                         error =
                             $"Could not write the list of trace and time info to file {traceAndTimeFile}!Error:{exception.Message}";
-                        _logger.WriteLog(LogLevelEnum.FTL, error, exception);
+                        _logger.WriteLog(LogLevelEnum.Error, error, exception);
 
                         // On a write failure the partial file is removed, and the backup, if any,
                         // is moved back under the original name.

@@ -191,15 +191,15 @@ namespace RaptorData
                                 switch (keyValue)
                                 {
                                     case "wheel":
-                                        target.TriggerSourceType = TriggerSourceEnum.WheelTrigger;
+                                        target.TriggerSourceType = TriggerSourceEnum.Wheel;
                                         break;
 
                                     case "manual":
-                                        target.TriggerSourceType = TriggerSourceEnum.ManualTrigger;
+                                        target.TriggerSourceType = TriggerSourceEnum.Manual;
                                         break;
 
                                     default:
-                                        target.TriggerSourceType = TriggerSourceEnum.TimeTrigger;
+                                        target.TriggerSourceType = TriggerSourceEnum.Time;
                                         break;
                                 }
                             }
@@ -268,8 +268,8 @@ namespace RaptorData
                                 target.PositioningSystem = posSystemValue switch
                                 {
                                     1 => PositioningSystemEnum.GPS,
-                                    2 => PositioningSystemEnum.TrimbleTotalStation,
-                                    _ => PositioningSystemEnum.NoPositioning
+                                    2 => PositioningSystemEnum.TotalStation,
+                                    _ => PositioningSystemEnum.None
                                 };
                             }
                             if (iniData.TryGetKey("CHANNELS", out keyValue))
@@ -338,9 +338,9 @@ namespace RaptorData
 
             // An error that did not already set a status turns Success into NotValidated. Warning
             // and Error statuses set earlier are kept.
-            if (!string.IsNullOrEmpty(error) && header.DataValidationStatus == SuccessEnum.Success)
+            if (!string.IsNullOrEmpty(error) && header.DataValidationStatus == SuccessEnum.Ok)
             {
-                header.DataValidationStatus = SuccessEnum.NotValidated;
+                header.DataValidationStatus = SuccessEnum.NotSet;
             }
             return header;
         }
@@ -415,11 +415,11 @@ namespace RaptorData
             }
             catch (IOException e)
             {
-                rs.SetError(ErrorCodesCommonEnum.FileReadError, e.Message);
+                rs.SetError(ErrorCodesCommonEnum.GenericError, e.Message);
             }
             catch (Exception e)
             {
-                rs.SetError(ErrorCodesCommonEnum.FileReadError, e.Message);
+                rs.SetError(ErrorCodesCommonEnum.GenericError, e.Message);
             }
 
             return rs;
@@ -441,7 +441,7 @@ namespace RaptorData
                 var iniDataResult = ReadSettingsFile(fileName, ReadSettingFileMode.All);
                 if (iniDataResult.IsError)
                 {
-                    rs.SetError(ErrorCodesCommonEnum.FileReadError, iniDataResult.Error);
+                    rs.SetError(ErrorCodesCommonEnum.GenericError, iniDataResult.Error);
                     return rs;
                 }
                 var iniData = iniDataResult.ReturnValue;
@@ -457,7 +457,7 @@ namespace RaptorData
                     // Negative versions are rejected, while there is no upper limit.
                     if (version < 0)
                     {
-                        rs.SetError(ErrorCodesCommonEnum.FileReadError,
+                        rs.SetError(ErrorCodesCommonEnum.GenericError,
                             $"Project file is of version {version}. This is not supported by current version of the application!");
                     }
                     else
@@ -590,12 +590,12 @@ namespace RaptorData
                 }
                 else
                 {
-                    rs.SetError(ErrorCodesCommonEnum.FileReadError, "Could not interpret file version string in project file!");
+                    rs.SetError(ErrorCodesCommonEnum.GenericError, "Could not interpret file version string in project file!");
                 }
             }
             catch (Exception e)
             {
-                rs.SetError(ErrorCodesCommonEnum.FileReadError, string.Format("Error when reading project settings from file {0}. Error:{1}", fileName, e.Message));
+                rs.SetError(ErrorCodesCommonEnum.GenericError, string.Format("Error when reading project settings from file {0}. Error:{1}", fileName, e.Message));
                 _logger.WriteLog(LogLevelEnum.Error, rs.Error, e);
             }
 
@@ -746,7 +746,7 @@ namespace RaptorData
         /// <returns>Returns operation result object</returns>
         private static OperationResult UpdateHeaderFile(string fileName, ChannelData channel, string propertyName, string newValue)
         {
-            var rs = new OperationResult(ErrorCodes.NoError, null);
+            var rs = new OperationResult(ErrorCodes.None, null);
             IniParser.Parser.IniDataParser iniParser = new IniParser.Parser.IniDataParser();
             IniParser.Model.IniData iniData = null;
             try
@@ -793,7 +793,7 @@ namespace RaptorData
         /// <returns>Operation result object</returns>
         private OperationResult WriteChannelOrderFile(int swathNumber)
         {
-            var rs = new OperationResult(ErrorCodes.NoError, null);
+            var rs = new OperationResult(ErrorCodes.None, null);
             string fileName = ConstructFileName(FileContentTypeEnum.ChannelOrderInfo, swathNumber, FilePathTypeEnum.ProjectPath);
             StreamWriter fh = null;
             if (!string.IsNullOrEmpty(fileName))
@@ -871,7 +871,7 @@ namespace RaptorData
             CombinedTraceDataInformation combinedDataInfo, double distanceInterval, double positionPoleHeight, out string error)
         {
             error = null;
-            _logger.WriteLog(LogLevelEnum.Trace, string.Format("{0}: Writing combined header file for swath {1}", _project.Name, swathNumber), null);
+            _logger.WriteLog(LogLevelEnum.Info, string.Format("{0}: Writing combined header file for swath {1}", _project.Name, swathNumber), null);
             // With a null or empty channel list nothing is written and the method still returns
             // true. An empty file name below also returns true after logging.
             if (channels != null && channels.Count > 0)
@@ -898,15 +898,15 @@ namespace RaptorData
                 iniData.Global.AddKey("FREQUENCY", Utility.ConvertToInvariantCultureFormat(firstChannel.SamplingFrequency / 1000000, "F6"));
                 switch (_project.TriggerSourceType)
                 {
-                    case TriggerSourceEnum.TimeTrigger:
+                    case TriggerSourceEnum.Time:
                         triggerSource = "time";
                         break;
 
-                    case TriggerSourceEnum.WheelTrigger:
+                    case TriggerSourceEnum.Wheel:
                         triggerSource = "wheel";
                         break;
 
-                    case TriggerSourceEnum.ManualTrigger:
+                    case TriggerSourceEnum.Manual:
                         triggerSource = "manual";
                         break;
 
@@ -940,7 +940,7 @@ namespace RaptorData
                     var fileName = ConstructFileName(FileContentTypeEnum.CombinedHeader, swathNumber, FilePathTypeEnum.CombinedDirectory);
                     if (!string.IsNullOrEmpty(fileName))
                     {
-                        _logger.WriteLog(LogLevelEnum.Trace, string.Format("Writing header file {0}", fileName), null);
+                        _logger.WriteLog(LogLevelEnum.Info, string.Format("Writing header file {0}", fileName), null);
                         var fh = new IniParser.FileIniDataParser();
                         fh.WriteFile(fileName, iniData);
                     }

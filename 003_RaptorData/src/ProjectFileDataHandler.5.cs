@@ -280,9 +280,9 @@ namespace RaptorData
 
             if (string.IsNullOrEmpty(error))
             {
-                if (mainChannelData.DataValidationStatus == SuccessEnum.Fail)
+                if (mainChannelData.DataValidationStatus == SuccessEnum.Error)
                 {
-                    returnValue.SetError(ErrorCodesCommonEnum.FunctionSpecificError, mainChannelData.DataValidationStatusMessage);
+                    returnValue.SetError(ErrorCodesCommonEnum.GenericError, mainChannelData.DataValidationStatusMessage);
                 }
 
                 int channels = mainChannelData.ChannelCount;
@@ -312,15 +312,15 @@ namespace RaptorData
 
                         if (!string.IsNullOrEmpty(error))
                         {
-                            returnValue.SetError(ErrorCodesCommonEnum.FunctionSpecificError, $"Channel {channelNumber}: {error}\n");
+                            returnValue.SetError(ErrorCodesCommonEnum.GenericError, $"Channel {channelNumber}: {error}\n");
                         }
                         // A failed validation adds no channel. Only the first error message is
                         // kept.
-                        if (mainChannelData.DataValidationStatus == SuccessEnum.Fail) // This case happens when total station or gps data is wrong
+                        if (mainChannelData.DataValidationStatus == SuccessEnum.Error) // This case happens when total station or gps data is wrong
                         {
                             if (returnValue.IsSuccess)
                             {
-                                returnValue.SetError(ErrorCodesCommonEnum.FunctionSpecificError, mainChannelData.DataValidationStatusMessage);
+                                returnValue.SetError(ErrorCodesCommonEnum.GenericError, mainChannelData.DataValidationStatusMessage);
                             }
                         }
                         else if (mainChannelData.ChannelData != null)
@@ -356,7 +356,7 @@ namespace RaptorData
             try
             {
                 // Add tsp information
-                _logger.WriteLog(LogLevelEnum.Verbose, "Creating tsp file " + fileName);
+                _logger.WriteLog(LogLevelEnum.Info, "Creating tsp file " + fileName);
 
                 // The writer is kept in a field and left open. FlushData appends the cached trace
                 // rows to it later, so it must not be disposed here.
@@ -370,7 +370,7 @@ namespace RaptorData
                 // Y, Z, time, status.
                 _traceInfoFileHandle.WriteLine("$Trace\tX\tY\tZ\tTime\tStatus");
 
-                _logger.WriteLog(LogLevelEnum.Verbose, "Successfully created tsp file " + fileName);
+                _logger.WriteLog(LogLevelEnum.Info, "Successfully created tsp file " + fileName);
             }
             catch (Exception ex)
             {
@@ -459,7 +459,7 @@ namespace RaptorData
                 // so 0 means "no swath number".
                 if (!int.TryParse(fileName.Substring(projectNameLength + 1, lastIndexOfUnderscoreInFileName - projectNameLength - 1), out swathNumber))
                 {
-                    _logger.WriteLog(LogLevelEnum.Warn, string.Format("The file name {0} didn't contain a swath number!", fileName));
+                    _logger.WriteLog(LogLevelEnum.Warning, string.Format("The file name {0} didn't contain a swath number!", fileName));
                 }
             }
 
@@ -664,7 +664,7 @@ namespace RaptorData
                                         }
                                         else
                                         {
-                                            returnValue.SetError(ErrorCodes.ParseError, PropertyTypeEnum.Name, strReadValue, fileName);
+                                            returnValue.SetError(ErrorCodes.InvalidValueRead, PropertyTypeEnum.Name, strReadValue, fileName);
                                         }
 
                                         while (!dataReader.EndOfStream && (strReadValue = dataReader.ReadLine()) != "---")
@@ -683,7 +683,7 @@ namespace RaptorData
                                                 }
                                                 else
                                                 {
-                                                    returnValue.SetError(ErrorCodes.ParseError, PropertyTypeEnum.Position, splitValues[0], fileName);
+                                                    returnValue.SetError(ErrorCodes.InvalidValueRead, PropertyTypeEnum.Coordinate, splitValues[0], fileName);
                                                 }
                                                 if (CoreService.TryConvertToDoubleFromInvariantCulture(splitValues[1], out tempCoordinateValue))
                                                 {
@@ -691,7 +691,7 @@ namespace RaptorData
                                                 }
                                                 else
                                                 {
-                                                    returnValue.SetError(ErrorCodes.ParseError, PropertyTypeEnum.Position, splitValues[1], fileName);
+                                                    returnValue.SetError(ErrorCodes.InvalidValueRead, PropertyTypeEnum.Coordinate, splitValues[1], fileName);
                                                 }
                                                 if (CoreService.TryConvertToDoubleFromInvariantCulture(splitValues[2], out tempCoordinateValue))
                                                 {
@@ -699,7 +699,7 @@ namespace RaptorData
                                                 }
                                                 else
                                                 {
-                                                    returnValue.SetError(ErrorCodes.ParseError, PropertyTypeEnum.Position, splitValues[2], fileName);
+                                                    returnValue.SetError(ErrorCodes.InvalidValueRead, PropertyTypeEnum.Coordinate, splitValues[2], fileName);
                                                 }
 
                                                 if (switchedOrder)

@@ -137,7 +137,7 @@ namespace RaptorData
             catch (Exception exception1)
             {
                 error = $"Error during combined data creation for swath {swath}:{exception1.Message}. Directory:{CombinedDirectory}";
-                this._logger.WriteLog(LogLevelEnum.Critical, error, exception1);
+                this._logger.WriteLog(LogLevelEnum.Error, error, exception1);
             }
             // Success is defined only by error being empty, so any path that sets a message
             // reports failure.
@@ -160,14 +160,14 @@ namespace RaptorData
             catch (Exception exception4)
             {
                 error = "Coordinate file write error:" + exception4.Message;
-                Logger.WriteLog(LogLevelEnum.Critical, error, exception4);
+                Logger.WriteLog(LogLevelEnum.Error, error, exception4);
             }
             return string.IsNullOrEmpty(error);
         }
 
         private OperationResult WriteHeaderFiles(double soilVelocity)
         {
-            OperationResult operationStatus = new OperationResult(ErrorCodes.NoError);
+            OperationResult operationStatus = new OperationResult(ErrorCodes.None);
             List<ChannelData> fileChannels = _project.ChannelDataList._innerList;
             if (fileChannels != null)
             {
@@ -242,7 +242,7 @@ namespace RaptorData
                 data.Global.AddKey("POSITION POLE HEIGHT", Utility.ConvertToInvariantCultureFormat(_project.PositionPoleHeight));
                 data.Global.AddKey("TEMPERATURE", "-");
                 data.Global.AddKey("VOLTAGE", "-");
-                data.Global.AddKey("WHEEL MODE", _project.TriggerModeForWheel == TriggerModeForWheelEnum.Bidirectional ? "BI-DIRECTIONAL" : "SINGLE-DIRECTIONAL");
+                data.Global.AddKey("WHEEL MODE", _project.TriggerModeForWheel == TriggerModeForWheelEnum.Normal ? "BI-DIRECTIONAL" : "SINGLE-DIRECTIONAL");
 
                 // Settings shared by every channel are taken from the first receiver. Receivers
                 // must therefore be non-empty, or this line throws.
@@ -323,11 +323,11 @@ namespace RaptorData
 
             if (operationStatus.IsSuccess)
             {
-                _logger.WriteLog(LogLevelEnum.Success, $"Header files created successfully for swath {_project.ProjectStatus.Swath}.");
+                _logger.WriteLog(LogLevelEnum.Info, $"Header files created successfully for swath {_project.ProjectStatus.Swath}.");
             }
             else
             {
-                _logger.WriteLog(LogLevelEnum.Critical, "Header files created with error: " + operationStatus.Error + ".");
+                _logger.WriteLog(LogLevelEnum.Error, "Header files created with error: " + operationStatus.Error + ".");
             }
             return operationStatus;
         }
@@ -363,10 +363,10 @@ namespace RaptorData
 
         private OperationResult WriteSingReceiverModeFile(int swathNumber)
         {
-            OperationResult operationResult = new OperationResult(ErrorCodes.NoError);
+            OperationResult operationResult = new OperationResult(ErrorCodes.None);
 
 
-            List<IReceiverInfo> commonReceiverInfo = _project.ReceiverList;
+            List<IReceiverInfo> commonReceiverInfo = _project.ReceiverList.GetAll();
 
             string file = ConstructFileName(FileContentTypeEnum.SingleReceiverModeInfo, swathNumber, FilePathTypeEnum.ProjectPath);
             StreamWriter streamWriter = null;
@@ -396,7 +396,7 @@ namespace RaptorData
                 catch (Exception ex)
                 {
                     operationResult.SetError(ErrorCodes.FileWriteError, file, ex.Message);
-                    _logger.WriteLog(LogLevelEnum.Critical, operationResult.Error, ex);
+                    _logger.WriteLog(LogLevelEnum.Error, operationResult.Error, ex);
                 }
                 finally
                 {
@@ -410,7 +410,7 @@ namespace RaptorData
             }
             else
             {
-                _logger.WriteLog(LogLevelEnum.Critical, $"Single receiver mode file for swath {swathNumber} has an empty name!");
+                _logger.WriteLog(LogLevelEnum.Error, $"Single receiver mode file for swath {swathNumber} has an empty name!");
             }
             return operationResult;
         }

@@ -171,7 +171,7 @@ namespace RaptorData
 		/// </summary>
 		public ResultStatus CloseSwath(int soilVelocity, bool writeRemainingData, bool removeSavedData = false)
 		{
-			var status = new ResultStatus(ErrorCodesCommonEnum.Success);
+			var status = new ResultStatus((int)ErrorCodesCommonEnum.NoError);
 
 			var channelDataList = _project.ChannelDataList._innerList;
 			if (channelDataList != null)
@@ -331,7 +331,7 @@ namespace RaptorData
 		public SuccessEnum CreateCoordinateAndTraceInformation(int swath, out string error)
 		{
 			error = null;
-			SuccessEnum success = SuccessEnum.Success;
+			SuccessEnum success = SuccessEnum.Ok;
 
 			if (Project.PositioningSystem == PositioningSystemEnum.GPS)
 			{
@@ -376,7 +376,7 @@ namespace RaptorData
 							// A missing GPS file is only a warning. A missing trace file leaves
 							// success set to Success, so the check at the end turns it into a
 							// critical error.
-							success = SuccessEnum.WarningOrRecoveredError;
+							success = SuccessEnum.Warning;
 							error = $"GPS data file {gpsDataFileName} cannot be found!\n";
 						}
 						else
@@ -546,7 +546,7 @@ namespace RaptorData
 						catch (Exception ex)
 						{
 							error += "Error during operation when creating coordinate info file:" + ex.Message;
-							success = SuccessEnum.CriticalError;
+							success = SuccessEnum.Error;
 							_logger.WriteLog(LogLevelEnum.Error, error, ex);
 						}
 						finally
@@ -573,7 +573,7 @@ namespace RaptorData
 						{
 							_logger.WriteLog(LogLevelEnum.Error, "Error during creation of coordinate and trace file:" + readerError);
 							error = "Could not read gps file correctly:" + readerError;
-							success = SuccessEnum.CriticalError;
+							success = SuccessEnum.Error;
 						}
 					}
 				}
@@ -584,9 +584,9 @@ namespace RaptorData
 
 				// Any error text left with a Success status, such as an empty file name or a
 				// missing trace file, becomes a critical error.
-				if ((success == SuccessEnum.Success) && !string.IsNullOrEmpty(error))
+				if ((success == SuccessEnum.Ok) && !string.IsNullOrEmpty(error))
 				{
-					success = SuccessEnum.CriticalError;
+					success = SuccessEnum.Error;
 					_logger.WriteLog(LogLevelEnum.Error, $"Creation of coordinate info file {coordinateFileName} error:{error}");
 				}
 			}
@@ -645,7 +645,7 @@ namespace RaptorData
 		/// <returns>True, if all went OK</returns>
 		public ResultStatus CreateHeaderFile(string filename, double soilVelocity)
 		{
-			ResultStatus status = new ResultStatus(ErrorCodesCommonEnum.Success);
+			ResultStatus status = new ResultStatus((int)ErrorCodesCommonEnum.NoError);
 
 			foreach (ChannelData channelData in _project.ChannelDataList)
 			{
@@ -662,7 +662,7 @@ namespace RaptorData
 				{
 					break;
 				}
-				status.SetError(ErrorCodesCommonEnum.UnspecifiedError, error);
+				status.SetError(ErrorCodesCommonEnum.GenericError, error);
 				break;
 			}
 			if (status.IsSuccess)
@@ -786,7 +786,7 @@ namespace RaptorData
 								}
 							}
 							break;
-						case PositioningSystemEnum.LocalTransformedTotalStation:
+						case PositioningSystemEnum.TotalStation:
 							{
 								var fileName = ConstructFileName(FileContentTypeEnum.CoordinateAndTraceInfo, swath, FilePathTypeEnum.ProjectPath, 0);
 								if (!string.IsNullOrEmpty(fileName))
@@ -822,7 +822,7 @@ namespace RaptorData
 
 					// Wheel ticks only exist when traces are triggered by distance. Otherwise the
 					// request is ignored and the wheel-tick state is cleared.
-					if (createTraceAndWheelTicksFile && _project.TriggerSourceType == TriggerSourceEnum.Distance)
+					if (createTraceAndWheelTicksFile && _project.TriggerSourceType == TriggerSourceEnum.Wheel)
 					{
 						_lockFileTraceAndWheelTicksData = new object();
 						_cachedTraceAndWheelTicksData = new List<ValueTuple<uint, uint>>();
@@ -882,7 +882,7 @@ namespace RaptorData
 						_logger.WriteLog(LogLevelEnum.Warning, $"Marker file name empty!");
 					}
 
-					OperationResult res = WriteProjectSettings();
+					ResultStatus res = WriteProjectSettings();
 					if (res.IsError)
 						error += "Could not write project settings!";
 

@@ -350,7 +350,7 @@ namespace RaptorData
                         // number itself. Any other trigger source leaves LengthOfSwath unset.
                         switch (Project.TriggerSourceType)
                         {
-                            case TriggerSourceEnum.Distance:
+                            case TriggerSourceEnum.Wheel:
                                 swathInfo.LengthOfSwath = channelHeaderData.SwathLength;
                                 break;
 
@@ -358,7 +358,7 @@ namespace RaptorData
                                 swathInfo.LengthOfSwath = this.Project.TriggerIntervalTime * channelHeaderData.LastTraceNumber;
                                 break;
 
-                            case TriggerSourceEnum.Positioning_system:
+                            case TriggerSourceEnum.Manual:
                                 swathInfo.LengthOfSwath = channelHeaderData.LastTraceNumber;
                                 break;
                         }
@@ -440,7 +440,7 @@ namespace RaptorData
                                         if (readSwathInfo)
                                         {
                                             swathInfo = GetSwathInfo(swath, out subError);
-                                            if ((string.IsNullOrEmpty(subError)) && (_project.PositioningSystem == PositioningSystemEnum.Total_station))
+                                            if ((string.IsNullOrEmpty(subError)) && (_project.PositioningSystem == PositioningSystemEnum.TotalStation))
                                             {
                                                 // Total station swaths are kept even if their setup
                                                 // cannot be read. They then keep the default setup
@@ -604,7 +604,7 @@ namespace RaptorData
                                 // A missing file is generated first. A failed generation leaves
                                 // error set, which makes the final result null even if a file is
                                 // read below.
-                                if (CreateCoordinateAndTraceInformation(swathNumber, out error) != SuccessEnum.Success)
+                                if (CreateCoordinateAndTraceInformation(swathNumber, out error) != SuccessEnum.Ok)
                                 {
                                     error = string.Format("File for coordinate/trace info doesn't exist! File name:{0}", fileName);
                                 }
@@ -651,7 +651,7 @@ namespace RaptorData
                                         // The stream is closed first so this reader no longer
                                         // holds the file while it is recreated.
                                         fileStream.Close();
-                                        if (CreateCoordinateAndTraceInformation(swathNumber, out error) != SuccessEnum.InfoBadFormedButRecoverableMessage) {
+                                        if (CreateCoordinateAndTraceInformation(swathNumber, out error) != SuccessEnum.Warning) {
                                             coordinateTraceInfos = OpenCoordinateAndTraceInfo(swathNumber, out totalStationPositionIndex, out error, readOnlyHeaderInformation, false);
                                         }
                                     }
@@ -767,7 +767,7 @@ namespace RaptorData
                         }
                         break;
 
-                    case PositioningSystemEnum.Total_station:
+                    case PositioningSystemEnum.TotalStation:
                         fileName = ConstructFileName(FileContentTypeEnum.CoordinateAndTraceInfo, swathNumber, FilePathTypeEnum.ProjectPath, 0);
                         if (!string.IsNullOrEmpty(fileName))
                         {
@@ -948,7 +948,7 @@ namespace RaptorData
         /// <returns>success state</returns>
         public SuccessEnum PrepareCombinedDataStorage(int swath, out string error)
         {
-            SuccessEnum status = SuccessEnum.Success;
+            SuccessEnum status = SuccessEnum.Ok;
             error = null;
             try
             {
@@ -958,7 +958,7 @@ namespace RaptorData
                 if (combinedFileName.Length > 256)
                 {
                     error = string.Format("The combined files will have a total path which exceed 256 characters. Put the project in a shorter path and try again!");
-                    return SuccessEnum.InfoBadFormedButRecoverableMessage;
+                    return SuccessEnum.Warning;
                 }
 
                 // CombinedDirectory must be set before the call; the directory is created here
@@ -986,20 +986,20 @@ namespace RaptorData
                 }
                 catch (Exception exc)
                 {
-                    status = SuccessEnum.InfoBadFormedButRecoverableMessage;
+                    status = SuccessEnum.Warning;
                     error = string.Format("A file cannot be created in the combined directory {0}. Error during file creation:{1}", CombinedDirectory, exc.Message);
                 }
             }
             catch (Exception exc)
             {
-                status = SuccessEnum.InfoBadFormedButRecoverableMessage;
+                status = SuccessEnum.Warning;
                 error = string.Format("Error during combined data creation:{0}. Directory:{1}", exc.Message, CombinedDirectory);
                 _logger.WriteLog(LogLevelEnum.Error, error, exc);
             }
             // Any error text forces a non-success status.
-            if ((!string.IsNullOrEmpty(error)) && (status == SuccessEnum.Success))
+            if ((!string.IsNullOrEmpty(error)) && (status == SuccessEnum.Ok))
             {
-                status = SuccessEnum.InfoBadFormedButRecoverableMessage;
+                status = SuccessEnum.Warning;
             }
 
             return status;

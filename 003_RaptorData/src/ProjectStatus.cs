@@ -213,7 +213,7 @@ namespace RaptorData
                 if (_internalGpsSatellites != value)
                 {
                     _internalGpsSatellites = value;
-                    RaiseValueChangedEvent(StatusValueTypeEnum.InternalGpsStatus, value);
+                    RaiseValueChangedEvent(StatusValueTypeEnum.SatellitesInternalGps, value);
                 }
             }
         }
@@ -234,7 +234,7 @@ namespace RaptorData
                     _internalGpsState = value;
                     // Reaching FixTime sets the flag again, so time messages from the internal GPS
                     // are initialized again after each new fix.
-                    if (_internalGpsState == InternalGpsStateEnum.FixTime)
+                    if (_internalGpsState == InternalGpsStateEnum.Ok)
                     {
                         TryInitializeTimeMessagesFromInternalGps = true;
                     }
@@ -292,7 +292,7 @@ namespace RaptorData
                     _swath = value;
                     // This is raised directly on the calling thread and never posted through the
                     // async operation, unlike the other value changes.
-                    ValueChangedEvent ?.Invoke(StatusValueTypeEnum.Swath, value);
+                    ValueChangedEvent ?.Invoke(StatusValueTypeEnum.SwathNumber, value);
                 }
             }
         }
@@ -310,7 +310,7 @@ namespace RaptorData
                     _wheelTicksDirection = value;
                     // The direction is sent as its integer value, so listeners must cast it back
                     // to DirectionEnum.
-                    ValueChangedEvent ?.Invoke(StatusValueTypeEnum.Direction, (int)value);
+                    ValueChangedEvent ?.Invoke(StatusValueTypeEnum.WheelTicksDirection, (int)value);
                 }
             }
         }
@@ -356,7 +356,7 @@ namespace RaptorData
         {
             // Any value other than ClearAll keeps the swath number and satellite count and resets
             // only positions, distances and stacks.
-            if (clearWhat == ClearEnum.ClearAll)
+            if (clearWhat == ClearEnum.All)
             {
                 Swath = 0;
                 InternalGpsSatellites = 0;

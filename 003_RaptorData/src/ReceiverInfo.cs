@@ -589,7 +589,7 @@ namespace RaptorData
                 // 5, and on a little-endian host that byte becomes the lowest. For example, a MAC
                 // ending 00-00-01-02 gives 258. The result depends on host byte order, because
                 // BitConverter reads in machine order.
-                return BitConverter.ToUInt32(_macAddress.Reverse().ToArray(), 0).ToString();
+                return BitConverter.ToUInt32(Enumerable.Reverse(_macAddress).ToArray(), 0).ToString();
             }
         }
 
@@ -739,7 +739,7 @@ namespace RaptorData
         /// <returns>The version represented as a string</returns>
         public string GetFirmwareVersion(FirmwareVersionFormatEnum format)
         {
-            if (format == FirmwareVersionFormatEnum.V3226)
+            if (format == FirmwareVersionFormatEnum.HexFourLastDigits)
             {
                 // "X4" pads to at least four hex digits and only the last four are kept. For
                 // example, 0x50200200 gives "0200". Any other format returns null.
@@ -786,7 +786,7 @@ namespace RaptorData
         {
             // Only receivers are checked; every other system type, and any functionality not
             // listed, reports false.
-            if (SystemType == SystemTypeEnum.Receiver)
+            if (SystemType == SystemTypeEnum.Raptor)
             {
                 switch (functionality)
                 {
@@ -856,7 +856,7 @@ namespace RaptorData
 
             if (!isCorrect)
             {
-                Logger.WriteLog(LogLevelEnum.Debug, $"Receiver {SerialNumber} has mismatch in parameters. Runs:{Runs}. Reset to factory defaults!");
+                Logger.WriteLog(LogLevelEnum.Info, $"Receiver {SerialNumber} has mismatch in parameters. Runs:{Runs}. Reset to factory defaults!");
             }
 
             return isCorrect;
@@ -890,7 +890,7 @@ namespace RaptorData
                 for (var index = 0; index < channels.Length; index++)
                 {
                     var channel = channels[index];
-                    channel.ChannelState = ChannelStatusEnum.Idle;
+                    channel.ChannelState = ChannelStatusEnum.Unknown;
                     channel.SetReceiver(this);
                 }
             }
@@ -941,7 +941,7 @@ namespace RaptorData
                 StatusObj.SetStopPending(1, lastTraceRightChannel);
             }
 
-            Logger.WriteLog(LogLevelEnum.Debug,
+            Logger.WriteLog(LogLevelEnum.Info,
                 $"Stop pending for {Name}: Last trace: left:{lastTraceLeftChannel}; Right:{lastTraceRightChannel}");
         }
 

@@ -172,7 +172,7 @@ namespace RaptorData
         public void RemoveAllNonConnected()
         {
             // Removes SECONDARY receivers without raising ListChanged.
-            _innerList.RemoveAll(ri=>ri.Status.ConnectionStatus==ChannelStatusEnum.SECONDARY);
+            _innerList.RemoveAll(ri=>ri.Status.ConnectionStatus==ChannelStatusEnum.NotConnected);
          }
 
      
@@ -211,59 +211,59 @@ namespace RaptorData
                 ArrayInformation[i].ArrayStatusFromLastVerify = arrayStatus[i];
                 // Recounted on every pass with the same result. ConnectedReceivers is updated only
                 // when at least one array exists.
-                _receiverCountFromLastVerify = this.Count(o => o.Status.ConnectionStatus == ChannelStatusEnum.PRIMARY);
+                _receiverCountFromLastVerify = this.Count(o => o.Status.ConnectionStatus == ChannelStatusEnum.Connected);
 
                 switch (arrayStatus[i])
                 {
                     
-                    case ArrayStatusEnum.NO_RECEIVER_COUNT:
+                    case ArrayStatusEnum.NoReceivers:
                         message = MessageStringResource.Error_ThereAreNoConnectedReceivers_Text;
                         break;
-                    case ArrayStatusEnum.NO_RECEIVER_CONNECTED:
+                    case ArrayStatusEnum.NoConnectedReceivers:
                         message = MessageStringResource.Error_ThereAreNoConnectedReceivers_Text;
                         break;
-                    case ArrayStatusEnum.ONLY_ONE_CONNECTED:
+                    case ArrayStatusEnum.OnlyOneReceiver:
                         message = MessageStringResource.Error_ThereIsOnlyOneConnectedReceiver_Text;
                         break;
                     
-                    case ArrayStatusEnum.UNSUPPORTED_FIRMWARE:
+                    case ArrayStatusEnum.MinimumRequiredFirmwareNotFulfilled:
                         // Takes the first receiver in the whole list that is a SUMMATOR or has
                         // unsupported firmware, and reports that receiver's minimum firmware
                         // version. First throws if no receiver matches.
-                        var f = this.First(o => o.SystemType == SystemTypeEnum.SUMMATOR || !firmwareCheckerService.IsFirmwareVersionSupported(o));
+                        var f = this.First(o => o.SystemType == SystemTypeEnum.Crossover || !firmwareCheckerService.IsFirmwareVersionSupported(o));
                         var version = CoreService.GetFirmwareVersionAsFormattedText(firmwareCheckerService.GetMinimumSupportedFirmwareVersion(f));
                         message = string.Format(MessageStringResource.Error_ThereExistReceiversWithUnsupportedFirmware_String, version);
                         break;
-                    case ArrayStatusEnum.NO_MASTER_RECEIVER:
+                    case ArrayStatusEnum.NoMasterReceiver:
                         if (ArrayInformation.Count > 1) //multiple arrays
                             message = MessageStringResource.Error_NoMasterReceiverInOneOrMoreDetectedArrays_Text;
                         else
                             message = MessageStringResource.Error_NoMasterAntennaInArray_Text;
                         break;
-                    case ArrayStatusEnum.MORE_THAN_ONE_MASTER:
+                    case ArrayStatusEnum.MoreThanOneMasterReceiver:
                         message = MessageStringResource.Error_MoreThanOneMasterReceiver_Text;
                         break;
-                    case ArrayStatusEnum.ANTENNA_ID_NOT_EQUAL:
+                    case ArrayStatusEnum.MismatchAntennaTypes:
                         if (ArrayInformation.Count > 1) //multiple arrays
                             message = MessageStringResource.Error_NotAllReceiverForOneOrMoreArrayAreOfTheSameType_Text;
                         else
                             message = MessageStringResource.Error_NotAllReceiverAreOfTheSameType_Text;
                         break;
-                    case ArrayStatusEnum.WRONG_RECEIVER_TYPE:
+                    case ArrayStatusEnum.NonArrayReceiversDetected:
                         // Counts only the receivers of the current array that are neither ROCK nor
                         // SUMMATOR. This matches the check that produced this status.
                         var receiversWithWrongPL = this.Where(o =>
-                            o.ArrayIndex == i && o.ReceiverProductionLine != ReceiverProductionLineEnum.ROCK &&
-                            o.ReceiverProductionLine != ReceiverProductionLineEnum.SUMMATOR);
+                            o.ArrayIndex == i && o.ReceiverProductionLine != ReceiverProductionLineEnum.Slave &&
+                            o.ReceiverProductionLine != ReceiverProductionLineEnum.Master);
                         message = string.Format(MessageStringResource.Error_ThereAreReceiversOfWrongProductionLine_WithCount_String,
                          receiversWithWrongPL.Count());
                         break;
-                    case ArrayStatusEnum.WRONG_SETUP:
+                    case ArrayStatusEnum.ArrayReceiversDetectedForSingleMode:
 
                         message =
                             $"The existing receiver is an array receiver. This is not allowed in single channel measure mode!\n";
                         break;
-                    case ArrayStatusEnum.SAMPLES_NOT_EQUAL:
+                    case ArrayStatusEnum.SamplesMismatch:
                         if (ArrayInformation.Count > 1) //multiple arrays
                             message = MessageStringResource.Error_ReceiversWithDifferentSamples_Text +
                                       "\n" +
@@ -272,39 +272,39 @@ namespace RaptorData
                             message = MessageStringResource.Error_ReceiversWithDifferentSamples_Text + "\n" +
                                        MessageStringResource.ReviewSettingsInReceiverList_Text;
                         break;
-                    case ArrayStatusEnum.NOT_ALL_RECEIVERS_CONNECTION_TO_EACH_OTHER:
+                    case ArrayStatusEnum.ConnectionLeftRightBroken:
                         message+=MessageStringResource.Error_NotAllReceiversAreConnectedToEachOther_Text;
                         break;
-                    case ArrayStatusEnum.EXISTS_RECEIVERS_WITH_WARNINGS:
+                    case ArrayStatusEnum.WarningsExist:
                         // Uses the first warning found in the current array. First throws if no
                         // receiver in this array has a warning.
                         var receiversWithWarnings = this.First(o => o.ArrayIndex == i && !string.IsNullOrEmpty(o.WarningMessage)).WarningMessage;
                         message += String.Format(MessageStringResource.Error_ReceiversWithWarningsExist_WithFirstWarning_String,receiversWithWarnings);
                         break;
-                    case ArrayStatusEnum.EXISTS_RECEIVERS_PLANNED_FOR_DISCONNECTION:
+                    case ArrayStatusEnum.DisconnectedReceivers:
                         message += MessageStringResource.Error_DisconnectedReceiversExist_Text;
                         break;
-                    case ArrayStatusEnum.FCE_MISSPLACED_SYSTEM_POWER:
+                    case ArrayStatusEnum.SystemVoltageIssue:
                         message += MessageStringResource.SystemVoltageMismatch_Text;
                         break;
-                    case ArrayStatusEnum.FAILURE_CLK_NOT_RUNNING:
+                    case ArrayStatusEnum.FpgaClockFailure:
                         message += $"FPGA and ADC clock is not running!\n";
                         break;
-                    case ArrayStatusEnum.FAILURE_OTHER:
+                    case ArrayStatusEnum.OtherFailure:
                         message += $"Other failure! See list of receivers to get exact failure.\n";
                         break;
-                    case ArrayStatusEnum.MORE_THAN_ONE_RECEIVER_IN_SINGLERECEIVER:
+                    case ArrayStatusEnum.TooManyReceiversInSingleMode:
                         message = MessageStringResource.Error_ThereIsMoreThanOneReceiverInSingleReceiverMode_Text;
                         break;
-                    case ArrayStatusEnum.EXISTS_RECEIVERS_WITH_WRONG_ANTENNAID:
+                    case ArrayStatusEnum.UnrecognizedAntennaId:
                         message = string.Format(MessageStringResource.Error_ReceiversWithUnrecognizedAntennaID_WithWrongID_String,
                             string.Join(", ", this.Where(o => o.ArrayIndex == i && CoreService.GetDefaultsForReceiverType(o.AntennaID) == null)
                                 .Select(o1 => o1.AntennaID).ToList()));
                         break;
-                    case ArrayStatusEnum.ERROR_DETECTION:
+                    case ArrayStatusEnum.OtherError:
                         message = DetectionError;
                         break;
-                    case ArrayStatusEnum.NO_RIGHT_MOST_RECEIVER:
+                    case ArrayStatusEnum.TooManyArraysDetected:
                         // Which text is used depends on the constant, not on how many arrays were
                         // found.
                         if (Constants.MaximumAllowedArrays > 1) //multiple arrays
@@ -315,7 +315,7 @@ namespace RaptorData
                         else
                             message = MessageStringResource.Error_ThereIsMoreThanOneRightMostReceiver_Text;
                         break;
-                    case ArrayStatusEnum.EXISTS_RECEIVERS_WITH_INCOMPATIBLE_PROTOCOL_VERSIONS:
+                    case ArrayStatusEnum.ProtocolStructureVersionMismatch:
                         // A message is set only when receivers across the whole list report more
                         // than one protocol version. Otherwise the array stays valid.
                         if (this.Select(o => o.ProtocolStructureVersion).Distinct().Count() > 1)
@@ -341,14 +341,14 @@ namespace RaptorData
         /// </summary>
         public bool VerifyRequiredSettingsInOneReceiverMode(IFirmwareCheckerService firmwareCheckerService, out string message)
         {
-            ArrayStatusEnum arrayStatus = ArrayStatusEnum.NO_ERROR;
+            ArrayStatusEnum arrayStatus = ArrayStatusEnum.AllOk;
             int switchCondition = 0;
             message = null;
 
-            for (int i = 0; i < Count && arrayStatus == ArrayStatusEnum.NO_ERROR;i++)
+            for (int i = 0; i < Count && arrayStatus == ArrayStatusEnum.AllOk;i++)
             {
                 
-                while (arrayStatus == ArrayStatusEnum.NO_ERROR && switchCondition != -1)
+                while (arrayStatus == ArrayStatusEnum.AllOk && switchCondition != -1)
                 {
                     switch (switchCondition)
                     {
@@ -357,14 +357,14 @@ namespace RaptorData
                             if (this[i].AntennaID == 0 ||
                                 CoreService.GetDefaultsForReceiverType(this[i].AntennaID) == null)
                             {
-                                arrayStatus = ArrayStatusEnum.WRONG_ANTENNA_ID;
+                                arrayStatus = ArrayStatusEnum.WrongAntennaId;
                             }
 
                             break;
                         case 1:
                             if (!this[i].HasSupportedFirmware)
                             {
-                                arrayStatus = ArrayStatusEnum.UNSUPPORTED_FIRMWARE;
+                                arrayStatus = ArrayStatusEnum.MinimumRequiredFirmwareNotFulfilled;
                             }
 
                             break;
@@ -372,7 +372,7 @@ namespace RaptorData
                         case 2:
                             if (!string.IsNullOrEmpty(this[i].WarningMessage))
                             {
-                                arrayStatus = ArrayStatusEnum.EXISTS_RECEIVERS_WITH_WARNINGS;
+                                arrayStatus = ArrayStatusEnum.WarningsExist;
                                 message = this[i].WarningMessage;
                             }
 
@@ -387,7 +387,7 @@ namespace RaptorData
             }
 
             
-            if (arrayStatus == ArrayStatusEnum.UNSUPPORTED_FIRMWARE)
+            if (arrayStatus == ArrayStatusEnum.MinimumRequiredFirmwareNotFulfilled)
             {
                 // The minimum version comes from the first receiver in the list, not from the
                 // failing one. This line is reached only after a receiver failed, so the list is
@@ -395,7 +395,7 @@ namespace RaptorData
                 var version = CoreService.GetFirmwareVersionAsFormattedText(firmwareCheckerService.GetMinimumSupportedFirmwareVersion(this.First()));
                 message = string.Format(MessageStringResource.Error_ThereExistReceiversWithUnsupportedFirmware_String, version);
             }
-            else if(arrayStatus==ArrayStatusEnum.WRONG_ANTENNA_ID)
+            else if(arrayStatus==ArrayStatusEnum.WrongAntennaId)
                 message = MessageStringResource.WrongAntennaID_Text;
 
             return string.IsNullOrEmpty(message);
@@ -446,12 +446,12 @@ namespace RaptorData
         {
 
             ArrayStatusEnum[] arrayStatus = new ArrayStatusEnum[ArrayInformation.Count];
-            ArrayStatusEnum a = ArrayStatusEnum.NO_ERROR;
+            ArrayStatusEnum a = ArrayStatusEnum.AllOk;
             int switchCondition;
             for (int i = 0; i < ArrayInformation.Count; i++)
             {
                 switchCondition = 0;
-                while (a == ArrayStatusEnum.NO_ERROR && switchCondition != -1)
+                while (a == ArrayStatusEnum.AllOk && switchCondition != -1)
                 {
                     //in case we need all receivers from a given array
                     var rl = this.Where(o => o.ArrayIndex == i).ToList();
@@ -462,26 +462,26 @@ namespace RaptorData
                             // before any per-array count is taken.
                             if (Count == 0)
                             {
-                                a = ArrayStatusEnum.NO_RECEIVER_COUNT;
+                                a = ArrayStatusEnum.NoReceivers;
                                 break;
                             }
                             //all receivers are disconnected or any mode (even multiple)
-                            var cou = rl.Count(o => o.Status.ConnectionStatus != ChannelStatusEnum.SECONDARY);
+                            var cou = rl.Count(o => o.Status.ConnectionStatus != ChannelStatusEnum.NotConnected);
                             if (cou == 0)
                             {
-                                a = ArrayStatusEnum.NO_RECEIVER_CONNECTED;
+                                a = ArrayStatusEnum.NoConnectedReceivers;
                                 break;
                             }
                             //Only one connected receiver
-                            if (cou == 1 && receiverMode != ReceiverConfigurationModeEnum.SINGLE)
+                            if (cou == 1 && receiverMode != ReceiverConfigurationModeEnum.OneReceiver)
                             {
-                                a = ArrayStatusEnum.ONLY_ONE_CONNECTED;
+                                a = ArrayStatusEnum.OnlyOneReceiver;
                                 break;
                             }
                             //General error, check later
-                            if (cou > 1 && receiverMode == ReceiverConfigurationModeEnum.SINGLE)
+                            if (cou > 1 && receiverMode == ReceiverConfigurationModeEnum.OneReceiver)
                             {
-                                a = ArrayStatusEnum.MORE_THAN_ONE_RECEIVER_IN_SINGLERECEIVER;
+                                a = ArrayStatusEnum.TooManyReceiversInSingleMode;
                                 break;
                             }
 
@@ -490,7 +490,7 @@ namespace RaptorData
                         case 1:
                             if (rl.Any(o => !o.HasSupportedFirmware))
                             {
-                                a = ArrayStatusEnum.UNSUPPORTED_FIRMWARE;
+                                a = ArrayStatusEnum.MinimumRequiredFirmwareNotFulfilled;
                                 break;
                             }
                             break;
@@ -499,32 +499,32 @@ namespace RaptorData
                             //Not the right most receiver
                             if (ArrayInformation.Count>Constants.MaximumAllowedArrays)
                             {
-                                a = ArrayStatusEnum.NO_RIGHT_MOST_RECEIVER;
+                                a = ArrayStatusEnum.TooManyArraysDetected;
                                 break;
                             }
                             break;
                         case 3: //check if there is a master
                            
                             //Single receiver
-                            if (receiverMode == ReceiverConfigurationModeEnum.SINGLE)
+                            if (receiverMode == ReceiverConfigurationModeEnum.OneReceiver)
                             {
                                 // In SINGLE mode the master is read from array 0 whatever the
                                 // current index is, and it passes only when its
                                 // MasterReceiverIndex is 0.
                                 if (ArrayInformation[0].MasterReceiverIndex == 0)
                                     break;
-                                a = ArrayStatusEnum.NO_MASTER_RECEIVER;
+                                a = ArrayStatusEnum.NoMasterReceiver;
                                 break;
                             }
                             else
                             {
                                 //count master and general
                                 IEnumerable<(int, int)> mastersPerArray = rl.GroupBy(o => o.ArrayIndex).Select(
-                                          g => (g.Key, g.Count(o => o.ReceiverProductionLine == ReceiverProductionLineEnum.SUMMATOR))
+                                          g => (g.Key, g.Count(o => o.ReceiverProductionLine == ReceiverProductionLineEnum.Master))
                                           );
                                 if (!mastersPerArray.Any() || mastersPerArray.Any(o => o.Item2 == 0))
                                 {
-                                    a = ArrayStatusEnum.NO_MASTER_RECEIVER;
+                                    a = ArrayStatusEnum.NoMasterReceiver;
                                     break;
                                 }
 
@@ -532,7 +532,7 @@ namespace RaptorData
                                 // MORE_THAN_ONE_MASTER.
                                 if (mastersPerArray.Any(o => o.Item2 > 1))
                                 {
-                                    a = ArrayStatusEnum.MORE_THAN_ONE_MASTER;
+                                    a = ArrayStatusEnum.MoreThanOneMasterReceiver;
                                     break;
                                 }
                             }
@@ -540,12 +540,12 @@ namespace RaptorData
 
                             break;
                         case 4:
-                            if (receiverMode == ReceiverConfigurationModeEnum.SINGLE)
+                            if (receiverMode == ReceiverConfigurationModeEnum.OneReceiver)
                             {
                                 //only single receivers allowed
-                                if (rl.Any(o => o.ReceiverProductionLine != ReceiverProductionLineEnum.SINGLE))
+                                if (rl.Any(o => o.ReceiverProductionLine != ReceiverProductionLineEnum.Other))
                                 {
-                                    a = ArrayStatusEnum.WRONG_SETUP;
+                                    a = ArrayStatusEnum.ArrayReceiversDetectedForSingleMode;
                                     break;
                                 }
                             }
@@ -553,10 +553,10 @@ namespace RaptorData
                             {
                                 //must be connectable...as expected...
                                 if (rl.Any(o =>
-                                    o.ReceiverProductionLine != ReceiverProductionLineEnum.ROCK &&
-                                    o.ReceiverProductionLine != ReceiverProductionLineEnum.SUMMATOR))
+                                    o.ReceiverProductionLine != ReceiverProductionLineEnum.Slave &&
+                                    o.ReceiverProductionLine != ReceiverProductionLineEnum.Master))
                                 {
-                                    a = ArrayStatusEnum.WRONG_RECEIVER_TYPE;
+                                    a = ArrayStatusEnum.NonArrayReceiversDetected;
                                     break;
                                 }
                             }
@@ -567,18 +567,18 @@ namespace RaptorData
                             // Every other mode passes this check.
                             switch (receiverMode)
                             {
-                                case ReceiverConfigurationModeEnum.DUAL_ANTENNA:
+                                case ReceiverConfigurationModeEnum.Normal:
                                     //group per array
                                     var idmustmatch = rl.GroupBy(o => o.ArrayIndex).Select(g =>
                                         (g.Key, g.Select(o => o.SamplesToUse).All(o1 => o1 == g.First().SamplesToUse)));
                                     //if there are different samples within an array
                                     if (idmustmatch.Any(o => !o.Item2))
                                     {
-                                        a = ArrayStatusEnum.SAMPLES_NOT_EQUAL;
+                                        a = ArrayStatusEnum.SamplesMismatch;
                                         break;
                                     }
                                     break;
-                                case ReceiverConfigurationModeEnum.MULTI_ALL_MATCHING:
+                                case ReceiverConfigurationModeEnum.Mixed:
                                     // In MULTI_ALL_MATCHING mode samples need to match only among
                                     // receivers with the same AntennaID. For example, one ID at
                                     // 512 and another at 1024 passes, but one ID with both 512 and
@@ -588,7 +588,7 @@ namespace RaptorData
                                     //if there are different samples within an antenna type of an array
                                     if (anyb.Any(o => !o.Item2))
                                     {
-                                        a = ArrayStatusEnum.SAMPLES_NOT_EQUAL;
+                                        a = ArrayStatusEnum.SamplesMismatch;
                                         break;
                                     }
                                     break;
@@ -597,9 +597,9 @@ namespace RaptorData
                             break;
                         case 6:
                             //if master verify if all multiple are attached
-                            if (receiverMode != ReceiverConfigurationModeEnum.SINGLE && (rl.Any(o => o.ConnectionToLeft == null) || rl.Any(o => o.ConnectionToRight == null)))
+                            if (receiverMode != ReceiverConfigurationModeEnum.OneReceiver && (rl.Any(o => o.ConnectionToLeft == null) || rl.Any(o => o.ConnectionToRight == null)))
                             {
-                                a = ArrayStatusEnum.NOT_ALL_RECEIVERS_CONNECTION_TO_EACH_OTHER;
+                                a = ArrayStatusEnum.ConnectionLeftRightBroken;
                                 break;
                             }
 
@@ -609,7 +609,7 @@ namespace RaptorData
                             //in case any array contains warning message
                             if (rl.Any(o=>!string.IsNullOrEmpty(o.WarningMessage)))
                             {
-                                a = ArrayStatusEnum.EXISTS_RECEIVERS_WITH_WARNINGS;
+                                a = ArrayStatusEnum.WarningsExist;
                                 break;
                             }
 
@@ -617,9 +617,9 @@ namespace RaptorData
                         case 8:
 
                             //in case any receiver in the array is planned for disconnection
-                            if (rl.Any(o => o.Status.ConnectionStatus != ChannelStatusEnum.PRIMARY))
+                            if (rl.Any(o => o.Status.ConnectionStatus != ChannelStatusEnum.Connected))
                             {
-                                a = ArrayStatusEnum.EXISTS_RECEIVERS_PLANNED_FOR_DISCONNECTION;
+                                a = ArrayStatusEnum.DisconnectedReceivers;
                                 break;
                             }
 
@@ -627,9 +627,9 @@ namespace RaptorData
                         case 9:
                             break;
                         case 10:
-                            if (rl.Any(o => o.Failure == ReceiverFailureEnum.FAILURE_CLK_NOT_RUNNING_ADC||o.Failure==ReceiverFailureEnum.FAILURE_CLK_NOT_RUNNING_FPGA))
+                            if (rl.Any(o => o.Failure == ReceiverFailureEnum.ERROR_ADC_INIT||o.Failure==ReceiverFailureEnum.ERROR_FPGA_INIT))
                             {
-                                a = ArrayStatusEnum.FAILURE_CLK_NOT_RUNNING;
+                                a = ArrayStatusEnum.FpgaClockFailure;
                                 break;
                             }
                             break;
@@ -637,17 +637,17 @@ namespace RaptorData
                             // Catches any failure that is neither one of the two clock failures
                             // nor FAILURE_NONE. Clock failures are caught in the case before this
                             // one.
-                            if (rl.Any(o => o.Failure != ReceiverFailureEnum.FAILURE_CLK_NOT_RUNNING_ADC&&o.Failure!=ReceiverFailureEnum.FAILURE_CLK_NOT_RUNNING_FPGA&&
-                                            o.Failure!=ReceiverFailureEnum.FAILURE_NONE))
+                            if (rl.Any(o => o.Failure != ReceiverFailureEnum.ERROR_ADC_INIT&&o.Failure!=ReceiverFailureEnum.ERROR_FPGA_INIT&&
+                                            o.Failure!=ReceiverFailureEnum.NO_ERROR))
                             {
-                                a = ArrayStatusEnum.FAILURE_OTHER;
+                                a = ArrayStatusEnum.OtherFailure;
                                 // Writes the failure name into WarningMessage for every failing
                                 // receiver in the array, so the receiver list shows the exact
                                 // failure. This changes the receivers themselves, not only the
                                 // status.
                                 for (int w = 0; w < rl.Count; w++)
                                 {
-                                    if (rl[w].Failure != ReceiverFailureEnum.FAILURE_NONE)
+                                    if (rl[w].Failure != ReceiverFailureEnum.NO_ERROR)
                                     {
                                         rl[w].WarningMessage = rl[w].Failure.ToString();
                                     }
@@ -660,7 +660,7 @@ namespace RaptorData
                             //check if one of array antenna has antenna ID unknown
                             if (rl.Any(o => CoreService.GetDefaultsForReceiverType(o.AntennaID) == null))
                             {
-                                a = ArrayStatusEnum.EXISTS_RECEIVERS_WITH_WRONG_ANTENNAID;
+                                a = ArrayStatusEnum.UnrecognizedAntennaId;
                                 break;
                             }
 
@@ -668,11 +668,11 @@ namespace RaptorData
                         case 13:
                             // DUAL_ANTENNA mode also requires every receiver in the array to have
                             // the same AntennaID as the first.
-                            if (rl.Count > 0 && receiverMode == ReceiverConfigurationModeEnum.DUAL_ANTENNA && 
+                            if (rl.Count > 0 && receiverMode == ReceiverConfigurationModeEnum.Normal && 
                                 rl.GroupBy(o => o.ArrayIndex).Select(g => (g.Key, 
                                     g.Select(o => o.AntennaID).All(o1 => o1 == g.First().AntennaID))).Any(o => !o.Item2))
                             {
-                                a = ArrayStatusEnum.ANTENNA_ID_NOT_EQUAL;
+                                a = ArrayStatusEnum.MismatchAntennaTypes;
                                 break;
                             }
                             break;
@@ -687,9 +687,9 @@ namespace RaptorData
                 arrayStatus[i] = a;
             }
 
-            if (a == ArrayStatusEnum.NO_ERROR && !string.IsNullOrEmpty(DetectionError))
+            if (a == ArrayStatusEnum.AllOk && !string.IsNullOrEmpty(DetectionError))
             {
-                a = ArrayStatusEnum.ERROR_DETECTION;
+                a = ArrayStatusEnum.OtherError;
             }
             return arrayStatus;
         }

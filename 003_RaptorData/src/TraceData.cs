@@ -502,7 +502,7 @@ namespace RaptorData
         {
             switch (peakType)
             {
-                case PeakTypeEnum.Absolute:
+                case PeakTypeEnum.MaximumPeakAbsoluteValue:
                     if (Samples16 != null)
                     {
                         // short.MinValue has no positive short, so its magnitude is taken as
@@ -553,7 +553,7 @@ namespace RaptorData
                     }
 
                     return Tuple.Create(Array.IndexOf(Samples32, Samples32.Min()), Samples32.Min());
-                case PeakTypeEnum.Procedural:
+                case PeakTypeEnum.NearestPeakWithHighestPeakValue:
                     // Searches each side of startSample with startSample itself excluded, then
                     // keeps the left peak only when its value is lower than the right one.
                     var next = FindNearestPeak(startSample + 1, NumberOfSamples, startSample);

@@ -80,7 +80,7 @@ namespace RaptorData
         /// </summary>
         public static double GetDepthFromSamples(DepthScaleEnum timeOrDistance, long adcFrequency, uint runs, int samples, double soilVelocity)
         {
-            if (timeOrDistance == DepthScaleEnum.Distance)
+            if (timeOrDistance == DepthScaleEnum.Depth)
             {
                 // (no_samples * 1/(ADC_frequency[GHz] * UI_runs)[ns] / 1e9 * soil_velocity[m / s] / 2)
                 return samples * ((1 / (adcFrequency / 1e9 * runs)) / 1e9) * soilVelocity / 2;
@@ -101,7 +101,7 @@ namespace RaptorData
                 // A zero frequency or run count would divide by zero, so such receivers yield 0.0.
                 if (project.ReceiverList[0].AdcFrequency > 0 && project.ReceiverList[0].Runs > 0)
                 {
-                    if (timeOrDistance == DepthScaleEnum.Distance)
+                    if (timeOrDistance == DepthScaleEnum.Depth)
                     {
                         // (no_samples * 1/(ADC_frequency[GHz] * UI_runs)[ns] / 1e9 * soil_velocity[m / s] / 2)
                         return samples * (1 / (project.ReceiverList[0].AdcFrequency / 1e9 * project.ReceiverList[0].Runs) /
@@ -140,7 +140,7 @@ namespace RaptorData
         public static int GetSamplesFromDepth(DepthScaleEnum timeOrDistance, long adcFrequency, uint runs, double depth, double soilVelocity)
         {
             int samples;
-            if (timeOrDistance == DepthScaleEnum.Distance)
+            if (timeOrDistance == DepthScaleEnum.Depth)
             {
                 samples = (int)Math.Round(depth * 2 / ((1 / (adcFrequency / 1e9 * runs)) / 1e9 * soilVelocity), 0);
             }
@@ -158,7 +158,7 @@ namespace RaptorData
         /// </summary>
         public static int GetSamplesFromDepthForProject(IProject project, DepthScaleEnum timeOrDistance, UnitSystemEnum unitSystem, double depth, double soilVelocity)
         {
-            if (timeOrDistance == DepthScaleEnum.Distance)  // 0:=time, 1:= distance
+            if (timeOrDistance == DepthScaleEnum.Depth)  // 0:=time, 1:= distance
             {
                 depth = CoreService.ConvertToMeterFromMeterOrFeet(unitSystem, depth);
             }
@@ -167,7 +167,7 @@ namespace RaptorData
             // This branch does not check the receiver's frequency or runs for zero.
             if (project.ReceiverList.Count > 0)
             {
-                if (timeOrDistance == DepthScaleEnum.Distance)
+                if (timeOrDistance == DepthScaleEnum.Depth)
                 {
                     // Dividing by the halved per-sample distance equals the "* 2" form in
                     // GetSamplesFromDepth.
@@ -224,27 +224,27 @@ namespace RaptorData
         }
         public static double ConvertToSpeedFromKph(UnitSystemEnum unitSystem, double speedInKph)
         {
-            return unitSystem == UnitSystemEnum.US ? speedInKph * KphToMph : speedInKph;
+            return unitSystem == UnitSystemEnum.Imperial ? speedInKph * KphToMph : speedInKph;
         }
 
         public static double ConvertToMeterOrFeetFromMeters(UnitSystemEnum unitSystem, double meterToConvertFrom)
         {
-            return unitSystem == UnitSystemEnum.US ? MeterToFeetFactor * meterToConvertFrom : meterToConvertFrom;
+            return unitSystem == UnitSystemEnum.Imperial ? MeterToFeetFactor * meterToConvertFrom : meterToConvertFrom;
         }
 
         public static double ConvertToMeterOrInchFromMeters(UnitSystemEnum unitSystem, double meterToConvertFrom)
         {
-            return unitSystem == UnitSystemEnum.US ? MeterToInchFactor * meterToConvertFrom : meterToConvertFrom;
+            return unitSystem == UnitSystemEnum.Imperial ? MeterToInchFactor * meterToConvertFrom : meterToConvertFrom;
         }
 
         public static double ConvertToMeterFromMeterOrInch(UnitSystemEnum unitSystem, double distanceInUnitSystem)
         {
-            return unitSystem == UnitSystemEnum.US ? distanceInUnitSystem / MeterToInchFactor : distanceInUnitSystem;
+            return unitSystem == UnitSystemEnum.Imperial ? distanceInUnitSystem / MeterToInchFactor : distanceInUnitSystem;
         }
 
         public static double ConvertToMeterFromMeterOrFeet(UnitSystemEnum unitSystem, double distanceInUnitSystem)
         {
-            return unitSystem == UnitSystemEnum.US ? distanceInUnitSystem / MeterToFeetFactor : distanceInUnitSystem;
+            return unitSystem == UnitSystemEnum.Imperial ? distanceInUnitSystem / MeterToFeetFactor : distanceInUnitSystem;
         }
 
         /// <summary>
@@ -412,7 +412,7 @@ namespace RaptorData
 
                                     // Coordinates are always stored in metres; US files are
                                     // converted from feet.
-                                    if (tsUnitSystem == UnitSystemEnum.US)
+                                    if (tsUnitSystem == UnitSystemEnum.Imperial)
                                     {
                                         coordinateTraceInfo.LongitudeOrX =
                                             CoreService.ConvertToMeterFromMeterOrFeet(tsUnitSystem,
@@ -545,7 +545,7 @@ namespace RaptorData
                 // collected.
                 if (firstFinished.Result.IsError && resStatus.IsSuccess)
                 {
-                    resStatus.SetError(ErrorCodesCommonEnum.GeneralError, firstFinished.Result.Error);
+                    resStatus.SetError(ErrorCodesCommonEnum.GenericError, firstFinished.Result.Error);
                 }
                 else if (firstFinished.Result.ReturnValue != null)
                 {

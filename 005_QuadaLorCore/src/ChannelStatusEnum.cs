@@ -9,5 +9,9 @@ namespace QuadaLor.Core
         NotConnected,
         MissedTracesForWarningLevel,
         MissedTracesInaRowBeforeError,
+        /// <summary>
+        /// No state of its own; a channel in this state shows its receiver's connection status.
+        /// </summary>
+        Unknown,
     }
 }

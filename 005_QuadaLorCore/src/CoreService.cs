@@ -265,7 +265,7 @@ namespace QuadaLor.Core
 		/// <summary>
 		/// Get displayed firmware version as a text string
 		/// </summary>
-		public static string GetFirmwareVersionAsFormattedText(uint firmwareVersion, uint startFirmwareForNewStructure)
+		public static string GetFirmwareVersionAsFormattedText(uint firmwareVersion, uint startFirmwareForNewStructure = Constants.StartFirmwareForNewStructure)
 		{
 			// Top 12 bits and middle 12 bits print as three hex digits each. The low byte is added
 			// as two hex digits only when non-zero. Example: 0x50102305 gives "501.023(05)", and

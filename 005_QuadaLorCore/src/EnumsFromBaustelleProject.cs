@@ -161,7 +161,8 @@ namespace QuadaLor.Core
     public enum PropertyTypeEnum
     {
         TotalStationSetupIndex = 0,
-        Coordinate
+        Coordinate,
+        Name
     }
 
     /// <summary>
@@ -225,7 +226,9 @@ namespace QuadaLor.Core
     public enum ReceiverFunctionality
     { 
         BatteryReading,
-        WheelTriggerHighResolutionMode
+        WheelTriggerHighResolutionMode,
+        SignalPositioning,
+        DcBaseline
     }
 
     /// <summary>

@@ -30,7 +30,10 @@ namespace QuadaLor.Core
         FileVersionError = 36,
         NoChannelConfigCouldBeRead,
         ProjectSettingsCouldNotBeRead,
+        ProjectSettingsCouldNotBeWritten,
         InvalidValueRead = 40,
+        FileReadError,
+        FileWriteError,
         /// <summary>
         /// 100 and up are network and port errors; 150 and up measure and firmware errors.
         /// </summary>
@@ -43,6 +46,33 @@ namespace QuadaLor.Core
         NoMeasureSettingsAssigned = 150,
         ReceiversWithUnsupportedFirmware,
         NoCallbackInVerifyProcess,
+        /// <summary>
+        /// 200 and up are receiver communication errors reported by the receiver manager.
+        /// </summary>
+        CommandAborted = 200,
+        CommandNotAcknowledged,
+        Timeout,
+        TrigTraceTimeout,
+        WrongChecksum,
+        SendDataError,
+        NetworkTimeOut,
+        NoDataReceived,
+        NoChannelsFound,
+        NoMasterReceiver,
+        ArrayDetectionError,
+        PropertiesLengthMismatch,
+        TwoReceiversWithSameIPDetected,
+        NonBroadcastAnswerReceived_ExpectedBroadcast,
+        FirmwareTooOld,
+        FirmwareUndetermined,
+        DeviceMessageStatusOrderError,
+        ErrorAssigningAutostacks,
+        ErrorUnSuccessfulSamplesCall,
+        ErrorUnSuccessfulSignalPositionCall,
+        ValueOutOfRange,
+        UBlox_WrongClassId,
+        UBlox_WrongId,
+        UbloxPacketIncomplete,
         UnknownError = 999
     }
 }

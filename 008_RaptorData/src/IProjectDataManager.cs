@@ -16,11 +16,14 @@ namespace RaptorData
         /// <summary>
         /// With removeSavedData set, the swath's stored data is discarded on close instead of kept.
         /// </summary>
-        bool CloseSwath(int soilVelocity, bool writeRemainingData, out string error, bool removeSavedData = false);
+        ResultStatus CloseSwath(int soilVelocity, bool writeRemainingData, bool removeSavedData = false);
         SuccessEnum CreateCoordinateAndTraceInformation(int swath, out string error);
         void CreateCenterCoordinateInfo(string directory, CoordinateTraceInfo center);
-        bool CreateSwath(int soilVelocity, int swath, out string error);
-        bool DeleteSwath(List<SwathInfo> swathsToDelete, out string error);
+        ResultStatus CreateHeaderFile(string filename, double soilVelocity);
+        bool CreateSwath(int soilVelocity, int swath, bool createRawGpsFile, bool createTraceAndWheelTicksFile, out string error);
+        bool DeleteSwath(List<ISwath> swathsToDelete, out string error);
+        bool DoesAnySwathDataExist { get; }
+        bool DoesProjectSettingsExist { get; }
         bool DoesCombinedDirectoryExistWithFiles(string combinedDirectory);
         bool DoesCoordinateAndTraceInformationExist(int swath);
         CoordinateTraceInfo GetCenterCoordinate(string combinedDirectory);
@@ -28,8 +31,9 @@ namespace RaptorData
         int GetTotalStationPositionDataVersion();
         int GetNextSwathNumber(out string error);
         SwathInfo GetSwathInfo(int swathNumber, out string error);
-        List<SwathInfo> GetSwaths(int swathNumber, bool readTotalStationSetupPositionIndex = false);
-        List<ChannelData> OpenSwath(int swathNumber, out string error, bool updateStatus = true);
+        List<SwathInfo> GetSwaths(int swathNumber, bool readSwathInfo = false);
+        ChannelData GetChannelDataForSwath(int swathNumber, int channelIndex);
+        List<ChannelData> OpenSwath(int swathNumber, out double positionPoleHeight, out string error);
         /// <summary>
         /// totalStationPositionIndex is returned alongside the list; older file versions may be
         /// reconstructed unless this is turned off.
@@ -38,32 +42,37 @@ namespace RaptorData
         List<TraceTimeInfo> OpenTraceAndTimeData(int swathNumber, out string error);
         SuccessEnum PrepareCombinedDataStorage(int swath, out string error);
         List<MarkerInfo> ReadMarkers(int swath);
-        SuccessEnum ReadProjectSettings(out string message, out ChannelHeaderData channelHeaderData, ProjectInfo project = null);
+        void PerformTestFunction(int function);
+        ResultStatus<List<ChannelHeaderData>> ReadProjectSettings(ProjectInfo project = null, bool assignDefaultValuesPriorToRead = true);
         TotalStationSetupList ReadTotalStationSetups(out string error);
         /// <summary>
         /// combinedDataInfo is an untyped object whose expected type depends on combinedDataType.
         /// </summary>
-        bool WriteCombinedData(CombinedDataTypeEnum combinedDataType, List<ChannelData> channels, int swath, object combinedDataInfo, double distanceBetweenEachTrace, out string error);
+        bool WriteCombinedData(CombinedDataTypeEnum combinedDataType, List<ChannelData> channels, int swath, object combinedDataInfo, double distanceBetweenEachTrace, double positionPoleHeight, out string error);
         /// <summary>
         /// The UTM zone is stored with the coordinates so the positions can be interpreted later.
         /// </summary>
         bool WriteCombinedPositionData(int swath, int totalStationPositionIndex, CoordinateTraceInfoListAndProperties coordinateList, string utmZone, out string error);
-        bool WriteGpsData(GpsData gpsData);
-        bool WriteTotalStationInfo(uint traceNumber, TotalStationData totalStationData, out string error);
+        bool WriteGpsData(IPosData gpsData);
+        void WriteGpsRaw(string nmea);
+        void WriteTemperatureForReceivers();
+        void WriteTraceAndBatteryVoltage(uint trace, double batteryVoltage);
+        void WriteTraceAndWheelTicks(uint trace, uint wheelTicks);
+        bool WriteTotalStationInfo(IPosData totalStationData, out string error);
         /// <summary>
         /// The channel is chosen by index rather than by a ChannelData object, unlike
         /// IChannelDataManager.WriteTrace.
         /// </summary>
-        WriteTraceResultEnum WriteTrace(TraceData trace, int channelIndex);
+        WriteTraceResultEnum WriteTraces(List<TraceData> traces, int channelIndex);
         bool WriteTraceNumberAndTime(uint traceNumber, System.DateTime time);
         bool WriteTraceNumberAndTimeList(int swathNumber, List<TraceTimeInfo> traceTimeList, out string error);
         /// <summary>
         /// A marker is tied only to a trace number, so markers follow the trace numbering of the
         /// swath.
         /// </summary>
-        bool WriteMarkerData(uint traceNumber);
+        bool WriteMarkerData(MarkerInfo mi);
         bool WriteObjectFeatures(MapObjectList objectList, bool forCombinedData, out string error);
-        bool WriteProjectSettings(out string error);
+        ResultStatus WriteProjectSettings();
         bool WriteTotalStationSetups(out string error);
     }
 }

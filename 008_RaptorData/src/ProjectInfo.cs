@@ -1,9 +1,13 @@
+using Prism.Events;
 using QuadaLor.Core;
+using QuadaLor.Core.NET;
+using QuadaLor.Core.NET.Events;
 using System;
 using System.Collections.Generic;
 using System.ComponentModel;
 using System.Drawing;
 using System.Linq;
+using System.Net;
 using System.Threading.Tasks;
 
 namespace RaptorData
@@ -11,10 +15,9 @@ namespace RaptorData
     /// <summary>
     /// Project state for one radar survey: measurement settings, receivers and their channels,
     /// trigger setup, positions for the current swath, markers and map objects. Storage goes
-    /// through the attached IProjectDataManager, so most methods need SetDataManager to have been
-    /// called first.
+    /// through the attached IProjectDataManager, which the constructor attaches (SetDataManager).
     /// </summary>
-    public class ProjectInfo
+    public class ProjectInfo : IProject
     {
         #region Public enums and classes
 
@@ -39,10 +42,10 @@ namespace RaptorData
             /// </summary>
             public Dictionary<int, CoordinateTraceInfoListAndProperties> positionsToUseForGps;
             /// <summary>
-            /// When set, the smallest zero level becomes the common start sample and the spread
-            /// between smallest and largest shortens the sample count.
+            /// Zero level per channel. When set, the smallest zero level becomes the common start
+            /// sample and the spread between smallest and largest shortens the sample count.
             /// </summary>
-            public ZeroLevelInfoForArray zeroLevels;
+            public ushort[] zeroLevels;
             public CoordinateSystemEnum OutputPositionSystem;
             /// <summary>
             /// Added to every channel's X and Y offset before the combined header is written.
@@ -60,37 +63,40 @@ namespace RaptorData
         #region Public fields
 
         public double AntennaSeparation = 0.25;
-        public CoordinateOrientationForTotalStationEnum CoordinateOrientationForTotalStation = CoordinateOrientationForTotalStationEnum.LeftHanded;
-        /// <summary>
-        /// Shared by all ProjectInfo instances. CreateCombinedDataAsync adds a marker definition
-        /// here when it is missing.
-        /// </summary>
-        public static List<MapObjectDefinition> DefinedMapObjects = new List<MapObjectDefinition>();
-        public static List<ChannelPositionConfiguration> DefinedChannelConfigurations = new List<ChannelPositionConfiguration>();
-        public static List<WheelInfo> DefinedWheels = new List<WheelInfo>();
-        public GpsConnectionMethodEnum GpsConnectionMethod;
-        public List<MarkerInfo> Markers;
-        public MapObjectList MapObjects = new MapObjectList();
+        public CoordinateOrientationForTotalStationEnum CoordinateOrientationForTotalStation { get; set; } = CoordinateOrientationForTotalStationEnum.LeftHanded;
+        // The defined map objects, channel configurations and wheels shared by all projects are
+        // CoreService.DefinedMapObjects, DefinedChannelConfigurations and DefinedWheels.
+        public GpsConnectionMethodEnum GpsConnectionMethod { get; set; }
+        public List<MarkerInfo> Markers { get; set; }
+        public MapObjectList MapObjects { get; set; } = new MapObjectList();
         public ReceiverInfoList Receivers = new ReceiverInfoList();
         public ProjectStatus ProjectStatus;
         public SerialPortSettings SerialPortSettingsForExternalAppliance = new SerialPortSettings();
         public TotalStationSetupList TotalStationSetups;
-        public DirectionEnum WheelMeasurementDirection = DirectionEnum.Forward;
+        public DirectionEnum WheelMeasurementDirection { get; set; } = DirectionEnum.Forward;
         public TriggerModeForWheelEnum TriggerModeForWheel;
         public UnitSystemEnum UnitSystem;
-        public UnitSystemEnum UnitSystemForTotalStation;
+        public UnitSystemEnum UnitSystemForTotalStation { get; set; }
         public TestModeEnum TestMode;
+        /// <summary>
+        /// Stacks written to the project settings when only one receiver is used.
+        /// </summary>
+        public uint StacksForSingleReceiverMode;
         #endregion Public fields
 
         #region Private fields
 
-        private AsyncOperation asyncOperation;
+        private readonly ILogger _logger;
+        private readonly IEventAggregator _eventAggregator;
         private byte bitMode = 16;
-        private ChannelPositionConfiguration channelConfiguration;
-        private ChannelDataList ChannelDataList;
-        private List<GpsData> CoordinatesGpsForCurrentSwath;
-        private List<TotalStationData> CoordinatesTotalStationForCurrentSwath;
+        private IChannelConfigurationForArray channelConfiguration;
+        internal ChannelDataList ChannelDataList;
+        private List<IPosData> CoordinatesGpsForCurrentSwath;
+        private List<IPosData> CoordinatesTotalStationForCurrentSwath;
+        private List<IPosData> CoordinatesMarkersForCurrentSwath = new List<IPosData>();
         private IProjectDataManager DataManager;
+        private ushort dataPacketsPerTrace = 1;
+        private int lastWrittenMarkerIndex;
         private DefaultProperties DefaultPropertyValues;
         private string name;
         private double positionPoleHeight;
@@ -109,14 +115,17 @@ namespace RaptorData
         #region Constructor
 
         /// <summary>
-        /// Primary constructor. ProjectStatus must exist before
-        /// CalculateAndSetRealWheelTriggerDistance runs, because that method writes into it.
+        /// Primary constructor, used by the service container. ProjectStatus must exist before
+        /// CalculateAndSetRealWheelTriggerDistance runs, because that method writes into it. The
+        /// data manager is attached here; a null data manager leaves the project without storage.
         /// </summary>
-        public ProjectInfo(AsyncOperation asyncOperation)
+        public ProjectInfo(ILogger logger, IProjectDataManager dataManager, IEventAggregator eventAggregator)
         {
-            this.asyncOperation = asyncOperation;
-            ProjectStatus = new ProjectStatus(this.asyncOperation);
+            _logger = logger;
+            _eventAggregator = eventAggregator;
+            ProjectStatus = new ProjectStatus(logger);
             CalculateAndSetRealWheelTriggerDistance();
+            SetDataManager(dataManager);
         }
 
         /// <summary>
@@ -128,7 +137,9 @@ namespace RaptorData
             // The real trigger distance below is worked out before triggerDistanceInMetersForWheel
             // and wheelConfiguration are copied, so it reflects the default values, not the base
             // project's.
-            ProjectStatus = new ProjectStatus(null);
+            _logger = baseProject._logger;
+            _eventAggregator = baseProject._eventAggregator;
+            ProjectStatus = new ProjectStatus(_logger);
             CalculateAndSetRealWheelTriggerDistance();
 
             samples = baseProject.samples;
@@ -199,7 +210,7 @@ namespace RaptorData
             }
         }
 
-        public ChannelPositionConfiguration ChannelConfiguration
+        public IChannelConfigurationForArray ChannelConfiguration
         {
             get { return channelConfiguration; }
             set
@@ -291,18 +302,15 @@ namespace RaptorData
         /// <summary>
         /// An empty array is never treated as ready.
         /// </summary>
-        public bool IsArrayOkAndConnected
+        public bool IsArraysOkAndConnected()
         {
-            get
-            {
-                if (Receivers.Count == 0)
-                    return false;
+            if (Receivers.Count == 0)
+                return false;
 
-                return Receivers.GetArrayStatus() == ReceiverInfoList.ArrayStatusEnum.AllOk;
-            }
+            return Receivers.ArrayInformation.AreAllArraysOk;
         }
 
-        public bool MeasureOngoing { get { return (Receivers != null && Receivers.Status.MeasureOngoing); } }
+        public bool MeasureOngoing { get { return (Receivers != null && ProjectStatus.MeasureOngoing); } }
 
         public string Name
         {
@@ -348,23 +356,16 @@ namespace RaptorData
         }
 
         /// <summary>
-        /// A channel configuration overrides the stored pole height, which is why assigning the
-        /// height while a configuration is set throws.
+        /// Read from and written to the project settings and the channel headers.
         /// </summary>
         public double PositionPoleHeight
         {
             get
             {
-                if (ChannelConfiguration != null)
-                    return ChannelConfiguration.HeightOfPositionCentre;
-
                 return positionPoleHeight;
             }
             set
             {
-                if (ChannelConfiguration != null)
-                    throw new Exception("The position pole height cannot be assigned when a channel configuration is assigned! It will override any setting assigned in any case!");
-
                 positionPoleHeight = value;
             }
         }
@@ -489,9 +490,90 @@ namespace RaptorData
             {
                 wheelConfiguration = value;
                 CalculateAndSetRealWheelTriggerDistance();
-                NotifyPropertyChanged(nameof(BitMode));
+                NotifyPropertyChanged(nameof(WheelConfiguration));
             }
         }
+
+        public event Action<int, ArrayStatusEnum> ArrayStatusChanged;
+
+        public event Action ChannelsUpdatedEvent;
+
+        public event Action MeasureCompleted;
+
+        public bool CanMeasureStart { get; set; }
+
+        /// <summary>
+        /// Channels of the receivers that are connected now.
+        /// </summary>
+        public int ChannelCountForConnectedChannels => Receivers.Where(o => o.Status.ConnectionStatus != ChannelStatusEnum.NotConnected).Sum(o => o.InternalChannels);
+
+        public bool CollectTraces { get; set; } = true;
+
+        /// <summary>
+        /// Receiver (antenna) id shared by all receivers; 0 without receivers and uint.MaxValue
+        /// when the receivers are of different types.
+        /// </summary>
+        public uint CurrentReceiverId
+        {
+            get
+            {
+                if (Receivers.Count == 0)
+                    return 0;
+
+                var ids = Receivers.Select(o => o.AntennaID).Distinct().ToList();
+                return ids.Count == 1 ? ids[0] : uint.MaxValue;
+            }
+        }
+
+        public bool DeveloperMode { get; set; }
+
+        public bool DoesAnySwathExist => DataManager != null && ProjectDirectory != null && DataManager.DoesAnySwathDataExist;
+
+        public int ExternalGpsArrayIndex { get; set; }
+
+        /// <summary>
+        /// A project is active once it has a project directory.
+        /// </summary>
+        public bool IsProjectActive => !string.IsNullOrEmpty(ProjectDirectory);
+
+        public IReceiverList ReceiverList => Receivers;
+
+        public long SamplingFrequencyFromFirstChannel => ChannelCountForCurrentSwath == 0 ? 0 : ChannelDataList[0].SamplingFrequency;
+
+        ITotalStationSetupList IProject.TotalStationSetups
+        {
+            get => TotalStationSetups;
+            set => TotalStationSetups = (TotalStationSetupList)value;
+        }
+
+        IProjectStatus IProject.ProjectStatus => ProjectStatus;
+
+        /// <summary>
+        /// Distance between neighbouring channels when the active channels of the channel
+        /// configuration are evenly spaced in X; 0 otherwise.
+        /// </summary>
+        public double TraceDistance
+        {
+            get
+            {
+                if (channelConfiguration == null || channelConfiguration.ActiveChannelCount < 2)
+                    return 0;
+
+                var xPositions = channelConfiguration.Where(o => o.Active).Select(o => o.XposRelative).OrderBy(o => o).ToList();
+                var distance = xPositions[1] - xPositions[0];
+                for (int i = 2; i < xPositions.Count; i++)
+                    if (Math.Abs(xPositions[i] - xPositions[i - 1] - distance) > 0.001)
+                        return 0;
+
+                return distance;
+            }
+        }
+
+        public WheelTriggerResolutionModes WheelTriggerResolutionMode { get; set; }
+
+        public ZeroLevelInfo ZeroLevelPerReceiver { get; } = new ZeroLevelInfo();
+
+        public object Tag { get; set; }
 
         #endregion Public properties
 
@@ -516,7 +598,7 @@ namespace RaptorData
                     LongitudeOrX = o.X
                 }).ToList();
 
-                var calcRes = Utility.CalculatePositionAndTraceDataList(positioningSystem, coordinateInfo, (uint)coordinateInfo.Count, precisionTheGpsMapObjectPositionsShouldHave, out error, false);
+                var calcRes = CoordinateHelper.CalculatePositionAndTraceDataList(positioningSystem, coordinateInfo, (uint)coordinateInfo.Count, precisionTheGpsMapObjectPositionsShouldHave, out error, false);
                 if (calcRes.CoordinateTraceList.Count != coordinateInfo.Count)
                 {
                     obj.Positions = calcRes.CoordinateTraceList.Select(o => new Position3D()
@@ -554,7 +636,7 @@ namespace RaptorData
                     Markers = new List<MarkerInfo>();
 
                 Markers.Add(markerInfo);
-                DataManager.WriteMarkerData(markerInfo.TraceNumber);
+                DataManager.WriteMarkerData(markerInfo);
             }
         }
 
@@ -571,9 +653,9 @@ namespace RaptorData
                 return;
             }
 
-            if (ChannelCountForCurrentSwath > 0 && channelConfiguration.ChannelCountRequired != ChannelCountForCurrentSwath && TestMode == TestModeEnum.None)
+            if (ChannelCountForCurrentSwath > 0 && channelConfiguration.ActiveChannelCount != ChannelCountForCurrentSwath && TestMode == TestModeEnum.None)
             {
-                Logger.WriteLog(LogLevelEnum.Warning, string.Format("Calculation of array size and position: The selected channel configuration has a different number of channels ({0}) compared to the current projhect ({1})! Cannot calculate the array size and position!", channelConfiguration.ChannelCountRequired, ChannelCountForCurrentSwath));
+                Logger.WriteLog(LogLevelEnum.Warning, string.Format("Calculation of array size and position: The selected channel configuration has a different number of channels ({0}) compared to the current projhect ({1})! Cannot calculate the array size and position!", channelConfiguration.ActiveChannelCount, ChannelCountForCurrentSwath));
                 ProjectStatus.ArraySizeAndPosition = new ArraySizeProperty(0, 0, PointD.Empty);
                 return;
             }
@@ -608,7 +690,7 @@ namespace RaptorData
         public SuccessEnum CheckAndFixTraceTimeData(int swathNumber, out string message)
         {
             message = null;
-            SuccessEnum res = SuccessEnum.Successful;
+            SuccessEnum res = SuccessEnum.Ok;
             if (positioningSystem == PositioningSystemEnum.GPS)
             { // Not necessary to correct when total station is used for positioning
                 var traceAndTimeList = DataManager.OpenTraceAndTimeData(swathNumber, out message);
@@ -654,8 +736,8 @@ namespace RaptorData
                                 var ret = CreateCoordinateAndTraceInformation(swathNumber, out message);
                                 switch (ret)
                                 {
-                                    case SuccessEnum.Successful:
-                                        res = SuccessEnum.Successful;
+                                    case SuccessEnum.Ok:
+                                        res = SuccessEnum.Ok;
                                         break;
 
                                     case SuccessEnum.Error:
@@ -673,8 +755,8 @@ namespace RaptorData
                             var ret = CreateCoordinateAndTraceInformation(swathNumber, out message);
                             switch (ret)
                             {
-                                case SuccessEnum.Successful:
-                                    res = SuccessEnum.Successful;
+                                case SuccessEnum.Ok:
+                                    res = SuccessEnum.Ok;
                                     break;
 
                                 case SuccessEnum.Error:
@@ -688,14 +770,14 @@ namespace RaptorData
                         }
                     }
 
-                    if (res == SuccessEnum.Successful && !DataManager.DoesCoordinateAndTraceInformationExist(swathNumber))
+                    if (res == SuccessEnum.Ok && !DataManager.DoesCoordinateAndTraceInformationExist(swathNumber))
                     { // Left over from unpublished version of the internal position calculation (file didn't exist) - so just to create it
                         CreateCoordinateAndTraceInformation(swathNumber, out message);
                     }
 
                     switch (res)
                     {
-                        case SuccessEnum.NotExist:
+                        case SuccessEnum.OkButEmpty:
                             message = $"Swath {swathNumber} trace and time file did contain errors, which couldn't be fixed. The swath can still be combined, but caution regarding its positions should be taken!\nError:{message}";
                             break;
 
@@ -710,7 +792,7 @@ namespace RaptorData
 
             // Any message left on a result that would otherwise be successful is turned into an
             // error.
-            if (!string.IsNullOrEmpty(message) && res == SuccessEnum.Successful)
+            if (!string.IsNullOrEmpty(message) && res == SuccessEnum.Ok)
                 res = SuccessEnum.Error;
 
             return res;
@@ -720,13 +802,12 @@ namespace RaptorData
         /// Settings are written only when there is total-station position data, meaning the version
         /// is above zero. Otherwise nothing is written and the result is true.
         /// </summary>
-        public bool CheckAndWriteProjectSettings(out string error)
+        public ResultStatus CheckAndWriteProjectSettings()
         {
-            error = null;
             if (DataManager.GetTotalStationPositionDataVersion() > 0)
-                return DataManager.WriteProjectSettings(out error);
+                return DataManager.WriteProjectSettings();
 
-            return true;
+            return new ResultStatus();
         }
 
         /// <summary>
@@ -761,22 +842,26 @@ namespace RaptorData
             {
                 try
                 {
-                    if (!DataManager.CloseSwath(soilVelocity, writeRemainingData, out res.Error, false))
+                    res = DataManager.CloseSwath(soilVelocity, writeRemainingData, false);
+                    if (!res.IsSuccess)
                         Logger.WriteLog(LogLevelEnum.Error, string.Format("Could not close project in directory {0}. Error:{1}", projectDirectory ?? "Nothing", res.Error));
                     else
                     {
-                        Logger.WriteLog(LogLevelEnum.Information, String.Format("Closed measure successful for swath {0}! Traces for channel 1: {1}. Write remaining data:{2}", ProjectStatus.Swath, GetChannelData(0).TracesReceived, writeRemainingData));
-                        CreateCoordinateAndTraceInformation(ProjectStatus.Swath, out res.Error);
+                        Logger.WriteLog(LogLevelEnum.Info, String.Format("Closed measure successful for swath {0}! Traces for channel 1: {1}. Write remaining data:{2}", ProjectStatus.Swath, GetChannelDataInternal(0)?.LastTracesNumber, writeRemainingData));
+                        CreateCoordinateAndTraceInformation(ProjectStatus.Swath, out var error);
+                        if (!string.IsNullOrEmpty(error))
+                            res.SetError(ErrorCodesCommonEnum.GenericError, error);
                     }
                 }
                 catch (Exception ex)
                 {
                     Logger.WriteLog(LogLevelEnum.Error, string.Format("Could not close swath {0}", ProjectStatus.Swath), ex);
-                    res.Error = string.Format("Could not close swath {0}", ProjectStatus.Swath);
+                    res.SetError(ErrorCodesCommonEnum.GenericError, string.Format("Could not close swath {0}", ProjectStatus.Swath));
                 }
             }
 
-            res.Success = string.IsNullOrEmpty(res.Error) ? SuccessEnum.Successful : SuccessEnum.Error;
+            if (res.IsSuccess)
+                MeasureCompleted?.Invoke();
 
             return res;
         }
@@ -806,7 +891,7 @@ namespace RaptorData
                     // receivers. For example, receiver 0 channel 1 and receiver 1 channel 0 are
                     // both T2.
                     var name = string.Format("T{0}-R{1}", iReceiver + i + 1, iReceiver + 1);
-                    channelData[i] = new ChannelData(name, BitMode, Receivers[iReceiver], Samples);
+                    channelData[i] = new ChannelData(name, BitMode, Receivers.Get(iReceiver), _logger, Samples, 5000);
                     channelData[i].ChannelIndex = internalChannelNumber++;
                     ChannelDataList.Add(channelData[i]);
                 }
@@ -828,7 +913,7 @@ namespace RaptorData
                 DataManager.CombinedDirectory = combinedPath;
 
             var prepareRes = DataManager.PrepareCombinedDataStorage(combineInfo.Swath, out resStatus.Error);
-            if (prepareRes == SuccessEnum.Successful)
+            if (prepareRes == SuccessEnum.Ok)
             {
                 try
                 {
@@ -861,7 +946,7 @@ namespace RaptorData
                         }
                     }
 
-                    Logger.WriteLog(LogLevelEnum.Information, string.Format("Preparing combined storage for project {0}. Positioning system used:{1}", Name, PositioningSystem));
+                    Logger.WriteLog(LogLevelEnum.Info, string.Format("Preparing combined storage for project {0}. Positioning system used:{1}", Name, PositioningSystem));
                     if (swathList != null && swathList.Count > 0)
                     {
                         ushort zeroLevelForAllSwaths = 0;
@@ -946,7 +1031,7 @@ namespace RaptorData
 
                                                     if (combineInfo.OutputPositionSystem == CoordinateSystemEnum.UTM)
                                                     {
-                                                        utmInfo = Utility.ConvertLLToUTM(center.LatitudeOrY, center.LongitudeOrX);
+                                                        utmInfo = CoordinateHelper.ConvertLLToUTM(center.LatitudeOrY, center.LongitudeOrX);
                                                         // ZoneAndBand ends with a latitude band letter.
                                                         // Bands N and later are in the northern hemisphere,
                                                         // so the zone is written as, for example, "33N", and
@@ -999,7 +1084,7 @@ namespace RaptorData
                                                         }
                                                     }
 
-                                                    calculatedCoordinateListAndProperties = Utility.CalculatePositionAndTraceDataList(
+                                                    calculatedCoordinateListAndProperties = CoordinateHelper.CalculatePositionAndTraceDataList(
                                                         PositioningSystem,
                                                         calculatedCoordinateListAndProperties.CoordinateTraceList,
                                                         maxTraceNumberToUse,
@@ -1010,7 +1095,7 @@ namespace RaptorData
                                                 }
                                                 else
                                                 {
-                                                    calculatedCoordinateListAndProperties = Utility.CalculatePositionAndTraceDataList(
+                                                    calculatedCoordinateListAndProperties = CoordinateHelper.CalculatePositionAndTraceDataList(
                                                         PositioningSystem,
                                                         coordinateList,
                                                         maxTraceNumberToUse,
@@ -1055,18 +1140,18 @@ namespace RaptorData
 
                                                                                 switch (combineInfo.OutputPositionSystem)
                                                                                 {
-                                                                                    case CoordinateSystemEnum.LocalLatLong:
+                                                                                    case CoordinateSystemEnum.CartesianCoordinates:
                                                                                         // Local output converts latitude/longitude offsets
                                                                                         // from the shared center into metric offsets, using
                                                                                         // the center's latitude.
                                                                                         if (combineInfo.OrderOfCoordinatesyxz)
-                                                                                            Utility.ConvertCoordinateFromLatAndLong(center.LatitudeOrY, orgPos.LatitudeOrY - center.LatitudeOrY, orgPos.LongitudeOrX - center.LongitudeOrX, out pos.LongitudeOrX, out pos.LatitudeOrY);
+                                                                                            CoordinateHelper.ConvertCoordinateFromLatAndLong(center.LatitudeOrY, orgPos.LatitudeOrY - center.LatitudeOrY, orgPos.LongitudeOrX - center.LongitudeOrX, out pos.LongitudeOrX, out pos.LatitudeOrY);
                                                                                         else
-                                                                                            Utility.ConvertCoordinateFromLatAndLong(center.LatitudeOrY, orgPos.LatitudeOrY - center.LatitudeOrY, orgPos.LongitudeOrX - center.LongitudeOrX, out pos.LatitudeOrY, out pos.LongitudeOrX);
+                                                                                            CoordinateHelper.ConvertCoordinateFromLatAndLong(center.LatitudeOrY, orgPos.LatitudeOrY - center.LatitudeOrY, orgPos.LongitudeOrX - center.LongitudeOrX, out pos.LatitudeOrY, out pos.LongitudeOrX);
                                                                                         break;
 
                                                                                     case CoordinateSystemEnum.UTM:
-                                                                                        utmInfo = Utility.ConvertLLToUTM(orgPos.LatitudeOrY, orgPos.LongitudeOrX);
+                                                                                        utmInfo = CoordinateHelper.ConvertLLToUTM(orgPos.LatitudeOrY, orgPos.LongitudeOrX);
                                                                                         if (combineInfo.OrderOfCoordinatesyxz)
                                                                                         {
                                                                                             pos.LatitudeOrY = utmInfo.Easting;
@@ -1279,7 +1364,7 @@ namespace RaptorData
                                     }
                                 }
 
-                                swathResult.Success = string.IsNullOrEmpty(swathResult.Error) ? SuccessEnum.Successful : SuccessEnum.Error;
+                                swathResult.Success = string.IsNullOrEmpty(swathResult.Error) ? SuccessEnum.Ok : SuccessEnum.Error;
 
                                 if (callbackForEachSwath != null)
                                     callbackForEachSwath(swathResult);
@@ -1305,11 +1390,11 @@ namespace RaptorData
                                 {
                                     // Marker map objects need a definition. It is added to the
                                     // shared list the first time markers are combined.
-                                    var mapObjectDefForMarkers = DefinedMapObjects.SingleOrDefault(o => o.FeatureCode == Constants.MapObjectFeatureCodeForMarkers);
+                                    var mapObjectDefForMarkers = CoreService.DefinedMapObjects.SingleOrDefault(o => o.FeatureCode == Constants.MapObjectFeatureCodeForMarkers);
                                     if (mapObjectDefForMarkers == null)
                                     {
                                         mapObjectDefForMarkers = new MapObjectDefinition(Constants.MapObjectFeatureCodeForMarkers, MapObjectTypeEnum.Point);
-                                        DefinedMapObjects.Add(mapObjectDefForMarkers);
+                                        CoreService.DefinedMapObjects.Add(mapObjectDefForMarkers);
                                     }
 
                                     foreach (var list in (List<object>)task.Result.ReturnValue)
@@ -1323,15 +1408,15 @@ namespace RaptorData
 
                                         switch (combineInfo.OutputPositionSystem)
                                         {
-                                            case CoordinateSystemEnum.LocalLatLong:
+                                            case CoordinateSystemEnum.CartesianCoordinates:
                                                 foreach (var mapObject in mapObjectList.TheList)
                                                 {
                                                     for (int i = 0; i < mapObject.Positions.Count; i++)
                                                     {
                                                         if (combineInfo.OrderOfCoordinatesyxz)
-                                                            Utility.ConvertCoordinateFromLatAndLong(center.LatitudeOrY, mapObject.Positions[i].Y - center.LatitudeOrY, mapObject.Positions[i].X - center.LongitudeOrX, out mapObject.Positions[i].X, out mapObject.Positions[i].Y);
+                                                            CoordinateHelper.ConvertCoordinateFromLatAndLong(center.LatitudeOrY, mapObject.Positions[i].Y - center.LatitudeOrY, mapObject.Positions[i].X - center.LongitudeOrX, out mapObject.Positions[i].X, out mapObject.Positions[i].Y);
                                                         else
-                                                            Utility.ConvertCoordinateFromLatAndLong(center.LatitudeOrY, mapObject.Positions[i].Y - center.LatitudeOrY, mapObject.Positions[i].X - center.LongitudeOrX, out mapObject.Positions[i].Y, out mapObject.Positions[i].X);
+                                                            CoordinateHelper.ConvertCoordinateFromLatAndLong(center.LatitudeOrY, mapObject.Positions[i].Y - center.LatitudeOrY, mapObject.Positions[i].X - center.LongitudeOrX, out mapObject.Positions[i].Y, out mapObject.Positions[i].X);
                                                     }
                                                 }
                                                 break;
@@ -1340,7 +1425,7 @@ namespace RaptorData
                                                 {
                                                     for (int i = 0; i < mapObject.Positions.Count; i++)
                                                     {
-                                                        var utmInfo = Utility.ConvertLLToUTM(mapObject.Positions[i].Y, mapObject.Positions[i].X);
+                                                        var utmInfo = CoordinateHelper.ConvertLLToUTM(mapObject.Positions[i].Y, mapObject.Positions[i].X);
                                                         if (combineInfo.OrderOfCoordinatesyxz)
                                                         {
                                                             mapObject.Positions[i].X = utmInfo.Northing;
@@ -1411,7 +1496,7 @@ namespace RaptorData
                             if (!string.IsNullOrEmpty(mapObjectError))
                             {
                                 resStatus.Error += mapObjectError;
-                                if (resStatus.Success == SuccessEnum.Successful)
+                                if (resStatus.Success == SuccessEnum.Ok)
                                     resStatus.Success = SuccessEnum.Warning;
                             }
                         }
@@ -1436,7 +1521,7 @@ namespace RaptorData
             // A warning status is kept. Every other status is set again from whether an error
             // message exists.
             if (resStatus.Success != SuccessEnum.Warning)
-                resStatus.Success = string.IsNullOrEmpty(resStatus.Error) ? SuccessEnum.Successful : SuccessEnum.Error;
+                resStatus.Success = string.IsNullOrEmpty(resStatus.Error) ? SuccessEnum.Ok : SuccessEnum.Error;
 
             return resStatus;
         }
@@ -1455,7 +1540,7 @@ namespace RaptorData
             return string.IsNullOrEmpty(error);
         }
 
-        public bool DeleteSwath(List<SwathInfo> swathsToDelete, out string error)
+        public bool DeleteSwath(List<ISwath> swathsToDelete, out string error)
         {
             error = null;
             DataManager.DeleteSwath(swathsToDelete, out error);
@@ -1467,10 +1552,12 @@ namespace RaptorData
             return DataManager.DoesCombinedDirectoryExistWithFiles(combinedDirectory);
         }
 
+        public IChannelData GetChannelData(int channelIndex) => GetChannelDataInternal(channelIndex);
+
         /// <summary>
         /// Returns null only when there are no channels. An index out of range still throws.
         /// </summary>
-        public ChannelData GetChannelData(int channelIndex)
+        public ChannelData GetChannelDataInternal(int channelIndex)
         {
             if (ChannelDataList == null || ChannelDataList.Count == 0)
                 return null;
@@ -1478,10 +1565,10 @@ namespace RaptorData
             return ChannelDataList[channelIndex];
         }
 
-        public List<ChannelData> GetChannels()
+        public IList<IChannelData> GetChannels()
         {
             if (ChannelDataList != null)
-                return ChannelDataList.ToList();
+                return ChannelDataList.ToList<IChannelData>();
             else
                 return null;
         }
@@ -1491,7 +1578,7 @@ namespace RaptorData
             return DataManager.GetCombinedBinaryDataSize(combinedPath, swaths);
         }
 
-        public List<GpsData> GetCoordinatesForCurrentSwathGps(int startIndex)
+        public List<IPosData> GetCoordinatesForCurrentSwathGps(int startIndex)
         {
             if (PositioningSystem == PositioningSystemEnum.GPS && CoordinatesGpsForCurrentSwath != null && startIndex < CoordinatesGpsForCurrentSwath.Count && startIndex >= 0)
                 return CoordinatesGpsForCurrentSwath.GetRange(startIndex, CoordinatesGpsForCurrentSwath.Count - startIndex);
@@ -1499,7 +1586,7 @@ namespace RaptorData
             return null;
         }
 
-        public List<TotalStationData> GetCoordinatesForCurrentSwathTotalStation(int startIndex)
+        public List<IPosData> GetCoordinatesForCurrentSwathTotalStation(int startIndex)
         {
             if (PositioningSystem == PositioningSystemEnum.TotalStation && CoordinatesTotalStationForCurrentSwath != null && startIndex < CoordinatesTotalStationForCurrentSwath.Count && startIndex >= 0)
                 return CoordinatesTotalStationForCurrentSwath.GetRange(startIndex, CoordinatesTotalStationForCurrentSwath.Count - startIndex);
@@ -1508,11 +1595,11 @@ namespace RaptorData
         }
 
         /// <summary>
-        /// Uses only the part after the last backslash. A path without one is returned as is.
+        /// Uses only the part after the last path separator. A path without one is returned as is.
         /// </summary>
         public static string GetProjectNameFromDirectoryName(string directoryName)
         {
-            var index = directoryName.LastIndexOf('\\');
+            var index = directoryName.LastIndexOfAny(new[] { '\\', '/' });
             if (index >= 0)
                 return directoryName.Substring(index + 1, directoryName.Length - index - 1);
 
@@ -1521,13 +1608,12 @@ namespace RaptorData
 
         /// <summary>
         /// Finds the receiver whose channel range [start, start + InternalChannels) contains the
-        /// channel's list index.
+        /// channel index.
         /// </summary>
-        public ReceiverInfo GetReceiverForChannel(ChannelData channelData)
+        public ReceiverInfo GetReceiverForChannel(int channelIndex)
         {
-            var channelIndex = ChannelDataList.IndexOf(channelData);
             if (channelIndex >= 0)
-                return Receivers.Where(o => o.Status.StartIndexForChannelData <= channelIndex && o.InternalChannels + o.Status.StartIndexForChannelData > channelIndex).FirstOrDefault();
+                return (ReceiverInfo)Receivers.Where(o => o.Status.StartIndexForChannelData <= channelIndex && o.InternalChannels + o.Status.StartIndexForChannelData > channelIndex).FirstOrDefault();
 
             return null;
         }
@@ -1537,10 +1623,10 @@ namespace RaptorData
             return DataManager.GetSwathInfo(swathNumber, out var error);
         }
 
-        public List<SwathInfo> GetSwaths(int swathNumber)
+        public List<ISwath> GetSwaths(int swathNumber, bool readSwathInfo = false)
         {
             if (DataManager != null)
-                return DataManager.GetSwaths(swathNumber, false);
+                return DataManager.GetSwaths(swathNumber, readSwathInfo)?.ToList<ISwath>();
 
             return null;
         }
@@ -1549,19 +1635,26 @@ namespace RaptorData
         /// Indices here start at 0; the channel stores traces starting at 1, so both bounds are
         /// shifted by one.
         /// </summary>
-        public List<TraceData> GetTraceData(int channelIndex, int startIndex, int endIndex, out string error)
+        public List<ITraceData> GetTraceData(int channelIndex, int startIndex, int endIndex, out string error)
         {
             error = null;
-            var traces = ChannelDataList[channelIndex].GetTraces((uint)startIndex + 1, (uint)endIndex + 1, out error);
-            if (string.IsNullOrEmpty(error) && traces != null)
-                return new List<TraceData>(traces);
+            var traces = ChannelDataList[channelIndex].GetTraces((uint)startIndex + 1, (uint)endIndex + 1);
+            error = traces.Error;
+            if (traces.IsSuccess && traces.ReturnValue != null)
+                return new List<ITraceData>(traces.ReturnValue);
 
             return null;
         }
 
         public void MeasureStopped()
         {
-            ProjectStatus.StopTime = DateTime.Now;
+            ProjectStatus.StopTimeForCurrentSwath = DateTime.Now;
+            ProjectStatus.MeasureOngoing = false;
+        }
+
+        public void MeasureStarted()
+        {
+            ProjectStatus.MeasureOngoing = true;
         }
 
         public List<CoordinateTraceInfo> OpenCoordinateAndTraceInfoForSwath(int swathNumber, out int totalStationPositionIndex, out string error)
@@ -1573,30 +1666,49 @@ namespace RaptorData
         /// Open swath
         /// </summary>
         /// <param name="swath">Swath number to open</param>
-        /// <param name="error">Error</param>
         /// <param name="updateCurrentSwath">True = for active project; false = opening a swath of a project shown for information, but not assigned as the current project</param>
-        /// <returns></returns>
-        public bool OpenSwath(int swath, out string error, bool updateCurrentSwath = true)
+        /// <returns>Error code and message when the swath could not be opened</returns>
+        public ResultStatus OpenSwath(int swath, bool updateCurrentSwath = true)
         {
+            var res = new ResultStatus();
             if (updateCurrentSwath)
                 ProjectStatus.Swath = swath;
 
             // Receivers are cleared because an opened swath brings its own channel data.
             Receivers.Clear();
 
-            var channelDataOpenedForReceivers = DataManager.OpenSwath(swath, out error, updateCurrentSwath);
+            var channelDataOpenedForReceivers = DataManager.OpenSwath(swath, out var positionPoleHeightForSwath, out var error);
 
-            if (string.IsNullOrEmpty(error))
+            if (string.IsNullOrEmpty(error) && channelDataOpenedForReceivers != null)
             {
                 ChannelDataList = new ChannelDataList(StateChangedForChannel);
                 ChannelDataList.AddRange(channelDataOpenedForReceivers);
+                if (updateCurrentSwath)
+                    positionPoleHeight = positionPoleHeightForSwath;
 
                 // A channel with zero received traces points to a swath that was cut short, so the
                 // last trace is checked and corrected.
-                if (channelDataOpenedForReceivers.Any(o => o.TracesReceived == 0))
+                if (channelDataOpenedForReceivers.Any(o => o.LastTracesNumber == 0))
                     DataManager.CheckAndCorrectLastTrace(swath, ProjectStatus.SoilVelocityInMetersPerMicrosecond);
+
+                ChannelsUpdatedEvent?.Invoke();
             }
-            return string.IsNullOrEmpty(error);
+            else
+                res.SetError(ErrorCodesCommonEnum.GenericError, error ?? string.Format("Swath {0} could not be opened.", swath));
+
+            return res;
+        }
+
+        /// <summary>
+        /// Opens the swath as the current swath; OpenSwathEvent tells the subscribers of the start
+        /// (progress 0) and the end (progress 100) of the opening.
+        /// </summary>
+        public ResultStatus OpenSwathWithEventAsync(int swath)
+        {
+            _eventAggregator?.GetEvent<OpenSwathEvent>().Publish(new OpenSwathInfo(swath, 0));
+            var res = OpenSwath(swath, true);
+            _eventAggregator?.GetEvent<OpenSwathEvent>().Publish(new OpenSwathInfo(swath, 100));
+            return res;
         }
 
         /// <summary>
@@ -1604,7 +1716,7 @@ namespace RaptorData
         /// next swath number, and sets how many trigger units one trace stands for (seconds for
         /// time, metres or feet for the wheel). A master receiver is required.
         /// </summary>
-        public bool PrepareForMeasure(int soilVelocity, out string error)
+        public bool PrepareForMeasure(int soilVelocity, bool writeGpsRaw, bool createTraceAndWheelTicksFile, bool virtalMode, out string error)
         {
             error = null;
             if (DataManager != null)
@@ -1612,18 +1724,27 @@ namespace RaptorData
                 ProjectStatus.SoilVelocityInMetersPerMicrosecond = soilVelocity;
 
                 ClearData();
-                if (Receivers.MasterReceiverIndex >= 0)
+                if (virtalMode || Receivers.ArrayInformation.DoesMasterReceiverExist())
                 {
-                    ProjectStatus.InternalGpsChannelIndex = Receivers[Receivers.MasterReceiverIndex].Status.StartIndexForChannelData;
-                    ProjectStatus.StartTime = DateTime.Now;
+                    for (int arrayIndex = 0; arrayIndex < Receivers.ArrayInformation.Count; arrayIndex++)
+                    {
+                        var masterIndex = Receivers.ArrayInformation[arrayIndex].MasterReceiverIndex;
+                        if (masterIndex >= 0 && masterIndex < Receivers.Count)
+                            Receivers.ArrayInformation[arrayIndex].InternalGpsChannelIndex = Receivers[masterIndex].Status.StartIndexForChannelData;
+                    }
+                    ProjectStatus.StartTimeForCurrentSwath = DateTime.Now;
                     foreach (var driver in ChannelDataList)
                     {
-                        driver.DateCreated = ProjectStatus.StartTime;
+                        driver.DateCreated = ProjectStatus.StartTimeForCurrentSwath;
                         driver.ClearData();
                     }
-                    ProjectStatus.StopTime = DateTime.MinValue;
+                    ProjectStatus.StopTimeForCurrentSwath = DateTime.MinValue;
 
                     ProjectStatus.Swath = DataManager.GetNextSwathNumber(out error);
+                    if (string.IsNullOrEmpty(error))
+                        DataManager.CreateSwath(soilVelocity, ProjectStatus.Swath, writeGpsRaw, createTraceAndWheelTicksFile, out error);
+                    CoordinatesMarkersForCurrentSwath.Clear();
+                    lastWrittenMarkerIndex = 0;
 
                     CalculateArraySizeAndPosition();
 
@@ -1633,14 +1754,14 @@ namespace RaptorData
                             if (CoordinatesTotalStationForCurrentSwath != null)
                                 CoordinatesTotalStationForCurrentSwath.Clear();
                             else
-                                CoordinatesTotalStationForCurrentSwath = new List<TotalStationData>();
+                                CoordinatesTotalStationForCurrentSwath = new List<IPosData>();
                             break;
 
                         case PositioningSystemEnum.GPS:
                             if (CoordinatesGpsForCurrentSwath != null)
                                 CoordinatesGpsForCurrentSwath.Clear();
                             else
-                                CoordinatesGpsForCurrentSwath = new List<GpsData>();
+                                CoordinatesGpsForCurrentSwath = new List<IPosData>();
                             break;
                     }
 
@@ -1710,10 +1831,10 @@ namespace RaptorData
                 Logger.WriteLog(LogLevelEnum.Error, localError);
         }
 
-        public SuccessEnum SetProjectDirectory(string directory, out string error)
+        public ResultStatus SetProjectDirectory(string directory, bool assignDefaultValuesPriorToRead)
         {
-            error = null;
-            var sucess = SuccessEnum.Successful;
+            string error = null;
+            var sucess = SuccessEnum.Ok;
 
             if (SettingsSource == SettingsSourceEnum.None)
                 SettingsSource = SettingsSourceEnum.LastPropertiesUsed;
@@ -1770,31 +1891,34 @@ namespace RaptorData
                     if (!string.IsNullOrEmpty(projectName))
                         Name = projectName;
 
-                    sucess = DataManager.ReadProjectSettings(out error, out var channelHeaderData, null);
+                    var readResult = DataManager.ReadProjectSettings(null, assignDefaultValuesPriorToRead);
+                    error = readResult.Error;
+                    // No files to read (a new project) is a warning, not a failed read.
+                    sucess = readResult.IsError ? SuccessEnum.Error : readResult.ErrorCode == (int)SettingsReadCodesEnum.NoFilesToRead ? SuccessEnum.OkButEmpty : readResult.IsWarning ? SuccessEnum.Warning : SuccessEnum.Ok;
                     switch (sucess)
                     {
-                        case SuccessEnum.Successful:
-                        case SuccessEnum.PartlySuccessful:
+                        case SuccessEnum.Ok:
+                        case SuccessEnum.NotAllPropertiesCouldBeRead:
                             SettingsSource = SettingsSourceEnum.ProjectDirectory;
 
                             // Make sure that the ChannelconfigurationList (DefinedChannelConfigurations) contains the latest channel configuration
                             if (channelConfiguration != null)
                             {
-                                var channelConfigurationInTheLibray = DefinedChannelConfigurations.Where(o => o.Id == channelConfiguration.Id).FirstOrDefault();
+                                var channelConfigurationInTheLibray = CoreService.DefinedChannelConfigurations.Where(o => o.Id == channelConfiguration.Id).FirstOrDefault();
                                 if (channelConfigurationInTheLibray == null)
                                 {
                                     if (String.IsNullOrEmpty(channelConfiguration.Name))
                                         channelConfiguration.Name = string.Format("{0}_channels", Name);
 
-                                    DefinedChannelConfigurations.Add(channelConfiguration);
+                                    CoreService.DefinedChannelConfigurations.Add(channelConfiguration);
                                 }
                             }
                             break;
                     }
 
-                    // This replaces error, so an error from reading settings is lost when reading
-                    // the setups succeeds.
-                    TotalStationSetups = DataManager.ReadTotalStationSetups(out error);
+                    TotalStationSetups = DataManager.ReadTotalStationSetups(out var setupError);
+                    if (!string.IsNullOrEmpty(setupError))
+                        error += setupError;
                     CalculateArraySizeAndPosition();
                 }
             }
@@ -1802,10 +1926,11 @@ namespace RaptorData
             if (ChannelDataList == null && Receivers.Count > 0)
                 CreateChannelDataForReceivers();
 
-            if (!string.IsNullOrEmpty(error) && sucess != SuccessEnum.Successful)
-                sucess = SuccessEnum.Error;
+            var res = new ResultStatus();
+            if (!string.IsNullOrEmpty(error) && sucess != SuccessEnum.Ok && sucess != SuccessEnum.OkButEmpty)
+                res.SetError(sucess == SuccessEnum.Warning ? ErrorCodesCommonEnum.GenericWarning : ErrorCodesCommonEnum.GenericError, error);
 
-            return sucess;
+            return res;
         }
 
         public void SetTestMode(TestModeEnum testMode, uint[] parameters)
@@ -1813,17 +1938,17 @@ namespace RaptorData
             TestMode = testMode;
             switch (testMode)
             {
-                case TestModeEnum.Time:
+                case TestModeEnum.VirtualArrayAndStartMeasure:
                     TriggerSourceType = TriggerSourceEnum.Time;
                     // parameters must have at least four entries. The fourth is taken in
                     // milliseconds, so 50 becomes 0.05 s.
                     TriggerIntervalTime = (double)parameters[3] / 1000;
-                    PrepareForMeasure(100, out _);
+                    PrepareForMeasure(100, false, false, true, out _);
                     break;
             }
         }
 
-        public void StoreGpsData(GpsData gpsData)
+        public void StoreGpsData(IPosData gpsData)
         {
             CoordinatesGpsForCurrentSwath.Add(gpsData);
         }
@@ -1833,18 +1958,21 @@ namespace RaptorData
         /// must match before a new swath can be added. When there is no stored data or only a
         /// warning, only the local checks run.
         /// </summary>
-        public SuccessEnum VerifyBeforeMeasure(out string message)
+        public ResultStatus VerifyBeforeMeasure(ReceiverConfigurationModeEnum receiverMode, bool allowMeasureWithoutPositioning, IFirmwareCheckerService firmwareCheckerService)
         {
-            message = null;
+            string message = null;
             // A throwaway project that receives the stored settings for comparison.
-            var projectCompareTo = new ProjectInfo((AsyncOperation)null);
-            var sucess = DataManager.ReadProjectSettings(out message, out var cnannelHeaderData, projectCompareTo);
+            var projectCompareTo = new ProjectInfo(_logger, null, null);
+            var readResult = DataManager.ReadProjectSettings(projectCompareTo, true);
+            message = readResult.Error;
+            var cnannelHeaderData = readResult.ReturnValue?.FirstOrDefault(o => o != null);
+            var sucess = readResult.IsError ? SuccessEnum.Error : readResult.ErrorCode == (int)SettingsReadCodesEnum.NoFilesToRead ? SuccessEnum.OkButEmpty : readResult.IsWarning ? SuccessEnum.Warning : SuccessEnum.Ok;
             if (sucess != SuccessEnum.Error)
             {
                 var verifyError = "";
-                if (sucess != SuccessEnum.NotExist && sucess != SuccessEnum.Warning)
+                if (sucess != SuccessEnum.OkButEmpty && sucess != SuccessEnum.Warning)
                 { // Only compare if last measure data exist
-                    if (positioningSystem != PositioningSystemEnum.None && ProjectStatus.InternalGpsState != InternalGpsStateEnum.Ok && ProjectStatus.InternalGpsState != InternalGpsStateEnum.OkButLostSignal)
+                    if (positioningSystem != PositioningSystemEnum.None && !allowMeasureWithoutPositioning && ProjectStatus.InternalGpsState != InternalGpsStateEnum.Ok && ProjectStatus.InternalGpsState != InternalGpsStateEnum.OkButLostSignal)
                         verifyError += string.Format("No internal GPS found. Current internal GPS state:{0}\n", ProjectStatus.InternalGpsState);
 
                     if (projectCompareTo.Samples != Samples)
@@ -1891,28 +2019,28 @@ namespace RaptorData
                             break;
                     }
 
-                    if (string.IsNullOrEmpty(verifyError) && Receivers.MasterReceiverIndex >= 0)
+                    if (string.IsNullOrEmpty(verifyError) && Receivers.ArrayInformation.Count > 0 && Receivers.ArrayInformation[0].MasterReceiverIndex >= 0)
                     {
-                        var master = Receivers[Receivers.MasterReceiverIndex];
+                        var master = Receivers[Receivers.ArrayInformation[0].MasterReceiverIndex];
                         if (triggerSourceType == TriggerSourceEnum.Wheel && !master.WheelConnector)
                             verifyError += "The set master receiver doesn't have a wheel connector, which is required when using wheel as a trigger!\n";
                         else if (positioningSystem == PositioningSystemEnum.GPS) // GPS positioning system, so check if GPS connection method is using receiver
-                            if (GpsConnectionMethod == GpsConnectionMethodEnum.ConnectedToMasterReceiver && !master.WheelConnector)
+                            if (GpsConnectionMethod == GpsConnectionMethodEnum.MasterReceiver && !master.WheelConnector)
                                 verifyError += "The set master receiver doesn't have an external GPS connection, which is required when using GPS positioning system connected to the master receiver!\n";
                     }
 
                     if (string.IsNullOrEmpty(verifyError))
                     {
-                        if (Receivers.VerifyArray(out var arrayMessage) == false)
+                        if (Receivers.VerifyArray(receiverMode, firmwareCheckerService, out var arrayMessages) == false)
                         {
                             sucess = SuccessEnum.Error;
-                            verifyError += arrayMessage + "\n";
+                            verifyError += string.Concat(arrayMessages) + "\n";
                         }
                         else
                         {
                             // These checks replace verifyError instead of adding to it, so only
                             // the last mismatch found is reported.
-                            if (sucess != SuccessEnum.NotExist && sucess != SuccessEnum.Warning)
+                            if (sucess != SuccessEnum.OkButEmpty && sucess != SuccessEnum.Warning)
                             {
                                 if (cnannelHeaderData == null)
                                     verifyError = string.Format("Could not read properties for channels!\n");
@@ -1936,7 +2064,14 @@ namespace RaptorData
                 }
             }
 
-            return sucess;
+            var res = new ResultStatus();
+            if (sucess == SuccessEnum.Error)
+                res.SetError(ErrorCodesCommonEnum.GenericError, message);
+            else if (sucess == SuccessEnum.Warning)
+                res.SetError(ErrorCodesCommonEnum.GenericWarning, message);
+
+            CanMeasureStart = res.IsSuccess;
+            return res;
         }
 
         /// <summary>
@@ -1944,42 +2079,46 @@ namespace RaptorData
         /// out from GPS week and time. GPS time starts on 1980-01-06 UTC. For example, week 2, 1000
         /// ms and 5 of 10 ticks give 14 days + 1.5 s after that start.
         /// </summary>
-        public WriteTraceResultEnum WriteData(TraceData trace, int channelIndex)
+        public WriteTraceResultEnum WriteData(int arrayIndex, List<TraceData> traces, int channelIndex)
         {
-            if (channelIndex == ProjectStatus.InternalGpsChannelIndex)
+            if (arrayIndex >= 0 && arrayIndex < Receivers.ArrayInformation.Count && channelIndex == Receivers.ArrayInformation[arrayIndex].InternalGpsChannelIndex)
             {
                 switch (ProjectStatus.InternalGpsState)
                 {
                     case InternalGpsStateEnum.Ok:
                     case InternalGpsStateEnum.OkButLostSignal:
-                        if (trace.GpsTicksPerSecond > 0)
-                        { //It was the internal GPS, so write GPS time, which then will be used instead of current trace receive time!
-                            var dateTime = new DateTime(1980, 1, 6, 0, 0, 0, DateTimeKind.Utc);
-                            dateTime = dateTime.AddDays(trace.GpsWeekNumber * 7);
-                            dateTime = dateTime.AddMilliseconds(trace.GpsWeekTimeInMilliseconds);
-                            dateTime = dateTime.AddMilliseconds(trace.GpsTicksWithinCurrentSecond * 1000 / trace.GpsTicksPerSecond);
-                            DataManager.WriteTraceNumberAndTime(trace.TraceNumber, dateTime);
+                        foreach (var trace in traces)
+                        {
+                            if (trace.GpsTicksPerSecond > 0)
+                            { //It was the internal GPS, so write GPS time, which then will be used instead of current trace receive time!
+                                var dateTime = new DateTime(1980, 1, 6, 0, 0, 0, DateTimeKind.Utc);
+                                dateTime = dateTime.AddDays(trace.GpsWeekNumber * 7);
+                                dateTime = dateTime.AddMilliseconds(trace.GpsWeekTimeInMilliseconds);
+                                dateTime = dateTime.AddMilliseconds(trace.GpsTicksWithinCurrentSecond * 1000 / trace.GpsTicksPerSecond);
+                                DataManager.WriteTraceNumberAndTime(trace.TraceNumber, dateTime);
+                            }
                         }
                         break;
                 }
             }
 
-            return DataManager.WriteTrace(trace, channelIndex);
+            return DataManager.WriteTraces(traces, channelIndex);
         }
 
         /// <summary>
         /// Requires PrepareForMeasure to have created the GPS list first.
         /// </summary>
-        public bool WriteGpsData(GpsData gpsData)
+        public bool WriteGpsData(IPosData gpsData)
         {
             CoordinatesGpsForCurrentSwath.Add(gpsData);
             return DataManager.WriteGpsData(gpsData);
         }
 
-        public bool WriteTotalStationData(uint traceNumber, TotalStationData totalStationData)
+        public bool WriteTotalStationData(uint traceNumber, IPosData totalStationData)
         {
+            totalStationData.TraceNumber = traceNumber;
             CoordinatesTotalStationForCurrentSwath.Add(totalStationData);
-            if (!DataManager.WriteTotalStationInfo(traceNumber, totalStationData, out string error))
+            if (!DataManager.WriteTotalStationInfo(totalStationData, out string error))
             {
                 Logger.WriteLog(LogLevelEnum.Error, error);
                 return false;
@@ -1994,6 +2133,347 @@ namespace RaptorData
             return DataManager.WriteTotalStationSetups(out error);
         }
 
+        /// <summary>
+        /// Adds the marker to the markers of the current swath and writes it to the marker file.
+        /// The number returned is the marker's position in the list, starting at 1.
+        /// </summary>
+        public uint AddMarker(MarkerInfo marker)
+        {
+            if (Markers == null)
+                Markers = new List<MarkerInfo>();
+
+            Markers.Add(marker);
+            DataManager?.WriteMarkerData(marker);
+            lastWrittenMarkerIndex = Markers.Count;
+
+            var position = CoordinateCountReceived > 0
+                ? (PositioningSystem == PositioningSystemEnum.TotalStation ? CoordinatesTotalStationForCurrentSwath : CoordinatesGpsForCurrentSwath).Last()
+                : null;
+            if (position != null)
+                CoordinatesMarkersForCurrentSwath.Add(new PosData() { Latitude = position.Latitude, Longitude = position.Longitude, Altitude = position.Altitude, Time = DateTime.Now, TraceNumber = marker.TraceNumber, PositioningSystem = position.PositioningSystem });
+
+            return (uint)Markers.Count;
+        }
+
+        /// <summary>
+        /// Copies the settings (not the receivers, channel data, markers or coordinates) of
+        /// another project.
+        /// </summary>
+        public void AssignPropertiesFromOtherProject(IProject project)
+        {
+            BitMode = project.BitMode;
+            Samples = project.Samples;
+            ChannelConfiguration = project.ChannelConfiguration;
+            GpsConnectionMethod = project.GpsConnectionMethod;
+            PositioningSystem = project.PositioningSystem;
+            positionPoleHeight = project.PositionPoleHeight;
+            TotalStationOutputFormat = project.TotalStationOutputFormat;
+            TriggerSourceType = project.TriggerSourceType;
+            TriggerIntervalTime = project.TriggerIntervalTime;
+            wheelConfiguration = project.WheelConfiguration;
+            TriggerDistanceInMetersForWheel = project.TriggerDistanceInMetersForWheel;
+            CalculateAndSetRealWheelTriggerDistance();
+            UnitSystemForTotalStation = project.UnitSystemForTotalStation;
+            WheelMeasurementDirection = project.WheelMeasurementDirection;
+            WheelTriggerResolutionMode = project.WheelTriggerResolutionMode;
+            ExternalGpsArrayIndex = project.ExternalGpsArrayIndex;
+            if (project is ProjectInfo projectInfo)
+            {
+                CoordinateOrientationForTotalStation = projectInfo.CoordinateOrientationForTotalStation;
+                TriggerModeForWheel = projectInfo.TriggerModeForWheel;
+                UnitSystem = projectInfo.UnitSystem;
+                StacksForSingleReceiverMode = projectInfo.StacksForSingleReceiverMode;
+            }
+        }
+
+        /// <summary>
+        /// Time the signal needs through the air over the antenna separation, in samples of the
+        /// first channel.
+        /// </summary>
+        public int CalculateTimeZeroAdjustmentSamples(double antennaSeparation)
+        {
+            const double speedOfLightInMetersPerSecond = 299792458.0;
+            return (int)Math.Round(antennaSeparation / speedOfLightInMetersPerSecond * SamplingFrequencyFromFirstChannel, 0);
+        }
+
+        /// <summary>
+        /// Gives the destination project channels of its own with this project's channel
+        /// settings (name, offsets, zero level, sampling).
+        /// </summary>
+        public void CloneChannels(IProject destination)
+        {
+            if (!(destination is ProjectInfo destinationProject) || ChannelDataList == null)
+                return;
+
+            destinationProject.ChannelDataList = new ChannelDataList(destinationProject.StateChangedForChannel);
+            foreach (var channel in ChannelDataList)
+            {
+                var clone = new ChannelData(channel.ChannelName, channel.BitMode, channel.TheReceiver, _logger, channel.Samples, 5000)
+                {
+                    XOffset = channel.XOffset,
+                    YOffset = channel.YOffset,
+                    WheelCalibration = channel.WheelCalibration,
+                    WheelName = channel.WheelName,
+                    ChannelIndex = channel.ChannelIndex,
+                };
+                clone.ZeroLevel = channel.ZeroLevel;
+                destinationProject.ChannelDataList.Add(clone);
+            }
+
+            destinationProject.ChannelsUpdatedEvent?.Invoke();
+        }
+
+        /// <summary>
+        /// Makes a channel configuration from the connected receivers: one active channel per
+        /// channel, placed side by side at the receivers' default channel separation.
+        /// </summary>
+        public void CreateChannelConfigFromConnectedReceivers()
+        {
+            var connected = Receivers.Where(o => o.Status.ConnectionStatus != ChannelStatusEnum.NotConnected).ToList();
+            if (connected.Count == 0)
+                return;
+
+            var first = connected[0];
+            var config = new ChannelConfigurationForArray()
+            {
+                Name = string.Format("{0}_channels", Name),
+                ReceiverId = first.AntennaID,
+                ReceiverCount = connected.Count,
+                Runs = first.Runs,
+                AdcFrequency = first.AdcFrequency,
+                ChannelSeparation = AntennaSeparation,
+                ArrayPlacementType = ArrayPlacementTypeEnum.EvenlySpaced,
+            };
+
+            var channelCount = connected.Sum(o => o.InternalChannels);
+            for (int i = 0; i < channelCount; i++)
+                config.AddNewChannel();
+
+            ChannelConfiguration = config;
+            CalculateArraySizeAndPosition();
+        }
+
+        public ResultStatus CreateHeaderFile(string filename)
+        {
+            return DataManager.CreateHeaderFile(filename, ProjectStatus.SoilVelocityInMetersPerMicrosecond);
+        }
+
+        /// <summary>
+        /// A new project with the same services, not attached to the data manager of this one.
+        /// </summary>
+        public IProject CreateNew()
+        {
+            return new ProjectInfo(_logger, null, _eventAggregator);
+        }
+
+        /// <summary>
+        /// Creates or updates channel data for the receivers. Channels loaded from a swath are
+        /// kept and given their receivers when the channel count matches; otherwise the channels
+        /// are made anew. removeUnused leaves out receivers that are not connected.
+        /// </summary>
+        public void CreateOrUpdateChannelDataForReceivers(bool removeUnused = true, bool channelsLoaded = false)
+        {
+            var receivers = Receivers.Where(o => !removeUnused || o.Status.ConnectionStatus != ChannelStatusEnum.NotConnected).Cast<ReceiverInfo>().ToList();
+            if (channelsLoaded && ChannelDataList != null && ChannelDataList.Count == receivers.Sum(o => o.InternalChannels))
+            {
+                int channelIndex = 0;
+                foreach (var receiver in receivers)
+                {
+                    var channels = new IChannelData[receiver.InternalChannels];
+                    var startIndex = channelIndex;
+                    for (int i = 0; i < channels.Length; i++)
+                    {
+                        ChannelDataList[channelIndex].SetReceiver(receiver);
+                        channels[i] = ChannelDataList[channelIndex++];
+                    }
+
+                    receiver.SetChannelInfo(channels, startIndex);
+                }
+            }
+            else
+            {
+                if (ChannelDataList != null)
+                    ChannelDataList.Clear();
+                else
+                    ChannelDataList = new ChannelDataList(StateChangedForChannel);
+
+                ushort internalChannelNumber = 0;
+                for (int iReceiver = 0; iReceiver < receivers.Count; iReceiver++)
+                {
+                    var channelData = new ChannelData[receivers[iReceiver].InternalChannels];
+                    var channelDataCurrentCount = ChannelDataList.Count;
+                    for (int i = 0; i < channelData.Length; i++)
+                    {
+                        var name = string.Format("T{0}-R{1}", iReceiver + i + 1, iReceiver + 1);
+                        channelData[i] = new ChannelData(name, BitMode, receivers[iReceiver], _logger, Samples, 5000);
+                        channelData[i].ChannelIndex = internalChannelNumber++;
+                        ChannelDataList.Add(channelData[i]);
+                    }
+
+                    receivers[iReceiver].SetChannelInfo(channelData, channelDataCurrentCount);
+                }
+            }
+
+            ChannelsUpdatedEvent?.Invoke();
+        }
+
+        /// <summary>
+        /// A receiver found on the network at the given address.
+        /// </summary>
+        public static ReceiverInfo CreateReceiver(IPEndPoint ipEndPoint)
+        {
+            return new ReceiverInfo(ipEndPoint);
+        }
+
+        /// <summary>
+        /// Keeps the position for the current swath and writes it to the GPS or total station
+        /// file of the swath. Positions of the other positioning system are ignored.
+        /// </summary>
+        public void ExternalPositionReceived(IPosData position)
+        {
+            if (position == null)
+                return;
+
+            switch (position.PositioningSystem)
+            {
+                case PositioningSystemEnum.GPS:
+                    ProjectStatus.LastReceivedGpsPosition = position;
+                    if (PositioningSystem == PositioningSystemEnum.GPS && CoordinatesGpsForCurrentSwath != null && ProjectStatus.MeasureOngoing)
+                        WriteGpsData(position);
+                    break;
+
+                case PositioningSystemEnum.TotalStation:
+                    ProjectStatus.LastReceivedTotalStationPosition = position;
+                    if (PositioningSystem == PositioningSystemEnum.TotalStation && CoordinatesTotalStationForCurrentSwath != null && ProjectStatus.MeasureOngoing)
+                        WriteTotalStationData((uint)ProjectStatus.CurrentTracePosition, position);
+                    break;
+            }
+        }
+
+        public List<IPosData> GetMarkerCoordinatesForCurrentSwath(int startIndex)
+        {
+            if (startIndex >= 0 && startIndex < CoordinatesMarkersForCurrentSwath.Count)
+                return CoordinatesMarkersForCurrentSwath.GetRange(startIndex, CoordinatesMarkersForCurrentSwath.Count - startIndex);
+
+            return null;
+        }
+
+        public IReceiverInfo GetMasterReceiver(int arrayIndex = 0)
+        {
+            if (arrayIndex < 0 || arrayIndex >= Receivers.ArrayInformation.Count)
+                return null;
+
+            var masterIndex = Receivers.ArrayInformation[arrayIndex].MasterReceiverIndex;
+            return masterIndex >= 0 && masterIndex < Receivers.Count ? Receivers[masterIndex] : null;
+        }
+
+        public int GetSamplesFromDepthForProject(IProjectSettingsService settings, double depth)
+        {
+            return Utility.GetSamplesFromDepthForProject(this, settings.DepthScaleUnit, settings.UnitSystem, depth, settings.SoilVelocity);
+        }
+
+        /// <summary>
+        /// Each received packet of a trace sets its bit in the mask; the trace is complete when
+        /// the bits of all packets per trace are set.
+        /// </summary>
+        public bool HasAllDataPacketsBeenReceived(ushort receivedPacketsMask)
+        {
+            var allPacketsMask = (ushort)((1 << dataPacketsPerTrace) - 1);
+            return (receivedPacketsMask & allPacketsMask) == allPacketsMask;
+        }
+
+        public bool IsCurrentTickPositionLater(int lastTickPosition)
+        {
+            return ProjectStatus.CurrentTickPosition > lastTickPosition;
+        }
+
+        /// <summary>
+        /// The last position of the project's positioning system must exist and be of a fix
+        /// better than none.
+        /// </summary>
+        public bool IsLastPositionOk(out string error)
+        {
+            error = null;
+            switch (PositioningSystem)
+            {
+                case PositioningSystemEnum.GPS:
+                    if (ProjectStatus.LastReceivedGpsPosition == null)
+                        error = "No GPS position has been received.";
+                    else if (ProjectStatus.LastReceivedGpsPosition.FixQuality == 0)
+                        error = "The last GPS position has no fix.";
+                    break;
+
+                case PositioningSystemEnum.TotalStation:
+                    if (ProjectStatus.LastReceivedTotalStationPosition == null)
+                        error = "No total station position has been received.";
+                    break;
+            }
+
+            return string.IsNullOrEmpty(error);
+        }
+
+        public List<MarkerInfo> OpenMarkers(int swath)
+        {
+            return DataManager.ReadMarkers(swath);
+        }
+
+        public void SaveMapObjects()
+        {
+            if (!DataManager.WriteObjectFeatures(MapObjects, false, out var error))
+                Logger.WriteLog(LogLevelEnum.Error, error);
+        }
+
+        public void SetDataPacketsPerTrace(ushort packets)
+        {
+            dataPacketsPerTrace = packets;
+        }
+
+        public void SetReceiversList(IReceiverList list)
+        {
+            Receivers = (ReceiverInfoList)list;
+        }
+
+        /// <summary>
+        /// Verifies each array, keeps the message per array and reports the status of the arrays
+        /// that failed; with setToOk the arrays that passed are reported as well.
+        /// </summary>
+        public List<ArrayStatusAndMessageInfo> VerifyArray(ReceiverConfigurationModeEnum receiverMode, IFirmwareCheckerService firmwareCheckerService, bool setToOk = false)
+        {
+            Receivers.VerifyArray(receiverMode, firmwareCheckerService, out var messagePerArray);
+            for (int i = 0; i < Receivers.ArrayInformation.Count && i < messagePerArray.Length; i++)
+            {
+                Receivers.ArrayInformation[i].ArrayStatusMessageLastVerify = messagePerArray[i];
+                if (setToOk || Receivers.ArrayInformation[i].ArrayStatusFromLastVerify != ArrayStatusEnum.AllOk)
+                    ArrayStatusChanged?.Invoke(i, Receivers.ArrayInformation[i].ArrayStatusFromLastVerify);
+            }
+
+            return Receivers.ArrayInformation.GetStatusForAllArrays();
+        }
+
+        /// <summary>
+        /// Writes the markers not yet written, or all markers, to the marker file of the swath.
+        /// </summary>
+        public void WritedMarkers(bool all)
+        {
+            if (Markers == null)
+                return;
+
+            for (int i = all ? 0 : lastWrittenMarkerIndex; i < Markers.Count; i++)
+                DataManager.WriteMarkerData(Markers[i]);
+
+            lastWrittenMarkerIndex = Markers.Count;
+        }
+
+        public void WriteTraceAndWheelTicks(uint trace, uint wheelTicks)
+        {
+            DataManager.WriteTraceAndWheelTicks(trace, wheelTicks);
+        }
+
+        public void WriteTraceAndBatteryLevel(IReceiverInfo ri, uint trace, uint batteryLevel)
+        {
+            DataManager.WriteTraceAndBatteryVoltage(trace, Utility.GetBatteryVoltageFromBatteryLevel(ri.AntennaID, batteryLevel));
+        }
+
         #endregion Public methods
 
         #region Internal and private methods
@@ -2002,7 +2482,7 @@ namespace RaptorData
         /// Applies defaults saved by SetDefaultPropertyValues. A wheel or configuration id that is
         /// not found clears that selection.
         /// </summary>
-        internal void AssignDefaultPropertyValues()
+        internal IChannelConfigurationForArray AssignDefaultPropertyValues()
         {
             if (DefaultPropertyValues != null)
             {
@@ -2010,14 +2490,16 @@ namespace RaptorData
                 Samples = DefaultPropertyValues.NumberOfSample;
                 TriggerDistanceInMetersForWheel = DefaultPropertyValues.TriggerDistanceInMetersForWheel;
 
-                if (ProjectInfo.DefinedWheels != null)
-                    WheelConfiguration = ProjectInfo.DefinedWheels.SingleOrDefault(o => o.Id == DefaultPropertyValues.WheelConfigurationId);
+                if (CoreService.DefinedWheels != null)
+                    WheelConfiguration = CoreService.DefinedWheels.SingleOrDefault(o => o.Id == DefaultPropertyValues.WheelConfigurationId);
 
-                if (ProjectInfo.DefinedChannelConfigurations.Any(o => o.Id == DefaultPropertyValues.ChannelConfigurationId))
-                    ChannelConfiguration = ProjectInfo.DefinedChannelConfigurations.Where(o => o.Id == DefaultPropertyValues.ChannelConfigurationId).First();
+                if (CoreService.DefinedChannelConfigurations.Any(o => o.Id == DefaultPropertyValues.ChannelConfigurationId))
+                    ChannelConfiguration = CoreService.DefinedChannelConfigurations.Where(o => o.Id == DefaultPropertyValues.ChannelConfigurationId).First();
                 else
                     ChannelConfiguration = null;
             }
+
+            return ChannelConfiguration;
         }
 
         private class DefaultProperties

@@ -7,6 +7,7 @@ namespace RaptorData
         /// </summary>
         ProjectDirectory,
         Receivers,
-        LastPropertiesUsed
+        LastPropertiesUsed,
+        None
     }
 }

@@ -1,0 +1,67 @@
+namespace RaptorData
+{
+    /// <summary>
+    /// How much of a KEY:VALUE settings file ReadSettingsFile parses.
+    /// </summary>
+    internal enum ReadSettingFileMode
+    {
+        /// <summary>The whole file at once.</summary>
+        All,
+        /// <summary>Only the first line.</summary>
+        FirstRow,
+        /// <summary>Line by line, stopping at the first line that cannot be read or parsed.</summary>
+        UntilError,
+    }
+
+    /// <summary>
+    /// Result codes of reading project settings, in ResultStatus's warning range (1-99).
+    /// </summary>
+    public enum SettingsReadCodesEnum
+    {
+        /// <summary>
+        /// The project directory holds no project files yet (a new project), or settings but no
+        /// swath data.
+        /// </summary>
+        NoFilesToRead = 2,
+    }
+
+    /// <summary>
+    /// What a project is measured for; written as PURPOSE in the project settings file.
+    /// </summary>
+    public enum ProjectPurpose
+    {
+        ReceiverMeasure,
+    }
+
+    /// <summary>
+    /// A sample of a trace with its index, its magnitude and its signed value (FindPeak).
+    /// </summary>
+    internal struct m<TIndex, TAbs, TObj>
+    {
+        public m(TIndex index, TAbs absObj, TObj obj)
+        {
+            Index = index;
+            AbsObj = absObj;
+            Obj = obj;
+        }
+
+        public TIndex Index;
+        public TAbs AbsObj;
+        public TObj Obj;
+    }
+
+    /// <summary>
+    /// A sample of a trace with its index and its value (FindPeak).
+    /// </summary>
+    internal struct n<TIndex, TObj>
+    {
+        public n(TIndex index, TObj obj)
+        {
+            Index = index;
+            Obj = obj;
+        }
+
+        public TIndex Index;
+        public TObj Obj;
+    }
+}
