@@ -29,13 +29,15 @@
 //     receiver holds after the command (a command with payload sets, without payload reads), padded
 //     with zeros to 22 bytes (the length field keeps the real payload length). Errors answer with
 //     a status packet: group 0x00 (MESSAGE_STATUS), command byte = MESSAGE_STATUS_* code, payload
-//     = [request group, request command, 0, 0]. Codes: unknown command -> NACK (0x02); bad
-//     checksum -> ERROR_CHECKSUM (0x03); length beyond the datagram -> ERROR_PACKET_MISSING
+//     = [request group, request command, 0, 0]. Codes (as ReceiverManager's
+//     HostSystemCommandConstants read them): unknown command -> ERROR_INVALID_REGISTER (0x0A);
+//     bad checksum -> ERROR_CHECKSUM (0x03); length beyond the datagram -> ERROR_PACKET_MISSING
 //     (0x09); value out of range (samples 1..16384, data mode 16/32, stacks 1..65535, keep-alive
 //     50..2000 ms or 0xFFFFFFFF) -> ERROR_OUT_OF_RANGE (0x07).
 //  5. Channel/register commands (ANTENNA_SETTINGS_SIGNAL_POSITION, _ZERO_LEVEL,
-//     _ANTENNA_SEPARATION, _CLIPPED_SAMPLES, SYSTEM_REGISTER_FPGA/_ADC/_CLOCK): [index] reads,
-//     [index, value] writes; the answer is [index, value].
+//     _ANTENNA_SEPARATION, _CLIPPED_SAMPLES, SYSTEM_REGISTER_FPGA/_ADC/_CLOCK,
+//     SYSTEM_ANTENNA_FREQUENCY): [index] reads, [index, value] writes; the answer is [index, value].
+//     MEASURE_SETTINGS_TRANSMISSION_SAMPLES and _COLLECTION_SAMPLES set the one sample count.
 //  6. SYSTEM_READ_PARAMETERS answers 39 words: 0 firmware, 1 FPGA, 2 production line
 //     (PmacRevision), 3 AntennaId, 4 AntennaModel, 5 FpgaRevision, 6 DelayAdjustment, 7
 //     AntennaNumber, 8 InternalChannelSetting, 9 Samples, 10 Runs, 11 Stacks, 12 AutoStacks,
@@ -46,13 +48,12 @@
 //     answers 1.
 //  7. Order detection: the receivers form a ring in command-line order (left to right): each
 //     sync-out drives the right neighbour's sync-in, the right end's runs back to the left end.
-//     ARRAY_DETECTION_SYNC and TRIG_SETTINGS_SYNC_CONTROL with word 0 = 1 set the sync-out high,
-//     any other value sets it low; ARRAY_DETECTION_CONTROL with 0 (end of detection) sets it low;
-//     ARRAY_DETECTION_ANTENNA_POSITION only keeps its value. All four answer [bits, setting] with
-//     bits 0x200 = own sync-out returns (the right end, while its sync-out is high) and 0x1000 =
-//     sync-in high. So set-sync-out-high, clear-sync-out and get-sync-in must go to ARRAY_DETECTION_SYNC
-//     (payload 1 / any other value / none), prepare and end of detection to ARRAY_DETECTION_CONTROL
-//     (1 / 0) and AntennaDetect Right/Left to ARRAY_DETECTION_ANTENNA_POSITION.
+//     ARRAY_DETECTION_SYNC: payload 1 sets the sync-out high, any other value (ClearSyncOut = 4)
+//     low, no payload reads; it answers [bits, setting] with bits 0x200 = own sync-out returns (the
+//     right end, while its sync-out is high) and 0x1000 = sync-in high (the left neighbour's
+//     sync-out is high). ARRAY_DETECTION_CONTROL (1 prepare, 0/2 end, 3 stop) drops the sync-out
+//     and answers [setting]; ARRAY_DETECTION_ANTENNA_POSITION (Right 1, Left 2, SetSyncOut 3) and
+//     TRIG_SETTINGS_SYNC_CONTROL (array shooting flag) only keep their value.
 //  8. The first serial is the master (SYSTEM_PRODUCTION_LINE 101), the others slaves (100).
 //     Firmware 0x50201000, FPGA 0x00020105, antenna id 160, model 1.
 //  9. Keep-alive (OTHER_DATA_KEEP_ALIVE 0x80FF) every SYSTEM_KEEP_ALIVE_INTERVAL ms once set
@@ -63,8 +64,8 @@
 //     TRIG_SETTINGS_SOURCE 'W' triggers every TRIG_SETTINGS_WHEEL_CONDITION ticks, anything
 //     else every TRIG_SETTINGS_TIME_CONDITION ms. The cart moves 1 m/s (1000 ticks/m) while the
 //     master measures. Trace numbers start at 1 per channel at each start. STOP answers
-//     [last trace channel 0, last trace channel 1]; TRIG_SINGLE_TRACE (and legacy DoTrig) sends
-//     one trace after its answer.
+//     [last trace channel 0, last trace channel 1]; TRIG_SINGLE_TRACE sends one trace on each
+//     active channel after its answer, legacy DoTrig [channel] one on that channel.
 // 11. Traces (MEASUREMENT_DATA_TRACE_DATA 0x7000): payload = sequence (u32), frame (1-based),
 //     channel, then in frame 1 only wheel position (u32), stacks (u16), GPS week (u16), week ms
 //     (u32), ticks in second (u32), ticks per second (u32): 26 bytes before the samples

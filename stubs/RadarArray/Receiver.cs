@@ -73,6 +73,16 @@ namespace RadarArray
             CommandWithGroupsEnum.SYSTEM_REGISTER_FPGA,
             CommandWithGroupsEnum.SYSTEM_REGISTER_ADC,
             CommandWithGroupsEnum.SYSTEM_REGISTER_CLOCK,
+            CommandWithGroupsEnum.SYSTEM_ANTENNA_FREQUENCY,
+        };
+
+        /// <summary>
+        /// Both sample counts name the one number of samples a trace has.
+        /// </summary>
+        private static readonly CommandWithGroupsEnum[] SampleCommands =
+        {
+            CommandWithGroupsEnum.MEASURE_SETTINGS_TRANSMISSION_SAMPLES,
+            CommandWithGroupsEnum.MEASURE_SETTINGS_COLLECTION_SAMPLES,
         };
 
         private readonly StandIn _array;
@@ -118,14 +128,7 @@ namespace RadarArray
         public uint WheelTickInterval => Math.Max(1, Setting(CommandWithGroupsEnum.TRIG_SETTINGS_WHEEL_CONDITION));
         public int BytesPerSample => Setting(CommandWithGroupsEnum.MEASURE_SETTINGS_DATA_MODE) == 32 ? 4 : 2;
 
-        public int Samples
-        {
-            get
-            {
-                var samples = Setting(CommandWithGroupsEnum.MEASURE_SETTINGS_TRANSMISSION_SAMPLES);
-                return (int)(samples > 0 ? samples : Setting(CommandWithGroupsEnum.MEASURE_SETTINGS_COLLECTION_SAMPLES));
-            }
-        }
+        public int Samples => (int)Setting(CommandWithGroupsEnum.MEASURE_SETTINGS_TRANSMISSION_SAMPLES);
 
         public string Name => $"{Address} #{Serial}";
 
@@ -160,7 +163,7 @@ namespace RadarArray
             Put(CommandWithGroupsEnum.SYSTEM_ANTENNA_ID, 160);
             Put(CommandWithGroupsEnum.SYSTEM_ANTENNA_MODEL_ID, 1);
             Put(CommandWithGroupsEnum.SYSTEM_KEEP_ALIVE_INTERVAL, KeepAliveOff);
-            Put(CommandWithGroupsEnum.SYSTEM_ANTENNA_FREQUENCY, 400);
+            _indexed[(CommandWithGroupsEnum.SYSTEM_ANTENNA_FREQUENCY, 0)] = 400;
             Put(CommandWithGroupsEnum.INTERNAL_GPS_INTERNAL_GPS_BAUDRATE, 9600);
             Put(CommandWithGroupsEnum.EXTERNAL_GPS_BAUDRATE, 0);
             for (uint channel = 0; channel < 2; channel++)
@@ -194,7 +197,7 @@ namespace RadarArray
         /// Channels that send traces: the activated channels (0, 1 or 0xFF for both), narrowed to
         /// the shooting channel when started for a single channel.
         /// </summary>
-        public int[] ActiveChannels()
+        public int[] ActiveChannels(int onlyChannel = -1)
         {
             var activated = Setting(CommandWithGroupsEnum.ANTENNA_SETTINGS_CHANNEL_ACTIVATED);
             var channels = activated == 0 ? new[] { 0 } : activated == 1 ? new[] { 1 } : new[] { 0, 1 };
@@ -204,7 +207,7 @@ namespace RadarArray
                 channels = channels.Contains(shooting) ? new[] { shooting } : new[] { channels[0] };
             }
 
-            return channels;
+            return onlyChannel < 0 ? channels : channels.Where(o => o == onlyChannel).ToArray();
         }
 
         public int SignalPosition(int channel)
@@ -237,8 +240,9 @@ namespace RadarArray
                     break;
 
                 case CommandEnum.DoTrig:
+                    // Parameter 0 is the channel to trigger.
                     words = new uint[] { 0 };
-                    _array.AfterReply(() => _array.EmitTrace(this));
+                    _array.AfterReply(() => _array.EmitTrace(this, parameters.Length > 0 ? (int)(parameters[0] & 1) : -1));
                     break;
 
                 case CommandEnum.ResetWheelPosition:
@@ -433,26 +437,27 @@ namespace RadarArray
                     reply = new uint[] { (uint)_array.WheelTicks };
                     break;
 
-                case CommandWithGroupsEnum.ARRAY_DETECTION_CONTROL:
                 case CommandWithGroupsEnum.ARRAY_DETECTION_SYNC:
-                case CommandWithGroupsEnum.ARRAY_DETECTION_ANTENNA_POSITION:
-                case CommandWithGroupsEnum.TRIG_SETTINGS_SYNC_CONTROL:
                     if (payload.Length > 0)
                     {
                         _settings[command] = payload;
-                        if (command == CommandWithGroupsEnum.ARRAY_DETECTION_SYNC || command == CommandWithGroupsEnum.TRIG_SETTINGS_SYNC_CONTROL)
-                        {
-                            SyncOut = payload[0] == 1;
-                        }
-                        else if (command == CommandWithGroupsEnum.ARRAY_DETECTION_CONTROL && payload[0] == 0)
-                        {
-                            SyncOut = false;
-                        }
+                        SyncOut = payload[0] == 1;
                     }
 
                     // Word 0: 0x200 = own sync-out comes back (right end of the chain), 0x1000 =
                     // sync-in high (left neighbour drives its sync-out); word 1: the setting.
                     reply = new uint[] { _array.SyncBits(this), Setting(command) };
+                    break;
+
+                case CommandWithGroupsEnum.ARRAY_DETECTION_CONTROL:
+                    // Entering or leaving order detection drops the sync-out.
+                    if (payload.Length > 0)
+                    {
+                        _settings[command] = payload;
+                        SyncOut = false;
+                    }
+
+                    reply = new uint[] { Setting(command) };
                     break;
 
                 case CommandWithGroupsEnum.INTERNAL_GPS_RELAY_MESSAGE_TO_INTERNAL_GPS:
@@ -469,8 +474,8 @@ namespace RadarArray
                 default:
                     if (!Enum.IsDefined(typeof(CommandWithGroupsEnum), code) || group == 0xFF)
                     {
-                        Send(Wire.V2Status(CommandWithGroupsEnum.MESSAGE_STATUS_NACK, group, commandByte), from);
-                        return $"v2 {name} [{Words(payload)}] -> NACK (unknown command)";
+                        Send(Wire.V2Status(CommandWithGroupsEnum.MESSAGE_STATUS_ERROR_INVALID_REGISTER, group, commandByte), from);
+                        return $"v2 {name} [{Words(payload)}] -> ERROR_INVALID_REGISTER (unknown command)";
                     }
 
                     status = Store(command, payload, out reply);
@@ -513,7 +518,11 @@ namespace RadarArray
                     return CommandWithGroupsEnum.MESSAGE_STATUS_ERROR_OUT_OF_RANGE;
                 }
 
-                _settings[command] = payload;
+                foreach (var target in SampleCommands.Contains(command) ? SampleCommands : new[] { command })
+                {
+                    _settings[target] = payload;
+                }
+
                 if (command == CommandWithGroupsEnum.SYSTEM_KEEP_ALIVE_INTERVAL)
                 {
                     NextKeepAlive = DateTime.UtcNow;
@@ -560,7 +569,7 @@ namespace RadarArray
             words[PropertyIndex.AutoStacks] = Setting(CommandWithGroupsEnum.MEASURE_SETTINGS_AUTOSTACKS);
             words[PropertyIndex.RepeatRate] = Setting(CommandWithGroupsEnum.ANTENNA_SETTINGS_SELECT_REPRATE);
             words[PropertyIndex.AdcFrequency] = AdcFrequency;
-            words[PropertyIndex.ClockChipFrequency] = Setting(CommandWithGroupsEnum.SYSTEM_ANTENNA_FREQUENCY);
+            words[PropertyIndex.ClockChipFrequency] = Indexed(CommandWithGroupsEnum.SYSTEM_ANTENNA_FREQUENCY, 0);
             words[PropertyIndex.ClippedSamples] = Indexed(CommandWithGroupsEnum.ANTENNA_SETTINGS_CLIPPED_SAMPLES, 0);
             words[PropertyIndex.SignalPosition] = Indexed(CommandWithGroupsEnum.ANTENNA_SETTINGS_SIGNAL_POSITION, 0);
             words[PropertyIndex.SerialNumber] = Serial;

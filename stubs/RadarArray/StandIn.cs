@@ -451,7 +451,7 @@ namespace RadarArray
         /// milliseconds, clock ticks within the second and per second) and the first samples,
         /// later frames a 6-byte header (sequence, frame, channel) and the rest.
         /// </summary>
-        public void EmitTrace(Receiver receiver)
+        public void EmitTrace(Receiver receiver, int onlyChannel = -1)
         {
             if (receiver.Host == null)
             {
@@ -463,7 +463,7 @@ namespace RadarArray
             uint ticksInSecond = (uint)(now.Ticks % TimeSpan.TicksPerSecond / (TimeSpan.TicksPerSecond / TicksPerSecond));
             var code = (ushort)CommandWithGroupsEnum.MEASUREMENT_DATA_TRACE_DATA;
 
-            foreach (var channel in receiver.ActiveChannels())
+            foreach (var channel in receiver.ActiveChannels(onlyChannel))
             {
                 uint sequence = ++receiver.LastTrace[channel];
                 var samples = TraceSynth.Encode(
