@@ -77,7 +77,9 @@
 //     every second (OTHER_DATA_RELAY_MESSAGE_FROM_EXTERNAL_GPS 0x8092; payload = 4-byte counter,
 //     then the text) along lanes 60 m long driven back and forth. A UBX frame sent with
 //     INTERNAL_GPS_RELAY_MESSAGE_TO_INTERNAL_GPS is acknowledged with UBX ACK-ACK in a 0x8091
-//     notification (same 4-byte prefix).
+//     notification (same 4-byte prefix); once a CFG-MSG (class 6, id 1) came, the internal GPS
+//     sends GGA that way every second (no fix, 2 satellites for the first 20 s, then fix 1 with
+//     9) until INTERNAL_GPS_STOP_MESSAGES_FROM_INTERNAL_GPS [1].
 using System;
 using System.Collections.Generic;
 using System.Linq;

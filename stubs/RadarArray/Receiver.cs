@@ -118,7 +118,9 @@ namespace RadarArray
         public uint[] LastTrace { get; } = new uint[2];
         public DateTime NextKeepAlive { get; set; }
         public DateTime NextNmea { get; set; }
-        public uint NmeaMessages { get; set; }
+        public DateTime NextInternalNmea { get; set; }
+        public bool InternalGgaConfigured { get; set; }
+        public bool InternalGpsStopped { get; private set; }
 
         public bool IsMaster => Setting(CommandWithGroupsEnum.SYSTEM_PRODUCTION_LINE) == ProductionLineMaster;
         public uint KeepAliveInterval => Setting(CommandWithGroupsEnum.SYSTEM_KEEP_ALIVE_INTERVAL);
@@ -465,8 +467,13 @@ namespace RadarArray
                     _array.AfterReply(() => _array.AcknowledgeUblox(this, request, length));
                     break;
 
-                case CommandWithGroupsEnum.EXTERNAL_GPS_RELAY_MESSAGE_TO_EXTERNAL_GPS:
                 case CommandWithGroupsEnum.INTERNAL_GPS_STOP_MESSAGES_FROM_INTERNAL_GPS:
+                    // 1 stops the messages of the internal GPS, 0 lets them run again.
+                    InternalGpsStopped = payload.Length == 0 || payload[0] != 0;
+                    reply = new uint[] { InternalGpsStopped ? 1u : 0u };
+                    break;
+
+                case CommandWithGroupsEnum.EXTERNAL_GPS_RELAY_MESSAGE_TO_EXTERNAL_GPS:
                 case CommandWithGroupsEnum.INTERNAL_GPS_SAVE_INTERNAL_GPS_CONFIG:
                     reply = new uint[] { 0 };
                     break;

@@ -97,12 +97,12 @@ namespace RadarArray
             longitude = StartLongitude + east / (MetersPerDegreeLatitude * Math.Cos(StartLatitude * Math.PI / 180));
         }
 
-        public static string Gga(DateTime utc, double distance)
+        public static string Gga(DateTime utc, double distance, int fixQuality, int satellites)
         {
             Position(distance, out double latitude, out double longitude);
             var body = string.Format(CultureInfo.InvariantCulture,
-                "GPGGA,{0:HHmmss.ff},{1},N,{2},E,4,12,0.8,{3:0.00},M,36.10,M,1.0,0000",
-                utc, Angle(latitude, 2), Angle(longitude, 3), 12.5 + 0.5 * Math.Sin(distance / 20.0));
+                "GPGGA,{0:HHmmss.ff},{1},N,{2},E,{4},{5:00},0.8,{3:0.00},M,36.10,M,1.0,0000",
+                utc, Angle(latitude, 2), Angle(longitude, 3), 12.5 + 0.5 * Math.Sin(distance / 20.0), fixQuality, satellites);
             byte check = 0;
             foreach (char c in body)
             {

@@ -384,7 +384,14 @@ namespace RadarArray
                 if (receiver.IsMaster && receiver.ExternalGpsBaudRate != 0 && now >= receiver.NextNmea)
                 {
                     receiver.NextNmea = now.AddMilliseconds(NmeaIntervalMilliseconds);
-                    RelayNmea(receiver, now);
+                    RelayNmea(receiver, CommandWithGroupsEnum.OTHER_DATA_RELAY_MESSAGE_FROM_EXTERNAL_GPS, Track.Gga(now, _distance, 4, 12));
+                }
+
+                if (receiver.InternalGgaConfigured && !receiver.InternalGpsStopped && now >= receiver.NextInternalNmea)
+                {
+                    bool fix = InternalGpsState() == 2;
+                    receiver.NextInternalNmea = now.AddMilliseconds(NmeaIntervalMilliseconds);
+                    RelayNmea(receiver, CommandWithGroupsEnum.OTHER_DATA_RELAY_MESSAGE_FROM_INTERNAL_GPS, Track.Gga(now, _distance, fix ? 1 : 0, fix ? 9 : 2));
                 }
             }
         }
@@ -407,16 +414,16 @@ namespace RadarArray
         }
 
         /// <summary>
-        /// GGA from the external GPS wired to the master, relayed as a notification: a 4-byte
-        /// message counter, then the sentence.
+        /// GGA from the external GPS wired to the master (or from the receiver's internal GPS),
+        /// relayed as a notification: a 4-byte message counter, then the sentence.
         /// </summary>
-        private void RelayNmea(Receiver receiver, DateTime now)
+        private void RelayNmea(Receiver receiver, CommandWithGroupsEnum relay, string sentence)
         {
-            var text = Track.Ascii(Track.Gga(now, _distance));
+            var text = Track.Ascii(sentence);
             var payload = new byte[4 + text.Length];
             Wire.WriteU32(payload, 0, ++_relayCounter);
             Buffer.BlockCopy(text, 0, payload, 4, text.Length);
-            var code = (ushort)CommandWithGroupsEnum.OTHER_DATA_RELAY_MESSAGE_FROM_EXTERNAL_GPS;
+            var code = (ushort)relay;
             receiver.Send(Wire.V2Packet((byte)(code >> 8), (byte)code, payload, payload.Length), receiver.Host);
         }
 
@@ -429,6 +436,12 @@ namespace RadarArray
             if (length < 4 || request[8] != 0xB5 || request[9] != 0x62)
             {
                 return;
+            }
+
+            // CFG-MSG (class 6, id 1) switches the GGA output of the internal GPS on.
+            if (request[10] == 0x06 && request[11] == 0x01)
+            {
+                receiver.InternalGgaConfigured = true;
             }
 
             var ack = new byte[] { 0xB5, 0x62, 0x05, 0x01, 0x02, 0x00, request[10], request[11], 0, 0 };
