@@ -146,8 +146,14 @@ namespace RadarArray
                 {
                     length = socket.ReceiveFrom(buffer, ref from);
                 }
-                catch (SocketException)
+                catch (SocketException ex)
                 {
+                    if (_running)
+                    {
+                        Log($"receive on {socket.LocalEndPoint}: {ex.Message}");
+                        Thread.Sleep(50);
+                    }
+
                     continue;
                 }
                 catch (ObjectDisposedException)
@@ -175,18 +181,27 @@ namespace RadarArray
             foreach (var target in targets)
             {
                 string line;
-                target.Host = from;
-                if (Wire.IsV1Command(data))
+                try
                 {
-                    line = target.HandleV1(data, from);
+                    if (Wire.IsV1Command(data))
+                    {
+                        target.Host = from;
+                        line = target.HandleV1(data, from);
+                    }
+                    else if (Wire.IsV2(data))
+                    {
+                        target.Host = from;
+                        line = target.HandleV2(data, from);
+                    }
+                    else
+                    {
+                        line = $"{data.Length} bytes of unknown format (no answer)";
+                    }
                 }
-                else if (Wire.IsV2(data))
+                catch (Exception ex)
                 {
-                    line = target.HandleV2(data, from);
-                }
-                else
-                {
-                    line = $"{data.Length} bytes of unknown format (no answer)";
+                    _afterReply.Clear();
+                    line = $"{data.Length} bytes: {ex.GetType().Name}: {ex.Message} (no answer)";
                 }
 
                 Log($"{target.Name} <- {from}{(receiver == null ? " (broadcast)" : "")}: {line}");
