@@ -62,8 +62,8 @@
 // 10. Measuring: CONTROL_COMMANDS_START_MEASUREMENT (and _SINGLECHANNEL) start a receiver; the
 //     master's trigger clock then fires all started receivers; _SINGLE_RECEIVER fires on its own.
 //     TRIG_SETTINGS_SOURCE 'W' triggers every TRIG_SETTINGS_WHEEL_CONDITION ticks, anything
-//     else every TRIG_SETTINGS_TIME_CONDITION ms. The cart moves 1 m/s (1000 ticks/m) while the
-//     master measures. Trace numbers start at 1 per channel at each start. STOP answers
+//     else every TRIG_SETTINGS_TIME_CONDITION ms. The cart is pushed at 1 m/s all the time (1000
+//     wheel ticks/m; the wheel is read with WHEEL_SETTINGS_WHEEL_TICKS). Trace numbers start at 1 per channel at each start. STOP answers
 //     [last trace channel 0, last trace channel 1]; TRIG_SINGLE_TRACE sends one trace on each
 //     active channel after its answer, legacy DoTrig [channel] one on that channel.
 // 11. Traces (MEASUREMENT_DATA_TRACE_DATA 0x7000): payload = sequence (u32), frame (1-based),

@@ -14,8 +14,7 @@ namespace RadarArray
     internal sealed class StandIn
     {
         /// <summary>
-        /// Wheel ticks per meter of cart travel; the cart moves at CartSpeed while the master
-        /// measures.
+        /// Wheel ticks per meter of cart travel; the cart moves at CartSpeed (m/s).
         /// </summary>
         public const uint TicksPerMeter = 1000;
         public const double CartSpeed = 1.0;
@@ -344,11 +343,9 @@ namespace RadarArray
 
         private void Tick(DateTime now, double elapsed)
         {
-            var master = _receivers.FirstOrDefault(o => o.IsMaster);
-            if (master != null && master.Mode != MeasureMode.Off && !master.Paused)
-            {
-                _distance += CartSpeed * elapsed;
-            }
+            // The cart is being pushed all the time, so the wheel turns for calibration and for
+            // the start on the first wheel movement as well as while measuring.
+            _distance += CartSpeed * elapsed;
 
             foreach (var pair in _clocks.ToList())
             {
