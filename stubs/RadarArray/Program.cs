@@ -63,9 +63,10 @@
 //     master's trigger clock then fires all started receivers; _SINGLE_RECEIVER fires on its own.
 //     TRIG_SETTINGS_SOURCE 'W' triggers every TRIG_SETTINGS_WHEEL_CONDITION ticks, anything
 //     else every TRIG_SETTINGS_TIME_CONDITION ms. The cart is pushed at 1 m/s all the time (1000
-//     wheel ticks/m; the wheel is read with WHEEL_SETTINGS_WHEEL_TICKS). Trace numbers start at 1 per channel at each start. STOP answers
-//     [last trace channel 0, last trace channel 1]; TRIG_SINGLE_TRACE sends one trace on each
-//     active channel after its answer, legacy DoTrig [channel] one on that channel.
+//     wheel ticks/m; the wheel is read with WHEEL_SETTINGS_WHEEL_TICKS). Trace numbers start at
+//     1 per channel at each start. STOP answers [last trace channel 0, last trace channel 1];
+//     TRIG_SINGLE_TRACE sends one trace on each active channel after its answer, legacy DoTrig
+//     [channel] one on that channel.
 // 11. Traces (MEASUREMENT_DATA_TRACE_DATA 0x7000): payload = sequence (u32), frame (1-based),
 //     channel, then in frame 1 only wheel position (u32), stacks (u16), GPS week (u16), week ms
 //     (u32), ticks in second (u32), ticks per second (u32): 26 bytes before the samples
