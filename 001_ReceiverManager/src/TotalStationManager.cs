@@ -19,6 +19,54 @@ namespace ReceiverManager
         private enum PositionStringIdentifierEnum { X37, Y38, Z39 }
 
         /// <summary>
+        /// What the total station has delivered: nothing yet, positions, or positions of a
+        /// left-handed coordinate system.
+        /// </summary>
+        public enum ReceivedDataStatusEnum { Unknown, Values, ValuesLeftHand }
+
+        /// <summary>
+        /// Gets the status of the data received from the total station.
+        /// </summary>
+        public static ReceivedDataStatusEnum Status { get; private set; } = ReceivedDataStatusEnum.Unknown;
+
+        /// <summary>
+        /// Occurs when the status of the received data changes.
+        /// </summary>
+        public static event Action<ReceivedDataStatusEnum> TotalStationStatusChangedEvent = null;
+
+        /// <summary>
+        /// Gets/sets the project the positions are measured for.
+        /// </summary>
+        public static IProject Project { get; set; }
+
+        /// <summary>
+        /// Orientation of the total station's coordinate system.
+        /// </summary>
+        private static CoordinateOrientationForTotalStationEnum CoordinateOrientation = CoordinateOrientationForTotalStationEnum.NA;
+
+        /// <summary>
+        /// Sets the orientation of the total station's coordinate system; positions received from
+        /// now on are reported with the matching status.
+        /// </summary>
+        public static void SetCoordinateOrientation(CoordinateOrientationForTotalStationEnum orientation)
+        {
+            CoordinateOrientation = orientation;
+            if (Status != ReceivedDataStatusEnum.Unknown)
+            {
+                SetStatus(orientation == CoordinateOrientationForTotalStationEnum.LeftHanded ? ReceivedDataStatusEnum.ValuesLeftHand : ReceivedDataStatusEnum.Values);
+            }
+        }
+
+        private static void SetStatus(ReceivedDataStatusEnum status)
+        {
+            if (Status != status)
+            {
+                Status = status;
+                TotalStationStatusChangedEvent?.Invoke(status);
+            }
+        }
+
+        /// <summary>
         /// Gets/sets totalstation manufacturer
         /// </summary>
         public static TotalStationOutputFormatEnum TotalStationOutputFormat { get; set; } = default(TotalStationOutputFormatEnum);
@@ -31,7 +79,7 @@ namespace ReceiverManager
         /// <summary>
         /// Occurs when total station position received.
         /// </summary>
-        public static event Action<TotalStationData> TotalStationDataReceivedEvent = null;
+        public static event Action<IPosData> TotalStationDataReceivedEvent = null;
 
         /// <summary>
         /// The position string identifier enumeration telling the type of data possible from the total station
@@ -98,7 +146,7 @@ namespace ReceiverManager
         /// <summary>
         /// Holds the totalstation data currently being gathered from the total station positions
         /// </summary>
-        private static TotalStationData TotalStationDataCurrentlyReceived = null;
+        private static PosData TotalStationDataCurrentlyReceived = null;
 
 
         /// <summary>
@@ -157,7 +205,7 @@ namespace ReceiverManager
         /// <param name="posString">The position string.</param>
         /// <param name="error">The error.</param>
         /// <returns>The data</returns>
-        public static RaptorData.TotalStationData InterpretPositionString(TotalStationOutputFormatEnum totalStationmanufacturer, string posString, out string error)
+        public static IPosData InterpretPositionString(TotalStationOutputFormatEnum totalStationmanufacturer, string posString, out string error)
         {
             error = null;
 
@@ -206,33 +254,32 @@ namespace ReceiverManager
                             // parsed from index 3 with the invariant culture.
                             string secondCharacters = posString.Substring(3);
 
-                            if (secondCharacters.Length > 0 && RaptorData.Utility.TryConvertToDoubleFromInvariantCulture(secondCharacters, out position))
+                            if (secondCharacters.Length > 0 && CoreService.TryConvertToDoubleFromInvariantCulture(secondCharacters, out position))
                             {
-                                // The same instance is reused and filled across the three
-                                // messages, so the object returned earlier keeps being overwritten
-                                // by later positions.
+                                // One instance is filled across the three messages; a new one is
+                                // started after each complete position.
                                 if (TotalStationDataCurrentlyReceived == null)
                                 {
-                                    TotalStationDataCurrentlyReceived = new TotalStationData();
+                                    TotalStationDataCurrentlyReceived = new PosData(DateTime.Now, PositioningSystemEnum.TotalStation);
                                 }
 
                                 switch (ExpectedPositionIndentifier)
                                 {
                                     case PositionStringIdentifierEnum.X37:
-                                        // The 37 value goes to Position.Y and the 38 value to
-                                        // Position.X; the axes are swapped on purpose relative to
-                                        // the prefix names.
-                                        TotalStationDataCurrentlyReceived.Position.Y = position;
+                                        // The 37 value goes to Y (Latitude) and the 38 value to
+                                        // X (Longitude); the axes are swapped on purpose relative
+                                        // to the prefix names.
+                                        TotalStationDataCurrentlyReceived.Latitude = position;
                                         ExpectedPositionIndentifier = PositionStringIdentifierEnum.Y38;
                                         break;
 
                                     case PositionStringIdentifierEnum.Y38:
-                                        TotalStationDataCurrentlyReceived.Position.X = position;
+                                        TotalStationDataCurrentlyReceived.Longitude = position;
                                         ExpectedPositionIndentifier = PositionStringIdentifierEnum.Z39;
                                         break;
 
                                     case PositionStringIdentifierEnum.Z39:
-                                        TotalStationDataCurrentlyReceived.Position.Z = position;
+                                        TotalStationDataCurrentlyReceived.Altitude = position;
                                         ExpectedPositionIndentifier = PositionStringIdentifierEnum.X37;
                                         break;
 
@@ -271,11 +318,11 @@ namespace ReceiverManager
                     // The time of day is taken from the local clock on arrival, not from the
                     // instrument, so it includes serial and processing delay.
                     DateTime currentTime = DateTime.Now;
-                    TotalStationDataCurrentlyReceived.Hour = currentTime.Hour;
-                    TotalStationDataCurrentlyReceived.Minute = currentTime.Minute;
-                    TotalStationDataCurrentlyReceived.Second = currentTime.Second;
-                    TotalStationDataCurrentlyReceived.Millisecond = currentTime.Millisecond;
-                    return TotalStationDataCurrentlyReceived;
+                    TotalStationDataCurrentlyReceived.Time = currentTime;
+                    SetStatus(CoordinateOrientation == CoordinateOrientationForTotalStationEnum.LeftHanded ? ReceivedDataStatusEnum.ValuesLeftHand : ReceivedDataStatusEnum.Values);
+                    var completePosition = TotalStationDataCurrentlyReceived;
+                    TotalStationDataCurrentlyReceived = null;
+                    return completePosition;
                 }
             }
             else
@@ -289,7 +336,7 @@ namespace ReceiverManager
         /// Raises the total station data received event.
         /// </summary>
         /// <param name="totalStationData">The total station data.</param>
-        public static void RaiseTotalStationDataReceivedEvent(TotalStationData totalStationData)
+        public static void RaiseTotalStationDataReceivedEvent(IPosData totalStationData)
         {
             if (TotalStationDataReceivedEvent != null && totalStationData != null)
             {
@@ -558,7 +605,7 @@ namespace ReceiverManager
             if (TotalStationDataReceivedEvent != null)
             {
                 string error = null;
-                RaptorData.TotalStationData totalStationData = InterpretPositionString(TotalStationOutputFormat, obj, out error);
+                IPosData totalStationData = InterpretPositionString(TotalStationOutputFormat, obj, out error);
                 if (TotalStationDataReceivedEvent != null && totalStationData != null)
                 {
                     TotalStationDataReceivedEvent(totalStationData);

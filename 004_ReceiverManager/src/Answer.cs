@@ -43,7 +43,7 @@ namespace ReceiverManager
                 // Unknown commands are cleared to 0 so callers can treat them as unsupported;
                 // known commands without data keep their ID.
                 CommandID = 0;
-                Logger.WriteLog(LogLevelEnum.Debug, string.Format("Command {0:X} received, but command not supported!", commandId));
+                Logger.WriteLog(LogLevelEnum.Info, string.Format("Command {0:X} received, but command not supported!", commandId));
             }
         }
 

@@ -12,19 +12,19 @@ namespace ReceiverManager
 
         public static List<CommandGroupInfo> commandStructure = new List<CommandGroupInfo>()
         {
-            new CommandGroupInfo(CommandGroupEnum.RXPARAMETERS)
+            new CommandGroupInfo(CommandGroupEnum.ANTENNA_SETTINGS)
             {
-                new CommandInfo(CommandWithGroupsEnum.NUMBER_IN_ARRAY, "Antenna number in array")
+                new CommandInfo(CommandWithGroupsEnum.ANTENNA_SETTINGS_ANTENNA_NUMBER, "Antenna number in array")
                 {
                     IsDualCommand = false,
                 },
-                new CommandInfo(CommandWithGroupsEnum.AMPLIFIER, "Channel","Antenna Separation")
+                new CommandInfo(CommandWithGroupsEnum.ANTENNA_SETTINGS_ANTENNA_SEPARATION, "Channel","Antenna Separation")
                 {
                     IsRaptorCommand = false
                 },
-                new CommandInfo(CommandWithGroupsEnum.CALIBRATION, "Calibration"),
-                new CommandInfo(CommandWithGroupsEnum.CHANNEL_DETAILS, "Activated Channels"),
-                new CommandInfo(CommandWithGroupsEnum.CHANNEL_REQUEST)
+                new CommandInfo(CommandWithGroupsEnum.ANTENNA_SETTINGS_CALIBRATION, "Calibration"),
+                new CommandInfo(CommandWithGroupsEnum.ANTENNA_SETTINGS_CHANNEL_ACTIVATED, "Activated Channels"),
+                new CommandInfo(CommandWithGroupsEnum.ANTENNA_SETTINGS_CLIPPED_SAMPLES)
                 {
                     Parameters = new List<ParameterInfo>(){
                         new ParameterInfo("Channel",0)
@@ -34,15 +34,15 @@ namespace ReceiverManager
                         new ParameterInfo("Clipped Samples")
                     }
                 },
-                new CommandInfo(CommandWithGroupsEnum.GPS_MODE, "GPS Mode")
+                new CommandInfo(CommandWithGroupsEnum.ANTENNA_SETTINGS_GPS_MODE, "GPS Mode")
                 {
                     IsRaptorCommand = false
                 },
-                new CommandInfo(CommandWithGroupsEnum.REPRATE, "Reprate")
+                new CommandInfo(CommandWithGroupsEnum.ANTENNA_SETTINGS_SELECT_REPRATE, "Reprate")
                 {
                     IsRaptorCommand = false
                 },
-                new CommandInfo(CommandWithGroupsEnum.SIGNAL_POSITION_REQUEST)
+                new CommandInfo(CommandWithGroupsEnum.ANTENNA_SETTINGS_SIGNAL_POSITION)
                 {
                     Parameters = new List<ParameterInfo>(){
                         new ParameterInfo("Channel",0)
@@ -55,42 +55,42 @@ namespace ReceiverManager
                         }
                     }
                 },
-                new CommandInfo(CommandWithGroupsEnum.ZERO_LEVEL, "Channel","Zero Level")
+                new CommandInfo(CommandWithGroupsEnum.ANTENNA_SETTINGS_ZERO_LEVEL, "Channel","Zero Level")
                 {
                     IsRaptorCommand = false
                 }
 
             }
             ,
-            new CommandGroupInfo(CommandGroupEnum.SYNCIN)
+            new CommandGroupInfo(CommandGroupEnum.ARRAY_DETECTION)
             {
-                new CommandInfo(CommandWithGroupsEnum.WHEEL_DATA, "Position"){IsDualCommand = false},
-                new CommandInfo(CommandWithGroupsEnum.EC, "Command"){IsDualCommand = false},
-                new CommandInfo(CommandWithGroupsEnum.SYNC_CONTROL, "Sync Out Control"){IsDualCommand = false},
+                new CommandInfo(CommandWithGroupsEnum.ARRAY_DETECTION_ANTENNA_POSITION, "Position"){IsDualCommand = false},
+                new CommandInfo(CommandWithGroupsEnum.ARRAY_DETECTION_CONTROL, "Command"){IsDualCommand = false},
+                new CommandInfo(CommandWithGroupsEnum.ARRAY_DETECTION_SYNC, "Sync Out Control"){IsDualCommand = false},
             },
-            new CommandGroupInfo(CommandGroupEnum.TransmissionCONTROL)
+            new CommandGroupInfo(CommandGroupEnum.CONTROL_COMMANDS)
             {
-                new CommandInfo(CommandWithGroupsEnum.TX_CONTROL)
+                new CommandInfo(CommandWithGroupsEnum.CONTROL_COMMANDS_START_MEASUREMENT)
                 {
                     IsDualCommand = false,
                     IsRaptorCommand = true
                 },
-                new CommandInfo(CommandWithGroupsEnum.TX_STATUS, "Pause Status"),
-                new CommandInfo(CommandWithGroupsEnum.OUT_VOLTAGE)
+                new CommandInfo(CommandWithGroupsEnum.CONTROL_COMMANDS_PAUSE_MEASUREMENT, "Pause Status"),
+                new CommandInfo(CommandWithGroupsEnum.CONTROL_COMMANDS_SIMULATE_MEASUREMENT)
                 {
                     IsDualCommand = false,
                     IsRaptorCommand = false
                 },
-                new CommandInfo(CommandWithGroupsEnum.ACTIVE_PRF),
-                new CommandInfo(CommandWithGroupsEnum.ACTIVE_MODULES_LF),
-                new CommandInfo(CommandWithGroupsEnum.ACTIVE_MODULES_HF),
-                new CommandInfo(CommandWithGroupsEnum.OUT_ATTENUATOR_LEVEL)
+                new CommandInfo(CommandWithGroupsEnum.CONTROL_COMMANDS_START_MEASUREMENT_SINGLECHANNEL),
+                new CommandInfo(CommandWithGroupsEnum.CONTROL_COMMANDS_START_MEASUREMENT_SINGLE_RECEIVER),
+                new CommandInfo(CommandWithGroupsEnum.CONTROL_COMMANDS_TRIG_SINGLE_TRACE),
+                new CommandInfo(CommandWithGroupsEnum.CONTROL_COMMANDS_STOP_MEASUREMENT)
             },
-            new CommandGroupInfo(CommandGroupEnum.WRAPPER)
+            new CommandGroupInfo(CommandGroupEnum.EXTERNAL_GPS)
             {
-                new CommandInfo(CommandWithGroupsEnum.WRAPPER_SET_BAUDRATE, "Baudrate"),
-                new CommandInfo(CommandWithGroupsEnum.WRAPPER_GET_BYPASS, "Bypass Status"),
-                new CommandInfo(CommandWithGroupsEnum.WRAPPER_MESSAGE_FROM_PC)
+                new CommandInfo(CommandWithGroupsEnum.EXTERNAL_GPS_BAUDRATE, "Baudrate"),
+                new CommandInfo(CommandWithGroupsEnum.EXTERNAL_GPS_BYPASS_VOLTAGE_CONVERTER, "Bypass Status"),
+                new CommandInfo(CommandWithGroupsEnum.EXTERNAL_GPS_RELAY_MESSAGE_TO_EXTERNAL_GPS)
                 {
                     Parameters = new List<ParameterInfo>()
                     {
@@ -98,85 +98,85 @@ namespace ReceiverManager
                     }
                 }
             },
-            new CommandGroupInfo(CommandGroupEnum.TRANSLATE)
+            new CommandGroupInfo(CommandGroupEnum.INTERNAL_GPS)
             {
-                new CommandInfo(CommandWithGroupsEnum.TRANSLATE_SET_BAUDRATE_ANT, "Baudrate"),
-                new CommandInfo(CommandWithGroupsEnum.TRANSLATE_MESSAGE_FROM_ANTENNA)
+                new CommandInfo(CommandWithGroupsEnum.INTERNAL_GPS_INTERNAL_GPS_BAUDRATE, "Baudrate"),
+                new CommandInfo(CommandWithGroupsEnum.INTERNAL_GPS_RELAY_MESSAGE_TO_INTERNAL_GPS)
                 {
                     Parameters = new List<ParameterInfo>()
                     {
                         new ParameterInfo("Message Data",512)
                     }
                 },
-                new CommandInfo(CommandWithGroupsEnum.TRANSLATE_GET_BYPASS_ANT),
-                new CommandInfo(CommandWithGroupsEnum.TRANSLATE_MESSAGE_TO_ANTENNA),
+                new CommandInfo(CommandWithGroupsEnum.INTERNAL_GPS_STOP_MESSAGES_FROM_INTERNAL_GPS),
+                new CommandInfo(CommandWithGroupsEnum.INTERNAL_GPS_SAVE_INTERNAL_GPS_CONFIG),
             },
-            new CommandGroupInfo(CommandGroupEnum.DSPCONTROL)
+            new CommandGroupInfo(CommandGroupEnum.MEASURE_SETTINGS)
             {
-                new CommandInfo(CommandWithGroupsEnum.SCANS, "Autostacks"),
-                new CommandInfo(CommandWithGroupsEnum.COLLECTION_SAMPLES, "Collection Samples"),
-                new CommandInfo(CommandWithGroupsEnum.DATA_MODE, "Data Mode"),
-                new CommandInfo(CommandWithGroupsEnum.RUNS, "Runs"),
-                new CommandInfo(CommandWithGroupsEnum.STACKS, "Stacks"),
-                new CommandInfo(CommandWithGroupsEnum.RESTART, "Restart","Delay"){IsDualCommand = false},
-                new CommandInfo(CommandWithGroupsEnum.TRANSMISSION_SAMPLES, "Transmission Samples"),
-                new CommandInfo(CommandWithGroupsEnum.ADCCHAN, "ADC Channel"){IsDualCommand = false}
+                new CommandInfo(CommandWithGroupsEnum.MEASURE_SETTINGS_AUTOSTACKS, "Autostacks"),
+                new CommandInfo(CommandWithGroupsEnum.MEASURE_SETTINGS_COLLECTION_SAMPLES, "Collection Samples"),
+                new CommandInfo(CommandWithGroupsEnum.MEASURE_SETTINGS_DATA_MODE, "Data Mode"),
+                new CommandInfo(CommandWithGroupsEnum.MEASURE_SETTINGS_RUNS, "Runs"),
+                new CommandInfo(CommandWithGroupsEnum.MEASURE_SETTINGS_STACKS, "Stacks"),
+                new CommandInfo(CommandWithGroupsEnum.MEASURE_SETTINGS_TIME_WINDOW, "Restart","Delay"){IsDualCommand = false},
+                new CommandInfo(CommandWithGroupsEnum.MEASURE_SETTINGS_TRANSMISSION_SAMPLES, "Transmission Samples"),
+                new CommandInfo(CommandWithGroupsEnum.MEASURE_SETTINGS_ADC_CHANNEL, "ADC Channel"){IsDualCommand = false}
             },
-            new CommandGroupInfo(CommandGroupEnum.RESET)
+            new CommandGroupInfo(CommandGroupEnum.MESSAGE_STATUS)
             {
-                new CommandInfo(CommandWithGroupsEnum.RESET_DSP),
-                new CommandInfo(CommandWithGroupsEnum.RESET_TXALARM),
-                new CommandInfo(CommandWithGroupsEnum.RESET_RX_PERIODIC_ERROR),
-                new CommandInfo(CommandWithGroupsEnum.RESET_TX_PERIODIC_ERROR),
-                new CommandInfo(CommandWithGroupsEnum.RESET_ANT),
-                new CommandInfo(CommandWithGroupsEnum.RESET_MB),
-                new CommandInfo(CommandWithGroupsEnum.RESET_PC_INTERFACE),
-                new CommandInfo(CommandWithGroupsEnum.RESET_RX_INTERFACE),
-                new CommandInfo(CommandWithGroupsEnum.RESET_RX_TIMER),
-                new CommandInfo(CommandWithGroupsEnum.RESET_TX_TIMER),
-                new CommandInfo(CommandWithGroupsEnum.RESET_TIMERS),
-                new CommandInfo(CommandWithGroupsEnum.RESET_RADAR),
-                new CommandInfo(CommandWithGroupsEnum.REBOOT_DSP),
-                new CommandInfo(CommandWithGroupsEnum.RESET_DELAY),
-                new CommandInfo(CommandWithGroupsEnum.RESET_ERROR),
-                new CommandInfo(CommandWithGroupsEnum.RESTART_TXCHIPS),
-                new CommandInfo(CommandWithGroupsEnum.RESET_TX_INTERFACE),
-                new CommandInfo(CommandWithGroupsEnum.RESET_ANT_INTERFACE),
-                new CommandInfo(CommandWithGroupsEnum.RESET_RADAR_HARD),
-                new CommandInfo(CommandWithGroupsEnum.RESET_TXALARM_ACTIVATE),
-                new CommandInfo(CommandWithGroupsEnum.RESET_RX_BUFFER),
-                new CommandInfo(CommandWithGroupsEnum.RESET_TX_BUFFER),
-                new CommandInfo(CommandWithGroupsEnum.RESET_BUFFERS),
-                new CommandInfo(CommandWithGroupsEnum.RESET_HARDWARE),
-                new CommandInfo(CommandWithGroupsEnum.RESET_ANT_PERIODIC_ERROR),
-                new CommandInfo(CommandWithGroupsEnum.RESET_RX),
-                new CommandInfo(CommandWithGroupsEnum.RESET_TX),
-                new CommandInfo(CommandWithGroupsEnum.RESET_ANT_TIMER),
-                new CommandInfo(CommandWithGroupsEnum.RESET_SETTINGS),
-                new CommandInfo(CommandWithGroupsEnum.REBOOT_RADAR),
-                new CommandInfo(CommandWithGroupsEnum.RESET_NONE),
+                new CommandInfo(CommandWithGroupsEnum.MESSAGE_STATUS_NO_ERROR),
+                new CommandInfo(CommandWithGroupsEnum.MESSAGE_STATUS_ACK),
+                new CommandInfo(CommandWithGroupsEnum.MESSAGE_STATUS_NACK),
+                new CommandInfo(CommandWithGroupsEnum.MESSAGE_STATUS_ERROR_CHECKSUM),
+                new CommandInfo(CommandWithGroupsEnum.MESSAGE_STATUS_ERROR_TIMEOUT),
+                new CommandInfo(CommandWithGroupsEnum.MESSAGE_STATUS_ERROR_UART),
+                new CommandInfo(CommandWithGroupsEnum.MESSAGE_STATUS_ERROR_INVALID_VALUE),
+                new CommandInfo(CommandWithGroupsEnum.MESSAGE_STATUS_ERROR_OUT_OF_RANGE),
+                new CommandInfo(CommandWithGroupsEnum.MESSAGE_STATUS_ERROR_BUFFER_FULL),
+                new CommandInfo(CommandWithGroupsEnum.MESSAGE_STATUS_ERROR_PACKET_MISSING),
+                new CommandInfo(CommandWithGroupsEnum.MESSAGE_STATUS_ERROR_INVALID_REGISTER),
+                new CommandInfo(CommandWithGroupsEnum.MESSAGE_STATUS_ERROR_UPGRADE),
+                new CommandInfo(CommandWithGroupsEnum.MESSAGE_STATUS_ERROR_BUSY),
+                new CommandInfo(CommandWithGroupsEnum.MESSAGE_STATUS_ERROR_I2C_INIT),
+                new CommandInfo(CommandWithGroupsEnum.MESSAGE_STATUS_ERROR_I2C_BUSY),
+                new CommandInfo(CommandWithGroupsEnum.MESSAGE_STATUS_ERROR_I2C_FATAL),
+                new CommandInfo(CommandWithGroupsEnum.MESSAGE_STATUS_ERROR_I2C_NO_ACK),
+                new CommandInfo(CommandWithGroupsEnum.MESSAGE_STATUS_ERROR_FPGA_INIT),
+                new CommandInfo(CommandWithGroupsEnum.MESSAGE_STATUS_ERROR_FPGA_RESET),
+                new CommandInfo(CommandWithGroupsEnum.MESSAGE_STATUS_ERROR_SRAM_TEST),
+                new CommandInfo(CommandWithGroupsEnum.MESSAGE_STATUS_ERROR_ADC_INIT),
+                new CommandInfo(CommandWithGroupsEnum.MESSAGE_STATUS_ERROR_ADC_CONFIG),
+                new CommandInfo(CommandWithGroupsEnum.MESSAGE_STATUS_ERROR_ETH_INIT),
+                new CommandInfo(CommandWithGroupsEnum.MESSAGE_STATUS_ERROR_ARRAY_DETECTION_CONTROL),
+                new CommandInfo(CommandWithGroupsEnum.MESSAGE_STATUS_ERROR_UNDEFINED_POSITION),
+                new CommandInfo(CommandWithGroupsEnum.MESSAGE_STATUS_ERROR_SD_WRITE),
+                new CommandInfo(CommandWithGroupsEnum.MESSAGE_STATUS_ERROR_SD_READ),
+                new CommandInfo(CommandWithGroupsEnum.MESSAGE_STATUS_ERROR_SD_NOT_READY),
+                new CommandInfo(CommandWithGroupsEnum.MESSAGE_STATUS_ERROR_SD_START_WRITE),
+                new CommandInfo(CommandWithGroupsEnum.MESSAGE_STATUS_ERROR_SD_START_READ),
+                new CommandInfo(CommandWithGroupsEnum.MESSAGE_STATUS_ERROR_SD_STOP),
             },
-            new CommandGroupInfo(CommandGroupEnum.ERROR)
+            new CommandGroupInfo(CommandGroupEnum.MEASUREMENT_DATA)
             {
-                new CommandInfo(CommandWithGroupsEnum.REQUEST_ERRORLOG, "Trace number")
+                new CommandInfo(CommandWithGroupsEnum.MEASUREMENT_DATA_MISSED_TRACE, "Trace number")
                 {
                     IsRaptorCommand = false
                 },
-                new CommandInfo(CommandWithGroupsEnum.GET_PING)
+                new CommandInfo(CommandWithGroupsEnum.MEASUREMENT_DATA_TRACE_DATA)
                 {
                     IsRaptorCommand = false,
                     IsDualCommand = false
                 },
             },
-            new CommandGroupInfo(CommandGroupEnum.UGLYHACK)
+            new CommandGroupInfo(CommandGroupEnum.OTHER_DATA)
             {
-                new CommandInfo(CommandWithGroupsEnum.TRACENUMBER),
-                new CommandInfo(CommandWithGroupsEnum.TRANSLATE_MEASURE_NOW),
-                new CommandInfo(CommandWithGroupsEnum.CONSOLE_ERROR_PACKAGE),
+                new CommandInfo(CommandWithGroupsEnum.OTHER_DATA_KEEP_ALIVE),
+                new CommandInfo(CommandWithGroupsEnum.OTHER_DATA_RELAY_MESSAGE_FROM_INTERNAL_GPS),
+                new CommandInfo(CommandWithGroupsEnum.OTHER_DATA_RELAY_MESSAGE_FROM_EXTERNAL_GPS),
             },
-            new CommandGroupInfo(CommandGroupEnum.HARDWARE)
+            new CommandGroupInfo(CommandGroupEnum.SYSTEM)
             {
-                new CommandInfo(CommandWithGroupsEnum.TX_CALIBRATE)
+                new CommandInfo(CommandWithGroupsEnum.SYSTEM_ANTENNA_FREQUENCY)
                 {
                     Parameters = new List<ParameterInfo>()
                     {
@@ -184,18 +184,18 @@ namespace ReceiverManager
                         new ParameterInfo("Frequency")
                     }
                 },
-                new CommandInfo(CommandWithGroupsEnum.TX_MODULES_QUERY, "Antenna ID"),
-                new CommandInfo(CommandWithGroupsEnum.TX_MODULE_DETAILS, "Antenna Model ID"),
-                new CommandInfo(CommandWithGroupsEnum.TX_MODULE_SERIAL, "Antenna Serial"),
-                new CommandInfo(CommandWithGroupsEnum.IETH_ADDRESS),
-                new CommandInfo(CommandWithGroupsEnum.HISTORY_FILEHEAD),
-                new CommandInfo(CommandWithGroupsEnum.TRIGGER_CONFIG_COUNT, "IP Number"),
-                new CommandInfo(CommandWithGroupsEnum.HARDWARE_POWER),
-                new CommandInfo(CommandWithGroupsEnum.TX_CALIBRATE_MODULE_NEVER)
+                new CommandInfo(CommandWithGroupsEnum.SYSTEM_ANTENNA_ID, "Antenna ID"),
+                new CommandInfo(CommandWithGroupsEnum.SYSTEM_ANTENNA_MODEL_ID, "Antenna Model ID"),
+                new CommandInfo(CommandWithGroupsEnum.SYSTEM_ANTENNA_SERIAL, "Antenna Serial"),
+                new CommandInfo(CommandWithGroupsEnum.SYSTEM_COLLECTION_SOFTWARE_IP),
+                new CommandInfo(CommandWithGroupsEnum.SYSTEM_FILE_TRANSFER),
+                new CommandInfo(CommandWithGroupsEnum.SYSTEM_BROADCAST, "IP Number"),
+                new CommandInfo(CommandWithGroupsEnum.SYSTEM_BATTERY),
+                new CommandInfo(CommandWithGroupsEnum.SYSTEM_STARTUP_STATUS)
                 {
                     IsDualCommand = false
                 },
-                new CommandInfo(CommandWithGroupsEnum.READ_TX16_PARAM)
+                new CommandInfo(CommandWithGroupsEnum.SYSTEM_READ_PARAMETERS)
                 {
                     IsDualCommand = true,IsRaptorCommand = true,
                     Parameters = new List<ParameterInfo>()
@@ -204,7 +204,7 @@ namespace ReceiverManager
                         new ParameterInfo("New value")
                     }
                 },
-                new CommandInfo(CommandWithGroupsEnum.WRITE_TX16_PARAM)
+                new CommandInfo(CommandWithGroupsEnum.SYSTEM_SAVE_PARAMETERS_TO_FLASH)
                 {
                     IsDualCommand = true,IsRaptorCommand = true,
                     Parameters = new List<ParameterInfo>()
@@ -213,7 +213,7 @@ namespace ReceiverManager
                         new ParameterInfo("New value")
                     }
                 },
-                new CommandInfo(CommandWithGroupsEnum.BOARD_VERSION)
+                new CommandInfo(CommandWithGroupsEnum.SYSTEM_HARDWARE_INFORMATION)
                 {
                         Parameters = new List<ParameterInfo>()
                         {
@@ -226,26 +226,26 @@ namespace ReceiverManager
                             new ParameterInfo("HF amp")
                         }
                 },
-                new CommandInfo(CommandWithGroupsEnum.HEARTBEAT, "Interval"),
-                new CommandInfo(CommandWithGroupsEnum.HB_LED_GET, "LED Status"){IsDualCommand = false},
-                new CommandInfo(CommandWithGroupsEnum.HB_LED_CONTROL_GET, "LED Control Status"){IsDualCommand = false},
-                new CommandInfo(CommandWithGroupsEnum.PWR_LED_GET, "LED Status"){IsDualCommand = false},
-                new CommandInfo(CommandWithGroupsEnum.RX_LED_GET, "LED Status"){IsDualCommand = false},
-                new CommandInfo(CommandWithGroupsEnum.LEDSTATUS_GET, "LED Status Mask"){IsDualCommand = false},
-                new CommandInfo(CommandWithGroupsEnum.TX_LED_GET, "LED Status"){IsDualCommand = false},
-                new CommandInfo(CommandWithGroupsEnum.ACCESS_CODE, "Function","Code")
+                new CommandInfo(CommandWithGroupsEnum.SYSTEM_KEEP_ALIVE_INTERVAL, "Interval"),
+                new CommandInfo(CommandWithGroupsEnum.SYSTEM_LED_CONTROL, "LED Status"){IsDualCommand = false},
+                new CommandInfo(CommandWithGroupsEnum.SYSTEM_LED_MANUAL, "LED Control Status"){IsDualCommand = false},
+                new CommandInfo(CommandWithGroupsEnum.SYSTEM_LED_GREEN_LEFT, "LED Status"){IsDualCommand = false},
+                new CommandInfo(CommandWithGroupsEnum.SYSTEM_LED_GREEN_RIGHT, "LED Status"){IsDualCommand = false},
+                new CommandInfo(CommandWithGroupsEnum.SYSTEM_LED_RED, "LED Status Mask"){IsDualCommand = false},
+                new CommandInfo(CommandWithGroupsEnum.SYSTEM_LED_BLUE, "LED Status"){IsDualCommand = false},
+                new CommandInfo(CommandWithGroupsEnum.SYSTEM_PERMISSIONS, "Function","Code")
                 {
                     IsRaptorCommand = false
                 },
-                new CommandInfo(CommandWithGroupsEnum.PFPGA_EPCS_GET_DATAMANIPULATOR, "Pin Status"),
-                new CommandInfo(CommandWithGroupsEnum.PFPGA_EPCS_GET_SLZ, "Pin Status"),
-                new CommandInfo(CommandWithGroupsEnum.GET_TX16_CLK_PIN, "Pin Status"),
-                new CommandInfo(CommandWithGroupsEnum.PFPGA_EPCS_GET_STATUS_LED, "Pin Status"),
-                new CommandInfo(CommandWithGroupsEnum.GET_TX16_PUP_PIN, "Pin Status"),
-                new CommandInfo(CommandWithGroupsEnum.PFPGA_EPCS_REG_PING_STATUS, "Pin Status"),
-                new CommandInfo(CommandWithGroupsEnum.PRODUCTIONLINE, "Production Line"),
-                new CommandInfo(CommandWithGroupsEnum.FTDI_GET_PPM),
-                new CommandInfo(CommandWithGroupsEnum.FTDI_SET_I2C)
+                new CommandInfo(CommandWithGroupsEnum.SYSTEM_PIN_BUSY, "Pin Status"),
+                new CommandInfo(CommandWithGroupsEnum.SYSTEM_PIN_COLLECT, "Pin Status"),
+                new CommandInfo(CommandWithGroupsEnum.SYSTEM_PIN_SELECT, "Pin Status"),
+                new CommandInfo(CommandWithGroupsEnum.SYSTEM_PIN_SPARE, "Pin Status"),
+                new CommandInfo(CommandWithGroupsEnum.SYSTEM_PIN_RESET, "Pin Status"),
+                new CommandInfo(CommandWithGroupsEnum.SYSTEM_PIN_SELECT2, "Pin Status"),
+                new CommandInfo(CommandWithGroupsEnum.SYSTEM_PRODUCTION_LINE, "Production Line"),
+                new CommandInfo(CommandWithGroupsEnum.SYSTEM_TEMPERATURE),
+                new CommandInfo(CommandWithGroupsEnum.SYSTEM_REGISTER_FPGA)
                 {
                     Parameters = new List<ParameterInfo>
                         {
@@ -253,7 +253,7 @@ namespace ReceiverManager
                             new ParameterInfo("Value")
                         }
                 },
-                new CommandInfo(CommandWithGroupsEnum.FTDI_GET_I2C)
+                new CommandInfo(CommandWithGroupsEnum.SYSTEM_REGISTER_ADC)
                 {
                     Parameters = new List<ParameterInfo>
                         {
@@ -261,8 +261,8 @@ namespace ReceiverManager
                             new ParameterInfo("Value")
                         }
                 },
-                new CommandInfo(CommandWithGroupsEnum.FTDI_GET_GPIO, "Direction"),
-                new CommandInfo(CommandWithGroupsEnum.FTDI_GET_SPI)
+                new CommandInfo(CommandWithGroupsEnum.SYSTEM_FPGA_CLOCK, "Direction"),
+                new CommandInfo(CommandWithGroupsEnum.SYSTEM_REGISTER_CLOCK)
                 {
                     Parameters = new List<ParameterInfo>()
                         {
@@ -270,42 +270,42 @@ namespace ReceiverManager
                             new ParameterInfo("Value")
                         }
                 },
-                new CommandInfo(CommandWithGroupsEnum.FTDI_SET_FTDI_PROGRAM),
-                new CommandInfo(CommandWithGroupsEnum.FTDI_GET_GPIO_SUPPORT)
+                new CommandInfo(CommandWithGroupsEnum.SYSTEM_UPGRADE_FIRMWARE),
+                new CommandInfo(CommandWithGroupsEnum.SYSTEM_FPGA_CONFIG_TABLE)
                 {
                     IsRaptorCommand = false
                 },
-                new CommandInfo(CommandWithGroupsEnum.FTDI_SET_GPIO_SUPPORT)
+                new CommandInfo(CommandWithGroupsEnum.SYSTEM_FPGA_CONFIG_TABLE_WITHTEMPERATURE)
                 {
                     IsRaptorCommand = false
                 },
-                new CommandInfo(CommandWithGroupsEnum.HISTORY_READAHEAD),
-                new CommandInfo(CommandWithGroupsEnum.TX16_DRIVER_UP_DOWN_DISPLAY),
-                new CommandInfo(CommandWithGroupsEnum.PRODUCTIONLINE_NOTCAL){IsDualCommand = false},
-                new CommandInfo(CommandWithGroupsEnum.READ_PRODUCTION_STATUS_REG){IsDualCommand = false},
+                new CommandInfo(CommandWithGroupsEnum.SYSTEM_SD_CARD_MAX_BLOCK),
+                new CommandInfo(CommandWithGroupsEnum.SYSTEM_SD_CARD_MAX_BUSY),
+                new CommandInfo(CommandWithGroupsEnum.SYSTEM_UPGRADE_FPGA){IsDualCommand = false},
+                new CommandInfo(CommandWithGroupsEnum.SYSTEM_PROTOCOLSTRUCTURE){IsDualCommand = false},
             },
-            new CommandGroupInfo(CommandGroupEnum.TRIGGER)
+            new CommandGroupInfo(CommandGroupEnum.TRIG_SETTINGS)
             {
-                new CommandInfo(CommandWithGroupsEnum.TRIGGER_SOURCE, "Trigger Source"),
-                new CommandInfo(CommandWithGroupsEnum.TRIGGER_CONTROL, "Sync Control"){IsDualCommand = false},
-                new CommandInfo(CommandWithGroupsEnum.TRIGGER_TIME, "Time Trigger Condition (milliseconds)"){IsRaptorCommand = false},
-                new CommandInfo(CommandWithGroupsEnum.TRIGGER_CONDITION, "Trigger Condition (Milliseconds Or Pulse Ticks Depending On Trigger Source)","Zone"){IsDualCommand = false},
-                new CommandInfo(CommandWithGroupsEnum.WHEEL_TRIGGER, "Wheel Trigger Condition (Pulse Ticks)"){IsRaptorCommand = false},
-                new CommandInfo(CommandWithGroupsEnum.WHEEL_DIR, "Wheel Direction"),
-                new CommandInfo(CommandWithGroupsEnum.WHEEL_MODE, "Wheel Mode"),
-                new CommandInfo(CommandWithGroupsEnum.TRIGGER_CHANNEL, "Shooting channel"){IsDualCommand = false},
+                new CommandInfo(CommandWithGroupsEnum.TRIG_SETTINGS_SOURCE, "Trigger Source"),
+                new CommandInfo(CommandWithGroupsEnum.TRIG_SETTINGS_SYNC_CONTROL, "Sync Control"){IsDualCommand = false},
+                new CommandInfo(CommandWithGroupsEnum.TRIG_SETTINGS_TIME_CONDITION, "Time Trigger Condition (milliseconds)"){IsRaptorCommand = false},
+                new CommandInfo(CommandWithGroupsEnum.TRIG_SETTINGS_TRIG_CONDITION, "Trigger Condition (Milliseconds Or Pulse Ticks Depending On Trigger Source)","Zone"){IsDualCommand = false},
+                new CommandInfo(CommandWithGroupsEnum.TRIG_SETTINGS_WHEEL_CONDITION, "Wheel Trigger Condition (Pulse Ticks)"){IsRaptorCommand = false},
+                new CommandInfo(CommandWithGroupsEnum.TRIG_SETTINGS_WHEEL_DIRECTION, "Wheel Direction"),
+                new CommandInfo(CommandWithGroupsEnum.TRIG_SETTINGS_WHEEL_MODE, "Wheel Mode"),
+                new CommandInfo(CommandWithGroupsEnum.TRIG_SETTINGS_SHOOTING_CHANNEL, "Shooting channel"){IsDualCommand = false},
             },
-            new CommandGroupInfo(CommandGroupEnum.TRACECALIBRATOR)
+            new CommandGroupInfo(CommandGroupEnum.WHEEL_SETTINGS)
             {
-                new CommandInfo(CommandWithGroupsEnum.CALIBRATIONS_INDEX_WHEEL, "Wheel Index")
+                new CommandInfo(CommandWithGroupsEnum.WHEEL_SETTINGS_WHEEL_ID, "Wheel Index")
                 {
                     IsRaptorCommand = false
                 },
-                new CommandInfo(CommandWithGroupsEnum.CALIBRATIONS_INDEX_ALL, "Selected Wheel Index")
+                new CommandInfo(CommandWithGroupsEnum.WHEEL_SETTINGS_SELECTED_WHEEL_INDEX, "Selected Wheel Index")
                 {
                     IsRaptorCommand = false
                 },
-                new CommandInfo(CommandWithGroupsEnum.CALIBRATIONS_SET_SAMPLE)
+                new CommandInfo(CommandWithGroupsEnum.WHEEL_SETTINGS_WHEEL)
                 {
                     IsRaptorCommand = false,
                     Parameters = new List<ParameterInfo>()
@@ -315,12 +315,12 @@ namespace ReceiverManager
                         new ParameterInfo("Wheel Name",20),
                     }
                 },
-                new CommandInfo(CommandWithGroupsEnum.CALIBRATIONS_STATUS, "Wheel Index","Wheel Calibration")
+                new CommandInfo(CommandWithGroupsEnum.WHEEL_SETTINGS_WHEEL_CALIBRATION, "Wheel Index","Wheel Calibration")
                 {
                     IsRaptorCommand = false
                 },
-                new CommandInfo(CommandWithGroupsEnum.CALIBRATIONS_INDEX_ALL_CMD),
-                new CommandInfo(CommandWithGroupsEnum.CALIBRATIONS_ADD_CALIBRATION_WHEEL)
+                new CommandInfo(CommandWithGroupsEnum.WHEEL_SETTINGS_WHEEL_TICKS),
+                new CommandInfo(CommandWithGroupsEnum.WHEEL_SETTINGS_WHEEL_NAME)
                 {
                     IsRaptorCommand = false,
                     Parameters = new List<ParameterInfo>()
@@ -329,11 +329,11 @@ namespace ReceiverManager
                         new ParameterInfo("Wheel Name",20),
                     }
                 },
-                new CommandInfo(CommandWithGroupsEnum.CALIBRATIONS_DELETE_ALL)
+                new CommandInfo(CommandWithGroupsEnum.WHEEL_SETTINGS_CLEAR_WHEEL)
             },
-            new CommandGroupInfo(CommandGroupEnum.MISCELLANEOUS)
+            new CommandGroupInfo(CommandGroupEnum.WIFI)
             {
-                new CommandInfo(CommandWithGroupsEnum.MAXPACKETSIZE)
+                new CommandInfo(CommandWithGroupsEnum.WIFI_TEST_MSG)
             }
         };
 

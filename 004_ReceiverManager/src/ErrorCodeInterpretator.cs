@@ -1,4 +1,5 @@
 using QuadaLor.Core;
+using RaptorData;
 using System;
 
 namespace ReceiverManager

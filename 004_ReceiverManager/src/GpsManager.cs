@@ -262,7 +262,7 @@ namespace ReceiverManager
                                         }
                                     }
 
-                                    posData = new PosData(dt, PositioningSystemEnum.Internal);
+                                    posData = new PosData(dt, PositioningSystemEnum.GPS);
                                 }
                                 else
                                 {
@@ -494,20 +494,20 @@ namespace ReceiverManager
         public static PositioningSystemStatusEnum PositioningSystemStatusExternalPositioning(int maximumAgeSinceLastReceivedMessage)
         {
 
-            PositioningSystemStatusEnum pss = PositioningSystemStatusEnum.NotAvaliable;
+            PositioningSystemStatusEnum pss = PositioningSystemStatusEnum.NoData;
 
             if (LastExternalReceivedTime != DateTime.MinValue)
             {
                 if ((DateTime.Now - LastExternalReceivedTime).TotalMilliseconds > maximumAgeSinceLastReceivedMessage)
-                    pss = PositioningSystemStatusEnum.TooOldPositioningInformation;
+                    pss = PositioningSystemStatusEnum.OldData;
                 else if (lastGpsSatellites <= 0) //zero satellites
-                    pss = PositioningSystemStatusEnum.NoSatelliteFix;
+                    pss = PositioningSystemStatusEnum.NoSatellites;
                 else
                 {
                     // A null set accepts any fix level.
                     if (ApprovedFixQualityLevels != null && !ApprovedFixQualityLevels.Contains(lastGpsFixLevel)) //Wrong Fix type
                     {
-                        pss = PositioningSystemStatusEnum.NoFixType;
+                        pss = PositioningSystemStatusEnum.WrongFixLevel;
                     }
                     else
                         pss = PositioningSystemStatusEnum.Ok;

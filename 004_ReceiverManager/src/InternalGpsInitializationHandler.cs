@@ -48,8 +48,8 @@ namespace ReceiverManager
                 if (!_isInitializationDone)
                 {
                     var internalGpsStatus = _positioningSystemService.GetCurrentStatus(true);
-                    var active = _isHandlingPossibleBasedOnScanState && _project.PositioningSystem == PositioningSystemEnum.Internal && _project.ReceiverList.Count > 0 &&
-                        (internalGpsStatus == PositioningSystemStatusEnum.NotInitialized || internalGpsStatus == PositioningSystemStatusEnum.NotAvaliable) && _hasDataBeenReceivedFromInternalGps  && !_projectSettingsService.AllowMeasureWithoutPositioning;
+                    var active = _isHandlingPossibleBasedOnScanState && _project.PositioningSystem == PositioningSystemEnum.GPS && _project.ReceiverList.Count > 0 &&
+                        (internalGpsStatus == PositioningSystemStatusEnum.None || internalGpsStatus == PositioningSystemStatusEnum.NoData) && _hasDataBeenReceivedFromInternalGps  && !_projectSettingsService.AllowMeasureWithoutPositioning;
                     // Releases only a line this handler set, and sets one only when none is held,
                     // so commands are not repeated.
                     if (_receiverResetLine != null && !active)
@@ -84,7 +84,7 @@ namespace ReceiverManager
                 _receiverResetLine = null;
             }
             // Value 1 holds the receiver in reset and 0 releases it.
-            _receiverManager.AddReceiverCommand(receiver, CommandGroupEnum.ResetLine, CommandWithGroupsEnum.Restart, new uint[] { active ? 1u : 0 }, null);
+            _receiverManager.AddReceiverCommand(receiver, CommandGroupEnum.SYSTEM, CommandWithGroupsEnum.SYSTEM_PIN_RESET, new uint[] { active ? 1u : 0 }, null);
 
 
         }
@@ -101,11 +101,11 @@ namespace ReceiverManager
 
         private void PositioningSystemService_InternalPositioningSystemStatusChanged(PositioningSystemStatusEnum obj)
         {
-            if (obj == PositioningSystemStatusEnum.Ok || obj == PositioningSystemStatusEnum.OkButWaitingForStartOrStopEvent)
+            if (obj == PositioningSystemStatusEnum.Ok || obj == PositioningSystemStatusEnum.Warning)
             {
                 // Runs the check before marking done so a held reset line is released; after that,
                 // later status changes never stop a started measurement.
-                if (_project.PositioningSystem == PositioningSystemEnum.Internal && !_isInitializationDone) //Special case : Measure has already been started and it should not stop!!
+                if (_project.PositioningSystem == PositioningSystemEnum.GPS && !_isInitializationDone) //Special case : Measure has already been started and it should not stop!!
                 {
                     CheckAndManageProcessing();
                     _isInitializationDone = true;
@@ -120,7 +120,7 @@ namespace ReceiverManager
                 _logger.WriteLog(LogLevelEnum.Info, $"Pos.service: Positioning system changed to {_project.PositioningSystem}");
                 // Selecting a non-internal system marks initialization done; selecting internal
                 // restarts the wait for data and status.
-                _hasDataBeenReceivedFromInternalGps = _isInitializationDone = _project.PositioningSystem != PositioningSystemEnum.Internal;
+                _hasDataBeenReceivedFromInternalGps = _isInitializationDone = _project.PositioningSystem != PositioningSystemEnum.GPS;
                 CheckAndManageProcessing();
             }
 
@@ -133,7 +133,7 @@ namespace ReceiverManager
 
         private void ReceiverManager_ScanningStateChangedEvent(object sender, StateForScanningEnum e)
         {
-            _isHandlingPossibleBasedOnScanState = e == StateForScanningEnum.Possible;
+            _isHandlingPossibleBasedOnScanState = e == StateForScanningEnum.None;
             CheckAndManageProcessing();
         }
         private void ProjectSettingsService_PropertyChanged(object sender, System.ComponentModel.PropertyChangedEventArgs e)

@@ -9,7 +9,7 @@ namespace ReceiverManager
         /// </summary>
         /// <param name="errorCode">Error code</param>
         /// <param name="additionalData">Additional data</param>
-        public void SetError(ErrorCodes errorCode, object[] additionalData = null)
+        public void SetError(ErrorCodes errorCode, params object[] additionalData)
         {
             // The message is built before anything is assigned, so a throw here leaves the result
             // unchanged.

@@ -11,7 +11,7 @@ namespace ReceiverManager
         /// Constructor for operation result
         /// </summary>
         /// <param name="error">Error string</param>
-        public OperationResult(ErrorCodes errorCode = ErrorCodes.NoError, string error = null) : base((int)errorCode, error, StatusMessageEnum.Standard)
+        public OperationResult(ErrorCodes errorCode = ErrorCodes.None, string error = null) : base((int)errorCode, error, StatusMessageEnum.Ok)
         {
             // Only a failing result with no message gets one generated here. An explicit error
             // text is kept as given.
@@ -31,7 +31,7 @@ namespace ReceiverManager
         /// </summary>
         /// <param name="errorCode">Error code</param>
         /// <param name="additionalData">Additional data</param>
-        public void SetError(ErrorCodes errorCode, object[] additionalData = null)
+        public void SetError(ErrorCodes errorCode, params object[] additionalData)
         {
             // The code must be set before the lookup below, because the lookup reads ErrorCode
             // from this result.
@@ -46,11 +46,11 @@ namespace ReceiverManager
         /// </summary>
         /// <param name="statusMessage">Status message</param>
         /// <param name="additionalData">Additional data</param>
-        public void SetErrorCode(StatusMessageEnum statusMessage, object[] additionalData = null)
+        public void SetErrorCode(StatusMessageEnum statusMessage, params object[] additionalData)
         {
             switch (statusMessage)
             {
-                case StatusMessageEnum.Success:
+                case StatusMessageEnum.Ok:
                     break;
                 case StatusMessageEnum.Aborted:
                     // This is shaped for CommandAborted: four items, a null address, an int, a
@@ -63,15 +63,15 @@ namespace ReceiverManager
                 case StatusMessageEnum.SelectedMessageHandlerDoesNotExist:
                     SetError(ErrorCodes.UnknownError);
                     break;
-                case StatusMessageEnum.ReceiverMissConfigurationDetectedDuringSize:
+                case StatusMessageEnum.ArrayDetectionError:
                     // The caller's array needs at least three items. Only the third, which must be
                     // a serial string, is passed on.
                     SetError(ErrorCodes.ArrayDetectionError, new object[] { additionalData[2] });
                     break;
-                case StatusMessageEnum.ChecksumError:
+                case StatusMessageEnum.WrongChecksum:
                     SetError(ErrorCodes.WrongChecksum);
                     break;
-                case StatusMessageEnum.PacketNumberWrongError:
+                case StatusMessageEnum.WrongPacketNumber:
                     // This sets a raw code with a fixed text and does not go through
                     // ErrorCodeInterpretator.
                     base.SetError(266, "Wrong packet number!");
@@ -79,10 +79,10 @@ namespace ReceiverManager
                 case StatusMessageEnum.LostConnectionToDevice:
                     SetError(ErrorCodes.UnknownError);
                     break;
-                case StatusMessageEnum.CommandNotAcknowledged:
+                case StatusMessageEnum.NotAcknowledged:
                     SetError(ErrorCodes.CommandNotAcknowledged, additionalData);
                     break;
-                case StatusMessageEnum.TrigTraceTimeOut:
+                case StatusMessageEnum.TrigTraceTimeout:
                     SetError(ErrorCodes.TrigTraceTimeout);
                     break;
                 case StatusMessageEnum.Busy:

@@ -1,4 +1,5 @@
 using QuadaLor.Core;
+using RaptorData;
 using QuadaLor.Core.NET;
 using QuadaLor.Core.NET.Events;
 using Prism.Events;
@@ -52,7 +53,7 @@ namespace ReceiverManager
 
             _logger.PropertyChanged += Logger_PropertyChanged;
 
-            _logger.WriteLog(LogLevelEnum.Debug, "Positioning system service started!");
+            _logger.WriteLog(LogLevelEnum.Info, "Positioning system service started!");
 
             CoreService.SerialPortSettingsForExternalAppliance.SerialSettingsChanged +=
                 SerialPortSettingsForExternalAppliance_SerialSettingsChanged;
@@ -74,7 +75,7 @@ namespace ReceiverManager
         private static int _lockIncomingData = 0;
         private static readonly object _lockTimer = new object();
         private int timerTickInterval = 200;
-        private GpsConnectionMethodEnum _gpsConnectionMethodCurrentlyInUse = GpsConnectionMethodEnum.SerialPort;
+        private GpsConnectionMethodEnum _gpsConnectionMethodCurrentlyInUse = GpsConnectionMethodEnum.PcSerialPort;
         private int _gpsFixLevel = -1;
         private readonly object _lockCheckStatus = new object();
         private PositionSystemStateEnum _statusLevel = PositionSystemStateEnum.NotInitialized;
@@ -126,19 +127,19 @@ namespace ReceiverManager
                 {
                     case PositionSystemStateEnum.NotInitialized:
                         if (_project.PositioningSystem == PositioningSystemEnum.None)
-                            return PositioningSystemStatusEnum.OK;
-                        return PositioningSystemStatusEnum.NotUsed;
+                            return PositioningSystemStatusEnum.Ok;
+                        return PositioningSystemStatusEnum.None;
                     case PositionSystemStateEnum.OK:
-                        return PositioningSystemStatusEnum.OK;
+                        return PositioningSystemStatusEnum.Ok;
                     case PositionSystemStateEnum.UsableWithIssues:
-                        return PositioningSystemStatusEnum.UsableWithIssues;
+                        return PositioningSystemStatusEnum.Warning;
                     case PositionSystemStateEnum.UnusableOldData:
-                        return PositioningSystemStatusEnum.UnusableOldData;
+                        return PositioningSystemStatusEnum.OldData;
                     case PositionSystemStateEnum.Unusable:
-                        return PositioningSystemStatusEnum.Unusable;
+                        return PositioningSystemStatusEnum.Failed;
                     case PositionSystemStateEnum.ResetState:
                     default:
-                        return PositioningSystemStatusEnum.NotUsed;
+                        return PositioningSystemStatusEnum.None;
                 }
             }
         }
@@ -253,9 +254,9 @@ namespace ReceiverManager
                         case ExternalDataStatusEnum.NoDataReceived:
                             return PositioningSystemStatusEnum.NoData;
                         case ExternalDataStatusEnum.DataReceivedButOld:
-                            return PositioningSystemStatusEnum.UnusableOldData;
+                            return PositioningSystemStatusEnum.OldData;
                         case ExternalDataStatusEnum.OK:
-                            return PositioningSystemStatusEnum.OK;
+                            return PositioningSystemStatusEnum.Ok;
                     }
 
                     break;
@@ -266,17 +267,17 @@ namespace ReceiverManager
                         case ExternalDataStatusEnum.NoDataReceived:
                             return PositioningSystemStatusEnum.NoData;
                         case ExternalDataStatusEnum.DataReceivedButOld:
-                            return PositioningSystemStatusEnum.UnusableOldData;
+                            return PositioningSystemStatusEnum.OldData;
                         case ExternalDataStatusEnum.OK:
                             // Zero satellites is an error unless the fix level is 6.
                             if (_satellitesExternal <= 0 && _gpsFixLevel != 6)
-                                return PositioningSystemStatusEnum.SolutionError;
+                                return PositioningSystemStatusEnum.Failed;
 
                             if (_gpsFixLevel > 0 && _settingsService.GpsLevels != null &&
                                 _settingsService.GpsLevels.GetSettings()[_gpsFixLevel - 1] == false)
-                                return PositioningSystemStatusEnum.SolutionQualityError;
+                                return PositioningSystemStatusEnum.WrongFixLevel;
 
-                            return PositioningSystemStatusEnum.OK;
+                            return PositioningSystemStatusEnum.Ok;
                         default:
                             return PositioningSystemStatusEnum.NoData;
                     }
@@ -284,20 +285,19 @@ namespace ReceiverManager
                 case PositioningSystemEnum.GPS:
                     switch (_internalGpsState)
                     {
-                        case InternalGpsStateEnum.MasterNotSet:
-                        case InternalGpsStateEnum.Error:
-                            return PositioningSystemStatusEnum.Unusable;
-                        case InternalGpsStateEnum.NotSet:
+                        case InternalGpsStateEnum.Faulted:
+                            return PositioningSystemStatusEnum.Failed;
+                        case InternalGpsStateEnum.None:
                             return PositioningSystemStatusEnum.NoData;
-                        case InternalGpsStateEnum.WaitingForFix:
-                        case InternalGpsStateEnum.Fix:
-                            return PositioningSystemStatusEnum.OK;
+                        case InternalGpsStateEnum.OkButLostSignal:
+                        case InternalGpsStateEnum.Ok:
+                            return PositioningSystemStatusEnum.Ok;
                     }
 
                     break;
             }
 
-            return PositioningSystemStatusEnum.OK;
+            return PositioningSystemStatusEnum.Ok;
         }
 
         /// <summary>
@@ -320,7 +320,7 @@ namespace ReceiverManager
 
             if (project == null)
             {
-                returnvalue.SetError(ErrorCodesCommonEnum.GeneralError,
+                returnvalue.SetError(ErrorCodesCommonEnum.GenericError,
                     "No project assigned to message handler. Cannot start listener!");
             }
             else
@@ -349,7 +349,7 @@ namespace ReceiverManager
                     string message;
 
                     //Check if GPS set to serial port and was connected to master -> Then needs to disable TCP port for reset
-                    bool needToDisableTcp = ((project.GpsConnectionMethod == GpsConnectionMethodEnum.SerialPort) && (_gpsConnectionMethodCurrentlyInUse == GpsConnectionMethodEnum.TcpIpPort));
+                    bool needToDisableTcp = ((project.GpsConnectionMethod == GpsConnectionMethodEnum.PcSerialPort) && (_gpsConnectionMethodCurrentlyInUse == GpsConnectionMethodEnum.MasterReceiver));
 
                     _positioningSystemCurrentlyInUse = project.PositioningSystem;
                     _gpsConnectionMethodCurrentlyInUse = project.GpsConnectionMethod;
@@ -359,7 +359,7 @@ namespace ReceiverManager
 
                     if (_positioningSystemCurrentlyInUse == PositioningSystemEnum.None)
                     {
-                        _logger.WriteLog(LogLevelEnum.Debug,
+                        _logger.WriteLog(LogLevelEnum.Info,
                             "Positioniing system is none - Stop listening on positioning data");
                     }
 
@@ -369,7 +369,7 @@ namespace ReceiverManager
                             if (TotalStationManager.SetAndOpenSerialPort(
                                 CoreService.SerialPortSettingsForExternalAppliance, out message) == false)
                             {
-                                returnvalue.SetError(ErrorCodesCommonEnum.GeneralError,
+                                returnvalue.SetError(ErrorCodesCommonEnum.GenericError,
                                     $"{MessageStringResource.TotalStation_Text} - {(CoreService.SerialPortSettingsForExternalAppliance == null ? MessageStringResource.NoComPortSet_Text : CoreService.SerialPortSettingsForExternalAppliance.ComPortName)}" +
                                      $":{message}");
                                 _logger.WriteLog(LogLevelEnum.Error,
@@ -381,7 +381,7 @@ namespace ReceiverManager
                         case PositioningSystemEnum.GPS:
                             switch (project.GpsConnectionMethod)
                             {
-                                case GpsConnectionMethodEnum.TcpIpPort:
+                                case GpsConnectionMethodEnum.MasterReceiver:
                                     // With a receiver manager the master receiver is configured
                                     // directly. Without one, a settings event is published so
                                     // another component can apply it. With neither, the call
@@ -392,14 +392,14 @@ namespace ReceiverManager
                                         if (receiverManager.SetExternalGpsCommunicationSettings(receiverInternal,
                                             (uint)CoreService.SerialPortSettingsForExternalAppliance.BaudRate, out message) == false)
                                         {
-                                            returnvalue.SetError(ErrorCodesCommonEnum.GeneralError,
+                                            returnvalue.SetError(ErrorCodesCommonEnum.GenericError,
                                                 string.Format(MessageStringResource.Error_CouldNotInitializeExternalGps_String, message));
                                             _positioningSystemCurrentlyInUse = PositioningSystemEnum.None;
                                             _logger.WriteLog(LogLevelEnum.Error, returnvalue.Error);
                                         }
                                         else
                                         {
-                                            _logger.WriteLog(LogLevelEnum.Debug, string.Format("Assigning gps event"));
+                                            _logger.WriteLog(LogLevelEnum.Info, string.Format("Assigning gps event"));
                                         }
                                     }
                                     else if (_eventAggregator != null)
@@ -411,18 +411,18 @@ namespace ReceiverManager
                                                 GpsConnectionMethod = project.GpsConnectionMethod,
                                                 PositioningSystem = project.PositioningSystem
                                             });
-                                        _logger.WriteLog(LogLevelEnum.Debug,
+                                        _logger.WriteLog(LogLevelEnum.Info,
                                             "Sending event that positioning system settings changed!");
                                     }
                                     else
                                     {
-                                        returnvalue.SetError(ErrorCodesCommonEnum.GeneralError,
+                                        returnvalue.SetError(ErrorCodesCommonEnum.GenericError,
                                             string.Format(MessageStringResource.Error_GpsSetToBeConnectedToMaster_Text));
-                                        _logger.WriteLog(LogLevelEnum.Debug, returnvalue.Error);
+                                        _logger.WriteLog(LogLevelEnum.Info, returnvalue.Error);
                                         _positioningSystemCurrentlyInUse = PositioningSystemEnum.None;
                                     }
                                     break;
-                                case GpsConnectionMethodEnum.SerialPort:
+                                case GpsConnectionMethodEnum.PcSerialPort:
                                     if (needToDisableTcp && receiverManager != null)
                                     {
                                         receiverInternal = project.GetMasterReceiver(project.ExternalGpsArrayIndex);
@@ -430,18 +430,18 @@ namespace ReceiverManager
                                             receiverManager.SetExternalGpsCommunicationSettings(receiverInternal,
                                             0, out message) == false)
                                         {
-                                            returnvalue.SetError(ErrorCodesCommonEnum.GeneralError,
+                                            returnvalue.SetError(ErrorCodesCommonEnum.GenericError,
                                                 string.Format(MessageStringResource.Error_CouldNotInitializeExternalGps_String, message));
                                             _logger.WriteLog(LogLevelEnum.Error, returnvalue.Error);
                                         }
                                     }
 
-                                    _logger.WriteLog(LogLevelEnum.Debug,
+                                    _logger.WriteLog(LogLevelEnum.Info,
                                         $"Start GPS through serial port {CoreService.SerialPortSettingsForExternalAppliance.ComPortName}");
                                     if (GpsManager.SetAndOpenSerialPort(
                                         CoreService.SerialPortSettingsForExternalAppliance, out message) == false)
                                     {
-                                        returnvalue.SetError(ErrorCodesCommonEnum.GeneralError,
+                                        returnvalue.SetError(ErrorCodesCommonEnum.GenericError,
                                             $"GPS - {(CoreService.SerialPortSettingsForExternalAppliance == null ? MessageStringResource.NoComPortSet_Text : CoreService.SerialPortSettingsForExternalAppliance.ComPortName)}" +
                                             $":{message}");
                                         _logger.WriteLog(LogLevelEnum.Error,
@@ -491,7 +491,7 @@ namespace ReceiverManager
         private void CalculateInitialData()
         {
             _internalGpsState = _project.ProjectStatus.InternalGpsState;
-            _logger.WriteLog(LogLevelEnum.Debug,
+            _logger.WriteLog(LogLevelEnum.Info,
                 $"Internal GPS status when positioning system service has started: {_internalGpsState}");
             lock (_lockTimer)
             {
@@ -595,15 +595,15 @@ namespace ReceiverManager
                         {
                             if (_project.ReceiverList.ArrayInformation[i].MasterReceiverIndex >= 0 && _project
                                 .ReceiverList[_project.ReceiverList.ArrayInformation[i].MasterReceiverIndex].Status
-                                .ConnectionStatus == ChannelStatusEnum.Disconnected)
+                                .ConnectionStatus == ChannelStatusEnum.NotConnected)
                             {
-                                if (_internalGpsState == InternalGpsStateEnum.WaitingForFix)
+                                if (_internalGpsState == InternalGpsStateEnum.OkButLostSignal)
                                 {
                                     StatusLevelInternal = PositionSystemStateEnum.UsableWithIssues;
                                     SetStatusMessage(PositionSystemStateEnum.UsableWithIssues, "Internal Gps lost signal");
                                 }
-                                else if (_internalGpsState == InternalGpsStateEnum.Error ||
-                                         _internalGpsState == InternalGpsStateEnum.NotSet)
+                                else if (_internalGpsState == InternalGpsStateEnum.Faulted ||
+                                         _internalGpsState == InternalGpsStateEnum.None)
                                 {
                                     StatusLevelInternal = PositionSystemStateEnum.Unusable;
                                     SetStatusMessage(PositionSystemStateEnum.Unusable, "Internal Gps has errors");
@@ -641,7 +641,7 @@ namespace ReceiverManager
                     if (_project.ReceiverList.Count > 0)
                     {
                         _externalStatusChangedEvent.Publish(new PositioningStatusInfo(
-                            PositioningStatusSourceEnum.Any,
+                            PositioningStatusSourceEnum.Summary,
                             publicStatus,
                             _statusMessage));
                     }
@@ -656,8 +656,8 @@ namespace ReceiverManager
                     // reported. Subscribers then see 0 instead of a stale quality.
                     switch (publicExternalStatus)
                     {
-                        case PositioningSystemStatusEnum.OK:
-                        case PositioningSystemStatusEnum.UsableWithIssues:
+                        case PositioningSystemStatusEnum.Ok:
+                        case PositioningSystemStatusEnum.Warning:
                             break;
                         default:
                             _gpsFixLevel = 0;
@@ -669,7 +669,7 @@ namespace ReceiverManager
 
                 if (oldInternalStatus != StatusLevelInternal)
                 {
-                    _logger.WriteLog(LogLevelEnum.Debug,
+                    _logger.WriteLog(LogLevelEnum.Info,
                         $"Pos.system service: Internal GPS status changed to {StatusLevelInternal}");
                     InternalPositioningSystemStatusChanged?.Invoke(ConvertPositioningStatus(_statusLevelInternal));
                 }
@@ -682,20 +682,20 @@ namespace ReceiverManager
         /// </summary>
         private PositioningSystemStatusEnum ConvertPositioningStatus(PositionSystemStateEnum status)
         {
-            var returnValue = PositioningSystemStatusEnum.OK;
+            var returnValue = PositioningSystemStatusEnum.Ok;
             switch (status)
             {
                 case PositionSystemStateEnum.NotInitialized:
                     returnValue = PositioningSystemStatusEnum.NoData;
                     break;
                 case PositionSystemStateEnum.UnusableOldData:
-                    returnValue = PositioningSystemStatusEnum.UnusableOldData;
+                    returnValue = PositioningSystemStatusEnum.OldData;
                     break;
                 case PositionSystemStateEnum.Unusable:
-                    returnValue = PositioningSystemStatusEnum.Unusable;
+                    returnValue = PositioningSystemStatusEnum.Failed;
                     break;
                 case PositionSystemStateEnum.UsableWithIssues:
-                    returnValue = PositioningSystemStatusEnum.UsableWithIssues;
+                    returnValue = PositioningSystemStatusEnum.Warning;
                     break;
             }
 
@@ -874,9 +874,9 @@ namespace ReceiverManager
                     _statusLevelExternal = PositionSystemStateEnum.NotInitialized;
                     _statusLevelInternal = PositionSystemStateEnum.NotInitialized;
                     _statusLevel = PositionSystemStateEnum.NotInitialized;
-                    _internalGpsState = InternalGpsStateEnum.NotSet;
+                    _internalGpsState = InternalGpsStateEnum.None;
                     PositioningSystemChanged?.Invoke(_project.PositioningSystem);
-                    _logger.WriteLog(LogLevelEnum.Debug,
+                    _logger.WriteLog(LogLevelEnum.Info,
                         $"Pos.system service: Positining system changed to {_project.PositioningSystem}");
                     break;
                 case nameof(_project.GpsConnectionMethod):
@@ -906,7 +906,7 @@ namespace ReceiverManager
             if (_internalGpsState != e)
             {
                 _internalGpsState = e;
-                _logger.WriteLog(LogLevelEnum.Debug,
+                _logger.WriteLog(LogLevelEnum.Info,
                     $"Pos.service: Int.Gps state = {e}", null);
                 CheckAndTriggerStatusUpdate();
             }
@@ -923,9 +923,9 @@ namespace ReceiverManager
                 // Assigned to the field directly so the level can drop regardless of its current
                 // value.
                 _statusLevel = PositionSystemStateEnum.NotInitialized;
-                PositioningSystemStatusChanged?.Invoke(PositioningSystemStatusEnum.NotUsed);
-                _externalStatusChangedEvent.Publish(new PositioningStatusInfo(PositioningStatusSourceEnum.Any,
-                    PositioningSystemStatusEnum.NotUsed, null));
+                PositioningSystemStatusChanged?.Invoke(PositioningSystemStatusEnum.None);
+                _externalStatusChangedEvent.Publish(new PositioningStatusInfo(PositioningStatusSourceEnum.Summary,
+                    PositioningSystemStatusEnum.None, null));
             }
             else
             {

@@ -128,7 +128,7 @@ namespace ReceiverManager
                         if (ipAddresses != null && ipAddresses.Count > ipAddressIndexForBroadcast)
                         {
                             currentTestBroadcastLocalAddress = ipAddresses[ipAddressIndexForBroadcast++];
-                            _logger.WriteLog(LogLevelEnum.Information, $"Trying address {currentTestBroadcastLocalAddress} to broadcast!");
+                            _logger.WriteLog(LogLevelEnum.Info, $"Trying address {currentTestBroadcastLocalAddress} to broadcast!");
                         }
                         else
                         {
@@ -141,25 +141,25 @@ namespace ReceiverManager
                     }
 
                     //Send a standard search command, but with the index of 65535
-                    sendResult = SendPacketToReceiver(_packetHeaderForDataToReceivers, null, currentTestBroadcastLocalAddress, newPacketNumber, SpecialCommands.ReceiverSearch, AnswerWaitModeEnum.AnswersNeeded, out error);//Locks up here until an answer is received. "However, if there are multiple event handlers for this event, the order in which they are called is undefined.", hence should handle OK from other receivers properly.
+                    sendResult = SendPacketToReceiver(_packetHeaderForDataToReceivers, null, currentTestBroadcastLocalAddress, newPacketNumber, SpecialCommands.ReceiverSearch, AnswerWaitModeEnum.Wait, out error);//Locks up here until an answer is received. "However, if there are multiple event handlers for this event, the order in which they are called is undefined.", hence should handle OK from other receivers properly.
 
                     // Timeout on a candidate address moves on to the next one. Timeout on the
                     // stored address ends the loop after this single try.
-                    if (sendResult == StatusMessageEnum.NetworkTimeout)//Wait a short period and try again on the found ( or specified broadcast address)
+                    if (sendResult == StatusMessageEnum.Timeout)//Wait a short period and try again on the found ( or specified broadcast address)
                     {
                         if (_broadcastLocalAddress != null)//We are done when we have specified a valid local broadcast IP address
                         {
                             thisIsTheLastTry = true;
                         }
                     }
-                    else if (sendResult == StatusMessageEnum.OK)
+                    else if (sendResult == StatusMessageEnum.Ok)
                     {
-                        _logger.WriteLog(LogLevelEnum.Information, $"Found valid broadcast address to use: {currentTestBroadcastLocalAddress}!");
+                        _logger.WriteLog(LogLevelEnum.Info, $"Found valid broadcast address to use: {currentTestBroadcastLocalAddress}!");
                         // Caches the first address that answered, so later broadcasts skip the
                         // search.
                         _broadcastLocalAddress = currentTestBroadcastLocalAddress;
                     }
-                } while (!thisIsTheLastTry && (sendResult == StatusMessageEnum.NetworkTimeout && !_stopScanPending));//Stop scanning if there are no more addresses to try on or if a valid broadcast address is found
+                } while (!thisIsTheLastTry && (sendResult == StatusMessageEnum.Timeout && !_stopScanPending));//Stop scanning if there are no more addresses to try on or if a valid broadcast address is found
 
                 _scanSettings.NumberOfAnswersExpectedPerCommand = numberOfExptectedAnswers;
             }
@@ -191,7 +191,7 @@ namespace ReceiverManager
             int newSendingState = (int)command | data[25] << 24 | data[29] << 16;
             int result = 0;
             // The flag is only ever set here and is not cleared in this method.
-            if (command == CommandEnum.DoTrigN && !_doTrigSent)
+            if (command == CommandEnum.DoTrig && !_doTrigSent)
             {
                 _doTrigSent = true;
             }
@@ -199,7 +199,7 @@ namespace ReceiverManager
             const int dummy = 0;
             // OKOrTimeoutAndStopSend skips the send lock. Every other mode first takes exclusive
             // ownership of _sendAndReceiveCommandLocked through compare-and-swap.
-            if (answerWaitMode != AnswerWaitModeEnum.OKOrTimeoutAndStopSend)
+            if (answerWaitMode != AnswerWaitModeEnum.DoNotWaitAndIgnoreAnswer)
             {
                 result = Interlocked.CompareExchange(ref _sendAndReceiveCommandLocked, newSendingState, dummy);
                 // Waiting only happens when a different command holds the lock. A resend of the
@@ -210,9 +210,9 @@ namespace ReceiverManager
                     lock (_sendInitializeLock)//Use this lock for synchronizing the counter.
                     {
                         _waitForSendCounter++;
-                        if (_logger.ShallLog(DebugLoggingLevelsEnum.Information))
+                        if (_logger.ShallLog(DebugLoggingLevelsEnum.SentPacketInformation))
                         {
-                            _logger.WriteLog(LogLevelEnum.Information, $"Wait for send to end point {endPoint}, command {command};{data[25]},{data[29]}. Counter:{_waitForSendCounter}");
+                            _logger.WriteLog(LogLevelEnum.Info, $"Wait for send to end point {endPoint}, command {command};{data[25]},{data[29]}. Counter:{_waitForSendCounter}");
                         }
                     }
 
@@ -220,9 +220,9 @@ namespace ReceiverManager
                     // competes again by swapping from -1, not from 0.
                     _waitForSend.WaitOne();
 
-                    if (_logger.ShallLog(DebugLoggingLevelsEnum.Information))
+                    if (_logger.ShallLog(DebugLoggingLevelsEnum.SentPacketInformation))
                     {
-                        _logger.WriteLog(LogLevelEnum.Information, $"Released from Wait for send to end point {endPoint}, command {command};{data[25]},{data[29]}. Counter:{_waitForSendCounter}");
+                        _logger.WriteLog(LogLevelEnum.Info, $"Released from Wait for send to end point {endPoint}, command {command};{data[25]},{data[29]}. Counter:{_waitForSendCounter}");
                     }
 
                     if (_stopScanPending)
@@ -231,7 +231,7 @@ namespace ReceiverManager
                         // lock owner.
                         result = -1;//to avoid reset issue in finally in sendAndReceive
                         error = $"Command {command} aborted!";
-                        return StatusMessageEnum.CommandAborted;
+                        return StatusMessageEnum.Aborted;
                     }
 
                     result = Interlocked.CompareExchange(ref _sendAndReceiveCommandLocked, newSendingState, -1);
@@ -245,18 +245,18 @@ namespace ReceiverManager
             if (result == dummy || result == newSendingState)
             {
                 CommandInfo commandInfo = new CommandInfo(command, 0, answerWaitMode, _scanSettings.NumberOfAnswersExpectedPerCommand);
-                if (answerWaitMode != AnswerWaitModeEnum.OKOrTimeoutAndStopSend)
+                if (answerWaitMode != AnswerWaitModeEnum.DoNotWaitAndIgnoreAnswer)
                 {
                     // _mutexAnswers guards the change to _cdeWaitAnswer together with registering
                     // the packet, so an answer handler never sees one without the other.
                     _mutexAnswers.WaitOne();
-                    if (_logger.ShallLog(DebugLoggingLevelsEnum.Information))
+                    if (_logger.ShallLog(DebugLoggingLevelsEnum.SentPacketInformation))
                     {
-                        _logger.WriteLog(LogLevelEnum.Information, $"Send command {command};{data[25]},{data[29]} to {(endPoint == null ? "Broadcast" : endPoint.Address.ToString())} with packet# {packetNumber}!");
+                        _logger.WriteLog(LogLevelEnum.Info, $"Send command {command};{data[25]},{data[29]} to {(endPoint == null ? "Broadcast" : endPoint.Address.ToString())} with packet# {packetNumber}!");
                     }
-                    if (_logger.ShallLog(DebugLoggingLevelsEnum.Verbose))
+                    if (_logger.ShallLog(DebugLoggingLevelsEnum.SentPacketInformation))
                     {
-                        _logger.WriteLog(LogLevelEnum.Information, $"Before ADD count for command {command};{data[25]},{data[29]}- cde Answer state: Current: {_cdeWaitAnswer.CurrentCount}! (should be 1 or above)");
+                        _logger.WriteLog(LogLevelEnum.Info, $"Before ADD count for command {command};{data[25]},{data[29]}- cde Answer state: Current: {_cdeWaitAnswer.CurrentCount}! (should be 1 or above)");
                     }
 
                     // One count is added per command waiting for an answer. The handler that
@@ -282,22 +282,22 @@ namespace ReceiverManager
                     }
                     // On a send failure the count and _sentPackets entry added above are not
                     // removed here, and the lock is not released.
-                    return StatusMessageEnum.Unknown;
+                    return StatusMessageEnum.Other;
                 }
                 // Only the waiting modes block here. OKOrTimeout and NoWait return OK once the
                 // send succeeds, and their answers are collected later through WaitForAnswers.
-                if (answerWaitMode != AnswerWaitModeEnum.OKOrTimeout && answerWaitMode != AnswerWaitModeEnum.OKOrTimeoutAndStopSend && answerWaitMode != AnswerWaitModeEnum.NoWait)
+                if (answerWaitMode != AnswerWaitModeEnum.DoNotWait && answerWaitMode != AnswerWaitModeEnum.DoNotWaitAndIgnoreAnswer && answerWaitMode != AnswerWaitModeEnum.SentToNonConnectedUnit)
                 {
                     StatusMessageEnum messageEnum = WaitForAnswers(timeout == 0 ? _timeoutForAnswer : timeout, out error, false);
-                    if (messageEnum == StatusMessageEnum.NetworkTimeout)
+                    if (messageEnum == StatusMessageEnum.Timeout)
                     {
                         error = $"Timeout when waiting for command {command}";
                     }
                     return messageEnum;
                 }
-                return StatusMessageEnum.OK;
+                return StatusMessageEnum.Ok;
             }
-            return StatusMessageEnum.CommandAborted;
+            return StatusMessageEnum.Aborted;
         }
 
         /// <summary>
@@ -315,7 +315,7 @@ namespace ReceiverManager
         private OperationResult SendPacketToReceiverNewStructure(byte[] data, IPEndPoint endPoint, CommandGroupEnum commandGroup, CommandWithGroupsEnum command, AnswerWaitModeEnum answerWaitMode, out string error, bool resultAsRawData = false, int timeout = 0)
         {
             error = null;
-            var operationResult = new OperationResult(ErrorCodes.NoError);
+            var operationResult = new OperationResult(ErrorCodes.None);
             // The new-structure state is the group in the high byte and the command in the low
             // byte. For example, group 3 with command 7 gives 0x0307. It shares
             // _sendAndReceiveCommandLocked with the old structure.
@@ -323,7 +323,7 @@ namespace ReceiverManager
             int result = 0;
             const int dummy = 0;
 
-            if (answerWaitMode != AnswerWaitModeEnum.OKOrTimeoutAndStopSend)
+            if (answerWaitMode != AnswerWaitModeEnum.DoNotWaitAndIgnoreAnswer)
             {
                 result = Interlocked.CompareExchange(ref _sendAndReceiveCommandLocked, newSendingState, dummy);                                              
                 while (result != dummy && result != newSendingState)
@@ -332,17 +332,17 @@ namespace ReceiverManager
                     {
                         _waitForSendCounter++;
 
-                        if (_logger.ShallLog(DebugLoggingLevelsEnum.Information))
+                        if (_logger.ShallLog(DebugLoggingLevelsEnum.SentPacketInformation))
                         {
-                            _logger.WriteLog(LogLevelEnum.Information, $"Wait for send to end point {endPoint}, command {commandGroup};{command}. Counter:{_waitForSendCounter}");
+                            _logger.WriteLog(LogLevelEnum.Info, $"Wait for send to end point {endPoint}, command {commandGroup};{command}. Counter:{_waitForSendCounter}");
                         }
                     }
 
                     _waitForSend.WaitOne();
                     
-                    if (_logger.ShallLog(DebugLoggingLevelsEnum.Information))
+                    if (_logger.ShallLog(DebugLoggingLevelsEnum.SentPacketInformation))
                     {
-                        _logger.WriteLog(LogLevelEnum.Information, $"Released from Wait for send to end point {endPoint}, command {commandGroup};{command}. Counter:{_waitForSendCounter}");
+                        _logger.WriteLog(LogLevelEnum.Info, $"Released from Wait for send to end point {endPoint}, command {commandGroup};{command}. Counter:{_waitForSendCounter}");
                     }
 
                     if (_stopScanPending)
@@ -375,28 +375,29 @@ namespace ReceiverManager
                 // the sending state. An answer is matched by where it came from and by group and
                 // command, not by packet number. This also requires a non-null endPoint.
                 long sessionIdAsLong = (long)endPoint.Address.GetHashCode() << 16 | newSendingState;
-                if (answerWaitMode != AnswerWaitModeEnum.OKOrTimeoutAndStopSend)
+                if (answerWaitMode != AnswerWaitModeEnum.DoNotWaitAndIgnoreAnswer)
                 {
                     _mutexAnswers.WaitOne();
-                    if (_logger.ShallLog(DebugLoggingLevelsEnum.Information))
+                    if (_logger.ShallLog(DebugLoggingLevelsEnum.SentPacketInformation))
                     {
-                        _logger.WriteLog(LogLevelEnum.Information, $"Prepare to send command {commandGroup};{command} to {(endPoint == null ? "Broadcast" : endPoint.Address.ToString())}!");
+                        _logger.WriteLog(LogLevelEnum.Info, $"Prepare to send command {commandGroup};{command} to {(endPoint == null ? "Broadcast" : endPoint.Address.ToString())}!");
                     }
 
-                    if (_logger.ShallLog(DebugLoggingLevelsEnum.Verbose))
+                    if (_logger.ShallLog(DebugLoggingLevelsEnum.SentPacketInformation))
                     {
-                        _logger.WriteLog(LogLevelEnum.Information, $"Before ADD count for command {commandGroup};{command} to {endPoint.Address}- cde Answer state: Current: {_cdeWaitAnswer.CurrentCount}! (should be 1 or above)");
+                        _logger.WriteLog(LogLevelEnum.Info, $"Before ADD count for command {commandGroup};{command} to {endPoint.Address}- cde Answer state: Current: {_cdeWaitAnswer.CurrentCount}! (should be 1 or above)");
                     }
 
                     _cdeWaitAnswer.AddCount(); //Wait until an answer is received and set expected receivers+1 for a UDR group                   
                     // For the switch to multicast, the answer comes from a different address. That
                     // address is built from the last 4 bytes of data, with the first two octets
-                    // forced to 10, so the session key follows the sender that will answer.
-                    if (commandGroup == CommandGroupEnum.ReceiverFunctionality && command == CommandWithGroupsEnum.SetReceiverCommunicationToEthernetMulticast && data.Length > 8)
+                    // forced to the receiver prefix (10.10), so the session key follows the sender
+                    // that will answer.
+                    if (commandGroup == CommandGroupEnum.SYSTEM && command == CommandWithGroupsEnum.SYSTEM_COLLECTION_SOFTWARE_IP && data.Length > 8)
                     {
                         byte[] portBytes = new byte[4];
                         Array.Copy(data, data.Length - 4, portBytes, 0, 4);
-                        portBytes[0] = portBytes[1] = (byte)10;
+                        Array.Copy(IPAddress.Parse(NetworkAddressSettings.ReceiverIpPrefix + ".0.0").GetAddressBytes(), portBytes, 2);
                         sessionIdAsLong = (long)new IPAddress(portBytes).GetHashCode() << 16 | newSendingState;//Change session id since answer will be from another endpoint
                     }
                     // A second identical command to the same address is refused rather than
@@ -410,16 +411,16 @@ namespace ReceiverManager
                     {
                         _cdeWaitAnswer.Signal();
 
-                        if (_logger.ShallLog(DebugLoggingLevelsEnum.Verbose))
+                        if (_logger.ShallLog(DebugLoggingLevelsEnum.SentPacketInformation))
                         {
-                            _logger.WriteLog(LogLevelEnum.Information, $"After cancel. Signal for command {commandGroup};{command}- cde Answer state: Current: {_cdeWaitAnswer.CurrentCount}! (should be 1 or above)");
+                            _logger.WriteLog(LogLevelEnum.Info, $"After cancel. Signal for command {commandGroup};{command}- cde Answer state: Current: {_cdeWaitAnswer.CurrentCount}! (should be 1 or above)");
                         }
 
                         _mutexAnswers.ReleaseMutex();
 
-                        if (_logger.ShallLog(DebugLoggingLevelsEnum.Information))
+                        if (_logger.ShallLog(DebugLoggingLevelsEnum.SentPacketInformation))
                         {
-                            _logger.WriteLog(LogLevelEnum.Information, string.Concat("Send aborted since same command already pending to ", endPoint == null ? "Broadcast" : endPoint.Address.ToString(), "!"));
+                            _logger.WriteLog(LogLevelEnum.Info, string.Concat("Send aborted since same command already pending to ", endPoint == null ? "Broadcast" : endPoint.Address.ToString(), "!"));
                         }
                         operationResult.SetError(ErrorCodes.CommandAborted, endPoint.Address, commandGroup, command, "Pending stop exist!");
                         return operationResult;
@@ -433,13 +434,13 @@ namespace ReceiverManager
                 // Resets the debug counter c once when timeoutForDebug is set.
                 if (timeoutForDebug)
                 {
-                    c = 0;
+                    _counter = 0;
                     timeoutForDebug = false;
                 }
                 if (!_communicationService.SendCommand(data, endPoint))
                 {
                     error = "Could not send data!";
-                    _logger.WriteLog(LogLevelEnum.Trace, $"Could not send data to {endPoint}. Data length:{data.Length}.");
+                    _logger.WriteLog(LogLevelEnum.Info, $"Could not send data to {endPoint}. Data length:{data.Length}.");
                     var failedReceiver = Receivers?.SingleOrDefault(o => o.IpEndPoint.Equals(endPoint));
                     if (failedReceiver != null)
                     {
@@ -453,14 +454,14 @@ namespace ReceiverManager
                 }
                 switch (answerWaitMode)
                 {
-                    case AnswerWaitModeEnum.OKOrTimeout:
-                    case AnswerWaitModeEnum.OKOrTimeoutAndStopSend:
-                    case AnswerWaitModeEnum.NoWait:
+                    case AnswerWaitModeEnum.DoNotWait:
+                    case AnswerWaitModeEnum.DoNotWaitAndIgnoreAnswer:
+                    case AnswerWaitModeEnum.SentToNonConnectedUnit:
                         break;
                     default:
-                        if (_logger.ShallLog(DebugLoggingLevelsEnum.Information))
+                        if (_logger.ShallLog(DebugLoggingLevelsEnum.SentPacketInformation))
                         {
-                            _logger.WriteLog(LogLevelEnum.Information, $"Send successful for command {commandGroup};{command} to {(endPoint == null ? "Broadcast" : endPoint.Address.ToString())}!");
+                            _logger.WriteLog(LogLevelEnum.Info, $"Send successful for command {commandGroup};{command} to {(endPoint == null ? "Broadcast" : endPoint.Address.ToString())}!");
                         }
                         var useTimeout = timeout == 0 ? _timeoutForAnswer : timeout;
                         bool retry = false;
@@ -474,16 +475,16 @@ namespace ReceiverManager
                         {
                             messageEnum = WaitForAnswers(useTimeout, out error, true);
 
-                            if (command == CommandWithGroupsEnum.DebugLog)
+                            if (command == CommandWithGroupsEnum.CONTROL_COMMANDS_STOP_MEASUREMENT)
                             {
-                                _logger.WriteLog(LogLevelEnum.Information, $"Send stop. Wait for answer result: {messageEnum}; {(string.IsNullOrEmpty(error) ? "" : error)}");
+                                _logger.WriteLog(LogLevelEnum.Info, $"Send stop. Wait for answer result: {messageEnum}; {(string.IsNullOrEmpty(error) ? "" : error)}");
                             }
 
-                            if (messageEnum == StatusMessageEnum.OK)
+                            if (messageEnum == StatusMessageEnum.Ok)
                             {
                                 break;
                             }
-                            else if (messageEnum == StatusMessageEnum.NetworkTimeout && (_timeoutForAnswer == useTimeout || retry))
+                            else if (messageEnum == StatusMessageEnum.Timeout && (_timeoutForAnswer == useTimeout || retry))
                             {
                                 if (_timeoutForAnswer < 1500)
                                 {
@@ -501,16 +502,16 @@ namespace ReceiverManager
                         // message. That case is downgraded to Unknown so it is not reported as
                         // success.
                         operationResult.SetErrorCode(messageEnum, (int)commandGroup, (int)command, error);//Will set ok if the message is a ok message
-                        if (!string.IsNullOrEmpty(error) && messageEnum == StatusMessageEnum.OK)//OK if error mes has been recevied!
+                        if (!string.IsNullOrEmpty(error) && messageEnum == StatusMessageEnum.Ok)//OK if error mes has been recevied!
                         {
-                            messageEnum = StatusMessageEnum.Unknown;
+                            messageEnum = StatusMessageEnum.Other;
                         }
 
                         // Only fills in an error when no received status message has already set
                         // one, so a more specific device error is not overwritten by a timeout.
-                        if (messageEnum != StatusMessageEnum.OK && operationResult.IsSuccess)//Success if timout occur but operation result not set to not ok by a subsquent error status message received
+                        if (messageEnum != StatusMessageEnum.Ok && operationResult.IsSuccess)//Success if timout occur but operation result not set to not ok by a subsquent error status message received
                         {
-                            operationResult.SetError(messageEnum == StatusMessageEnum.NetworkTimeout ? ErrorCodes.NetworkTimeOut : ErrorCodes.DeviceMessageStatusOrderError, commandGroup, command, "");
+                            operationResult.SetError(messageEnum == StatusMessageEnum.Timeout ? ErrorCodes.NetworkTimeOut : ErrorCodes.DeviceMessageStatusOrderError, commandGroup, command, "");
                         }
                         break;
                 }
@@ -534,39 +535,39 @@ namespace ReceiverManager
                 {
                     if (_project.ReceiverList.ArrayInformation[i].MasterReceiverIndex == -1)
                     {
-                        resultStatus.SetError(ErrorCodesCommonEnum.GeneralDaqError, $"No master antenna is detected in array{ (_project.ReceiverList.ArrayInformation.Count > 1 ? " " + (i + 1) : "")}!");
+                        resultStatus.SetError(ErrorCodesCommonEnum.GenericError, $"No master antenna is detected in array{ (_project.ReceiverList.ArrayInformation.Count > 1 ? " " + (i + 1) : "")}!");
                     }
                     else if (_project.ReceiverList.ArrayInformation[i].MasterReceiverIndex == -2)
                     {
-                        resultStatus.SetError(ErrorCodesCommonEnum.GeneralDaqError, $"Several master receivers are detected in the array{ (_project.ReceiverList.ArrayInformation.Count > 1 ? " " + (i + 1) : "")}!");
+                        resultStatus.SetError(ErrorCodesCommonEnum.GenericError, $"Several master receivers are detected in the array{ (_project.ReceiverList.ArrayInformation.Count > 1 ? " " + (i + 1) : "")}!");
                     }
                     return resultStatus;
                 }
             }
 
-            commandWithGroupsEnum = CommandWithGroupsEnum.Undefined;
+            commandWithGroupsEnum = CommandWithGroupsEnum.None;
             switch (startMode)
             {
                 case StartMeasureModeEnum.Normal:
-                    commandWithGroupsEnum = CommandWithGroupsEnum.SetReceiverToMeasure;
+                    commandWithGroupsEnum = CommandWithGroupsEnum.CONTROL_COMMANDS_START_MEASUREMENT;
                     break;
                 case StartMeasureModeEnum.SingleChannel:
-                    commandWithGroupsEnum = CommandWithGroupsEnum.SetReceiverToMeasureSingleChannel;
+                    commandWithGroupsEnum = CommandWithGroupsEnum.CONTROL_COMMANDS_START_MEASUREMENT_SINGLECHANNEL;
                     break;
                 case StartMeasureModeEnum.SingleReceiver:
-                    commandWithGroupsEnum = CommandWithGroupsEnum.SetReceiverToMeasureSingleReceiver;
+                    commandWithGroupsEnum = CommandWithGroupsEnum.CONTROL_COMMANDS_START_MEASUREMENT_SINGLE_RECEIVER;
                     break;
                 default:
-                    resultStatus.SetError(ErrorCodesCommonEnum.GeneralDaqError, $"Start mode {startMode} is not supported!");
+                    resultStatus.SetError(ErrorCodesCommonEnum.GenericError, $"Start mode {startMode} is not supported!");
                     break;
             }
 
-            if (string.IsNullOrEmpty(resultStatus.Error) && commandWithGroupsEnum != CommandWithGroupsEnum.Undefined)
+            if (string.IsNullOrEmpty(resultStatus.Error) && commandWithGroupsEnum != CommandWithGroupsEnum.None)
             {
                 bool addedACommandToWaitFor = false;
                 string error;
                 // One packet is built and reused for every receiver, both slaves and masters.
-                command = CreatePacketForReceiverCommandNewStructure(CommandGroupEnum.LowLevelFunctionality, commandWithGroupsEnum, null, true);
+                command = CreatePacketForReceiverCommandNewStructure(CommandGroupEnum.CONTROL_COMMANDS, commandWithGroupsEnum, null, true);
                 for (int i = 0; resultStatus.IsSuccess && i < _project.ReceiverList.Count; i++)
                 {
                     // Slaves get the command with OKOrTimeout, so they are not waited on one by
@@ -576,7 +577,7 @@ namespace ReceiverManager
                     {
                         //Inform receiver thread that measure shall be started upon keep alive!
                         ((ReceiverInfo)_project.ReceiverList[i]).StatusObj.MeasureStartedSent = true;
-                        var operationResult = SendPacketToReceiverNewStructure(command, _project.ReceiverList[i].IpEndPoint, CommandGroupEnum.LowLevelFunctionality, commandWithGroupsEnum, AnswerWaitModeEnum.OKOrTimeout, out error);//Wait for answers set to false => DoTrig shall be sent in the receiver!
+                        var operationResult = SendPacketToReceiverNewStructure(command, _project.ReceiverList[i].IpEndPoint, CommandGroupEnum.CONTROL_COMMANDS, commandWithGroupsEnum, AnswerWaitModeEnum.DoNotWait, out error);//Wait for answers set to false => DoTrig shall be sent in the receiver!
                         if (operationResult.IsError)
                         {
                             resultStatus.SerialNumberOfReceiver = _project.ReceiverList[i].SerialNumberAsNumber;
@@ -593,13 +594,13 @@ namespace ReceiverManager
                 {
                     // _receivedAnswers is cleared only on success. After a timeout, answers
                     // already received stay in place.
-                    if (WaitForAnswers(_timeoutForAnswer, out error, true) == StatusMessageEnum.OK)
+                    if (WaitForAnswers(_timeoutForAnswer, out error, true) == StatusMessageEnum.Ok)
                     {
                         _receivedAnswers.Clear();
                     }
                     else
                     {
-                        resultStatus.SetError(ErrorCodesCommonEnum.GeneralDaqError, $"Timeout when starting measure!");
+                        resultStatus.SetError(ErrorCodesCommonEnum.GenericError, $"Timeout when starting measure!");
                     }
                 }
                 // Masters start only after every slave has confirmed. Each master is sent with
@@ -614,7 +615,7 @@ namespace ReceiverManager
                         {
                             ReceiverInfo ri = (ReceiverInfo)_project.ReceiverList[_project.ReceiverList.ArrayInformation[i].MasterReceiverIndex];
                             ri.StatusObj.MeasureStartedSent = true;
-                            var operationResult = SendPacketToReceiverNewStructure(command, ri.IpEndPoint, CommandGroupEnum.LowLevelFunctionality, commandWithGroupsEnum, AnswerWaitModeEnum.AnswersNeeded, out error);
+                            var operationResult = SendPacketToReceiverNewStructure(command, ri.IpEndPoint, CommandGroupEnum.CONTROL_COMMANDS, commandWithGroupsEnum, AnswerWaitModeEnum.Wait, out error);
                             if (operationResult.IsError)
                             {
                                 resultStatus.SerialNumberOfReceiver = ri.SerialNumberAsNumber;

@@ -33,23 +33,23 @@ namespace ReceiverManager
             // the error holds that receiver's serial number and address.
             for(int i = 0; result.IsSuccess && i < _project.ReceiverList.Count; i++)
             {
-                result = CreateAndSendPacketForReceiverNewStructure(_project.ReceiverList[i], CommandGroupEnum.ArrayGeneralConfiguration, CommandWithGroupsEnum.SetEnableArrayFlags, AnswerWaitModeEnum.Nothing, parameters, false);
+                result = CreateAndSendPacketForReceiverNewStructure(_project.ReceiverList[i], CommandGroupEnum.TRIG_SETTINGS, CommandWithGroupsEnum.TRIG_SETTINGS_SYNC_CONTROL, AnswerWaitModeEnum.DoNotWait, parameters, false);
                 if (result.IsError)
                 {
                     result.SerialNumberOfReceiver = _project.ReceiverList[i].SerialNumberAsNumber;
-                    result.SetError(result.ErrorCode, string.Format(MessageStringResource.Error_SendingCommandError_String, CommandWithGroupsEnum.SetEnableArrayFlags, _project.ReceiverList[i].IpEndPoint.Address));
+                    result.SetError(result.ErrorCode, string.Format(MessageStringResource.Error_SendingCommandError_String, CommandWithGroupsEnum.TRIG_SETTINGS_SYNC_CONTROL, _project.ReceiverList[i].IpEndPoint.Address));
                 }
             }
 
             // One shared wait covers every send above. On timeout the error overwrites the result,
             // even if all sends succeeded.
-            if (WaitForAnswers(_timeoutForAnswer, out string error, true) == StatusMessageEnum.ANSWER_RECEIVED)
+            if (WaitForAnswers(_timeoutForAnswer, out string error, true) == StatusMessageEnum.Ok)
             {
                 _receivedAnswers.Clear();
             }
             else
             {
-                result.SetError(ErrorCodes.ErrorAssigningAutostacks, MessageStringResource.TimeoutWhen_Text + " " + MessageStringResource.preparingReceiversForAutoDetection_Text + "!");
+                result.SetError((int)ErrorCodes.ErrorAssigningAutostacks, MessageStringResource.TimeoutWhen_Text + " " + MessageStringResource.preparingReceiversForAutoDetection_Text + "!");
             }
 
             return result;
@@ -64,9 +64,9 @@ namespace ReceiverManager
             ResultStatus result;
 
             byte[] channelData = QuadaLor.Core.ByteOrderManager.ToBigEndian((UInt32)channel);
-            result = CreateAndSendPacketForReceiverNewStructure(receiver, CommandGroupEnum.ArrayGeneralConfiguration, CommandWithGroupsEnum.SetShootingChannel, AnswerWaitModeEnum.Wait, channelData, false);
+            result = CreateAndSendPacketForReceiverNewStructure(receiver, CommandGroupEnum.TRIG_SETTINGS, CommandWithGroupsEnum.TRIG_SETTINGS_SHOOTING_CHANNEL, AnswerWaitModeEnum.Wait, channelData, false);
 
-            if (WaitForAnswers(_timeoutForAnswer, out string error, false) == StatusMessageEnum.ANSWER_RECEIVED)
+            if (WaitForAnswers(_timeoutForAnswer, out string error, false) == StatusMessageEnum.Ok)
             {
                 _receivedAnswers.Clear();
                 // The internal channel setting is the opposite of the shooting channel: channel 0
@@ -83,7 +83,7 @@ namespace ReceiverManager
             }
             else
             {
-                result.SetError(ErrorCodes.ErrorAssigningAutostacks, MessageStringResource.TimeoutWhen_Text + " " + MessageStringResource.preparingReceiversForAutoDetection_Text + "!");
+                result.SetError((int)ErrorCodes.ErrorAssigningAutostacks, MessageStringResource.TimeoutWhen_Text + " " + MessageStringResource.preparingReceiversForAutoDetection_Text + "!");
             }
 
             return result;
@@ -112,11 +112,11 @@ namespace ReceiverManager
             // range and even-number rule are not checked here.
             if (receiver.Runs != runs)
             {
-                result.SetError(ErrorCodesCommonEnum.ErrorSendingCommandInvalidParameter, string.Format("Cannot set runs! Must be between 2 and 256 and an even number! Runs to set:{0}\n", runs));
+                result.SetError(ErrorCodesCommonEnum.GenericError, string.Format("Cannot set runs! Must be between 2 and 256 and an even number! Runs to set:{0}\n", runs));
                 return result;
             }
 
-            result = PerformCommand(receiver, CommandGroupEnum.HardwareConfiguration, CommandWithGroupsEnum.MeasureSettingsSetup, AnswerWaitModeEnum.WaitInteractiveCheck, dataToSend);
+            result = PerformCommand(receiver, CommandGroupEnum.MEASURE_SETTINGS, CommandWithGroupsEnum.MEASURE_SETTINGS_DATA_MODE, AnswerWaitModeEnum.Wait, dataToSend);
 
             if (result.IsSuccess)
             {
@@ -130,7 +130,7 @@ namespace ReceiverManager
         private ResultStatus SetSamples(IReceiverInfo ri, UInt32 samples, AnswerWaitModeEnum waitMode = AnswerWaitModeEnum.Wait)
         {
             byte[] dataToSend = QuadaLor.Core.ByteOrderManager.ToBigEndian(samples);
-            var result = CreateAndSendPacketForReceiverNewStructure(ri, CommandGroupEnum.HardwareConfiguration, CommandWithGroupsEnum.SampleCount, waitMode, dataToSend, false);
+            var result = CreateAndSendPacketForReceiverNewStructure(ri, CommandGroupEnum.MEASURE_SETTINGS, CommandWithGroupsEnum.MEASURE_SETTINGS_TRANSMISSION_SAMPLES, waitMode, dataToSend, false);
 
             if (result.IsSuccess == true)
             {
@@ -143,7 +143,7 @@ namespace ReceiverManager
 
                     if (answer.AnswerParameters[0] != samples)
                     {
-                        result.SetError(ErrorCodes.ErrorUnSuccessfulSamplesCall, "Unsuccessful call to set samples. It returned code " + answer.AnswerParameters[0].ToString());
+                        result.SetError((int)ErrorCodes.ErrorUnSuccessfulSamplesCall, "Unsuccessful call to set samples. It returned code " + answer.AnswerParameters[0].ToString());
                     }
                 }
 
@@ -158,7 +158,7 @@ namespace ReceiverManager
         private ResultStatus SetDelayAdjustment(IReceiverInfo receiver, UInt32 delayAdjustment)
         {
             var dataToSend = QuadaLor.Core.ByteOrderManager.ToBigEndian(delayAdjustment);
-            var result = CreateAndSendPacketForReceiverNewStructure(receiver, CommandGroupEnum.ScanConfiguration, CommandWithGroupsEnum.SetDelayComp, AnswerWaitModeEnum.WaitInteractiveCheck, dataToSend, false);
+            var result = CreateAndSendPacketForReceiverNewStructure(receiver, CommandGroupEnum.ANTENNA_SETTINGS, CommandWithGroupsEnum.ANTENNA_SETTINGS_CALIBRATION, AnswerWaitModeEnum.Wait, dataToSend, false);
 
             if (result.IsSuccess)
             {
@@ -173,7 +173,7 @@ namespace ReceiverManager
             // The payload is two big-endian words, a leading 0 followed by the clipped-sample
             // count.
             var dataToSend = QuadaLor.Core.ByteOrderManager.ToByteArrayFromBigEndian(new uint[] { 0, clippedSamples });
-            var result = CreateAndSendPacketForReceiverNewStructure(receiver, CommandGroupEnum.ScanConfiguration, CommandWithGroupsEnum.SetClippedSamples, AnswerWaitModeEnum.WaitInteractiveCheck, dataToSend, false);
+            var result = CreateAndSendPacketForReceiverNewStructure(receiver, CommandGroupEnum.ANTENNA_SETTINGS, CommandWithGroupsEnum.ANTENNA_SETTINGS_CLIPPED_SAMPLES, AnswerWaitModeEnum.Wait, dataToSend, false);
 
             if (result.IsSuccess)
             {
@@ -186,7 +186,7 @@ namespace ReceiverManager
         private ResultStatus SetStacks(IReceiverInfo receiver, UInt32 stacks)
         {
             var dataToSend = QuadaLor.Core.ByteOrderManager.ToBigEndian(stacks);
-            var result = CreateAndSendPacketForReceiverNewStructure(receiver, CommandGroupEnum.HardwareConfiguration, CommandWithGroupsEnum.StackCount, AnswerWaitModeEnum.WaitInteractiveCheck, dataToSend, false);
+            var result = CreateAndSendPacketForReceiverNewStructure(receiver, CommandGroupEnum.MEASURE_SETTINGS, CommandWithGroupsEnum.MEASURE_SETTINGS_STACKS, AnswerWaitModeEnum.Wait, dataToSend, false);
 
             if (result.IsSuccess)
             {
@@ -205,7 +205,7 @@ namespace ReceiverManager
             }
 
             byte[] dataToSend = QuadaLor.Core.ByteOrderManager.ToBigEndian((uint)channel);
-            var result = CreateAndSendPacketForReceiverNewStructure(ri, CommandGroupEnum.HardwareConfiguration, CommandWithGroupsEnum.SetAdcChannel, AnswerWaitModeEnum.Wait, dataToSend, false);
+            var result = CreateAndSendPacketForReceiverNewStructure(ri, CommandGroupEnum.MEASURE_SETTINGS, CommandWithGroupsEnum.MEASURE_SETTINGS_ADC_CHANNEL, AnswerWaitModeEnum.Wait, dataToSend, false);
 
             if (result.IsSuccess)
             {
@@ -244,7 +244,7 @@ namespace ReceiverManager
                     // Restores the old value so the cache changes only after the device has
                     // answered.
                     ri.SignalPosition = originalSignalPosition;
-                    result = CreateAndSendPacketForReceiverNewStructure(ri, CommandGroupEnum.ScanConfiguration, CommandWithGroupsEnum.SetSigPos, AnswerWaitModeEnum.Wait, dataToSend, false);
+                    result = CreateAndSendPacketForReceiverNewStructure(ri, CommandGroupEnum.ANTENNA_SETTINGS, CommandWithGroupsEnum.ANTENNA_SETTINGS_SIGNAL_POSITION, AnswerWaitModeEnum.Wait, dataToSend, false);
 
                     if (result.IsSuccess)
                     {
@@ -254,11 +254,11 @@ namespace ReceiverManager
                         // accepted.
                         if (answer.AnswerParameters == null || answer.AnswerParameters.Length == 0)
                         {
-                            result.SetError(ErrorCodes.ErrorUnSuccessfulSignalPositionCall, "Unsuccessful call to set signal position. Returned code " + ((answer.AnswerParameters == null || answer.AnswerParameters.Length == 0) ? "None" : answer.AnswerParameters[0].ToString()));
+                            result.SetError((int)ErrorCodes.ErrorUnSuccessfulSignalPositionCall, "Unsuccessful call to set signal position. Returned code " + ((answer.AnswerParameters == null || answer.AnswerParameters.Length == 0) ? "None" : answer.AnswerParameters[0].ToString()));
                         }
                         else if (answer.AnswerParameters != null && answer.AnswerParameters.Length > 1 && answer.AnswerParameters[1] != signalPosition)
                         {
-                            result.SetError(ErrorCodes.ErrorUnSuccessfulSignalPositionCall, "Unsuccessful call to set signal position. It returned code " + answer.AnswerParameters[0].ToString());
+                            result.SetError((int)ErrorCodes.ErrorUnSuccessfulSignalPositionCall, "Unsuccessful call to set signal position. It returned code " + answer.AnswerParameters[0].ToString());
                         }
 
                         // The cache is updated after a successful send even when the echo check
@@ -268,14 +268,14 @@ namespace ReceiverManager
                 }
                 else
                 {
-                    result.SetError(ErrorCodes.ErrorUnSuccessfulSignalPositionCall, string.Format("The value {0} for signal position is not allowed. Valid values are 3 to 1000!", signalPosition));
+                    result.SetError((int)ErrorCodes.ErrorUnSuccessfulSignalPositionCall, string.Format("The value {0} for signal position is not allowed. Valid values are 3 to 1000!", signalPosition));
                 }
             }
             catch (Exception ex)
             {
                 _logger.WriteLog(LogLevelEnum.Error, string.Format("ri:{0}. signal pos in receiver:{1}; Requested:{2}. Received answers:{3}", ri, ri?.SignalPosition ?? 0, signalPosition, _receivedAnswers.Count));
                 _logger.WriteLog(LogLevelEnum.Error, ex.Message, ex);
-                result.SetError(ErrorCodes.ErrorUnSuccessfulSignalPositionCall, "Error in set signal position:" + ex.Message);
+                result.SetError((int)ErrorCodes.ErrorUnSuccessfulSignalPositionCall, "Error in set signal position:" + ex.Message);
             }
 
             if (result.IsError == true)
@@ -299,7 +299,7 @@ namespace ReceiverManager
                 if (channelSetting == 0 || channelSetting == 1 || channelSetting == 0xFF)
                 {
                     byte[] dataToSend = QuadaLor.Core.ByteOrderManager.ToBigEndian((uint)channelSetting);
-                    result = CreateAndSendPacketForReceiverNewStructure(receiver, CommandGroupEnum.ScanConfiguration, CommandWithGroupsEnum.SetChannelSetting, AnswerWaitModeEnum.WaitInteractiveCheck, dataToSend, false);
+                    result = CreateAndSendPacketForReceiverNewStructure(receiver, CommandGroupEnum.ANTENNA_SETTINGS, CommandWithGroupsEnum.ANTENNA_SETTINGS_CHANNEL_ACTIVATED, AnswerWaitModeEnum.Wait, dataToSend, false);
                     if (result.IsError == true)
                     {
                         return result;
@@ -313,7 +313,7 @@ namespace ReceiverManager
             // cache unchanged and ends here as an error.
             if (receiver.InternalChannelSetting != channelSetting)
             {
-                result.SetError(ErrorCodesCommonEnum.ErrorSendingCommandInvalidParameter, string.Format("Cannot set channel settng for internal channels! Valid values are 0, 1 or 0xFF\n"));
+                result.SetError(ErrorCodesCommonEnum.GenericError, string.Format("Cannot set channel settng for internal channels! Valid values are 0, 1 or 0xFF\n"));
             }
 
             return result;
@@ -321,7 +321,7 @@ namespace ReceiverManager
 
         private ResultStatus SetClockChipOffset(IReceiverInfo ri, UInt32 ms1_phoff)
         {
-            var result = CreateAndSendPacketForReceiver(ri, CommandEnum.setoff_PLL, AnswerWaitModeEnum.Wait, ms1_phoff);
+            var result = CreateAndSendPacketForReceiver(ri, CommandEnum.SetClockChipOffset, AnswerWaitModeEnum.Wait, new uint[] { ms1_phoff });
 
             if (result.IsSuccess)
             {
@@ -334,7 +334,7 @@ namespace ReceiverManager
 
         private ResultStatus SetClockChipPhase(IReceiverInfo ri, bool increase)
         {
-            var result = CreateAndSendPacketForReceiver(ri, CommandEnum.ph360_PLL, AnswerWaitModeEnum.Wait, Convert.ToUInt32(increase));
+            var result = CreateAndSendPacketForReceiver(ri, CommandEnum.SetClockChipPhase, AnswerWaitModeEnum.Wait, new uint[] { Convert.ToUInt32(increase) });
 
             if (result.IsSuccess)
             {
@@ -346,7 +346,7 @@ namespace ReceiverManager
 
         private ResultStatus SetClockChipStep(IReceiverInfo ri, UInt32 ms1_phstep)
         {
-            var result = CreateAndSendPacketForReceiver(ri, CommandEnum.setstep_PLL, AnswerWaitModeEnum.Wait, ms1_phstep);
+            var result = CreateAndSendPacketForReceiver(ri, CommandEnum.SetClockChipStep, AnswerWaitModeEnum.Wait, new uint[] { ms1_phstep });
             if (result.IsSuccess)
             {
                 _receivedAnswers.GetTail();
@@ -363,7 +363,7 @@ namespace ReceiverManager
         {
             syncIn = false;
             byte[] dataToSend = QuadaLor.Core.ByteOrderManager.ToBigEndian(1);
-            ResultStatus result = CreateAndSendPacketForReceiverNewStructure(ri, CommandGroupEnum.AdminConfiguration, CommandWithGroupsEnum.AdminMiscellaneousConfiguration, AnswerWaitModeEnum.Wait, dataToSend, false);
+            ResultStatus result = CreateAndSendPacketForReceiverNewStructure(ri, CommandGroupEnum.ARRAY_DETECTION, CommandWithGroupsEnum.ARRAY_DETECTION_SYNC, AnswerWaitModeEnum.Wait, dataToSend, false);
             error = result.Error;
 
             if (result.IsSuccess && _receivedAnswers.IsEmpty == false)
@@ -393,8 +393,8 @@ namespace ReceiverManager
         private void SetCommunicationForPositioningSystem()
         {
             // The rate is 0 unless a centimeter GPS is connected through a physical serial port.
-            var baudRate = _project.PositioningSystem == PositioningSystemEnum.CentimeterGPS &&
-                           _project.GpsConnectionMethod == GpsConnectionMethodEnum.PhysicalSerialPort ?
+            var baudRate = _project.PositioningSystem == PositioningSystemEnum.GPS &&
+                           _project.GpsConnectionMethod == GpsConnectionMethodEnum.PcSerialPort ?
                            CoreService.SerialPortSettingsForExternalAppliance.BaudRate : 0;
 
             foreach (var item in Receivers.GroupBy(o => o.ArrayIndex))
@@ -403,15 +403,15 @@ namespace ReceiverManager
                 {
                     if (ri.ArrayIndex == _project.ExternalGpsArrayIndex)
                     {
-                        if (ri.ReceiverProductionLine == ReceiverProductionLineEnum.HighNoisePlatform 
-                            || (ri.ReceiverProductionLine == ReceiverProductionLineEnum.Aura_8GHz && ReceiverMode == ReceiverConfigurationModeEnum.AutomaticReceiverArray))
+                        if (ri.ReceiverProductionLine == ReceiverProductionLineEnum.Other 
+                            || (ri.ReceiverProductionLine == ReceiverProductionLineEnum.Other && ReceiverMode == ReceiverConfigurationModeEnum.Normal))
                         {
                             // Sends only on change, using the cached rate to avoid repeating the
                             // command.
                             if (ri.ExternalApplianceBaudRate != baudRate)
                             {
-                                _logger.WriteLog(LogLevelEnum.Informative, $"Baud rate for external appliance is set for {ri.Name} to {baudRate}.");
-                                PerformCommandWithParameters(ri, CommandGroupEnum.CommunicationChannelGPS, CommandWithGroupsEnum.SetBaudRateGPS, new uint[] { (uint)baudRate});
+                                _logger.WriteLog(LogLevelEnum.Info, $"Baud rate for external appliance is set for {ri.Name} to {baudRate}.");
+                                PerformCommandWithParameters(ri, CommandGroupEnum.EXTERNAL_GPS, CommandWithGroupsEnum.EXTERNAL_GPS_BAUDRATE, new uint[] { (uint)baudRate});
 
                                 ri.ExternalApplianceBaudRate = baudRate;
                             }
@@ -425,7 +425,7 @@ namespace ReceiverManager
                     // set to 0.
                     if (ri.ExternalApplianceBaudRate != 0)
                     {
-                        PerformCommandWithParameters(ri, CommandGroupEnum.CommunicationChannelGPS, CommandWithGroupsEnum.SetBaudRateGPS, new uint[] { (uint)baudRate});
+                        PerformCommandWithParameters(ri, CommandGroupEnum.EXTERNAL_GPS, CommandWithGroupsEnum.EXTERNAL_GPS_BAUDRATE, new uint[] { (uint)baudRate});
                         ri.ExternalApplianceBaudRate = 0;
                     }
                 }
@@ -450,7 +450,7 @@ namespace ReceiverManager
                     _logger.WriteLog(LogLevelEnum.Error, $"Array info is null for receiver list");
                 }
 
-                result.SetError(ErrorCodes.NoMasterReceiver, null);
+                result.SetError((int)ErrorCodes.NoMasterReceiver, null);
             }
             else
             {
@@ -458,8 +458,8 @@ namespace ReceiverManager
                 { 
                     for (int array = 0; array < _project.ReceiverList.ArrayInformation.Count; array++)
                     {
-                        _logger.WriteLog(LogLevelEnum.Informative, $"Arrays in the system: {_project.ReceiverList.ArrayInformation.Count}");
-                        _logger.WriteLog(LogLevelEnum.Informative, $"Stop command: Processing array {array}. Master index: {_project.ReceiverList.ArrayInformation[array].MasterReceiverIndex}");
+                        _logger.WriteLog(LogLevelEnum.Info, $"Arrays in the system: {_project.ReceiverList.ArrayInformation.Count}");
+                        _logger.WriteLog(LogLevelEnum.Info, $"Stop command: Processing array {array}. Master index: {_project.ReceiverList.ArrayInformation[array].MasterReceiverIndex}");
 
                         List<IReceiverInfo> sortedReceivers = new List<IReceiverInfo>();
 
@@ -480,7 +480,7 @@ namespace ReceiverManager
                             sortedReceivers.Add(_project.ReceiverList[_project.ReceiverList.ArrayInformation[array].MasterReceiverIndex]);
                         }
 
-                        _logger.WriteLog(LogLevelEnum.Informative, "Master receiver set for stop command. Will add remaining receivers!");
+                        _logger.WriteLog(LogLevelEnum.Info, "Master receiver set for stop command. Will add remaining receivers!");
 
                         // Adds this array's receivers, skipping any index that is a master.
                         sortedReceivers.AddRange(_project.ReceiverList.Where((o, i) => o.ArrayIndex == array && _project.ReceiverList.ArrayInformation.IsIndexMaster(i) == false));
@@ -497,7 +497,7 @@ namespace ReceiverManager
                                 continue;
                             }
 
-                            _logger.WriteLog(LogLevelEnum.Informative, string.Format("Sending stop to {0} at address {1}", ri.Name, ri.IpEndPoint.Address));
+                            _logger.WriteLog(LogLevelEnum.Info, string.Format("Sending stop to {0} at address {1}", ri.Name, ri.IpEndPoint.Address));
                             // The endpoint is recorded before sending, whether or not the unit
                             // turns out to be connected.
                             _sentStopCommandsToNonConnectedUnits.Add(ri.IpEndPoint);
@@ -510,9 +510,9 @@ namespace ReceiverManager
                                 ResultStatus uploadResult;
                                 if (ri.Status.ConnectionStatus == ChannelStatusEnum.Connected)
                                 {
-                                    uploadResult = CreateAndSendPacketForReceiverNewStructure(ri, CommandGroupEnum.MeasureControl, CommandWithGroupsEnum.StopMeasure, AnswerWaitModeEnum.Wait, null,false);
+                                    uploadResult = CreateAndSendPacketForReceiverNewStructure(ri, CommandGroupEnum.CONTROL_COMMANDS, CommandWithGroupsEnum.CONTROL_COMMANDS_STOP_MEASUREMENT, AnswerWaitModeEnum.Wait, null,false);
 
-                                    _logger.WriteLog(LogLevelEnum.Informative, string.Format("Stop sent with result code {0}", uploadResult.ErrorCode));
+                                    _logger.WriteLog(LogLevelEnum.Info, string.Format("Stop sent with result code {0}", uploadResult.ErrorCode));
 
                                     if (uploadResult.IsError)
                                     {
@@ -521,9 +521,9 @@ namespace ReceiverManager
                                         // An array-enable-expected status or no answer ends the
                                         // retries for this unit at once. Other errors use up one
                                         // attempt each.
-                                        if (uploadResult.CommandStatus != StatusMessageEnum.ERROR_ARRAY_ENABLE_EXPECTED && uploadResult.CommandStatus != StatusMessageEnum.NO_ANSWER)
+                                        if (uploadResult.CommandStatus != StatusMessageEnum.ArrayDetectionError && uploadResult.CommandStatus != StatusMessageEnum.Timeout)
                                         {
-                                            _logger.WriteLog(LogLevelEnum.Informative, string.Format("Sending stop failed to {0}. Trials left:{1}: {2}", ri.Name, count - 1, uploadResult.Error));
+                                            _logger.WriteLog(LogLevelEnum.Info, string.Format("Sending stop failed to {0}. Trials left:{1}: {2}", ri.Name, count - 1, uploadResult.Error));
                                             count--;
 
                                             // The error and serial number are kept only after the
@@ -594,7 +594,7 @@ namespace ReceiverManager
                 }
             }
 
-            _logger.WriteLog(LogLevelEnum.Informative, "Stop commands sent!");
+            _logger.WriteLog(LogLevelEnum.Info, "Stop commands sent!");
             
             if (result.IsError == true)
             {
@@ -618,11 +618,11 @@ namespace ReceiverManager
             IList<IReceiverInfo> receivers = ri == null ? (IList<IReceiverInfo>)_project.ReceiverList : new List<IReceiverInfo>() { ri };
             if(ri != null)
             {
-                _logger.WriteLog(LogLevelEnum.Informative, $"Sets autostacks to {autoStack} for {ri.Name}");
+                _logger.WriteLog(LogLevelEnum.Info, $"Sets autostacks to {autoStack} for {ri.Name}");
             }
             else
             {
-                _logger.WriteLog(LogLevelEnum.Informative, $"Sets autostacks to {autoStack} for all receivers");
+                _logger.WriteLog(LogLevelEnum.Info, $"Sets autostacks to {autoStack} for all receivers");
             }
 
             for (int i = 0; result.IsSuccess && i < receivers.Count; i++)
@@ -632,12 +632,12 @@ namespace ReceiverManager
                 if (receivers[i].AutoStacks != autoStack)
                 {
                     byte[] dataToSend = QuadaLor.Core.ByteOrderManager.ToBigEndian((uint)(autoStack ? 1 : 0));
-                    var commandPacket = CreatePacketForReceiverCommandNewStructure(CommandGroupEnum.HardwareConfiguration, CommandWithGroupsEnum.SetAutoStacks, dataToSend, true);
-                    result = SendPacketToReceiverNewStructure(commandPacket, receivers[i].IpEndPoint, CommandGroupEnum.HardwareConfiguration, CommandWithGroupsEnum.SetAutoStacks, AnswerWaitModeEnum.Nothing, out string error, false);
+                    var commandPacket = CreatePacketForReceiverCommandNewStructure(CommandGroupEnum.MEASURE_SETTINGS, CommandWithGroupsEnum.MEASURE_SETTINGS_AUTOSTACKS, dataToSend, true);
+                    result = SendPacketToReceiverNewStructure(commandPacket, receivers[i].IpEndPoint, CommandGroupEnum.MEASURE_SETTINGS, CommandWithGroupsEnum.MEASURE_SETTINGS_AUTOSTACKS, AnswerWaitModeEnum.DoNotWait, out string error, false);
                     if (result.IsError == true)
                     {
                         result.SerialNumberOfReceiver = receivers[i].SerialNumberAsNumber;
-                        result.SetError(result.ErrorCode, string.Format("Error when sending command {0} to {1}", CommandWithGroupsEnum.SetAutoStacks, receivers[i].IpEndPoint.Address));
+                        result.SetError(result.ErrorCode, string.Format("Error when sending command {0} to {1}", CommandWithGroupsEnum.MEASURE_SETTINGS_AUTOSTACKS, receivers[i].IpEndPoint.Address));
                     }
                     else
                     {
@@ -648,13 +648,13 @@ namespace ReceiverManager
 
             // One shared wait covers all sends. On timeout the result becomes an error even if
             // every send succeeded.
-            if (WaitForAnswers(_timeoutForAnswer, out string error_, true) == StatusMessageEnum.ANSWER_RECEIVED)
+            if (WaitForAnswers(_timeoutForAnswer, out string error_, true) == StatusMessageEnum.Ok)
             {
                 _receivedAnswers.Clear();
             }
             else
             {
-               result.SetError(ErrorCodes.ErrorAssigningAutostacks, "Timeout when assigning autostack!");
+               result.SetError((int)ErrorCodes.ErrorAssigningAutostacks, "Timeout when assigning autostack!");
             }
 
             return result;
@@ -671,8 +671,8 @@ namespace ReceiverManager
             for (int i = 0; result.IsSuccess && i < _project.ReceiverList.Count; i++)
             {
                 byte[] dataToSend = QuadaLor.Core.ByteOrderManager.ToBigEndian((uint)mode);
-                byte[] data = CreatePacketForReceiverCommandNewStructure(CommandGroupEnum.HardwareConfiguration, CommandWithGroupsEnum.SetBitMode, dataToSend, true);
-                result = SendPacketToReceiverNewStructure(data, _project.ReceiverList[i].IpEndPoint, CommandGroupEnum.HardwareConfiguration, CommandWithGroupsEnum.SetBitMode, AnswerWaitModeEnum.WaitInteractiveCheck, out string msg, false);
+                byte[] data = CreatePacketForReceiverCommandNewStructure(CommandGroupEnum.MEASURE_SETTINGS, CommandWithGroupsEnum.MEASURE_SETTINGS_DATA_MODE, dataToSend, true);
+                result = SendPacketToReceiverNewStructure(data, _project.ReceiverList[i].IpEndPoint, CommandGroupEnum.MEASURE_SETTINGS, CommandWithGroupsEnum.MEASURE_SETTINGS_DATA_MODE, AnswerWaitModeEnum.Wait, out string msg, false);
 
                 if (result.IsError == true)
                 {

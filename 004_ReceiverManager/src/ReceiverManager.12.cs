@@ -26,19 +26,19 @@ namespace ReceiverManager
                 var list = ByteOrderManager.ToByteArrayFromBigEndian(repeatRoundTime, repeatDelay);
 
 
-                var packet = CreatePacketForReceiverCommandNewStructure(CommandGroupEnum.Hardware, CommandWithGroupsEnum.SetTimeWindow, list);
+                var packet = CreatePacketForReceiverCommandNewStructure(CommandGroupEnum.MEASURE_SETTINGS, CommandWithGroupsEnum.MEASURE_SETTINGS_TIME_WINDOW, list);
 
 
 
 
                 if (SendPacketToReceiverNewStructure(packet, _project.ReceiverList[i].IpEndPoint,
-                    CommandGroupEnum.Hardware,
-                    CommandWithGroupsEnum.SetTimeWindow, AnswerWaitModeEnum.Halt, out _).IsError)
+                    CommandGroupEnum.MEASURE_SETTINGS,
+                    CommandWithGroupsEnum.MEASURE_SETTINGS_TIME_WINDOW, AnswerWaitModeEnum.Wait, out _).IsError)
                 {
                     status.SerialNumberOfReceiver = _project.ReceiverList[i].SerialNumberAsNumber;
                     status.SetError(status.ErrorCode,
                         String.Format(MessageStringResource.Error_SendingCommandError_String,
-                            CommandWithGroupsEnum.SetTimeWindow, _project.ReceiverList[i].IpEndPoint.Address));
+                            CommandWithGroupsEnum.MEASURE_SETTINGS_TIME_WINDOW, _project.ReceiverList[i].IpEndPoint.Address));
                 }
             }
 
@@ -46,7 +46,7 @@ namespace ReceiverManager
             // The answers are collected once after all sends, not per receiver. Waiting runs even
             // when a send failed, and a timeout then overwrites that earlier error with the
             // timeout message.
-            if (WaitForAnswers(_timeoutForAnswer, out _, true) == StatusMessageEnum.Success)
+            if (WaitForAnswers(_timeoutForAnswer, out _, true) == StatusMessageEnum.Ok)
             {
                 // Collected answers are only cleared on success, so after a timeout they stay in
                 // the buffer for the next wait.
@@ -54,7 +54,7 @@ namespace ReceiverManager
             }
             else
             {
-                status.SetError(ErrorCodesCommonEnum.Unknown,
+                status.SetError(ErrorCodesCommonEnum.GenericError,
                     MessageStringResource.TimeoutWhen_Text + " " +
                     MessageStringResource.timeoutExt_settingTimeWindow_Text + "!");
             }
@@ -84,9 +84,9 @@ namespace ReceiverManager
                 var triggerTypes = ByteOrderManager.ToBigEndian((int)(triggerSource == TriggerSourceEnum.Wheel ? 'W' : 'T'));
 
 
-                status = CreateAndSendPacketForReceiverNewStructure(receiver, CommandGroupEnum.TriggerData,
-                    CommandWithGroupsEnum.TriggerType,
-                    AnswerWaitModeEnum.Required, triggerTypes);
+                status = CreateAndSendPacketForReceiverNewStructure(receiver, CommandGroupEnum.TRIG_SETTINGS,
+                    CommandWithGroupsEnum.TRIG_SETTINGS_SOURCE,
+                    AnswerWaitModeEnum.Wait, triggerTypes);
 
 
 
@@ -100,12 +100,12 @@ namespace ReceiverManager
                 {
                     if (triggerSource == TriggerSourceEnum.Wheel)
                     {
-                        var wheelMode = (uint)(triggerMode == TriggerModeForWheelEnum.TwoWay
+                        var wheelMode = (uint)(triggerMode == TriggerModeForWheelEnum.Normal
                             ? WheelMeasureModesEnum.TwoWay
                             : WheelMeasureModesEnum.OneWay);
 
 
-                        _logger.WriteLog(LogLevelEnum.Debug,
+                        _logger.WriteLog(LogLevelEnum.Info,
                             $"Trigger:{triggerSource}. trigger mode:{wheelMode}, " +
                             $"Trigger interval:{triggerInterval}, direction:{measureDirection}; Trig distance: {_project.TriggerDistanceInMetersForWheel}m");
 
@@ -113,9 +113,9 @@ namespace ReceiverManager
                         var wheelModes = ByteOrderManager.ToBigEndian(wheelMode);
 
 
-                        status = CreateAndSendPacketForReceiverNewStructure(receiver, CommandGroupEnum.TriggerData,
-                            CommandWithGroupsEnum.WheelMeasureMode,
-                            AnswerWaitModeEnum.None, wheelModes);
+                        status = CreateAndSendPacketForReceiverNewStructure(receiver, CommandGroupEnum.TRIG_SETTINGS,
+                            CommandWithGroupsEnum.TRIG_SETTINGS_WHEEL_MODE,
+                            AnswerWaitModeEnum.DoNotWait, wheelModes);
 
 
                         // Each wheel command is sent only if the one before it succeeded, and in a
@@ -128,8 +128,8 @@ namespace ReceiverManager
 
 
                             status = CreateAndSendPacketForReceiverNewStructure(receiver,
-                                CommandGroupEnum.TriggerData, CommandWithGroupsEnum.WheelTickInterval,
-                                AnswerWaitModeEnum.None, list);
+                                CommandGroupEnum.TRIG_SETTINGS, CommandWithGroupsEnum.TRIG_SETTINGS_WHEEL_CONDITION,
+                                AnswerWaitModeEnum.DoNotWait, list);
                         }
 
                         if (status.IsSuccess)
@@ -137,23 +137,23 @@ namespace ReceiverManager
                             var bytes = ByteOrderManager.ToBigEndian((int)measureDirection);
 
 
-                            status = CreateAndSendPacketForReceiverNewStructure(receiver, CommandGroupEnum.TriggerData,
-                                CommandWithGroupsEnum.WheelDirection,
-                                AnswerWaitModeEnum.None, bytes);
+                            status = CreateAndSendPacketForReceiverNewStructure(receiver, CommandGroupEnum.TRIG_SETTINGS,
+                                CommandWithGroupsEnum.TRIG_SETTINGS_WHEEL_DIRECTION,
+                                AnswerWaitModeEnum.DoNotWait, bytes);
                         }
                     }
                     else
                     {
-                        _logger.WriteLog(LogLevelEnum.Debug,
+                        _logger.WriteLog(LogLevelEnum.Info,
                             $"Trigger:{triggerSource}. Trigger interval:{triggerInterval}");
 
 
                         var list = ByteOrderManager.ToByteArrayFromBigEndian(triggerInterval, 0);
 
 
-                        status = CreateAndSendPacketForReceiverNewStructure(receiver, CommandGroupEnum.TriggerData,
-                            CommandWithGroupsEnum.TimeInterval,
-                            AnswerWaitModeEnum.None, list);
+                        status = CreateAndSendPacketForReceiverNewStructure(receiver, CommandGroupEnum.TRIG_SETTINGS,
+                            CommandWithGroupsEnum.TRIG_SETTINGS_TIME_CONDITION,
+                            AnswerWaitModeEnum.DoNotWait, list);
                     }
                 }
 
@@ -167,7 +167,7 @@ namespace ReceiverManager
             }
             else
             {
-                status.SetError(ErrorCodesCommonEnum.Unknown, MessageStringResource.Error_NoMasterAntennaInArray_Text);
+                status.SetError(ErrorCodesCommonEnum.GenericError, MessageStringResource.Error_NoMasterAntennaInArray_Text);
             }
 
             return status;
@@ -227,13 +227,13 @@ namespace ReceiverManager
             _sentStopCommandsToNonConnectedUnits.Clear();
 
 
-            _logger.WriteLog(LogLevelEnum.Debug,
+            _logger.WriteLog(LogLevelEnum.Info,
         $"Starting measure for project {project.Name} " +
         $"with {project.ChannelCountForCurrentSwath} channels. Swath {project.ProjectStatus.Swath}, " +
         $"Samples:{project.Samples}");
 
 
-            _logger.WriteLog(LogLevelEnum.Debug, $"Existing receivers:{_project.ReceiverList.Count}. Receivers IP:{string.Join(", ", _project.ReceiverList.Select(o => o.IpEndPoint.Address))}");
+            _logger.WriteLog(LogLevelEnum.Info, $"Existing receivers:{_project.ReceiverList.Count}. Receivers IP:{string.Join(", ", _project.ReceiverList.Select(o => o.IpEndPoint.Address))}");
 
 
 
@@ -247,7 +247,7 @@ namespace ReceiverManager
                             resultStatus = SetBitModeForReceivers(_project.BitMode);
                             if (resultStatus.IsSuccess)
                             {
-                                _logger.WriteLog(LogLevelEnum.Debug,
+                                _logger.WriteLog(LogLevelEnum.Info,
                                     $"Starting measure. Bit mode set successfully to {project.BitMode}");
                             }
                             else
@@ -274,21 +274,21 @@ namespace ReceiverManager
                             {
                                 foreach (var receiver in _project.ReceiverList)
                                 {
-                                    _logger.WriteLog(LogLevelEnum.Debug, $"Receiver {receiver.Name} has autostack={receiver.AutoStacks}, with stacks={receiver.Stacks}; Samples:{receiver.SamplesToUse}");
+                                    _logger.WriteLog(LogLevelEnum.Info, $"Receiver {receiver.Name} has autostack={receiver.AutoStacks}, with stacks={receiver.Stacks}; Samples:{receiver.SamplesToUse}");
                                 }
                             }
                             else
                             {
-                                _logger.WriteLog(LogLevelEnum.Debug, $"All receivers has autostack={first.AutoStacks}, with stacks={first.Stacks}; Samples:{first.SamplesToUse}");
+                                _logger.WriteLog(LogLevelEnum.Info, $"All receivers has autostack={first.AutoStacks}, with stacks={first.Stacks}; Samples:{first.SamplesToUse}");
                             }
                             break;
                         case StartMeasureStepsEnum.SetTriggerParameters:
                             var triggerInterval = 0u;
-                            var triggerMode = TriggerModeForWheelEnum.TwoWay;
+                            var triggerMode = TriggerModeForWheelEnum.Normal;
                             var triggerDirection = 0;
                             switch (project.TriggerSourceType)
                             {
-                                case TriggerSourceEnum.Timer:
+                                case TriggerSourceEnum.Time:
                                     // The interval time is scaled by 1000 and rounded. For
                                     // example, 0.0155 gives 15.5, which rounds to 16. Anything
                                     // below 0.0005 rounds to zero and is rejected.
@@ -296,7 +296,7 @@ namespace ReceiverManager
 
                                     if (triggerInterval == 0)
                                     {
-                                        resultStatus.SetError(ErrorCodesCommonEnum.Unknown,
+                                        resultStatus.SetError(ErrorCodesCommonEnum.GenericError,
                                             MessageStringResource.Error_TimeIntervalIsZero_Text);
                                     }
                                     break;
@@ -308,7 +308,7 @@ namespace ReceiverManager
                                         // chosen. Then it is 2 for a one-directional wheel and 4
                                         // otherwise.
                                         var tickSetting = 1;
-                                        if (_project.WheelTriggerResolutionMode == WheelTriggerResolutionModes.Smallest)
+                                        if (_project.WheelTriggerResolutionMode == WheelTriggerResolutionModes.High)
                                         {
                                             if (_project.WheelConfiguration.OneDirectionalWheel)
                                             {
@@ -325,8 +325,8 @@ namespace ReceiverManager
                                         // 200 ticks.
                                         triggerInterval = (uint)Math.Round(project.WheelConfiguration.Calibration * tickSetting * project.TriggerDistanceInMetersForWheel, 0);
 
-                                        triggerMode = project.WheelConfiguration.OneDirectionalWheel ? TriggerModeForWheelEnum.OneWay : TriggerModeForWheelEnum.TwoWay;
-                                        if (project.WheelMeasurementDirection != DirectionEnum.Auto)
+                                        triggerMode = project.WheelConfiguration.OneDirectionalWheel ? TriggerModeForWheelEnum.OneDirectional : TriggerModeForWheelEnum.Normal;
+                                        if (project.WheelMeasurementDirection != DirectionEnum.Automatic)
                                         {
                                             triggerDirection = (int)project.WheelMeasurementDirection;
                                         }
@@ -341,11 +341,11 @@ namespace ReceiverManager
                                         // supports wheel triggers. Its result replaces
                                         // resultStatus, so a failure here skips the trigger setup
                                         // below.
-                                        if (receiver?.HasSupportedFirmwareForFunctionality(ReceiverFunctionality.WheelTrigger) == true)
+                                        if (receiver?.HasSupportedFirmwareForFunctionality(ReceiverFunctionality.WheelTriggerHighResolutionMode) == true)
                                         {
 
-                                            resultStatus = PerformCommandWithParameters(receiver, CommandGroupEnum.WheelTrigger, CommandWithGroupsEnum.WheelResolution,
-                                             new[] { (uint)(project.WheelTriggerResolutionMode == WheelTriggerResolutionModes.Smallest ? 1 : 0) }, AnswerWaitModeEnum.None);
+                                            resultStatus = PerformCommandWithParameters(receiver, CommandGroupEnum.WHEEL_SETTINGS, CommandWithGroupsEnum.WHEEL_SETTINGS_HIGH_PERCISION_MODE,
+                                             new[] { (uint)(project.WheelTriggerResolutionMode == WheelTriggerResolutionModes.High ? 1 : 0) }, AnswerWaitModeEnum.DoNotWait);
 
 
 
@@ -353,21 +353,21 @@ namespace ReceiverManager
                                     }
                                     else
                                     {
-                                        resultStatus.SetError(ErrorCodesCommonEnum.Unknown, MessageStringResource.Error_NoValidWheelSelectedAndTriggerTypeIsWheel_Text);
+                                        resultStatus.SetError(ErrorCodesCommonEnum.GenericError, MessageStringResource.Error_NoValidWheelSelectedAndTriggerTypeIsWheel_Text);
                                         _logger.WriteLog(LogLevelEnum.Error, resultStatus.Error);
                                     }
                                     break;
                                 // A DMI source needs no trigger setup here. Both the trigger step
                                 // and the start command are skipped for it.
-                                case TriggerSourceEnum.DMI:
+                                case TriggerSourceEnum.Manual:
                                     break;
                                 default:
-                                    resultStatus.SetError(ErrorCodesCommonEnum.Unknown, $"The trigger source for the project is invalid! Trigger source:{project.TriggerSourceType}");
+                                    resultStatus.SetError(ErrorCodesCommonEnum.GenericError, $"The trigger source for the project is invalid! Trigger source:{project.TriggerSourceType}");
                                     _logger.WriteLog(LogLevelEnum.Error, resultStatus.Error);
                                     break;
                             }
 
-                            if (string.IsNullOrEmpty(resultStatus.Error) && project.TriggerSourceType != TriggerSourceEnum.DMI)
+                            if (string.IsNullOrEmpty(resultStatus.Error) && project.TriggerSourceType != TriggerSourceEnum.Manual)
                             {
                                 resultStatus = SetTriggerParametersOnMasterReceiver(0, project.TriggerSourceType,
                                     triggerMode, triggerInterval,
@@ -375,7 +375,7 @@ namespace ReceiverManager
                                     ? triggerDirection * project.WheelConfiguration.Direction : 1));
                                 if (resultStatus.IsSuccess)
                                 {
-                                    _logger.WriteLog(LogLevelEnum.Debug,
+                                    _logger.WriteLog(LogLevelEnum.Info,
                                         $"Starting measure. Trigger parameters set successfully");
                                 }
                                 else
@@ -417,11 +417,11 @@ namespace ReceiverManager
                             // set back to false.
                             _project.ProjectStatus.MeasureOngoing = true;
                             _project.SetDataPacketsPerTrace(GetNumberOfFramesPerTrace(project.Samples));
-                            _logger.WriteLog(LogLevelEnum.Debug, $"Start measure prepared! Samples:{_project.Samples}");
-                            _project.ProjectStatus.Clear(ClearEnum.ProjectBuffers);
+                            _logger.WriteLog(LogLevelEnum.Info, $"Start measure prepared! Samples:{_project.Samples}");
+                            _project.ProjectStatus.Clear(ClearEnum.All);
 
 
-                            if (project.TriggerSourceType != TriggerSourceEnum.DMI)
+                            if (project.TriggerSourceType != TriggerSourceEnum.Manual)
                             {
                                 var status = SendStartCommandToReceivers(startMode);
                                 if (status.IsError)
@@ -435,7 +435,7 @@ namespace ReceiverManager
                                 }
                                 else
                                 {
-                                    _logger.WriteLog(LogLevelEnum.Debug, $"Measure started. Swath {_project.ProjectStatus.Swath}");
+                                    _logger.WriteLog(LogLevelEnum.Info, $"Measure started. Swath {_project.ProjectStatus.Swath}");
                                     _project.MeasureStarted();
                                 }
                             }
@@ -450,11 +450,11 @@ namespace ReceiverManager
 
             if (resultStatus.IsSuccess)
             {
-                _logger.WriteLog(LogLevelEnum.Debug, $"Start measure success");
+                _logger.WriteLog(LogLevelEnum.Info, $"Start measure success");
             }
             else
             {
-                _logger.WriteLog(LogLevelEnum.Debug, $"Start measure failed:{resultStatus.ErrorCode}. Error:{resultStatus.Error}");
+                _logger.WriteLog(LogLevelEnum.Info, $"Start measure failed:{resultStatus.ErrorCode}. Error:{resultStatus.Error}");
             }
 
             return resultStatus;
@@ -469,13 +469,13 @@ namespace ReceiverManager
         {
             var result = new ResultStatus();
 
-            _logger.WriteLog(LogLevelEnum.Debug, $"Stop measure triggered");
+            _logger.WriteLog(LogLevelEnum.Info, $"Stop measure triggered");
 
             OperationResult<ulong> status = null;
 
             // For DMI no stop command is sent. Instead each receiver is told the last trace
             // numbers it should reach for channels A and B.
-            if (_project.TriggerSourceType != TriggerSourceEnum.DMI)
+            if (_project.TriggerSourceType != TriggerSourceEnum.Manual)
             {
                 if ((status = SendStopCommandToReceivers()).IsError)
                 {
@@ -514,7 +514,7 @@ namespace ReceiverManager
                 result.SetError(status);
             }
 
-            _logger.WriteLog(LogLevelEnum.Debug, $"Stop measure sent with status:{result.ErrorCode}. {(result.IsError ? ("Error :" + result.Error) : "")}");
+            _logger.WriteLog(LogLevelEnum.Info, $"Stop measure sent with status:{result.ErrorCode}. {(result.IsError ? ("Error :" + result.Error) : "")}");
 
             return result;
         }

@@ -187,18 +187,18 @@ namespace ReceiverManager
             _receiverCommandLock = new object();
             _receiverSignalObject = new AutoResetEvent(false);
             _receiverCommandQueue = new List<ReceiverCommandInfo>();
-            // The address is fixed here and is exposed unchanged through
-            // RequiredIpAddressForRaptor.
-            _requiredIpAddressForRaptor = "10.10.255.252";
+            // The address comes from the settings (default 10.10.255.252) and is exposed unchanged
+            // through RequiredIpAddressForRaptor.
+            _requiredIpAddressForRaptor = NetworkAddressSettings.RequiredIpAddressForRaptor;
             _sendInitializeLock = new object();
             _shallUseKeepAlive = true;
             // Stop requests use SendBeforeHaltAndReset by default.
-            _stopScanMode = StopScanModeEnum.SendBeforeHaltAndReset;
+            _stopScanMode = StopScanModeEnum.StopAsSoonAsPossibleAndClearDetectedReceivers;
             _scanSettings = new ScanSettingsInfo();
             _sentPackets = new Dictionary<ushort, CommandInfo>();
             _sentPacketsNewStructure = new Dictionary<long, CommandInfo>();
             _sentStopCommandsToNonConnectedUnits = new HashSet<EndPoint>();
-            _startAndStopMeasureState = MeasureStartAndStopStatesEnum.NoAction;
+            _startAndStopMeasureState = MeasureStartAndStopStatesEnum.MeasureStopped;
             _timerStatusCheck = new Timer(250);
             _timerWriteTraces = new Timer(250);
             _waitForSend = new AutoResetEvent(false);
@@ -274,17 +274,17 @@ namespace ReceiverManager
                 switch (_batteryLevelForSystem)
                 {
                     case BatteryLevelEnum.Critical:
-                        _eventAggregator?.GetEvent<NotifyIssueEvent>().Publish(new NotifyIssueInfo(MessageLevelEnum.Error, IssueCategory.LowBattery, "Battery level is critical"));
+                        _eventAggregator?.GetEvent<NotifyIssueEvent>().Publish(new NotifyIssueInfo(MessageLevelEnum.Error, IssueCategory.Battery, "Battery level is critical"));
                         break;
 
                     case BatteryLevelEnum.Low:
-                        _eventAggregator?.GetEvent<NotifyIssueEvent>().Publish(new NotifyIssueInfo(MessageLevelEnum.Warning, IssueCategory.LowBattery, "Battery level is low"));
+                        _eventAggregator?.GetEvent<NotifyIssueEvent>().Publish(new NotifyIssueInfo(MessageLevelEnum.Warning, IssueCategory.Battery, "Battery level is low"));
                         break;
                 }
 
-                if (_batteryLevelForSystem == BatteryLevelEnum.Ok && (oldValue == BatteryLevelEnum.Low || oldValue == BatteryLevelEnum.Critical))
+                if (_batteryLevelForSystem == BatteryLevelEnum.Full && (oldValue == BatteryLevelEnum.Low || oldValue == BatteryLevelEnum.Critical))
                 {
-                    _eventAggregator?.GetEvent<NotifyIssueEvent>().Publish(new NotifyIssueInfo(MessageLevelEnum.None, IssueCategory.LowBattery));
+                    _eventAggregator?.GetEvent<NotifyIssueEvent>().Publish(new NotifyIssueInfo(MessageLevelEnum.None, IssueCategory.Battery, null));
                 }
             }
         }
@@ -352,7 +352,7 @@ namespace ReceiverManager
                     return;
                 _receiverMode = value;
 
-                if (_receiverMode == ReceiverConfigurationModeEnum.SingleReceiver)
+                if (_receiverMode == ReceiverConfigurationModeEnum.OneReceiver)
                 {
                     // Remove any non-connected antennas
                     Receivers.RemoveAllNonConnected();
@@ -375,7 +375,7 @@ namespace ReceiverManager
                     if (Receivers.Count == 1)
                     {
                         // The single remaining unit is treated as a Recorder that uses channel 0.
-                        SetReceiverType(Receivers[0], ReceiverProductionLineEnum.Recorder, out _);
+                        SetReceiverType(Receivers[0], ReceiverProductionLineEnum.Other, out _);
                         SetInternalChannels(Receivers[0], 0);
                     }
                 }
@@ -433,9 +433,9 @@ namespace ReceiverManager
                     // Once in ScanningBreak, only a move to Idle is accepted and every other
                     // requested state is dropped. The leave from a break also waits for the
                     // stop-order mutex after the lock is released.
-                    if (_stateForScanning == StateForScanningEnum.ScanningBreak)
+                    if (_stateForScanning == StateForScanningEnum.StopScanningProcess)
                     {
-                        if (value != StateForScanningEnum.Idle)
+                        if (value != StateForScanningEnum.None)
                             return;
                         mutexLocked = true;
                     }
@@ -447,18 +447,18 @@ namespace ReceiverManager
                     if (_stopScanPending)
                         switch (value)
                         {
-                            case StateForScanningEnum.Scanning:
+                            case StateForScanningEnum.FetchInformationFromDetectedReceivers:
                                 break;
 
-                            case StateForScanningEnum.ScanningBreak:
+                            case StateForScanningEnum.StopScanningProcess:
                                 stopScanStateIsPending = false;
                                 break;
 
                             default:
-                                if (_stateForScanning != StateForScanningEnum.Startup)
+                                if (_stateForScanning != StateForScanningEnum.RestartScanning)
                                 {
                                     stopScanStateIsPending = false;
-                                    value = StateForScanningEnum.ScanningBreak;
+                                    value = StateForScanningEnum.StopScanningProcess;
                                     _stopScanPending = false;
                                 }
 
@@ -469,16 +469,16 @@ namespace ReceiverManager
                     // answer wait for AutomatedScan, or the detection wait for
                     // DetectMultipleReceivers. Startup is never entered directly from
                     // ScanningBreak.
-                    if (value == StateForScanningEnum.Startup)
+                    if (value == StateForScanningEnum.RestartScanning)
                         switch (_stateForScanning)
                         {
-                            case StateForScanningEnum.AutomatedScan:
+                            case StateForScanningEnum.ScanningReceivers:
                                 CheckAndReleaseWaitingForAnswer();
                                 break;
-                            case StateForScanningEnum.DetectMultipleReceivers:
+                            case StateForScanningEnum.WaitForUserAction:
                                 _mreDetectReceivers.Set();
                                 break;
-                            case StateForScanningEnum.ScanningBreak:
+                            case StateForScanningEnum.StopScanningProcess:
                                 return;
                         }
 
@@ -487,7 +487,7 @@ namespace ReceiverManager
                     if (!_stopScanPending || stopScanStateIsPending)
                     {
                         _stateForScanning = value;
-                        if (_stateForScanning == StateForScanningEnum.Idle && _waitUntilScanningStopsHandle != null)
+                        if (_stateForScanning == StateForScanningEnum.None && _waitUntilScanningStopsHandle != null)
                             _waitUntilScanningStopsHandle.Set();
 
                         var warningText = "";
@@ -495,10 +495,10 @@ namespace ReceiverManager
                         // in single-receiver mode, channels are assigned, and channel data is
                         // created. Internal GPS is then started for X2 units with UBlox, and for
                         // Recorder units unless measuring without positioning is allowed.
-                        if (_stateForScanning == StateForScanningEnum.Idle)
+                        if (_stateForScanning == StateForScanningEnum.None)
                         {
                             _project.VerifyArray(ReceiverMode, this, !_scanSettings.VerifyAfterScan);
-                            if (_projectSettingsService != null && _projectSettingsService.MeasureMode == ReceiverConfigurationModeEnum.SingleReceiver)
+                            if (_projectSettingsService != null && _projectSettingsService.MeasureMode == ReceiverConfigurationModeEnum.OneReceiver)
                                 _project.CalculateArraySizeAndPosition();
                             if (_project.ChannelConfiguration != null)
                             {
@@ -510,8 +510,8 @@ namespace ReceiverManager
                             if (_project.Receivers.Count > 0)
                                 foreach (var rec in _project.Receivers)
                                 {
-                                    if (rec.ReceiverProductionLine == ReceiverProductionLineEnum.X2 && _project.PositioningSystem == PositioningSystemEnum.UBlox
-                                        || rec.ReceiverProductionLine == ReceiverProductionLineEnum.Recorder && (_projectSettingsService == null || !_projectSettingsService.AllowMeasureWithoutPositioning))
+                                    if (rec.ReceiverProductionLine == ReceiverProductionLineEnum.Other && _project.PositioningSystem == PositioningSystemEnum.GPS
+                                        || rec.ReceiverProductionLine == ReceiverProductionLineEnum.Other && (_projectSettingsService == null || !_projectSettingsService.AllowMeasureWithoutPositioning))
                                     {
                                         _logger.WriteLog(LogLevelEnum.Info, $"Initializing internal GPS for {rec.Name} - (prod line {rec.ReceiverProductionLine})");
                                         SetInternalGpsMode(rec, true);
@@ -527,7 +527,7 @@ namespace ReceiverManager
 
                     // This runs even when the stored state did not change, so anyone waiting for
                     // the scan to complete is always released once Idle is requested.
-                    if (value == StateForScanningEnum.Idle)
+                    if (value == StateForScanningEnum.None)
                     {
                         _mreWaitForScanToComplete.Set();
                         _eventAggregator?.GetEvent<AntennaDetectionCompleteEvent>().Publish(_project.ReceiverList);
@@ -553,7 +553,7 @@ namespace ReceiverManager
             {
                 // Only one GetDeviceInformation request is kept queued. A new request replaces the
                 // older ones, while other commands may be queued more than once.
-                if (_receiverCommandQueue.Any(o => o.Command == command && command == CommandWithGroupsEnum.GetDeviceInformation))
+                if (_receiverCommandQueue.Any(o => o.Command == command && command == CommandWithGroupsEnum.SYSTEM_HARDWARE_INFORMATION))
                     _receiverCommandQueue.RemoveAll(o => o.Command == command);
                 _receiverCommandQueue.Add(new ReceiverCommandInfo(receiver, commandGroup, command, parameters)
                 {
@@ -573,7 +573,7 @@ namespace ReceiverManager
             {
                 // The same dedup rule applies here for the payload overload as for the parameter
                 // overload above.
-                if (_receiverCommandQueue.Any(o => o.Command == command && command == CommandWithGroupsEnum.GetDeviceInformation))
+                if (_receiverCommandQueue.Any(o => o.Command == command && command == CommandWithGroupsEnum.SYSTEM_HARDWARE_INFORMATION))
                     _receiverCommandQueue.RemoveAll(o => o.Command == command);
                 _receiverCommandQueue.Add(new ReceiverCommandInfo(receiver, commandGroup, command, payload)
                 {

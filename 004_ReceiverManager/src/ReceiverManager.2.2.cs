@@ -73,8 +73,8 @@ namespace ReceiverManager
 
                     int calibrationStep = 0;
                     var fwSupportsDelayMatch =
-                        IsCommandSupportedForReceiver(channel.Receiver, CommandGroupEnum.Calibration,
-                            CommandWithGroupsEnum.CalibrationSetDelayMatch);
+                        IsCommandSupportedForReceiver(channel.Receiver, CommandGroupEnum.ANTENNA_SETTINGS,
+                            CommandWithGroupsEnum.ANTENNA_SETTINGS_CALIBRATION);
 
                     // Receivers with an FPGA version in this inclusive range skip straight to
                     // first-peak detection. Delay matching is forced off for them, so the delay
@@ -108,14 +108,14 @@ namespace ReceiverManager
                                     if (calibrationStep == 0)
                                     {
                                         paramResult = PerformCommandWithParameters(channel.Receiver,
-                                            CommandGroupEnum.Calibration, CommandWithGroupsEnum.CalibrationSetClippedSamples,
+                                            CommandGroupEnum.ANTENNA_SETTINGS, CommandWithGroupsEnum.ANTENNA_SETTINGS_CLIPPED_SAMPLES,
                                             new uint[] { 0, 0 });
                                         if (paramResult.IsSuccess)
                                         {
                                             _logger.WriteLog(LogLevelEnum.Info, $"Set signal position to {calibrationSignalPosition}!");
                                             // Initial setting of signal position. Will change later if signal is not found at this position
-                                            PerformCommandWithParameters(channel.Receiver, CommandGroupEnum.Calibration,
-                                                CommandWithGroupsEnum.CalibrationSetSignalPosition,
+                                            PerformCommandWithParameters(channel.Receiver, CommandGroupEnum.ANTENNA_SETTINGS,
+                                                CommandWithGroupsEnum.ANTENNA_SETTINGS_SIGNAL_POSITION,
                                                 new uint[] { 0, calibrationSignalPosition });
                                         }
                                     }
@@ -125,7 +125,7 @@ namespace ReceiverManager
                                     // not time out during the long calibration. After the task
                                     // ends, a normal timeout is restored.
                                     paramResult = PerformCommand(channel.Receiver,
-                                        CommandGroupEnum.System, CommandWithGroupsEnum.SystemSetKeepAliveTimeout,
+                                        CommandGroupEnum.SYSTEM, CommandWithGroupsEnum.SYSTEM_KEEP_ALIVE_INTERVAL,
                                         default(AnswerWaitModeEnum), new byte[] { 0xFF, 0xFF, 0xFF, 0xFF });
                                     break;
 
@@ -134,20 +134,20 @@ namespace ReceiverManager
                                     // step's successful result, so the loop still advances.
                                     if (fwSupportsDelayMatch)
                                     {
-                                        paramResult = PerformCommandWithParameters(channel.Receiver, CommandGroupEnum.Calibration, CommandWithGroupsEnum.CalibrationSetDelayMatch,
+                                        paramResult = PerformCommandWithParameters(channel.Receiver, CommandGroupEnum.ANTENNA_SETTINGS, CommandWithGroupsEnum.ANTENNA_SETTINGS_CALIBRATION,
                                             new uint[] { (uint)timeDelayStart });
                                     }
                                     break;
                                 case 3:
                                     _logger.WriteLog(LogLevelEnum.Info, "Set calibration settings as 50 stacks, 1024 samples and 128 runs!");
-                                    paramResult = PerformCommandWithParameters(channel.Receiver, CommandGroupEnum.Receiver,
-                                        CommandWithGroupsEnum.ReceiverSetHorizontalStacking, new uint[] { 50u });
+                                    paramResult = PerformCommandWithParameters(channel.Receiver, CommandGroupEnum.MEASURE_SETTINGS,
+                                        CommandWithGroupsEnum.MEASURE_SETTINGS_STACKS, new uint[] { 50u });
                                     if (paramResult.IsSuccess)
-                                        paramResult = PerformCommandWithParameters(channel.Receiver, CommandGroupEnum.Receiver,
-                                                      CommandWithGroupsEnum.ReceiverSetSamples, new uint[] { 1024u });
+                                        paramResult = PerformCommandWithParameters(channel.Receiver, CommandGroupEnum.MEASURE_SETTINGS,
+                                                      CommandWithGroupsEnum.MEASURE_SETTINGS_TRANSMISSION_SAMPLES, new uint[] { 1024u });
                                     if (paramResult.IsSuccess)
-                                        paramResult = PerformCommandWithParameters(channel.Receiver, CommandGroupEnum.Receiver,
-                                            CommandWithGroupsEnum.ReceiverSetRuns, new uint[] { 128u });
+                                        paramResult = PerformCommandWithParameters(channel.Receiver, CommandGroupEnum.MEASURE_SETTINGS,
+                                            CommandWithGroupsEnum.MEASURE_SETTINGS_RUNS, new uint[] { 128u });
                                     break;
                                 case 4:
                                     i = -1;
@@ -262,7 +262,7 @@ namespace ReceiverManager
                                 {
                                     _logger.WriteLog(LogLevelEnum.Info, $"Set signal position to {calibrationSignalPosition}!");
                                     var resultSignalPos = PerformCommandWithParameters(channel.Receiver,
-                                        CommandGroupEnum.Calibration, CommandWithGroupsEnum.CalibrationSetSignalPosition,
+                                        CommandGroupEnum.ANTENNA_SETTINGS, CommandWithGroupsEnum.ANTENNA_SETTINGS_SIGNAL_POSITION,
                                         new uint[] { 0, calibrationSignalPosition });
                                     if (resultSignalPos.IsError)
                                     {
@@ -273,7 +273,7 @@ namespace ReceiverManager
                             else if (calibrationSignalPosition != channel.Receiver.SignalPosition)
                             {
                                 var resultSignalPos = PerformCommandWithParameters(channel.Receiver,
-                                    CommandGroupEnum.Calibration, CommandWithGroupsEnum.CalibrationSetSignalPosition,
+                                    CommandGroupEnum.ANTENNA_SETTINGS, CommandWithGroupsEnum.ANTENNA_SETTINGS_SIGNAL_POSITION,
                                     new uint[] { 0, calibrationSignalPosition });
                                 if (resultSignalPos.IsError)
                                 {
@@ -305,8 +305,8 @@ namespace ReceiverManager
                     {
                         _logger.WriteLog(LogLevelEnum.Info, $"Set signal position for calibration to {calibrationBestSignalPosition}!");
                         // Setting of best signal position found
-                        PerformCommandWithParameters(channel.Receiver, CommandGroupEnum.Calibration,
-                            CommandWithGroupsEnum.CalibrationSetSignalPosition,
+                        PerformCommandWithParameters(channel.Receiver, CommandGroupEnum.ANTENNA_SETTINGS,
+                            CommandWithGroupsEnum.ANTENNA_SETTINGS_SIGNAL_POSITION,
                             new uint[] { 0, calibrationBestSignalPosition });
                     }
                     #endregion // Signal position
@@ -316,11 +316,11 @@ namespace ReceiverManager
                     // Converts the reflector distance into a sample offset. Case 5 adds the
                     // first-arrival zero crossing to this offset to get the expected echo
                     // position.
-                    var triggerSample = Utility.GetSamplesFromDepth(DepthScaleEnum.Sample, channel.AdcFrequency, (uint)channel.Runs, reflectorClickNumberSearchCenter);
+                    var triggerSample = Utility.GetSamplesFromDepth(DepthScaleEnum.Time, channel.AdcFrequency, (uint)channel.Runs, reflectorClickNumberSearchCenter, _projectSettingsService?.SoilVelocity ?? 0);
                     var tolerence = 0.2; //20cm (slightly less or more)
                     // The search window is the ±0.2 m tolerance taken twice, converted to samples
                     // at ground velocity.
-                    var bounds = Utility.GetSamplesFromDepth(DepthScaleEnum.Sample, channel.AdcFrequency, (uint)channel.Runs, tolerence * 2.0,
+                    var bounds = Utility.GetSamplesFromDepth(DepthScaleEnum.Time, channel.AdcFrequency, (uint)channel.Runs, tolerence * 2.0,
                         Constants.VelocityGroundInMeterPerSecond);//Samples to go up or down from click
 
                     // This is full scale for the bit mode: 65535 for 16-bit traces, otherwise
@@ -441,7 +441,7 @@ namespace ReceiverManager
                                     // The new delay is sent to the receiver before returning to
                                     // step 0, so the next 11 traces are measured with it.
                                     PerformCommandWithParameters(channel.Receiver,
-                                        CommandGroupEnum.Calibration, CommandWithGroupsEnum.CalibrationSetDelayMatch,
+                                        CommandGroupEnum.ANTENNA_SETTINGS, CommandWithGroupsEnum.ANTENNA_SETTINGS_CALIBRATION,
                                         new uint[] { (uint)timeDelayStart });
                                     calibrationStep = 0;
                                 }
@@ -523,7 +523,7 @@ namespace ReceiverManager
                                 if (triggerSample > 0)
                                 {
                                     var foundPeaks =
-                                        channel.LastReceivedTrace.FindPeak(PeakTypeEnum.SampleMaxWithParity,
+                                        channel.LastReceivedTrace.FindPeak(PeakTypeEnum.MaximumPeakAbsoluteValue,
                                             triggerSample - sampleLowerBound, bounds * 2);
                                     if (foundPeaks.Item1 >= 0)
                                     {
@@ -554,11 +554,11 @@ namespace ReceiverManager
                                 {
                                     sampleLowerBound = bounds;
                                     while (reflectionPeak - sampleLowerBound <= zeroCrossing) sampleLowerBound = sampleLowerBound / 2;//Make sure bounds match calibration signal settings
-                                    clickNumberPeakLocations[0] = channel.LastReceivedTrace.FindNearestPeak(reflectionPeak - 1, sampleLowerBound, -1, directionOfTheSearch: -1);
+                                    clickNumberPeakLocations[0] = channel.LastReceivedTrace.FindNearestPeak(reflectionPeak - 1, sampleLowerBound, -1, direction: -1);
 
                                     reflectionPeak = calibrationPoints[0];
                                     sampleLowerBound = bounds;//Make sure bounds match calibration signal settings
-                                    clickNumberPeakLocations[1] = channel.LastReceivedTrace.FindNearestPeak(reflectionPeak + 1, sampleLowerBound, -1, directionOfTheSearch: 1);
+                                    clickNumberPeakLocations[1] = channel.LastReceivedTrace.FindNearestPeak(reflectionPeak + 1, sampleLowerBound, -1, direction: 1);
                                     
                                     // Result is the point closest to zerocrossing of the sample bounds
                                     calibrationPoints[1] = System.Math.Abs(channel.LastReceivedTrace[clickNumberPeakLocations[0]]) > System.Math.Abs(channel.LastReceivedTrace[clickNumberPeakLocations[1]]) ? clickNumberPeakLocations[0] : clickNumberPeakLocations[1];
@@ -570,14 +570,14 @@ namespace ReceiverManager
                                     // The backward search may go at most back to the first-arrival
                                     // zero crossing.
                                     sampleLowerBound = reflectionPeak - zeroCrossing; // Maximum reduction is to 0
-                                    previousZeroCrossing = reflectionPeak = channel.LastReceivedTrace.FindNearestPeak(reflectionPeak - 1, sampleLowerBound, -1, directionOfTheSearch: -1);
+                                    previousZeroCrossing = reflectionPeak = channel.LastReceivedTrace.FindNearestPeak(reflectionPeak - 1, sampleLowerBound, -1, direction: -1);
                                     clickNumberPeakLocations[0] = previousZeroCrossing;
 
                                     reflectionPeak = calibrationPoints[0];
                                     // The forward search may reach up to the last sample of the
                                     // trace.
                                     sampleLowerBound = channel.Samples - reflectionPeak - 1; // Maximum reduction is from calibrationPoints[0] to the end of the array
-                                    reflectionPeak = channel.LastReceivedTrace.FindNearestPeak(reflectionPeak + 1, sampleLowerBound, -1, directionOfTheSearch: 1);
+                                    reflectionPeak = channel.LastReceivedTrace.FindNearestPeak(reflectionPeak + 1, sampleLowerBound, -1, direction: 1);
                                     clickNumberPeakLocations[1] = reflectionPeak;
 
                                     // Result is the peak closest to peak of the sample bounds
@@ -618,7 +618,7 @@ namespace ReceiverManager
                                 // This saves the receiver's current settings to flash. A failure
                                 // here marks calibration as failed, so the settings are restored
                                 // below.
-                                paramResult = PerformCommand(channel.Receiver, CommandGroupEnum.System, CommandWithGroupsEnum.SystemSaveSettingsInFlash);
+                                paramResult = PerformCommand(channel.Receiver, CommandGroupEnum.SYSTEM, CommandWithGroupsEnum.SYSTEM_SAVE_PARAMETERS_TO_FLASH);
                                 if (paramResult.IsError)
                                 {
                                     lastCalibrationError = "Could not save parameters to flash!";
@@ -661,24 +661,24 @@ namespace ReceiverManager
                     if (!calibrationComplete)
                     {
                         PerformCommandWithParameters(channel.Receiver,
-                            CommandGroupEnum.Calibration, CommandWithGroupsEnum.CalibrationSetSignalPosition,
+                            CommandGroupEnum.ANTENNA_SETTINGS, CommandWithGroupsEnum.ANTENNA_SETTINGS_SIGNAL_POSITION,
                             new uint[] { 0, (uint)originalSignalPosition });
                         PerformCommandWithParameters(channel.Receiver,
-                            CommandGroupEnum.Calibration, CommandWithGroupsEnum.CalibrationSetDelayMatch,
+                            CommandGroupEnum.ANTENNA_SETTINGS, CommandWithGroupsEnum.ANTENNA_SETTINGS_CALIBRATION,
                             new uint[] { originalDelay });
                     }
                     else if ((fwSupportsDelayMatch) && (bestCalibrationAccuracyAtTimeDelay != 0))
                     {
-                        PerformCommandWithParameters(channel.Receiver, CommandGroupEnum.Calibration, CommandWithGroupsEnum.CalibrationSetDelayMatch,
+                        PerformCommandWithParameters(channel.Receiver, CommandGroupEnum.ANTENNA_SETTINGS, CommandWithGroupsEnum.ANTENNA_SETTINGS_CALIBRATION,
                             new uint[] { (uint)bestCalibrationAccuracyAtTimeDelay });
-                        PerformCommand(channel.Receiver, CommandGroupEnum.System, CommandWithGroupsEnum.SystemSaveSettingsInFlash);
+                        PerformCommand(channel.Receiver, CommandGroupEnum.SYSTEM, CommandWithGroupsEnum.SYSTEM_SAVE_PARAMETERS_TO_FLASH);
                     }
                     // Clipped samples are always restored, because initialization set them to 0.
-                    PerformCommandWithParameters(channel.Receiver, CommandGroupEnum.Calibration, CommandWithGroupsEnum.CalibrationSetClippedSamples,
+                    PerformCommandWithParameters(channel.Receiver, CommandGroupEnum.ANTENNA_SETTINGS, CommandWithGroupsEnum.ANTENNA_SETTINGS_CLIPPED_SAMPLES,
                     new uint[] { 0, (uint)originalClippedSamples });
 
                     if (!calibrationComplete)
-                        taskResult.SetError(ErrorCodesCommonEnum.OtherError, "Calibration incomplete");
+                        taskResult.SetError(ErrorCodesCommonEnum.GenericError, "Calibration incomplete");
 
                     return taskResult;
                 });
@@ -695,15 +695,15 @@ namespace ReceiverManager
                     // This restores a normal keep-alive timeout in place of the all-0xFF value set
                     // during initialization: 200 for the 1400 MHz unmatched Excalibur line,
                     // otherwise 500.
-                    PerformCommandWithParameters(channel.Receiver, CommandGroupEnum.System, CommandWithGroupsEnum.SystemSetKeepAliveTimeout,
-                       new uint[] { (uint)(channel.Receiver.ReceiverProductionLine == ReceiverProductionLineEnum.UnmatchedFrequency1400MHzExcalibur
+                    PerformCommandWithParameters(channel.Receiver, CommandGroupEnum.SYSTEM, CommandWithGroupsEnum.SYSTEM_KEEP_ALIVE_INTERVAL,
+                       new uint[] { (uint)(channel.Receiver.ReceiverProductionLine == ReceiverProductionLineEnum.Other
                             ? 200
                             : 500)});
                     EnableKeepAliveChecks = true;
                 }
             }
             else
-                result.SetError(ErrorCodesCommonEnum.OtherError, "The channel does not have any connected receiver!");
+                result.SetError(ErrorCodesCommonEnum.GenericError, "The channel does not have any connected receiver!");
             return result;
         }
 
@@ -809,9 +809,9 @@ namespace ReceiverManager
         {
             switch (receiver.SystemType)
             {
-                case SystemTypeEnum.RUBY:
+                case SystemTypeEnum.Raptor:
                     return 0x50200800;
-                case SystemTypeEnum.Excalibur:
+                case SystemTypeEnum.Crossover:
                     return 0x49000126;
                 default:
                     return 0x50200800;

@@ -37,7 +37,7 @@ namespace ReceiverManager
             const int errorMessage = 2;
             const int successMessage = 3;
 
-            ResultStatus result = new ResultStatus(ErrorCodesCommonEnum.Success, null);
+            ResultStatus result = new ResultStatus((int)ErrorCodesCommonEnum.NoError, null);
 
             callback(infoMessage, "Start init. Scanning receivers...");
             RaptorData.ReceiverInfo initializedReceiver = null;
@@ -61,12 +61,12 @@ namespace ReceiverManager
                 // entry or type 0 stops the process before any command is sent.
                 if ((defaults == null) || (receiverTypeToAssign == 0))
                 {
-                    result.SetError(ErrorCodesCommonEnum.Failed, "No receiver type selected!");
+                    result.SetError(ErrorCodesCommonEnum.GenericError, "No receiver type selected!");
                     ok = false;
                 }
                 else if ((initializedReceiver.AntennaID > 0) && ((int)initializedReceiver.AntennaID != receiverTypeToAssign) && (CoreService.GetDefaultsForReceiverType(initializedReceiver.AntennaID) != null))
                 {
-                    result.SetError(ErrorCodesCommonEnum.Failed, $"Connected receiver type differs from the selected type ({receiverTypeToAssign})!");
+                    result.SetError(ErrorCodesCommonEnum.GenericError, $"Connected receiver type differs from the selected type ({receiverTypeToAssign})!");
                     ok = false;
                 }
 
@@ -74,7 +74,7 @@ namespace ReceiverManager
                 // passed in again so that the error text can show the minimum version.
                 if (initializedReceiver.FirmwareVersion < 1342177280u)
                 {
-                    result.SetError(ErrorCodesCommonEnum.Failed, $"Connected receiver firmware is too old. Minimum firmware for this tool is {QuadaLor.Core.CoreService.GetFirmwareVersionAsFormattedText(initializedReceiver.FirmwareVersion, 1342177280u)}. Upgrade firmware and try again!");
+                    result.SetError(ErrorCodesCommonEnum.GenericError, $"Connected receiver firmware is too old. Minimum firmware for this tool is {QuadaLor.Core.CoreService.GetFirmwareVersionAsFormattedText(initializedReceiver.FirmwareVersion, 1342177280u)}. Upgrade firmware and try again!");
                     ok = false;
                 }
 
@@ -96,8 +96,8 @@ namespace ReceiverManager
                             case 1:
                                 {
                                     callback(infoMessage, $"Setting receiver serial ({serialNumberToAssign}) to receiver");
-                                    result = PerformCommandWithParameters(initializedReceiver, CommandGroupEnum.Sense, CommandWithGroupsEnum.SENSE_SENSOR_INIT_SERIAL,
-                                         parameters: new uint[1] { (uint)serialNumberToAssign }, answerWaitMode: AnswerWaitModeEnum.WaitAnswerSinglePacket);
+                                    result = PerformCommandWithParameters(initializedReceiver, CommandGroupEnum.SYSTEM, CommandWithGroupsEnum.SYSTEM_ANTENNA_SERIAL,
+                                         payload: new uint[1] { (uint)serialNumberToAssign }, waitMode: AnswerWaitModeEnum.Wait);
 
                                     if (result.IsSuccess)
                                     {
@@ -128,8 +128,8 @@ namespace ReceiverManager
                                         // succeeded, and this result replaces the serial result. A
                                         // failure here therefore ends the loop after the success
                                         // message has already been reported.
-                                        result = PerformCommandWithParameters(initializedReceiver, CommandGroupEnum.Capture, CommandWithGroupsEnum.CAPTURE_OPERATION_SET_ANTENNA_PARAMS,
-                                           parameters: new uint[1] { initializedReceiver.AntennaNumber }, answerWaitMode: AnswerWaitModeEnum.WaitAnswerSinglePacket);
+                                        result = PerformCommandWithParameters(initializedReceiver, CommandGroupEnum.SYSTEM, CommandWithGroupsEnum.SYSTEM_ANTENNA_MODEL_ID,
+                                           payload: new uint[1] { initializedReceiver.AntennaNumber }, waitMode: AnswerWaitModeEnum.Wait);
                                     }
                                     else
                                         callback(errorMessage, $"Receiver serial failed to set: {result.Error}");
@@ -140,8 +140,8 @@ namespace ReceiverManager
                                 {
                                     callback(infoMessage, "Assign ADC channel to 1");
 
-                                    result = PerformCommandWithParameters(initializedReceiver, CommandGroupEnum.Tuning, CommandWithGroupsEnum.TUNING_OPERATION_ASSIGN_ADC_CHANNEL,
-                                       parameters: new uint[1] { 1 }, answerWaitMode: AnswerWaitModeEnum.WaitAnswerSinglePacket);
+                                    result = PerformCommandWithParameters(initializedReceiver, CommandGroupEnum.MEASURE_SETTINGS, CommandWithGroupsEnum.MEASURE_SETTINGS_ADC_CHANNEL,
+                                       payload: new uint[1] { 1 }, waitMode: AnswerWaitModeEnum.Wait);
 
                                     if (result.IsSuccess)
                                         callback(successMessage, $"Adc channel set successfully");
@@ -154,8 +154,8 @@ namespace ReceiverManager
                                 {
                                     callback(infoMessage, $"Set receiver type to {receiverTypeToAssign}");
 
-                                    result = PerformCommandWithParameters(initializedReceiver, CommandGroupEnum.Sense, CommandWithGroupsEnum.SENSE_SENSOR_SET_SENSOR_TYPE,
-                                        parameters: new uint[1] { (uint)receiverTypeToAssign }, answerWaitMode: AnswerWaitModeEnum.WaitAnswerSinglePacket);
+                                    result = PerformCommandWithParameters(initializedReceiver, CommandGroupEnum.SYSTEM, CommandWithGroupsEnum.SYSTEM_ANTENNA_ID,
+                                        payload: new uint[1] { (uint)receiverTypeToAssign }, waitMode: AnswerWaitModeEnum.Wait);
 
                                     if (result.IsSuccess)
                                         callback(successMessage, $"Receiver type set successfully");
@@ -171,10 +171,10 @@ namespace ReceiverManager
                                     {
                                         callback(infoMessage, $"Master antenna: Set receiver production line");
 
-                                        int productionLine = IReceiverInfo.GetProductionLineValue(ReceiverProductionLineEnum.Master);
+                                        int productionLine = ReceiverInfoProductionLine.GetProductionLineValue(ReceiverProductionLineEnum.Master);
 
-                                        result = PerformCommandWithParameters(initializedReceiver, CommandGroupEnum.Sense, CommandWithGroupsEnum.SENSE_SENSOR_INITIALIZE_LINE,
-                                            parameters: new uint[1] { (uint)productionLine }, answerWaitMode: AnswerWaitModeEnum.WaitAnswerSinglePacket);
+                                        result = PerformCommandWithParameters(initializedReceiver, CommandGroupEnum.SYSTEM, CommandWithGroupsEnum.SYSTEM_PRODUCTION_LINE,
+                                            payload: new uint[1] { (uint)productionLine }, waitMode: AnswerWaitModeEnum.Wait);
 
                                         if (result.IsSuccess)
                                             callback(successMessage, $"Set to master successfully");
@@ -207,8 +207,8 @@ namespace ReceiverManager
 
                             case 6:
                                 {
-                                    result = PerformCommandWithParameters(initializedReceiver, CommandGroupEnum.Sense, CommandWithGroupsEnum.SENSE_SENSOR_SET_ANTENNA_FREQUENCY,
-                                        parameters: new uint[2] { 0, defaults.AntennaFrequencyInMHz }, answerWaitMode: AnswerWaitModeEnum.WaitAnswerSinglePacket);
+                                    result = PerformCommandWithParameters(initializedReceiver, CommandGroupEnum.SYSTEM, CommandWithGroupsEnum.SYSTEM_ANTENNA_FREQUENCY,
+                                        payload: new uint[2] { 0, defaults.AntennaFrequencyInMHz }, waitMode: AnswerWaitModeEnum.Wait);
 
                                     if (result.IsSuccess)
                                         callback(successMessage, $"Antenna frequency info set to {defaults.AntennaFrequencyInMHz}");
@@ -218,7 +218,7 @@ namespace ReceiverManager
                                     if (result.IsSuccess)
                                     {
                                         callback(infoMessage, "Saving configuration");
-                                        result = PerformCommand(initializedReceiver, CommandGroupEnum.Sense, QuadaLor.Core.CommandWithGroupsEnum.SENSE_SENSOR_SAVE_SETTINGS);
+                                        result = PerformCommand(initializedReceiver, CommandGroupEnum.SYSTEM, QuadaLor.Core.CommandWithGroupsEnum.SYSTEM_SAVE_PARAMETERS_TO_FLASH);
 
                                         if (result.IsSuccess)
                                         {
@@ -227,8 +227,8 @@ namespace ReceiverManager
                                             // ScanningWithNoReceiversDetected passes through both
                                             // states. This is done only after the settings were
                                             // saved successfully.
-                                            StateForScanning = StateForScanningEnum.ScanningWithNoReceiversDetected;
-                                            StateForScanning = StateForScanningEnum.Waiting;
+                                            StateForScanning = StateForScanningEnum.RestartScanning;
+                                            StateForScanning = StateForScanningEnum.WaitForUserAction;
                                         }
                                         else
                                             callback(errorMessage, $"Failed to save settings: {result.Error}");
@@ -290,8 +290,8 @@ namespace ReceiverManager
                         if ((receivedProtocolId == 0x5555) && (receivedPacketId == 0x5502))
                             packetVersion = 1;
 
-                        if (_logger.ShallLog(DebugLoggingLevelsEnum.Communication))
-                            _logger.WriteLog(LogLevelEnum.Debug, $"Received packet with packet ID {receivedPacketId} and protocol ID {receivedProtocolId}. Packet version:{packetVersion}");
+                        if (_logger.ShallLog(DebugLoggingLevelsEnum.Ethernet))
+                            _logger.WriteLog(LogLevelEnum.Info, $"Received packet with packet ID {receivedPacketId} and protocol ID {receivedProtocolId}. Packet version:{packetVersion}");
                     }
 
 
@@ -330,7 +330,7 @@ namespace ReceiverManager
                                     packetLengthBytes = ByteOrderManager.ToUshort(data, 6);
                                     switch (command)
                                     {
-                                        case CommandWithGroupsEnum.RECEIVE_UBX_PSEUDO_MESSAGE:
+                                        case CommandWithGroupsEnum.OTHER_DATA_RELAY_MESSAGE_FROM_INTERNAL_GPS:
                                             //Information received from internal GPS
                                             var ubloxResult = UbloxHandler.InterpretMessage(data, 12, packetLengthBytes + 8 - 1);
                                             if (ubloxResult.IsSuccess)
@@ -361,7 +361,7 @@ namespace ReceiverManager
                                                                 if (_project != null)
                                                                     _project.ProjectStatus.InternalGpsSatellites = satelliteResult.IsSuccess ? satelliteResult.ReturnValue : -1;
 
-                                                                type = FrameTypeEnum.Internal;
+                                                                type = FrameTypeEnum.InternalGpsInfo;
                                                             }
                                                             else if (_detectedReceivers.ContainsKey(fromIp.Address))
                                                             {
@@ -449,7 +449,7 @@ namespace ReceiverManager
 
                                             break;
 
-                                        case CommandWithGroupsEnum.RECEIVE_NMEA_DATA_TO_HOST_PACKET:
+                                        case CommandWithGroupsEnum.OTHER_DATA_RELAY_MESSAGE_FROM_EXTERNAL_GPS:
                                             // The NMEA text starts at byte 12 and is 4 bytes
                                             // shorter than the stated packet length.
                                             var nmeaString = ByteOrderManager.ToString(data, 12, packetLengthBytes - 4);
@@ -459,14 +459,14 @@ namespace ReceiverManager
 
                                             break;
 
-                                        case CommandWithGroupsEnum.RECEIVE_KEEP_ALIVE:
+                                        case CommandWithGroupsEnum.OTHER_DATA_KEEP_ALIVE:
                                             //We can have keep alive information from other receivers and so on, so taking 
                                             if (_detectedReceivers.ContainsKey(fromIp.Address))
                                             {
                                                 var receiver = _detectedReceivers[fromIp.Address];
 
-                                                if (_logger.ShallLog(DebugLoggingLevelsEnum.KeepAlive))
-                                                    _logger.WriteLog(LogLevelEnum.Debug, $"Keep alive received from {fromIp.Address} (receiver {_detectedReceivers[fromIp.Address].SerialNumber})!");
+                                                if (_logger.ShallLog(DebugLoggingLevelsEnum.KeepAlve))
+                                                    _logger.WriteLog(LogLevelEnum.Info, $"Keep alive received from {fromIp.Address} (receiver {_detectedReceivers[fromIp.Address].SerialNumber})!");
 
                                                 // The timestamp only ever moves forward.
                                                 if (receiver.Status.LastKeepAliveReceived < DateTime.Now)
@@ -485,7 +485,7 @@ namespace ReceiverManager
                                                     {
                                                         switch (_startAndStopMeasureState)
                                                         {
-                                                            case MeasureStartAndStopStatesEnum.ReceiversRunning:                            //Set first tick point after receivers are running
+                                                            case MeasureStartAndStopStatesEnum.StartMeasureWaitingForWheelDirection:                            //Set first tick point after receivers are running
                                                                 var tickPosition = (int)ByteOrderManager.ToUint32(data, 16);
 
                                                                 if (_project.ProjectStatus.WheelTickPositionAtSwathStart == 0)
@@ -512,8 +512,8 @@ namespace ReceiverManager
                                                                 }
                                                                 break;
 
-                                                            case MeasureStartAndStopStatesEnum.ReceiversMeasuring:
-                                                            case MeasureStartAndStopStatesEnum.StopMeasureWaitingStopPacket:
+                                                            case MeasureStartAndStopStatesEnum.MeasureStarted:
+                                                            case MeasureStartAndStopStatesEnum.StopMeasureInitializing:
                                                                 _project.ProjectStatus.CurrentTickPosition = (int)ByteOrderManager.ToUint32(data, 16);
                                                                 break;
 
@@ -555,10 +555,10 @@ namespace ReceiverManager
                                                     if (receiver.ArrayIndex >= 0)
                                                     {
                                                         //Update battery level/GPS status etc indo only when receiver is master/special mode is used
-                                                        if ((_projectSettingsService.MeasureMode == ReceiverConfigurationModeEnum.Separate) ||
+                                                        if ((_projectSettingsService.MeasureMode == ReceiverConfigurationModeEnum.Mixed) ||
                                                             ((Receivers.ArrayInformation[receiver.ArrayIndex].MasterReceiverIndex >= 0) && (Receivers[Receivers.ArrayInformation[receiver.ArrayIndex].MasterReceiverIndex] == _detectedReceivers[fromIp.Address])))
                                                         {
-                                                            if (_project.PositioningSystem == PositioningSystemEnum.InternalGps)
+                                                            if (_project.PositioningSystem == PositioningSystemEnum.GPS)
                                                             {
                                                                 _project.ProjectStatus.InternalGpsState = (InternalGpsStateEnum)ByteOrderManager.ToUint32(data, 20);
 
@@ -600,12 +600,12 @@ namespace ReceiverManager
 
                     switch (type)
                     {
-                        case FrameTypeEnum.Normal:
+                        case FrameTypeEnum.AnswerCommand:
                             //Should be answer
                             receivedPacketId = ByteOrderManager.ToUshort(data, 18);
 
-                            if (_logger.ShallLog(DebugLoggingLevelsEnum.Communication))
-                                _logger.WriteLog(LogLevelEnum.Debug, $"Received answer from {fromIp} with packet number {receivedPacketId}; Pending sends:{_sentPackets.Count}");
+                            if (_logger.ShallLog(DebugLoggingLevelsEnum.Ethernet))
+                                _logger.WriteLog(LogLevelEnum.Info, $"Received answer from {fromIp} with packet number {receivedPacketId}; Pending sends:{_sentPackets.Count}");
 
                             // The mutex is released on every path that leaves the lookup, before
                             // any break.
@@ -616,7 +616,7 @@ namespace ReceiverManager
 
                                 // An answer that arrives after the sender gave up is thrown away,
                                 // and its entry is removed.
-                                if (_processedAnswer.Status == StatusMessageEnum.DidNotReceiveAnAnswer)
+                                if (_processedAnswer.Status == StatusMessageEnum.Timeout)
                                 {
                                     _sentPackets.Remove(receivedPacketId);
                                     _processedAnswer = null;
@@ -709,12 +709,12 @@ namespace ReceiverManager
                                         if (receivedAnswer.AnswerParameters[0] == 0xCCCCCCCC)
                                         {
                                             receivedAnswer.CommandGroup = 0xFF;
-                                            receivedAnswer.Status = StatusMessageEnum.DataNotFound;
+                                            receivedAnswer.Status = StatusMessageEnum.Error;
                                         }
                                     }
 
                                     if (parameterCount == -1)
-                                        _logger.WriteLog(LogLevelEnum.Debug, $"Command {_processedAnswer.CommandId},{_processedAnswer.SubCommand} recieved with parameter count not set.");
+                                        _logger.WriteLog(LogLevelEnum.Info, $"Command {_processedAnswer.CommandId},{_processedAnswer.SubCommand} recieved with parameter count not set.");
                                 }
                             }
 
@@ -723,7 +723,7 @@ namespace ReceiverManager
 
                             break;
 
-                        case FrameTypeEnum.Front:
+                        case FrameTypeEnum.TestMode:
                             // Front frames are read with BitConverter, so they use the machine's
                             // byte order, unlike the ByteOrderManager reads above.
                             var command = (CommandEnum)(BitConverter.ToUInt16(data, 22));
@@ -732,16 +732,16 @@ namespace ReceiverManager
 
                             switch (command)
                             {
-                                case CommandEnum.SDI_TEST_MODE:
+                                case CommandEnum.Test_SetTestMode:
                                     var testMode = (TestModeEnum)BitConverter.ToUInt32(data, 24);
                                     info = new TestModeInfo() { TestMode = testMode };
 
                                     switch (testMode)
                                     {
-                                        case TestModeEnum.Operational:
+                                        case TestModeEnum.None:
                                             break;
 
-                                        case TestModeEnum.SdiModeCollectWaveFormsOnly:
+                                        case TestModeEnum.Other:
                                             // Slot 0 holds the command, and slots 1 to 4 come from
                                             // bytes 28, 32, 36 and 40.
                                             info.Parameters = new uint[5];
@@ -754,12 +754,12 @@ namespace ReceiverManager
                                     }
                                     break;
 
-                                case CommandEnum.BROADCAST_SDI_TIMEING_RESULTS_FRONT:
-                                case CommandEnum.BROADCAST_SDI_RESULTS_STREAMING:
+                                case CommandEnum.Test_Reset:
+                                case CommandEnum.Test_SendNmea:
                                     info = new TestModeInfo() { Parameters = new uint[] { (uint)command } };
                                     break;
 
-                                case CommandEnum.BROADCAST_SDI_XTAL_FREQUENCY_CNT:
+                                case CommandEnum.Test_StopMeasure:
                                     info = new TestModeInfo();
                                     // Two words are read for each receiver, starting at byte 26.
                                     // For example, 3 receivers give 6 words from bytes 26 to 49,

@@ -26,9 +26,9 @@ namespace ReceiverManager
         /// <returns>True if it's supported, otherwise false.</returns>
         public bool IsCommandSupportedForReceiver(IReceiverInfo receiver, CommandGroupEnum commandGroup, CommandWithGroupsEnum command)
         {
-            if (commandGroup == CommandGroupEnum.eCommandGroup_ApiSendCommands)
+            if (commandGroup == CommandGroupEnum.ANTENNA_SETTINGS)
             {
-                if (command == CommandWithGroupsEnum.eCommandWithGroup_SetZeroTimeSample || command == CommandWithGroupsEnum.eCommandWithGroup_GetZeroTimeSample)
+                if (command == CommandWithGroupsEnum.ANTENNA_SETTINGS_ZERO_LEVEL || command == CommandWithGroupsEnum.ANTENNA_SETTINGS_ZERO_LEVEL)
                 {
                     // The top byte of the FPGA version, after shifting off the low 8 bits, is
                     // formatted as two uppercase hex digits so it can be compared with the family
@@ -42,9 +42,9 @@ namespace ReceiverManager
                         : receiver.FirmwareVersion >= 1344275202u;
                 }
             }
-            else if (commandGroup == CommandGroupEnum.eCommandGroup_setSettings)
+            else if (commandGroup == CommandGroupEnum.ANTENNA_SETTINGS)
             {
-                if (command == CommandWithGroupsEnum.eCommandWithGroup_DelayAdjust)
+                if (command == CommandWithGroupsEnum.ANTENNA_SETTINGS_CALIBRATION)
                 {
                     // Delay adjustment is refused only for the "BA" FPGA family. Every other
                     // family, including unknown ones, is treated as supported.
@@ -67,9 +67,9 @@ namespace ReceiverManager
             // other system type is reported as unsupported.
             switch (receiver.SystemType)
             {
-                case SystemTypeEnum.eSystemType_Voyager:
+                case SystemTypeEnum.Crossover:
                     return receiver.FirmwareVersion >= 1344276480u;
-                case SystemTypeEnum.eSystemType_Surveyor:
+                case SystemTypeEnum.Raptor:
                     return receiver.FirmwareVersion >= 1224737062;
                 default:
                     return false;
@@ -85,7 +85,7 @@ namespace ReceiverManager
         /// <param name="waitMode">The expected wait mode for the receiver answer.</param>
         /// <returns>A ResultStatus object, containing any return value as well as error status.</returns>
         public ResultStatus<uint[]> PerformCommand(IReceiverInfo receiver, CommandEnum command, uint[] parameters = null,
-            AnswerWaitModeEnum waitMode = AnswerWaitModeEnum.eAnswerWaitMode_DontWait)
+            AnswerWaitModeEnum waitMode = AnswerWaitModeEnum.DoNotWait)
         {
             ResultStatus<uint[]> res = new ResultStatus<uint[]>();
             ResultStatus<uint[]> resStatus1 = null;
@@ -93,21 +93,21 @@ namespace ReceiverManager
 
             // Every command is refused while a receiver scan is in progress, so these commands
             // cannot interfere with scanning.
-            if (_stateForScanning == StateForScanningEnum.RunNormal)
+            if (_stateForScanning == StateForScanningEnum.None)
             {
                 switch (command)
                 {
-                    case CommandEnum.eCommand_getPhase:
+                    case CommandEnum.GetClockChipPhase:
                         resStatus1 = GetClockChipPhase(receiver);
                         break;
-                    case CommandEnum.eCommand_KeepAlive:
-                        if (_logger.ShallLog(DebugLoggingLevelsEnum.KeepAliveCommands))
+                    case CommandEnum.PC_WORK:
+                        if (_logger.ShallLog(DebugLoggingLevelsEnum.KeepAlve))
                         {
                             _logger.WriteLog(LogLevelEnum.Info, String.Format("Sending keep alive to {0}", receiver.IpEndPoint));
                         }
                         // Keep-alive waits for success, unlike most other commands. A successful
                         // keep-alive reports the fixed return value { 1 }.
-                        resStatus2 = CreateAndSendPacketForReceiver(receiver, CommandEnum.eCommand_KeepAlive, AnswerWaitModeEnum.eAnswerWaitMode_WaitSucceeded, null);
+                        resStatus2 = CreateAndSendPacketForReceiver(receiver, CommandEnum.PC_WORK, AnswerWaitModeEnum.Wait, null);
                         if (resStatus2.IsSuccess)
                         {
                             resStatus1 = new ResultStatus<uint[]>
@@ -117,24 +117,24 @@ namespace ReceiverManager
                         }
 
                         break;
-                    case CommandEnum.eCommandWithGroup_SetSettingsPhase:
+                    case CommandEnum.SetClockChipPhase:
                         // The phase, offset and step cases read parameters[0] without checking it.
                         // Callers must pass at least one parameter for these commands.
                         resStatus2 = SetClockChipPhase(receiver, parameters[0] == 0 ? false : true);
                         break;
-                    case CommandEnum.eCommandWithGroup_SetOffset:
+                    case CommandEnum.SetClockChipOffset:
                         resStatus2 = SetClockChipOffset(receiver, parameters[0]);
                         break;
-                    case CommandEnum.eCommandWithGroup_SetSettingsMoveStep:
+                    case CommandEnum.SetClockChipStep:
                         resStatus2 = SetClockChipStep(receiver, parameters[0]);
                         break;
-                    case CommandEnum.eCommand_saveSettingsInMemory:
+                    case CommandEnum.Save:
                         resStatus2 = SaveSettingsInReceiverOldStructure(receiver);
                         break;
                     default:
                         // Any command not listed in this switch only sets an error here and is
                         // never sent.
-                        res.SetError(ErrorCodesCommonEnum.eGeneralErrorException,
+                        res.SetError(ErrorCodesCommonEnum.GenericError,
                             string.Format("Command {0} is not a supported command!", command));
                         break;
                 }
@@ -156,7 +156,7 @@ namespace ReceiverManager
             }
             else
             {
-                res.SetError(ErrorCodesCommonEnum.eGeneralErrorException,
+                res.SetError(ErrorCodesCommonEnum.GenericError,
                     string.Format("Command {0} cannot be used when scanning for receivers is ongoing. Current state:{1}", command, _stateForScanning));
                 _logger.WriteLog(LogLevelEnum.Warning, res.Error);
             }
@@ -179,7 +179,7 @@ namespace ReceiverManager
             IReceiverInfo receiver,
             CommandGroupEnum commandGroup,
             CommandWithGroupsEnum command,
-            AnswerWaitModeEnum waitMode = AnswerWaitModeEnum.eAnswerWaitMode_DontWait,
+            AnswerWaitModeEnum waitMode = AnswerWaitModeEnum.DoNotWait,
             byte[] payload = null,
             bool resultAsRawData = false,
             int timeout = 0)
@@ -205,7 +205,7 @@ namespace ReceiverManager
                 var answer = _receivedAnswers.GetTail(true);
                 // Answers that are not acknowledged leave ReturnValue unset, but the send status
                 // already copied into res still applies.
-                if (answer?.Status == StatusMessageEnum.eStatusMessage_Acknowledged)
+                if (answer?.Status == StatusMessageEnum.Ok)
                 {
                     if (resultAsRawData)
                     {
@@ -231,7 +231,7 @@ namespace ReceiverManager
         /// <param name="waitMode">The expected wait mode for the receiver answer.</param>
         /// <returns>A ResultStatus, indicating success or holding error status.</returns>
         public ResultStatus PerformCommandWithParameters(IReceiverInfo receiver, CommandGroupEnum commandGroup, CommandWithGroupsEnum command, uint[] payload,
-            AnswerWaitModeEnum waitMode = AnswerWaitModeEnum.eAnswerWaitMode_DontWait)
+            AnswerWaitModeEnum waitMode = AnswerWaitModeEnum.DoNotWait)
         {
             ResultStatus resStatus = new ResultStatus();
             bool handled = false;
@@ -240,86 +240,86 @@ namespace ReceiverManager
             // handled falls through and is sent to the receiver as big-endian bytes.
             switch (commandGroup)
             {
-                case CommandGroupEnum.eCommandGroup_setSettings:
+                case CommandGroupEnum.ANTENNA_SETTINGS:
                     switch (command)
                     {
-                        case CommandWithGroupsEnum.eCommandWithGroup_SignalPosition:
+                        case CommandWithGroupsEnum.ANTENNA_SETTINGS_SIGNAL_POSITION:
                             // Signal position and clipped samples read payload[1], so their
                             // payload must hold at least two values.
                             resStatus = SetSignalPosition(receiver, payload[1]);
                             handled = true;
                             break;
-                        case CommandWithGroupsEnum.eCommandWithGroup_ClippedSamples:
+                        case CommandWithGroupsEnum.ANTENNA_SETTINGS_CLIPPED_SAMPLES:
                             // The result of SetClippedSamples is not captured, so this case always
                             // reports success.
                             SetClippedSamples(receiver, payload[1]);
                             handled = true;
                             break;
-                        case CommandWithGroupsEnum.eCommandWithGroup_DelayAdjust:
+                        case CommandWithGroupsEnum.ANTENNA_SETTINGS_CALIBRATION:
                             resStatus = SetDelayAdjustment(receiver, payload[0]);
                             handled = true;
                             break;
-                        case CommandWithGroupsEnum.eCommandWithGroup_InternalChannels:
+                        case CommandWithGroupsEnum.ANTENNA_SETTINGS_CHANNEL_ACTIVATED:
                             resStatus = SetInternalChannels(receiver, (byte)payload[0], false);
                             handled = true;
                             break;
                     }
                     break;
-                case CommandGroupEnum.eCommandGroup_ApiSendCommands:
+                case CommandGroupEnum.SYSTEM:
                     switch (command)
                     {
-                        case CommandWithGroupsEnum.eCommandWithGroup_ReceiverType:
-                            ReceiverProductionLineEnum productionLine = IReceiverInfo.GetProductionLineFromValue(payload[0]);
+                        case CommandWithGroupsEnum.SYSTEM_PRODUCTION_LINE:
+                            ReceiverProductionLineEnum productionLine = ReceiverInfoProductionLine.GetProductionLineFromValue(payload[0]);
                             if (!SetReceiverType(receiver, productionLine, out string error))
                             {
-                                resStatus.SetError(ErrorCodesCommonEnum.eGeneralErrorException, error);
+                                resStatus.SetError(ErrorCodesCommonEnum.GenericError, error);
                             }
                             handled = true;
                             break;
-                        case CommandWithGroupsEnum.eCommandWithGroup_AntennaId:
+                        case CommandWithGroupsEnum.SYSTEM_ANTENNA_ID:
                             // The antenna ID is stored locally and the command is also sent on to
                             // the receiver, because handled stays false.
                             receiver.AntennaID = payload[0];
                             break;
                     }
                     break;
-                case CommandGroupEnum.eCommandGroup_MeasureSettings:
+                case CommandGroupEnum.MEASURE_SETTINGS:
                     switch (command)
                     {
-                        case CommandWithGroupsEnum.eCommandWithGroup_AutoStacks:
+                        case CommandWithGroupsEnum.MEASURE_SETTINGS_AUTOSTACKS:
                             // Auto stacks is applied locally and is also forwarded to the
                             // receiver, because handled stays false.
                             SetAutoStacksForReceivers(receiver, payload[0] == 1);
                             break;
-                        case CommandWithGroupsEnum.eCommandWithGroup_Runs:
+                        case CommandWithGroupsEnum.MEASURE_SETTINGS_RUNS:
                             SetRuns(receiver, payload[0]);
                             handled = true;
                             break;
-                        case CommandWithGroupsEnum.eCommandWithGroup_Stacks:
+                        case CommandWithGroupsEnum.MEASURE_SETTINGS_STACKS:
                             SetStacks(receiver, payload[0]);
                             handled = true;
                             break;
-                        case CommandWithGroupsEnum.eCommandWithGroup_Samples:
+                        case CommandWithGroupsEnum.MEASURE_SETTINGS_TRANSMISSION_SAMPLES:
                             resStatus = SetSamples(receiver, payload[0], waitMode);
                             handled = true;
                             break;
-                        case CommandWithGroupsEnum.eCommandWithGroup_AdcChannel:
+                        case CommandWithGroupsEnum.MEASURE_SETTINGS_ADC_CHANNEL:
                             resStatus = SetAdcChannel(receiver, (byte)payload[0]);
                             handled = true;
                             break;
                     }
                     break;
-                case CommandGroupEnum.eCommandGroup_ShootingSettings:
-                    if (command == CommandWithGroupsEnum.eCommandWithGroup_ShootingChannel)
+                case CommandGroupEnum.TRIG_SETTINGS:
+                    if (command == CommandWithGroupsEnum.TRIG_SETTINGS_SHOOTING_CHANNEL)
                     {
                         SetShootingChannelForSingleReceiver(receiver, (byte)payload[0], true);
                         handled = true;
                     }
                     break;
-                case CommandGroupEnum.eCommandGroup_InternalGps:
+                case CommandGroupEnum.INTERNAL_GPS:
                     // The flag is updated locally and the command is still forwarded. Only a first
                     // value of 1 means transmitters off.
-                    if (command == CommandWithGroupsEnum.eCommandWithGroup_InternalGpsTransmittersOff && payload != null && payload.Length != 0)
+                    if (command == CommandWithGroupsEnum.INTERNAL_GPS_STOP_MESSAGES_FROM_INTERNAL_GPS && payload != null && payload.Length != 0)
                     {
                         uint value = payload[0];
                         InternalGpsIsInitializingWithTransmittersOff = value == 1;
@@ -331,7 +331,7 @@ namespace ReceiverManager
             // checking ErrorCode still see the failure.
             if (!string.IsNullOrEmpty(resStatus.Error) && resStatus.ErrorCode == 0)
             {
-                resStatus.SetError(ErrorCodesCommonEnum.eGeneralErrorException, resStatus.Error);
+                resStatus.SetError(ErrorCodesCommonEnum.GenericError, resStatus.Error);
             }
 
             if (handled)
@@ -353,7 +353,7 @@ namespace ReceiverManager
         /// <param name="parameters">Optional parameters for the command.</param>
         /// <param name="waitMode">The expected wait mode for the receiver answer.</param>
         /// <returns></returns>
-        public async Task<uint[]> PerformCommandAsync(IReceiverInfo receiver, CommandEnum command, uint[] parameters = null, AnswerWaitModeEnum waitMode = AnswerWaitModeEnum.eAnswerWaitMode_DontWait)
+        public async Task<uint[]> PerformCommandAsync(IReceiverInfo receiver, CommandEnum command, uint[] parameters = null, AnswerWaitModeEnum waitMode = AnswerWaitModeEnum.DoNotWait)
         {
             // With no known receivers this returns null without sending anything.
             if (Receivers.Count == 0)
@@ -366,7 +366,7 @@ namespace ReceiverManager
                 uint[] returnValue = null;
 
                 // Only the settings-phase command is run. Every other command gives a null result.
-                if (command == CommandEnum.eCommandWithGroup_SetSettingsPhase)
+                if (command == CommandEnum.SetClockChipPhase)
                 {
                     var resStatus = PerformCommand(receiver, command, parameters, waitMode);
                     if (resStatus.IsSuccess)
@@ -404,7 +404,7 @@ namespace ReceiverManager
 
             var task = Task.Run(() =>
             {
-                resStatus = PerformCommand(receiver, commandGroup, command, AnswerWaitModeEnum.eAnswerWaitMode_DontWait, payload);
+                resStatus = PerformCommand(receiver, commandGroup, command, AnswerWaitModeEnum.DoNotWait, payload);
 
                 return resStatus;
             });
@@ -431,7 +431,7 @@ namespace ReceiverManager
             ResultStatus resStatus = new ResultStatus();
             // uBlox commands go only to Surveyor and Raptor receivers. A null or any other
             // receiver gets an empty success status.
-            if (ri == null || (ri.ReceiverProductionLine != ReceiverProductionLineEnum.Surveyor && ri.ReceiverProductionLine != ReceiverProductionLineEnum.Raptor))
+            if (ri == null || (ri.ReceiverProductionLine != ReceiverProductionLineEnum.Other && ri.ReceiverProductionLine != ReceiverProductionLineEnum.Other))
             {
                 return resStatus;
             }
@@ -442,7 +442,7 @@ namespace ReceiverManager
 
                 if (msg != null)
                 {
-                    if (_logger.ShallLog(DebugLoggingLevelsEnum.Ublox))
+                    if (_logger.ShallLog(DebugLoggingLevelsEnum.UbloxMessages))
                     {
                         _logger.WriteLog(LogLevelEnum.Info, String.Format("Ublox: Sending {0}!", uBloxCommand));
                     }
@@ -458,7 +458,7 @@ namespace ReceiverManager
                     }
                     // The command is queued, not sent at once. Errors reach resStatus only if the
                     // callback runs before this method returns.
-                    AddReceiverCommand(ri, CommandGroupEnum.eCommandGroup_UbloxSendCommands, CommandWithGroupsEnum.eCommandWithGroup_UbloxSendPacket, msg, (o) =>
+                    AddReceiverCommand(ri, CommandGroupEnum.INTERNAL_GPS, CommandWithGroupsEnum.INTERNAL_GPS_RELAY_MESSAGE_TO_INTERNAL_GPS, msg, (o) =>
                     {
                         if (o.IsError)
                         {
@@ -468,7 +468,7 @@ namespace ReceiverManager
                 }
                 else
                 {
-                    resStatus.SetError(ErrorCodesCommonEnum.eGeneralErrorException, $"The ublox command {uBloxCommand} isn't supported!");
+                    resStatus.SetError(ErrorCodesCommonEnum.GenericError, $"The ublox command {uBloxCommand} isn't supported!");
                 }
 
                 return resStatus;
@@ -489,7 +489,7 @@ namespace ReceiverManager
 
             // Stacks, auto stacks and runs are reset only on receivers that are not Raptor. The
             // repeat rate and the save apply to all receivers.
-            if (ri.ReceiverProductionLine != ReceiverProductionLineEnum.Raptor)
+            if (ri.ReceiverProductionLine != ReceiverProductionLineEnum.Other)
             {
                 if (ri.Stacks != 512)
                 {
@@ -535,18 +535,18 @@ namespace ReceiverManager
             switch (_stateForScanning)
             {
                 // In this state a "retry" aborts the scan without adding any receivers.
-                case StateForScanningEnum.WaitForChoiceOfAction: //abort
-                    StateForScanning = StateForScanningEnum.ExitScanWithoutAddingReceivers;
+                case StateForScanningEnum.StopScanningProcess: //abort
+                    StateForScanning = StateForScanningEnum.RestartScanning;
                     break;
-                case StateForScanningEnum.ExitAfterWaitingForKeepAliveCommand:
+                case StateForScanningEnum.WaitForUserAction:
                     // Signalling this event releases the scan thread that is waiting on it.
                     _mreDetectReceivers.Set();
                     break;
-                case StateForScanningEnum.RunNormal: //retry
-                    StartDetectionOfReceivers(ScanModeForReceiversEnum.ResetState, _errorCodeStartNumber, 1, _scanSettings.EnableKeepAliveAfterScanning);
+                case StateForScanningEnum.None: //retry
+                    StartDetectionOfReceivers(ScanModeForReceiversEnum.FetchSettingsUponAbortion, _errorCodeStartNumber, 1, _scanSettings.EnableKeepAliveAfterScanning);
                     break;
-                case StateForScanningEnum.WaitingForBroadcastAnswer: //retry
-                    StateForScanning = StateForScanningEnum.ExitScanWithoutAddingReceivers;
+                case StateForScanningEnum.ScanningReceivers: //retry
+                    StateForScanning = StateForScanningEnum.RestartScanning;
                     break;
                 default:
                     break;
@@ -573,7 +573,7 @@ namespace ReceiverManager
             // The event is reset before the scan starts, so a completion signal left over from an
             // earlier scan cannot end this wait early.
             _mreWaitForScanToComplete.Reset();
-            StartDetectionOfReceivers(ScanModeForReceiversEnum.FullScan, _errorCodeStartNumber, 1, false, false, ipAddress);
+            StartDetectionOfReceivers(ScanModeForReceiversEnum.FetchSettingsOnlyWhenNoErrorAndMultipleReceiversAreDetected, _errorCodeStartNumber, 1, false, false, ipAddress);
             await _mreWaitForScanToComplete.WaitOneAsync(token);
             // This returns success even when the wait ends through the token.
             return new ResultStatus();
@@ -594,14 +594,14 @@ namespace ReceiverManager
             // the method returns true with no error.
             if (ri != null && _project.ExternalGpsArrayIndex >= 0)
             {
-                if (_project.GpsConnectionMethod != GpsConnectionMethodEnum.SerialPort || _project.PositioningSystem != PositioningSystemEnum.ExternalGps)
+                if (_project.GpsConnectionMethod != GpsConnectionMethodEnum.PcSerialPort || _project.PositioningSystem != PositioningSystemEnum.GPS)
                 {
                     // A baudrate of 0 disables the receiver's navigation port whenever the project
                     // does not use an external GPS over a serial port.
                     baudrate = 0;
                 }
 
-                var resStatus = PerformCommandWithParameters(ri, CommandGroupEnum.eCommandGroup_NavPort, CommandWithGroupsEnum.eCommandWithGroup_NavPortBaudrate, new uint[] { baudrate });
+                var resStatus = PerformCommandWithParameters(ri, CommandGroupEnum.EXTERNAL_GPS, CommandWithGroupsEnum.EXTERNAL_GPS_BAUDRATE, new uint[] { baudrate });
                 // The stored baudrate is updated even if sending the command failed.
                 ri.ExternalApplianceBaudRate = (int)baudrate;
 
@@ -633,7 +633,7 @@ namespace ReceiverManager
                 return resStatus;
             }
 
-            if (_stateForScanning != StateForScanningEnum.RunNormal)
+            if (_stateForScanning != StateForScanningEnum.None)
                 return resStatus;
 
             // The counter works as a try-lock. Only the caller that raises it to 1 goes on, and
@@ -658,14 +658,14 @@ namespace ReceiverManager
                         if (enable)
                         {
                             // Change baudrate
-                            AddReceiverCommand(currentRi, CommandGroupEnum.eCommandGroup_UbloxSendCommands, CommandWithGroupsEnum.eCommandWithGroup_UbloxBaudrate, new uint[] { 9600 }, null);
+                            AddReceiverCommand(currentRi, CommandGroupEnum.INTERNAL_GPS, CommandWithGroupsEnum.INTERNAL_GPS_INTERNAL_GPS_BAUDRATE, new uint[] { 9600 }, null);
 
                             // Reset the receiver
                             _logger.WriteLog(LogLevelEnum.Info, "Begin initialize internal GPS for " + currentRi.Name);
                             // The reset is queued right after the baudrate change. The
                             // configuration messages below are queued after the reset, so it runs
                             // before them.
-                            AddReceiverCommand(currentRi, CommandGroupEnum.eCommandGroup_UbloxSendCommands, CommandWithGroupsEnum.eCommandWithGroup_UbloxReset, (uint[])null, null);
+                            AddReceiverCommand(currentRi, CommandGroupEnum.INTERNAL_GPS, CommandWithGroupsEnum.INTERNAL_GPS_SAVE_INTERNAL_GPS_CONFIG, (uint[])null, null);
 
                             ResultStatus resultStatus;
                             // Each step blocks on .Result. This is on a Task.Run thread, and one
@@ -677,7 +677,7 @@ namespace ReceiverManager
                             }
 
                             // Disable GSV
-                            resultStatus = PerformUbloxCommandAsync(currentRi, UbloxCommandEnum.DisableGsvUpdate, null, null).Result;
+                            resultStatus = PerformUbloxCommandAsync(currentRi, UbloxCommandEnum.EnableGGA, null, null).Result;
                             if (resultStatus.IsError)
                             {
                                 _logger.WriteLog(LogLevelEnum.Error, "Error when enable GGA string for internal GPS: " + resultStatus.Error);
@@ -690,14 +690,14 @@ namespace ReceiverManager
                             }
 
                             // Set Power Save Mode
-                            resultStatus = PerformUbloxCommandAsync(currentRi, UbloxCommandEnum.SetPowerSaveMode, null, null).Result;
+                            resultStatus = PerformUbloxCommandAsync(currentRi, UbloxCommandEnum.PowerMode, null, null).Result;
                             if (resultStatus.IsError)
                             {
                                 _logger.WriteLog(LogLevelEnum.Error, "Error when setting power mode: " + resultStatus.Error);
                             }
 
                             // Set navigation settings
-                            resultStatus = PerformUbloxCommandAsync(currentRi, UbloxCommandEnum.SetNavSettings, null, null).Result;
+                            resultStatus = PerformUbloxCommandAsync(currentRi, UbloxCommandEnum.ConfigureNAVS, null, null).Result;
                             if (resultStatus.IsError)
                             {
                                 _logger.WriteLog(LogLevelEnum.Error, "Error when setting NAVS parameters: " + resultStatus.Error);
@@ -716,7 +716,7 @@ namespace ReceiverManager
                                         var gnssConfigurations = o as GnssConfigurations;
                                         if (gnssConfigurations != null)
                                         {
-                                            resultStatus = PerformUbloxCommandAsync(currentRi, UbloxCommandEnum.SetGnssConfiguration, null, gnssConfigurations).Result;
+                                            resultStatus = PerformUbloxCommandAsync(currentRi, UbloxCommandEnum.GNSSsystemConfiguration, null, gnssConfigurations).Result;
                                             if (resultStatus.IsError)
                                             {
                                                 _logger.WriteLog(LogLevelEnum.Error, "Error when configured GNSS systems: " + resultStatus.Error);
@@ -738,7 +738,7 @@ namespace ReceiverManager
                         else
                         {
                             // new uint[1] sends a baudrate of 0 to the internal GPS port.
-                            PerformCommandWithParameters(currentRi, CommandGroupEnum.eCommandGroup_UbloxSendCommands, CommandWithGroupsEnum.eCommandWithGroup_UbloxBaudrate, new uint[1]);
+                            PerformCommandWithParameters(currentRi, CommandGroupEnum.INTERNAL_GPS, CommandWithGroupsEnum.INTERNAL_GPS_INTERNAL_GPS_BAUDRATE, new uint[1]);
 
                             UbloxSenderLock = Guid.Empty;
                         }
@@ -777,7 +777,7 @@ namespace ReceiverManager
                 byte[] timeoutInterval;
                 if (enable)
                 {
-                    if (receiver.ReceiverProductionLine == ReceiverProductionLineEnum.Voyager)
+                    if (receiver.ReceiverProductionLine == ReceiverProductionLineEnum.Other)
                     {
                         // Voyager receivers get a keep-alive timeout of 500, and all others get
                         // 200. Both are sent as big-endian bytes.
@@ -794,7 +794,7 @@ namespace ReceiverManager
                     timeoutInterval = new byte[] { 0xFF, 0xFF, 0xFF, 0xFF };
                 }
 
-                PerformCommand(receiver, CommandGroupEnum.eCommandGroup_ApiSendCommands, CommandWithGroupsEnum.eCommandWithGroup_KeepAlive, AnswerWaitModeEnum.eAnswerWaitMode_DontWait, timeoutInterval);
+                PerformCommand(receiver, CommandGroupEnum.SYSTEM, CommandWithGroupsEnum.SYSTEM_KEEP_ALIVE_INTERVAL, AnswerWaitModeEnum.DoNotWait, timeoutInterval);
             }
 
             _shallUseKeepAlive = enable;

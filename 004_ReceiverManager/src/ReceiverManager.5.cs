@@ -90,7 +90,7 @@ namespace ReceiverManager
 
         private OperationResult AssignReceiverPropertiesNewStructure(IReceiverInfo ri, uint[] properties)
         {
-            OperationResult result = new(ErrorCodes.NoError);
+            OperationResult result = new(ErrorCodes.None);
             // The reply must carry exactly 39 values. Any other length, or null, is reported with
             // the actual and expected counts and leaves ri unchanged.
             if (properties != null && properties.Length == 39)
@@ -101,7 +101,7 @@ namespace ReceiverManager
                 ri.HasSupportedFirmware         = IsFirmwareVersionSupported(ri.SystemType, properties[0]);
                 ri.FirmwareVersion              = properties[0];
                 ri.FPGAversion                  = properties[1];
-                ri.ReceiverProductionLine       = IReceiverInfo.GetProductionLineFromValue(properties[(int)ReceiverPropertyIndices.PmacRevision]);
+                ri.ReceiverProductionLine       = ReceiverInfoProductionLine.GetProductionLineFromValue(properties[(int)ReceiverPropertyIndices.PmacRevision]);
                 ri.AntennaID                    = properties[(int)ReceiverPropertyIndices.AntennaId];
                 ri.AntennaModel                 = properties[(int)ReceiverPropertyIndices.AntennaModel];
                 ri.FpgaRevision                 = properties[(int)ReceiverPropertyIndices.FpgaRevision];
@@ -124,7 +124,7 @@ namespace ReceiverManager
                 // The cast to short reinterprets values above 32767 as negative positions.
                 ri.SignalPosition               = (short)properties[(int)ReceiverPropertyIndices.SignalPosition];
 
-                _logger.WriteLog(LogLevelEnum.Debug, $"Receiver {ri.Name}: Assigning properties: Production line: {ri.ReceiverProductionLine}; Fpga:{ri.FPGAversion}; F/W:{ri.FirmwareVersion}; Antenna ID:{ri.AntennaID}");
+                _logger.WriteLog(LogLevelEnum.Info, $"Receiver {ri.Name}: Assigning properties: Production line: {ri.ReceiverProductionLine}; Fpga:{ri.FPGAversion}; F/W:{ri.FirmwareVersion}; Antenna ID:{ri.AntennaID}");
             }
             else
             {
@@ -157,7 +157,7 @@ namespace ReceiverManager
             else
             if (batteryVoltage < 9.5d)
             {
-                batteryLevel = BatteryLevelEnum.Ok;
+                batteryLevel = BatteryLevelEnum.Full;
             }
 
             return batteryLevel;
@@ -192,7 +192,7 @@ namespace ReceiverManager
                     if (ri.SamplesToUse != _project.Samples)
                     {
                         commandNeedsToBeSend = true;
-                        var result = PerformCommandWithParameters(ri, CommandGroupEnum.Configuration, CommandWithGroupsEnum.ConfigureSamples, parameters.ToArray());
+                        var result = PerformCommandWithParameters(ri, CommandGroupEnum.MEASURE_SETTINGS, CommandWithGroupsEnum.MEASURE_SETTINGS_COLLECTION_SAMPLES, parameters.ToArray());
                         error = result.Error;
                     }
 
@@ -200,7 +200,7 @@ namespace ReceiverManager
                     {
                         // Settings are saved to flash even when the configure command failed. The
                         // save result is not checked.
-                        var result = PerformCommand(ri, CommandGroupEnum.Settings, CommandWithGroupsEnum.SaveSettingsToFlash);
+                        var result = PerformCommand(ri, CommandGroupEnum.SYSTEM, CommandWithGroupsEnum.SYSTEM_SAVE_PARAMETERS_TO_FLASH);
                     }
                 }
             }
@@ -256,7 +256,7 @@ namespace ReceiverManager
         /// <param name="waitMode">WaitMode.</param>
         /// <param name="parameters">Parameters.</param>
         /// <returns>StatusMessageEnum value.</returns>
-        private ResultStatus CreateAndSendPacketForReceiver(IReceiverInfo receiver, CommandEnum command, AnswerWaitModeEnum waitMode = AnswerWaitModeEnum.WaitForAnswer, uint[] parameters = null)
+        private ResultStatus CreateAndSendPacketForReceiver(IReceiverInfo receiver, CommandEnum command, AnswerWaitModeEnum waitMode = AnswerWaitModeEnum.Wait, uint[] parameters = null)
         {
             ResultStatus result = new(0);
             uint[] parameterParameters = null;
@@ -276,7 +276,7 @@ namespace ReceiverManager
             StatusMessageEnum retComm = SendPacketToReceiver(packet, receiver.IpEndPoint, null, packetNumber, command, waitMode, out string error);
             if (!string.IsNullOrEmpty(error))
             {
-                result.SetError(ErrorCodesCommonEnum.CommunicationError, error);
+                result.SetError(ErrorCodesCommonEnum.GenericError, error);
                 receiver.WarningMessage = result.Error;
             }
 
@@ -296,7 +296,7 @@ namespace ReceiverManager
         /// <param name="timeout">Timeout.</param>
         /// <returns>StatusMessageEnum value and possible answer if asked.</returns>
         private ResultStatus CreateAndSendPacketForReceiverNewStructure(IReceiverInfo receiver, CommandGroupEnum commandGroup, CommandWithGroupsEnum command,
-                                                                        AnswerWaitModeEnum answerWaitMode = AnswerWaitModeEnum.WaitForAnswer, 
+                                                                        AnswerWaitModeEnum answerWaitMode = AnswerWaitModeEnum.Wait, 
                                                                         byte[] payload = null, bool resultAsRawData = false, int timeout = 0)
         {
             // A receiver with unsupported firmware may only run recovery, status, settings and
@@ -304,19 +304,19 @@ namespace ReceiverManager
             // this check. A null receiver skips the check but fails below when its endpoint is
             // read.
             if ((receiver != null) && !receiver.HasSupportedFirmware && receiver.AntennaID != uint.MaxValue && // antenna ID is uint.MaxValue if cable is disconnected
-                commandGroup != CommandGroupEnum.Settings &&
-                command != CommandWithGroupsEnum.DefaultFirmware && // Default firmware command (enter boot mode)
-                command != CommandWithGroupsEnum.EnterProgrammingMode &&
-                command != CommandWithGroupsEnum.SaveSettingsToFlash &&
-                commandGroup != CommandGroupEnum.StatusOfReceiver &&
-                command != CommandWithGroupsEnum.FirmwareVersion && // There is no support for firmware command -> always add ability to get firmware version
-                commandGroup != CommandGroupEnum.Configuration &&
-                command != CommandWithGroupsEnum.Repeaterate) // Repeate rate is supported in fw version 2.4.4
+                commandGroup != CommandGroupEnum.SYSTEM &&
+                command != CommandWithGroupsEnum.SYSTEM_UPGRADE_FIRMWARE && // Default firmware command (enter boot mode)
+                command != CommandWithGroupsEnum.SYSTEM_UPGRADE_FPGA &&
+                command != CommandWithGroupsEnum.SYSTEM_SAVE_PARAMETERS_TO_FLASH &&
+                commandGroup != CommandGroupEnum.MESSAGE_STATUS &&
+                command != CommandWithGroupsEnum.SYSTEM_READ_PARAMETERS && // There is no support for firmware command -> always add ability to get firmware version
+                commandGroup != CommandGroupEnum.MEASURE_SETTINGS &&
+                command != CommandWithGroupsEnum.ANTENNA_SETTINGS_SELECT_REPRATE) // Repeate rate is supported in fw version 2.4.4
             {
                 return new OperationResult(ErrorCodes.FirmwareTooOld);
             }
 
-            OperationResult result = new(ErrorCodes.NoError);
+            OperationResult result = new(ErrorCodes.None);
             byte[] packet = CreatePacketForReceiverCommandNewStructure(commandGroup, command, payload);
             var retComm = SendPacketToReceiverNewStructure(packet, receiver.IpEndPoint, commandGroup, command, answerWaitMode, out string error, resultAsRawData, timeout);
             if (retComm.IsError)
@@ -327,7 +327,7 @@ namespace ReceiverManager
             if (retComm.IsError)
             {
                 // Any error other than an out-of-range value is reported as a timeout status.
-                result.CommandStatus = result.ErrorCode == (uint)ErrorCodes.ValueOutOfRange ? StatusMessageEnum.CommandParameterValueIsOutOfRange : StatusMessageEnum.Error_Commands_Timeout;
+                result.CommandStatus = result.ErrorCode == (uint)ErrorCodes.ValueOutOfRange ? StatusMessageEnum.InvalidValue : StatusMessageEnum.Timeout;
             }
 
             return result;
@@ -855,7 +855,7 @@ namespace ReceiverManager
         /// <returns>Does wait mode mean waiting for answer.</returns>
         private static bool DoesWaitModeExpectAnswer(AnswerWaitModeEnum waitMode)
         {
-            return (waitMode == AnswerWaitModeEnum.WaitForAnswer || waitMode == AnswerWaitModeEnum.WaitForBoolAnswer);
+            return (waitMode == AnswerWaitModeEnum.Wait || waitMode == AnswerWaitModeEnum.Wait);
         }
 
         /// <summary>
@@ -869,7 +869,7 @@ namespace ReceiverManager
             // Without a master receiver no packet is sent, but the answer wait below still runs.
             if (!_project.ReceiverList.ArrayInformation.DoesMasterReceiverExist())
             {
-                result.SetError((uint)ErrorCodes.NoMasterAntennaInArray, MessageStringResource.Error_NoMasterAntennaInArray_Text);
+                result.SetError((int)ErrorCodes.NoMasterAntennaInArray, MessageStringResource.Error_NoMasterAntennaInArray_Text);
             }
 
             // Every receiver gets 0 except the last in the list, so the list order defines the
@@ -884,15 +884,15 @@ namespace ReceiverManager
                     data = ByteOrderManager.ToBigEndian((uint)OrderDetectionCommands.EndOrderDetection);
                 }
 
-                result = CreateAndSendPacketForReceiverNewStructure(_project.ReceiverList[n], CommandGroupEnum.FirmwareProgrammingModule, CommandWithGroupsEnum.MeasurementArrayOrderDetection, AnswerWaitModeEnum.WaitForAnswer, data);
+                result = CreateAndSendPacketForReceiverNewStructure(_project.ReceiverList[n], CommandGroupEnum.ARRAY_DETECTION, CommandWithGroupsEnum.ARRAY_DETECTION_CONTROL, AnswerWaitModeEnum.Wait, data);
                 if (result.IsError)
                 {
                     result.SerialNumberOfReceiver = _project.ReceiverList[n].SerialNumberAsNumber;
-                    result.SetError(ErrorCodesCommonEnum.CommunicationError, $"Error when sending command {CommandWithGroupsEnum.MeasurementArrayOrderDetection} to {_project.ReceiverList[n].IpEndPoint.Address}");
+                    result.SetError(ErrorCodesCommonEnum.GenericError, $"Error when sending command {CommandWithGroupsEnum.ARRAY_DETECTION_CONTROL} to {_project.ReceiverList[n].IpEndPoint.Address}");
                     // After a send failure a stop command goes to the first receiver. Its result
                     // replaces the error, so the loop continues when the stop succeeds.
                     data = ByteOrderManager.ToBigEndian((uint)OrderDetectionCommands.StopModule);
-                    result = PerformCommand(_project.ReceiverList[0], CommandGroupEnum.Settings, CommandWithGroupsEnum.DomainCommand, AnswerWaitModeEnum.WaitForAnswer, data);
+                    result = PerformCommand(_project.ReceiverList[0], CommandGroupEnum.SYSTEM, CommandWithGroupsEnum.ARRAY_DETECTION_CONTROL, AnswerWaitModeEnum.Wait, data);
                 }
 
                 n++;
@@ -901,9 +901,9 @@ namespace ReceiverManager
             StatusMessageEnum status;
             // The wait covers answers from all receivers sent to so far. The queue is then
             // cleared, so answers aren't consumed individually.
-            if ((status = WaitForAnswers(_timeoutForAnswer, out string error, true)) != StatusMessageEnum.NoValidationErrorOccured)
+            if ((status = WaitForAnswers(_timeoutForAnswer, out string error, true)) != StatusMessageEnum.Ok)
             {
-                result.SetError(ErrorCodesCommonEnum.CommunicationError, $"Error when sending command {CommandWithGroupsEnum.MeasurementArrayOrderDetection}. Error: {status}!");
+                result.SetError(ErrorCodesCommonEnum.GenericError, $"Error when sending command {CommandWithGroupsEnum.ARRAY_DETECTION_CONTROL}. Error: {status}!");
             }
 
             _receivedAnswers.Clear();
@@ -923,7 +923,7 @@ namespace ReceiverManager
             // their erase answers awaited.
             for (int i = 0; i < _project.ReceiverList.Count; i++)
             {
-                result = CreateAndSendPacketForReceiverNewStructure(_project.ReceiverList[i], CommandGroupEnum.FirmwareProgrammingModule, CommandWithGroupsEnum.EraseAndInitFlashArea, AnswerWaitModeEnum.WaitForBoolAnswer, data, false, 0);
+                result = CreateAndSendPacketForReceiverNewStructure(_project.ReceiverList[i], CommandGroupEnum.ARRAY_DETECTION, CommandWithGroupsEnum.SYSTEM_FILE_TRANSFER, AnswerWaitModeEnum.Wait, data, false, 0);
                 if (result.IsError)
                 {
                     break;
@@ -948,7 +948,7 @@ namespace ReceiverManager
         private ResultStatus<uint[]> GetClockChipPhase(IReceiverInfo ri) 
         {
             ResultStatus<uint[]> result = new ResultStatus<uint[]>();
-            var retComm = CreateAndSendPacketForReceiver(ri, CommandEnum.AskConfigurationOfClockChips);
+            var retComm = CreateAndSendPacketForReceiver(ri, CommandEnum.GetClockChipPhase);
             if (retComm.IsSuccess)
             {
                 Answer answer = _receivedAnswers.GetTail(true);
@@ -960,7 +960,7 @@ namespace ReceiverManager
                 }
                 else
                 {
-                    result.SetError(ErrorCodesCommonEnum.CommunicationError, $"No clock chip phase configuration received (timeout occurred) for receiver {ri}");
+                    result.SetError(ErrorCodesCommonEnum.GenericError, $"No clock chip phase configuration received (timeout occurred) for receiver {ri}");
                 }
             }
             else
@@ -973,12 +973,12 @@ namespace ReceiverManager
 
         private IPAddress GetIpFromSerialNumber(int? serial)
         {
-            // The high part of the serial becomes the third octet and the low byte the fourth. For
-            // example, serial 300 gives 10.10.1.44. Serials of 65536 or more give a third octet
+            // The high part of the serial becomes the third octet and the low byte the fourth, after
+            // the prefix of the settings (default 10.10). For example, serial 300 gives 10.10.1.44. Serials of 65536 or more give a third octet
             // above 255, so parsing fails and null is returned.
             if (serial != null && serial.HasValue && serial > 0)
             {
-                if (IPAddress.TryParse("10.10." + ((serial >> 8))?.ToString() + "." + (serial & 255)?.ToString(), out var ipAddress))
+                if (IPAddress.TryParse(NetworkAddressSettings.ReceiverIpPrefix + "." + ((serial >> 8))?.ToString() + "." + (serial & 255)?.ToString(), out var ipAddress))
                 {
                     return ipAddress;
                 }

@@ -31,7 +31,7 @@ namespace ReceiverManager
             // gives a length of 0.
             if (dataContentLength > data.Length - 8)
             {
-                dataContentLength = Math.Max(data.Length - 8, 0);
+                dataContentLength = (ushort)Math.Max(data.Length - 8, 0);
             }
 
             if (commandInfo.ResultAsRawData && dataContentLength > 0)
@@ -42,7 +42,7 @@ namespace ReceiverManager
                 if (dataContentLength + 8 > 1470)
                 {
                     dataContentLength = 1462;
-                    dataContentLength = (dataContentLength / 4) * 4;
+                    dataContentLength = (ushort)((dataContentLength / 4) * 4);
                 }
                 answer.RawData = new byte[dataContentLength];
                 Array.Copy(data, 8, answer.RawData, 0, dataContentLength);
@@ -80,25 +80,14 @@ namespace ReceiverManager
             // Only commands in the Exclude group have a fixed expected parameter count. Every
             // other command, and any command not listed below, returns -1, meaning no fixed count
             // is checked.
-            var numParameterInResponseCommands = commandInfo.CommandGroup == CommandGroupEnum.Exclude;
+            var numParameterInResponseCommands = commandInfo.CommandGroup == CommandGroupEnum.RemoveAnswer;
 
             if (numParameterInResponseCommands)
             {
                 switch ((CommandEnum)commandInfo.CommandId)
                 {
-                    case CommandEnum.GetModel:
-                    case CommandEnum.GetMachineParam:
+                    case CommandEnum.GetVersion:
                         return 2;
-                    case CommandEnum.Message:
-                        return 0;
-                    case CommandEnum.PreparePowerbarOrder:
-                    case CommandEnum.ApplyPowerbarOrder:
-                        return 1;
-                    case CommandEnum.GetControl:
-                        return 0;
-                    case CommandEnum.SetShootingChannel:
-                    case CommandEnum.GetShootingChannel:
-                        return 0;
                 }
             }
 
@@ -129,7 +118,7 @@ namespace ReceiverManager
         private bool GetReceiverHardwareAndFirmwareInfoOldWay(IReceiverInfo ri, out string error)
         {
             error = null;
-            var retVal = CreateAndSendPacketForReceiver(ri, CommandEnum.GetMachineParam, AnswerWaitModeEnum.WaitAndProcess);
+            var retVal = CreateAndSendPacketForReceiver(ri, CommandEnum.GetVersion, AnswerWaitModeEnum.Wait);
             if (retVal.IsSuccess)
             {
                 // The answer is taken from the tail of the shared answer list, so it assumes the
@@ -144,14 +133,14 @@ namespace ReceiverManager
                     ri.HasSupportedFirmware = IsFirmwareVersionSupported(ri.SystemType, answer.AnswerParameters[0]);
                     ri.FirmwareVersion = answer.AnswerParameters[0];
                     ri.FPGAversion = answer.AnswerParameters[2];
-                    ri.ReceiverProductionLine = IReceiverInfo.GetProductionLineFromValue(answer.AnswerParameters[3]);
+                    ri.ReceiverProductionLine = ReceiverInfoProductionLine.GetProductionLineFromValue(answer.AnswerParameters[3]);
                     ri.AntennaID = answer.AnswerParameters[4];
                     ri.AntennaModel = answer.AnswerParameters[5];
-                    ri.SetHardwareInfo();
+                    ri.SetHardwareInfo(0, 0, 0, 0, 0, 0, 0);
                 }
                 else
                 {
-                    retVal.SetError(ErrorCodesCommonEnum.GeneralException, string.Format("No configuration received (timeout occurred) for receiver {0}", ri));
+                    retVal.SetError(ErrorCodesCommonEnum.GenericError, string.Format("No configuration received (timeout occurred) for receiver {0}", ri));
                 }
             }
 
@@ -171,7 +160,7 @@ namespace ReceiverManager
         private bool GetShootingChannel(IReceiverInfo ri, out string error)
         {
             error = null;
-            CreateAndSendPacketForReceiverNewStructure(ri, CommandGroupEnum.Configure, CommandWithGroupsEnum.GetShootingChannel, AnswerWaitModeEnum.WaitAndProcess);
+            CreateAndSendPacketForReceiverNewStructure(ri, CommandGroupEnum.TRIG_SETTINGS, CommandWithGroupsEnum.TRIG_SETTINGS_SHOOTING_CHANNEL, AnswerWaitModeEnum.Wait);
             // No error is ever assigned in this method, so it always returns true. When no answer
             // has arrived, ShootingChannel keeps its previous value.
             if (!_receivedAnswers.IsEmpty)
@@ -269,7 +258,7 @@ namespace ReceiverManager
             {
                 //write command data in big endian format ...
                 var address = ByteOrderManager.ToBigEndian(registerAddress);
-                var res = CreateAndSendPacketForReceiverNewStructure(ri, CommandGroupEnum.AddOn, (CommandWithGroupsEnum)AddOnCommandEnum.Bin, AnswerWaitModeEnum.WaitAndProcess, address);
+                var res = CreateAndSendPacketForReceiverNewStructure(ri, CommandGroupEnum.SYSTEM, (CommandWithGroupsEnum)AddOnCommandEnum.Bin, AnswerWaitModeEnum.Wait, address);
                 if (res.IsSuccess)
                 {
                     var answer = _receivedAnswers.GetTail();
@@ -297,7 +286,7 @@ namespace ReceiverManager
             error = null;
             syncInState = false;
             returnSignal = false;
-            var retVal = CreateAndSendPacketForReceiverNewStructure(ri, CommandGroupEnum.Measure, CommandWithGroupsEnum.GetMeasureConfiguration, AnswerWaitModeEnum.WaitAndProcess);
+            var retVal = CreateAndSendPacketForReceiverNewStructure(ri, CommandGroupEnum.ARRAY_DETECTION, CommandWithGroupsEnum.ARRAY_DETECTION_SYNC, AnswerWaitModeEnum.Wait);
             if (retVal.IsSuccess)
             {
                 if (!_receivedAnswers.IsEmpty)
@@ -329,12 +318,12 @@ namespace ReceiverManager
             // Firmware 0 is treated as the USB system, which reports no network firmware version.
             if (firmware == 0)
             {
-                return SystemTypeEnum.SparxUsb;
+                return SystemTypeEnum.Unspecified;
             }
 
             // The top byte selects the family: 0x49 means RaptorWifi and any other non-zero value
             // means SparxEthernet.
-            return (firmware & 0xFF000000) == 0x49000000 ? SystemTypeEnum.RaptorWifi : SystemTypeEnum.SparxEthernet;
+            return (firmware & 0xFF000000) == 0x49000000 ? SystemTypeEnum.Raptor : SystemTypeEnum.Crossover;
         }
 
         /// <summary>
@@ -343,7 +332,7 @@ namespace ReceiverManager
         private OperationResult<ushort> GetWheelInfo(IReceiverInfo ri)
         {
             var retVal = new OperationResult<ushort>();
-            var operationResult = CreateAndSendPacketForReceiverNewStructure(ri, CommandGroupEnum.Trolley, CommandWithGroupsEnum.GetWheelId, AnswerWaitModeEnum.WaitAndProcess);
+            var operationResult = CreateAndSendPacketForReceiverNewStructure(ri, CommandGroupEnum.WHEEL_SETTINGS, CommandWithGroupsEnum.WHEEL_SETTINGS_WHEEL_ID, AnswerWaitModeEnum.Wait);
             if (operationResult.IsSuccess)
             {
                 // When the answer list is empty after a successful send, the result is neither an
@@ -384,12 +373,12 @@ namespace ReceiverManager
         {
             switch (systemType)
             {
-                case SystemTypeEnum.RaptorWifi:
+                case SystemTypeEnum.Raptor:
                     // The threshold comparisons work because the family byte sits in the top 8
                     // bits, so a newer version in the same family is a larger number. Unknown
                     // system types are never supported.
                     return firmwareVersion >= 0x49000126;
-                case SystemTypeEnum.SparxEthernet:
+                case SystemTypeEnum.Crossover:
                     return firmwareVersion >= 0x50200800;
                 default:
                     return false;
@@ -422,7 +411,7 @@ namespace ReceiverManager
                     _traceHandlerService?.CloseService();
                 }
 
-                return _project.CloseMeasure(CoreService.SoilVelicityAsMetersPerMicrosecond(_measureSettingsToUse.SoilVelocity));
+                return _project.CloseMeasure(CoreService.SoilVelicityAsMetersPerMicrosecond(_measureSettingsToUse.SoilVelocity), true);
             });
         }
 
@@ -444,7 +433,7 @@ namespace ReceiverManager
         /// </summary>
         private ResultStatus PrepareReceiversForOrderDetection()
         {
-            var retVal = new ResultStatus(0, null, StatusMessageEnum.None);
+            var retVal = new ResultStatus(0, null, StatusMessageEnum.Ok);
             var value = 1;
             // The value 1 is sent in big-endian order as the command payload.
             var data = ByteOrderManager.ToBigEndian(value);
@@ -454,7 +443,7 @@ namespace ReceiverManager
             // warning are recorded, and receivers after it are not prepared.
             for (i = 0; retVal.IsSuccess && i < _project.ReceiverList.Count; i++)
             {
-                retVal = CreateAndSendPacketForReceiverNewStructure(_project.ReceiverList[i], CommandGroupEnum.Measure, CommandWithGroupsEnum.ConnectAutomaticly, AnswerWaitModeEnum.WaitAndProcess, data);
+                retVal = CreateAndSendPacketForReceiverNewStructure(_project.ReceiverList[i], CommandGroupEnum.ARRAY_DETECTION, CommandWithGroupsEnum.ARRAY_DETECTION_CONTROL, AnswerWaitModeEnum.Wait, data);
                 if (retVal.IsError)
                 {
                     retVal.SerialNumberOfReceiver = _project.ReceiverList[i].SerialNumberAsNumber;
@@ -464,7 +453,7 @@ namespace ReceiverManager
             // The wait still runs after a send failure, so answers from receivers already prepared
             // are collected.
             var state = WaitForAnswers(_timeoutForAnswer, out var message, true);
-            if (state == StatusMessageEnum.None)
+            if (state == StatusMessageEnum.Ok)
             {
                 // Return codes 0 and 1 are accepted. A null message means all answers passed, and
                 // an empty string means the failure cannot be tied to a specific receiver.
@@ -481,15 +470,15 @@ namespace ReceiverManager
                     }
                 }
             }
-            else if (state != StatusMessageEnum.None)
+            else if (state != StatusMessageEnum.Ok)
             {
                 if (retVal.IsError)
                 {
-                    retVal.SetError(ErrorCodesCommonEnum.GeneralException, "Error during preparing receivers for autodetection: " + retVal.Error + "!");
+                    retVal.SetError(ErrorCodesCommonEnum.GenericError, "Error during preparing receivers for autodetection: " + retVal.Error + "!");
                 }
                 else
                 {
-                    retVal.SetError(ErrorCodesCommonEnum.GeneralException, string.Format("Error during preparing receivers for autodetection: {0}!", state));
+                    retVal.SetError(ErrorCodesCommonEnum.GenericError, string.Format("Error during preparing receivers for autodetection: {0}!", state));
                 }
             }
 
@@ -505,7 +494,7 @@ namespace ReceiverManager
         /// </summary>
         private OperationResult ProcessAnswer(CommandInfo commandToProcess, Answer answer)
         {
-            var result = new OperationResult(ErrorCodes.NoError, null);
+            var result = new OperationResult(ErrorCodes.None, null);
             if (_project.ReceiverList == null)
             {
                 _logger.WriteLog(LogLevelEnum.Error, "Cannot handle incoming answer due to that list of receivers is null!");
@@ -516,7 +505,7 @@ namespace ReceiverManager
 
             // A ResearchIp answer that is not a broadcast ends scanning, unless a restart is
             // pending, and releases any waiter.
-            if (answer.BroadcastAnswer || commandId == CommandEnum.ResearchIp)
+            if (answer.BroadcastAnswer || commandId == CommandEnum.Broadcast)
             {
                 if (!answer.BroadcastAnswer)
                 {
@@ -525,14 +514,14 @@ namespace ReceiverManager
                     _mutexAnswers.ReleaseMutex();
                     if (_stateForScanning != StateForScanningEnum.RestartScanning)
                     {
-                        StateForScanning = StateForScanningEnum.Stop;
+                        StateForScanning = StateForScanningEnum.StopScanningProcess;
                     }
 
                     CheckAndReleaseWaitingForAnswer();
-                    _logger.WriteLog(LogLevelEnum.Debug, "A non broadcast answer received, broadcast answers are expected!");
+                    _logger.WriteLog(LogLevelEnum.Info, "A non broadcast answer received, broadcast answers are expected!");
                     result.SetError(ErrorCodes.NonBroadcastAnswerReceived_ExpectedBroadcast);
                 }
-                else if (_stateForScanning == StateForScanningEnum.LookingForReceivers)
+                else if (_stateForScanning == StateForScanningEnum.ScanningReceivers)
                 {
                     // A receiver is added only while scanning is looking for receivers, and only
                     // if no receiver with the same IP address is already known. Duplicate replies
@@ -570,7 +559,7 @@ namespace ReceiverManager
                     }
                     else if (commandToProcess.Answers++ == 0)
                     {
-                        if (_logger.ShallLog(DebugLoggingLevelsEnum.Fine))
+                        if (_logger.ShallLog(DebugLoggingLevelsEnum.CountDownEvents))
                         {
                             _logger.WriteLog(LogLevelEnum.Info, string.Format("Before SIGNAL in broadcast answer - cde Answer state: Current: {0}!",
                                 _cdeWaitAnswer.CurrentCount));
@@ -592,14 +581,14 @@ namespace ReceiverManager
                 // request. For SendOnly commands, an answer is stored only when it carries a
                 // status.
                 if ((_processedAnswer.Status != ResultStatusValues.RequestOrderDetectionTimeout) &&
-                    (commandToProcess.AnswerMode == AnswerWaitModeEnum.WaitAndProcess ||
-                    commandToProcess.AnswerMode == AnswerWaitModeEnum.WaitSkipSignal))
+                    (commandToProcess.AnswerMode == AnswerWaitModeEnum.Wait ||
+                    commandToProcess.AnswerMode == AnswerWaitModeEnum.Wait))
                 {
                     _receivedAnswers.Add(answer);
                 }
                 else if ((answer.Status != ResultStatusValues.RequestOrderDetectionTimeout) &&
-                    (answer.Status != StatusMessageEnum.None) &&
-                    commandToProcess.AnswerMode == AnswerWaitModeEnum.SendOnly)
+                    (answer.Status != StatusMessageEnum.Ok) &&
+                    commandToProcess.AnswerMode == AnswerWaitModeEnum.DoNotWait)
                 {
                     _receivedAnswers.Add(answer);
                 }
@@ -609,7 +598,7 @@ namespace ReceiverManager
                 // If an answer for the command is expected, it will be handled (removed from tasks etc.)
                 if (_cdeWaitAnswer.CurrentCount > 0)
                 {
-                    if (_logger.ShallLog(DebugLoggingLevelsEnum.Fine))
+                    if (_logger.ShallLog(DebugLoggingLevelsEnum.CountDownEvents))
                     {
                         _logger.WriteLog(LogLevelEnum.Info, string.Format("Before SIGNAL - cde Answer state: Current: {0}!",
                             _cdeWaitAnswer.CurrentCount));
@@ -621,7 +610,7 @@ namespace ReceiverManager
                         _cdeWaitAnswer.Signal();
                     }
 
-                    if (_logger.ShallLog(DebugLoggingLevelsEnum.Coarse))
+                    if (_logger.ShallLog(DebugLoggingLevelsEnum.ReceivedAnswerInformation))
                     {
                         _logger.WriteLog(LogLevelEnum.Info, string.Format("Received answer for command {0}-{1}(Wait mode:{2}). Packet #:{3}. Answer counter: {4}!",
                                 commandToProcess.CommandId,
@@ -632,9 +621,9 @@ namespace ReceiverManager
                     }
 
                     //for certain commands we can stop waiting on first answer ...
-                    if (commandToProcess.AnswerMode == AnswerWaitModeEnum.AcceptFirst && _cdeWaitAnswer.CurrentCount == 1)
+                    if (commandToProcess.AnswerMode == AnswerWaitModeEnum.WaitAndIgnoreAnswer && _cdeWaitAnswer.CurrentCount == 1)
                     {
-                        if (_logger.ShallLog(DebugLoggingLevelsEnum.Fine))
+                        if (_logger.ShallLog(DebugLoggingLevelsEnum.CountDownEvents))
                         {
                             _logger.WriteLog(LogLevelEnum.Info, string.Format("Before RESET with do not wait and ignore answer - cde Answer state: Current: {0}!",
                                 _cdeWaitAnswer.CurrentCount));
@@ -646,7 +635,7 @@ namespace ReceiverManager
                 }
                 else
                 {
-                    if (_logger.ShallLog(DebugLoggingLevelsEnum.Fine))
+                    if (_logger.ShallLog(DebugLoggingLevelsEnum.CountDownEvents))
                     {
                         _logger.WriteLog(LogLevelEnum.Info, "Answer received, but cdwAnswer count is 0! Nothing to release");
                     }

@@ -48,9 +48,9 @@ namespace ReceiverManager
 
             var packetId = (ushort) ((commandGroup << 8) | command);
             var hashId = ((long) fromIp.Address.GetHashCode() << 16) | packetId;
-            if (_logger.ShallLog(DebugLoggingLevelsEnum.Receiving))
+            if (_logger.ShallLog(DebugLoggingLevelsEnum.ReceivedAnswerInformation))
             {
-                _logger.WriteLog(LogLevelEnum.Debug,
+                _logger.WriteLog(LogLevelEnum.Info,
                     $"Received answer from {fromIp} with command group {commandGroup:X4}, command:{command:X4}; Pending sends:{_sentPacketsNewStructure.Count}; Rec.count (this not included):{_receivedAnswers.Count}");
             }
             /*
@@ -61,12 +61,12 @@ namespace ReceiverManager
              */
             switch (commandGroup)
             {
-                case (byte) CommandGroupEnum.GroupSetParameters:
+                case (byte) CommandGroupEnum.MESSAGE_STATUS:
                     var c1 = data[8];
                     var c2 = data[9];
                     hashId = ((long) fromIp.Address.GetHashCode() << 16) | (ushort) ((c1 << 8) | c2);
                     break;
-                case (byte) CommandGroupEnum.UpgradeCommandGroups:
+                case (byte) CommandGroupEnum.SYSTEM:
                     break;
             }
 
@@ -74,7 +74,7 @@ namespace ReceiverManager
             if (_sentPacketsNewStructure.ContainsKey(hashId))
             {
                 _processedAnswer = _sentPacketsNewStructure[hashId];
-                if (_processedAnswer.Status == StatusMessageEnum.PacketTimeoutSendCommandFailed)
+                if (_processedAnswer.Status == StatusMessageEnum.PacketMissing)
                 {
                     _logger.WriteLog(LogLevelEnum.Error, $"Timeout:{commandGroup}.{command}");
                     _sentPacketsNewStructure.Remove(hashId);
@@ -110,7 +110,7 @@ namespace ReceiverManager
                     {
                         var c1 = data[8];
                         var c2 = data[9];
-                        _logger.WriteLog(LogLevelEnum.Information,
+                        _logger.WriteLog(LogLevelEnum.Info,
                             $"A NACK for command {c1}:{c2} received with no corresponding waiting command");
                     }
 
@@ -118,21 +118,21 @@ namespace ReceiverManager
                     if (_sentPacketsNewStructure.ContainsKey(hashFirst))
                     {
                         _processedAnswer = _sentPacketsNewStructure[hashFirst];
-                        _logger.WriteLog(LogLevelEnum.Information,
+                        _logger.WriteLog(LogLevelEnum.Info,
                             $"First command awaited:{_processedAnswer.CommandId}");
-                        _logger.WriteLog(LogLevelEnum.Information,
+                        _logger.WriteLog(LogLevelEnum.Info,
                             $"Command answer recieved with the wrong packet identifier. Received:{fromIp},{packetId}; Expected commands:{string.Join(", ", _sentPacketsNewStructure.Select(o => o.Value.CommandId).ToList())}");
                     }
                     else if (_sentPackets.Count > 0)
                     {
-                        _logger.WriteLog(LogLevelEnum.Information,
+                        _logger.WriteLog(LogLevelEnum.Info,
                             $"Command answer recieved from {fromIp}, command id:{packetId}; No waiting packets");
-                        _logger.WriteLog(LogLevelEnum.Information,
+                        _logger.WriteLog(LogLevelEnum.Info,
                             $"First packet waiting for answer: {hashFirst:X4}");
                     }
                     else if (_sentPacketsNewStructure.Count > 0)
                     {
-                        _logger.WriteLog(LogLevelEnum.Information,
+                        _logger.WriteLog(LogLevelEnum.Info,
                             $"Command answer recieved from {fromIp}, command id:{packetId}; Sent packet info:{string.Join(",", _sentPacketsNewStructure.Select(o => $"key:{o.Key}; val:{o.Value}"))}");
                     }
                 }
@@ -147,7 +147,7 @@ namespace ReceiverManager
                     IpEndPoint = fromIp
                 };
 
-                if (commandGroup == (byte) CommandGroupEnum.SystemCommand)
+                if (commandGroup == (byte) CommandGroupEnum.MESSAGE_STATUS)
                 {
                     result1.CommandGroup = (byte) _processedAnswer.CommandGroup;
                     result1.CommandID = _processedAnswer.CommandId;
@@ -155,17 +155,17 @@ namespace ReceiverManager
                     {
                         (byte) HostSystemCommandConstants.ACK => StatusMessageEnum.Ok,
                         (byte) HostSystemCommandConstants.NAckCommandContainsWrongData => StatusMessageEnum
-                            .ReceiverNacWrongPacketData,
+                            .InvalidValue,
                         (byte) HostSystemCommandConstants.NAckCommandNotApplicable => StatusMessageEnum
-                            .ReceiverNacCommandNotApplicable,
+                            .NotAcknowledged,
                         (byte) HostSystemCommandConstants.NAckCommandUnknownCommand => StatusMessageEnum
-                            .ReceiverNacUnknownCommand,
+                            .NotAcknowledged,
                         (byte) HostSystemCommandConstants.NAckParametersOutOfRange => StatusMessageEnum
-                            .ReceiverNacParameterValueOutOfRange,
-                        _ => StatusMessageEnum.ReceiverNacUnknownError
+                            .InvalidValue,
+                        _ => StatusMessageEnum.NotAcknowledged
                     };
 
-                    _logger.WriteLog(LogLevelEnum.Information,
+                    _logger.WriteLog(LogLevelEnum.Info,
                         $"Message status from {fromIp} for {result1.CommandGroup:X4} - {result1.CommandID:X4} failed with status {command:X4}. Rec.answed count:{_receivedAnswers.Count}!");
                 }
                 else
@@ -173,19 +173,19 @@ namespace ReceiverManager
                     GetParameterValuesFromResponseNewStructure(result1, _processedAnswer, data);
                     if (_detectedReceivers.TryGetValue(fromIp.Address, out var iReceiver1))
                     {
-                        if (result1.CommandGroup == (byte) CommandGroupEnum.GetParameter)
+                        if (result1.CommandGroup == (byte) CommandGroupEnum.SYSTEM)
                         {
                             var cid = (CommandWithGroupsEnum) result1.CommandID;
 
                             switch (cid)
                             {
-                                case CommandWithGroupsEnum.GetStartupStatus:
+                                case CommandWithGroupsEnum.SYSTEM_STARTUP_STATUS:
                                 {
                                     AssignReceiverStartupStatus(iReceiver1, result1.AnswerParameters,
                                         out var _);
                                     break;
                                 }
-                                case CommandWithGroupsEnum.GetPROperationalParameters:
+                                case CommandWithGroupsEnum.SYSTEM_READ_PARAMETERS:
                                 {
                                     AssignReceiverPropertiesNewStructure(iReceiver1, result1.AnswerParameters);
                                     break;
@@ -196,47 +196,47 @@ namespace ReceiverManager
                 }
 
                 _mutexAnswers.WaitOne();
-                if (_processedAnswer.Status != StatusMessageEnum.PacketTimeoutSendCommandFailed)
+                if (_processedAnswer.Status != StatusMessageEnum.PacketMissing)
                 {
-                    if ((_processedAnswer.AnswerMode == AnswerWaitModeEnum.NoWaitForAnswerAddToReceivedQueue) ||
-                        (_processedAnswer.AnswerMode == AnswerWaitModeEnum.WaitForAnswerFromCommandManager))
+                    if ((_processedAnswer.AnswerMode == AnswerWaitModeEnum.Wait) ||
+                        (_processedAnswer.AnswerMode == AnswerWaitModeEnum.Wait))
                     {
                         _receivedAnswers.Add(result1);
-                        if (_logger.ShallLog(DebugLoggingLevelsEnum.Sending))
+                        if (_logger.ShallLog(DebugLoggingLevelsEnum.SentPacketInformation))
                         {
-                            _logger.WriteLog(LogLevelEnum.Debug,
+                            _logger.WriteLog(LogLevelEnum.Info,
                                 $"Added answer to received answer queue from {fromIp} with command group {commandGroup:X4}, command:{command:X4}; Pending sends:{_sentPacketsNewStructure.Count}; Rec.count (this included):{_receivedAnswers.Count}");
                         }
                     }
                 }
 
                 _sentPacketsNewStructure.Remove(hashId);
-                if (_logger.ShallLog(DebugLoggingLevelsEnum.Sending))
+                if (_logger.ShallLog(DebugLoggingLevelsEnum.SentPacketInformation))
                 {
-                    _logger.WriteLog(LogLevelEnum.Debug,
+                    _logger.WriteLog(LogLevelEnum.Info,
                         $"Removed sent packets for {fromIp}. Send packets count:{_sentPacketsNewStructure.Count}");
                 }
 
                 if (_cdeWaitAnswer.CurrentCount > 0)
                 {
-                    if (_logger.ShallLog(DebugLoggingLevelsEnum.AnswerProcessing))
+                    if (_logger.ShallLog(DebugLoggingLevelsEnum.ReceivedAnswerInformation))
                     {
-                        _logger.WriteLog(LogLevelEnum.Debug,
+                        _logger.WriteLog(LogLevelEnum.Info,
                             $"Before SIGNAL - cde Answer state: Current: {_cdeWaitAnswer.CurrentCount}!");
                     }
 
-                    if (_processedAnswer.Status != StatusMessageEnum.PacketTimeoutSendCommandFailed)
+                    if (_processedAnswer.Status != StatusMessageEnum.PacketMissing)
                     {
                         _cdeWaitAnswer.Signal();
                     }
 
                     /* Set ignore mode! */
-                    if ((_processedAnswer.AnswerMode == AnswerWaitModeEnum.WaitForAnswerFromCommandManager) &&
+                    if ((_processedAnswer.AnswerMode == AnswerWaitModeEnum.Wait) &&
                         (_cdeWaitAnswer.CurrentCount == 1))
                     {
-                        if (_logger.ShallLog(DebugLoggingLevelsEnum.AnswerProcessing))
+                        if (_logger.ShallLog(DebugLoggingLevelsEnum.ReceivedAnswerInformation))
                         {
-                            _logger.WriteLog(LogLevelEnum.Debug,
+                            _logger.WriteLog(LogLevelEnum.Info,
                                 $"Before RESET with do not wait and ignore answer - cde Answer state: Current: {_cdeWaitAnswer.CurrentCount}!");
                         }
 
@@ -248,9 +248,9 @@ namespace ReceiverManager
                 }
                 else
                 {
-                    if (_logger.ShallLog(DebugLoggingLevelsEnum.AnswerProcessing))
+                    if (_logger.ShallLog(DebugLoggingLevelsEnum.ReceivedAnswerInformation))
                     {
-                        _logger.WriteLog(LogLevelEnum.Debug,
+                        _logger.WriteLog(LogLevelEnum.Info,
                             "Answer received, but cdwAnswer count is 0! Nothing to release");
                     }
                 }
@@ -372,7 +372,7 @@ namespace ReceiverManager
                                 _project.ProjectStatus.CurrentTickPosition = (int) trace.WheelPosition;
                             }
 
-                            if (_project.TriggerSourceType != TriggerSourceEnum.Automatic)
+                            if (_project.TriggerSourceType != TriggerSourceEnum.Time)
                             {
                                 _project.ProjectStatus.CurrentTracePosition = (int) _processTraceData.traceSequenceNumber;
                             }
@@ -445,9 +445,9 @@ namespace ReceiverManager
                     #region DeBugSaving
 
                     trace.ChannelIndex = channel.ChannelIndexInternal;
-                    if (_logger.ShallLog(DebugLoggingLevelsEnum.AnswerProcessingInterpretation))
+                    if (_logger.ShallLog(DebugLoggingLevelsEnum.ReceivedAnswerInformation))
                     {
-                        _logger.WriteLog(LogLevelEnum.Debug,
+                        _logger.WriteLog(LogLevelEnum.Info,
                             $"Trace complete. Channel index:{trace.ChannelIndex}; Channel ID:{channel.ID}, trace {trace.TraceNumber}. Trace handler used:{_tracePacketStructureWithBatteryLevel}");
                     }
 
@@ -469,7 +469,7 @@ namespace ReceiverManager
                     if (channel.TraceBeingReceived != null)
                     {
                         channel.AddTrace(channel.TraceBeingReceived, true,
-                            Project.TriggerSourceType == TriggerSourceEnum.Automatic);
+                            Project.TriggerSourceType == TriggerSourceEnum.Time);
                     }
 
                     #endregion
@@ -544,9 +544,9 @@ namespace ReceiverManager
                 {
                     if (receiverInfo.Receiver != null)
                     {
-                        if (receiverInfo.Command == CommandWithGroupsEnum.Measure)
+                        if (receiverInfo.Command == CommandWithGroupsEnum.CONTROL_COMMANDS_START_MEASUREMENT)
                         {
-                            _logger.WriteLog(LogLevelEnum.Debug,
+                            _logger.WriteLog(LogLevelEnum.Info,
                                 $"Sending {receiverInfo.Command} to {receiverInfo.Receiver.IpEndPoint.Address}. Parameters:{(receiverInfo.Parameters == null ? "none" : string.Join(",", receiverInfo.Parameters))}");
                         }
 
@@ -554,20 +554,20 @@ namespace ReceiverManager
                         {
                             var result =
                                 PerformCommand(receiverInfo.Receiver, receiverInfo.CommandGroup,
-                                    receiverInfo.Command, AnswerWaitModeEnum.NoWaitForAnswerAddToReceivedQueue,
+                                    receiverInfo.Command, AnswerWaitModeEnum.Wait,
                                     receiverInfo.Payload);
                             receiverInfo.CallbackWhenCommandCompleted?.Invoke(result);
                         }
                         else if (receiverInfo.Parameters == null)
                         {
                             PerformCommand(receiverInfo.Receiver, receiverInfo.CommandGroup, receiverInfo.Command,
-                                AnswerWaitModeEnum.NoWaitForAnswerAddToReceivedQueue);
+                                AnswerWaitModeEnum.Wait);
                         }
                         else
                         {
                             PerformCommandWithParameters(receiverInfo.Receiver, receiverInfo.CommandGroup,
                                 receiverInfo.Command, receiverInfo.Parameters,
-                                AnswerWaitModeEnum.NoWaitForAnswerAddToReceivedQueue);
+                                AnswerWaitModeEnum.Wait);
                         }
                     }
                 }
@@ -601,9 +601,9 @@ namespace ReceiverManager
                     var sr = JsonSerializer.Serialize(
                         new TraceDebugInfo(channel, samplesByte, channel.Receiver),
                         new JsonSerializerOptions { });
-                    _logger.WriteLog(LogLevelEnum.Debug, "> > > > > > > > > > > > > > > >");
-                    _logger.WriteLog(LogLevelEnum.Debug, sr);
-                    _logger.WriteLog(LogLevelEnum.Debug, "> > > > > > > > > > > > > > > >");
+                    _logger.WriteLog(LogLevelEnum.Info, "> > > > > > > > > > > > > > > >");
+                    _logger.WriteLog(LogLevelEnum.Info, sr);
+                    _logger.WriteLog(LogLevelEnum.Info, "> > > > > > > > > > > > > > > >");
                 }
             }
             catch (Exception)
@@ -708,9 +708,9 @@ namespace ReceiverManager
             lock (_sendInitializeLock)
                 while (_waitForSendCounter > 0)
                 {
-                    if (_logger.ShallLog(DebugLoggingLevelsEnum.AnswerProcessing))
+                    if (_logger.ShallLog(DebugLoggingLevelsEnum.ReceivedAnswerInformation))
                     {
-                        _logger.WriteLog(LogLevelEnum.Debug,
+                        _logger.WriteLog(LogLevelEnum.Info,
                             $"Release wait for send process - send command lock: {sacl}!");
                     }
 
@@ -728,14 +728,14 @@ namespace ReceiverManager
         /// <param name="waitMode">Optional parameter for synchronization</param>
         /// <returns>Returns the reault of the operation. Ok or kind of error will be returned</returns>
         private ResultStatus SaveSettingsInReceiver(IReceiverInfo ri,
-            AnswerWaitModeEnum waitMode = AnswerWaitModeEnum.NoWaitForAnswerAddToReceivedQueue)
+            AnswerWaitModeEnum waitMode = AnswerWaitModeEnum.Wait)
         {
             var result =
-                CreateAndSendPacketForReceiverNewStructure(ri, CommandGroupEnum.SetParameter,
-                    CommandWithGroupsEnum.PerformSaveSettings, waitMode);
+                CreateAndSendPacketForReceiverNewStructure(ri, CommandGroupEnum.SYSTEM,
+                    CommandWithGroupsEnum.SYSTEM_SAVE_PARAMETERS_TO_FLASH, waitMode);
             if (DoesWaitModeExpectAnswer(waitMode))
             {
-                if (waitMode == AnswerWaitModeEnum.NoWaitForAnswerAddToReceivedQueue)
+                if (waitMode == AnswerWaitModeEnum.Wait)
                 {
                     _ = _receivedAnswers.GetTail(true);
                 }
@@ -751,8 +751,8 @@ namespace ReceiverManager
         /// <returns>Returns result of the sending of the command</returns>
         private ResultStatus SaveSettingsInReceiverOldStructure(IReceiverInfo ri)
         {
-            var result = CreateAndSendPacketForReceiver(ri, CommandEnum.SaveSettings2Flash,
-                AnswerWaitModeEnum.NoWaitForAnswerAddToReceivedQueue);
+            var result = CreateAndSendPacketForReceiver(ri, CommandEnum.Save,
+                AnswerWaitModeEnum.Wait);
             _ = _receivedAnswers.GetTail(true);
 
             return result;

@@ -41,7 +41,7 @@ namespace ReceiverManager
                         {
                             case 0:
                                 //Check new FW using a new command For old FW CMD_FIRMWARE_VERSION_HIGH cause firmware crash
-                                var newFWGetInfoResult = (ResultStatus)PerformCommand(receiverInfo, CommandGroupEnum.Firmware, CommandWithGroupsEnum.FirmwareGetVersionNumber,
+                                var newFWGetInfoResult = (ResultStatus)PerformCommand(receiverInfo, CommandGroupEnum.SYSTEM, CommandWithGroupsEnum.SYSTEM_READ_PARAMETERS,
                                     default, null, false, 700);
                                 if (newFWGetInfoResult.IsError)
                                 {
@@ -63,8 +63,8 @@ namespace ReceiverManager
                                 // Do not destroy result from older commands!
                                 if (receiverInfo.FirmwareVersion >= FirmwarePattern.Version_6_1_C)
                                 {
-                                    var commandStatus = PerformCommand(receiverInfo, CommandGroupEnum.Firmware,
-                                        CommandWithGroupsEnum.FirmwareVersionNumberRead);
+                                    var commandStatus = PerformCommand(receiverInfo, CommandGroupEnum.SYSTEM,
+                                        CommandWithGroupsEnum.SYSTEM_READ_PARAMETERS);
                                     if (commandStatus.IsSuccess)
                                     {
                                         var buffer = (uint[])commandStatus.ReturnValue;
@@ -73,8 +73,8 @@ namespace ReceiverManager
 
                                 break;
                             case 2:
-                                var getExternalUartResult = PerformCommand(receiverInfo, CommandGroupEnum.PeripheralDevice,
-                                    CommandWithGroupsEnum.PeripheralDeviceUartBaudGet);
+                                var getExternalUartResult = PerformCommand(receiverInfo, CommandGroupEnum.EXTERNAL_GPS,
+                                    CommandWithGroupsEnum.EXTERNAL_GPS_BAUDRATE);
                                 if (getExternalUartResult.IsSuccess)
                                 {
                                     var buffer = (uint[])getExternalUartResult.ReturnValue;
@@ -92,7 +92,7 @@ namespace ReceiverManager
                                     // warning.
                                     if (_scanSettings.ReceiverCountFoundLimit == 1 && Receivers.Count == 1)
                                     {
-                                        SetReceiverType(receiverInfo, ReceiverProductionLineEnum.Single, out errorMessage);
+                                        SetReceiverType(receiverInfo, ReceiverProductionLineEnum.Master, out errorMessage);
                                     }
                                     else if (receiverInfo.ReceiverProductionLine != ReceiverProductionLineEnum.Slave &&
                                              receiverInfo.ReceiverProductionLine != ReceiverProductionLineEnum.Master)
@@ -137,8 +137,8 @@ namespace ReceiverManager
                                     SendStatusEvent(LogLevelEnum.Warning, _errorCodeStartNumber, errorMessage);
                                 }
 
-                                var eAdcChResult = PerformCommand(receiverInfo, CommandGroupEnum.EmissionAdc,
-                                    CommandWithGroupsEnum.EmissionAdcChannel);
+                                var eAdcChResult = PerformCommand(receiverInfo, CommandGroupEnum.MEASURE_SETTINGS,
+                                    CommandWithGroupsEnum.MEASURE_SETTINGS_ADC_CHANNEL);
                                 if (eAdcChResult.IsSuccess)
                                 {
                                     // Only the first word is kept, cast to a byte, so values above
@@ -154,8 +154,8 @@ namespace ReceiverManager
                             case 6:
                                 if (receiverInfo.FirmwareVersion >= FirmwarePattern.Version_6_1_C)
                                 {
-                                    var commandStatus = PerformCommand(receiverInfo, CommandGroupEnum.Firmware,
-                                        CommandWithGroupsEnum.FirmwareProtocolStructureVersion);
+                                    var commandStatus = PerformCommand(receiverInfo, CommandGroupEnum.SYSTEM,
+                                        CommandWithGroupsEnum.SYSTEM_PROTOCOLSTRUCTURE);
                                     if (commandStatus.IsSuccess)
                                     {
                                         var buffer = (uint[])commandStatus.ReturnValue;
@@ -217,7 +217,7 @@ namespace ReceiverManager
 
             if (!string.IsNullOrEmpty(errorMessage))
             {
-                result.SetError(ErrorCodesCommonEnum.ExtendedError, errorMessage);
+                result.SetError(ErrorCodesCommonEnum.GenericError, errorMessage);
             }
             return result;
 
@@ -265,7 +265,7 @@ namespace ReceiverManager
                                 MessageStringResource.Error_ReceiverRightMostAlreadyExist_String +
                                 "\n", receiverItem.Name,
                                 rightMostReceiverPerArray[arrayIndex].Name);
-                        receiverItem.ReceiverRole = ReceiverRoleEnum.RightMost;
+                        receiverItem.ReceiverRole = ReceiverRoleEnum.Right;
                         SendStatusEvent(LogLevelEnum.Warning, _errorCodeStartNumber, errorMessage);
                         // We don't find out to detect antenna position with two arrays of the same array number.
                         noErrorFinding = true;
@@ -275,13 +275,13 @@ namespace ReceiverManager
                         // 255 is used as the position of the right-most receiver; the left-most
                         // gets 1 and centre receivers count up from 2.
                         receiverItem.PositionWithinArray = 255;
-                        receiverItem.ReceiverRole = ReceiverRoleEnum.RightMost;
+                        receiverItem.ReceiverRole = ReceiverRoleEnum.Right;
                         receiverItem.ArrayIndex = arrayIndex;
                         payloadBuffer = ByteOrderManager.ToBigEndian((int)AntennaDetectPacket.Right);
 
 
-                        var sendRightResult = CreateAndSendPacketForReceiverNewStructure(receiverItem, CommandGroupEnum.AntennaDetect, CommandWithGroupsEnum.AntennaDetectProcess,
-                                            AnswerWaitModeEnum.BinaryPacket, payloadBuffer);
+                        var sendRightResult = CreateAndSendPacketForReceiverNewStructure(receiverItem, CommandGroupEnum.ARRAY_DETECTION, CommandWithGroupsEnum.ARRAY_DETECTION_ANTENNA_POSITION,
+                                            AnswerWaitModeEnum.Wait, payloadBuffer);
                         if (sendRightResult.IsError)
                         {
                             errorMessage = sendRightResult.Error;
@@ -302,8 +302,8 @@ namespace ReceiverManager
 
                 //Clear the SyncOut high on receiver item
                 payloadBuffer = ByteOrderManager.ToBigEndian((int)AntennaDetectPacket.ClearSyncOut);
-                var result1 = CreateAndSendPacketForReceiverNewStructure(receiverItem, CommandGroupEnum.AntennaDetect, CommandWithGroupsEnum.AntennaDetectClearAllSyncOut,
-                                    AnswerWaitModeEnum.BinaryPacket, payloadBuffer);
+                var result1 = CreateAndSendPacketForReceiverNewStructure(receiverItem, CommandGroupEnum.ARRAY_DETECTION, CommandWithGroupsEnum.ARRAY_DETECTION_SYNC,
+                                    AnswerWaitModeEnum.Wait, payloadBuffer);
                 if (result1.IsError)
                 {
                     errorMessage = result1.Error;
@@ -328,7 +328,7 @@ namespace ReceiverManager
 
             if (!string.IsNullOrEmpty(errorMessage))
             {
-                result.SetError(ErrorCodesCommonEnum.ExtendedError, errorMessage);
+                result.SetError(ErrorCodesCommonEnum.GenericError, errorMessage);
             }
             return result;
         }
@@ -389,7 +389,7 @@ namespace ReceiverManager
                                         string.Format(
                                             MessageStringResource.Error_ReceiverLeftMostAlreadyExist_String + "\n",
                                             receiverItem.Name, leftMostReceiverPerArray[arrayIndex].Name);
-                                    receiverItem.ReceiverRole = ReceiverRoleEnum.LeftMost;
+                                    receiverItem.ReceiverRole = ReceiverRoleEnum.Left;
                                     SendStatusEvent(LogLevelEnum.Warning, _errorCodeStartNumber, errorMessage);
                                     noErrorFinding = true;
                                     break;
@@ -398,7 +398,7 @@ namespace ReceiverManager
                                 {
                                     leftMostReceiverPerArray.Add(arrayIndex, receiverItem);
                                     receiverItem.PositionWithinArray = 1;
-                                    receiverItem.ReceiverRole = ReceiverRoleEnum.LeftMost;
+                                    receiverItem.ReceiverRole = ReceiverRoleEnum.Left;
                                     // The left-most links left to the right-most receiver whose
                                     // SyncOut it saw, closing the array into a ring for the
                                     // ordering pass.
@@ -409,8 +409,8 @@ namespace ReceiverManager
                                     payloadBuffer = ByteOrderManager.ToBigEndian((int)AntennaDetectPacket.Left);
 
 
-                                    var result1 = CreateAndSendPacketForReceiverNewStructure(receiverItem, CommandGroupEnum.AntennaDetect, CommandWithGroupsEnum.AntennaDetectProcess,
-                                                                                             AnswerWaitModeEnum.BinaryPacket, payloadBuffer);
+                                    var result1 = CreateAndSendPacketForReceiverNewStructure(receiverItem, CommandGroupEnum.ARRAY_DETECTION, CommandWithGroupsEnum.ARRAY_DETECTION_ANTENNA_POSITION,
+                                                                                             AnswerWaitModeEnum.Wait, payloadBuffer);
                                     if (result1.IsError)
                                     {
                                         errorMessage = result1.Error;
@@ -433,8 +433,8 @@ namespace ReceiverManager
 
                     // Clear SyncOut
                     payloadBuffer = ByteOrderManager.ToBigEndian((int)AntennaDetectPacket.ClearSyncOut);
-                    commandResult = CreateAndSendPacketForReceiverNewStructure(kp.Value, CommandGroupEnum.AntennaDetect, CommandWithGroupsEnum.AntennaDetectClearAllSyncOut,
-                                                                               AnswerWaitModeEnum.BinaryPacket, payloadBuffer);
+                    commandResult = CreateAndSendPacketForReceiverNewStructure(kp.Value, CommandGroupEnum.ARRAY_DETECTION, CommandWithGroupsEnum.ARRAY_DETECTION_SYNC,
+                                                                               AnswerWaitModeEnum.Wait, payloadBuffer);
                     if (commandResult.IsError)
                     {
                         // The clear error is appended to any earlier error, so both are kept.
@@ -454,7 +454,7 @@ namespace ReceiverManager
 
             if (!string.IsNullOrEmpty(errorMessage))
             {
-                result.SetError(ErrorCodesCommonEnum.ExtendedError, errorMessage);
+                result.SetError(ErrorCodesCommonEnum.GenericError, errorMessage);
             }
             return result;
         }
@@ -586,8 +586,8 @@ namespace ReceiverManager
                                 payloadBuffer = ByteOrderManager.ToBigEndian((int)AntennaDetectPacket.ClearSyncOut);
                                 // The current SyncOut is cleared before the neighbour's is raised,
                                 // so only one SyncOut is high at a time.
-                                var result1 = CreateAndSendPacketForReceiverNewStructure(currentReceiverInfo, CommandGroupEnum.AntennaDetect, CommandWithGroupsEnum.AntennaDetectClearAllSyncOut,
-                                                                                         AnswerWaitModeEnum.BinaryPacket, payloadBuffer);
+                                var result1 = CreateAndSendPacketForReceiverNewStructure(currentReceiverInfo, CommandGroupEnum.ARRAY_DETECTION, CommandWithGroupsEnum.ARRAY_DETECTION_SYNC,
+                                                                                         AnswerWaitModeEnum.Wait, payloadBuffer);
                                 if (result1.IsError)
                                 {
                                     errorMessage = result1.Error;
@@ -600,14 +600,14 @@ namespace ReceiverManager
                                     // Only if the SyncIn receiver has no concrete role.
                                     if (item.ReceiverRole == ReceiverRoleEnum.None)
                                     {
-                                        item.ReceiverRole = ReceiverRoleEnum.Center;
+                                        item.ReceiverRole = ReceiverRoleEnum.Centre;
                                         if (string.IsNullOrEmpty(errorMessage))
                                         {
                                             payloadBuffer = ByteOrderManager.ToBigEndian((int)AntennaDetectPacket.SetSyncOut);
 
 
-                                            var result2 = CreateAndSendPacketForReceiverNewStructure(item, CommandGroupEnum.AntennaDetect, CommandWithGroupsEnum.AntennaDetectProcess,
-                                                AnswerWaitModeEnum.BinaryPacket, payloadBuffer);
+                                            var result2 = CreateAndSendPacketForReceiverNewStructure(item, CommandGroupEnum.ARRAY_DETECTION, CommandWithGroupsEnum.ARRAY_DETECTION_ANTENNA_POSITION,
+                                                AnswerWaitModeEnum.Wait, payloadBuffer);
                                             if (result2.IsError)
                                             {
                                                 errorMessage = result2.Error;
@@ -653,8 +653,8 @@ namespace ReceiverManager
                     {
                         // We did not pair with any other receiver. We guess that this is an unconnected receiver. Mark it as handled.
                         payloadBuffer = ByteOrderManager.ToBigEndian((int)AntennaDetectPacket.ClearSyncOut);
-                        var result1 = CreateAndSendPacketForReceiverNewStructure(currentReceiverInfo, CommandGroupEnum.AntennaDetect, CommandWithGroupsEnum.AntennaDetectClearAllSyncOut,
-                                                                                 AnswerWaitModeEnum.BinaryPacket, payloadBuffer);
+                        var result1 = CreateAndSendPacketForReceiverNewStructure(currentReceiverInfo, CommandGroupEnum.ARRAY_DETECTION, CommandWithGroupsEnum.ARRAY_DETECTION_SYNC,
+                                                                                 AnswerWaitModeEnum.Wait, payloadBuffer);
                         if (result1.IsError)
                         {
                             errorMessage = result1.Error;
@@ -704,7 +704,7 @@ namespace ReceiverManager
                 {
                     // Starts are tried in this order: an unhandled right-most, a receiver with no
                     // links, then any with no right link.
-                    currentReceiverInfo = _project.ReceiverList.Where(o => o.ReceiverRole == ReceiverRoleEnum.RightMost && !handledReceivers.Contains(o)).FirstOrDefault();
+                    currentReceiverInfo = _project.ReceiverList.Where(o => o.ReceiverRole == ReceiverRoleEnum.Right && !handledReceivers.Contains(o)).FirstOrDefault();
                     if (currentReceiverInfo == null)
                         currentReceiverInfo = _project.ReceiverList.Where(o => o.ConnectionToRight == null && o.ConnectionToLeft == null && !handledReceivers.Contains(o)).FirstOrDefault();
                     if (currentReceiverInfo == null)
@@ -736,7 +736,7 @@ namespace ReceiverManager
 
             if (!string.IsNullOrEmpty(errorMessage))
             {
-                result.SetError(ErrorCodesCommonEnum.ExtendedError, errorMessage);
+                result.SetError(ErrorCodesCommonEnum.GenericError, errorMessage);
             }
             return result;
         }

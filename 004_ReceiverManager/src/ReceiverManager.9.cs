@@ -50,7 +50,7 @@ namespace ReceiverManager
             // as one is found.
             if (ConnectToCrossOver == true)
                 _scanSettings.ReceiverCountFoundLimit = 1;
-            _stopScanMode = StopScanModeEnum.DontStopReceivers;
+            _stopScanMode = StopScanModeEnum.StopWhenDetectionComplete;
             // This counts ScanAgain passes. Every 50th pass in an order-detecting mode blocks on
             // _mreDetectReceivers before scanning again.
             var delay = 50;
@@ -78,7 +78,7 @@ namespace ReceiverManager
             // The time limit only applies in DoNotDetectOrder mode. The timer is reused on later
             // scans, and the Stop/Start around the Interval change restarts the countdown from
             // zero.
-            if (_scanSettings.ScanModeForReceivers == ScanModeForReceiversEnum.DoNotDetectOrder && _scanSettings.ScanReceiversTimeLimit > 0)
+            if (_scanSettings.ScanModeForReceivers == ScanModeForReceiversEnum.FetchSettingsAfterElapsedTimeAndIgnoreSync && _scanSettings.ScanReceiversTimeLimit > 0)
             {
                 if (_scanTimer == null)
                 {
@@ -94,22 +94,22 @@ namespace ReceiverManager
                 }
             }
 
-            StateForScanning = StateForScanningEnum.Detecting;
-            while (StateForScanning != StateForScanningEnum.Off)
+            StateForScanning = StateForScanningEnum.ScanningReceivers;
+            while (StateForScanning != StateForScanningEnum.None)
             {
                 // Any detection error from the previous pass is cleared, so only the final failure
                 // is published in the Error branch further down.
                 _project.ReceiverList.DetectionError = null;
-                if (StateForScanning == StateForScanningEnum.ScanAgain)
+                if (StateForScanning == StateForScanningEnum.RestartScanning)
                 {
                     // Both conditions test the same mode, so the inner check never changes the
                     // result. The counter is reset to 50 whenever it reaches zero, even in
                     // DoNotDetectOrder mode.
-                    if (--delay == 0 && _scanSettings.ScanModeForReceivers != ScanModeForReceiversEnum.DoNotDetectOrder)
+                    if (--delay == 0 && _scanSettings.ScanModeForReceivers != ScanModeForReceiversEnum.FetchSettingsAfterElapsedTimeAndIgnoreSync)
                     {
-                        if (_scanSettings.ScanModeForReceivers != ScanModeForReceiversEnum.DoNotDetectOrder)
+                        if (_scanSettings.ScanModeForReceivers != ScanModeForReceiversEnum.FetchSettingsAfterElapsedTimeAndIgnoreSync)
                         {
-                            StateForScanning = StateForScanningEnum.StartScan;
+                            StateForScanning = StateForScanningEnum.ScanningReceivers;
                             // This blocks without a timeout until the detection event is
                             // signalled, and then Reset re-arms the event for the next wait.
                             _mreDetectReceivers.WaitOne();
@@ -121,14 +121,14 @@ namespace ReceiverManager
                     // this retry.
                     _receivedAnswers.Clear();
                 }
-                if (_stateForScanning == StateForScanningEnum.ScanAgain)
+                if (_stateForScanning == StateForScanningEnum.RestartScanning)
                 {
                     SendStatusEvent(LogLevelEnum.Info, 0, string.Format("Receiver detection retry. Retry count:{0}", RetryCountForScanning));
                     Thread.Sleep(randomWaitTime);
                     // A pending stop keeps the already detected receivers and skips the broadcast.
                     // Execution then falls through to StopScanning, which still initializes
                     // whatever was found.
-                    if (_stateForScanning != StateForScanningEnum.Error && !_stopScanPending)
+                    if (_stateForScanning != StateForScanningEnum.WaitForUserAction && !_stopScanPending)
                     {
                         _project.ReceiverList.Clear();
                         _detectedReceivers.Clear();
@@ -141,38 +141,38 @@ namespace ReceiverManager
 
                 // Every pass, including retries, goes back through Detecting, which is the only
                 // state in which the broadcast is sent.
-                StateForScanning = StateForScanningEnum.Detecting;
+                StateForScanning = StateForScanningEnum.ScanningReceivers;
 
                 //Send broadcast.
                 if (performScan)
                 {
-                    if (_logger.ShallLog(DebugLoggingLevelsEnum.Debug))
+                    if (_logger.ShallLog(DebugLoggingLevelsEnum.ReceivedAnswerInformationAfterBroadcastLoggingActive))
                     {
                         _logger.WriteLog(LogLevelEnum.Info, string.Format("Shall send broadcast. State:{0}", _stateForScanning), null);
                     }
                     // If the broadcast fails in DoNotDetectOrder mode, the state stays Detecting,
                     // so the wait loop below still runs and collects any answers.
-                    if (_stateForScanning == StateForScanningEnum.Detecting && !SendBroadcastToReceivers(out strError))
+                    if (_stateForScanning == StateForScanningEnum.ScanningReceivers && !SendBroadcastToReceivers(out strError))
                     {
                         SendStatusEvent(LogLevelEnum.Error, _errorCodeStartNumber, strError);
-                        if (_scanSettings.ScanModeForReceivers != ScanModeForReceiversEnum.DoNotDetectOrder)
+                        if (_scanSettings.ScanModeForReceivers != ScanModeForReceiversEnum.FetchSettingsAfterElapsedTimeAndIgnoreSync)
                         {
-                            StateForScanning = StateForScanningEnum.ScanAgain;
+                            StateForScanning = StateForScanningEnum.RestartScanning;
                         }
                         if (_stopScanPending)
                         {
                             _shallQuit = true;
-                            if (_stateForScanning == StateForScanningEnum.Detecting)
-                                StateForScanning = StateForScanningEnum.Off;
+                            if (_stateForScanning == StateForScanningEnum.ScanningReceivers)
+                                StateForScanning = StateForScanningEnum.None;
                         }
                     }
                     if (_stopScanPending)
                     {
-                        StateForScanning = StateForScanningEnum.ScanAgain;
+                        StateForScanning = StateForScanningEnum.RestartScanning;
                     }
                     // This is the collection loop. It waits in 250 ms slices for answers, and a
                     // slice with no signal counts as a scan timeout.
-                    while (!_shallQuit && _stateForScanning == StateForScanningEnum.Detecting)
+                    while (!_shallQuit && _stateForScanning == StateForScanningEnum.ScanningReceivers)
                     {
                         // A ReceiverCountFoundLimit of 0 means there is no limit, so the loop
                         // keeps waiting until a timeout ends the pass.
@@ -212,14 +212,14 @@ namespace ReceiverManager
                             }
                             if (Receivers.Count == _scanSettings.ReceiverCountFoundLimit)
                             {
-                                StateForScanning = StateForScanningEnum.StopScanning;
+                                StateForScanning = StateForScanningEnum.StopScanningProcess;
                             }
                         }
                         if (!_shallQuit)
                         {
-                            if (scanTimeout || _stateForScanning == StateForScanningEnum.Error)
+                            if (scanTimeout || _stateForScanning == StateForScanningEnum.WaitForUserAction)
                             {
-                                if (_stateForScanning != StateForScanningEnum.Error && StateForScanning != StateForScanningEnum.StopScanning)
+                                if (_stateForScanning != StateForScanningEnum.WaitForUserAction && StateForScanning != StateForScanningEnum.StopScanningProcess)
                                 {
                                     _logger.WriteLog(LogLevelEnum.Info, string.Format("Scan timeout! Receivers detected:{0}. Scan mode:{1}", _project.ReceiverList.Count, _scanSettings.ScanModeForReceivers), null);
                                     // When ordering is required, fewer than 2 receivers is treated
@@ -227,17 +227,17 @@ namespace ReceiverManager
                                     // pass proceeds to initialization. DoNotDetectOrder always
                                     // retries on a timeout and only ends through the count limit
                                     // or the timer.
-                                    if (_project.ReceiverList.Count < 2 && _scanSettings.ScanModeForReceivers != ScanModeForReceiversEnum.DoNotDetectOrder)
+                                    if (_project.ReceiverList.Count < 2 && _scanSettings.ScanModeForReceivers != ScanModeForReceiversEnum.FetchSettingsAfterElapsedTimeAndIgnoreSync)
                                     {
-                                        StateForScanning = StateForScanningEnum.ScanAgain;
+                                        StateForScanning = StateForScanningEnum.RestartScanning;
                                     }
-                                    else if (_scanSettings.ScanModeForReceivers != ScanModeForReceiversEnum.DoNotDetectOrder)
+                                    else if (_scanSettings.ScanModeForReceivers != ScanModeForReceiversEnum.FetchSettingsAfterElapsedTimeAndIgnoreSync)
                                     {
-                                        StateForScanning = StateForScanningEnum.StopScanning;
+                                        StateForScanning = StateForScanningEnum.StopScanningProcess;
                                     }
                                     else
                                     {
-                                        StateForScanning = StateForScanningEnum.ScanAgain;
+                                        StateForScanning = StateForScanningEnum.RestartScanning;
                                     }
                                 }
                                 // Packets still waiting for an answer are dropped and their
@@ -257,16 +257,16 @@ namespace ReceiverManager
                 }
                 else
                 {
-                    StateForScanning = StateForScanningEnum.StopScanning;
+                    StateForScanning = StateForScanningEnum.StopScanningProcess;
                 }
 
                 readParameters = false;
                 // Initialization runs after a normal stop. After an Error it runs only in modes
                 // that tolerate an incomplete order, and in every case at least one receiver is
                 // needed.
-                if ((_stateForScanning == StateForScanningEnum.StopScanning && _project.ReceiverList.Count > 0) ||
-                    (_stateForScanning == StateForScanningEnum.Error && _project.ReceiverList.Count > 0 &&
-                     (_scanSettings.ScanModeForReceivers == ScanModeForReceiversEnum.DetectOrderIfPossible || _scanSettings.ScanModeForReceivers == ScanModeForReceiversEnum.DoNotDetectOrder)))
+                if ((_stateForScanning == StateForScanningEnum.StopScanningProcess && _project.ReceiverList.Count > 0) ||
+                    (_stateForScanning == StateForScanningEnum.WaitForUserAction && _project.ReceiverList.Count > 0 &&
+                     (_scanSettings.ScanModeForReceivers == ScanModeForReceiversEnum.FetchSettingsOnlyWhenNoErrorAndMultipleReceiversAreDetected || _scanSettings.ScanModeForReceivers == ScanModeForReceiversEnum.FetchSettingsAfterElapsedTimeAndIgnoreSync)))
                 {
                     var sb = new StringBuilder();
 
@@ -347,7 +347,7 @@ namespace ReceiverManager
                             case ReceiverInitializationStepsEnum.PrepareForAutoDetection:
                                 // Order-detection preparation is skipped in DoNotDetectOrder mode
                                 // and in single-channel mode.
-                                if (_scanSettings.ScanModeForReceivers != ScanModeForReceiversEnum.DoNotDetectOrder && ReceiverMode != ReceiverConfigurationModeEnum.SingleChannel)
+                                if (_scanSettings.ScanModeForReceivers != ScanModeForReceiversEnum.FetchSettingsAfterElapsedTimeAndIgnoreSync && ReceiverMode != ReceiverConfigurationModeEnum.Mixed)
                                 {
                                     errorLocal = PrepareReceiversForOrderDetection();
                                     if (errorLocal.IsError)
@@ -358,7 +358,7 @@ namespace ReceiverManager
                                 }
                                 break;
                             case ReceiverInitializationStepsEnum.EraseInit:
-                                if (_scanSettings.ScanModeForReceivers != ScanModeForReceiversEnum.DoNotDetectOrder)
+                                if (_scanSettings.ScanModeForReceivers != ScanModeForReceiversEnum.FetchSettingsAfterElapsedTimeAndIgnoreSync)
                                 {
                                     errorLocal = EraseAndInitReceivers(out strError);
                                     if (errorLocal.IsError)
@@ -370,7 +370,7 @@ namespace ReceiverManager
                             case ReceiverInitializationStepsEnum.DetectRightMostReceiver:
                                 // Ordering needs at least two receivers. A single receiver is
                                 // simply given an array count of 1.
-                                if (_scanSettings.ScanModeForReceivers != ScanModeForReceiversEnum.DoNotDetectOrder && _project.ReceiverList.Count >= 2)
+                                if (_scanSettings.ScanModeForReceivers != ScanModeForReceiversEnum.FetchSettingsAfterElapsedTimeAndIgnoreSync && _project.ReceiverList.Count >= 2)
                                 {
                                     var temp = ScanStepDetectRightmostReceiver(ipAddressesRightTree);
                                     if (!string.IsNullOrEmpty(temp.ReturnValue))
@@ -388,7 +388,7 @@ namespace ReceiverManager
                                 }
                                 break;
                             case ReceiverInitializationStepsEnum.DetectLeftMostReceiver:
-                                if (_scanSettings.ScanModeForReceivers != ScanModeForReceiversEnum.DoNotDetectOrder && _project.ReceiverList.Count >= 2)
+                                if (_scanSettings.ScanModeForReceivers != ScanModeForReceiversEnum.FetchSettingsAfterElapsedTimeAndIgnoreSync && _project.ReceiverList.Count >= 2)
                                 {
                                     // This step fills the left tree starting from the right tree
                                     // found in the previous step. The center step then uses both
@@ -405,7 +405,7 @@ namespace ReceiverManager
                                 }
                                 break;
                             case ReceiverInitializationStepsEnum.DetectOrderOfCenterReceivers:
-                                if (_scanSettings.ScanModeForReceivers != ScanModeForReceiversEnum.DoNotDetectOrder && _project.ReceiverList.Count >= 2)
+                                if (_scanSettings.ScanModeForReceivers != ScanModeForReceiversEnum.FetchSettingsAfterElapsedTimeAndIgnoreSync && _project.ReceiverList.Count >= 2)
                                 {
                                     var temp3 = ScanStepDetectOrderOfCenterReceivers(ipAddressesRightTree, ipAddressesLeftTree);
                                     if (temp3.IsError)
@@ -434,7 +434,7 @@ namespace ReceiverManager
                                     // on, so that the internal channel changes below go through
                                     // their normal handling.
                                     _enableReceiverPropertyChangedHandling = true;
-                                    if (ReceiverMode == ReceiverConfigurationModeEnum.SingleChannel)
+                                    if (ReceiverMode == ReceiverConfigurationModeEnum.Mixed)
                                     {
                                         // In single-channel mode an unset internal channel (255)
                                         // is set to channel 0 on the first receiver. In
@@ -461,7 +461,7 @@ namespace ReceiverManager
                                 break;
                             case ReceiverInitializationStepsEnum.SetMasterReceiver:
 
-                                if (ReceiverMode == ReceiverConfigurationModeEnum.SingleChannel && Receivers.Count == 1)
+                                if (ReceiverMode == ReceiverConfigurationModeEnum.Mixed && Receivers.Count == 1)
                                 {
                                     _project.ReceiverList.ArrayInformation[0].MasterReceiverIndex = 0;
                                     SetCommunicationForPositioningSystem();
@@ -472,7 +472,7 @@ namespace ReceiverManager
                                     // Only ElreToLidar receivers are grouped by array. An array
                                     // with one of them gets that receiver's list index as master.
                                     // An array with several gets the value -2.
-                                    foreach (var arrayGroup in _project.ReceiverList.Where(o => o.ReceiverProductionLine == ReceiverProductionLineEnum.ElreToLidar).GroupBy(o => o.ArrayIndex))
+                                    foreach (var arrayGroup in _project.ReceiverList.Where(o => o.ReceiverProductionLine == ReceiverProductionLineEnum.Other).GroupBy(o => o.ArrayIndex))
                                     {
                                         var count = arrayGroup.Count();
                                         if (count == 1)
@@ -528,7 +528,7 @@ namespace ReceiverManager
                                 }
                                 break;
                             case ReceiverInitializationStepsEnum.EndAutoDetection:
-                                if (_scanSettings.ScanModeForReceivers != ScanModeForReceiversEnum.DoNotDetectOrder && ReceiverMode != ReceiverConfigurationModeEnum.SingleChannel)
+                                if (_scanSettings.ScanModeForReceivers != ScanModeForReceiversEnum.FetchSettingsAfterElapsedTimeAndIgnoreSync && ReceiverMode != ReceiverConfigurationModeEnum.Mixed)
                                 {
                                     errorLocal = EndOrderDetectionForReceivers();
                                     if (errorLocal.IsError)
@@ -559,8 +559,8 @@ namespace ReceiverManager
                                 if ((!string.IsNullOrEmpty(strError) && !IsErrorForApprovedScanning(errorGroup)) || (!ConnectToCrossOver && _project.ReceiverList.Count <= 1 && _scanSettings.ReceiverCountFoundLimit != _project.ReceiverList.Count))
                                 {
                                     RetryCountForScanning++;
-                                    if (_stateForScanning != StateForScanningEnum.Error)
-                                        StateForScanning = StateForScanningEnum.ScanAgain;
+                                    if (_stateForScanning != StateForScanningEnum.WaitForUserAction)
+                                        StateForScanning = StateForScanningEnum.RestartScanning;
                                 }
                                 break;
                             case ReceiverInitializationStepsEnum.PostVerify:
@@ -588,7 +588,7 @@ namespace ReceiverManager
                                         }
                                     }
 
-                                    if (_stateForScanning != StateForScanningEnum.Error && string.IsNullOrEmpty(strError))
+                                    if (_stateForScanning != StateForScanningEnum.WaitForUserAction && string.IsNullOrEmpty(strError))
                                     {
                                         foreach (var item in _project.ReceiverList)
                                         {
@@ -596,9 +596,9 @@ namespace ReceiverManager
                                             // startup test messages, and any text returned becomes
                                             // the receiver's warning. The first failed command
                                             // sets strError and stops the loop.
-                                            if (item.SystemType == QuadaLor.Core.SystemTypeEnum.ElreToLidar && item.FirmwareVersion >= (uint)0x50200800)
+                                            if (item.SystemType == QuadaLor.Core.SystemTypeEnum.Crossover && item.FirmwareVersion >= (uint)0x50200800)
                                             {
-                                                var powerUpResult = PerformCommand(item, CommandGroupEnum.SET, CommandWithGroupsEnum.RECALCULATE_AND_GET_TEST_MESSAGES);
+                                                var powerUpResult = PerformCommand(item, CommandGroupEnum.SYSTEM, CommandWithGroupsEnum.SYSTEM_STARTUP_STATUS);
                                                 if (powerUpResult.IsSuccess)
                                                 {
                                                     var statusText = GetStartupStatusMessage((uint[])powerUpResult.ReturnValue);
@@ -618,8 +618,8 @@ namespace ReceiverManager
                                     {
                                         // The argument is 0 for ViprLidar receivers and 9600 for
                                         // all others.
-                                        PerformCommandWithParameters(rec, CommandGroupEnum.GET, CommandWithGroupsEnum.CLEAR_TEST_MESSAGES, 
-                                            new uint[] { (uint)(rec.ReceiverProductionLine == ReceiverProductionLineEnum.ViprLidar ? 0 : 9600) });
+                                        PerformCommandWithParameters(rec, CommandGroupEnum.EXTERNAL_GPS, CommandWithGroupsEnum.EXTERNAL_GPS_BAUDRATE, 
+                                            new uint[] { (uint)(rec.ReceiverProductionLine == ReceiverProductionLineEnum.Other ? 0 : 9600) });
                                     }
                                 }
                                 break;
@@ -634,13 +634,13 @@ namespace ReceiverManager
                             //not all receiver parameters were needed. jump to the step after the receiver parameter reading
                             i = receiverSteps.Length - 2; //loop will add 1
                         }
-                        if (_fetchReceiverPropertiesStep == ReceiverInitializationStepsEnum.GetReceiverStatus && _scanSettings.ScanModeForReceivers == ScanModeForReceiversEnum.DoNotDetectOrder)
+                        if (_fetchReceiverPropertiesStep == ReceiverInitializationStepsEnum.GetReceiverStatus && _scanSettings.ScanModeForReceivers == ScanModeForReceiversEnum.FetchSettingsAfterElapsedTimeAndIgnoreSync)
                         {
                             break;
                         }
                         // Errors in DoNotDetectOrder mode are cleared after every step, so no step
                         // ever stops the sequence in that mode.
-                        if (_scanSettings.ScanModeForReceivers == ScanModeForReceiversEnum.DoNotDetectOrder)
+                        if (_scanSettings.ScanModeForReceivers == ScanModeForReceiversEnum.FetchSettingsAfterElapsedTimeAndIgnoreSync)
                         {
                             strError = null;
                         }
@@ -664,7 +664,7 @@ namespace ReceiverManager
                         // sent big-endian. Only firmware at or above the version checked below
                         // gets this command.
                         byte[] kaInterval = new byte[4];
-                        if (receiver.ReceiverProductionLine == ReceiverProductionLineEnum.ViprLidar)
+                        if (receiver.ReceiverProductionLine == ReceiverProductionLineEnum.Other)
                         {
                             kaInterval = ByteOrderManager.ToBigEndian(500u);
                         }
@@ -677,7 +677,7 @@ namespace ReceiverManager
                             // The timestamp is set before the first keep-alive request, so the
                             // receiver is not seen as timed out before it first answers.
                             receiver.Status.LastKeepAliveReceived = DateTime.Now;
-                            var result = CreateAndSendPacketForReceiver(receiver, CommandEnum.GETKEEPALIVE, AnswerWaitModeEnum.DontWaitForValidationOrAnswer);
+                            var result = CreateAndSendPacketForReceiver(receiver, CommandEnum.PC_WORK, AnswerWaitModeEnum.DoNotWait);
                             if (result.IsError)
                             {
                                 strError = result.Error;
@@ -686,7 +686,7 @@ namespace ReceiverManager
                             }
                             if (string.IsNullOrEmpty(strError))
                             {
-                                result = PerformCommand(receiver, CommandGroupEnum.SET, CommandWithGroupsEnum.KEEP_ALIVE_INTERVAL, AnswerWaitModeEnum.WaitForAnswer, kaInterval);
+                                result = PerformCommand(receiver, CommandGroupEnum.SYSTEM, CommandWithGroupsEnum.SYSTEM_KEEP_ALIVE_INTERVAL, AnswerWaitModeEnum.Wait, kaInterval);
                                 if (result.IsError)
                                 {
                                     strError = string.Format("Keep alive interval could not be set for {0}", receiver.SerialNumber);
@@ -696,7 +696,7 @@ namespace ReceiverManager
                             }
                         }
                     }
-                    if (StateForScanning != StateForScanningEnum.Error)
+                    if (StateForScanning != StateForScanningEnum.WaitForUserAction)
                     {
 
                         //for non_active receivers exclude them from connection statistics causing complete communication loss alarm.
@@ -714,7 +714,7 @@ namespace ReceiverManager
                         {
                             strError += sb.ToString();
                         }
-                        if (string.IsNullOrEmpty(strError) && _scanSettings.ScanModeForReceivers != ScanModeForReceiversEnum.DoNotDetectOrder && _scanSettings.ReceiverCountFoundLimit != 1)
+                        if (string.IsNullOrEmpty(strError) && _scanSettings.ScanModeForReceivers != ScanModeForReceiversEnum.FetchSettingsAfterElapsedTimeAndIgnoreSync && _scanSettings.ReceiverCountFoundLimit != 1)
                         {
                             if (readParameters)
                             {
@@ -728,7 +728,7 @@ namespace ReceiverManager
                         }
                         if (!string.IsNullOrEmpty(strError) && IsErrorForApprovedScanning(errorGroup) == false)
                         {
-                            if (StateForScanning == StateForScanningEnum.StopScanning)
+                            if (StateForScanning == StateForScanningEnum.StopScanningProcess)
                             {
                                 // After a StopScanning pass ends in an error, the retry wait is
                                 // set to _errorCodeStartNumber instead of a random value.
@@ -739,21 +739,21 @@ namespace ReceiverManager
                                 randomWaitTime = GetRandomWaitTimeForRestartScan();
                             }
 
-                            StateForScanning = StateForScanningEnum.ScanAgain;
+                            StateForScanning = StateForScanningEnum.RestartScanning;
                         }
                         else if (_project.ReceiverList.Count > 0)
                         {
-                            if (_scanSettings.ScanModeForReceivers == ScanModeForReceiversEnum.DoNotDetectOrder)
+                            if (_scanSettings.ScanModeForReceivers == ScanModeForReceiversEnum.FetchSettingsAfterElapsedTimeAndIgnoreSync)
                             {
                                 //Retry until needed 
                                 if (_scanSettings.ReceiverCountFoundLimit > 0 && _project.ReceiverList.Count >= _scanSettings.ReceiverCountFoundLimit)
                                 {
-                                    StateForScanning = StateForScanningEnum.Off;
+                                    StateForScanning = StateForScanningEnum.None;
                                 }
                                 else
                                 {
                                     randomWaitTime = GetRandomWaitTimeForRestartScan();
-                                    StateForScanning = StateForScanningEnum.ScanAgain;
+                                    StateForScanning = StateForScanningEnum.RestartScanning;
                                 }
                             }
                             else
@@ -777,23 +777,23 @@ namespace ReceiverManager
                                                     var mask = 2048u;
                                                     if ((value & mask) != 0)
                                                     {
-                                                        item.Failure = ReceiverFailureEnum.CRITICAL_DUE_TO_COMMUNICATION_ERRORS;
+                                                        item.Failure = ReceiverFailureEnum.UNKNOWN;
                                                     }
-                                                    else if (ScanOption == ScanOptionEnum.ConstructionIndustry)
+                                                    else if (ScanOption == ScanOptionEnum.WithFpgaErrorCheck)
                                                     {
-                                                        item.Failure = (value & 8u) != 0 ? ReceiverFailureEnum.None : ReceiverFailureEnum.RECEIVER_SERIAL_IS_INVALID_OR_EMPTY;
+                                                        item.Failure = (value & 8u) != 0 ? ReceiverFailureEnum.NO_ERROR : ReceiverFailureEnum.UNKNOWN;
                                                     }
                                                 }
                                                 else
                                                 {
-                                                    if (ScanOption == ScanOptionEnum.ConstructionIndustry)
-                                                        item.Failure = ReceiverFailureEnum.RECEIVER_SERIAL_IS_INVALID_OR_EMPTY;
+                                                    if (ScanOption == ScanOptionEnum.WithFpgaErrorCheck)
+                                                        item.Failure = ReceiverFailureEnum.UNKNOWN;
                                                 }
                                             }
                                         }
                                     }
                                 }
-                                StateForScanning = StateForScanningEnum.Off;
+                                StateForScanning = StateForScanningEnum.None;
                             }
                         }
                     }
@@ -803,12 +803,12 @@ namespace ReceiverManager
                 // with a recorded failure command as communicating.
                 if (performScan)
                 {
-                    if (StateForScanning == StateForScanningEnum.ScanAgain)
+                    if (StateForScanning == StateForScanningEnum.RestartScanning)
                     {
                         RetryCountForScanning++;
                         randomWaitTime = GetRandomWaitTimeForRestartScan();
                     }
-                    else if (StateForScanning == StateForScanningEnum.Error)
+                    else if (StateForScanning == StateForScanningEnum.WaitForUserAction)
                     {
                         foreach (var rec in Receivers)
                         {
@@ -823,17 +823,17 @@ namespace ReceiverManager
                             SendStatusEvent(LogLevelEnum.Error, 0, strError);
                         }
                         ScanResult = ScanResultEnum.ScanAborted;
-                        StateForScanning = StateForScanningEnum.Off;
+                        StateForScanning = StateForScanningEnum.None;
                     }
                 }
                 else
                 {
                     // When the broadcast was skipped because of a stop request, the loop always
                     // ends after this single pass.
-                    StateForScanning = StateForScanningEnum.Off;
-                    if (StateForScanning != StateForScanningEnum.Off)
+                    StateForScanning = StateForScanningEnum.None;
+                    if (StateForScanning != StateForScanningEnum.None)
                     {
-                        StateForScanning = StateForScanningEnum.Off;
+                        StateForScanning = StateForScanningEnum.None;
                     }
                 }
             }
@@ -842,13 +842,13 @@ namespace ReceiverManager
 
             // Receivers are dropped only when the stop request asked for it. The detected set is
             // emptied together with the list so that the two stay in step.
-            if (_stopScanMode == StopScanModeEnum.StopReceivers)
+            if (_stopScanMode == StopScanModeEnum.StopAsSoonAsPossibleAndClearDetectedReceivers)
             {
                 _logger.WriteLog(LogLevelEnum.Info, string.Format("Scanning stopped with stop mode {0}. Receivers cleared!", _stopScanMode), null);
                 _project.ReceiverList.Clear();
                 _detectedReceivers.Clear();
             }
-            _stopScanMode = StopScanModeEnum.DontStopReceivers;
+            _stopScanMode = StopScanModeEnum.StopWhenDetectionComplete;
             if (!string.IsNullOrEmpty(strError))
             {
                 SendStatusEvent(LogLevelEnum.Error, 0, strError);
@@ -858,7 +858,7 @@ namespace ReceiverManager
             {
                 ScanResult = ScanResultEnum.Ok;
             }
-            StateForScanning = StateForScanningEnum.Off;
+            StateForScanning = StateForScanningEnum.None;
             _detectReceiverTask = null;
             _enableReceiverPropertyChangedHandling = true;
             _logger.WriteLog(LogLevelEnum.Info, string.Format("Scan ended"), null);

@@ -1,12 +1,9 @@
 using QuadaLor.Core;
 using Prism.Events;
 using RaptorData;
-using RaptorData.NET;
-using RaptorData.NET.SubSamplingContainers;
 using System;
 using System.Collections.Generic;
 using System.Collections.Concurrent;
-using System.Collections.Immutable;
 using System.IO;
 using System.Linq;
 using System.Net.NetworkInformation;
@@ -29,7 +26,7 @@ namespace ReceiverManager
             ResultStatus result = new ResultStatus();
             if (receiversToUpdate == null || receiversToUpdate.Count == 0)
             {
-                result.SetError(ErrorCodesCommonEnum.InitializationError, "No receivers are selected to be updated!");
+                result.SetError(ErrorCodesCommonEnum.GenericError, "No receivers are selected to be updated!");
             }
             // Everything below runs only when a receiver was given. Otherwise the error is
             // returned unchanged.
@@ -37,14 +34,14 @@ namespace ReceiverManager
             {
                 if (StartAndStopMeasureProgressEvent != null)
                 {
-                    MeasureEventArgs e = new MeasureEventArgs(MeasureStartAndStopStatesEnum.OrderMeasureStop, SuccessEnum.NO);
+                    MeasureEventArgs e = new MeasureEventArgs(MeasureStartAndStopStatesEnum.StopMeasureInitializing, SuccessEnum.Error);
                     _eventAggregator?.GetEvent<MeasureStartStopEvent>().Publish(e);
-                    StartAndStopMeasureProgressEvent(MeasureStartAndStopStatesEnum.OrderMeasureStop, e);
+                    StartAndStopMeasureProgressEvent(MeasureStartAndStopStatesEnum.StopMeasureInitializing, e);
                     // Any handler that sets ResultState to something other than NO abandons the
                     // update before anything is sent.
-                    if (e.ResultState != SuccessEnum.NO)
+                    if (e.ResultState != SuccessEnum.Error)
                     {
-                        return new ResultStatus((int)ErrorCodesCommonEnum.InitializationError, "Failed to trigger update binary event!", StatusMessageEnum.Success);
+                        return new ResultStatus((int)ErrorCodesCommonEnum.GenericError, "Failed to trigger update binary event!", StatusMessageEnum.Ok);
                     }
                 }
                 string errorsDuringDefaultSettings = null;
@@ -69,21 +66,21 @@ namespace ReceiverManager
                             switch (i)
                             {
                                 case 0:
-                                    res = PerformCommand(receiver, CommandGroupEnum.DefaultSettings_Restore, CommandWithGroupsEnum.Execute, AnswerWaitModeEnum.Any,
+                                    res = PerformCommand(receiver, CommandGroupEnum.SYSTEM, CommandWithGroupsEnum.SYSTEM_SAVE_PARAMETERS_TO_FLASH, AnswerWaitModeEnum.Wait,
                                         ByteOrderManager.ToBigEndian(0), false, 0);
                                     break;
                                 case 1:
                                     {
                                         //Send a MeasurementStop to clear any measurement that may be in place.
-                                        res = PerformCommandWithParameters(receiver, CommandGroupEnum.Measurement,
-                                            CommandWithGroupsEnum.Stop, new uint[] { 0 }, AnswerWaitModeEnum.Any);
+                                        res = PerformCommandWithParameters(receiver, CommandGroupEnum.CONTROL_COMMANDS,
+                                            CommandWithGroupsEnum.CONTROL_COMMANDS_STOP_MEASUREMENT, new uint[] { 0 }, AnswerWaitModeEnum.Wait);
                                     }
                                     break;
                                 case 2:
-                                    res = SetInternalChannels(receiver);
+                                    res = SetInternalChannels(receiver, receiver.InternalChannelSetting);
                                     break;
                                 case 3:
-                                    res = PerformCommand(receiver, CommandGroupEnum.Diagnostics, CommandWithGroupsEnum.TriggerPeriodicBinaryDiagMessage, AnswerWaitModeEnum.Any);
+                                    res = PerformCommand(receiver, CommandGroupEnum.SYSTEM, CommandWithGroupsEnum.SYSTEM_STARTUP_STATUS, AnswerWaitModeEnum.Wait);
                                     break;
                                 default:
                                     i = -1;
@@ -156,12 +153,12 @@ namespace ReceiverManager
                             }
                             if (!receiversToUpdate.Any())
                             {
-                                result.SetError(ErrorCodesCommonEnum.InitializationError, "There are no receivers which has the same FPGA family as the selected fpga file. Update aborted!");
+                                result.SetError(ErrorCodesCommonEnum.GenericError, "There are no receivers which has the same FPGA family as the selected fpga file. Update aborted!");
                             }
                         }
                         else
                         {
-                            result.SetError(ErrorCodesCommonEnum.InitializationError, "The revision cannot be interpretated. Revision number from file:" + hexPart);
+                            result.SetError(ErrorCodesCommonEnum.GenericError, "The revision cannot be interpretated. Revision number from file:" + hexPart);
                         }
                     }
                     // A failed FPGA family or revision check returns here, before keep-alive
@@ -220,7 +217,7 @@ namespace ReceiverManager
                                         if (!payloadSizeToPacketNoMap.ContainsKey(i))
                                         {
                                             packetFound = true;
-                                            finalBinaryUpgradePacket = CreatePacketForReceiverDataNewStructure(CommandGroupEnum.Update, CommandWithGroupsEnum.BinaryUpgradeDataTransferRequest,
+                                            finalBinaryUpgradePacket = CreatePacketForReceiverDataNewStructure(CommandGroupEnum.SYSTEM, CommandWithGroupsEnum.SYSTEM_FILE_TRANSFER,
                                                 buffer, receiverStatus[localReceiver].CurrentFilePosition, Math.Min(508, bytesRead - receiverStatus[localReceiver].CurrentFilePosition), internalPacketNumber);
                                             responseWaitsLeft = 3;
                                             // The same packet goes out up to three times. A
@@ -232,15 +229,15 @@ namespace ReceiverManager
                                             {
                                                 answer = null;
                                                 if (SendPacketToReceiverNewStructure(finalBinaryUpgradePacket, receiversToUpdate[i].IpEndPoint,
-                                                            CommandGroupEnum.Update,
-                                                            CommandWithGroupsEnum.BinaryUpgradeDataTransferRequest, AnswerWaitModeEnum.Any, out _).IsError)
+                                                            CommandGroupEnum.SYSTEM,
+                                                            CommandWithGroupsEnum.SYSTEM_FILE_TRANSFER, AnswerWaitModeEnum.Wait, out _).IsError)
                                                 {
-                                                    result.SetError(ErrorCodesCommonEnum.InitializationError, string.Format("Could not send packet to receiver {0}!", receiversToUpdate[i].IpEndPoint));
+                                                    result.SetError(ErrorCodesCommonEnum.GenericError, string.Format("Could not send packet to receiver {0}!", receiversToUpdate[i].IpEndPoint));
                                                 }
                                                 else
                                                 {
                                                     answer = _receivedAnswers.GetTail(true);
-                                                    if (answer != null && answer.Status == StatusMessageEnum.Success)
+                                                    if (answer != null && answer.Status == StatusMessageEnum.Ok)
                                                     {
                                                         // Handle answer
                                                         if (answer.AnswerParameters[0] == internalPacketNumber && answer.AnswerParameters[1] == 1)
@@ -249,18 +246,18 @@ namespace ReceiverManager
                                                         }
                                                         else if (answer.AnswerParameters[0] != internalPacketNumber)
                                                         {
-                                                            answer.Status = StatusMessageEnum.IncorrectPacketNumber;
+                                                            answer.Status = StatusMessageEnum.WrongPacketNumber;
                                                         }
                                                         else
                                                         {
-                                                            answer.Status = answer.AnswerParameters[1] == 9 ? StatusMessageEnum.FirmwareBinaryUpgradeError : StatusMessageEnum.FirmwareBinaryUpgradeFailure;
+                                                            answer.Status = answer.AnswerParameters[1] == 9 ? StatusMessageEnum.Error : StatusMessageEnum.Error;
                                                         }
                                                     }
                                                 }
                                             } while (--responseWaitsLeft > 0);
-                                            if (answer == null || answer.Status != StatusMessageEnum.Success)
+                                            if (answer == null || answer.Status != StatusMessageEnum.Ok)
                                             {
-                                                payloadSizeToPacketNoMap.Add(i, answer == null ? StatusMessageEnum.NoReceiverResponse : answer.Status);
+                                                payloadSizeToPacketNoMap.Add(i, answer == null ? StatusMessageEnum.Timeout : answer.Status);
                                                 eventAggregator?.GetEvent<BinaryUpdateProgressEvent>().Publish(new BinaryUpdateProgressInfo
                                                 {
                                                     Receiver = localReceiver,
@@ -303,7 +300,7 @@ namespace ReceiverManager
 
                                     if (!_communicationService.SendCommand(finalBinaryUpgradePacket, receiversToUpdate[i].IpEndPoint))
                                     {
-                                        result.SetError(ErrorCodesCommonEnum.InitializationError, $"{MessageStringResource.Error_CouldNotSendPacketToReceiver_Text} {receiversToUpdate[i].IpEndPoint}!");
+                                        result.SetError(ErrorCodesCommonEnum.GenericError, $"{MessageStringResource.Error_CouldNotSendPacketToReceiver_Text} {receiversToUpdate[i].IpEndPoint}!");
                                         eventAggregator?.GetEvent<BinaryUpdateProgressEvent>().Publish(new BinaryUpdateProgressInfo { Receiver = localReceiver, Progress = (double)receiverStatus[localReceiver].PacketsSent / receiverStatus[localReceiver].TotalPackets, StateOk = false });
                                     }
                                     else
@@ -341,8 +338,8 @@ namespace ReceiverManager
 
                         // Now, tell the receiver to accept it, respond OK/Not OK and then reboot.
                         CommandWithGroupsEnum cmd = updateType == UpdateBinaryTypeEnum.Firmware ?
-                            CommandWithGroupsEnum.BinaryUpgradeNotificationFromMasterToApp :
-                            CommandWithGroupsEnum.FPGAUpgradeNotificationFromMasterToApp;
+                            CommandWithGroupsEnum.SYSTEM_UPGRADE_FIRMWARE :
+                            CommandWithGroupsEnum.SYSTEM_UPGRADE_FPGA;
                         bool anyReceiverUsingChannel87 = false;
                         for (var i = 0; i < receiversToUpdate.Count; i++)
                         {
@@ -356,8 +353,8 @@ namespace ReceiverManager
                             if (receiversToUpdate[i].IsNewCommandStructureSupportedForBinaryUpgrade)
                             {
                                 anyReceiverUsingChannel87 = true;
-                                _logger.WriteLog(LogLevelEnum.Success, $"Sending file successful. Ordering update on {receiversToUpdate[i].Name} using new structure");
-                                var z = CreateAndSendPacketForReceiverNewStructure(receiversToUpdate[i], CommandGroupEnum.Update, cmd, AnswerWaitModeEnum.One);
+                                _logger.WriteLog(LogLevelEnum.Info, $"Sending file successful. Ordering update on {receiversToUpdate[i].Name} using new structure");
+                                var z = CreateAndSendPacketForReceiverNewStructure(receiversToUpdate[i], CommandGroupEnum.SYSTEM, cmd, AnswerWaitModeEnum.Wait);
                                 if (z.IsError)
                                 {
                                     result.SetError(ErrorCodesCommonEnum.GenericError, string.Format(MessageStringResource.Error_FailedToUpgradeSpecificReceiverWithReason_String,
@@ -372,25 +369,25 @@ namespace ReceiverManager
                             var z = WaitForAnswers(3000, out string s, true);
                             switch (z)
                             {
-                                case StatusMessageEnum.Success:
+                                case StatusMessageEnum.Ok:
                                     break;
-                                case StatusMessageEnum.BinaryUpdatePartiallyFailed:
-                                    result.SetError(ErrorCodesCommonEnum.InitializationError, MessageStringResource.Error_FailedToUpgradeOneOrMoreReceivers_Text +
+                                case StatusMessageEnum.Error:
+                                    result.SetError(ErrorCodesCommonEnum.GenericError, MessageStringResource.Error_FailedToUpgradeOneOrMoreReceivers_Text +
                                         "\n" + s);
                                     break;
                                 default:
                                     // No response is treated as success, and its text is
                                     // discarded.
-                                    if (z == StatusMessageEnum.NoReceiverResponse)
+                                    if (z == StatusMessageEnum.Timeout)
                                     {
                                         s = null;
-                                        z = StatusMessageEnum.Success;
+                                        z = StatusMessageEnum.Ok;
                                     }
                                     else if (!string.IsNullOrEmpty(s))
                                     {
-                                        result.SetError(ErrorCodesCommonEnum.InitializationError, string.Format(
+                                        result.SetError(ErrorCodesCommonEnum.GenericError, string.Format(
                                             MessageStringResource.Error_FailedToUpgradeReceiverWithReason_String,
-                                            cmd == CommandWithGroupsEnum.BinaryUpgradeNotificationFromMasterToApp ?
+                                            cmd == CommandWithGroupsEnum.SYSTEM_UPGRADE_FIRMWARE ?
                                             MessageStringResource.Firmware_Text : MessageStringResource.FPGA_Text, s));
                                     }
                                     break;
@@ -403,13 +400,13 @@ namespace ReceiverManager
                         {
                             foreach (var p in payloadSizeToPacketNoMap)
                             {
-                                result.SetError(ErrorCodesCommonEnum.InitializationError, string.Format(MessageStringResource.Error_FailedToUpgradeSpecificReceiverWithReason_String, receiversToUpdate[p.Key].SerialNumber, p.Value) + '\n');
+                                result.SetError(ErrorCodesCommonEnum.GenericError, string.Format(MessageStringResource.Error_FailedToUpgradeSpecificReceiverWithReason_String, receiversToUpdate[p.Key].SerialNumber, p.Value) + '\n');
                             }
                         }
                     }
                     else
                     {
-                        result.SetError(ErrorCodesCommonEnum.InitializationError, MessageStringResource.Error_CouldReadBinaryFile_ButEmpty_Text + '\n');
+                        result.SetError(ErrorCodesCommonEnum.GenericError, MessageStringResource.Error_CouldReadBinaryFile_ButEmpty_Text + '\n');
                     }
                     if (!string.IsNullOrEmpty(result.Error))
                     {
@@ -418,16 +415,16 @@ namespace ReceiverManager
                 }
                 catch (Exception e)
                 {
-                    result.SetError(ErrorCodesCommonEnum.InitializationError, $"{MessageStringResource.Error_UpgradeDuringUpgrade_Text}:{e.Message}");
+                    result.SetError(ErrorCodesCommonEnum.GenericError, $"{MessageStringResource.Error_UpgradeDuringUpgrade_Text}:{e.Message}");
                     _logger.WriteLog(LogLevelEnum.Error, result.Error, e);
                 }
                 finally
                 {
                     // Always orders measurement to start again, matching the stop ordered before
                     // the upload, even when the upload failed.
-                    MeasureEventArgs e = new MeasureEventArgs(MeasureStartAndStopStatesEnum.OrderMeasureStart, SuccessEnum.NO);
+                    MeasureEventArgs e = new MeasureEventArgs(MeasureStartAndStopStatesEnum.StartMeasure, SuccessEnum.Error);
                     _eventAggregator?.GetEvent<MeasureStartStopEvent>()?.Publish(e);
-                    StartAndStopMeasureProgressEvent?.Invoke(MeasureStartAndStopStatesEnum.OrderMeasureStart, e);
+                    StartAndStopMeasureProgressEvent?.Invoke(MeasureStartAndStopStatesEnum.StartMeasure, e);
                     EnableKeepAliveChecks = true;
                 }
                 // Iterates over a copy, so a change to ReceiverList during the loop does not break

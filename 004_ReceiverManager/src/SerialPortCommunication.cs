@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.IO.Ports;
 using System.Linq;
 using QuadaLor.Core;
+using RaptorData;
 
 // ReSharper disable IdentifierTypo
 // ReSharper disable once CheckNamespace
@@ -76,8 +77,8 @@ namespace ReceiverManager
             CloseComPort();
             try
             {
-                if ((Constants.DebugLogLevel & LogLevelEnum.SerialPort) != LogLevelEnum.None)
-                    Logger.WriteLog(LogLevelEnum.Trace,
+                if ((Constants.DebugLogLevel & DebugLoggingLevelsEnum.SerialData) != DebugLoggingLevelsEnum.None)
+                    Logger.WriteLog(LogLevelEnum.Info,
                         $"Opening com port communications:{(settings == null ? "none" : settings.ToString())}");
                 // A null settings object leaves no port open and still returns true.
                 if (settings != null)
@@ -89,9 +90,9 @@ namespace ReceiverManager
 
                     serialPort.DataBits = settings.DataBits;
                     serialPort.BaudRate = settings.BaudRate;
-                    serialPort.Parity = settings.Parity;
+                    serialPort.Parity = (System.IO.Ports.Parity)settings.Parity;
                     serialPort.PortName = settings.ComPortName;
-                    serialPort.StopBits = settings.StopBits;
+                    serialPort.StopBits = (System.IO.Ports.StopBits)settings.StopBits;
                     OpenComPort(out error);
                 }
             }
@@ -165,8 +166,8 @@ namespace ReceiverManager
 
         private void SerialPort_DataReceived(object sender, SerialDataReceivedEventArgs e)
         {
-            if ((Constants.DebugLogLevel & LogLevelEnum.SerialPort) != LogLevelEnum.None)
-                Logger.WriteLog(LogLevelEnum.Trace,
+            if ((Constants.DebugLogLevel & DebugLoggingLevelsEnum.SerialData) != DebugLoggingLevelsEnum.None)
+                Logger.WriteLog(LogLevelEnum.Info,
                     $"Received serial data or type:{e.EventType}");
             // When no one subscribes to SerialDataReceivedEvent, nothing is read, so the data
             // stays in the port's own buffer.

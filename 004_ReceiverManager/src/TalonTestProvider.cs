@@ -24,7 +24,7 @@ namespace ReceiverManager
 
         public byte[] PacketTemplate;
 
-        private readonly IPEndPoint _endPoint = new IPEndPoint(IPAddress.Parse("10.10.255.252"), 1365);
+        private readonly IPEndPoint _endPoint = new IPEndPoint(IPAddress.Parse(NetworkAddressSettings.RequiredIpAddressForRaptor), Constants.DefaultEthernetPort);
 
         #endregion
 
@@ -59,9 +59,9 @@ namespace ReceiverManager
             Array.Copy(parameters, 0, uintList, 1, parameters.Length);
             uintList[0] = (uint) testMode;
 
-            var o = _createPacketMethod((ushort) CommandEnum.SetTestMode, uintList);
+            var o = _createPacketMethod((ushort) CommandEnum.Test_SetTestMode, uintList);
 
-            _sendPacketMethod(o, _endPoint, CommandEnum.SetTestMode);
+            _sendPacketMethod(o, _endPoint, CommandEnum.Test_SetTestMode);
 
             // error is only ever set to null above, so this returns true unless an exception is
             // thrown. The ResultStatus from _sendPacketMethod is not looked at.
@@ -76,8 +76,8 @@ namespace ReceiverManager
         public bool ResetMeasure(out string error)
         {
             error = null;
-            var o = _createPacketMethod((ushort) CommandEnum.ResetMeasure, null);
-            _sendPacketMethod(o, _endPoint, CommandEnum.ResetMeasure);
+            var o = _createPacketMethod((ushort) CommandEnum.Test_Reset, null);
+            _sendPacketMethod(o, _endPoint, CommandEnum.Test_Reset);
             return string.IsNullOrEmpty(error);
         }
 
@@ -95,7 +95,7 @@ namespace ReceiverManager
         {
             error = null;
 
-            var o = _createPacketMethod((ushort) CommandEnum.StopMeasure, null);
+            var o = _createPacketMethod((ushort) CommandEnum.Test_StopMeasure, null);
             // BitConverter uses the machine's byte order. Unlike the NMEA length field, this value
             // is not swapped.
             var t = BitConverter.GetBytes(traces);
@@ -108,7 +108,7 @@ namespace ReceiverManager
                 Array.Copy(t, 0, o, 22 + i * 4 + 4, t.Length);
             }
 
-            _sendPacketMethod(o, _endPoint, CommandEnum.StopMeasure);
+            _sendPacketMethod(o, _endPoint, CommandEnum.Test_StopMeasure);
             return string.IsNullOrEmpty(error);
         }
 
@@ -129,7 +129,7 @@ namespace ReceiverManager
         public bool SendNmeaString(string nmea, out string error)
         {
             error = null;
-            var bytes = _createPacketMethod((ushort) CommandEnum.SendNmeaString, null);            
+            var bytes = _createPacketMethod((ushort) CommandEnum.Test_SendNmea, null);            
             var b1 = Encoding.UTF8.GetBytes(nmea);
             // The UTF-8 bytes of the sentence go in from offset 38. Encoded text longer than the
             // packet beyond offset 38 makes Array.Copy throw.
@@ -138,7 +138,7 @@ namespace ReceiverManager
             // A sentence longer than 12 bytes runs from offset 38 past offset 50, and this length
             // then overwrites its bytes 12 and 13.
             Array.Copy(BitConverter.GetBytes(ByteOrderManager.Swap((ushort)b1.Length)), 0, bytes, 50, 2);
-            _sendPacketMethod(bytes,_endPoint, CommandEnum.SendNmeaString);
+            _sendPacketMethod(bytes,_endPoint, CommandEnum.Test_SendNmea);
             return string.IsNullOrEmpty(error);
         }
 

@@ -5,6 +5,10 @@ namespace QuadaLor.Core
     /// </summary>
     public enum BatteryLevelEnum
     {
+        /// <summary>
+        /// Below Low; -1 keeps the other values unchanged.
+        /// </summary>
+        Critical = -1,
         None,
         Low,
         Mid,

@@ -95,7 +95,7 @@ namespace QuadaLor.Core
         /// 2. We are doing some reversing, and don't blink an eye at it
         /// </summary>
         /// <param name="values">The values.</param>
-    public static byte[] ToByteArrayFromBigEndian(System.UInt32[] values)
+    public static byte[] ToByteArrayFromBigEndian(params System.UInt32[] values)
         {
             // This reverses the caller's array in place. Combined with the full byte reversal
             // below on a little-endian host, each value comes out big-endian in its original

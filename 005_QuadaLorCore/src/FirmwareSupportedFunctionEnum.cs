@@ -5,6 +5,9 @@ namespace QuadaLor.Core
         /// <summary>
         /// Feature keys checked against the firmware a receiver runs.
         /// </summary>
-        SetHardwareConfig
+        SetHardwareConfig,
+        Unknown,
+        FirmwareUpdateV2,
+        WakeUpEnabledKeepAlive
     }
 }

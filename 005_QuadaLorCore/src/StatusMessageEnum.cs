@@ -27,6 +27,10 @@ namespace QuadaLor.Core
         TrigTraceTimeout = 259, //Error occured during collection of trig trace on client side
         Other = 511,
         Timeout = 510,
+        Busy = 12,                  //Receiver busy (MESSAGE_STATUS_ERROR_BUSY)
+        FailedToGetMutex = 260,
+        SelectedMessageHandlerDoesNotExist = 261,
+        LostConnectionToDevice = 262,
         #endregion Error codes for Udp
     }    
 }
