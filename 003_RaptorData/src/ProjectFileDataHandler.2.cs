@@ -274,7 +274,7 @@ namespace RaptorData
                             success.SetError(ErrorCodesCommonEnum.GenericError, "No channel config could be read from header files!");
                         }
                     }
-                    else
+                    else if (success.IsSuccess) // no header files; an earlier error (e.g. an unreadable settings file) stays
                     {
                         foreach (string file in Directory.EnumerateFileSystemEntries(Project.ProjectDirectory))
                         {

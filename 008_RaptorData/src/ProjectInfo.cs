@@ -627,7 +627,7 @@ namespace RaptorData
         {
             if (ProjectStatus.CurrentTracePosition < int.MaxValue)
             {
-                var markerInfo = new MarkerInfo(ProjectStatus.CurrentTracePosition)
+                var markerInfo = new MarkerInfo((uint)ProjectStatus.CurrentTracePosition)
                 {
                     Type = 100
                 };
@@ -908,11 +908,12 @@ namespace RaptorData
         /// </summary>
         public async Task<ResultStatus> CreateCombinedDataAsync(CombineDataInfo combineInfo, Action<ResultStatus> callbackForEachSwath, string combinedPath = null)
         {
-            var resStatus = new ResultStatus();
+            string resError = null;
+            var resSuccess = SuccessEnum.Ok;
             if (!string.IsNullOrEmpty(combinedPath))
                 DataManager.CombinedDirectory = combinedPath;
 
-            var prepareRes = DataManager.PrepareCombinedDataStorage(combineInfo.Swath, out resStatus.Error);
+            var prepareRes = DataManager.PrepareCombinedDataStorage(combineInfo.Swath, out resError);
             if (prepareRes == SuccessEnum.Ok)
             {
                 try
@@ -921,7 +922,7 @@ namespace RaptorData
 
                     if (combineInfo.Swath > 0)
                     {
-                        swathList.Add(new SwathInfo(combineInfo.Swath, DateTime.Now));
+                        swathList.Add(new SwathInfo(combineInfo.Swath));
                     }
                     else
                     {
@@ -953,8 +954,8 @@ namespace RaptorData
                         ushort maximumSampleNumber = Samples;
                         if (combineInfo.zeroLevels != null)
                         {
-                            zeroLevelForAllSwaths = combineInfo.zeroLevels.ZeroLevels.Min(o => o.ZeroLevel);
-                            var maxZeroLevel = combineInfo.zeroLevels.ZeroLevels.Max(o => o.ZeroLevel);
+                            zeroLevelForAllSwaths = combineInfo.zeroLevels.Min();
+                            var maxZeroLevel = combineInfo.zeroLevels.Max();
                             // Shifting to a common zero level leaves fewer usable samples at the
                             // end. For example, 512 samples with zero levels between 10 and 25
                             // give 497.
@@ -962,10 +963,10 @@ namespace RaptorData
                         }
 
                         TotalStationSetupList totalStationSetups = null;
-                        if (string.IsNullOrEmpty(resStatus.Error) && PositioningSystem == PositioningSystemEnum.TotalStation)
-                            totalStationSetups = DataManager.ReadTotalStationSetups(out resStatus.Error);
+                        if (string.IsNullOrEmpty(resError) && PositioningSystem == PositioningSystemEnum.TotalStation)
+                            totalStationSetups = DataManager.ReadTotalStationSetups(out resError);
 
-                        if (string.IsNullOrEmpty(resStatus.Error))
+                        if (string.IsNullOrEmpty(resError))
                         {
                             CoordinateTraceInfo center = null;
 
@@ -987,7 +988,7 @@ namespace RaptorData
                             var noOfWorkersItems = Math.Min(Environment.ProcessorCount - 1, swathList.Count);
                             var task = Utility.RunLimitedNumberAtATime(noOfWorkersItems, swathList, x =>
                             {
-                                var swathResult = new ResultStatus();
+                                var swathResult = new ResultStatus<object>();
 
                                 if (x.Use)
                                 {
@@ -998,7 +999,7 @@ namespace RaptorData
                                         List<CoordinateTraceInfo> coordinateList = null;
                                         CoordinateTraceInfoListAndProperties calculatedCoordinateListAndProperties = null;
 
-                                        var Channels = DataManager.OpenSwath(x.SwathNumber, out localError, false);
+                                        var Channels = DataManager.OpenSwath(x.SwathNumber, out var positionPoleHeightForSwath, out localError);
 
                                         if (string.IsNullOrEmpty(localError))
                                         {
@@ -1006,8 +1007,8 @@ namespace RaptorData
 
                                             for (int i = 0; i < Channels.Count; i++)
                                             {
-                                                if (Channels[i].TracesReceived < maxTraceNumberToUse)
-                                                    maxTraceNumberToUse = (uint)Channels[i].TracesReceived;
+                                                if (Channels[i].LastTracesNumber < maxTraceNumberToUse)
+                                                    maxTraceNumberToUse = (uint)Channels[i].LastTracesNumber;
                                             }
 
                                             UTMInfo utmInfo;
@@ -1114,7 +1115,6 @@ namespace RaptorData
                                                 List<MapObject> markers = null;
                                                 var combineData = new CombinedTraceDataInformation(0, 0, zeroLevelForAllSwaths, maximumSampleNumber);
 
-                                                combineData.ZeroLevels = combineInfo.zeroLevels;
 
                                                 var coordinateData = new CoordinateTraceInfoListAndProperties(false);
 
@@ -1186,7 +1186,7 @@ namespace RaptorData
                                                                                     // Transform each trace position
                                                                                     for (int i = 0; i < calculatedCoordinateListAndProperties.CoordinateTraceList.Count; i++)
                                                                                     {
-                                                                                        var pos = new Position3D(calculatedCoordinateListAndProperties.CoordinateTraceList[i]);
+                                                                                        var pos = ToPosition3D(calculatedCoordinateListAndProperties.CoordinateTraceList[i]);
                                                                                         pos = totalStationSetups.TransformPositionBetweenTotalStationSetups(pos, x.TotalStationSetupIndex, referenceTotalStationPositionIndex);
                                                                                         // The original position object is added and then
                                                                                         // changed in place, so the input list's items are
@@ -1255,7 +1255,7 @@ namespace RaptorData
                                                                 }
                                                             }
 
-                                                            DataManager.WriteCombinedData(CombinedDataTypeEnum.Header, Channels, x.SwathNumber, combineData, coordinateData == null ? 0 : coordinateData.AverageDistanceBetweenEachTrace, out localError);
+                                                            DataManager.WriteCombinedData(CombinedDataTypeEnum.Header, Channels, x.SwathNumber, combineData, coordinateData == null ? 0 : coordinateData.AverageDistanceBetweenEachTrace, positionPoleHeightForSwath, out localError);
                                                             break;
 
                                                         case 2:
@@ -1268,11 +1268,11 @@ namespace RaptorData
                                                                 combineData.EndTrace = coordinateData.CoordinateTraceList[coordinateData.CoordinateTraceList.Count - 1].TraceNumber;
                                                             }
 
-                                                            DataManager.WriteCombinedData(CombinedDataTypeEnum.TraceData, Channels, x.SwathNumber, combineData, 0, out localError);
+                                                            DataManager.WriteCombinedData(CombinedDataTypeEnum.TraceData, Channels, x.SwathNumber, combineData, 0, positionPoleHeightForSwath, out localError);
                                                             break;
 
                                                         case 3:
-                                                            DataManager.WriteCombinedData(CombinedDataTypeEnum.TraceAndTimeData, Channels, x.SwathNumber, null, 0, out localError);
+                                                            DataManager.WriteCombinedData(CombinedDataTypeEnum.TraceAndTimeData, Channels, x.SwathNumber, null, 0, positionPoleHeightForSwath, out localError);
                                                             break;
 
                                                         case 4:
@@ -1326,7 +1326,7 @@ namespace RaptorData
                                                                                 markers.Add(new MapObject(Constants.MapObjectFeatureCodeForMarkers, Constants.MapObjectFeatureCodeForMarkers)
                                                                                 {
                                                                                     // Only one marker is ever in every mapobject:
-                                                                                    Positions = new List<Position3D>() { new Position3D(pos) }
+                                                                                    Positions = new List<Position3D>() { ToPosition3D(pos) }
                                                                                 });
                                                                             }
                                                                         }
@@ -1360,11 +1360,11 @@ namespace RaptorData
                                         if (!string.IsNullOrEmpty(localError))
                                             localError = String.Format("Swath {0}:{1}", x.SwathNumber, localError);
 
-                                        swathResult.Error = localError;
+                                        if (!string.IsNullOrEmpty(localError))
+                                            swathResult.SetError(ErrorCodesCommonEnum.GenericError, localError);
                                     }
                                 }
 
-                                swathResult.Success = string.IsNullOrEmpty(swathResult.Error) ? SuccessEnum.Ok : SuccessEnum.Error;
 
                                 if (callbackForEachSwath != null)
                                     callbackForEachSwath(swathResult);
@@ -1485,43 +1485,50 @@ namespace RaptorData
                                         break;
                                 }
 
-                                DataManager.WriteObjectFeatures(mapObjectList, true, out resStatus.Error);
+                                DataManager.WriteObjectFeatures(mapObjectList, true, out resError);
                             }
 
                             // The per-swath result replaces resStatus, so an error from writing
                             // the map objects above is overwritten. Only the map object warnings
                             // are added back.
-                            resStatus = task.Result;
+                            resError = task.Result.Error;
+                            resSuccess = task.Result.IsError ? SuccessEnum.Error : SuccessEnum.Ok;
 
                             if (!string.IsNullOrEmpty(mapObjectError))
                             {
-                                resStatus.Error += mapObjectError;
-                                if (resStatus.Success == SuccessEnum.Ok)
-                                    resStatus.Success = SuccessEnum.Warning;
+                                resError += mapObjectError;
+                                if (resSuccess == SuccessEnum.Ok)
+                                    resSuccess = SuccessEnum.Warning;
                             }
                         }
                     }
 
-                    if (!string.IsNullOrEmpty(resStatus.Error))
+                    if (!string.IsNullOrEmpty(resError))
                     {
-                        if (resStatus.Success == SuccessEnum.Warning)
-                            resStatus.Error = String.Format("Combined data creation warning for project {0}; {1}", Name, resStatus.Error);
+                        if (resSuccess == SuccessEnum.Warning)
+                            resError = String.Format("Combined data creation warning for project {0}; {1}", Name, resError);
                         else
-                            resStatus.Error = String.Format("Combined data creation error for project {0}; {1}", Name, resStatus.Error);
-                        Logger.WriteLog(LogLevelEnum.Error, resStatus.Error);
+                            resError = String.Format("Combined data creation error for project {0}; {1}", Name, resError);
+                        Logger.WriteLog(LogLevelEnum.Error, resError);
                     }
                 }
                 catch (Exception ex)
                 {
-                    resStatus.Error = String.Format("Error during combined data creation:{0}", ex.Message);
-                    Logger.WriteLog(LogLevelEnum.Error, resStatus.Error, ex);
+                    resError = String.Format("Error during combined data creation:{0}", ex.Message);
+                    Logger.WriteLog(LogLevelEnum.Error, resError, ex);
                 }
             }
 
             // A warning status is kept. Every other status is set again from whether an error
             // message exists.
-            if (resStatus.Success != SuccessEnum.Warning)
-                resStatus.Success = string.IsNullOrEmpty(resStatus.Error) ? SuccessEnum.Ok : SuccessEnum.Error;
+            if (resSuccess != SuccessEnum.Warning)
+                resSuccess = string.IsNullOrEmpty(resError) ? SuccessEnum.Ok : SuccessEnum.Error;
+
+            var resStatus = new ResultStatus();
+            if (resSuccess == SuccessEnum.Error)
+                resStatus.SetError(ErrorCodesCommonEnum.GenericError, resError);
+            else if (resSuccess == SuccessEnum.Warning)
+                resStatus.SetError(ErrorCodesCommonEnum.GenericWarning, resError);
 
             return resStatus;
         }
@@ -1927,7 +1934,7 @@ namespace RaptorData
                 CreateChannelDataForReceivers();
 
             var res = new ResultStatus();
-            if (!string.IsNullOrEmpty(error) && sucess != SuccessEnum.Ok && sucess != SuccessEnum.OkButEmpty)
+            if (!string.IsNullOrEmpty(error))
                 res.SetError(sucess == SuccessEnum.Warning ? ErrorCodesCommonEnum.GenericWarning : ErrorCodesCommonEnum.GenericError, error);
 
             return res;
@@ -2150,7 +2157,7 @@ namespace RaptorData
                 ? (PositioningSystem == PositioningSystemEnum.TotalStation ? CoordinatesTotalStationForCurrentSwath : CoordinatesGpsForCurrentSwath).Last()
                 : null;
             if (position != null)
-                CoordinatesMarkersForCurrentSwath.Add(new PosData() { Latitude = position.Latitude, Longitude = position.Longitude, Altitude = position.Altitude, Time = DateTime.Now, TraceNumber = marker.TraceNumber, PositioningSystem = position.PositioningSystem });
+                CoordinatesMarkersForCurrentSwath.Add(new PosData(position.Time, position.PositioningSystem) { Latitude = position.Latitude, Longitude = position.Longitude, Altitude = position.Altitude, TraceNumber = marker.TraceNumber });
 
             return (uint)Markers.Count;
         }
@@ -2569,6 +2576,11 @@ namespace RaptorData
                 Logger.WriteLog(LogLevelEnum.Error, error, ex);
             }
             return center;
+        }
+
+        private static Position3D ToPosition3D(CoordinateTraceInfo coordinate)
+        {
+            return new Position3D(coordinate.TraceNumber, coordinate.LongitudeOrX, coordinate.LatitudeOrY, coordinate.AltitudeOrZ);
         }
 
         private SuccessEnum CreateCoordinateAndTraceInformation(int swath, out string error)

@@ -1,0 +1,121 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using System.Net;
+using Prism.Events;
+using QuadaLor.Core;
+using RaptorData;
+using Xunit;
+
+namespace Talon.Tests.RaptorData
+{
+    /// <summary>
+    /// A project made as the program's container makes it (ProjectInfo with a ProjectFileDataHandler),
+    /// measured into, closed and opened again from its folder.
+    /// </summary>
+    public class ProjectTests : IDisposable
+    {
+        private readonly string _root = Path.Combine(Path.GetTempPath(), "RaptorDataTests_" + Guid.NewGuid().ToString("N"));
+
+        public ProjectTests() => Directory.CreateDirectory(_root);
+
+        public void Dispose() => Directory.Delete(_root, true);
+
+        private static ProjectInfo NewProject()
+        {
+            ILogger logger = new Logger2();
+            return new ProjectInfo(logger, new ProjectFileDataHandler(logger), new EventAggregator());
+        }
+
+        /// <summary>
+        /// Creates the project in the directory with one receiver and measures swath 1: ten traces,
+        /// a marker at trace 5 and one map object.
+        /// </summary>
+        private static List<TraceData> MeasureOneSwath(string directory)
+        {
+            var project = NewProject();
+            Assert.True(project.SetProjectDirectory(directory, true).IsSuccess);
+            project.Samples = 64;
+            project.TriggerSourceType = TriggerSourceEnum.Time;
+            project.TriggerIntervalTime = 0.1;
+            var receiver = ProjectInfo.CreateReceiver(new IPEndPoint(IPAddress.Loopback, 1365));
+            receiver.AntennaID = 45;
+            receiver.SamplesToUse = project.Samples;
+            project.Receivers.Add(receiver);
+            project.Receivers.ArrayInformation.Count = 1;
+            project.Receivers.ArrayInformation[0].MasterReceiverIndex = 0;
+            project.CreateOrUpdateChannelDataForReceivers(false);
+            project.CreateChannelConfigFromConnectedReceivers();
+
+            Assert.True(project.PrepareForMeasure(100, false, false, false, out var error), error);
+            project.MeasureStarted();
+            var traces = Enumerable.Range(1, 10).Select(n =>
+            {
+                var trace = new TraceData(16, project.Samples) { TraceNumber = (uint)n };
+                for (int i = 0; i < trace.Samples16.Length; i++)
+                    trace.Samples16[i] = (short)(n * 100 + i);
+                project.GetChannelDataInternal(0).AddTrace(trace);
+                return trace;
+            }).ToList();
+            receiver.SetStopPending(10, 0);
+            project.WriteData(0, traces, 0);
+            project.AddMarker(new MarkerInfo(5) { Type = 1 });
+            Assert.True(project.AddMapObject(new MapObject("TREE", "Oak") { Positions = new List<Position3D> { new Position3D(0, 1.5, 2.5, 0) } }, out error), error);
+            project.MeasureStopped();
+            Assert.True(project.CloseMeasure(100, true).IsSuccess);
+            return traces;
+        }
+
+        [Fact]
+        public void ProjectIsCreatedMeasuredClosedAndReadBack()
+        {
+            var directory = Path.Combine(_root, "Site");
+            var traces = MeasureOneSwath(directory);
+
+            var reopened = NewProject();
+            var result = reopened.SetProjectDirectory(directory, true);
+            Assert.True(result.IsSuccess, result.Error);
+            Assert.Equal("Site", reopened.Name);
+            Assert.Equal(64, reopened.Samples);
+            Assert.Equal(TriggerSourceEnum.Time, reopened.TriggerSourceType);
+            Assert.Equal(0.1, reopened.TriggerIntervalTime, 3);
+            Assert.Equal(new[] { 1 }, reopened.GetSwaths(-1).Select(o => o.SwathNumber));
+            Assert.Equal("Oak", reopened.MapObjects.TheList.Single().ObjectName);
+
+            Assert.True(reopened.OpenSwath(1).IsSuccess);
+            Assert.Equal(5u, reopened.Markers.Single().TraceNumber);
+            var read = reopened.GetTraceData(0, 0, 9, out var error);
+            Assert.True(error == null, error);
+            Assert.Equal(traces.Select(o => o.Samples16), read.Cast<TraceData>().Select(o => o.Samples16));
+        }
+
+        [Fact]
+        public void UnreadableSettingsFileOrMissingSwathGivesAnError()
+        {
+            var directory = Path.Combine(_root, "Site");
+            MeasureOneSwath(directory);
+            var project = NewProject();
+            Assert.True(project.SetProjectDirectory(directory, true).IsSuccess);
+
+            Assert.True(project.OpenSwath(2).IsError);
+
+            File.WriteAllText(Path.Combine(directory, "Site.irp"), "VERSION:abc\r\n");
+            var result = NewProject().SetProjectDirectory(directory, true);
+            Assert.True(result.IsError);
+            Assert.Contains("Could not interpret file version string in project file!", result.Error);
+        }
+
+        [Fact]
+        public void ProjectFolderWhoseParentIsMissingIsNotCreated()
+        {
+            var directory = Path.Combine(_root, "Missing", "Site");
+
+            var result = NewProject().SetProjectDirectory(directory, true);
+
+            Assert.True(result.IsError);
+            Assert.StartsWith("Parent directory", result.Error);
+            Assert.False(Directory.Exists(directory));
+        }
+    }
+}
