@@ -187,6 +187,18 @@ namespace QuadaLor.Core
         ResultStatus CheckAndWriteProjectSettings();
 
         /// <summary>
+        /// Repairs trace times of a GPS swath that step backward and rebuilds its coordinate file;
+        /// message tells what was corrected or what failed.
+        /// </summary>
+        SuccessEnum CheckAndFixTraceTimeData(int swathNumber, out string message);
+
+        /// <summary>
+        /// A new project with this project's settings (not its receivers, channel data, markers or
+        /// coordinates); with withDataManager it stores through this project's data manager.
+        /// </summary>
+        IProject Clone(bool withDataManager);
+
+        /// <summary>
         /// Copies this project's channel definitions into the destination project.
         /// </summary>
         void CloneChannels(IProject destination);

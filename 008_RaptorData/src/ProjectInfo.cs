@@ -2236,9 +2236,47 @@ namespace RaptorData
         /// </summary>
         public void CreateChannelConfigFromConnectedReceivers()
         {
+            var config = BuildChannelConfigFromConnectedReceivers();
+            if (config == null)
+                return;
+
+            ChannelConfiguration = config;
+            CalculateArraySizeAndPosition();
+        }
+
+        /// <summary>
+        /// The defined channel configuration that fits the connected receivers (same active channel
+        /// count and receiver type), preferring the one with proposedId; when none fits, a new one
+        /// made from the receivers is added to the defined configurations. message tells the user
+        /// when another configuration than the proposed one is returned. Null without receivers.
+        /// </summary>
+        public IChannelConfigurationForArray FindOrCreateChannelConfigurationFromDetectedReceivers(Guid proposedId, out string message)
+        {
+            message = null;
+            var channelCount = ChannelCountForConnectedChannels;
+            if (channelCount == 0)
+                return null;
+
+            var receiverId = CurrentReceiverId;
+            var fitting = CoreService.DefinedChannelConfigurations.Where(o => o.Id != Guid.Empty && o.ActiveChannelCount == channelCount && (o.ReceiverId == 0 || o.ReceiverId == receiverId)).ToList();
+            var config = fitting.FirstOrDefault(o => o.Id == proposedId) ?? fitting.FirstOrDefault();
+            if (config == null)
+            {
+                config = BuildChannelConfigFromConnectedReceivers();
+                CoreService.DefinedChannelConfigurations.Add(config);
+                message = string.Format("No channel configuration fits the {0} detected channels. The channel configuration {1} was created.", channelCount, config.Name);
+            }
+            else if (config.Id != proposedId)
+                message = string.Format("The last used channel configuration does not fit the detected receivers. The channel configuration {0} is used.", config.Name);
+
+            return config;
+        }
+
+        private ChannelConfigurationForArray BuildChannelConfigFromConnectedReceivers()
+        {
             var connected = Receivers.Where(o => o.Status.ConnectionStatus != ChannelStatusEnum.NotConnected).ToList();
             if (connected.Count == 0)
-                return;
+                return null;
 
             var first = connected[0];
             var config = new ChannelConfigurationForArray()
@@ -2256,8 +2294,7 @@ namespace RaptorData
             for (int i = 0; i < channelCount; i++)
                 config.AddNewChannel();
 
-            ChannelConfiguration = config;
-            CalculateArraySizeAndPosition();
+            return config;
         }
 
         public ResultStatus CreateHeaderFile(string filename)
@@ -2479,6 +2516,83 @@ namespace RaptorData
         public void WriteTraceAndBatteryLevel(IReceiverInfo ri, uint trace, uint batteryLevel)
         {
             DataManager.WriteTraceAndBatteryVoltage(trace, Utility.GetBatteryVoltageFromBatteryLevel(ri.AntennaID, batteryLevel));
+        }
+
+        /// <summary>
+        /// A copy of the settings that stores through the same data manager (see Clone(bool)).
+        /// </summary>
+        public ProjectInfo Clone()
+        {
+            return (ProjectInfo)Clone(true);
+        }
+
+        public IProject Clone(bool withDataManager)
+        {
+            var clone = new ProjectInfo(this);
+            if (!withDataManager)
+                clone.DataManager = null;
+
+            return clone;
+        }
+
+        /// <summary>
+        /// Opens the swath without making it the current swath and returns its first channel; null
+        /// when the swath cannot be opened.
+        /// </summary>
+        public ChannelData OpenChannelData(int swathNumber)
+        {
+            var channels = DataManager.OpenSwath(swathNumber, out _, out var error);
+            if (!string.IsNullOrEmpty(error) || channels == null || channels.Count == 0)
+                return null;
+
+            return channels[0];
+        }
+
+        /// <summary>
+        /// Position pole height stored in the channel headers of the swath.
+        /// </summary>
+        public ResultStatus<double> GetPositionPoleHeightForSwath(int swathNumber)
+        {
+            var res = new ResultStatus<double>();
+            var channels = DataManager.OpenSwath(swathNumber, out var height, out var error);
+            if (!string.IsNullOrEmpty(error) || channels == null)
+                res.SetError(ErrorCodesCommonEnum.GenericError, error ?? string.Format("Swath {0} could not be opened.", swathNumber));
+            else
+                res.ReturnValue = height;
+
+            return res;
+        }
+
+        /// <summary>
+        /// Raw NMEA sentences from the GPS, written to the raw GPS file of the swath.
+        /// </summary>
+        public void WriteGpsRaw(string nmea)
+        {
+            DataManager?.WriteGpsRaw(nmea);
+        }
+
+        /// <summary>
+        /// Writes the receivers' temperatures for the current swath, away from the caller's
+        /// thread.
+        /// </summary>
+        public Task CheckAndWriteTemperatureForReceiversAsync()
+        {
+            return Task.Run(() => DataManager.WriteTemperatureForReceivers());
+        }
+
+        /// <summary>
+        /// What the receivers are used for: Normal is measuring into the project.
+        /// </summary>
+        public enum ReceiverUseEnum
+        {
+            Normal,
+        }
+
+        public ReceiverUseEnum ReceiverUse { get; private set; }
+
+        public void SetReceiverUseMode(ReceiverUseEnum receiverUse)
+        {
+            ReceiverUse = receiverUse;
         }
 
         #endregion Public methods
