@@ -28,6 +28,8 @@ namespace DevExpress.XtraEditors
     {
         public XtraForm()
         {
+            if (WindowsFormsSettings.DefaultFont != null)
+                Font = WindowsFormsSettings.DefaultFont;
             Appearance = AppearanceBinding.Create(this);
             LookAndFeel = new UserLookAndFeel(this);
         }

@@ -253,7 +253,8 @@ namespace DevExpress.XtraEditors.Repository
 
     public class RepositoryItemSpinEdit : RepositoryItemButtonEdit
     {
-        private decimal minValue, maxValue = 100m, increment = 1m;
+        // MinValue and MaxValue both 0: the value is not limited.
+        private decimal minValue, maxValue, increment = 1m;
         private bool isFloatValue = true;
         private SpinStyles spinStyle;
 
