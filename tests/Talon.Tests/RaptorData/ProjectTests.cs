@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Net;
+using Microsoft.Extensions.DependencyInjection;
 using Prism.Events;
 using QuadaLor.Core;
 using RaptorData;
@@ -22,10 +23,17 @@ namespace Talon.Tests.RaptorData
 
         public void Dispose() => Directory.Delete(_root, true);
 
+        /// <summary>
+        /// The project as the program's container builds it (registrations of Program.cs).
+        /// </summary>
         private static ProjectInfo NewProject()
         {
-            ILogger logger = new Logger2();
-            return new ProjectInfo(logger, new ProjectFileDataHandler(logger), new EventAggregator());
+            var services = new ServiceCollection();
+            services.AddSingleton<IProject, ProjectInfo>();
+            services.AddSingleton<IProjectDataManager, ProjectFileDataHandler>();
+            services.AddSingleton<ILogger, Logger2>();
+            services.AddSingleton<IEventAggregator, EventAggregator>();
+            return (ProjectInfo)services.BuildServiceProvider().GetRequiredService<IProject>();
         }
 
         /// <summary>
