@@ -69,15 +69,15 @@ namespace CommonControls
             Bitmap img;
             if (btn.ClientRectangle.Height < 35)
             {
-                img = Resources.Connect_16x16;
+                img = Properties.Resources.Connect_16x16;
             }
             else if (btn.ClientRectangle.Height < 50)
             {
-                img = Resources.Connect_32x32;
+                img = Properties.Resources.Connect_32x32;
             }
             else
             {
-                img = Resources.Connect_32x32;
+                img = Properties.Resources.Connect_32x32;
             }
 
 
@@ -111,23 +111,23 @@ namespace CommonControls
 
             // Checked before the not-scanning test, because a stopped-with-retry state would
             // otherwise fall through to the abort branch.
-            if (ArrayController.StateForScanning == StateForScanningEnum.StoppedWithRetryPossible)
+            if (ArrayController.StateForScanning == StateForScanningEnum.WaitForUserAction)
             {
                 ArrayController.RetryDetection();
                 return;
             }
 
-            if (ArrayController.StateForScanning != StateForScanningEnum.NotScanning)
+            if (ArrayController.StateForScanning != StateForScanningEnum.None)
             {
                 // Set before stopping and repainting, so the next paint already shows the aborting
                 // caption.
                 abortPending = true;
                 simpleButtonConnect.Invalidate();
-                ArrayController.StopDetection(StopScanModeEnum.AllArrays);
+                ArrayController.StopDetection(StopScanModeEnum.StopAsSoonAsPossibleAndClearDetectedReceivers);
                 return;
             }
             // A result error is shown in a message box; no exception is expected from this path.
-            ResultStatus result = ArrayController.StartDetectionOfReceivers(ScanModeForReceiversEnum.All, 1000, 1, EnableKeepAliveAfterScan);
+            ResultStatus result = ArrayController.StartDetectionOfReceivers(ScanModeForReceiversEnum.FetchSettingsUponAbortion, 1000, 1, EnableKeepAliveAfterScan);
 
             if (result.IsError)
             {
@@ -147,7 +147,7 @@ namespace CommonControls
         {
             StateForScanning = e;
 
-            if (e == StateForScanningEnum.NotScanning)
+            if (e == StateForScanningEnum.None)
             {
                 abortPending = false;
             }
@@ -162,16 +162,16 @@ namespace CommonControls
             {
                 // The caption is rebuilt on every paint from the current state, using HTML size
                 // tags that rely on AllowHtmlDraw; the second line is always size 8.
-                if (!abortPending && ArrayController.StateForScanning == StateForScanningEnum.StoppedWithRetryPossible)
+                if (!abortPending && ArrayController.StateForScanning == StateForScanningEnum.WaitForUserAction)
                 {
                     _sender.Text = String.Format("<size={0}>{1}</size><br><size=8>{2}</size>", (int)FontSize, buttonText, Resources.ClickToResumeScanning_Text); 
                     return;
                 }
                 else if (!abortPending)
                 {
-                    if (ArrayController.StateForScanning == StateForScanningEnum.Connecting ||
-                        ArrayController.StateForScanning == StateForScanningEnum.Configuring ||
-                        ArrayController.StateForScanning == StateForScanningEnum.Scanning)
+                    if (ArrayController.StateForScanning == StateForScanningEnum.RestartScanning ||
+                        ArrayController.StateForScanning == StateForScanningEnum.FetchInformationFromDetectedReceivers ||
+                        ArrayController.StateForScanning == StateForScanningEnum.ScanningReceivers)
                     {
                         _sender.Text = String.Format("<size={0}>{1}</size><br><size=8>{2}</size>", (int)FontSize, buttonText, Resources.ClickToAbort_Text);
                         return;
@@ -224,7 +224,7 @@ namespace CommonControls
             Color backColor;
             switch (StateForScanning)
             {
-                case QuadaLor.Core.StateForScanningEnum.NotScanning:
+                case QuadaLor.Core.StateForScanningEnum.None:
                     // With no receivers the colour is reset to the default rather than showing the
                     // error colour.
                     if (Project.ReceiverList.Count == 0)
@@ -247,7 +247,7 @@ namespace CommonControls
                     }
 
                     break;
-                case QuadaLor.Core.StateForScanningEnum.StoppedWithRetryPossible:
+                case QuadaLor.Core.StateForScanningEnum.WaitForUserAction:
                     backColor = Color.LightYellow;
                     // Here, unlike the not-scanning case, the count is all listed receivers, not
                     // only connected ones.
@@ -259,7 +259,7 @@ namespace CommonControls
                     break;
             }
 
-            if (ArrayController.ReceiverMode == ReceiverConfigurationModeEnum.SingleReceiverOnly)
+            if (ArrayController.ReceiverMode == ReceiverConfigurationModeEnum.OneReceiver)
             {
                 newButtonText += " - single receiver";
             }

@@ -69,7 +69,7 @@ namespace CommonControls
                     break;
 
                 default:
-                    Logger.WriteLog(LogLevelEnum.ErrorMsg, string.Format("The {0} is not a supported image format for the direct bitmap class! It must be 8, 24 or 32 bits.", pixelFormat));
+                    Logger.WriteLog(LogLevelEnum.Error, string.Format("The {0} is not a supported image format for the direct bitmap class! It must be 8, 24 or 32 bits.", pixelFormat));
                     throw new Exception("Not supported bitmap format for the direct bitmap class. It must be 8,24 or 32 bits!");
             }
         }
@@ -591,7 +591,7 @@ namespace CommonControls
             }
             catch (Exception ex)
             {
-                Logger.WriteLog(LogLevelEnum.ErrorMsg, "h", ex);
+                Logger.WriteLog(LogLevelEnum.Error, "h", ex);
             }
             finally
             {

@@ -40,7 +40,7 @@ namespace CommonControls
             get
             {
                 // Null means the FPGA clock is fine, which leaves the cell empty.
-                if (Receiver.Failure == ReceiverFailureEnum.Clock_Fpga || Receiver.Failure == ReceiverFailureEnum.Clock_FpgaAndSya)
+                if (Receiver.Failure == ReceiverFailureEnum.ERROR_FPGA_INIT || Receiver.Failure == ReceiverFailureEnum.ERROR_ADC_INIT)
                 {
                     return "FPGA fail";
                 }
@@ -77,13 +77,13 @@ namespace CommonControls
 
         public string Name => Receiver.ReceiverRole switch
         {
-            ReceiverRoleEnum.Rightmost => $"{Receiver.Name} (Rightmost)",
-            ReceiverRoleEnum.Leftmost => $"{Receiver.Name} (Leftmost)",
+            ReceiverRoleEnum.Right => $"{Receiver.Name} (Rightmost)",
+            ReceiverRoleEnum.Left => $"{Receiver.Name} (Leftmost)",
             _ => $"{Receiver.Name}",
         };
 
         [DisplayName("Firmware")]
-        public string FirmwareVersionAsString => (Receiver.FirmwareVersion < (5 << 28)) ? Receiver.GetFirmwareVersion(FirmwareVersionFormatEnum.A_BBB_CCC)
+        public string FirmwareVersionAsString => (Receiver.FirmwareVersion < (5 << 28)) ? Receiver.GetFirmwareVersion(FirmwareVersionFormatEnum.HexFourLastDigits)
                                           : (((Receiver.FirmwareVersion & (uint) 0xff) == 0 ) ? $"{(((Receiver.FirmwareVersion & (uint) 0xfff00000) >> 20).ToString("X3"))}.{(((Receiver.FirmwareVersion & (uint) 0xfff00) >> 8).ToString("X3"))}"
                                                                                      : $"{(((Receiver.FirmwareVersion & (uint) 0xfff00000) >> 20).ToString("X3"))}.{(((Receiver.FirmwareVersion & (uint) 0xfff00) >> 8).ToString("X3"))}({(Receiver.FirmwareVersion & (uint) 0xff).ToString("X2")}β)");
 

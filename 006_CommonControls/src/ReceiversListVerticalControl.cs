@@ -228,10 +228,10 @@ namespace CommonControls
             CheckToShowColumnsBasedOnArrayStatus();
             if (arrayStatus != null)
             {
-                ArrayStatusAndMessageInfo status = arrayStatus.FirstOrDefault(o => o.ArrayStatus != ArrayStatusEnum.Ok);
+                ArrayStatusAndMessageInfo status = arrayStatus.FirstOrDefault(o => o.ArrayStatus != ArrayStatusEnum.AllOk);
                 switch (status?.ArrayStatus)
                 {
-                    case ArrayStatusEnum.AntennaNotSpecified:
+                    case ArrayStatusEnum.WrongAntennaId:
                         // This is only remembered here. The question about antenna types is asked
                         // once, in ReceiversListControl_Load.
                         ActionToPerformWhenFirstDisplayed = ActionEnum.SetAntennaId;
@@ -411,28 +411,28 @@ namespace CommonControls
                     {
                         // Only the first array that is not Ok picks the column to show, so later
                         // failures are not reflected here.
-                        ArrayStatusAndMessageInfo status = arrayStatus.FirstOrDefault(o => o.ArrayStatus != ArrayStatusEnum.Ok);
+                        ArrayStatusAndMessageInfo status = arrayStatus.FirstOrDefault(o => o.ArrayStatus != ArrayStatusEnum.AllOk);
                         switch (status?.ArrayStatus)
                         {
-                            case ArrayStatusEnum.VerificationCanceled:
-                            case ArrayStatusEnum.UnexpectedError:
-                            case ArrayStatusEnum.ArrayFpgaHasErrors:
+                            case ArrayStatusEnum.OtherFailure:
+                            case ArrayStatusEnum.OtherError:
+                            case ArrayStatusEnum.FpgaClockFailure:
                                 showFailureColumnAtStartup = nameof(ReceiverViewInfo.Info);
                                 break;
 
-                            case ArrayStatusEnum.AntennaNotSpecified:
-                            case ArrayStatusEnum.MissingWheelConnector:
+                            case ArrayStatusEnum.WrongAntennaId:
+                            case ArrayStatusEnum.NoMasterReceiver:
                                 showFailureColumnAtStartup = nameof(ReceiverViewInfo.AntennaID);
                                 // This flag is never cleared, so once an antenna status has been
                                 // seen, the advanced columns open every time this runs.
                                 showAdvancedColumnsAtStartup = true;
                                 break;
 
-                            case ArrayStatusEnum.Samples:
+                            case ArrayStatusEnum.SamplesMismatch:
                                 showFailureColumnAtStartup = nameof(ReceiverViewInfo.Samples);
                                 break;
 
-                            case ArrayStatusEnum.ConnectionBroken:
+                            case ArrayStatusEnum.ConnectionLeftRightBroken:
                                 showFailureColumnAtStartup = nameof(ReceiverViewInfo.ConnectionState);
                                 break;
                         }
@@ -581,7 +581,7 @@ namespace CommonControls
 
         private void SetBlinkMode(IReceiverInfo ri, bool blink)
         {
-            ResultStatus rs = new ResultStatus(0, null, StatusMessageEnum.NotAnswered);
+            ResultStatus rs = new ResultStatus(0, null, StatusMessageEnum.NotAcknowledged);
             // With blink on, the LED state value is 3; with blink off it is 1. The value is sent
             // big-endian to every receiver in the project, not only to ri.
             int val = blink ? 3 : 1;
@@ -601,16 +601,15 @@ namespace CommonControls
             // after the loop, and the blinking receiver stays unchanged.
             foreach (IReceiverInfo info in Project.ReceiverList)
             {
-                rs = ReceiverManager.PerformCommand(info, CommandGroupEnum.Service,
-                    CommandWithGroupsEnum.ServiceReceiverLedState, AnswerWaitModeEnum.Wait,
-                    ByteOrderManager.ToBigEndian(val), buildScanEvents: false, retries: 0);
+                rs = ReceiverManager.PerformCommand(info, CommandGroupEnum.SYSTEM,
+                    CommandWithGroupsEnum.SYSTEM_LED_CONTROL, AnswerWaitModeEnum.Wait,
+                    ByteOrderManager.ToBigEndian(val));
                 if (blink)
                 {
                     if (rs.IsSuccess)
                     {
-                        rs = ReceiverManager.PerformCommand(info, CommandGroupEnum.Service,
-                            CommandWithGroupsEnum.ServiceReceiverLedFlashingColor, AnswerWaitModeEnum.Wait, array,
-                            buildScanEvents: false, retries: 0);
+                        rs = ReceiverManager.PerformCommand(info, CommandGroupEnum.SYSTEM,
+                            CommandWithGroupsEnum.SYSTEM_LED_MANUAL, AnswerWaitModeEnum.Wait, array);
                     }
                 }
 
@@ -775,9 +774,9 @@ namespace CommonControls
                     }
 
                     BlinkLEDsOn = !BlinkLEDsOn;
-                    ReceiverManager.PerformCommand(ReceiverWithBlinkingLEDs, CommandGroupEnum.Service,
-                        CommandWithGroupsEnum.ServiceReceiverLedFlashingColor,
-                        AnswerWaitModeEnum.Wait, value, buildScanEvents: false, retries: 0);
+                    ReceiverManager.PerformCommand(ReceiverWithBlinkingLEDs, CommandGroupEnum.SYSTEM,
+                        CommandWithGroupsEnum.SYSTEM_LED_MANUAL,
+                        AnswerWaitModeEnum.Wait, value);
                 }
 
                 // BlinkActivated is cleared by SetBlinkMode when it stops blinking. Once it is
@@ -1144,7 +1143,7 @@ namespace CommonControls
                             e.Appearance.FontStyleDelta = FontStyle.Bold;
                         }
                         else if (Project.ReceiverList.ArrayInformation[ri.Receiver.ArrayIndex].ArrayStatusFromLastVerify ==
-                                 ArrayStatusEnum.MissingWheelConnector)
+                                 ArrayStatusEnum.NoMasterReceiver)
                         {
                             // Foreground warning
                             e.Appearance.ForeColor = Constants.ColorError;
@@ -1168,7 +1167,7 @@ namespace CommonControls
                     {
                         ReceiverViewInfo ri = gridView1.GetRow(e.RowHandle) as ReceiverViewInfo;
                         // A connection state of Open is drawn as an error on the name.
-                        if (ri.ConnectionState == ChannelStatusEnum.Open)
+                        if (ri.ConnectionState == ChannelStatusEnum.NotConnected)
                         {
                             e.Appearance.ForeColor = Constants.ColorError;
                             e.Appearance.FontStyleDelta = FontStyle.Bold;

@@ -85,10 +85,10 @@ namespace CommonControls
                 uint id = (uint)lookUpEditReceiverType.EditValue;
                 DefaultsPerReceiverId defaults = CoreService.GetDefaultsForReceiverType(id);
 
-                Manager.PerformCommandWithParameters(Receiver, CommandGroupEnum.Settings, CommandWithGroupsEnum.AntennaType_SetSpecific, new uint[1] { id }, AnswerWaitModeEnum.Handle); // Parameters: Antenna ID
+                Manager.PerformCommandWithParameters(Receiver, CommandGroupEnum.SYSTEM, CommandWithGroupsEnum.SYSTEM_ANTENNA_ID, new uint[1] { id }, AnswerWaitModeEnum.Wait); // Parameters: Antenna ID
                 // Storing to flash comes after setting the type, so the value just set is the one
                 // kept.
-                Manager.PerformCommand(Receiver, CommandGroupEnum.Settings, CommandWithGroupsEnum.AntennaType_StoreInFlash, AnswerWaitModeEnum.Handle);
+                Manager.PerformCommand(Receiver, CommandGroupEnum.SYSTEM, CommandWithGroupsEnum.SYSTEM_SAVE_PARAMETERS_TO_FLASH, AnswerWaitModeEnum.Wait);
             }
             else
             {
