@@ -125,5 +125,21 @@ namespace Talon.Tests.RaptorData
             Assert.StartsWith("Parent directory", result.Error);
             Assert.False(Directory.Exists(directory));
         }
+
+        [Fact]
+        public void VerifyArrayReportsALoneReceiverInArrayMode()
+        {
+            var project = NewProject();
+            project.Receivers.Add(ProjectInfo.CreateReceiver(new IPEndPoint(IPAddress.Loopback, 1365)));
+            project.Receivers.ArrayInformation.Count = 1;
+            var reported = new List<ArrayStatusEnum>();
+            project.ArrayStatusChanged += (index, status) => reported.Add(status);
+
+            var status = project.VerifyArray(ReceiverConfigurationModeEnum.Normal, null).Single();
+
+            Assert.Equal(ArrayStatusEnum.OnlyOneReceiver, status.ArrayStatus);
+            Assert.Equal("There is only one connected receiver.\n", status.StatusMessage);
+            Assert.Equal(ArrayStatusEnum.OnlyOneReceiver, Assert.Single(reported));
+        }
     }
 }
