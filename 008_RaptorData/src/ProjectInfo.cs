@@ -391,6 +391,7 @@ namespace RaptorData
 
                     if (ProjectDirectoryChangedEvent != null)
                         ProjectDirectoryChangedEvent();
+                    NotifyPropertyChanged(nameof(ProjectDirectory));
                 }
             }
         }
@@ -525,7 +526,20 @@ namespace RaptorData
             }
         }
 
-        public bool DeveloperMode { get; set; }
+        private bool developerMode;
+
+        public bool DeveloperMode
+        {
+            get { return developerMode; }
+            set
+            {
+                if (developerMode != value)
+                {
+                    developerMode = value;
+                    NotifyPropertyChanged(nameof(DeveloperMode));
+                }
+            }
+        }
 
         public bool DoesAnySwathExist => DataManager != null && ProjectDirectory != null && DataManager.DoesAnySwathDataExist;
 
@@ -1699,6 +1713,7 @@ namespace RaptorData
                     DataManager.CheckAndCorrectLastTrace(swath, ProjectStatus.SoilVelocityInMetersPerMicrosecond);
 
                 ChannelsUpdatedEvent?.Invoke();
+                NotifyPropertyChanged(nameof(ChannelCountForCurrentSwath));
             }
             else
                 res.SetError(ErrorCodesCommonEnum.GenericError, error ?? string.Format("Swath {0} could not be opened.", swath));
@@ -1799,6 +1814,7 @@ namespace RaptorData
         {
             string error;
             TotalStationSetups = DataManager.ReadTotalStationSetups(out error);
+            NotifyPropertyChanged(nameof(TotalStationSetups));
         }
 
         public void SetChannelState(int channelIndex, ChannelStatusEnum state)
@@ -1924,6 +1940,7 @@ namespace RaptorData
                     }
 
                     TotalStationSetups = DataManager.ReadTotalStationSetups(out var setupError);
+                    NotifyPropertyChanged(nameof(TotalStationSetups));
                     if (!string.IsNullOrEmpty(setupError))
                         error += setupError;
                     CalculateArraySizeAndPosition();
@@ -2228,6 +2245,7 @@ namespace RaptorData
             }
 
             destinationProject.ChannelsUpdatedEvent?.Invoke();
+            destinationProject.NotifyPropertyChanged(nameof(ChannelCountForCurrentSwath));
         }
 
         /// <summary>
@@ -2359,6 +2377,7 @@ namespace RaptorData
             }
 
             ChannelsUpdatedEvent?.Invoke();
+            NotifyPropertyChanged(nameof(ChannelCountForCurrentSwath));
         }
 
         /// <summary>
