@@ -435,7 +435,7 @@ namespace DevExpress.XtraEditors.Repository
 
         public bool ShowMenu { get; set; } = true;
 
-        public bool ShowEditMenuItem { get; set; } = true;
+        public DefaultBoolean ShowEditMenuItem { get; set; }
 
         public CameraMenuItemVisibility ShowCameraMenuItem { get; set; }
     }
