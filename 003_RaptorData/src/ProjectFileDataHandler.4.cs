@@ -262,13 +262,14 @@ namespace RaptorData
                             }
                             else
                             {
-                                // Header files code positioning as a number: 1 means GPS, 2 means
-                                // total station, and anything else means no positioning. The
-                                // project settings file instead goes through Enum.TryParse.
+                                // Header files code positioning as the number WriteHeaderFiles
+                                // writes, (int)PositioningSystem: 1 means total station, 2 means
+                                // GPS, and anything else means no positioning. The project
+                                // settings file instead goes through Enum.TryParse.
                                 target.PositioningSystem = posSystemValue switch
                                 {
-                                    1 => PositioningSystemEnum.GPS,
-                                    2 => PositioningSystemEnum.TotalStation,
+                                    1 => PositioningSystemEnum.TotalStation,
+                                    2 => PositioningSystemEnum.GPS,
                                     _ => PositioningSystemEnum.None
                                 };
                             }

@@ -37,8 +37,9 @@ namespace Talon.Tests.RaptorData
         }
 
         /// <summary>
-        /// Creates the project in the directory with one receiver and measures swath 1: ten traces,
-        /// a marker at trace 5 and one map object.
+        /// Creates the project in the directory with one two-channel receiver whose GPS (on the
+        /// master) stamps the traces, and measures swath 1: ten traces with a GPS position each, a
+        /// marker at trace 5 and one map object.
         /// </summary>
         private static List<TraceData> MeasureOneSwath(string directory)
         {
@@ -47,9 +48,11 @@ namespace Talon.Tests.RaptorData
             project.Samples = 64;
             project.TriggerSourceType = TriggerSourceEnum.Time;
             project.TriggerIntervalTime = 0.1;
+            project.PositioningSystem = PositioningSystemEnum.GPS;
             var receiver = ProjectInfo.CreateReceiver(new IPEndPoint(IPAddress.Loopback, 1365));
             receiver.AntennaID = 45;
             receiver.SamplesToUse = project.Samples;
+            receiver.InternalChannelSetting = 255;
             project.Receivers.Add(receiver);
             project.Receivers.ArrayInformation.Count = 1;
             project.Receivers.ArrayInformation[0].MasterReceiverIndex = 0;
@@ -58,18 +61,26 @@ namespace Talon.Tests.RaptorData
 
             Assert.True(project.PrepareForMeasure(100, false, false, false, out var error), error);
             project.MeasureStarted();
+            project.ProjectStatus.InternalGpsState = InternalGpsStateEnum.Ok;
+            var start = DateTime.UtcNow - new DateTime(1980, 1, 6, 0, 0, 0, DateTimeKind.Utc);
             var traces = Enumerable.Range(1, 10).Select(n =>
             {
-                var trace = new TraceData(16, project.Samples) { TraceNumber = (uint)n };
+                var time = start + TimeSpan.FromMilliseconds(n * 100);
+                var trace = new TraceData(16, project.Samples) { TraceNumber = (uint)n, GpsTicksPerSecond = 1,
+                    GpsWeekNumber = (ushort)(time.Days / 7), GpsWeekTimeInMilliseconds = (uint)(time - TimeSpan.FromDays(time.Days / 7 * 7)).TotalMilliseconds };
                 for (int i = 0; i < trace.Samples16.Length; i++)
                     trace.Samples16[i] = (short)(n * 100 + i);
                 project.GetChannelDataInternal(0).AddTrace(trace);
+                project.GetChannelDataInternal(1).AddTrace(new TraceData(trace));
+                project.ExternalPositionReceived(new PosData(new DateTime(1980, 1, 6, 0, 0, 0, DateTimeKind.Utc) + time, PositioningSystemEnum.GPS)
+                    { Latitude = 59 + n * 0.00001, Longitude = 10, FixQuality = 4, TraceNumber = (uint)n });
                 return trace;
             }).ToList();
-            receiver.SetStopPending(10, 0);
+            receiver.SetStopPending(10, 10);
             project.WriteData(0, traces, 0);
+            project.WriteData(0, traces.Select(o => new TraceData(o)).ToList(), 1);
             project.AddMarker(new MarkerInfo(5) { Type = 1 });
-            Assert.True(project.AddMapObject(new MapObject("TREE", "Oak") { Positions = new List<Position3D> { new Position3D(0, 1.5, 2.5, 0) } }, out error), error);
+            Assert.True(project.AddMapObject(new MapObject("TREE", "Oak") { Positions = new List<Position3D> { new Position3D(0, 10, 59, 0) } }, out error), error);
             project.MeasureStopped();
             Assert.True(project.CloseMeasure(100, true).IsSuccess);
             return traces;
@@ -88,6 +99,7 @@ namespace Talon.Tests.RaptorData
             Assert.Equal(64, reopened.Samples);
             Assert.Equal(TriggerSourceEnum.Time, reopened.TriggerSourceType);
             Assert.Equal(0.1, reopened.TriggerIntervalTime, 3);
+            Assert.Equal(PositioningSystemEnum.GPS, reopened.PositioningSystem);
             Assert.Equal(new[] { 1 }, reopened.GetSwaths(-1).Select(o => o.SwathNumber));
             Assert.Equal("Oak", reopened.MapObjects.TheList.Single().ObjectName);
 
@@ -96,6 +108,25 @@ namespace Talon.Tests.RaptorData
             var read = reopened.GetTraceData(0, 0, 9, out var error);
             Assert.True(error == null, error);
             Assert.Equal(traces.Select(o => o.Samples16), read.Cast<TraceData>().Select(o => o.Samples16));
+        }
+
+        [Fact]
+        public void SwathIsCombinedWithItsGpsPositions()
+        {
+            var directory = Path.Combine(_root, "Site");
+            MeasureOneSwath(directory);
+            var project = NewProject();
+            Assert.True(project.SetProjectDirectory(directory, true).IsSuccess);
+
+            var result = project.CreateCombinedDataAsync(new ProjectInfo.CombineDataInfo(1, CoordinateSystemEnum.UTM), null).Result;
+
+            Assert.True(result.IsSuccess, result.Error);
+            var positions = File.ReadAllLines(Path.Combine(project.CombinedDirectory, "Site_001_G01.pos"));
+            Assert.Equal("UNITS:m", positions[0]);
+            Assert.InRange(positions.Length - 1, 2, 10);
+            // Traces from the first to the last positioned one, both channels, 64 samples of 2 bytes.
+            var tracesCombined = int.Parse(positions.Last().Split('\t', ' ')[0]) - int.Parse(positions[1].Split('\t', ' ')[0]) + 1;
+            Assert.Equal(tracesCombined * 2 * 64 * 2, new FileInfo(Path.Combine(project.CombinedDirectory, "Site_001.ipr")).Length);
         }
 
         [Fact]
