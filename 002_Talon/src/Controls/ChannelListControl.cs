@@ -13,7 +13,7 @@ using DevExpress.XtraGrid.Views.Layout.ViewInfo;
 using QuadaLor.Core;
 using QuadaLor.Language;
 using Talon.ViewModels;
-using SettingsTypeEnum = SettingsControlManager.SettingsTypeEnum;
+using SettingsTypeEnum = Talon.SettingsTypeEnum;
 
 namespace Talon.Controls
 {

@@ -46,7 +46,7 @@ namespace Talon.Controls
         private LabelControl labelControlXpos;
         private PictureEdit pictureEdit1;
         private LabelControl labelControlTravelDirection;
-        private HScrollBar hScrollBar1;
+        private DevExpress.XtraEditors.HScrollBar hScrollBar1;
         private readonly List<Region> checkBoxes = new List<Region>();
 
         public SettingWithPositionCenterControl(IProject project = null)

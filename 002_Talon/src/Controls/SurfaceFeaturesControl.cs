@@ -6,7 +6,6 @@ using System.Drawing;
 using System.Linq;
 using System.Runtime.InteropServices;
 using System.Windows.Forms;
-using QuadaLor.AppSettings;
 using QuadaLor.Core;
 using QuadaLor.Language;
 using DevExpress.XtraEditors;

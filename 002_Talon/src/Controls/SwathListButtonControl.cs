@@ -4,7 +4,6 @@ using System.Windows.Forms;
 using DevExpress.XtraEditors;
 using QuadaLor.Core;
 using QuadaLor.Language;
-using CommonControls.Enums;
 using CommonControls;
 
 namespace Talon.Controls

@@ -5,6 +5,7 @@ using System.Drawing;
 using System.Windows.Forms;
 using DevExpress.XtraEditors.Controls;
 using DevExpress.XtraEditors;
+using DevExpress.Utils;
 using System.ComponentModel;
 using System.Reflection;
 using RaptorData;

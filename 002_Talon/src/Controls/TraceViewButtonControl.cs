@@ -6,7 +6,6 @@ using System;
 using System.Drawing;
 using System.Linq;
 using System.Windows.Forms;
-using Talon.Common;
 using Talon.Properties;
 
 namespace Talon.Controls

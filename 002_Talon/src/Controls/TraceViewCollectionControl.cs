@@ -1,7 +1,6 @@
 using CommonControls;
 using DevExpress.Xpo.Logger;
 using DevExpress.XtraEditors;
-using QuadaLor.CacheManager;
 using QuadaLor.Core;
 using QuadaLor.Ethernet;
 using QuadaLor.Language;

@@ -17,7 +17,6 @@ using DevExpress.XtraLayout.Customization.Controls;
 
 using QuadaLor.Core;
 using QuadaLor.Language;
-using QuadaLor.UI.Controls;
 
 namespace Talon.Controls
 {
