@@ -26,15 +26,12 @@ namespace DevExpress.LookAndFeel
 
         public UserLookAndFeel(object owner)
         {
-            Owner = owner;
         }
 
-        /// <summary>The application-wide look (DefaultLookAndFeel's).</summary>
-        public static UserLookAndFeel Default { get; } = new UserLookAndFeel(null);
+        /// <summary>The application-wide look.</summary>
+        internal static UserLookAndFeel Default { get; } = new UserLookAndFeel(null);
 
-        public object Owner { get; }
-
-        public event EventHandler StyleChanged;
+        internal event EventHandler StyleChanged;
 
         public LookAndFeelStyle Style { get => style; set { style = value; OnStyleChanged(); } }
 
@@ -53,16 +50,10 @@ namespace DevExpress.LookAndFeel
 
     public class DefaultLookAndFeel : Component
     {
-        public DefaultLookAndFeel()
-        {
-        }
-
         public DefaultLookAndFeel(IContainer container)
         {
             container?.Add(this);
         }
-
-        public UserLookAndFeel LookAndFeel => UserLookAndFeel.Default;
     }
 
     public class BaseLookAndFeelPainters
@@ -71,12 +62,9 @@ namespace DevExpress.LookAndFeel
 
         public BaseLookAndFeelPainters(UserLookAndFeel owner)
         {
-            Owner = owner;
         }
 
-        public UserLookAndFeel Owner { get; }
-
-        public ObjectPainter Button => button ?? (button = CreateButtonPainter());
+        internal ObjectPainter Button => button ?? (button = CreateButtonPainter());
 
         protected virtual ObjectPainter CreateButtonPainter()
         {
@@ -116,7 +104,7 @@ namespace DevExpress.LookAndFeel
         };
 
         /// <summary>The painters for a look-and-feel (the entry for its active style).</summary>
-        public static BaseLookAndFeelPainters GetPainter(UserLookAndFeel lookAndFeel)
+        internal static BaseLookAndFeelPainters GetPainter(UserLookAndFeel lookAndFeel)
         {
             int index = (int)(lookAndFeel?.ActiveStyle ?? LookAndFeelStyle.Skin);
             return painters[index < painters.Length ? index : 0];

@@ -12,7 +12,7 @@ namespace DevExpress.Utils
             Key = key;
         }
 
-        public Keys Key { get; }
+        internal Keys Key { get; }
     }
 
     public class DXMouseEventArgs : MouseEventArgs
@@ -33,10 +33,6 @@ namespace DevExpress.Utils
     public class HyperlinkClickEventArgs : EventArgs
     {
         public string Link { get; set; }
-
-        public string Text { get; set; }
-
-        public MouseEventArgs MouseArgs { get; set; }
     }
 
     public delegate void HyperlinkClickEventHandler(object sender, HyperlinkClickEventArgs e);

@@ -46,7 +46,7 @@ namespace DevExpress.Utils
 
         public ToolTipType ToolTipType { get; set; }
 
-        public ToolTipLocation ToolTipLocation { get; set; }
+        internal ToolTipLocation ToolTipLocation { get; set; }
     }
 
     public delegate void ToolTipControllerBeforeShowEventHandler(object sender, ToolTipControllerShowEventArgs e);

@@ -171,7 +171,7 @@ namespace DevExpress.XtraEditors
             // The link is the href of the text (<href=...>text</href>), or the text itself.
             Match match = HrefPattern.Match(Text);
             string link = match.Success ? (match.Groups[1].Value.Length > 0 ? match.Groups[1].Value : match.Groups[2].Value) : StripHtml(Text);
-            HyperlinkClick?.Invoke(this, new HyperlinkClickEventArgs { Link = link, Text = StripHtml(Text), MouseArgs = e as MouseEventArgs });
+            HyperlinkClick?.Invoke(this, new HyperlinkClickEventArgs { Link = link });
         }
     }
 }

@@ -89,12 +89,12 @@ namespace DevExpress.XtraEditors
             return index >= 0 && index < Items.Count ? Items[index]?.ToString() ?? string.Empty : string.Empty;
         }
 
-        public CheckState GetItemCheckState(int index)
+        internal CheckState GetItemCheckState(int index)
         {
             return Items[index] is CheckedListBoxItem item ? item.CheckState : CheckState.Unchecked;
         }
 
-        public void SetItemCheckState(int index, CheckState state)
+        internal void SetItemCheckState(int index, CheckState state)
         {
             if (!(Items[index] is CheckedListBoxItem item) || item.CheckState == state)
                 return;

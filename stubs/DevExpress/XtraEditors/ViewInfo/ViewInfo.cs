@@ -95,7 +95,7 @@ namespace DevExpress.XtraEditors.ViewInfo
 
         public TickStyle TickStyle { get; set; } = TickStyle.BottomRight;
 
-        public Orientation TrackBarOrientation { get; set; } = Orientation.Horizontal;
+        internal Orientation TrackBarOrientation { get; set; } = Orientation.Horizontal;
 
         public Rectangle TrackLineRect { get; private set; }
 
