@@ -678,7 +678,7 @@ namespace RaptorData
                     // Rows are written in batches of 200, or immediately once the master receiver
                     // has a stop pending. The master index is checked for a negative value before
                     // it is used.
-                    if (_cachedTracesNumberAndTimeWritten.Count >= 200 || ((_project.Receivers.ArrayInformation[0].MasterReceiverIndex) >= 0 && _project.Receivers[_project.Receivers.ArrayInformation[0].MasterReceiverIndex].Status.StopMeasurePending))
+                    if (_cachedTracesNumberAndTimeWritten.Count >= 200 || (_project.Receivers.ArrayInformation.Count > 0 && (_project.Receivers.ArrayInformation[0].MasterReceiverIndex) >= 0 && _project.Receivers[_project.Receivers.ArrayInformation[0].MasterReceiverIndex].Status.StopMeasurePending))
                     {
                         for (var index = 0; index < _cachedTracesNumberAndTimeWritten.Count; index++)
                         {
@@ -749,6 +749,8 @@ namespace RaptorData
                         {
                             WriteTraceNumberAndTime(traceTimeList[i].TraceNumber, traceTimeList[i].Time);
                         }
+                        // Rows still cached (fewer than a batch) go out before the handle closes.
+                        FlushData();
                     }
                     catch (Exception exception)
                     {

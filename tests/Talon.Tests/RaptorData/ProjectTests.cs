@@ -130,6 +130,22 @@ namespace Talon.Tests.RaptorData
         }
 
         [Fact]
+        public void TraceTimesSteppingBackAreMovedOnByWholeSeconds()
+        {
+            var directory = Path.Combine(_root, "Site");
+            MeasureOneSwath(directory);
+            var timeFile = Path.Combine(directory, "Site_001.time");
+            File.WriteAllLines(timeFile, new[] { "1\t2026-01-02\t10:00:01:900", "2\t2026-01-02\t10:00:01:100", "3\t2026-01-02\t10:00:02:000" });
+            var project = NewProject();
+            Assert.True(project.SetProjectDirectory(directory, true).IsSuccess);
+
+            Assert.Equal(SuccessEnum.Ok, project.CheckAndFixTraceTimeData(1, out var message));
+
+            Assert.Null(message);
+            Assert.Equal(new[] { "1\t2026-01-02\t10:00:01:900", "2\t2026-01-02\t10:00:02:100", "3\t2026-01-02\t10:00:03:000" }, File.ReadAllLines(timeFile));
+        }
+
+        [Fact]
         public void UnreadableSettingsFileOrMissingSwathGivesAnError()
         {
             var directory = Path.Combine(_root, "Site");
