@@ -281,52 +281,39 @@ namespace DevExpress.XtraEditors.Repository
 
     public class ComboBoxItemCollection : CollectionBase
     {
+        private int updateCount;
+
         internal event EventHandler Changed;
 
         public object this[int index] => List[index];
 
         public int Add(object item)
         {
-            int index = List.Add(item);
-            Changed?.Invoke(this, EventArgs.Empty);
-            return index;
+            return List.Add(item);
         }
-
-        public void AddRange(object[] items)
-        {
-            foreach (var item in items)
-                List.Add(item);
-            Changed?.Invoke(this, EventArgs.Empty);
-        }
-
-        public void Remove(object item)
-        {
-            List.Remove(item);
-            Changed?.Invoke(this, EventArgs.Empty);
-        }
-
-        public bool Contains(object item) => List.Contains(item);
-
-        public int IndexOf(object item) => List.IndexOf(item);
 
         public void BeginUpdate()
         {
+            updateCount++;
         }
 
         public void EndUpdate()
         {
-            Changed?.Invoke(this, EventArgs.Empty);
+            if (updateCount > 0 && --updateCount == 0)
+                OnChanged();
         }
 
-        protected override void OnClearComplete()
+        private void OnChanged()
         {
-            Changed?.Invoke(this, EventArgs.Empty);
+            if (updateCount == 0)
+                Changed?.Invoke(this, EventArgs.Empty);
         }
 
-        protected override void OnRemoveComplete(int index, object value)
-        {
-            Changed?.Invoke(this, EventArgs.Empty);
-        }
+        protected override void OnInsertComplete(int index, object value) => OnChanged();
+
+        protected override void OnRemoveComplete(int index, object value) => OnChanged();
+
+        protected override void OnClearComplete() => OnChanged();
     }
 
     public class RepositoryItemComboBox : RepositoryItemButtonEdit
