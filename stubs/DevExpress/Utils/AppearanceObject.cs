@@ -153,7 +153,7 @@ namespace DevExpress.Utils
             }
             Color back = state != null && !state.backColor.IsEmpty ? state.backColor : backColor;
             if (!back.IsEmpty)
-                control.BackColor = back;
+                SetBackColor(control, back);
             else if (state != null)
                 control.ResetBackColor();
             Color fore = state != null && !state.foreColor.IsEmpty ? state.foreColor : foreColor;
@@ -161,6 +161,18 @@ namespace DevExpress.Utils
                 control.ForeColor = fore;
             else if (state != null)
                 control.ResetForeColor();
+        }
+
+        /// <summary>Sets the back colour; a see-through one on a control that cannot show it leaves the colour as it is.</summary>
+        internal static void SetBackColor(Control control, Color color)
+        {
+            try
+            {
+                control.BackColor = color;
+            }
+            catch (ArgumentException)
+            {
+            }
         }
 
         // Controls whose font an appearance has set (so it may be reset when no appearance sets one).

@@ -246,7 +246,7 @@ namespace DevExpress.XtraEditors
                 FlatStyle = FlatStyle.Flat;
                 Color border = !state.BorderColor.IsEmpty ? state.BorderColor : Appearance.BorderColor;
                 FlatAppearance.BorderSize = paintStyle == PaintStyles.Light ? 0 : 1;
-                if (!border.IsEmpty)
+                if (!border.IsEmpty && border.A == 255)
                     FlatAppearance.BorderColor = border;
                 if (!AppearanceHovered.BackColor.IsEmpty)
                     FlatAppearance.MouseOverBackColor = AppearanceHovered.BackColor;

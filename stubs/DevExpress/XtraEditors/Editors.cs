@@ -528,7 +528,7 @@ namespace DevExpress.XtraEditors
             BorderStyle = Properties.BorderStyle == BorderStyles.NoBorder || Properties.BorderStyle == BorderStyles.Default
                 ? System.Windows.Forms.BorderStyle.None : System.Windows.Forms.BorderStyle.FixedSingle;
             if (!Properties.Appearance.BackColor.IsEmpty)
-                BackColor = Properties.Appearance.BackColor;
+                AppearanceObject.SetBackColor(this, Properties.Appearance.BackColor);
         }
     }
 
