@@ -23,6 +23,7 @@ namespace DevExpress.XtraEditors
         private LabelAutoSizeMode autoSizeMode = LabelAutoSizeMode.Default;
         private bool hovered, pressed;
         private string rawText = string.Empty;
+        private bool allowHtmlString;
 
         public LabelControl()
         {
@@ -50,7 +51,15 @@ namespace DevExpress.XtraEditors
         public AppearanceObject AppearanceDisabled { get; }
 
         /// <summary>Text may hold simple HTML tags (&lt;b&gt;, &lt;br&gt;, ...); they are shown as plain text.</summary>
-        public bool AllowHtmlString { get; set; }
+        public bool AllowHtmlString
+        {
+            get => allowHtmlString;
+            set
+            {
+                allowHtmlString = value;
+                Text = rawText;
+            }
+        }
 
         public override string Text
         {
