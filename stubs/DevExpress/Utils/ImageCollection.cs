@@ -5,18 +5,12 @@ using System;
 using System.Collections.Generic;
 using System.ComponentModel;
 using System.Drawing;
-using System.Drawing.Imaging;
-using System.IO;
-using System.Runtime.Serialization;
 
 namespace DevExpress.Utils
 {
-    /// <summary>
-    /// The images of an ImageCollection as stored in a form's .resx (ImageStream): serialized as
-    /// their keys and PNG bytes.
-    /// </summary>
+    /// <summary>The images of an ImageCollection as stored in a form's .resx (ImageStream), with their keys.</summary>
     [Serializable]
-    public class ImageCollectionStreamer : ISerializable
+    public class ImageCollectionStreamer
     {
         private readonly List<Image> images;
         private readonly List<string> keys;
@@ -25,33 +19,6 @@ namespace DevExpress.Utils
         {
             images = new List<Image>(collection.Images.ImageList);
             keys = new List<string>(collection.Images.KeyList);
-        }
-
-        protected ImageCollectionStreamer(SerializationInfo info, StreamingContext context)
-        {
-            int count = info.GetInt32("Count");
-            images = new List<Image>(count);
-            keys = new List<string>(count);
-            for (int i = 0; i < count; i++)
-            {
-                keys.Add(info.GetString("Key" + i));
-                var bytes = (byte[])info.GetValue("Image" + i, typeof(byte[]));
-                images.Add(new Bitmap(new MemoryStream(bytes)));
-            }
-        }
-
-        public void GetObjectData(SerializationInfo info, StreamingContext context)
-        {
-            info.AddValue("Count", images.Count);
-            for (int i = 0; i < images.Count; i++)
-            {
-                info.AddValue("Key" + i, keys[i]);
-                using (var stream = new MemoryStream())
-                {
-                    images[i].Save(stream, ImageFormat.Png);
-                    info.AddValue("Image" + i, stream.ToArray());
-                }
-            }
         }
 
         internal IList<Image> Images => images;
