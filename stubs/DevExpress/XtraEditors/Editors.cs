@@ -209,6 +209,11 @@ namespace DevExpress.XtraEditors
                 DecimalPlaces = !Properties.IsFloatValue ? 0 : places >= 0 ? Math.Min(places, 10) : 2;
                 ReadOnly = Properties.ReadOnly || Properties.TextEditStyle != TextEditStyles.Standard;
                 InterceptArrowKeys = !Properties.ReadOnly;
+                // The spinner shows unless the spin style is None or the spin button is hidden.
+                bool spinner = Properties.SpinStyle != SpinStyles.None && (Properties.Buttons.Count == 0 || Properties.Buttons[0].Visible);
+                foreach (Control child in Controls)
+                    if (!(child is TextBox))
+                        child.Visible = spinner;
                 Properties.Appearance.ApplyTo(this);
                 BorderStyle = Properties.BorderStyle == BorderStyles.NoBorder ? System.Windows.Forms.BorderStyle.None : System.Windows.Forms.BorderStyle.Fixed3D;
                 if (Value != Clamp(value))
