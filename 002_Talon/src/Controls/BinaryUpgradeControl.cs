@@ -225,7 +225,7 @@ namespace Talon.Controls
             else
             {
                 buildReturnValue.SetError(ErrorCodesCommonEnum.FileDoesntExist, string.Format(Resources.Error_UpgradeFileDoesntExist_String, upgradeType == UpgradeTypeEnum.Firmware ? Resources.Firmware_Text : Resources.FPGA_Text, fileName));
-                Logger.WriteLog(LogLevelEnum.Debug, buildReturnValue.Error);
+                Logger.WriteLog(LogLevelEnum.Info, buildReturnValue.Error);
             }
 
             return buildReturnValue;

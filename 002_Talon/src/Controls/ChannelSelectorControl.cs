@@ -351,7 +351,7 @@ namespace Talon.Controls
         private void ReceiverManager_StartAndStopMeasureProgressEvent(MeasureStartAndStopStatesEnum arg1, MeasureEventArgs arg2)
         {
             // Channel data is refreshed only when a measurement stops, not when it starts.
-            if (arg1 == MeasureStartAndStopStatesEnum.Stop)
+            if (arg1 == MeasureStartAndStopStatesEnum.MeasureStopped)
             {
                 UpdateChannelInformation();
             }
@@ -375,7 +375,7 @@ namespace Talon.Controls
                     // a channel is drawn in the removed colour.
                     switch (channelList[channelNumber].ChannelState)
                     {
-                        case ChannelStatusEnum.Ok:
+                        case ChannelStatusEnum.Connected:
                             c = Constants.ColorOk;
 
                             // A channel that is Ok but has recorded issues is shown in the warning
@@ -438,13 +438,13 @@ namespace Talon.Controls
             if (e.IssueType != IssueInfo.IssueTypeEnum.AnswerTimeout && channelList != null && e.ChannelIndex >= 0 && e.ChannelIndex < channelList.Count)
             {
                 channelList[e.ChannelIndex].IssuesExist = true;
-                Logger.WriteLog(LogLevelEnum.Debug, string.Format("Issue received for channel {0}:{1}. Trace received:{2}; expected trace:{3}", e.ChannelIndex, e.IssueType, e.TraceReceived, e.ExpectedTrace));
+                Logger.WriteLog(LogLevelEnum.Info, string.Format("Issue received for channel {0}:{1}. Trace received:{2}; expected trace:{3}", e.ChannelIndex, e.IssueType, e.TraceReceived, e.ExpectedTrace));
 
                 Invalidate();
             }
             else if (e.IssueType == IssueInfo.IssueTypeEnum.AnswerTimeout)
             {
-                Logger.WriteLog(LogLevelEnum.Debug, string.Format("Channel view control {0}: Issue {1} received. Command {2} timed out!", Name, e.IssueType, e.IssueValue));
+                Logger.WriteLog(LogLevelEnum.Info, string.Format("Channel view control {0}: Issue {1} received. Command {2} timed out!", Name, e.IssueType, e.IssueValue));
             }
         }
 

@@ -421,16 +421,16 @@ namespace Talon.Controls
                     
                     break;
                 case RefreshEnum.PrepareForMeasure:
-                    if (((MainForm._debugLogLevel & DebugLogEnum.PerformanceGraph) != 0))
+                    if (((MainForm._debugLogLevel & DebugLoggingLevelsEnum.RadarDataViewEvents) != 0))
                     {
                         if (channelViews != null && channelViews.Count > 0)
                         {
-                            Logger.WriteLog(LogLevelEnum.Debug,
+                            Logger.WriteLog(LogLevelEnum.Info,
                                 $"Ch.View.Ctrl: Prepare for measure. Views:{channelViews.Count}. First ch:{(channelViews.Any()? channelViews.First().ChannelIndex : -1 )}");
                         }
                         else
                         {
-                            Logger.WriteLog(LogLevelEnum.Debug,
+                            Logger.WriteLog(LogLevelEnum.Info,
                                 $"Ch.View.Ctrl: Prepare for measure. Views:{channelViews.Count}. No channel view");
                         }
                     }
@@ -702,9 +702,9 @@ namespace Talon.Controls
 
         private void ChannelViewControl_Load(object sender, EventArgs e)
         {
-            if (((MainForm._debugLogLevel & DebugLogEnum.PerformanceGraph) != 0))
+            if (((MainForm._debugLogLevel & DebugLoggingLevelsEnum.RadarDataViewEvents) != 0))
             {
-                Logger.WriteLog(LogLevelEnum.Debug, $"Ch.View.Ctrl load. Measure ongoing:{Project.ProjectStatus.MeasureOngoing}");
+                Logger.WriteLog(LogLevelEnum.Info, $"Ch.View.Ctrl load. Measure ongoing:{Project.ProjectStatus.MeasureOngoing}");
             }
             channelSelectorControl1.SelectedChannelsChangedEvent += ChannelSelectorControl1_SelectedChannelsChangedEvent;
             // The display list starts as the first NumberOfChannelsToShow channels, matching the

@@ -148,7 +148,7 @@ namespace Talon.Controls
                 // Passes true for the internal receiver and false for the external one. With None
                 // nothing is fetched and the badge keeps its last state.
                 var status = _posStatusManager.GetCurrentStatus(_gpsFunction == GpsFunctionEnum.InternalGps);
-                Logger.WriteLog(LogLevelEnum.Trace, $"Gps. status: GPS status {status}. Mode:{_gpsFunction}");
+                Logger.WriteLog(LogLevelEnum.Info, $"Gps. status: GPS status {status}. Mode:{_gpsFunction}");
                 this.SetStatus(status);
             }
         }

@@ -418,7 +418,7 @@ namespace Talon.Controls
 
                     // The tile layer is only installed for GPS projects. Total-station data has no
                     // geographic position to draw tiles behind.
-                    if (Project != null && Project.PositioningSystem == PositioningSystemEnum.Gps)
+                    if (Project != null && Project.PositioningSystem == PositioningSystemEnum.GPS)
                     {
                         InitializeProvider(_mapProvider);
                     }
@@ -492,7 +492,7 @@ namespace Talon.Controls
                         windowsUIButtonPanel1.Buttons[_blankMapButtonIndex].Properties.Caption="Blank map";
                     }
 
-                    if (Project != null && Project.PositioningSystem == PositioningSystemEnum.Gps)
+                    if (Project != null && Project.PositioningSystem == PositioningSystemEnum.GPS)
                     {
                         if (_blankMapInGpsMode)
                         {
@@ -747,7 +747,7 @@ namespace Talon.Controls
                     CoordPoint geoOrCartesian;
                     if (_mapMode == CoordinateSystemEnum.CarthesianData)
                     {
-                        var position = ConvertFromGpsPositionToCartesian(new PosData(DateTime.Now, PositioningSystemEnum.Gps){Latitude = latitude, Longitude = longitude});
+                        var position = ConvertFromGpsPositionToCartesian(new PosData(DateTime.Now, PositioningSystemEnum.GPS){Latitude = latitude, Longitude = longitude});
                         geoOrCartesian = new CartesianPoint { X = position.X, Y =position.Y };
                     }
                     else
@@ -1017,7 +1017,7 @@ namespace Talon.Controls
                                                 center = new CartesianPoint(coordinates[0].LongitudeOrX, coordinates[0].LatitudeOrY);
                                                 break;
 
-                                            case PositioningSystemEnum.Gps:
+                                            case PositioningSystemEnum.GPS:
                                                 center = new GeoPoint(coordinates[0].LatitudeOrY, coordinates[0].LongitudeOrX);
                                                 break;
                                         }
@@ -1053,7 +1053,7 @@ namespace Talon.Controls
                                                 }
                                                 break;
 
-                                            case PositioningSystemEnum.Gps:
+                                            case PositioningSystemEnum.GPS:
                                                 if (_mapMode == CoordinateSystemEnum.GpsData)
                                                 {
                                                     AddSwath(swathNumber, coordinates);
@@ -1528,7 +1528,7 @@ namespace Talon.Controls
                 else
                 {
                     var position = mapObject.Positions[i];
-                    if (Project.PositioningSystem == PositioningSystemEnum.Gps)
+                    if (Project.PositioningSystem == PositioningSystemEnum.GPS)
                     {
                         if (_centerCoordinateWhenUsingCartesianSystemForGpsData == null)
                         {
@@ -1967,7 +1967,7 @@ namespace Talon.Controls
                                 _centerCoordinateWhenUsingCartesianSystemForGpsData = new CoordinateTraceInfo { LatitudeOrY = geoPoint.Latitude, LongitudeOrX = geoPoint.Longitude };
                             }
 
-                            center = CastPosition3DToCartesian(ConvertFromGpsPositionToCartesian(_centerCoordinateWhenUsingCartesianSystemForGpsData, new PosData(DateTime.Today, PositioningSystemEnum.Gps) { Latitude = geoPoint.Latitude, Longitude = geoPoint.Longitude }));
+                            center = CastPosition3DToCartesian(ConvertFromGpsPositionToCartesian(_centerCoordinateWhenUsingCartesianSystemForGpsData, new PosData(DateTime.Today, PositioningSystemEnum.GPS) { Latitude = geoPoint.Latitude, Longitude = geoPoint.Longitude }));
                         }
                         else
                         {
@@ -2119,7 +2119,7 @@ namespace Talon.Controls
         {
             try
             {
-                if (Project.PositioningSystem == PositioningSystemEnum.Gps)
+                if (Project.PositioningSystem == PositioningSystemEnum.GPS)
                 {
                     int fromIndex = useLastFetchedIndex ? _currentSwath.LastFetchedCoordinateIndex : 0;
                     var coords = Project.GetCoordinatesForCurrentSwathGps(fromIndex);
@@ -3181,7 +3181,7 @@ namespace Talon.Controls
                     }
                     else if (pos is GeoPoint geo)
                     {
-                        AddCoordinateForCurrentSwath(new PosData(DateTime.Now, PositioningSystemEnum.Gps){Latitude = geo.Latitude, Longitude = geo.Longitude}, bearing, true);
+                        AddCoordinateForCurrentSwath(new PosData(DateTime.Now, PositioningSystemEnum.GPS){Latitude = geo.Latitude, Longitude = geo.Longitude}, bearing, true);
                     }
 
                 }
@@ -3788,7 +3788,7 @@ namespace Talon.Controls
                 // the GPS map is switched to Cartesian mode.
                 Clear(MapItemTypeEnum.All);
 
-                if (!string.IsNullOrEmpty(Project.ProjectDirectory) && Project.PositioningSystem == PositioningSystemEnum.Gps && _mapMode == CoordinateSystemEnum.GpsData)
+                if (!string.IsNullOrEmpty(Project.ProjectDirectory) && Project.PositioningSystem == PositioningSystemEnum.GPS && _mapMode == CoordinateSystemEnum.GpsData)
                 {
                     if (windowsUIButtonPanel1.Buttons[_blankMapButtonIndex].IsChecked.GetValueOrDefault())
                     {

@@ -45,7 +45,7 @@ namespace Talon.Controls
         /// <summary>
         /// The name of the current view in the main form
         /// </summary>
-        private MainViewEnum _view = MainViewEnum.MeasureView;
+        private MainViewEnum _view = MainViewEnum.None;
 
         CloseButtonFunctionEnum _closeButtonFuntion = CloseButtonFunctionEnum.CloseProject;
 
@@ -261,7 +261,7 @@ namespace Talon.Controls
             // additionally needs a positioning system.
             this.simpleButtonSwitchView.Enabled =
                 !string.IsNullOrEmpty(_project.ProjectDirectory)
-                && (_view == MainViewEnum.MeasureView
+                && (_view == MainViewEnum.None
                 || (_view == MainViewEnum.ChannelView && _project.PositioningSystem != PositioningSystemEnum.None)
                 || _view == MainViewEnum.MapView);
         }
@@ -298,7 +298,7 @@ namespace Talon.Controls
         private void Project_ArrayStatusChanged(int arrayIndex, ArrayStatusEnum state)
         {
             // A connected array always offers closing the swath, whatever has been recorded.
-            if (state == ArrayStatusEnum.Connected)
+            if (state == ArrayStatusEnum.AllOk)
                 SetCloseButtonState(Resources.CloseSwath_Text);
             else
             {
@@ -328,8 +328,8 @@ namespace Talon.Controls
             }
             switch (arg1)
             {
-                case MeasureStartAndStopStatesEnum.StartMeasureResponse:
-                case MeasureStartAndStopStatesEnum.GotAllTracesFromChannels:
+                case MeasureStartAndStopStatesEnum.MeasureStarted:
+                case MeasureStartAndStopStatesEnum.MeasurePrepared:
                     // While a measurement runs, closing is allowed only when traces are triggered
                     // manually.
                     this.simpleButtonClose.Enabled = _project.TriggerSourceType==TriggerSourceEnum.Manual;
@@ -337,7 +337,7 @@ namespace Talon.Controls
 
                 // Once the stop is acknowledged, closing is always enabled again. The text reverts
                 // only if the button was acting as the manual stop.
-                case MeasureStartAndStopStatesEnum.StopMeasureResponse:
+                case MeasureStartAndStopStatesEnum.MeasureStopped:
                     if (CloseButtonFunction==CloseButtonFunctionEnum.StopManualTrigMeasure)
                     {
                         this.simpleButtonClose.Text = Resources.CloseSwath_Text;

@@ -233,13 +233,13 @@ namespace Talon.Controls
 
             // The wheel trigger is only kept in Single receiver mode. Any other mode falls back to
             // the instrument odometer.
-            if (_arrayController.ReceiverMode != ReceiverConfigurationModeEnum.Single &&
+            if (_arrayController.ReceiverMode != ReceiverConfigurationModeEnum.OneReceiver &&
                 projectInfo.TriggerSourceType == TriggerSourceEnum.Wheel)
             {
-                projectInfo.TriggerSourceType = TriggerSourceEnum.Instrument_ODO;
+                projectInfo.TriggerSourceType = TriggerSourceEnum.Wheel;
             }
 
-            if ((MainForm._debugLogLevel & (int) LogLevelEnum.Trace) != 0)
+            if ((MainForm._debugLogLevel & (int) LogLevelEnum.Info) != 0)
             {
                 Logger.WriteLog(LogLevelEnum.Info, $"Created project! Continue with assigning  directory");
             }
@@ -257,7 +257,7 @@ namespace Talon.Controls
                 projectInfo.Name = null; // Project name is irrelevant
             }
 
-            if ((MainForm._debugLogLevel & (int) LogLevelEnum.Trace) != 0)
+            if ((MainForm._debugLogLevel & (int) LogLevelEnum.Info) != 0)
             {
                 Logger.WriteLog(LogLevelEnum.Info, $"Created project! Continue with assigning wheel configuration");
             }
@@ -276,7 +276,7 @@ namespace Talon.Controls
                 }
             }
 
-            if ((MainForm._debugLogLevel & (int) LogLevelEnum.Trace) != 0)
+            if ((MainForm._debugLogLevel & (int) LogLevelEnum.Info) != 0)
             {
                 Logger.WriteLog(LogLevelEnum.Info, $"Created project! Continue with assigning channel configuration");
             }
@@ -337,7 +337,7 @@ namespace Talon.Controls
                 }
             }
 
-            if ((MainForm._debugLogLevel & (int) LogLevelEnum.Trace) != 0)
+            if ((MainForm._debugLogLevel & (int) LogLevelEnum.Info) != 0)
             {
                 Logger.WriteLog(LogLevelEnum.Info, $"Created project! Set default samples");
             }
@@ -636,7 +636,7 @@ namespace Talon.Controls
         /// </summary>
         private void ArrayController_ScanningStateChangedEvent(object sender, StateForScanningEnum e)
         {
-            if (e == StateForScanningEnum.Idle && ToolMode == ModeEnum.NewProject)
+            if (e == StateForScanningEnum.None && ToolMode == ModeEnum.NewProject)
             {
                 _project.SetReceiversList(_projectOriginal.ReceiverList);
                 _project.CloneChannels(_projectOriginal);

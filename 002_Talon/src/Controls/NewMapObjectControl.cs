@@ -124,7 +124,7 @@ namespace Talon.Controls
             base.InitializeControl(projectInfo, receiverManager);
             switch (Project.PositioningSystem)
             {
-                case PositioningSystemEnum.Gps:
+                case PositioningSystemEnum.GPS:
                     break;
 
                 case PositioningSystemEnum.TotalStation:
@@ -736,7 +736,7 @@ namespace Talon.Controls
         {
             switch (data.PositioningSystem)
             {
-                case PositioningSystemEnum.Gps:
+                case PositioningSystemEnum.GPS:
                     {
                         SetLastReceivedCoordinateTimeSpan(0);
 

@@ -119,7 +119,7 @@ namespace Talon.Controls
                         // still rebound.
                         switch (_allowedPositioningSystem)
                         {
-                            case PositioningSystemEnum.Gps:
+                            case PositioningSystemEnum.GPS:
                                 posSourcesAvailable = posSourcesAvailable.Where(o => o.PositioningDataSource == PositionSourceInfo.PositioningDataSourceEnum.GpsConnectedToMasterReceiver || o.PositioningDataSource == PositionSourceInfo.PositioningDataSourceEnum.GpsConnectedToPcSerialPort).ToList();
                                 break;
                             case PositioningSystemEnum.TotalStation:
@@ -162,7 +162,7 @@ namespace Talon.Controls
                         //Then possibly update editbox if positining source is not relevant
                         switch (_selectedPositioningSystem)
                         {
-                            case PositioningSystemEnum.Gps:
+                            case PositioningSystemEnum.GPS:
                                 if(posSource != PositionSourceInfo.PositioningDataSourceEnum.GpsConnectedToPcSerialPort && posSource != PositionSourceInfo.PositioningDataSourceEnum.GpsConnectedToMasterReceiver)
                                 {
                                     // Gps with a non-GPS source falls back to the serial-port
@@ -209,12 +209,12 @@ namespace Talon.Controls
             PositionSourceInfo.PositioningDataSourceEnum posSourceToBeUsed = PositionSourceInfo.PositioningDataSourceEnum.GpsConnectedToPcSerialPort;
             switch (project.PositioningSystem)
             {
-                case PositioningSystemEnum.Gps:
+                case PositioningSystemEnum.GPS:
                     // Raw-line subscriptions are added here without removing earlier ones, so each
                     // LoadData call on the same instance adds one more handler unless
                     // UnsubscribeEvents runs between.
                     GpsManager.DataReceivedEvent += RawDataReceivedEvent;
-                    if (project.GpsConnectionMethod == GpsConnectionMethodEnum.Receiver)
+                    if (project.GpsConnectionMethod == GpsConnectionMethodEnum.MasterReceiver)
                     {
                         posSourceToBeUsed = PositionSourceInfo.PositioningDataSourceEnum.GpsConnectedToMasterReceiver;
                     }
@@ -304,10 +304,10 @@ namespace Talon.Controls
                 case PositioningSystemEnum.TotalStation:
                     TotalStationManager.DataReceivedEvent += RawDataReceivedEvent;
                     break;
-                case PositioningSystemEnum.Gps:
+                case PositioningSystemEnum.GPS:
                     switch (Project.GpsConnectionMethod)
                     {
-                        case GpsConnectionMethodEnum.Receiver:
+                        case GpsConnectionMethodEnum.MasterReceiver:
                             //Check that we have valid receivers defined
                             if (ReceiverManager != null && Project.ReceiverList.Count > 0)
                             {
@@ -320,7 +320,7 @@ namespace Talon.Controls
                             break;
                         // Only serial GPS and total station get raw lines in the list; receiver
                         // GPS adds no raw handler.
-                        case GpsConnectionMethodEnum.Serial:
+                        case GpsConnectionMethodEnum.PcSerialPort:
                             GpsManager.DataReceivedEvent += RawDataReceivedEvent;
                             labelControlSerialPortStatus.Text = string.IsNullOrEmpty(res.Error) ? "OK" : res.Error;
                             break;
@@ -399,7 +399,7 @@ namespace Talon.Controls
         private void PrintIncomingGpsData(IPosData gpsData)
         {
             //This implies that message from some other device is received and it should not be displayed GPS data
-            if (_positioningSystemActive != PositioningSystemEnum.Gps && gpsData!=null) return;
+            if (_positioningSystemActive != PositioningSystemEnum.GPS && gpsData!=null) return;
             //If this method is being executed on worker thread BeginInvoke is needed;
             if (labelControlAltitudeValue.InvokeRequired)
             {
@@ -496,12 +496,12 @@ namespace Talon.Controls
                     case PositionSourceInfo.PositioningDataSourceEnum.GpsConnectedToMasterReceiver:
                         // Maps the UI choice onto the two project fields; total station and None
                         // leave GpsConnectionMethod unchanged.
-                        Project.PositioningSystem = PositioningSystemEnum.Gps;
-                        Project.GpsConnectionMethod = GpsConnectionMethodEnum.Receiver;
+                        Project.PositioningSystem = PositioningSystemEnum.GPS;
+                        Project.GpsConnectionMethod = GpsConnectionMethodEnum.MasterReceiver;
                         break;
                     case PositionSourceInfo.PositioningDataSourceEnum.GpsConnectedToPcSerialPort:
-                        Project.PositioningSystem = PositioningSystemEnum.Gps;
-                        Project.GpsConnectionMethod = GpsConnectionMethodEnum.Serial;
+                        Project.PositioningSystem = PositioningSystemEnum.GPS;
+                        Project.GpsConnectionMethod = GpsConnectionMethodEnum.PcSerialPort;
                         break;
                     case PositionSourceInfo.PositioningDataSourceEnum.TotalStation:
                         Project.PositioningSystem = PositioningSystemEnum.TotalStation;
@@ -535,12 +535,12 @@ namespace Talon.Controls
                 case PositioningSystemEnum.TotalStation:
                     PrintIncomingTotalStationData(data);
                     break;
-                case PositioningSystemEnum.Gps:
+                case PositioningSystemEnum.GPS:
                     // Debug logging of each fix is gated by a bit flag so it can be switched on
                     // without logging every message.
                     if ((MainForm._debugLogLevel & DebugLogLevelEnum.PRINTPOS) != 0)
                     {
-                        Logger.WriteLog(LogLevelEnum.Debug, String.Format("Pos state control {0} received valid gps:{1},{2},{3}. Sat:{4}, Fix:{5}", DisplayName, data.Latitude, data.Longitude, data.Altitude, data.Satellites, data.FixQuality));
+                        Logger.WriteLog(LogLevelEnum.Info, String.Format("Pos state control {0} received valid gps:{1},{2},{3}. Sat:{4}, Fix:{5}", DisplayName, data.Latitude, data.Longitude, data.Altitude, data.Satellites, data.FixQuality));
                     }
 
                     PrintIncomingGpsData(data);

@@ -100,7 +100,7 @@ namespace Talon.Controls
                 {
                     double val = RaptorData.Utility.ConvertToMeterOrInchFromMeters(this.UnitSystem, this.DefaultPointDistance17InMetric);
                     double v = Math.Round(val, 3);
-                    if (unitSystem == UnitSystemEnum.UnitSystemMetric)
+                    if (unitSystem == UnitSystemEnum.Metric)
                     {
                         // Metric spacing is shown in centimeters after rounding in meters, so the
                         // resolution is a tenth of a centimeter: 0.01234 m becomes 0.012 and shows
@@ -114,7 +114,7 @@ namespace Talon.Controls
                     this.DefaultPointDistance17InMetric = RaptorData.Utility.ConvertToMeterFromMeterOrInch(this.UnitSystem, value);
                     // Metric input is in centimeters, so 5 is stored as 0.05 m. The unit
                     // conversion runs before the division.
-                    if (unitSystem == UnitSystemEnum.UnitSystemMetric)
+                    if (unitSystem == UnitSystemEnum.Metric)
                     {
                         // Convert from cm to meter
                         this.DefaultPointDistance17InMetric /= 100.0;
@@ -129,7 +129,7 @@ namespace Talon.Controls
                 {
                     double val = RaptorData.Utility.ConvertToMeterOrInchFromMeters(this.UnitSystem, this.DefaultPointDistance45InMetric);
                     double v = Math.Round(val, 3);
-                    if (unitSystem == UnitSystemEnum.UnitSystemMetric)
+                    if (unitSystem == UnitSystemEnum.Metric)
                     {
                         return v * 100.0;
                     }
@@ -139,7 +139,7 @@ namespace Talon.Controls
                 {
                     this.DefaultPointDistance45InMetric = RaptorData.Utility.ConvertToMeterFromMeterOrInch(this.UnitSystem, value);
 
-                    if (unitSystem == UnitSystemEnum.UnitSystemMetric)
+                    if (unitSystem == UnitSystemEnum.Metric)
                     {
                         // Convert from cm to meter
                         this.DefaultPointDistance45InMetric /= 100.0;
@@ -154,7 +154,7 @@ namespace Talon.Controls
                 {
                     double val = RaptorData.Utility.ConvertToMeterOrInchFromMeters(this.UnitSystem, this.DefaultPointDistance80InMetric);
                     double v = Math.Round(val, 3);
-                    if (unitSystem == UnitSystemEnum.UnitSystemMetric)
+                    if (unitSystem == UnitSystemEnum.Metric)
                     {
                         return v * 100.0;
                     }
@@ -164,7 +164,7 @@ namespace Talon.Controls
                 {
                     this.DefaultPointDistance80InMetric = RaptorData.Utility.ConvertToMeterFromMeterOrInch(this.UnitSystem, value);
 
-                    if (unitSystem == UnitSystemEnum.UnitSystemMetric)
+                    if (unitSystem == UnitSystemEnum.Metric)
                     {
                         // Convert from cm to meter
                         this.DefaultPointDistance80InMetric /= 100.0;
@@ -179,7 +179,7 @@ namespace Talon.Controls
                 {
                     double val = RaptorData.Utility.ConvertToMeterOrInchFromMeters(this.UnitSystem, this.DefaultPointDistance160InMetric);
                     double v = Math.Round(val, 3);
-                    if (unitSystem == UnitSystemEnum.UnitSystemMetric)
+                    if (unitSystem == UnitSystemEnum.Metric)
                     {
                         return v * 100.0;
                     }
@@ -189,7 +189,7 @@ namespace Talon.Controls
                 {
                     this.DefaultPointDistance160InMetric = RaptorData.Utility.ConvertToMeterFromMeterOrInch(this.UnitSystem, value);
 
-                    if (unitSystem == UnitSystemEnum.UnitSystemMetric)
+                    if (unitSystem == UnitSystemEnum.Metric)
                     {
                         // Convert from cm to meter
                         this.DefaultPointDistance160InMetric /= 100.0;

@@ -56,7 +56,7 @@ namespace Talon.Controls
             {
                 double v1 = p.GroundVelocity;
 
-                if (unitSystemToDisplay == UnitSystemEnum.UnitSystemImperial)
+                if (unitSystemToDisplay == UnitSystemEnum.Imperial)
                 {
                     // Unit system changed. Adjust the ground velocity. Always round to integer!
                     v1 = Math.Round(CoreService.ConvertToMeterFromMeterOrFeet(unitSystemToDisplay, v1), 0);
@@ -141,8 +141,8 @@ namespace Talon.Controls
                 // Measure mode
                 List<MeasureModeInfo> measureModeInfo = new List<MeasureModeInfo>()
                 {
-                    new MeasureModeInfo(ReceiverConfigurationModeEnum.ArrayMode, "Array mode (default)"),
-                    new MeasureModeInfo(ReceiverConfigurationModeEnum.SingleReceiverMode, "Single receiver mode")
+                    new MeasureModeInfo(ReceiverConfigurationModeEnum.Normal, "Array mode (default)"),
+                    new MeasureModeInfo(ReceiverConfigurationModeEnum.OneReceiver, "Single receiver mode")
                 };
 
                 repositoryItemLookUpEditMeasureMode.DisplayMember = "Name";
@@ -172,12 +172,12 @@ namespace Talon.Controls
                 if (gpsLevelArray == null || gpsLevelArray.Length != levels.Length)
                 {
                     gpsLevelArray = levels
-                        .Select(o => o != GpsFixLevelsEnum.IndeterminateGpsQuality &&
+                        .Select(o => o != GpsFixLevelsEnum.Invalid &&
                                      o != GpsFixLevelsEnum.ManualInputMode &&
                                      o != GpsFixLevelsEnum.SimulationMode).ToArray();
                 }
 
-                var us = Properties.Settings.Default.UnitSystemMetric ? UnitSystemEnum.UnitSystemMetric : UnitSystemEnum.UnitSystemImperial;
+                var us = Properties.Settings.Default.UnitSystemMetric ? UnitSystemEnum.Metric : UnitSystemEnum.Imperial;
 
                 // SaveData stores this as the velocity in m/µs times 1,000,000, so 100 is stored
                 // as 100000000. The initializer below divides it back and converts it to the
@@ -272,7 +272,7 @@ namespace Talon.Controls
                 Properties.Settings.Default.DefaultBitMode = p.BitMode;
                 Properties.Settings.Default.AutoProposeProjectName = p.ProposeProjectNameAutomatically;
                 Properties.Settings.Default.ProjectRootPath = p.ProjectRootFolder;
-                Properties.Settings.Default.UnitSystemMetric = p.UnitSystem == UnitSystemEnum.UnitSystemMetric;
+                Properties.Settings.Default.UnitSystemMetric = p.UnitSystem == UnitSystemEnum.Metric;
                 Properties.Settings.Default.ScaleUnitForDepthInRadarGram = (byte)p.DepthScale;
                 // The display value is turned into whole meters and scaled by 1,000,000 to match
                 // what LoadData reads. For example, 100 m/µs in metric is saved as 100000000.
@@ -373,8 +373,8 @@ namespace Talon.Controls
                     // v is in meters. The samples call takes it scaled by 1,000,000 while the
                     // depth call takes it unscaled, so the two calls must stay paired this way.
                     double v = CoreService.ConvertToMeterFromMeterOrFeet(p.UnitSystem, p.GroundVelocity);
-                    int samples = RaptorData.Utility.GetSamplesFromDepth(DepthScaleEnum.SampleScale, sampleRate, runs, newDepth, v * 1000000.0);
-                    double dist = RaptorData.Utility.GetDepthFromSamples(DepthScaleEnum.MetricScale, sampleRate, runs, samples, v);
+                    int samples = RaptorData.Utility.GetSamplesFromDepth(DepthScaleEnum.Trace, sampleRate, runs, newDepth, v * 1000000.0);
+                    double dist = RaptorData.Utility.GetDepthFromSamples(DepthScaleEnum.Depth, sampleRate, runs, samples, v);
 
                     // N0 drops the fraction and groups thousands per the current culture, so 12.6
                     // shows as "13".
@@ -404,7 +404,7 @@ namespace Talon.Controls
                     // in otherwise.
                     row.Properties.Caption = string.Format(Resources.DefaultPointDistanceForRaptor_String,
                         raptorSystem,
-                        unitSystemToDisplay == UnitSystemEnum.UnitSystemMetric ? "cm" : "in");
+                        unitSystemToDisplay == UnitSystemEnum.Metric ? "cm" : "in");
                 }
             }
         }

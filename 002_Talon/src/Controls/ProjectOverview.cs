@@ -66,7 +66,7 @@ namespace Talon.Controls
             // Any other trigger source leaves both trigger labels showing their previous text.
             switch (this.Project.TriggerSourceType)
             {
-                case TriggerSourceEnum.WheelMeter:
+                case TriggerSourceEnum.Wheel:
                     // A missing wheel configuration shows "None" rather than failing.
                     this.labelControlTriggerSourceValue.Text = $"{this.Project.TriggerSourceType.ToString()} ({(this.Project.WheelConfiguration is null ? "None" : this.Project.WheelConfiguration.Name)})";
                     // F3 keeps three decimals, e.g. 0.05 in the configured unit shows as "0.050"
@@ -74,7 +74,7 @@ namespace Talon.Controls
                     this.labelControlTriggerIntervalValue.Text = $"{Utility.ConvertToMeterOrInchFromMeters(Constants.UnitSystem, this.Project.TriggerDistanceInMetersForWheel):F3}{Constants.DistanceUnitStringMeterOrInch}";
                     break;
 
-                case TriggerSourceEnum.TimeScan:
+                case TriggerSourceEnum.Time:
                     this.labelControlTriggerSourceValue.Text = this.Project.TriggerSourceType.ToString();
                     this.labelControlTriggerIntervalValue.Text = $"{this.Project.TriggerIntervalTime}{"s"}";
                     break;

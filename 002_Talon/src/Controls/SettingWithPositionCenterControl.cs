@@ -78,7 +78,7 @@ namespace Talon.Controls
                     _project = value;
                     // The unit system is read from the settings only when a different project is
                     // assigned, not on every refresh.
-                    unitSystem = Properties.Settings.Default.UnitSystemMetric ? UnitSystemEnum.Unit_Metric : UnitSystemEnum.Unit_Imperial;
+                    unitSystem = Properties.Settings.Default.UnitSystemMetric ? UnitSystemEnum.Metric : UnitSystemEnum.Imperial;
                 }
             }
         }

@@ -46,7 +46,7 @@ namespace Talon.Controls
             Project = project;
             // Unit system is read once here; changing the setting later has no effect on an
             // existing instance until it is rebuilt.
-            unitSystem = Settings.Default.UnitSystemMetric ? UnitSystemEnum.Metric : UnitSystemEnum.US;
+            unitSystem = Settings.Default.UnitSystemMetric ? UnitSystemEnum.Metric : UnitSystemEnum.Imperial;
             SettingType = type;
         }
         ChannelConfigListViewModel ChannelConfig;
@@ -114,7 +114,7 @@ namespace Talon.Controls
                     // When the scale is USUnit the field is a depth; for any other scale the title
                     // reads as a time window in nanoseconds.
                     DepthScaleEnum depthScale = (DepthScaleEnum)Settings.Default.ScaleUnitForDepthInRadarGram;
-                    if (depthScale == DepthScaleEnum.USUnit)
+                    if (depthScale == DepthScaleEnum.Depth)
                         this.labelControlTitle.Text = $"{Resources.Depth_Text}({Constants.DistanceUnitStringMeterOrFeet}):";
                     else
                         this.labelControlTitle.Text = $"{Resources.TimeWindow_Text} (ns):";
@@ -159,7 +159,7 @@ namespace Talon.Controls
                         if (adcFrequency > 0 && runs > 0)
                         {
                             value = Utility.GetDepthFromSamples(depthScale, adcFrequency, runs, Project.Samples, Settings.Default.SoilVelocity);
-                            if (depthScale == DepthScaleEnum.USUnit)
+                            if (depthScale == DepthScaleEnum.Depth)
                                 value = CoreService.ConvertToMeterOrFeetFromMeter(unitSystem, value);
                             // The upper limit is the depth equivalent of 1920 samples under the
                             // same scale and soil velocity.
@@ -168,11 +168,11 @@ namespace Talon.Controls
                         }
                     }
                     double increment = (double)0.1;
-                    if (depthScale == DepthScaleEnum.Meters)
+                    if (depthScale == DepthScaleEnum.Depth)
                     {
                         this.upDownNumericEdit.Properties.Increment = (decimal)increment;
                     }
-                    else if(depthScale == DepthScaleEnum.USUnit)
+                    else if(depthScale == DepthScaleEnum.Depth)
                     {
                         this.upDownNumericEdit.Properties.Increment = (decimal)CoreService.ConvertToMeterOrFeetFromMeter(unitSystem, increment);
                     }
@@ -182,7 +182,7 @@ namespace Talon.Controls
                         // whole sample count and back, so each spin moves by a whole number of
                         // samples.
                         int sampleIncrease = Utility.GetSamplesFromDepthForProject(Project, depthScale, Constants.UnitSystem, CoreService.ConvertToMeterOrFeetFromMeter(unitSystem, increment), Settings.Default.SoilVelocity);
-                        var valueTemp = Utility.GetDepthFromSamplesForProject(Project, DepthScaleEnum.Meters, sampleIncrease, Settings.Default.SoilVelocity);
+                        var valueTemp = Utility.GetDepthFromSamplesForProject(Project, DepthScaleEnum.Depth, sampleIncrease, Settings.Default.SoilVelocity);
                         this.upDownNumericEdit.Properties.Increment = (decimal)valueTemp;
                     }
                     // Value is set last, after the format, maximum and increment are in place.
@@ -327,7 +327,7 @@ namespace Talon.Controls
                         DepthScaleEnum depthScale = (DepthScaleEnum)Settings.Default.ScaleUnitForDepthInRadarGram;
                         // Depth is converted to meters only for the USUnit scale; any other scale
                         // passes the value straight to the sample conversion.
-                        if (depthScale == DepthScaleEnum.USUnit)
+                        if (depthScale == DepthScaleEnum.Depth)
                             value = CoreService.ConvertToMeterFromMeterOrFeet(unitSystem, value);
                         var valueSample = Utility.GetSamplesFromDepthForProject(Project, depthScale, Constants.UnitSystem, value, Settings.Default.SoilVelocity);
                         // A non-positive sample count is discarded and the previous Samples value
@@ -343,12 +343,12 @@ namespace Talon.Controls
                         }
                         // The saved default is recomputed in meters from the whole-sample Samples
                         // value, not taken from the typed value.
-                        var newValueInMeters = Utility.GetDepthFromSamplesForProject(Project, DepthScaleEnum.Meters, Project.Samples, Settings.Default.SoilVelocity);
+                        var newValueInMeters = Utility.GetDepthFromSamplesForProject(Project, DepthScaleEnum.Depth, Project.Samples, Settings.Default.SoilVelocity);
                         Helper.SaveDefaultMeasureDepthForReceiver(receiverTypeKey, newValueInMeters);
                         break;
                     case SettingTypeEnum.PositionPoleHeight:
                         Project.PositionPoleHeight = CoreService.ConvertToMeterFromMeterOrFeet(unitSystem, value);
-                        Logger.WriteLog(LogLevelEnum.Log1, $"Position pole height changed to {value} by the user!");
+                        Logger.WriteLog(LogLevelEnum.Info, $"Position pole height changed to {value} by the user!");
                         break;
                     case SettingTypeEnum.Samples:
                         Project.Samples = (ushort)value;

@@ -7,6 +7,7 @@ using QuadaLor.Core;
 using QuadaLor.Language;
 
 using Talon.Properties;
+using Resources = QuadaLor.Language.Resources;
 
 namespace Talon.Controls
 {

@@ -186,30 +186,30 @@ namespace Talon.Controls
             {
                 switch ((Core.GpsFixLevelsEnum)i)
                 {
-                    case Core.GpsFixLevelsEnum.NONE:
+                    case Core.GpsFixLevelsEnum.Invalid:
                         continue;
                     case Core.GpsFixLevelsEnum.FLOAT:
                         result[i] = Color.OrangeRed;
                         continue;
-                    case Core.GpsFixLevelsEnum.FIX:
+                    case Core.GpsFixLevelsEnum.GpsFix:
                         result[i] = Color.Blue;
                         continue;
-                    case Core.GpsFixLevelsEnum.DGPS:
+                    case Core.GpsFixLevelsEnum.DifferentialGpsFix:
                         result[i] = Color.OrangeRed;
                         continue;
                     case Core.GpsFixLevelsEnum.SBAS:
                         result[i] = Color.Green;
                         continue;
-                    case Core.GpsFixLevelsEnum.PPS:
+                    case Core.GpsFixLevelsEnum.PpsFix:
                         result[i] = Color.OrangeRed;
                         continue;
-                    case Core.GpsFixLevelsEnum.RTK:
+                    case Core.GpsFixLevelsEnum.RealTimeKinematic:
                         result[i] = Color.OrangeRed;
                         continue;
-                    case Core.GpsFixLevelsEnum.RTK_FLOAT:
+                    case Core.GpsFixLevelsEnum.FloatRealTimeKinematic:
                         result[i] = Color.PaleVioletRed;
                         continue;
-                    case Core.GpsFixLevelsEnum.MANUAL:
+                    case Core.GpsFixLevelsEnum.ManualInputMode:
                         result[i] = Color.HotPink;
                         continue;
                 }
@@ -271,7 +271,7 @@ namespace Talon.Controls
                                 posCount = swathPlotInfo.PositionsUnfiltered;
                             // Appending to a null string yields just the appended text, so no
                             // initial value is needed.
-                            if (swathView.UserMessageSeverity != Core.SuccessEnum.Success)
+                            if (swathView.UserMessageSeverity != Core.SuccessEnum.Ok)
                                 messages += $"{(swathView.UserMessageSeverity == Core.SuccessEnum.Error ? "Error" : "Warning")}: {swathView.UserMessage}\n";
                         }
                     }

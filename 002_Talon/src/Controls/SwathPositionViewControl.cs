@@ -134,7 +134,7 @@ namespace Talon.Controls
             if (Project.PositioningSystem == PositioningSystemEnum.RTS)
             {
                 ChannelData? cd = null;
-                if (Project.TriggerSourceType == TriggerSourceEnum.TIME)
+                if (Project.TriggerSourceType == TriggerSourceEnum.Time)
                 {
                     MessageToPrintInCanvas = "Trigger source is time! Swath will not be combined!";
                 }
@@ -160,15 +160,15 @@ namespace Talon.Controls
                 List<CoordinateTraceInfo>? allCt = null;
                 switch (result)
                 {
-                    case SuccessEnum.Unknown:
-                        UserMessageSeverity = SuccessEnum.Failure;
+                    case SuccessEnum.NotSet:
+                        UserMessageSeverity = SuccessEnum.Error;
                         UserMessage = error;
                         error = null;
                         break;
-                    case SuccessEnum.Failure:
+                    case SuccessEnum.Error:
                         MessageToPrintInCanvas = $"Pre-processing error:{error}";
                         break;
-                    case SuccessEnum.Success:
+                    case SuccessEnum.Ok:
                         UserMessageSeverity = result;
                         UserMessage = error;
                         error = null;

@@ -227,7 +227,7 @@ namespace Talon.Controls
             // Extra log
             if ((Talon.MainForm._debugLogLevel & LogLevel.DebugLogTotalStationForm) != 0)
             {
-                Logger.WriteLog(LogLevelEnum.LOG_INFO, $"TS setup form. Button clicked. Kind={e.Button.Kind}, Row handle:{gridView1.FocusedRowHandle}");
+                Logger.WriteLog(LogLevelEnum.Info, $"TS setup form. Button clicked. Kind={e.Button.Kind}, Row handle:{gridView1.FocusedRowHandle}");
             }
 
             // Handles only the glyph button set up in the constructor, plus Up.

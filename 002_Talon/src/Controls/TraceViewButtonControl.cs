@@ -63,7 +63,7 @@ namespace Talon.Controls
             this.Enabled = !Project.ProjectStatus.MeasureOngoing
                 && Project.ReceiverList.Count > 0
                 && Project.ReceiverList.ArrayInformation.AreAllArraysOk
-                && ArrayController.StateForScanning == StateForScanningEnum.NotInUse
+                && ArrayController.StateForScanning == StateForScanningEnum.None
                 && Project.ReceiverList.Any(o => o.Status.ConnectionStatus != ChannelStatusEnum.Connected);
         }
 

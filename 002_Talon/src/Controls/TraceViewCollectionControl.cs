@@ -182,7 +182,7 @@ namespace Talon.Controls
 
         public override void CleanUp()
         {
-            Logger.WriteLog(LogLevelEnum.Debug, "--Cleaning up trace view");
+            Logger.WriteLog(LogLevelEnum.Info, "--Cleaning up trace view");
             base.CleanUp();
             ClosingInProgress = true;
 
@@ -328,7 +328,7 @@ namespace Talon.Controls
                     ChannelsShownChanged?.Invoke(this, null);
                 }
 #if DEBUG
-                Logger.WriteLog(LogLevelEnum.Debug, "Trace view updated with layout refresh");
+                Logger.WriteLog(LogLevelEnum.Info, "Trace view updated with layout refresh");
 #endif
             }
         }
@@ -505,7 +505,7 @@ namespace Talon.Controls
 
                                 var toUse = okResults.FirstOrDefault(o => o.Value.Item2 == minSignalPos && o.Value.Item3 == minClipped);
 
-                                Logger.WriteLog(LogLevelEnum.Debug, $"Zero level to use for {tv.Channel.Receiver.Name}: Signal pos: {toUse.Value.Item2}; clipped:{toUse.Value.Item3}");
+                                Logger.WriteLog(LogLevelEnum.Info, $"Zero level to use for {tv.Channel.Receiver.Name}: Signal pos: {toUse.Value.Item2}; clipped:{toUse.Value.Item3}");
 
                                 if (toUse.Key != null)
                                 {
@@ -575,7 +575,7 @@ namespace Talon.Controls
                 {
                     if (((int)MainForm._debugLogLevel & TraceTriggerLogFlag) != 0)
                     {
-                        Logger.WriteLog(LogLevelEnum.Debug, string.Format("Trig trace for all channels"));
+                        Logger.WriteLog(LogLevelEnum.Info, string.Format("Trig trace for all channels"));
                     }
 
                     await Task.Run(() =>
@@ -594,7 +594,7 @@ namespace Talon.Controls
 
                                         if (((int)MainForm._debugLogLevel & TraceTriggerLogFlag) != 0)
                                         {
-                                            Logger.WriteLog(LogLevelEnum.Debug, string.Format("Trig trace for {0} channel {1}", Project.ReceiverList[i].Name, "all"));
+                                            Logger.WriteLog(LogLevelEnum.Info, string.Format("Trig trace for {0} channel {1}", Project.ReceiverList[i].Name, "all"));
                                         }
 
                                         ResultStatus trigResult;
@@ -791,7 +791,7 @@ namespace Talon.Controls
             SingleTraceViewControl previousTrace = null;
 
             List<IReceiverInfo> receivers = new List<IReceiverInfo>();
-            receivers.AddRange(Project.ReceiverList.GetAll().Where(o => o.Status.ConnectionStatus != ChannelStatusEnum.Disconnected));
+            receivers.AddRange(Project.ReceiverList.GetAll().Where(o => o.Status.ConnectionStatus != ChannelStatusEnum.NotConnected));
 
             var width = ChannelWidth;
             for (var i = receivers.Count - 1; i >= 0; i--)
@@ -831,7 +831,7 @@ namespace Talon.Controls
             }
 
             tokenSource = new CancellationTokenSource();
-            Logger.WriteLog(LogLevelEnum.Debug, string.Format("Trig traces for all channels ({0})", this.TraceViewControls.Count));
+            Logger.WriteLog(LogLevelEnum.Info, string.Format("Trig traces for all channels ({0})", this.TraceViewControls.Count));
             this.TrigTraceForAllChannelsAsync(tokenSource.Token).ForgetTaskResultButNotExceptions();
 
             this.panelLayoutPanelTraces.Controls.AddRange(TraceViewControls.Select(o => o).ToArray());
@@ -844,7 +844,7 @@ namespace Talon.Controls
             timer1.Elapsed += this.Timer1_Tick;
             timer1.Start();
 #if DEBUG
-            Logger.WriteLog(LogLevelEnum.Debug, "Trace view load complete");
+            Logger.WriteLog(LogLevelEnum.Info, "Trace view load complete");
 #endif
         }
 
@@ -852,7 +852,7 @@ namespace Talon.Controls
         {
             var view = (SingleTraceViewControl)sender;
 #if DEBUG
-            Logger.WriteLog(LogLevelEnum.Debug, "Trace view" + view.Channel.InternalNumber + " on receiver " + view.Receiver.SerialNumberAsString + "with " + view.Receiver.ReceiverOsVersion + " selected");
+            Logger.WriteLog(LogLevelEnum.Info, "Trace view" + view.Channel.InternalNumber + " on receiver " + view.Receiver.SerialNumberAsString + "with " + view.Receiver.ReceiverOsVersion + " selected");
 #endif
             UpdateSelectedState(view);
         }
