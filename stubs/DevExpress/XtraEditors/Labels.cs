@@ -168,7 +168,7 @@ namespace DevExpress.XtraEditors
         public HyperlinkLabelControl()
         {
             AllowHtmlString = true;
-            ForeColor = Color.Blue;
+            Appearance.ForeColor = Color.Blue;
             Cursor = Cursors.Hand;
         }
 
