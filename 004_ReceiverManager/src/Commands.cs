@@ -195,7 +195,7 @@ namespace ReceiverManager
                 {
                     IsDualCommand = false
                 },
-                new CommandInfo(CommandWithGroupsEnum.SYSTEM_READ_PARAMETERS)
+                new CommandInfo(CommandWithGroupsEnum.SYSTEM_FPGA_CONFIG_TABLE)
                 {
                     IsDualCommand = true,IsRaptorCommand = true,
                     Parameters = new List<ParameterInfo>()
@@ -204,7 +204,7 @@ namespace ReceiverManager
                         new ParameterInfo("New value")
                     }
                 },
-                new CommandInfo(CommandWithGroupsEnum.SYSTEM_SAVE_PARAMETERS_TO_FLASH)
+                new CommandInfo(CommandWithGroupsEnum.SYSTEM_FPGA_CONFIG_TABLE_WITHTEMPERATURE)
                 {
                     IsDualCommand = true,IsRaptorCommand = true,
                     Parameters = new List<ParameterInfo>()
@@ -271,11 +271,11 @@ namespace ReceiverManager
                         }
                 },
                 new CommandInfo(CommandWithGroupsEnum.SYSTEM_UPGRADE_FIRMWARE),
-                new CommandInfo(CommandWithGroupsEnum.SYSTEM_FPGA_CONFIG_TABLE)
+                new CommandInfo(CommandWithGroupsEnum.SYSTEM_READ_PARAMETERS)
                 {
                     IsRaptorCommand = false
                 },
-                new CommandInfo(CommandWithGroupsEnum.SYSTEM_FPGA_CONFIG_TABLE_WITHTEMPERATURE)
+                new CommandInfo(CommandWithGroupsEnum.SYSTEM_SAVE_PARAMETERS_TO_FLASH)
                 {
                     IsRaptorCommand = false
                 },

@@ -199,7 +199,7 @@ namespace ReceiverManager
             const int dummy = 0;
             // OKOrTimeoutAndStopSend skips the send lock. Every other mode first takes exclusive
             // ownership of _sendAndReceiveCommandLocked through compare-and-swap.
-            if (answerWaitMode != AnswerWaitModeEnum.DoNotWaitAndIgnoreAnswer)
+            if (answerWaitMode != AnswerWaitModeEnum.SentToNonConnectedUnit)
             {
                 result = Interlocked.CompareExchange(ref _sendAndReceiveCommandLocked, newSendingState, dummy);
                 // Waiting only happens when a different command holds the lock. A resend of the
@@ -245,7 +245,7 @@ namespace ReceiverManager
             if (result == dummy || result == newSendingState)
             {
                 CommandInfo commandInfo = new CommandInfo(command, 0, answerWaitMode, _scanSettings.NumberOfAnswersExpectedPerCommand);
-                if (answerWaitMode != AnswerWaitModeEnum.DoNotWaitAndIgnoreAnswer)
+                if (answerWaitMode != AnswerWaitModeEnum.SentToNonConnectedUnit)
                 {
                     // _mutexAnswers guards the change to _cdeWaitAnswer together with registering
                     // the packet, so an answer handler never sees one without the other.
@@ -286,7 +286,7 @@ namespace ReceiverManager
                 }
                 // Only the waiting modes block here. OKOrTimeout and NoWait return OK once the
                 // send succeeds, and their answers are collected later through WaitForAnswers.
-                if (answerWaitMode != AnswerWaitModeEnum.DoNotWait && answerWaitMode != AnswerWaitModeEnum.DoNotWaitAndIgnoreAnswer && answerWaitMode != AnswerWaitModeEnum.SentToNonConnectedUnit)
+                if (answerWaitMode != AnswerWaitModeEnum.DoNotWait && answerWaitMode != AnswerWaitModeEnum.SentToNonConnectedUnit && answerWaitMode != AnswerWaitModeEnum.DoNotWaitAndIgnoreAnswer)
                 {
                     StatusMessageEnum messageEnum = WaitForAnswers(timeout == 0 ? _timeoutForAnswer : timeout, out error, false);
                     if (messageEnum == StatusMessageEnum.Timeout)
@@ -323,7 +323,7 @@ namespace ReceiverManager
             int result = 0;
             const int dummy = 0;
 
-            if (answerWaitMode != AnswerWaitModeEnum.DoNotWaitAndIgnoreAnswer)
+            if (answerWaitMode != AnswerWaitModeEnum.SentToNonConnectedUnit)
             {
                 result = Interlocked.CompareExchange(ref _sendAndReceiveCommandLocked, newSendingState, dummy);                                              
                 while (result != dummy && result != newSendingState)
@@ -375,7 +375,7 @@ namespace ReceiverManager
                 // the sending state. An answer is matched by where it came from and by group and
                 // command, not by packet number. This also requires a non-null endPoint.
                 long sessionIdAsLong = (long)endPoint.Address.GetHashCode() << 16 | newSendingState;
-                if (answerWaitMode != AnswerWaitModeEnum.DoNotWaitAndIgnoreAnswer)
+                if (answerWaitMode != AnswerWaitModeEnum.SentToNonConnectedUnit)
                 {
                     _mutexAnswers.WaitOne();
                     if (_logger.ShallLog(DebugLoggingLevelsEnum.SentPacketInformation))
@@ -455,8 +455,8 @@ namespace ReceiverManager
                 switch (answerWaitMode)
                 {
                     case AnswerWaitModeEnum.DoNotWait:
-                    case AnswerWaitModeEnum.DoNotWaitAndIgnoreAnswer:
                     case AnswerWaitModeEnum.SentToNonConnectedUnit:
+                    case AnswerWaitModeEnum.DoNotWaitAndIgnoreAnswer:
                         break;
                     default:
                         if (_logger.ShallLog(DebugLoggingLevelsEnum.SentPacketInformation))

@@ -116,7 +116,7 @@ namespace ReceiverManager
                 return result;
             }
 
-            result = PerformCommand(receiver, CommandGroupEnum.MEASURE_SETTINGS, CommandWithGroupsEnum.MEASURE_SETTINGS_DATA_MODE, AnswerWaitModeEnum.Wait, dataToSend);
+            result = PerformCommand(receiver, CommandGroupEnum.MEASURE_SETTINGS, CommandWithGroupsEnum.MEASURE_SETTINGS_RUNS, AnswerWaitModeEnum.WaitAndIgnoreAnswer, dataToSend);
 
             if (result.IsSuccess)
             {
@@ -158,7 +158,7 @@ namespace ReceiverManager
         private ResultStatus SetDelayAdjustment(IReceiverInfo receiver, UInt32 delayAdjustment)
         {
             var dataToSend = QuadaLor.Core.ByteOrderManager.ToBigEndian(delayAdjustment);
-            var result = CreateAndSendPacketForReceiverNewStructure(receiver, CommandGroupEnum.ANTENNA_SETTINGS, CommandWithGroupsEnum.ANTENNA_SETTINGS_CALIBRATION, AnswerWaitModeEnum.Wait, dataToSend, false);
+            var result = CreateAndSendPacketForReceiverNewStructure(receiver, CommandGroupEnum.ANTENNA_SETTINGS, CommandWithGroupsEnum.ANTENNA_SETTINGS_CALIBRATION, AnswerWaitModeEnum.WaitAndIgnoreAnswer, dataToSend, false);
 
             if (result.IsSuccess)
             {
@@ -173,7 +173,7 @@ namespace ReceiverManager
             // The payload is two big-endian words, a leading 0 followed by the clipped-sample
             // count.
             var dataToSend = QuadaLor.Core.ByteOrderManager.ToByteArrayFromBigEndian(new uint[] { 0, clippedSamples });
-            var result = CreateAndSendPacketForReceiverNewStructure(receiver, CommandGroupEnum.ANTENNA_SETTINGS, CommandWithGroupsEnum.ANTENNA_SETTINGS_CLIPPED_SAMPLES, AnswerWaitModeEnum.Wait, dataToSend, false);
+            var result = CreateAndSendPacketForReceiverNewStructure(receiver, CommandGroupEnum.ANTENNA_SETTINGS, CommandWithGroupsEnum.ANTENNA_SETTINGS_CLIPPED_SAMPLES, AnswerWaitModeEnum.WaitAndIgnoreAnswer, dataToSend, false);
 
             if (result.IsSuccess)
             {
@@ -186,7 +186,7 @@ namespace ReceiverManager
         private ResultStatus SetStacks(IReceiverInfo receiver, UInt32 stacks)
         {
             var dataToSend = QuadaLor.Core.ByteOrderManager.ToBigEndian(stacks);
-            var result = CreateAndSendPacketForReceiverNewStructure(receiver, CommandGroupEnum.MEASURE_SETTINGS, CommandWithGroupsEnum.MEASURE_SETTINGS_STACKS, AnswerWaitModeEnum.Wait, dataToSend, false);
+            var result = CreateAndSendPacketForReceiverNewStructure(receiver, CommandGroupEnum.MEASURE_SETTINGS, CommandWithGroupsEnum.MEASURE_SETTINGS_STACKS, AnswerWaitModeEnum.WaitAndIgnoreAnswer, dataToSend, false);
 
             if (result.IsSuccess)
             {
@@ -299,7 +299,7 @@ namespace ReceiverManager
                 if (channelSetting == 0 || channelSetting == 1 || channelSetting == 0xFF)
                 {
                     byte[] dataToSend = QuadaLor.Core.ByteOrderManager.ToBigEndian((uint)channelSetting);
-                    result = CreateAndSendPacketForReceiverNewStructure(receiver, CommandGroupEnum.ANTENNA_SETTINGS, CommandWithGroupsEnum.ANTENNA_SETTINGS_CHANNEL_ACTIVATED, AnswerWaitModeEnum.Wait, dataToSend, false);
+                    result = CreateAndSendPacketForReceiverNewStructure(receiver, CommandGroupEnum.ANTENNA_SETTINGS, CommandWithGroupsEnum.ANTENNA_SETTINGS_CHANNEL_ACTIVATED, AnswerWaitModeEnum.WaitAndIgnoreAnswer, dataToSend, false);
                     if (result.IsError == true)
                     {
                         return result;
@@ -672,7 +672,7 @@ namespace ReceiverManager
             {
                 byte[] dataToSend = QuadaLor.Core.ByteOrderManager.ToBigEndian((uint)mode);
                 byte[] data = CreatePacketForReceiverCommandNewStructure(CommandGroupEnum.MEASURE_SETTINGS, CommandWithGroupsEnum.MEASURE_SETTINGS_DATA_MODE, dataToSend, true);
-                result = SendPacketToReceiverNewStructure(data, _project.ReceiverList[i].IpEndPoint, CommandGroupEnum.MEASURE_SETTINGS, CommandWithGroupsEnum.MEASURE_SETTINGS_DATA_MODE, AnswerWaitModeEnum.Wait, out string msg, false);
+                result = SendPacketToReceiverNewStructure(data, _project.ReceiverList[i].IpEndPoint, CommandGroupEnum.MEASURE_SETTINGS, CommandWithGroupsEnum.MEASURE_SETTINGS_DATA_MODE, AnswerWaitModeEnum.WaitAndIgnoreAnswer, out string msg, false);
 
                 if (result.IsError == true)
                 {

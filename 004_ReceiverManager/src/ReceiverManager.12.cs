@@ -86,7 +86,7 @@ namespace ReceiverManager
 
                 status = CreateAndSendPacketForReceiverNewStructure(receiver, CommandGroupEnum.TRIG_SETTINGS,
                     CommandWithGroupsEnum.TRIG_SETTINGS_SOURCE,
-                    AnswerWaitModeEnum.Wait, triggerTypes);
+                    AnswerWaitModeEnum.WaitAndIgnoreAnswer, triggerTypes);
 
 
 
@@ -115,7 +115,7 @@ namespace ReceiverManager
 
                         status = CreateAndSendPacketForReceiverNewStructure(receiver, CommandGroupEnum.TRIG_SETTINGS,
                             CommandWithGroupsEnum.TRIG_SETTINGS_WHEEL_MODE,
-                            AnswerWaitModeEnum.DoNotWait, wheelModes);
+                            AnswerWaitModeEnum.WaitAndIgnoreAnswer, wheelModes);
 
 
                         // Each wheel command is sent only if the one before it succeeded, and in a
@@ -129,7 +129,7 @@ namespace ReceiverManager
 
                             status = CreateAndSendPacketForReceiverNewStructure(receiver,
                                 CommandGroupEnum.TRIG_SETTINGS, CommandWithGroupsEnum.TRIG_SETTINGS_WHEEL_CONDITION,
-                                AnswerWaitModeEnum.DoNotWait, list);
+                                AnswerWaitModeEnum.WaitAndIgnoreAnswer, list);
                         }
 
                         if (status.IsSuccess)
@@ -139,7 +139,7 @@ namespace ReceiverManager
 
                             status = CreateAndSendPacketForReceiverNewStructure(receiver, CommandGroupEnum.TRIG_SETTINGS,
                                 CommandWithGroupsEnum.TRIG_SETTINGS_WHEEL_DIRECTION,
-                                AnswerWaitModeEnum.DoNotWait, bytes);
+                                AnswerWaitModeEnum.WaitAndIgnoreAnswer, bytes);
                         }
                     }
                     else
@@ -153,7 +153,7 @@ namespace ReceiverManager
 
                         status = CreateAndSendPacketForReceiverNewStructure(receiver, CommandGroupEnum.TRIG_SETTINGS,
                             CommandWithGroupsEnum.TRIG_SETTINGS_TIME_CONDITION,
-                            AnswerWaitModeEnum.DoNotWait, list);
+                            AnswerWaitModeEnum.WaitAndIgnoreAnswer, list);
                     }
                 }
 
@@ -345,7 +345,7 @@ namespace ReceiverManager
                                         {
 
                                             resultStatus = PerformCommandWithParameters(receiver, CommandGroupEnum.WHEEL_SETTINGS, CommandWithGroupsEnum.WHEEL_SETTINGS_HIGH_PERCISION_MODE,
-                                             new[] { (uint)(project.WheelTriggerResolutionMode == WheelTriggerResolutionModes.High ? 1 : 0) }, AnswerWaitModeEnum.DoNotWait);
+                                             new[] { (uint)(project.WheelTriggerResolutionMode == WheelTriggerResolutionModes.High ? 1 : 0) }, AnswerWaitModeEnum.WaitAndIgnoreAnswer);
 
 
 

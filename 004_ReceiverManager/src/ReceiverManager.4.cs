@@ -85,7 +85,7 @@ namespace ReceiverManager
         /// <param name="waitMode">The expected wait mode for the receiver answer.</param>
         /// <returns>A ResultStatus object, containing any return value as well as error status.</returns>
         public ResultStatus<uint[]> PerformCommand(IReceiverInfo receiver, CommandEnum command, uint[] parameters = null,
-            AnswerWaitModeEnum waitMode = AnswerWaitModeEnum.DoNotWait)
+            AnswerWaitModeEnum waitMode = AnswerWaitModeEnum.Wait)
         {
             ResultStatus<uint[]> res = new ResultStatus<uint[]>();
             ResultStatus<uint[]> resStatus1 = null;
@@ -107,7 +107,7 @@ namespace ReceiverManager
                         }
                         // Keep-alive waits for success, unlike most other commands. A successful
                         // keep-alive reports the fixed return value { 1 }.
-                        resStatus2 = CreateAndSendPacketForReceiver(receiver, CommandEnum.PC_WORK, AnswerWaitModeEnum.Wait, null);
+                        resStatus2 = CreateAndSendPacketForReceiver(receiver, CommandEnum.PC_WORK, AnswerWaitModeEnum.WaitAndIgnoreAnswer, null);
                         if (resStatus2.IsSuccess)
                         {
                             resStatus1 = new ResultStatus<uint[]>
@@ -179,7 +179,7 @@ namespace ReceiverManager
             IReceiverInfo receiver,
             CommandGroupEnum commandGroup,
             CommandWithGroupsEnum command,
-            AnswerWaitModeEnum waitMode = AnswerWaitModeEnum.DoNotWait,
+            AnswerWaitModeEnum waitMode = AnswerWaitModeEnum.Wait,
             byte[] payload = null,
             bool resultAsRawData = false,
             int timeout = 0)
@@ -231,7 +231,7 @@ namespace ReceiverManager
         /// <param name="waitMode">The expected wait mode for the receiver answer.</param>
         /// <returns>A ResultStatus, indicating success or holding error status.</returns>
         public ResultStatus PerformCommandWithParameters(IReceiverInfo receiver, CommandGroupEnum commandGroup, CommandWithGroupsEnum command, uint[] payload,
-            AnswerWaitModeEnum waitMode = AnswerWaitModeEnum.DoNotWait)
+            AnswerWaitModeEnum waitMode = AnswerWaitModeEnum.Wait)
         {
             ResultStatus resStatus = new ResultStatus();
             bool handled = false;
@@ -353,7 +353,7 @@ namespace ReceiverManager
         /// <param name="parameters">Optional parameters for the command.</param>
         /// <param name="waitMode">The expected wait mode for the receiver answer.</param>
         /// <returns></returns>
-        public async Task<uint[]> PerformCommandAsync(IReceiverInfo receiver, CommandEnum command, uint[] parameters = null, AnswerWaitModeEnum waitMode = AnswerWaitModeEnum.DoNotWait)
+        public async Task<uint[]> PerformCommandAsync(IReceiverInfo receiver, CommandEnum command, uint[] parameters = null, AnswerWaitModeEnum waitMode = AnswerWaitModeEnum.Wait)
         {
             // With no known receivers this returns null without sending anything.
             if (Receivers.Count == 0)
@@ -404,7 +404,7 @@ namespace ReceiverManager
 
             var task = Task.Run(() =>
             {
-                resStatus = PerformCommand(receiver, commandGroup, command, AnswerWaitModeEnum.DoNotWait, payload);
+                resStatus = PerformCommand(receiver, commandGroup, command, AnswerWaitModeEnum.Wait, payload);
 
                 return resStatus;
             });
@@ -794,7 +794,7 @@ namespace ReceiverManager
                     timeoutInterval = new byte[] { 0xFF, 0xFF, 0xFF, 0xFF };
                 }
 
-                PerformCommand(receiver, CommandGroupEnum.SYSTEM, CommandWithGroupsEnum.SYSTEM_KEEP_ALIVE_INTERVAL, AnswerWaitModeEnum.DoNotWait, timeoutInterval);
+                PerformCommand(receiver, CommandGroupEnum.SYSTEM, CommandWithGroupsEnum.SYSTEM_KEEP_ALIVE_INTERVAL, AnswerWaitModeEnum.Wait, timeoutInterval);
             }
 
             _shallUseKeepAlive = enable;

@@ -923,7 +923,7 @@ namespace ReceiverManager
             // their erase answers awaited.
             for (int i = 0; i < _project.ReceiverList.Count; i++)
             {
-                result = CreateAndSendPacketForReceiverNewStructure(_project.ReceiverList[i], CommandGroupEnum.ARRAY_DETECTION, CommandWithGroupsEnum.SYSTEM_FILE_TRANSFER, AnswerWaitModeEnum.Wait, data, false, 0);
+                result = CreateAndSendPacketForReceiverNewStructure(_project.ReceiverList[i], CommandGroupEnum.ARRAY_DETECTION, CommandWithGroupsEnum.ARRAY_DETECTION_ANTENNA_POSITION, AnswerWaitModeEnum.Wait, data, false, 0);
                 if (result.IsError)
                 {
                     break;

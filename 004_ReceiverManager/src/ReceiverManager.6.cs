@@ -443,7 +443,7 @@ namespace ReceiverManager
             // warning are recorded, and receivers after it are not prepared.
             for (i = 0; retVal.IsSuccess && i < _project.ReceiverList.Count; i++)
             {
-                retVal = CreateAndSendPacketForReceiverNewStructure(_project.ReceiverList[i], CommandGroupEnum.ARRAY_DETECTION, CommandWithGroupsEnum.ARRAY_DETECTION_CONTROL, AnswerWaitModeEnum.Wait, data);
+                retVal = CreateAndSendPacketForReceiverNewStructure(_project.ReceiverList[i], CommandGroupEnum.ARRAY_DETECTION, CommandWithGroupsEnum.ARRAY_DETECTION_CONTROL, AnswerWaitModeEnum.WaitAndIgnoreAnswer, data);
                 if (retVal.IsError)
                 {
                     retVal.SerialNumberOfReceiver = _project.ReceiverList[i].SerialNumberAsNumber;
@@ -621,7 +621,7 @@ namespace ReceiverManager
                     }
 
                     //for certain commands we can stop waiting on first answer ...
-                    if (commandToProcess.AnswerMode == AnswerWaitModeEnum.WaitAndIgnoreAnswer && _cdeWaitAnswer.CurrentCount == 1)
+                    if (commandToProcess.AnswerMode == AnswerWaitModeEnum.DoNotWaitAndIgnoreAnswer && _cdeWaitAnswer.CurrentCount == 1)
                     {
                         if (_logger.ShallLog(DebugLoggingLevelsEnum.CountDownEvents))
                         {

@@ -175,7 +175,9 @@ namespace ReceiverManager
                     {
                         if (result1.CommandGroup == (byte) CommandGroupEnum.SYSTEM)
                         {
-                            var cid = (CommandWithGroupsEnum) result1.CommandID;
+                            // The answer carries the command byte; with its group it gives the
+                            // command with groups value.
+                            var cid = (CommandWithGroupsEnum) ((result1.CommandGroup << 8) | (result1.CommandID & 0xFF));
 
                             switch (cid)
                             {
@@ -231,7 +233,7 @@ namespace ReceiverManager
                     }
 
                     /* Set ignore mode! */
-                    if ((_processedAnswer.AnswerMode == AnswerWaitModeEnum.Wait) &&
+                    if ((_processedAnswer.AnswerMode == AnswerWaitModeEnum.DoNotWaitAndIgnoreAnswer) &&
                         (_cdeWaitAnswer.CurrentCount == 1))
                     {
                         if (_logger.ShallLog(DebugLoggingLevelsEnum.ReceivedAnswerInformation))

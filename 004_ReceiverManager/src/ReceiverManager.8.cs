@@ -281,7 +281,7 @@ namespace ReceiverManager
 
 
                         var sendRightResult = CreateAndSendPacketForReceiverNewStructure(receiverItem, CommandGroupEnum.ARRAY_DETECTION, CommandWithGroupsEnum.ARRAY_DETECTION_ANTENNA_POSITION,
-                                            AnswerWaitModeEnum.Wait, payloadBuffer);
+                                            AnswerWaitModeEnum.WaitAndIgnoreAnswer, payloadBuffer);
                         if (sendRightResult.IsError)
                         {
                             errorMessage = sendRightResult.Error;
@@ -303,7 +303,7 @@ namespace ReceiverManager
                 //Clear the SyncOut high on receiver item
                 payloadBuffer = ByteOrderManager.ToBigEndian((int)AntennaDetectPacket.ClearSyncOut);
                 var result1 = CreateAndSendPacketForReceiverNewStructure(receiverItem, CommandGroupEnum.ARRAY_DETECTION, CommandWithGroupsEnum.ARRAY_DETECTION_SYNC,
-                                    AnswerWaitModeEnum.Wait, payloadBuffer);
+                                    AnswerWaitModeEnum.WaitAndIgnoreAnswer, payloadBuffer);
                 if (result1.IsError)
                 {
                     errorMessage = result1.Error;
@@ -410,7 +410,7 @@ namespace ReceiverManager
 
 
                                     var result1 = CreateAndSendPacketForReceiverNewStructure(receiverItem, CommandGroupEnum.ARRAY_DETECTION, CommandWithGroupsEnum.ARRAY_DETECTION_ANTENNA_POSITION,
-                                                                                             AnswerWaitModeEnum.Wait, payloadBuffer);
+                                                                                             AnswerWaitModeEnum.WaitAndIgnoreAnswer, payloadBuffer);
                                     if (result1.IsError)
                                     {
                                         errorMessage = result1.Error;
@@ -434,7 +434,7 @@ namespace ReceiverManager
                     // Clear SyncOut
                     payloadBuffer = ByteOrderManager.ToBigEndian((int)AntennaDetectPacket.ClearSyncOut);
                     commandResult = CreateAndSendPacketForReceiverNewStructure(kp.Value, CommandGroupEnum.ARRAY_DETECTION, CommandWithGroupsEnum.ARRAY_DETECTION_SYNC,
-                                                                               AnswerWaitModeEnum.Wait, payloadBuffer);
+                                                                               AnswerWaitModeEnum.WaitAndIgnoreAnswer, payloadBuffer);
                     if (commandResult.IsError)
                     {
                         // The clear error is appended to any earlier error, so both are kept.
@@ -587,7 +587,7 @@ namespace ReceiverManager
                                 // The current SyncOut is cleared before the neighbour's is raised,
                                 // so only one SyncOut is high at a time.
                                 var result1 = CreateAndSendPacketForReceiverNewStructure(currentReceiverInfo, CommandGroupEnum.ARRAY_DETECTION, CommandWithGroupsEnum.ARRAY_DETECTION_SYNC,
-                                                                                         AnswerWaitModeEnum.Wait, payloadBuffer);
+                                                                                         AnswerWaitModeEnum.WaitAndIgnoreAnswer, payloadBuffer);
                                 if (result1.IsError)
                                 {
                                     errorMessage = result1.Error;
@@ -607,7 +607,7 @@ namespace ReceiverManager
 
 
                                             var result2 = CreateAndSendPacketForReceiverNewStructure(item, CommandGroupEnum.ARRAY_DETECTION, CommandWithGroupsEnum.ARRAY_DETECTION_ANTENNA_POSITION,
-                                                AnswerWaitModeEnum.Wait, payloadBuffer);
+                                                AnswerWaitModeEnum.WaitAndIgnoreAnswer, payloadBuffer);
                                             if (result2.IsError)
                                             {
                                                 errorMessage = result2.Error;
@@ -654,7 +654,7 @@ namespace ReceiverManager
                         // We did not pair with any other receiver. We guess that this is an unconnected receiver. Mark it as handled.
                         payloadBuffer = ByteOrderManager.ToBigEndian((int)AntennaDetectPacket.ClearSyncOut);
                         var result1 = CreateAndSendPacketForReceiverNewStructure(currentReceiverInfo, CommandGroupEnum.ARRAY_DETECTION, CommandWithGroupsEnum.ARRAY_DETECTION_SYNC,
-                                                                                 AnswerWaitModeEnum.Wait, payloadBuffer);
+                                                                                 AnswerWaitModeEnum.WaitAndIgnoreAnswer, payloadBuffer);
                         if (result1.IsError)
                         {
                             errorMessage = result1.Error;

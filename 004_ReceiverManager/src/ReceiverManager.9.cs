@@ -677,7 +677,7 @@ namespace ReceiverManager
                             // The timestamp is set before the first keep-alive request, so the
                             // receiver is not seen as timed out before it first answers.
                             receiver.Status.LastKeepAliveReceived = DateTime.Now;
-                            var result = CreateAndSendPacketForReceiver(receiver, CommandEnum.PC_WORK, AnswerWaitModeEnum.DoNotWait);
+                            var result = CreateAndSendPacketForReceiver(receiver, CommandEnum.PC_WORK, AnswerWaitModeEnum.DoNotWaitAndIgnoreAnswer);
                             if (result.IsError)
                             {
                                 strError = result.Error;

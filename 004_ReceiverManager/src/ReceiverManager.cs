@@ -354,7 +354,7 @@ namespace ReceiverManager
                             {
                                 anyReceiverUsingChannel87 = true;
                                 _logger.WriteLog(LogLevelEnum.Info, $"Sending file successful. Ordering update on {receiversToUpdate[i].Name} using new structure");
-                                var z = CreateAndSendPacketForReceiverNewStructure(receiversToUpdate[i], CommandGroupEnum.SYSTEM, cmd, AnswerWaitModeEnum.Wait);
+                                var z = CreateAndSendPacketForReceiverNewStructure(receiversToUpdate[i], CommandGroupEnum.SYSTEM, cmd, AnswerWaitModeEnum.WaitAndIgnoreAnswer);
                                 if (z.IsError)
                                 {
                                     result.SetError(ErrorCodesCommonEnum.GenericError, string.Format(MessageStringResource.Error_FailedToUpgradeSpecificReceiverWithReason_String,
