@@ -189,10 +189,10 @@ namespace Talon.Controls
         /// </summary>
         private int _lockGpsReceiveData;
 
-        private CoordinateSystemEnum _mapMode = CoordinateSystemEnum.GpsData;
-        private MapProviderEnum _mapProviderSaved = MapProviderEnum.Normal;
+        private CoordinateSystemEnum _mapMode = CoordinateSystemEnum.GPS;
+        private MapProviderEnum _mapProviderSaved = MapProviderEnum.None;
         public double _oldZoomLevel;
-        private MapProviderEnum _mapProvider = MapProviderEnum.Normal;
+        private MapProviderEnum _mapProvider = MapProviderEnum.None;
 
         /// <summary>
         /// Tracks nesting of SuspendRender and ResumeRender. Every SuspendRender here must be
@@ -285,9 +285,9 @@ namespace Talon.Controls
             {
                 if (_mapMode != value)
                 {
-                    if ((MainForm._debugLogLevel & LogLevelEnum.GenericMessage) != 0)
+                    if ((MainForm._debugLogLevel & DebugLoggingLevelsEnum.MapOperations) != 0)
                     {
-                        Logger.WriteLog(LogLevelEnum.Information, $"Map:map mode change to {value}");
+                        Logger.WriteLog(LogLevelEnum.Info, $"Map:map mode change to {value}");
                     }
 
                     _mapMode = value;
@@ -304,15 +304,15 @@ namespace Talon.Controls
 
                     switch (_mapMode)
                     {
-                        case CoordinateSystemEnum.GpsData:
+                        case CoordinateSystemEnum.GPS:
                             SetVirtualLayer(false, null);
                             // The point spacing is tied to the mode, because the map distance
                             // functions work in metres in both modes.
                             MinimumDistanceInMetersToPlotPoint = 0.3;
                             if (Project != null)
                             {
-                                mapControl.NavigationPanelOptions.ShowMilesScale = Constants.UnitSystem == UnitSystemEnum.Feet;
-                                mapControl.NavigationPanelOptions.ShowKilometersScale = Constants.UnitSystem == UnitSystemEnum.Meters;
+                                mapControl.NavigationPanelOptions.ShowMilesScale = Constants.UnitSystem == UnitSystemEnum.Imperial;
+                                mapControl.NavigationPanelOptions.ShowKilometersScale = Constants.UnitSystem == UnitSystemEnum.Metric;
                             }
                             mapControl.NavigationPanelOptions.ShowCoordinates = true;
 
@@ -334,17 +334,17 @@ namespace Talon.Controls
 
                             break;
 
-                        case CoordinateSystemEnum.CarthesianData:
+                        case CoordinateSystemEnum.CartesianCoordinates:
                             SetVirtualLayer(true, null);
-                            MapProvider = MapProviderEnum.Normal;
+                            MapProvider = MapProviderEnum.None;
                             // The Cartesian minimum zoom constant (0.1) is reused as the plot
                             // spacing in metres.
                             MinimumDistanceInMetersToPlotPoint = _minZoomLevelCartesianMode;
                             mapControl.CoordinateSystem = new CartesianMapCoordinateSystem { MeasureUnit = MeasureUnit.Meter };
                             if (Project != null)
                             {
-                                mapControl.NavigationPanelOptions.ShowMilesScale = Constants.UnitSystem == UnitSystemEnum.Feet;
-                                mapControl.NavigationPanelOptions.ShowKilometersScale = Constants.UnitSystem == UnitSystemEnum.Meters;
+                                mapControl.NavigationPanelOptions.ShowMilesScale = Constants.UnitSystem == UnitSystemEnum.Imperial;
+                                mapControl.NavigationPanelOptions.ShowKilometersScale = Constants.UnitSystem == UnitSystemEnum.Metric;
                             }
                             mapControl.NavigationPanelOptions.ShowCoordinates = true;
 
@@ -409,7 +409,7 @@ namespace Talon.Controls
                 {
                     // While the blank map is on, only the Normal provider is accepted. Other
                     // values are ignored silently until the blank map is turned off.
-                    if (value != MapProviderEnum.Normal && _blankMapInGpsMode)
+                    if (value != MapProviderEnum.None && _blankMapInGpsMode)
                     {
                         return;
                     }
@@ -472,9 +472,9 @@ namespace Talon.Controls
                 {
                     ZoomAllWhenLoadComplete = true;
                     _blankMapInGpsMode = value;
-                    if ((MainForm._debugLogLevel & LogLevelEnum.GenericMessage) != 0)
+                    if ((MainForm._debugLogLevel & DebugLoggingLevelsEnum.MapOperations) != 0)
                     {
-                        Logger.WriteLog(LogLevelEnum.Information, $"Map:Blank map mode set to {value} for map mode {_mapMode}");
+                        Logger.WriteLog(LogLevelEnum.Info, $"Map:Blank map mode set to {value} for map mode {_mapMode}");
                     }
 
                     _lastReceivedPositionForBearingCalculation = null;
@@ -500,20 +500,20 @@ namespace Talon.Controls
                             // The provider is set to Normal before the mode change because the
                             // MapProvider setter ignores every other value while the blank map is
                             // on.
-                            MapProvider = MapProviderEnum.Normal;
+                            MapProvider = MapProviderEnum.None;
 
-                            MapMode = CoordinateSystemEnum.CarthesianData;
+                            MapMode = CoordinateSystemEnum.CartesianCoordinates;
                         }
                         else
                         {
                             MapProvider = _mapProviderSaved;
 
-                            MapMode = CoordinateSystemEnum.GpsData;
+                            MapMode = CoordinateSystemEnum.GPS;
                         }
 
-                        if ((MainForm._debugLogLevel & LogLevelEnum.GenericMessage) != 0)
+                        if ((MainForm._debugLogLevel & DebugLoggingLevelsEnum.MapOperations) != 0)
                         {
-                            Logger.WriteLog(LogLevelEnum.Information, $"Blank map mode changed to {value}");
+                            Logger.WriteLog(LogLevelEnum.Info, $"Blank map mode changed to {value}");
                         }
                     }
                 }
@@ -534,7 +534,7 @@ namespace Talon.Controls
                 return;
             }
 
-            if (_mapMode == CoordinateSystemEnum.CarthesianData)
+            if (_mapMode == CoordinateSystemEnum.CartesianCoordinates)
             {
                 if (_centerCoordinateWhenUsingCartesianSystemForGpsData == null)
                 {
@@ -567,9 +567,9 @@ namespace Talon.Controls
 
             var center = new GeoPoint(data.Latitude, data.Longitude);
 
-            if ((int)MainForm._debugLogLevel != 0 && (MainForm._debugLogLevel & LogLevelEnum.GenericMessage) != 0)
+            if ((int)MainForm._debugLogLevel != 0 && (MainForm._debugLogLevel & DebugLoggingLevelsEnum.MapOperations) != 0)
             {
-                Logger.WriteLog(LogLevelEnum.Information, $"Map:Add GPS for current swath. Pos:{center}. Area points existing:{_currentSwath.AreaMapItem.Points.Count}");
+                Logger.WriteLog(LogLevelEnum.Info, $"Map:Add GPS for current swath. Pos:{center}. Area points existing:{_currentSwath.AreaMapItem.Points.Count}");
             }
             // ArraySizeAndPosition.Width is in millimetres. Half of it, in kilometres, is the
             // offset passed to OffsetGeoPoint. Example: 1200 mm gives 0.6 / 1000 = 0.0006.
@@ -646,7 +646,7 @@ namespace Talon.Controls
         /// </summary>
         public void AddCoordinateForCurrentSwath(Position3D data, double bearing, bool rendererSuspended = false, bool lockTaken = false)
         {
-            if (MapMode != CoordinateSystemEnum.CarthesianData)
+            if (MapMode != CoordinateSystemEnum.CartesianCoordinates)
             {
                 Logger.WriteLog(LogLevelEnum.Warning, "For total station, the map mode need to be set to 'Without geo location'!");
             }
@@ -659,9 +659,9 @@ namespace Talon.Controls
                 return;
             }
 
-            if ((MainForm._debugLogLevel & LogLevelEnum.VariableStateChanged) != 0)
+            if ((MainForm._debugLogLevel & DebugLoggingLevelsEnum.MapOperations) != 0)
             {
-                Logger.WriteLog(LogLevelEnum.Information, $"Add coord for current swath. Pos: {data}");
+                Logger.WriteLog(LogLevelEnum.Info, $"Add coord for current swath. Pos: {data}");
             }
 
             if (!lockTaken)
@@ -745,7 +745,7 @@ namespace Talon.Controls
                 try
                 {
                     CoordPoint geoOrCartesian;
-                    if (_mapMode == CoordinateSystemEnum.CarthesianData)
+                    if (_mapMode == CoordinateSystemEnum.CartesianCoordinates)
                     {
                         var position = ConvertFromGpsPositionToCartesian(new PosData(DateTime.Now, PositioningSystemEnum.GPS){Latitude = latitude, Longitude = longitude});
                         geoOrCartesian = new CartesianPoint { X = position.X, Y =position.Y };
@@ -809,11 +809,11 @@ namespace Talon.Controls
             {
                 switch (MapMode)
                 {
-                    case CoordinateSystemEnum.GpsData:
+                    case CoordinateSystemEnum.GPS:
                         mapControl.CenterPoint = new GeoPoint(latitudeOrY, longitudeOrX);
                         break;
 
-                    case CoordinateSystemEnum.CarthesianData:
+                    case CoordinateSystemEnum.CartesianCoordinates:
                         mapControl.CenterPoint = new CartesianPoint(longitudeOrX, latitudeOrY);
                         break;
                 }
@@ -868,9 +868,9 @@ namespace Talon.Controls
                 StartWorkMode(WorkModeEnum.Normal);
             }
             _allCoordinatesProcessed = false;
-            if ((MainForm._debugLogLevel & LogLevelEnum.GenericMessage) != 0)
+            if ((MainForm._debugLogLevel & DebugLoggingLevelsEnum.MapOperations) != 0)
             {
-                Logger.WriteLog(LogLevelEnum.Information,$"Map control deactivated.");
+                Logger.WriteLog(LogLevelEnum.Info,$"Map control deactivated.");
             }
 
             return true;
@@ -901,7 +901,7 @@ namespace Talon.Controls
         {
             switch (objectType)
             {
-                case MapObjectTypeEnum.Marker:
+                case MapObjectTypeEnum.Point:
                     var marker = mapItemStorageMapObjects.Items.LastOrDefault(o => o is MapPushpin);
 
                     if (marker != null)
@@ -910,7 +910,7 @@ namespace Talon.Controls
                     }
                     break;
 
-                case MapObjectTypeEnum.Polygon:
+                case MapObjectTypeEnum.Line:
                     var polygon = mapItemStorageMapObjects.Items.LastOrDefault(o => o is MapPolygon || o is MapPath);
 
                     if (polygon != null)
@@ -948,9 +948,9 @@ namespace Talon.Controls
                 {
                     var zoomAll = ZoomAllWhenLoadComplete;
                     
-                    if ((int)MainForm._debugLogLevel != 0 && (MainForm._debugLogLevel & LogLevelEnum.GenericMessage) != 0)
+                    if ((int)MainForm._debugLogLevel != 0 && (MainForm._debugLogLevel & DebugLoggingLevelsEnum.MapOperations) != 0)
                     {
-                        Logger.WriteLog(LogLevelEnum.Information, $"Map:Load data started!");
+                        Logger.WriteLog(LogLevelEnum.Info, $"Map:Load data started!");
                     }
 
                     // Taken before loading. It is 0 only on the first load, and that is when
@@ -978,9 +978,9 @@ namespace Talon.Controls
                         
                         var newSwathsCount = newSwaths.Count();
                         
-                        if ((int)MainForm._debugLogLevel != 0 && (MainForm._debugLogLevel & LogLevelEnum.GenericMessage) != 0)
+                        if ((int)MainForm._debugLogLevel != 0 && (MainForm._debugLogLevel & DebugLoggingLevelsEnum.MapOperations) != 0)
                         {
-                            Logger.WriteLog(LogLevelEnum.Information, $"Map:Load data with {newSwathsCount} new swaths!");
+                            Logger.WriteLog(LogLevelEnum.Info, $"Map:Load data with {newSwathsCount} new swaths!");
                         }
 
                         if (newSwaths.Any())
@@ -1054,7 +1054,7 @@ namespace Talon.Controls
                                                 break;
 
                                             case PositioningSystemEnum.GPS:
-                                                if (_mapMode == CoordinateSystemEnum.GpsData)
+                                                if (_mapMode == CoordinateSystemEnum.GPS)
                                                 {
                                                     AddSwath(swathNumber, coordinates);
                                                 }
@@ -1104,9 +1104,9 @@ namespace Talon.Controls
                                 mapControl.ResumeRender();
                             });
 
-                            if ((int)MainForm._debugLogLevel != 0 && (MainForm._debugLogLevel & LogLevelEnum.GenericMessage) != 0)
+                            if ((int)MainForm._debugLogLevel != 0 && (MainForm._debugLogLevel & DebugLoggingLevelsEnum.MapOperations) != 0)
                             {
-                                Logger.WriteLog(LogLevelEnum.Information, $"Map:Load completed. Map mode:{_mapMode}!");
+                                Logger.WriteLog(LogLevelEnum.Info, $"Map:Load completed. Map mode:{_mapMode}!");
                             }
                         }
                     }
@@ -1142,7 +1142,7 @@ namespace Talon.Controls
 
                     if (notShownObjects.Any())
                     {
-                        Logger.WriteLog(LogLevelEnum.Information, $"Map:Display map objects: {notShownObjects.Count()}!");
+                        Logger.WriteLog(LogLevelEnum.Info, $"Map:Display map objects: {notShownObjects.Count()}!");
                         await Task.Run(() =>
                         {
                             try
@@ -1181,9 +1181,9 @@ namespace Talon.Controls
                         await Task.Run(() => GetAndAddCoordinateForCurrentSwath(true));
                     }
  
-                    if ((MainForm._debugLogLevel & LogLevelEnum.GenericMessage) != 0)
+                    if ((MainForm._debugLogLevel & DebugLoggingLevelsEnum.MapOperations) != 0)
                     {
-                        Logger.WriteLog(LogLevelEnum.Information, $"Map load async complete! Zoom all set:{ZoomAllWhenLoadComplete}. All coordinates processed:{_allCoordinatesProcessed}");
+                        Logger.WriteLog(LogLevelEnum.Info, $"Map load async complete! Zoom all set:{ZoomAllWhenLoadComplete}. All coordinates processed:{_allCoordinatesProcessed}");
                     }
 
                     // The storages are attached again because ClearVectorItems sets each layer's
@@ -1219,7 +1219,7 @@ namespace Talon.Controls
             {
                 switch (definition.MapObjectType)
                 {
-                    case MapObjectTypeEnum.Marker:
+                    case MapObjectTypeEnum.Point:
 
                         // This assumes the marker is the last item in the storage, which holds
                         // while AddPointForMapObject appends pushpins at the end.
@@ -1227,7 +1227,7 @@ namespace Talon.Controls
 
                         break;
 
-                    case MapObjectTypeEnum.Polygon:
+                    case MapObjectTypeEnum.Line:
 
                         if (_currentMapObjectBeingAdded != null)
                         {
@@ -1412,7 +1412,7 @@ namespace Talon.Controls
                         _bearingFromReceivedPositions = calc.bearing;
                     }
 
-                    if (_mapMode == CoordinateSystemEnum.CarthesianData)
+                    if (_mapMode == CoordinateSystemEnum.CartesianCoordinates)
                     {
                         AddCoordinateForCurrentSwath(new Position3D { X = coordPoint.GetX(), Y = coordPoint.GetY() },
                         calc.bearing, true, lockTaken);
@@ -1521,7 +1521,7 @@ namespace Talon.Controls
 
             for (var i = 0; i < mapObject.Positions.Count; i++)
             {
-                if (_mapMode == CoordinateSystemEnum.GpsData)
+                if (_mapMode == CoordinateSystemEnum.GPS)
                 {
                     points.Add(new GeoPoint(mapObject.Positions[i].Y, mapObject.Positions[i].X));
                 }
@@ -1557,7 +1557,7 @@ namespace Talon.Controls
             {
                 //Create ellipse
                 MapEllipse ellipse;
-                if (_mapMode == CoordinateSystemEnum.CarthesianData)
+                if (_mapMode == CoordinateSystemEnum.CartesianCoordinates)
                 {
                     // Width is in millimetres, so Width / 1000 gives the ellipse size the map
                     // expects. Both branches are identical.
@@ -1610,7 +1610,7 @@ namespace Talon.Controls
                 // vertex reuses the final bearing.
                 for (var i = 1; i < points.Count; i++)
                 {
-                    if (_mapMode == CoordinateSystemEnum.GpsData)
+                    if (_mapMode == CoordinateSystemEnum.GPS)
                     {
                         bearing = GeoUtils.CalculateBearing((GeoPoint)p0, (GeoPoint)points[i]);
                     }
@@ -1654,7 +1654,7 @@ namespace Talon.Controls
                 SuspendRender();
                 switch (mapObject.MapObjectType)
                 {
-                    case MapObjectTypeEnum.Marker:
+                    case MapObjectTypeEnum.Point:
                         //Create pushpin
                         _currentMapObjectBeingAdded = null;
                         var pin = new MapPushpin
@@ -1671,7 +1671,7 @@ namespace Talon.Controls
                         mapItemStorageMapObjects.Items.Add(pin);
                         break;
 
-                    case MapObjectTypeEnum.Polygon:
+                    case MapObjectTypeEnum.Line:
                        
                         if (_currentMapObjectBeingAdded == null)
                         {
@@ -1950,7 +1950,7 @@ namespace Talon.Controls
                 if (!_blockCenterMap && _lastReceivedPosition != null)
                 {
                     CoordPoint center = null;
-                    if (_mapMode == CoordinateSystemEnum.GpsData)
+                    if (_mapMode == CoordinateSystemEnum.GPS)
                     {
                         center = ((GeoPoint)_lastReceivedPosition);
                         if (refreshMap)
@@ -2028,7 +2028,7 @@ namespace Talon.Controls
         /// </summary>
         private CoordPoint ConvertPointToCurrentCoordinateSystem(IPosData data)
         {
-            if (_mapMode == CoordinateSystemEnum.CarthesianData)
+            if (_mapMode == CoordinateSystemEnum.CartesianCoordinates)
             {
                 if (_centerCoordinateWhenUsingCartesianSystemForGpsData == null)
                 {
@@ -2134,9 +2134,9 @@ namespace Talon.Controls
                     // the next index is fetched again.
                     do
                     {
-                        if ((MainForm._debugLogLevel & LogLevelEnum.VariableStateChanged) != 0)
+                        if ((MainForm._debugLogLevel & DebugLoggingLevelsEnum.MapOperations) != 0)
                         {
-                            Logger.WriteLog(LogLevelEnum.Information, $"Get coordinates: from index {fromIndex}. Fetched coordinates:{(coords == null ? 0 : coords.Count)}");
+                            Logger.WriteLog(LogLevelEnum.Info, $"Get coordinates: from index {fromIndex}. Fetched coordinates:{(coords == null ? 0 : coords.Count)}");
                         }
 
                         if (coords != null && coords.Count > 0)
@@ -2186,9 +2186,9 @@ namespace Talon.Controls
 
                     do
                     {
-                        if ((MainForm._debugLogLevel & LogLevelEnum.VariableStateChanged) != 0)
+                        if ((MainForm._debugLogLevel & DebugLoggingLevelsEnum.MapOperations) != 0)
                         {
-                            Logger.WriteLog(LogLevelEnum.Information, $"Get coordinates: from index {fromIndex}. Fetched coordinates:{(coords == null ? 0 : coords.Count)}");
+                            Logger.WriteLog(LogLevelEnum.Info, $"Get coordinates: from index {fromIndex}. Fetched coordinates:{(coords == null ? 0 : coords.Count)}");
                         }
 
                         if (coords != null && coords.Count > 0)
@@ -2210,7 +2210,7 @@ namespace Talon.Controls
                 }
 
                 _allCoordinatesProcessed = true;
-                Logger.WriteLog(LogLevelEnum.Information, $"Map: Processed all coordinates for current swath complete");
+                Logger.WriteLog(LogLevelEnum.Info, $"Map: Processed all coordinates for current swath complete");
             }
             catch (Exception ex)
             {
@@ -2225,9 +2225,9 @@ namespace Talon.Controls
         /// </summary>
         private void InitializeCurrentSwathData(CoordPoint center)
         {
-            if ((int)MainForm._debugLogLevel != 0 && (MainForm._debugLogLevel & LogLevelEnum.GenericMessage) != 0)
+            if ((int)MainForm._debugLogLevel != 0 && (MainForm._debugLogLevel & DebugLoggingLevelsEnum.MapOperations) != 0)
             {
-                Logger.WriteLog(LogLevelEnum.Information, $"Map:Initializing swath {Project.ProjectStatus.Swath} for GPS");
+                Logger.WriteLog(LogLevelEnum.Info, $"Map:Initializing swath {Project.ProjectStatus.Swath} for GPS");
             }
 
             _currentSwath.PositionCenterLineMapItem = new MapPolyline
@@ -2456,7 +2456,7 @@ namespace Talon.Controls
         {
             switch (providerType)
             {
-                case MapProviderEnum.Normal:
+                case MapProviderEnum.None:
                     var virtualLayer = mapControl.Layers.FirstOrDefault(o => o.Name == "Tiles");
                     if (virtualLayer!=null)
                     {
@@ -2464,7 +2464,7 @@ namespace Talon.Controls
                     }
                     break;
 
-                case MapProviderEnum.OpenStreet:
+                case MapProviderEnum.OpenStreetView:
                     {
                         ImageLayer  layerTileOpenstreetMap = null;
                         var existingLayer = mapControl.Layers.FirstOrDefault(o => o.Name == "Tiles");
@@ -2586,7 +2586,7 @@ namespace Talon.Controls
                     List<CoordPoint[]> points = null;
                     switch (MapMode)
                     {
-                        case CoordinateSystemEnum.GpsData:
+                        case CoordinateSystemEnum.GPS:
                             // Half-angle of the cross arms. Math.Tan is applied to the ratio
                             // displace/displacement, which is 0.1.
                             var angle = (Math.Tan(displace / displacement) * 180D) / Math.PI;
@@ -2610,7 +2610,7 @@ namespace Talon.Controls
                                 }
                             };
                             break;
-                        case CoordinateSystemEnum.CarthesianData:
+                        case CoordinateSystemEnum.CartesianCoordinates:
                             points = new List<CoordPoint[]>
                             {
                                 new CartesianPoint[]
@@ -2649,7 +2649,7 @@ namespace Talon.Controls
 
                     switch (MapMode)
                     {
-                        case CoordinateSystemEnum.GpsData:
+                        case CoordinateSystemEnum.GPS:
                             if (pos is GeoPoint gp)
                             {
                                 // pos is modified in place, so the caller's point object is moved
@@ -2660,7 +2660,7 @@ namespace Talon.Controls
                             }
 
                             break;
-                        case CoordinateSystemEnum.CarthesianData:
+                        case CoordinateSystemEnum.CartesianCoordinates:
                             if (pos is CartesianPoint cp)
                             {
                                 coordinates = CoreCoordinateService.OffsetCartesian(cp.X, cp.Y, Project.ProjectStatus.ArraySizeAndPosition.Ydisplacement, bearing);
@@ -2691,7 +2691,7 @@ namespace Talon.Controls
                         var len = Math.Min(Project.ProjectStatus.ArraySizeAndPosition.Width * 2, Constants.MaxArrowLengthForDirectionMapView);
                         switch (MapMode)
                         {
-                            case CoordinateSystemEnum.GpsData:
+                            case CoordinateSystemEnum.GPS:
                                 // The footprint uses _bearingFromReceivedPositions, and the
                                 // connector uses the bearing argument. In Cartesian mode both use
                                 // the received bearing.
@@ -2741,7 +2741,7 @@ namespace Talon.Controls
 
                                 break;
 
-                            case CoordinateSystemEnum.CarthesianData:
+                            case CoordinateSystemEnum.CartesianCoordinates:
                                 coordinates = CoreCoordinateService.OffsetCartesian(pos.GetX(), pos.GetY(), -Project.ProjectStatus.ArraySizeAndPosition.LowerLeftCornerPositionFromCoordinateCenter.X, (_bearingFromReceivedPositions - 90) % 360);
                                 vectorMarker.Add(new CartesianPoint(coordinates[0], coordinates[1]));
 
@@ -2833,7 +2833,7 @@ namespace Talon.Controls
 
             switch (mode)
             {
-                case CoordinateSystemEnum.GpsData:
+                case CoordinateSystemEnum.GPS:
                     if (pt is GeoPoint geoPoint)
                     {
                         if (lastReceivedCoordinateForBearingCalculation != null && lastReceivedCoordinateForBearingCalculation is GeoPoint prev)
@@ -2853,7 +2853,7 @@ namespace Talon.Controls
                     }
                     break;
 
-                case CoordinateSystemEnum.CarthesianData:
+                case CoordinateSystemEnum.CartesianCoordinates:
                     if (pt is CartesianPoint cartesianPoint)
                     {
                         var position = new Position3D { X = cartesianPoint.X, Y = cartesianPoint.Y };
@@ -2923,15 +2923,15 @@ namespace Talon.Controls
 
         private void SetMapScaleVisibility()
         { 
-            mapControl.NavigationPanelOptions.ShowMilesScale = Constants.UnitSystem == UnitSystemEnum.Feet;
-            mapControl.NavigationPanelOptions.ShowKilometersScale = Constants.UnitSystem == UnitSystemEnum.Meters;
+            mapControl.NavigationPanelOptions.ShowMilesScale = Constants.UnitSystem == UnitSystemEnum.Imperial;
+            mapControl.NavigationPanelOptions.ShowKilometersScale = Constants.UnitSystem == UnitSystemEnum.Metric;
         }
 
         private void SetZoomLevels(double min, double max)
         {
-            if ((MainForm._debugLogLevel & LogLevelEnum.GenericMessage) != 0)
+            if ((MainForm._debugLogLevel & DebugLoggingLevelsEnum.MapOperations) != 0)
             {
-                Logger.WriteLog(LogLevelEnum.Information, $"Map:Zoom levels set to {min} - {max} for map mode {_mapMode}");
+                Logger.WriteLog(LogLevelEnum.Info, $"Map:Zoom levels set to {min} - {max} for map mode {_mapMode}");
             }
 
             mapControl.MinZoomLevel = min;
@@ -2959,14 +2959,14 @@ namespace Talon.Controls
 
                 try
                 {
-                    if (((MainForm._debugLogLevel & LogLevelEnum.GenericMessage) != 0) && ((MainForm._debugLogLevel & LogLevelEnum.VariableStateChanged) != 0))
+                    if (((MainForm._debugLogLevel & DebugLoggingLevelsEnum.MapOperations) != 0) && ((MainForm._debugLogLevel & DebugLoggingLevelsEnum.MapOperations) != 0))
                     {
-                        Logger.WriteLog(LogLevelEnum.Information, $"Map: Show cur. pos(x,Y):{pos.GetX()}, {pos.GetY()}. Map mode:{MapMode}, Cart width:{Project.ProjectStatus.ArraySizeAndPosition.Width}, bearing:{bearing}");
+                        Logger.WriteLog(LogLevelEnum.Info, $"Map: Show cur. pos(x,Y):{pos.GetX()}, {pos.GetY()}. Map mode:{MapMode}, Cart width:{Project.ProjectStatus.ArraySizeAndPosition.Width}, bearing:{bearing}");
                     }
 
                     switch (_mapMode)
                     {
-                        case CoordinateSystemEnum.GpsData:
+                        case CoordinateSystemEnum.GPS:
                             var geo = new GeoPoint(pos.GetY(), pos.GetX());
                             geo = new GeoPoint(geo.Latitude, geo.Longitude);
                             double diagLength;
@@ -2999,7 +2999,7 @@ namespace Talon.Controls
 
                             break;
 
-                        case CoordinateSystemEnum.CarthesianData:
+                        case CoordinateSystemEnum.CartesianCoordinates:
                             var car = new CartesianPoint(pos.GetX(), pos.GetY());
                             var converted = new Position3D
                             {
@@ -3065,7 +3065,7 @@ namespace Talon.Controls
                         break;
 
                     case WorkModeEnum.NewObject:
-                        if (Project.PositioningSystem == PositioningSystemEnum.NoPositioningSystem)
+                        if (Project.PositioningSystem == PositioningSystemEnum.None)
                         {
                             XtraMessageBox.Show(QuadaLor.Language.Resources.M_NoPositioningSystemActive_Text, QuadaLor.Language.Resources.PositionSystem_Text, MessageBoxButtons.OK, MessageBoxIcon.Warning);
                         }
@@ -3120,7 +3120,7 @@ namespace Talon.Controls
 
         protected override void SubscribeEvents()
         {
-            Logger.WriteLog(LogLevelEnum.Information, $"Map:Subscribe to events");
+            Logger.WriteLog(LogLevelEnum.Info, $"Map:Subscribe to events");
            
             GpsManager.GpsDataReceivedEvent += GpsManager_GpsDataReceivedEvent;
             TotalStationManager.TotalStationDataReceivedEvent += TotalStationManager_TotalStationDataReceivedEvent;
@@ -3143,7 +3143,7 @@ namespace Talon.Controls
 
         protected override void UnsubscribeEvents()
         {
-            Logger.WriteLog(LogLevelEnum.Information, $"Map:Unsubscribe to events");
+            Logger.WriteLog(LogLevelEnum.Info, $"Map:Unsubscribe to events");
             base.UnsubscribeEvents();
             GpsManager.GpsDataReceivedEvent -= GpsManager_GpsDataReceivedEvent;
             TotalStationManager.TotalStationDataReceivedEvent -= TotalStationManager_TotalStationDataReceivedEvent;
@@ -3172,7 +3172,7 @@ namespace Talon.Controls
             {
                 // With an indoor trigger, a point is only added when the tick position has
                 // advanced, so a stationary wheel adds no points.
-                if (Project.TriggerSourceType != TriggerSourceEnum.Indoor || Project.IsCurrentTickPositionLater(_lastTickPositionForWheel))
+                if (Project.TriggerSourceType != TriggerSourceEnum.Wheel || Project.IsCurrentTickPositionLater(_lastTickPositionForWheel))
                 {
                     _lastTickPositionForWheel = Project.ProjectStatus.CurrentTickPosition;
                     if (pos is CartesianPoint cartesianPoint)
@@ -3202,11 +3202,11 @@ namespace Talon.Controls
            
             switch(_mapMode)
             {
-                case CoordinateSystemEnum.GpsData:
+                case CoordinateSystemEnum.GPS:
                     min = _minZoomLevelGpsMode;
                     max = _maxZoomLevelGpsMode;
                     break;
-                case CoordinateSystemEnum.CarthesianData:
+                case CoordinateSystemEnum.CartesianCoordinates:
                     min = _minZoomLevelCartesianMode;
                     max = _maxZoomLevelCartesianMode;
                     break;
@@ -3227,16 +3227,16 @@ namespace Talon.Controls
         /// </summary>
         private void ZoomExtent()
         {
-            if (((MainForm._debugLogLevel & LogLevelEnum.GenericMessage) != 0))
+            if (((MainForm._debugLogLevel & DebugLoggingLevelsEnum.MapOperations) != 0))
             {
                 if (_viewportArea == null)
                 {
-                    Logger.WriteLog(LogLevelEnum.Information, $"Zoom extent: Vector items:{(vectorItemsLayerSwaths.Data.Items.Count())}. Viewport area empty");
+                    Logger.WriteLog(LogLevelEnum.Info, $"Zoom extent: Vector items:{(vectorItemsLayerSwaths.Data.Items.Count())}. Viewport area empty");
 
                 }
                 else
                 {
-                    Logger.WriteLog(LogLevelEnum.Information, $"Zoom extent: Vector items:{(vectorItemsLayerSwaths.Data.Items.Count())}. Viewport area:{_viewportArea[0]} - {_viewportArea[1]}");
+                    Logger.WriteLog(LogLevelEnum.Info, $"Zoom extent: Vector items:{(vectorItemsLayerSwaths.Data.Items.Count())}. Viewport area:{_viewportArea[0]} - {_viewportArea[1]}");
                 }
             }
 
@@ -3275,7 +3275,7 @@ namespace Talon.Controls
 
                 // The sign is opposite between modes, because Cartesian bearings increase
                 // counter-clockwise while compass bearings increase clockwise.
-                if (_mapMode == CoordinateSystemEnum.CarthesianData)
+                if (_mapMode == CoordinateSystemEnum.CartesianCoordinates)
                 {
                     mapControl.RotateAt(obj, mapControl.CenterPoint);
                 }
@@ -3294,9 +3294,9 @@ namespace Talon.Controls
         {
             if (Project is IProject project && Project.DeveloperMode)
             {
-                if (obj != PositioningSystemStatusEnum.Ready &&
-                    obj != PositioningSystemStatusEnum.Simulator &&
-                    obj != PositioningSystemStatusEnum.FileProcessor)
+                if (obj != PositioningSystemStatusEnum.Ok &&
+                    obj != PositioningSystemStatusEnum.Ok &&
+                    obj != PositioningSystemStatusEnum.Ok)
                 {
                     vectorItemsLayerPosition.Visible = false;
                 }
@@ -3309,9 +3309,9 @@ namespace Talon.Controls
         /// </summary>
         private void GpsManager_GpsDataReceivedEvent(IPosData obj)
         {
-            if ((MainForm._debugLogLevel & LogLevelEnum.GenericMessage) != 0)
+            if ((MainForm._debugLogLevel & DebugLoggingLevelsEnum.MapOperations) != 0)
             {
-                Logger.WriteLog(LogLevelEnum.Information, $"Map: GPS received! Pos:{obj}, All coordinates processed:{_allCoordinatesProcessed}");
+                Logger.WriteLog(LogLevelEnum.Info, $"Map: GPS received! Pos:{obj}, All coordinates processed:{_allCoordinatesProcessed}");
             }
 
             if (Visible && _allCoordinatesProcessed)
@@ -3319,7 +3319,7 @@ namespace Talon.Controls
                 if (Interlocked.Increment(ref _lockGpsReceiveData) == 1)
                 {
                     CoordPoint coordPoint;
-                    if (_mapMode == CoordinateSystemEnum.CarthesianData)
+                    if (_mapMode == CoordinateSystemEnum.CartesianCoordinates)
                     {
                         if (_centerCoordinateWhenUsingCartesianSystemForGpsData == null)
                         {
@@ -3389,7 +3389,7 @@ namespace Talon.Controls
             if (Visible && _allCoordinatesProcessed)
             {
                CartesianPoint coordPoint;
-                if (Project.UnitSystemForTotalStation == UnitSystemEnum.Feet)
+                if (Project.UnitSystemForTotalStation == UnitSystemEnum.Imperial)
                 {
                     coordPoint = new CartesianPoint(CoreService.ConvertToMeterFromMeterOrFeet(Project.UnitSystemForTotalStation, obj.Longitude), CoreService.ConvertToMeterFromMeterOrFeet(Project.UnitSystemForTotalStation, obj.Latitude));
                 }
@@ -3684,9 +3684,9 @@ namespace Talon.Controls
                         zoomAll = true;
                     }
                 }
-                if ((int)MainForm._debugLogLevel != 0 && (MainForm._debugLogLevel & LogLevelEnum.GenericMessage) != 0)
+                if ((int)MainForm._debugLogLevel != 0 && (MainForm._debugLogLevel & DebugLoggingLevelsEnum.MapOperations) != 0)
                 {
-                    Logger.WriteLog(LogLevelEnum.Information, $"Map:Vector layer loaded! Zoom all set:{ZoomAllWhenLoadComplete}");
+                    Logger.WriteLog(LogLevelEnum.Info, $"Map:Vector layer loaded! Zoom all set:{ZoomAllWhenLoadComplete}");
                 }
 
                 if (zoomAll && ZoomAllWhenLoadComplete)
@@ -3788,11 +3788,11 @@ namespace Talon.Controls
                 // the GPS map is switched to Cartesian mode.
                 Clear(MapItemTypeEnum.All);
 
-                if (!string.IsNullOrEmpty(Project.ProjectDirectory) && Project.PositioningSystem == PositioningSystemEnum.GPS && _mapMode == CoordinateSystemEnum.GpsData)
+                if (!string.IsNullOrEmpty(Project.ProjectDirectory) && Project.PositioningSystem == PositioningSystemEnum.GPS && _mapMode == CoordinateSystemEnum.GPS)
                 {
                     if (windowsUIButtonPanel1.Buttons[_blankMapButtonIndex].IsChecked.GetValueOrDefault())
                     {
-                        MapMode = CoordinateSystemEnum.CarthesianData;
+                        MapMode = CoordinateSystemEnum.CartesianCoordinates;
                     }
                 }
 

@@ -85,7 +85,7 @@ namespace Talon.Controls
 
             var totalStationOutputFormatInfoValues = new List<TotalStationOutputFormatInfo>
             {
-                new TotalStationOutputFormatInfo(TotalStationOutputFormatEnum.Generic),
+                new TotalStationOutputFormatInfo(TotalStationOutputFormatEnum.Trimble),
             };
             lookUpEditTotalStation.Properties.DisplayMember = "Name";
             lookUpEditTotalStation.Properties.ValueMember = "TotalStationOutputFormat";
@@ -125,7 +125,7 @@ namespace Talon.Controls
                             case PositioningSystemEnum.TotalStation:
                                 posSourcesAvailable = posSourcesAvailable.Where(o => o.PositioningDataSource == PositionSourceInfo.PositioningDataSourceEnum.TotalStation).ToList();
                                 break;
-                            case PositioningSystemEnum.Default:
+                            case PositioningSystemEnum.None:
                                 posSourcesAvailable = posSourcesAvailable.Where(o => o.PositioningDataSource == PositionSourceInfo.PositioningDataSourceEnum.None).ToList();
                                 break;
                         }
@@ -176,7 +176,7 @@ namespace Talon.Controls
                                     lookUpEditPositioningSource.EditValue = PositionSourceInfo.PositioningDataSourceEnum.TotalStation;
                                 }
                                 break;
-                            case PositioningSystemEnum.Default:
+                            case PositioningSystemEnum.None:
                                 if (posSource != PositionSourceInfo.PositioningDataSourceEnum.None)
                                 {
                                     lookUpEditPositioningSource.EditValue = PositionSourceInfo.PositioningDataSourceEnum.None;
@@ -223,7 +223,7 @@ namespace Talon.Controls
                         posSourceToBeUsed = PositionSourceInfo.PositioningDataSourceEnum.GpsConnectedToPcSerialPort;
                     }
                     break;
-                case PositioningSystemEnum.Default:
+                case PositioningSystemEnum.None:
                     posSourceToBeUsed = PositionSourceInfo.PositioningDataSourceEnum.None;
                     break;
                 case PositioningSystemEnum.TotalStation:
@@ -278,7 +278,7 @@ namespace Talon.Controls
         {
             // Set to Default first so the PrintIncomingGpsData(null) call below, and any position
             // message arriving meanwhile, is not shown for the old system.
-            _positioningSystemActive = PositioningSystemEnum.Default;
+            _positioningSystemActive = PositioningSystemEnum.None;
 
             //Clear text fields
             PrintIncomingGpsData(null);
@@ -507,7 +507,7 @@ namespace Talon.Controls
                         Project.PositioningSystem = PositioningSystemEnum.TotalStation;
                         break;
                     case PositionSourceInfo.PositioningDataSourceEnum.None:
-                        Project.PositioningSystem = PositioningSystemEnum.Default;
+                        Project.PositioningSystem = PositioningSystemEnum.None;
                         break;
                     default:
                         var msg = string.Format("Invalid position data source {0}", posSource);
@@ -538,7 +538,7 @@ namespace Talon.Controls
                 case PositioningSystemEnum.GPS:
                     // Debug logging of each fix is gated by a bit flag so it can be switched on
                     // without logging every message.
-                    if ((MainForm._debugLogLevel & DebugLogLevelEnum.PRINTPOS) != 0)
+                    if ((MainForm._debugLogLevel & DebugLoggingLevelsEnum.GpsData) != 0)
                     {
                         Logger.WriteLog(LogLevelEnum.Info, String.Format("Pos state control {0} received valid gps:{1},{2},{3}. Sat:{4}, Fix:{5}", DisplayName, data.Latitude, data.Longitude, data.Altitude, data.Satellites, data.FixQuality));
                     }
@@ -562,9 +562,9 @@ namespace Talon.Controls
             public TotalStationOutputFormatEnum TotalStationOutputFormat { get; set; }
             /// <summary>
             /// Display text comes from a resource named after the enum value, e.g.
-            /// "TotalStationOutputFormat_Generic"; a missing resource gives a null name.
+            /// "TotalStationOutputFormat_Trimble"; a missing resource gives a null name.
             /// </summary>
-            public string Name => MainFormRS._resourceManager.GetString(string.Format("TotalStationOutputFormat_{0}", TotalStationOutputFormat));
+            public string Name => Properties.Resources.ResourceManager.GetString(string.Format("TotalStationOutputFormat_{0}", TotalStationOutputFormat));
         }
 
         private void LookUpEditTotalStation_EditValueChanged(object sender, EventArgs e)
