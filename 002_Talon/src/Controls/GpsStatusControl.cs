@@ -32,7 +32,7 @@ namespace Talon.Controls
         /// </summary>
         private int _receivedStringsCount = 0;
         private readonly IPositioningSystemService _posStatusManager;
-        private PositioningSystemStatusEnum _lastStatus = PositioningSystemStatusEnum.OK;
+        private PositioningSystemStatusEnum _lastStatus = PositioningSystemStatusEnum.Ok;
         private bool loggedGps;
 
         public GpsStatusControl()
@@ -227,11 +227,11 @@ namespace Talon.Controls
                     color = QuadaLor.Core.Constants.ColorError;
                     statusText = Resources.FailedNoData_Text;
                     break;
-                case PositioningSystemStatusEnum.IgnoreNoPpsFromReceiver:
+                case PositioningSystemStatusEnum.InternalLostSignal:
                     color = QuadaLor.Core.Constants.ColorWarning;
                     statusText = Resources.NoPpsMessage_Text;
                     break;
-                case PositioningSystemStatusEnum.NoExternalData:
+                case PositioningSystemStatusEnum.NoData:
                     color = QuadaLor.Core.Constants.ColorError;
                     statusText = Resources.NoDataReceiver_Text;
                     break;
@@ -243,13 +243,13 @@ namespace Talon.Controls
                     color = QuadaLor.Core.Constants.ColorError;
                     statusText = Resources.OldData_Text;
                     break;
-                case PositioningSystemStatusEnum.QualityLevelWarning:
+                case PositioningSystemStatusEnum.WrongFixLevel:
                     color = QuadaLor.Core.Constants.ColorWarning;
                     statusText = Resources.QualityLevelWarning_Text;
                     break;
                 // The same status gets different text depending on the mode: a quality warning for
                 // external, a missing-PPS message for internal.
-                case PositioningSystemStatusEnum.IgnoreOldData:
+                case PositioningSystemStatusEnum.Warning:
                     color = QuadaLor.Core.Constants.ColorWarning;
                     if (_gpsFunction == GpsFunctionEnum.ExternalGps)
                     {

@@ -154,7 +154,7 @@ namespace Talon.Controls
             SettingsControlManager.SettingsData settingsData = new SettingsControlManager.SettingsData
             {
                 SettingType =
-                    ToolMode == ModeEnum.NewProject ? SettingsTypeEnum.CreateRaptor : SettingsTypeEnum.RaptorGeneral,
+                    ToolMode == ModeEnum.NewProject ? SettingsTypeEnum.NewProject : SettingsTypeEnum.ProjectSettings,
                 Project = _project,
                 Clear = true,
                 SettingObject = null
@@ -239,7 +239,7 @@ namespace Talon.Controls
                 projectInfo.TriggerSourceType = TriggerSourceEnum.Wheel;
             }
 
-            if ((MainForm._debugLogLevel & (int) LogLevelEnum.Info) != 0)
+            if ((MainForm._debugLogLevel & DebugLoggingLevelsEnum.UIevents) != 0)
             {
                 Logger.WriteLog(LogLevelEnum.Info, $"Created project! Continue with assigning  directory");
             }
@@ -257,7 +257,7 @@ namespace Talon.Controls
                 projectInfo.Name = null; // Project name is irrelevant
             }
 
-            if ((MainForm._debugLogLevel & (int) LogLevelEnum.Info) != 0)
+            if ((MainForm._debugLogLevel & DebugLoggingLevelsEnum.UIevents) != 0)
             {
                 Logger.WriteLog(LogLevelEnum.Info, $"Created project! Continue with assigning wheel configuration");
             }
@@ -276,7 +276,7 @@ namespace Talon.Controls
                 }
             }
 
-            if ((MainForm._debugLogLevel & (int) LogLevelEnum.Info) != 0)
+            if ((MainForm._debugLogLevel & DebugLoggingLevelsEnum.UIevents) != 0)
             {
                 Logger.WriteLog(LogLevelEnum.Info, $"Created project! Continue with assigning channel configuration");
             }
@@ -337,7 +337,7 @@ namespace Talon.Controls
                 }
             }
 
-            if ((MainForm._debugLogLevel & (int) LogLevelEnum.Info) != 0)
+            if ((MainForm._debugLogLevel & DebugLoggingLevelsEnum.UIevents) != 0)
             {
                 Logger.WriteLog(LogLevelEnum.Info, $"Created project! Set default samples");
             }

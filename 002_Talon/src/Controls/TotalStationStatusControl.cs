@@ -27,7 +27,7 @@ namespace Talon.Controls {
             // status. Any other received-data state is shown straight away as a warning.
             if (_totalStationStatus != TotalStationManager.ReceivedDataStatusEnum.Values &&
                 _totalStationStatus != TotalStationManager.ReceivedDataStatusEnum.Unknown) {
-                SetStatus(PositioningSystemStatusEnum.TsUnknownData);
+                SetStatus(PositioningSystemStatusEnum.Warning);
             }
         }
 
@@ -116,7 +116,7 @@ namespace Talon.Controls {
                 string message = "OK";
 
                 switch (status) {
-                    case PositioningSystemStatusEnum.TsUnknownData:
+                    case PositioningSystemStatusEnum.Warning:
                         // TsUnknownData is read against the last stored total station state.
                         // Unknown means nothing has been received, so it is shown as an error,
                         // while other states are warnings named after the enum value.
@@ -141,12 +141,10 @@ namespace Talon.Controls {
                         color = Constants.ColorError;
                         message = Resources.OldData_Text;
                         break;
-                    case PositioningSystemStatusEnum.Normal:
+                    case PositioningSystemStatusEnum.Ok:
                         // Do nothing
                         break;
-                    case PositioningSystemStatusEnum.RtkUnknownData:
-                        break;
-                    case PositioningSystemStatusEnum.GpsUnknownData:
+                    case PositioningSystemStatusEnum.None:
                         break;
                 };
 
@@ -162,7 +160,7 @@ namespace Talon.Controls {
             _totalStationStatus = obj;
             // Only Unknown is reported as Normal; every other state, including Values, goes
             // through the TsUnknownData branch.
-            SetStatus(obj == TotalStationManager.ReceivedDataStatusEnum.Unknown ? PositioningSystemStatusEnum.Normal : PositioningSystemStatusEnum.TsUnknownData);
+            SetStatus(obj == TotalStationManager.ReceivedDataStatusEnum.Unknown ? PositioningSystemStatusEnum.Ok : PositioningSystemStatusEnum.Warning);
         }
 
         private void PosStatusManager_PositioningSystemStatusChanged(PositioningSystemStatusEnum obj) {

@@ -31,7 +31,7 @@ namespace Talon.Controls
             set => simpleButtonTraceView.SuperTip = value;
         }
 
-        public int ToolType => (int)ToolTypeEnum.TraceView;
+        public int ToolType => (int)ToolTypeEnum.EmbeddedTool;
 
         /// <summary>
         /// Must be called before any event can trigger UpdateUI, which reads Project and
