@@ -131,7 +131,7 @@ namespace Talon.Controls
 
             // RTS with time triggering is refused, because positions are built from the trace
             // count of the channel data.
-            if (Project.PositioningSystem == PositioningSystemEnum.RTS)
+            if (Project.PositioningSystem == PositioningSystemEnum.TotalStation)
             {
                 ChannelData? cd = null;
                 if (Project.TriggerSourceType == TriggerSourceEnum.Time)
@@ -185,7 +185,7 @@ namespace Talon.Controls
                     // At least two points are needed for a distance between positions.
                     if (allCt != null && allCt.Count > 1)
                     {
-                        FilterResult = coordinateList = CoordinateHelper.CalculatePositionAndTraceDataList(Project.PositioningSystem, allCt, allCt[^1].TraceNumber, 0, out error, true);
+                        FilterResult = coordinateList = CoordinateHelper.CalculatePositionAndTraceDataList(Project.PositioningSystem, allCt, allCt[allCt.Count - 1].TraceNumber, 0, out error, true);
                         ApplyFilters();
                     }
                 }
@@ -316,7 +316,7 @@ namespace Talon.Controls
                     int x = FilterResult.CoordinateTraceList.Count;
                     
                     FilterResult = CoordinateHelper.CalculatePositionAndTraceDataList(Project.PositioningSystem, FilterResult.CoordinateTraceList,
-                        FilterResult.CoordinateTraceList[^1].TraceNumber, DistanceFilterMinimumDistance, out var err, true);
+                        FilterResult.CoordinateTraceList[FilterResult.CoordinateTraceList.Count - 1].TraceNumber, DistanceFilterMinimumDistance, out var err, true);
                     SwathPointsUnfiltered -= x - FilterResult.CoordinateTraceList.Count;
                 }
             }
@@ -333,8 +333,8 @@ namespace Talon.Controls
         {
             switch (Project.PositioningSystem)
             {
-                case PositioningSystemEnum.RTS:
-                case PositioningSystemEnum.MarkerBased:
+                case PositioningSystemEnum.TotalStation:
+                case PositioningSystemEnum.None:
                     {
                         // Non-GPS passes use a single band of almost the full height, at most 90 %
                         // of it.
@@ -450,7 +450,7 @@ namespace Talon.Controls
 
                         //Draw frame
                         if (FrameThickness > 0)
-                            Canvas.DrawRectangle(new(0, 0, Canvas.Width - FrameThickness, Canvas.Height - FrameThickness));
+                            Canvas.DrawRectangle(new(0, 0, Canvas.Width - FrameThickness, Canvas.Height - FrameThickness), true);
 
                         int y = 0;
                         // Draw on high quality level only
@@ -459,7 +459,7 @@ namespace Talon.Controls
                             // Background band marking the position of the highest-quality level,
                             // drawn before the ticks so they sit on top of it.
                             y = FrameThickness + 3 * MaximumHeightPerGpsFixLevel - 1;
-                            Canvas.FillRectangle(new SolidBrush(LightGreen), new Rectangle(widthForColumns + FrameThickness, y, Canvas.Width - FrameThickness, MaximumHeightPerGpsFixLevel));
+                            Canvas.FillRectangle(new SolidBrush(LightGreen), new Rectangle(widthForColumns + FrameThickness, y, Canvas.Width - FrameThickness, MaximumHeightPerGpsFixLevel), true);
                         }
 
                         if (coordinateTraces != null && coordinateTraces.CoordinateTraceList.Count > 1)
@@ -494,7 +494,7 @@ namespace Talon.Controls
                             {
                                 xpositionForPlot = (int)(SwathDistance * widthPerMeter) + widthForColumns + FrameThickness;
                                 Rectangle r = new(xpositionForPlot, FrameThickness, Width - xpositionForPlot - FrameThickness, Height - FrameThickness);
-                                Canvas.FillRectangle(new SolidBrush(LightGray), r);
+                                Canvas.FillRectangle(new SolidBrush(LightGray), r, true);
                             }
                         }
                         else if (string.IsNullOrEmpty(MessageToPrintInCanvas))
