@@ -219,12 +219,12 @@ namespace Talon.Controls
                 {
                     // A wrong-type image is reported with the FileDoesntExist code too; only the
                     // message text tells the two cases apart.
-                    buildReturnValue.SetError(ErrorCodesCommonEnum.FileDoesntExist, string.Format(Resources.Error_UpgradeDoesNotCotainCorrectImage_String, upgradeType == UpgradeTypeEnum.Firmware ? Resources.Firmware_Text : Resources.FPGA_Text, fileName));
+                    buildReturnValue.SetError(ErrorCodesCommonEnum.GenericError, string.Format(Resources.Error_UpgradeDoesNotCotainCorrectImage_String, upgradeType == UpgradeTypeEnum.Firmware ? Resources.Firmware_Text : Resources.FPGA_Text, fileName));
                 }
             }
             else
             {
-                buildReturnValue.SetError(ErrorCodesCommonEnum.FileDoesntExist, string.Format(Resources.Error_UpgradeFileDoesntExist_String, upgradeType == UpgradeTypeEnum.Firmware ? Resources.Firmware_Text : Resources.FPGA_Text, fileName));
+                buildReturnValue.SetError(ErrorCodesCommonEnum.GenericError, string.Format(Resources.Error_UpgradeFileDoesntExist_String, upgradeType == UpgradeTypeEnum.Firmware ? Resources.Firmware_Text : Resources.FPGA_Text, fileName));
                 Logger.WriteLog(LogLevelEnum.Info, buildReturnValue.Error);
             }
 
@@ -512,7 +512,7 @@ namespace Talon.Controls
             // 
             // receiversListVerticalControl1
             // 
-            receiversListVerticalControl1.ColumnMode = ReceiversListVerticalControl.ColumnModeEnum.Firmware;
+            receiversListVerticalControl1.ColumnMode = ReceiversListVerticalControl.ColumnModeEnum.ForBinaryUpdate;
             receiversListVerticalControl1.Dock = DockStyle.Fill;
             receiversListVerticalControl1.Location = new System.Drawing.Point(0, 264);
             receiversListVerticalControl1.Margin = new Padding(13, 16, 13, 16);

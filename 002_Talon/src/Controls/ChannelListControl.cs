@@ -128,7 +128,7 @@ namespace Talon.Controls
                 // list.
                 definedChannelConfigurations = CoreService.DefinedChannelConfigurations.Where(o =>
                     o.Id != Guid.Empty &&
-                    (o.ConfigurationType != ConfigurationTypeEnum.ConfigurationBuilder ||
+                    (o.ConfigurationType != ConfigurationTypeEnum.Reconstructed ||
                      SelectedConfig != null && o.Id == SelectedConfig.Id)).ToList();
 
                 if (Project != null && Project.ReceiverList.Count > 0)
@@ -160,8 +160,8 @@ namespace Talon.Controls
                 // For an existing setup, custom placement follows its placement type, not the
                 // argument.
                 channelConfig = Helper.Clone(channelConfig);
-                showCustomPlacement = channelConfig.ArrayPlacementType == ArrayPlacementTypeEnum.Custom ||
-                                      channelConfig.ArrayPlacementType == ArrayPlacementTypeEnum.CustomAsymmetric;
+                showCustomPlacement = channelConfig.ArrayPlacementType == ArrayPlacementTypeEnum.Free ||
+                                      channelConfig.ArrayPlacementType == ArrayPlacementTypeEnum.Mixed;
             }
 
             // The view model is created only for its side effects on the clone; its reference is
@@ -341,14 +341,14 @@ namespace Talon.Controls
                         switch (mode)
                         {
                             case ModeEnum.NewAndSettingsFunction:
-                                if (layoutView1.GetRow(e.ListSourceRowIndex) is IChannelConfigurationForArray channelConfig && channelConfig.ConfigurationType == ConfigurationTypeEnum.Standard)
+                                if (layoutView1.GetRow(e.ListSourceRowIndex) is IChannelConfigurationForArray channelConfig && channelConfig.ConfigurationType == ConfigurationTypeEnum.FromDefinition)
                                     e.Value = Properties.Resources.technology_32x32;
                                 break;
                             case ModeEnum.DeleteOnly:
                                 e.Value = Properties.Resources.delete_32x32;
                                 break;
                             case ModeEnum.DeleteWithNewAndSettings:
-                                if (layoutView1.GetRow(e.ListSourceRowIndex) is IChannelConfigurationForArray standardConfig && standardConfig.ConfigurationType == ConfigurationTypeEnum.Standard)
+                                if (layoutView1.GetRow(e.ListSourceRowIndex) is IChannelConfigurationForArray standardConfig && standardConfig.ConfigurationType == ConfigurationTypeEnum.FromDefinition)
                                     e.Value = Properties.Resources.technology_32x32;
                                 break;
                         }
@@ -372,14 +372,14 @@ namespace Talon.Controls
                 {
                     // Only Standard setups open the editor from the settings icon; clicks on other
                     // rows' icon do nothing.
-                    case ModeEnum.NewAndSettingsFunction when channelConfigurations[info.RowHandle].ConfigurationType == ConfigurationTypeEnum.Standard:
+                    case ModeEnum.NewAndSettingsFunction when channelConfigurations[info.RowHandle].ConfigurationType == ConfigurationTypeEnum.FromDefinition:
                         CreateSettingsForChannelConfig(channelConfigurations[info.RowHandle]);
                         break;
                     case ModeEnum.DeleteOnly:
                         var customChannelConfig = channelConfigurations[info.RowHandle];
                         DeleteItem(customChannelConfig);
                         break;
-                    case ModeEnum.DeleteWithNewAndSettings when channelConfigurations[info.RowHandle].ConfigurationType == ConfigurationTypeEnum.Standard:
+                    case ModeEnum.DeleteWithNewAndSettings when channelConfigurations[info.RowHandle].ConfigurationType == ConfigurationTypeEnum.FromDefinition:
                         CreateSettingsForChannelConfig(channelConfigurations[info.RowHandle]);
                         break;
                 }
@@ -416,7 +416,7 @@ namespace Talon.Controls
         private void LayoutView1_CustomCardLayout(object sender, LayoutViewCustomCardLayoutEventArgs e)
         {
             // ConfigurationBuilder setups have their settings icon hidden on their own card.
-            if (layoutView1.GetRow(e.RowHandle) is IChannelConfigurationForArray channelConfig && channelConfig.ConfigurationType == ConfigurationTypeEnum.ConfigurationBuilder)
+            if (layoutView1.GetRow(e.RowHandle) is IChannelConfigurationForArray channelConfig && channelConfig.ConfigurationType == ConfigurationTypeEnum.Reconstructed)
             {
                 var name = layoutView1.Columns[layoutViewColumnSettingImage.Name].LayoutViewField.Name;
             e.CardDifferences.AddItemDifference(name, LayoutItemDifferenceType.Visibility, false);

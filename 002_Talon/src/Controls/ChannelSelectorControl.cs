@@ -385,9 +385,9 @@ namespace Talon.Controls
                                 c = Constants.ColorWarning;
                             }
                             break;
-                        case ChannelStatusEnum.Removed: c = Color.FromArgb(255, 60, 10); break;
-                        case ChannelStatusEnum.Unexpected: c = Constants.ColorWarning; break;
-                        case ChannelStatusEnum.Blocked: c = Constants.ColorMissedInaRow; break;
+                        case ChannelStatusEnum.NotConnected: c = Color.FromArgb(255, 60, 10); break;
+                        case ChannelStatusEnum.MissedTracesForWarningLevel: c = Constants.ColorWarning; break;
+                        case ChannelStatusEnum.MissedTracesInaRowBeforeError: c = Constants.ColorMissedInaRow; break;
                     }
 
                     Brush b = DrawHelper.GetBrush(c);
@@ -435,14 +435,14 @@ namespace Talon.Controls
             // Answer timeouts are not tied to a channel and are only logged. Other issues mark the
             // channel and repaint it in the warning colour, until UpdateChannelInformation sees
             // zero missed packets.
-            if (e.IssueType != IssueInfo.IssueTypeEnum.AnswerTimeout && channelList != null && e.ChannelIndex >= 0 && e.ChannelIndex < channelList.Count)
+            if (e.IssueType != IssueInfo.IssueTypeEnum.Timeout && channelList != null && e.ChannelIndex >= 0 && e.ChannelIndex < channelList.Count)
             {
                 channelList[e.ChannelIndex].IssuesExist = true;
                 Logger.WriteLog(LogLevelEnum.Info, string.Format("Issue received for channel {0}:{1}. Trace received:{2}; expected trace:{3}", e.ChannelIndex, e.IssueType, e.TraceReceived, e.ExpectedTrace));
 
                 Invalidate();
             }
-            else if (e.IssueType == IssueInfo.IssueTypeEnum.AnswerTimeout)
+            else if (e.IssueType == IssueInfo.IssueTypeEnum.Timeout)
             {
                 Logger.WriteLog(LogLevelEnum.Info, string.Format("Channel view control {0}: Issue {1} received. Command {2} timed out!", Name, e.IssueType, e.IssueValue));
             }
@@ -500,7 +500,7 @@ namespace Talon.Controls
                 {
                     if (ChannelData == null)
                     {
-                        return ChannelStatusEnum.Removed;
+                        return ChannelStatusEnum.NotConnected;
                     }
 
                     return ChannelData.ChannelState;

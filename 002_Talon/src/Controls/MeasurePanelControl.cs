@@ -291,7 +291,7 @@ namespace Talon.Controls
                 // list may end up empty.
                 List<IChannelConfigurationForArray> channelConfigurations =
                     CoreService.DefinedChannelConfigurations.Where(o =>
-                        o.Id != Guid.Empty && (o.ConfigurationType != ConfigurationTypeEnum.MultiArray)).ToList();
+                        o.Id != Guid.Empty && (o.ConfigurationType != ConfigurationTypeEnum.Reconstructed)).ToList();
                 if (baseProject.ReceiverList.Count > 0)
                 {
                     channelConfigurations = channelConfigurations.Where(o =>
@@ -306,7 +306,7 @@ namespace Talon.Controls
                 {
                     // No Channel configuration selected (YET)
                     if (projectInfo.ChannelConfiguration != null &&
-                        projectInfo.ChannelConfiguration.ConfigurationType == ConfigurationTypeEnum.MultiArray)
+                        projectInfo.ChannelConfiguration.ConfigurationType == ConfigurationTypeEnum.Reconstructed)
                     {
                         // A single array is selected (no configurations is selected), but we are restricted on channel config.
                         projectInfo.ChannelConfiguration =
@@ -326,7 +326,7 @@ namespace Talon.Controls
                     // If the stored id is no longer a candidate, the cloned configuration stays,
                     // but only if it is not MultiArray.
                     if (projectInfo.ChannelConfiguration == null ||
-                        projectInfo.ChannelConfiguration.ConfigurationType == ConfigurationTypeEnum.MultiArray)
+                        projectInfo.ChannelConfiguration.ConfigurationType == ConfigurationTypeEnum.Reconstructed)
                     {
                         // We have not selected a valid Channel configuration, so we try and set one
                         projectInfo.ChannelConfiguration =

@@ -247,11 +247,11 @@ namespace Talon.Controls
 
                 // For in-line layouts the antenna shape is narrowed or shortened by 1.5 to keep
                 // the drawn aspect ratio.
-                if (ChannelConfig.ArrayPlacementType == LineWithTransmitterInTheMiddle)
+                if (ChannelConfig.ArrayPlacementType == Perpendicular)
                 {
                     w = (int)(w * (1 / WidthToHeightFactorForInLine));
                 }
-                else if (ChannelConfig.ArrayPlacementType == LineWithTransmitterInFront)
+                else if (ChannelConfig.ArrayPlacementType == Inline)
                 {
                     h2 = (int)(h2 * (1 / WidthToHeightFactorForInLine));
                 }
@@ -261,7 +261,7 @@ namespace Talon.Controls
                 x += 2;
                 rc.Width = w - 4;
                 rc.Y = rcArray.Top;
-                if (ChannelConfig.ArrayPlacementType == LineWithTransmitterInFront)
+                if (ChannelConfig.ArrayPlacementType == Inline)
                 {
                     // A shortened transmitter is pushed down so it sits on the lower edge of its
                     // row, next to the receivers.

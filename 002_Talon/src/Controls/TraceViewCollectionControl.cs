@@ -253,12 +253,12 @@ namespace Talon.Controls
 
                         if (ri.ClippedSamples != clippedSamples)
                         {
-                            this.ReceiverManager.PerformCommandWithParameters(ri, CommandGroupEnum.TrigCommands, CommandWithGroupsEnum.ClipSample, new uint[] { 0, clippedSamples });
+                            this.ReceiverManager.PerformCommandWithParameters(ri, CommandGroupEnum.ANTENNA_SETTINGS, CommandWithGroupsEnum.ANTENNA_SETTINGS_CLIPPED_SAMPLES, new uint[] { 0, clippedSamples });
                         }
 
                         if (string.IsNullOrEmpty(error) && ri.SignalPosition != signalPosition)
                         {
-                            if (this.ReceiverManager.PerformCommandWithParameters(ri, CommandGroupEnum.TrigCommands, CommandWithGroupsEnum.SignalPosition, new uint[] { 0, signalPosition }).IsError)
+                            if (this.ReceiverManager.PerformCommandWithParameters(ri, CommandGroupEnum.ANTENNA_SETTINGS, CommandWithGroupsEnum.ANTENNA_SETTINGS_SIGNAL_POSITION, new uint[] { 0, signalPosition }).IsError)
                             {
                                 error = Resources.Error_CouldNotStSignalPositionForReceiver_Text + " " + ri.Name + ":" + error;
                             }
@@ -377,19 +377,19 @@ namespace Talon.Controls
                     {
                         if (receiver.Stacks != receiverSettingsForCurrent.Stacks)
                         {
-                            var cr = this.ReceiverManager.PerformCommandWithParameters(receiver, CommandGroupEnum.Hardware, CommandWithGroupsEnum.Stacks, new uint[] { receiverSettingsForCurrent.Stacks });
+                            var cr = this.ReceiverManager.PerformCommandWithParameters(receiver, CommandGroupEnum.MEASURE_SETTINGS, CommandWithGroupsEnum.MEASURE_SETTINGS_STACKS, new uint[] { receiverSettingsForCurrent.Stacks });
                             if (cr.IsError)
                             {
-                                result.SetError(ErrorCodesCommonEnum.Undefined, cr.Error);
+                                result.SetError(ErrorCodesCommonEnum.GenericError, cr.Error);
                             }
                         }
 
                         if (receiver.AutoStacks != receiverSettingsForCurrent.AutoStacks)
                         {
-                            var cr = this.ReceiverManager.PerformCommandWithParameters(receiver, CommandGroupEnum.Hardware, CommandWithGroupsEnum.AutoStacks, new uint[] { (uint)(receiverSettingsForCurrent.AutoStacks ? 1 : 0) });
+                            var cr = this.ReceiverManager.PerformCommandWithParameters(receiver, CommandGroupEnum.MEASURE_SETTINGS, CommandWithGroupsEnum.MEASURE_SETTINGS_AUTOSTACKS, new uint[] { (uint)(receiverSettingsForCurrent.AutoStacks ? 1 : 0) });
                             if (cr.IsError)
                             {
-                                result.SetError(ErrorCodesCommonEnum.Undefined, cr.Error);
+                                result.SetError(ErrorCodesCommonEnum.GenericError, cr.Error);
                             }
                         }
 
@@ -397,7 +397,7 @@ namespace Talon.Controls
                         {
                             if (receiver.InternalChannelSetting != receiverSettingsForCurrent.ChannelSettings)
                             {
-                                this.ReceiverManager.PerformCommandWithParameters(receiver, CommandGroupEnum.TrigCommands, CommandWithGroupsEnum.Polarity, new uint[] { receiverSettingsForCurrent.ChannelSettings });
+                                this.ReceiverManager.PerformCommandWithParameters(receiver, CommandGroupEnum.MEASURE_SETTINGS, CommandWithGroupsEnum.MEASURE_SETTINGS_ADC_CHANNEL, new uint[] { receiverSettingsForCurrent.ChannelSettings });
                             }
                         }
                     }
@@ -453,7 +453,7 @@ namespace Talon.Controls
                     if (ri.Stacks != requiredStacksForCalculation)
                     {
                         stacksPerReceiver.Add(ri, ri.Stacks);
-                        ReceiverManager.PerformCommandWithParameters(ri, CommandGroupEnum.Hardware, CommandWithGroupsEnum.Stacks, new uint[] { 4 });
+                        ReceiverManager.PerformCommandWithParameters(ri, CommandGroupEnum.MEASURE_SETTINGS, CommandWithGroupsEnum.MEASURE_SETTINGS_STACKS, new uint[] { 4 });
                     }
                 }
 
@@ -512,8 +512,8 @@ namespace Talon.Controls
                                     if (toUse.Key.Receiver.SignalPosition != toUse.Value.Item2 || toUse.Key.Receiver.ClippedSamples != toUse.Value.Item3)
                                     {
                                         var cr = toUse.Key.Receiver;
-                                        this.ReceiverManager.PerformCommandWithParameters(cr, CommandGroupEnum.TrigCommands, CommandWithGroupsEnum.SignalPosition, new uint[] { 0, (uint)toUse.Value.Item2 });
-                                        this.ReceiverManager.PerformCommandWithParameters(cr, CommandGroupEnum.TrigCommands, CommandWithGroupsEnum.ClipSample, new uint[] { 0, (uint)toUse.Value.Item3 });
+                                        this.ReceiverManager.PerformCommandWithParameters(cr, CommandGroupEnum.ANTENNA_SETTINGS, CommandWithGroupsEnum.ANTENNA_SETTINGS_SIGNAL_POSITION, new uint[] { 0, (uint)toUse.Value.Item2 });
+                                        this.ReceiverManager.PerformCommandWithParameters(cr, CommandGroupEnum.ANTENNA_SETTINGS, CommandWithGroupsEnum.ANTENNA_SETTINGS_CLIPPED_SAMPLES, new uint[] { 0, (uint)toUse.Value.Item3 });
                                     }
                                 }
                             }
@@ -526,7 +526,7 @@ namespace Talon.Controls
                     // Make sure to restore stacking
                     foreach (var item in stacksPerReceiver)
                     {
-                        ReceiverManager.PerformCommandWithParameters(item.Key, CommandGroupEnum.Hardware, CommandWithGroupsEnum.Stacks, new uint[] { item.Value });
+                        ReceiverManager.PerformCommandWithParameters(item.Key, CommandGroupEnum.MEASURE_SETTINGS, CommandWithGroupsEnum.MEASURE_SETTINGS_STACKS, new uint[] { item.Value });
                     }
                 });
 
@@ -754,7 +754,7 @@ namespace Talon.Controls
                         byte channelModeToSet = 255;
                         if (this.Project.ReceiverList.Count > 0)
                         {
-                            if (this.ReceiverManager.ReceiverMode == ReceiverConfigurationModeEnum.Xl)
+                            if (this.ReceiverManager.ReceiverMode == ReceiverConfigurationModeEnum.Mixed)
                             {
                                 channelModeToSet = this.Project.ReceiverList[0].InternalChannelSetting;
                             }
@@ -765,7 +765,7 @@ namespace Talon.Controls
                         }
 
                         var modeFromSettings = (ReceiverConfigurationModeEnum)Talon.Properties.Settings.Default.ReceiverMode;
-                        if (channelModeToSet == 255 && modeFromSettings == ReceiverConfigurationModeEnum.Xl)
+                        if (channelModeToSet == 255 && modeFromSettings == ReceiverConfigurationModeEnum.Mixed)
                         {
                             channelModeToSet = 0;
                         }
@@ -852,7 +852,7 @@ namespace Talon.Controls
         {
             var view = (SingleTraceViewControl)sender;
 #if DEBUG
-            Logger.WriteLog(LogLevelEnum.Info, "Trace view" + view.Channel.InternalNumber + " on receiver " + view.Receiver.SerialNumberAsString + "with " + view.Receiver.ReceiverOsVersion + " selected");
+            Logger.WriteLog(LogLevelEnum.Info, "Trace view" + view.Channel.ChannelIndex + " on receiver " + view.Receiver.SerialNumber + "with " + view.Receiver.FirmwareVersion + " selected");
 #endif
             UpdateSelectedState(view);
         }

@@ -204,7 +204,7 @@ namespace Talon.Controls
             {
                 // Wheels with an empty Id and Raptor wheels are never listed, although they stay
                 // in DefinedWheels.
-                wheelConfigs = (CoreService.DefinedWheels.Where(o => o.Id != Guid.Empty && o.ConfigurationType != ConfigurationTypeEnum.Raptor).Select(o => new WheelViewInfo(o))).ToList();
+                wheelConfigs = (CoreService.DefinedWheels.Where(o => o.Id != Guid.Empty && o.ConfigurationType != ConfigurationTypeEnum.Reconstructed).Select(o => new WheelViewInfo(o))).ToList();
             }
 
             // When DefinedWheels is null, the previous list is kept unchanged.
@@ -335,7 +335,7 @@ namespace Talon.Controls
                             {
                                 case ModeEnum.NewAndSettingsFunction:
                                     {
-                                        if ((layoutView1.GetRow(e.ListSourceRowIndex) as WheelViewInfo).ConfigurationType == ConfigurationTypeEnum.Changeable)
+                                        if ((layoutView1.GetRow(e.ListSourceRowIndex) as WheelViewInfo).ConfigurationType == ConfigurationTypeEnum.FromDefinition)
                                         {
                                             e.Value = Properties.Resources.technology_32x32;
                                         }
@@ -348,7 +348,7 @@ namespace Talon.Controls
                                     }
                                 case ModeEnum.DeleteWithNewAndSettings:
                                     {
-                                        if ((layoutView1.GetRow(e.ListSourceRowIndex) as WheelViewInfo).ConfigurationType == ConfigurationTypeEnum.Changeable)
+                                        if ((layoutView1.GetRow(e.ListSourceRowIndex) as WheelViewInfo).ConfigurationType == ConfigurationTypeEnum.FromDefinition)
                                         {
                                             e.Value = Properties.Resources.technology_32x32;
                                         }
@@ -383,7 +383,7 @@ namespace Talon.Controls
                     case ModeEnum.NewAndSettingsFunction:
                         {
                             //Prevent user from editing pre-defined items
-                            if (_wheelConfigurations[hitInfo.RowHandle].ConfigurationType == ConfigurationTypeEnum.Changeable)
+                            if (_wheelConfigurations[hitInfo.RowHandle].ConfigurationType == ConfigurationTypeEnum.FromDefinition)
                             {
                                 CreateSettingsForWheelConfig(_wheelConfigurations[hitInfo.RowHandle]);
                             }
@@ -400,7 +400,7 @@ namespace Talon.Controls
                     case ModeEnum.DeleteWithNewAndSettings:
                         {
                             //Prevent user from editing pre-defined items
-                            if (_wheelConfigurations[hitInfo.RowHandle].ConfigurationType == ConfigurationTypeEnum.Changeable)
+                            if (_wheelConfigurations[hitInfo.RowHandle].ConfigurationType == ConfigurationTypeEnum.FromDefinition)
                             {
                                 CreateSettingsForWheelConfig(_wheelConfigurations[hitInfo.RowHandle]);
                             }
