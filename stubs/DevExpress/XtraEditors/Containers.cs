@@ -104,6 +104,12 @@ namespace DevExpress.XtraEditors
             ScrollOrientation = orientation;
         }
 
+        /// <summary>A horizontal scroll to newValue (the old value is not known).</summary>
+        public XtraScrollEventArgs(ScrollEventType type, int newValue)
+            : this(type, newValue, newValue, ScrollOrientation.HorizontalScroll)
+        {
+        }
+
         public ScrollEventType Type { get; }
 
         public int OldValue { get; }
