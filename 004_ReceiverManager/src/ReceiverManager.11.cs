@@ -403,7 +403,7 @@ namespace ReceiverManager
                 {
                     if (ri.ArrayIndex == _project.ExternalGpsArrayIndex)
                     {
-                        if (ri.ReceiverProductionLine == ReceiverProductionLineEnum.Other 
+                        if (ri.ReceiverProductionLine == ReceiverProductionLineEnum.Master 
                             || (ri.ReceiverProductionLine == ReceiverProductionLineEnum.Other && ReceiverMode == ReceiverConfigurationModeEnum.Normal))
                         {
                             // Sends only on change, using the cached rate to avoid repeating the

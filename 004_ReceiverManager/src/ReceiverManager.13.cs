@@ -375,7 +375,7 @@ namespace ReceiverManager
                     if (Receivers.Count == 1)
                     {
                         // The single remaining unit is treated as a Recorder that uses channel 0.
-                        SetReceiverType(Receivers[0], ReceiverProductionLineEnum.Other, out _);
+                        SetReceiverType(Receivers[0], ReceiverProductionLineEnum.Master, out _);
                         SetInternalChannels(Receivers[0], 0);
                     }
                 }
@@ -510,8 +510,8 @@ namespace ReceiverManager
                             if (_project.Receivers.Count > 0)
                                 foreach (var rec in _project.Receivers)
                                 {
-                                    if (rec.ReceiverProductionLine == ReceiverProductionLineEnum.Other && _project.PositioningSystem == PositioningSystemEnum.GPS
-                                        || rec.ReceiverProductionLine == ReceiverProductionLineEnum.Other && (_projectSettingsService == null || !_projectSettingsService.AllowMeasureWithoutPositioning))
+                                    if (rec.ReceiverProductionLine == ReceiverProductionLineEnum.Master && _project.PositioningSystem == PositioningSystemEnum.GPS
+                                        || rec.ReceiverProductionLine == ReceiverProductionLineEnum.Master && (_projectSettingsService == null || !_projectSettingsService.AllowMeasureWithoutPositioning))
                                     {
                                         _logger.WriteLog(LogLevelEnum.Info, $"Initializing internal GPS for {rec.Name} - (prod line {rec.ReceiverProductionLine})");
                                         SetInternalGpsMode(rec, true);

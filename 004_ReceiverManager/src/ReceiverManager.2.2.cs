@@ -696,7 +696,7 @@ namespace ReceiverManager
                     // during initialization: 200 for the 1400 MHz unmatched Excalibur line,
                     // otherwise 500.
                     PerformCommandWithParameters(channel.Receiver, CommandGroupEnum.SYSTEM, CommandWithGroupsEnum.SYSTEM_KEEP_ALIVE_INTERVAL,
-                       new uint[] { (uint)(channel.Receiver.ReceiverProductionLine == ReceiverProductionLineEnum.Other
+                       new uint[] { (uint)(channel.Receiver.ReceiverProductionLine == ReceiverProductionLineEnum.Master
                             ? 200
                             : 500)});
                     EnableKeepAliveChecks = true;

@@ -431,7 +431,7 @@ namespace ReceiverManager
             ResultStatus resStatus = new ResultStatus();
             // uBlox commands go only to Surveyor and Raptor receivers. A null or any other
             // receiver gets an empty success status.
-            if (ri == null || (ri.ReceiverProductionLine != ReceiverProductionLineEnum.Other && ri.ReceiverProductionLine != ReceiverProductionLineEnum.Other))
+            if (ri == null || (ri.ReceiverProductionLine != ReceiverProductionLineEnum.Master && ri.ReceiverProductionLine != ReceiverProductionLineEnum.Master))
             {
                 return resStatus;
             }
@@ -489,7 +489,7 @@ namespace ReceiverManager
 
             // Stacks, auto stacks and runs are reset only on receivers that are not Raptor. The
             // repeat rate and the save apply to all receivers.
-            if (ri.ReceiverProductionLine != ReceiverProductionLineEnum.Other)
+            if (ri.ReceiverProductionLine != ReceiverProductionLineEnum.Master)
             {
                 if (ri.Stacks != 512)
                 {
@@ -777,7 +777,7 @@ namespace ReceiverManager
                 byte[] timeoutInterval;
                 if (enable)
                 {
-                    if (receiver.ReceiverProductionLine == ReceiverProductionLineEnum.Other)
+                    if (receiver.ReceiverProductionLine == ReceiverProductionLineEnum.Slave)
                     {
                         // Voyager receivers get a keep-alive timeout of 500, and all others get
                         // 200. Both are sent as big-endian bytes.

@@ -192,7 +192,7 @@ namespace ReceiverManager
                     if (ri.SamplesToUse != _project.Samples)
                     {
                         commandNeedsToBeSend = true;
-                        var result = PerformCommandWithParameters(ri, CommandGroupEnum.MEASURE_SETTINGS, CommandWithGroupsEnum.MEASURE_SETTINGS_COLLECTION_SAMPLES, parameters.ToArray());
+                        var result = PerformCommandWithParameters(ri, CommandGroupEnum.MEASURE_SETTINGS, CommandWithGroupsEnum.MEASURE_SETTINGS_TRANSMISSION_SAMPLES, parameters.ToArray());
                         error = result.Error;
                     }
 

@@ -472,7 +472,7 @@ namespace ReceiverManager
                                     // Only ElreToLidar receivers are grouped by array. An array
                                     // with one of them gets that receiver's list index as master.
                                     // An array with several gets the value -2.
-                                    foreach (var arrayGroup in _project.ReceiverList.Where(o => o.ReceiverProductionLine == ReceiverProductionLineEnum.Other).GroupBy(o => o.ArrayIndex))
+                                    foreach (var arrayGroup in _project.ReceiverList.Where(o => o.ReceiverProductionLine == ReceiverProductionLineEnum.Master).GroupBy(o => o.ArrayIndex))
                                     {
                                         var count = arrayGroup.Count();
                                         if (count == 1)
@@ -619,7 +619,7 @@ namespace ReceiverManager
                                         // The argument is 0 for ViprLidar receivers and 9600 for
                                         // all others.
                                         PerformCommandWithParameters(rec, CommandGroupEnum.EXTERNAL_GPS, CommandWithGroupsEnum.EXTERNAL_GPS_BAUDRATE, 
-                                            new uint[] { (uint)(rec.ReceiverProductionLine == ReceiverProductionLineEnum.Other ? 0 : 9600) });
+                                            new uint[] { (uint)(rec.ReceiverProductionLine == ReceiverProductionLineEnum.Slave ? 0 : 9600) });
                                     }
                                 }
                                 break;
@@ -664,7 +664,7 @@ namespace ReceiverManager
                         // sent big-endian. Only firmware at or above the version checked below
                         // gets this command.
                         byte[] kaInterval = new byte[4];
-                        if (receiver.ReceiverProductionLine == ReceiverProductionLineEnum.Other)
+                        if (receiver.ReceiverProductionLine == ReceiverProductionLineEnum.Slave)
                         {
                             kaInterval = ByteOrderManager.ToBigEndian(500u);
                         }

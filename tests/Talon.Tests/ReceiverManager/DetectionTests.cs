@@ -58,8 +58,10 @@ namespace Talon.Tests.ReceiverManagerTests
                 _array.Kill();
         }
 
-        [Fact]
-        public void ReceiversOfTheArrayAreDetectedInOrder()
+        /// <summary>
+        /// Starts the scan and waits until it has ended.
+        /// </summary>
+        private void Detect()
         {
             var scanDone = new ManualResetEventSlim();
             _manager.ScanningStateChangedEvent += (sender, state) =>
@@ -73,9 +75,55 @@ namespace Talon.Tests.ReceiverManagerTests
 
             Assert.True(start.IsSuccess, start.Error);
             Assert.True(scanDone.Wait(30000), "scan did not end");
+        }
+
+        [Fact]
+        public void ReceiversOfTheArrayAreDetectedInOrder()
+        {
+            Detect();
+
             var receivers = _manager.ReceiverList;
             Assert.Equal(new[] { "127.10.1.44", "127.10.1.45" }, receivers.Select(o => o.IpEndPoint.Address.ToString()).OrderBy(o => o));
-            Assert.Equal(ReceiverProductionLineEnum.Master, receivers.Single(o => o.IpEndPoint.Address.ToString() == "127.10.1.44").ReceiverProductionLine);
+            var master = receivers.Single(o => o.IpEndPoint.Address.ToString() == "127.10.1.44");
+            Assert.Equal(ReceiverProductionLineEnum.Master, master.ReceiverProductionLine);
+            Assert.Equal(ReceiverRoleEnum.Left, master.ReceiverRole);
+            Assert.Equal(ReceiverRoleEnum.Right, receivers.Single(o => o != master).ReceiverRole);
+        }
+
+        [Fact]
+        public void TracesOfAMeasureAreJoinedFromTheirFrames()
+        {
+            var directory = Path.Combine(Path.GetTempPath(), "ReceiverManagerTests_" + Guid.NewGuid().ToString("N"));
+            try
+            {
+                Assert.True(_project.SetProjectDirectory(directory, true).IsSuccess);
+                _project.Samples = 1024; // two frames per trace at 16 bits
+                _project.TriggerSourceType = TriggerSourceEnum.Time;
+                _project.TriggerIntervalTime = 0.05;
+                Detect();
+                // The receivers now use the project's sample count; the channels follow it.
+                Assert.All(_manager.ReceiverList, o => Assert.Equal(1024, o.SamplesToUse));
+                _project.CreateOrUpdateChannelDataForReceivers(false);
+                Assert.True(_project.PrepareForMeasure(100, false, false, false, out var error), error);
+
+                var started = _manager.StartMeasureAsync().Result;
+                Assert.Equal(SuccessEnum.Ok, started.ResultState);
+                var channel = _project.GetChannelDataInternal(0);
+                for (int i = 0; i < 100 && channel.LastTracesNumber < 5; i++)
+                    Thread.Sleep(100);
+                var trace = channel.LastReceivedTrace;
+                var stopped = _manager.StopMeasureAsync(false).Result;
+
+                Assert.True(channel.LastTracesNumber >= 5, $"{channel.LastTracesNumber} traces");
+                Assert.Equal(1024, trace.NumberOfSamples);
+                Assert.Equal(MeasureStartAndStopStatesEnum.MeasureStopped, stopped.StartStopState);
+                Assert.Equal(0, channel.MissedTracesOccationsCount);
+            }
+            finally
+            {
+                _project.CloseMeasure(100, false);
+                Directory.Delete(directory, true);
+            }
         }
     }
 }
