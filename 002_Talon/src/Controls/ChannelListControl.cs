@@ -179,7 +179,7 @@ namespace Talon.Controls
                 ShowErrors = false,
             };
             var control =
-                SettingsControlManager.CreateSettings(data);
+                SettingsControlManager.CreateSettings(data, Width);
             var containerControl = new ContainerControlWithBackOk
             {
                 BackOption = ContainerControlWithBackOk.BackOptionEnum.OkCancel

@@ -79,7 +79,7 @@ namespace Talon.Controls {
             Control? parentControl = useSpecifiedParent ? childControl : childControl.Parent;
             this.Dock = DockStyle.Fill;
             labelControlSettingsCaption.Text = title;
-            Helper.SetLabelStyle(labelControlSettingsCaption, PaddingSide.Left, true, true);
+            Helper.SetLabelStyle(labelControlSettingsCaption, 2, true, true);
 
             // OK and Back then report None, while Cancel still reports Cancel.
             if (supressDialogResult) {

@@ -559,7 +559,7 @@ namespace Talon.Controls
                         case ModeEnum.ObjectCompleted:
                             StopTimer();
                             this.CommandController.SetCommandMode(false);
-                            SoundPlayer.PlaySound();
+                            System.Media.SystemSounds.Beep.Play();
                             string nextNumber = GetNextUniqueName(this.MapObjectBeingAdded.FeatureCode, _lastUsedObjectName);
                             MapObjectBeingAdded.ObjectName = nextNumber;
                             NewMapObjectForm nmof = new NewMapObjectForm();

@@ -540,7 +540,7 @@ namespace Talon.Controls
                 case "rowDepthScale":
                     DepthScaleEnum ds = (DepthScaleEnum)e.Value;
 
-                    p.DepthScale = ds;
+                    p.DepthScale = (DepthScalePreferencesEnum)ds;
 
                     UpdateCaptions(false);
 

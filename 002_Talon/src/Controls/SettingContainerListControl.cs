@@ -19,7 +19,7 @@ public partial class SettingContainerListControl : DevExpress.XtraEditors.XtraUs
     {
         InitializeComponent();
 
-        Helper.SetLabelStyle(this.labelControlSettingsCaption, ThemeMode.Light);
+        Helper.SetLabelStyle(this.labelControlSettingsCaption, 2, true, true);
         this.tablePanelMain.BackColor = Constants.ColorBackgroundBehindTouchControls;
     }
 

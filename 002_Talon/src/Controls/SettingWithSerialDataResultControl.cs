@@ -29,7 +29,7 @@ namespace Talon.Controls
             serialDataViewer1.BackColor = System.Drawing.Color.FromArgb(0, System.Drawing.Color.Red);
             serialDataViewer1.UseSkins = false;
             ReceiverManager = receiverManager;
-            Helper.SetLabelStyle(labelControlTitle, titleSize: 1, true, true);
+            Helper.SetLabelStyle(labelControlTitle, fontSizeDelta: 1, true, true);
         }
         bool loadComplete = false;
         private readonly IReceiverManager ReceiverManager;

@@ -387,7 +387,7 @@ namespace Talon.Controls
                         _surfaceFeature.SymbolSize = CoreService.ConvertToMeterFromMeterOrFeet(unitSystem, value);
                         break;
                 }
-                var settingsValueChangedArgs = new BaseSettingControl.NewValueEventArgs<double>(Project, _identifier, parent: newReturn, newValue: value);
+                var settingsValueChangedArgs = new BaseSettingControl.NewValueEventArgs<double>(Project, _identifier, handledObject: newReturn, newValue: value);
                 ValueChanged?.Invoke(this, settingsValueChangedArgs);
                 // A subscriber can set result to flag a failure. The model field has already been
                 // changed by this point and is not reverted.

@@ -120,7 +120,7 @@ namespace Talon.Controls
 
         private void SimpleButtonAddNewFeature_Click(object sender, EventArgs e)
         {
-            var newFeature = new MapObjectDefinition("Object", MapObjectTypeEnum.Mask)
+            var newFeature = new MapObjectDefinition("Object", MapObjectTypeEnum.Point)
             {
                 ObjectColor = Color.Blue,
                 NewFeature = true

@@ -105,7 +105,7 @@ namespace Talon.Controls
 
             switch(project.PositioningSystem)
             {
-                case Core.PositioningSystemEnum.WirelessNetwork:
+                case Core.PositioningSystemEnum.None:
                     labelControlPositionSystemInfo.Text = $"Combined position templates will be created. Swaths are assumed to be placed parallel to each other, going east to west, all in the same direction";
                     panelControlTotalStationInfo.Visible = true;
                     panelControlDistanceFilter.Visible = false;
@@ -188,7 +188,7 @@ namespace Talon.Controls
                 {
                     case Core.GpsFixLevelsEnum.Invalid:
                         continue;
-                    case Core.GpsFixLevelsEnum.FLOAT:
+                    case Core.GpsFixLevelsEnum.Estimated:
                         result[i] = Color.OrangeRed;
                         continue;
                     case Core.GpsFixLevelsEnum.GpsFix:
@@ -196,9 +196,6 @@ namespace Talon.Controls
                         continue;
                     case Core.GpsFixLevelsEnum.DifferentialGpsFix:
                         result[i] = Color.OrangeRed;
-                        continue;
-                    case Core.GpsFixLevelsEnum.SBAS:
-                        result[i] = Color.Green;
                         continue;
                     case Core.GpsFixLevelsEnum.PpsFix:
                         result[i] = Color.OrangeRed;

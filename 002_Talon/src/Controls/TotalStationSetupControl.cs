@@ -130,7 +130,7 @@ namespace Talon.Controls
             if (waitForm == null)
             {
                 // Configuration uses a predefined tagID
-                waitForm = new TotalStationWaitForm(Project, TotalStationTrigger.manualCommand);
+                waitForm = new TotalStationWaitForm(Project, Constants.TimeoutWaitForPosition / 1000);
             }
             else
             {
@@ -225,7 +225,7 @@ namespace Talon.Controls
         private void Actions_ButtonClick(object sender, ButtonPressedEventArgs e)
         {
             // Extra log
-            if ((Talon.MainForm._debugLogLevel & LogLevel.DebugLogTotalStationForm) != 0)
+            if ((Talon.MainForm._debugLogLevel & DebugLoggingLevelsEnum.UIevents) != 0)
             {
                 Logger.WriteLog(LogLevelEnum.Info, $"TS setup form. Button clicked. Kind={e.Button.Kind}, Row handle:{gridView1.FocusedRowHandle}");
             }

@@ -253,7 +253,7 @@ namespace Talon.Controls
             };
 
             //Creates the input controls for this settingobject
-            var control = SettingsControlManager.CreateSettings(sd);
+            var control = SettingsControlManager.CreateSettings(sd, Width);
 
             var container = new ContainerControlWithBackOk()
             {
