@@ -1,6 +1,9 @@
 using System;
 using System.Collections.Generic;
+using Prism.Events;
 using QuadaLor.Core;
+using RaptorData;
+using ReceiverManager;
 using Xunit;
 using GpsManager = ReceiverManager.GpsManager;
 using TotalStationManager = ReceiverManager.TotalStationManager;
@@ -128,6 +131,26 @@ namespace Talon.Tests.ReceiverManagerTests
 
             Line("37 1", out var error);
             Assert.NotNull(error); // shorter than six characters
+        }
+
+        [Fact]
+        public void GpsAndTotalStationInputReachTheProjectThroughThePositioningService()
+        {
+            ILogger logger = new Logger2();
+            var project = new ProjectInfo(logger, new ProjectFileDataHandler(logger), new EventAggregator());
+            project.GpsConnectionMethod = GpsConnectionMethodEnum.MasterReceiver;
+            project.PositioningSystem = PositioningSystemEnum.GPS;
+            new PositioningSystemService(logger, project, new EventAggregator(), new ProjectSettingsForTests());
+
+            // As the master receiver relays it.
+            GpsManager.AddReceivedStringAndInterpret(Gga + "\r\n");
+            Assert.Equal(8, project.ProjectStatus.LastReceivedGpsPosition.Satellites);
+
+            project.PositioningSystem = PositioningSystemEnum.TotalStation;
+            Line("37 1.0");
+            Line("38 2.0");
+            TotalStationManager.RaiseTotalStationDataReceivedEvent(Line("39 3.0"));
+            Assert.Equal(2.0, project.ProjectStatus.LastReceivedTotalStationPosition.Longitude, 6);
         }
     }
 }
