@@ -639,7 +639,7 @@ namespace Talon.Controls
             if (e == StateForScanningEnum.None && ToolMode == ModeEnum.NewProject)
             {
                 _project.SetReceiversList(_projectOriginal.ReceiverList);
-                _project.CloneChannels(_projectOriginal);
+                _projectOriginal.CloneChannels(_project);
             }
         }
 
