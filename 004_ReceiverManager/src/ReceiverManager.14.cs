@@ -27,7 +27,8 @@ namespace ReceiverManager
 
         /// <summary>
         /// Starts the scan for receivers on its own task. Returns at once; the scanning state
-        /// events tell the progress.
+        /// events tell the progress. A given address keeps only the receiver at that address.
+        /// The link starts with the discovery broadcast, from each local address in turn.
         /// </summary>
         public ResultStatus StartDetectionOfReceivers(ScanModeForReceiversEnum scanMode = ScanModeForReceiversEnum.FetchSettingsUponAbortion, int scanReceiversTimeLimit = 1000,
             int numberOfAnswersExpectedPerCommand = 1, bool enableKeepAliveAfterScan = true, bool verifyAfterScan = true, IPAddress ipAddress = null)
@@ -53,15 +54,6 @@ namespace ReceiverManager
             _scanSettings.EnableKeepAliveAfterScanning = enableKeepAliveAfterScan;
             _scanSettings.VerifyAfterScan = verifyAfterScan;
             _scanSettings.IpAddress = ipAddress;
-
-            if (_communicationService != null && !_communicationService.IsStarted)
-            {
-                var startResult = _communicationService.Start(ipAddress ?? IPAddress.Parse(_requiredIpAddressForRaptor));
-                if (startResult != null && startResult.IsError)
-                {
-                    _logger.WriteLog(LogLevelEnum.Warning, $"Could not start communication on {ipAddress ?? IPAddress.Parse(_requiredIpAddressForRaptor)}: {startResult.Error}");
-                }
-            }
 
             _detectReceiverTask = Task.Run(() =>
             {

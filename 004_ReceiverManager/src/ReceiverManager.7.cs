@@ -177,7 +177,7 @@ namespace ReceiverManager
                         {
                             // The answer carries the command byte; with its group it gives the
                             // command with groups value.
-                            var cid = (CommandWithGroupsEnum) ((result1.CommandGroup << 8) | (result1.CommandID & 0xFF));
+                            var cid = (CommandWithGroupsEnum) ((uint)(result1.CommandGroup << 8) | (result1.CommandID & 0xFF));
 
                             switch (cid)
                             {

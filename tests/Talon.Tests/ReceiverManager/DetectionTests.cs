@@ -4,6 +4,7 @@ using System.IO;
 using System.Linq;
 using System.Net;
 using System.Threading;
+using System.Threading.Tasks;
 using Prism.Events;
 using QuadaLor.Core;
 using QuadaLor.Ethernet;
@@ -91,7 +92,7 @@ namespace Talon.Tests.ReceiverManagerTests
         }
 
         [Fact]
-        public void TracesOfAMeasureAreJoinedFromTheirFrames()
+        public async Task TracesOfAMeasureAreJoinedFromTheirFrames()
         {
             var directory = Path.Combine(Path.GetTempPath(), "ReceiverManagerTests_" + Guid.NewGuid().ToString("N"));
             try
@@ -106,13 +107,13 @@ namespace Talon.Tests.ReceiverManagerTests
                 _project.CreateOrUpdateChannelDataForReceivers(false);
                 Assert.True(_project.PrepareForMeasure(100, false, false, false, out var error), error);
 
-                var started = _manager.StartMeasureAsync().Result;
+                var started = await _manager.StartMeasureAsync();
                 Assert.Equal(SuccessEnum.Ok, started.ResultState);
                 var channel = _project.GetChannelDataInternal(0);
                 for (int i = 0; i < 100 && channel.LastTracesNumber < 5; i++)
                     Thread.Sleep(100);
                 var trace = channel.LastReceivedTrace;
-                var stopped = _manager.StopMeasureAsync(false).Result;
+                var stopped = await _manager.StopMeasureAsync(false);
 
                 Assert.True(channel.LastTracesNumber >= 5, $"{channel.LastTracesNumber} traces");
                 Assert.Equal(1024, trace.NumberOfSamples);

@@ -79,7 +79,7 @@ namespace Talon.Tests.ReceiverManagerTests
         }
 
         [Fact]
-        public void NewStructureReadIsAnsweredWithItsValue()
+        public async Task NewStructureReadIsAnsweredWithItsValue()
         {
             var command = Task.Run(() => _manager.PerformCommand(_receiverInfo, CommandGroupEnum.SYSTEM, CommandWithGroupsEnum.SYSTEM_TEMPERATURE, AnswerWaitModeEnum.Wait));
 
@@ -90,13 +90,13 @@ namespace Talon.Tests.ReceiverManagerTests
             var reply = NewStructurePacket(0xAA, 0x01, 0, 0, 0, 42);
             _receiver.Send(reply, reply.Length, from);
 
-            var result = command.Result;
+            var result = await command;
             Assert.True(result.IsSuccess, result.Error);
             Assert.Equal(42u, ((uint[])result.ReturnValue)[0]);
         }
 
         [Fact]
-        public void NewStructureWriteCarriesItsPayloadAndANackGivesNoValue()
+        public async Task NewStructureWriteCarriesItsPayloadAndANackGivesNoValue()
         {
             var command = Task.Run(() => _manager.PerformCommandWithParameters(_receiverInfo, CommandGroupEnum.SYSTEM,
                 CommandWithGroupsEnum.SYSTEM_LED_MANUAL, new uint[] { 0x01020304 }, AnswerWaitModeEnum.Wait));
@@ -109,11 +109,11 @@ namespace Talon.Tests.ReceiverManagerTests
             _receiver.Send(reply, reply.Length, from);
 
             // The send itself succeeded; the refusal leaves the answer without a value.
-            Assert.Null(((ResultStatus<object>)command.Result).ReturnValue);
+            Assert.Null(((ResultStatus<object>)await command).ReturnValue);
         }
 
         [Fact]
-        public void OldStructureCommandIsMatchedByItsPacketNumber()
+        public async Task OldStructureCommandIsMatchedByItsPacketNumber()
         {
             var command = Task.Run(() => _manager.PerformCommand(_receiverInfo, CommandEnum.GetClockChipPhase));
 
@@ -130,7 +130,7 @@ namespace Talon.Tests.ReceiverManagerTests
             reply[29] = 9;           // word 1
             _receiver.Send(reply, reply.Length, from);
 
-            var result = command.Result;
+            var result = await command;
             Assert.True(result.IsSuccess, result.Error);
             Assert.Equal(new uint[] { 7, 9 }, result.ReturnValue);
         }
