@@ -36,13 +36,13 @@ namespace Talon
                     assemblyLocation = System.IO.Path.ChangeExtension(assemblyLocation, "exe");
                     assemblyLocation = assemblyLocation.ToLower();
 
-                    Logger.WriteLog(LogLevelEnum.DEBUG, "Checking firewall rule for application " + assemblyLocation + ".");
+                    Logger.WriteLog(LogLevelEnum.Info, "Checking firewall rule for application " + assemblyLocation + ".");
 
                     var rules = FirewallManager.Instance.Rules.Where(o => o.ApplicationName != null &&
                            o.ApplicationName.ToLower() == assemblyLocation && o.Direction == FirewallDirection.Inbound
                            && o.Protocol.ProtocolNumber == 17).ToList();
 
-                    Logger.WriteLog(LogLevelEnum.DEBUG, string.Format("Found {0} rules for application and UDP.", rules.Count));
+                    Logger.WriteLog(LogLevelEnum.Info, string.Format("Found {0} rules for application and UDP.", rules.Count));
 
                     // Any category other than Public or Private maps to the Domain profile.
                     FirewallProfiles profile = category switch
@@ -56,7 +56,7 @@ namespace Talon
                     // leads to an error status instead.
                     if (currentRules.Count == 0)
                     {
-                        Logger.WriteLog(LogLevelEnum.DEBUG, string.Format("Found {0} rules which are blocked.", currentRules.Count));
+                        Logger.WriteLog(LogLevelEnum.Info, string.Format("Found {0} rules which are blocked.", currentRules.Count));
                         bool foundPermissible = false;
                         foreach (var rule in rules)
                         {
@@ -78,11 +78,11 @@ namespace Talon
 
                         if (foundPermissible)
                         {
-                            Logger.WriteLog(LogLevelEnum.DEBUG, string.Format("Firewall rules are found which allows traffic for profile {0}.", profile));
+                            Logger.WriteLog(LogLevelEnum.Info, string.Format("Firewall rules are found which allows traffic for profile {0}.", profile));
                         }
                         else
                         {
-                            Logger.WriteLog(LogLevelEnum.DEBUG, string.Format("Firewall rules found are not found for profile {0}. Other rules: {1}.", profile, currentRules.Count));
+                            Logger.WriteLog(LogLevelEnum.Info, string.Format("Firewall rules found are not found for profile {0}. Other rules: {1}.", profile, currentRules.Count));
                         }
 
                         if (currentRules.Count > 0)
@@ -102,14 +102,14 @@ namespace Talon
                     }
                     else
                     {
-                        status.SetError(ErrorCodesCommonEnum.Other, "There exist firewall settings which blocks UDP traffic for this application!");
+                        status.SetError(ErrorCodesCommonEnum.GenericError, "There exist firewall settings which blocks UDP traffic for this application!");
                     }
                 }
             }
             catch (UnauthorizedAccessException)
             {
                 string message = "Firewall settings prevents data collection. Restart Talon with administrative privilegies once, or update firewall rules.";
-                status.SetError(ErrorCodesCommonEnum.Other, message);
+                status.SetError(ErrorCodesCommonEnum.GenericError, message);
             }
             catch (Exception)
             {

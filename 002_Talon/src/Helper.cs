@@ -213,7 +213,7 @@ namespace Talon
                                                             }
                                                             guids.Add(guid);
                                                         }
-                                                        cc = new ChannelConfigurationForArray(guid, ConfigurationTypeEnum.QUADALOR)
+                                                        cc = new ChannelConfigurationForArray(guid, ConfigurationTypeEnum.FromDefinition)
                                                         {
                                                             Name = Path.GetFileNameWithoutExtension(filePath)
                                                         };
@@ -231,7 +231,7 @@ namespace Talon
                                                         cc.ArrayPlacementType = arrangement;
                                                     else
                                                     {
-                                                        cc.ArrayPlacementType = ArrayPlacementTypeEnum.STANDARD;
+                                                        cc.ArrayPlacementType = ArrayPlacementTypeEnum.Inline;
 
                                                         // A file without a CONFIG line already lost its
                                                         // third line to the failed read. Rewinding and
@@ -286,7 +286,7 @@ namespace Talon
                                                     {
                                                         val = ReadValue(sr, "ANTENNA SEPARATION");
                                                         double separation = 0;
-                                                        if (!String.IsNullOrEmpty(val) && CoreService.TryConvertToDoubleFromInvariantCulture(val, ref separation))
+                                                        if (!String.IsNullOrEmpty(val) && CoreService.TryConvertToDoubleFromInvariantCulture(val, out separation))
                                                         {
                                                             cc.RxTxSeparation = separation;
                                                         }
@@ -301,7 +301,7 @@ namespace Talon
 
                                                     val = ReadValue(sr, "POLE POSITION HEIGHT");
                                                     double poleHeight = 0;
-                                                    if (!String.IsNullOrEmpty(val) && CoreService.TryConvertToDoubleFromInvariantCulture(val, ref poleHeight))
+                                                    if (!String.IsNullOrEmpty(val) && CoreService.TryConvertToDoubleFromInvariantCulture(val, out poleHeight))
                                                     {
                                                         positionPoleHeight = poleHeight;
                                                     }
@@ -325,7 +325,7 @@ namespace Talon
                                                         {
                                                             var strings = val.Split('\t');
                                                             double x = 0, y = 0;
-                                                            if (strings.Length == 3 && byte.TryParse(strings[0], out var active) && CoreService.TryConvertToDoubleFromInvariantCulture(strings[1], ref x) && CoreService.TryConvertToDoubleFromInvariantCulture(strings[2], ref y))
+                                                            if (strings.Length == 3 && byte.TryParse(strings[0], out var active) && CoreService.TryConvertToDoubleFromInvariantCulture(strings[1], out x) && CoreService.TryConvertToDoubleFromInvariantCulture(strings[2], out y))
                                                             {
                                                                 ChannelPositionsInfo cp = new ChannelPositionsInfo(x, y)
                                                                 {
@@ -356,7 +356,7 @@ namespace Talon
                                 else
                                 {
                                     pidl = string.Format("Invalid format of the channel configuration file {0}. File format:{1}", filePath, val);
-                                    Logger.WriteLog(LogLevelEnum.ERROR, pidl);
+                                    Logger.WriteLog(LogLevelEnum.Error, pidl);
                                 }
                             }
                             sr.Close();
@@ -367,7 +367,7 @@ namespace Talon
             catch (Exception ex)
             {
                 pidl = string.Format("Could not load channel configurations. Error:{0}", ex.Message);
-                Logger.WriteLog(LogLevelEnum.ERROR, pidl, ex);
+                Logger.WriteLog(LogLevelEnum.Error, pidl, ex);
                 throw new Exception(pidl);
             }
             finally
@@ -380,7 +380,7 @@ namespace Talon
             // duplicate id was replaced.
             if (!string.IsNullOrEmpty(pidl))
             {
-                Logger.WriteLog(LogLevelEnum.ERROR, "Error when reading channel configuration files:" + pidl);
+                Logger.WriteLog(LogLevelEnum.Error, "Error when reading channel configuration files:" + pidl);
             }
             else if (newChannelConfiguration)
             {
@@ -430,11 +430,11 @@ namespace Talon
                                 {
                                     if (Guid.TryParse(parts[0], out var wheelId))
                                     {
-                                        QuadaLor.Core.WheelInfo wi = new QuadaLor.Core.WheelInfo(wheelId, ConfigurationTypeEnum.QUADALOR)
+                                        QuadaLor.Core.WheelInfo wi = new QuadaLor.Core.WheelInfo(wheelId, ConfigurationTypeEnum.FromDefinition)
                                         {
                                             Name = parts[1]
                                         };
-                                        if (!CoreService.TryConvertToDoubleFromInvariantCulture(parts[2], ref wi.calibration))
+                                        if (!CoreService.TryConvertToDoubleFromInvariantCulture(parts[2], out wi.calibration))
                                         {
                                             error = string.Format("Could not read calibration value for wheel {0}. Read value:{1}", wi.Name, parts[2] ?? "Nothing");
                                         }
@@ -449,15 +449,15 @@ namespace Talon
                                             error = string.Format("Could not read direction value for wheel {0}. Read value:{1}", wi.Name, parts[3] ?? "Nothing");
                                         }
 
-                                        // Only version 1 reads the fifth field as the
-                                        // single-direction flag. Version 2 files still contain the
-                                        // flag but take their calibration type from the sixth
-                                        // field, and an unparsable type leaves the default.
-                                        if (parts.Length > 4 && version == 1)
+                                        // The fifth field is the single-direction flag in both
+                                        // versions. Version 2 files take their calibration type
+                                        // from the sixth field, and an unparsable type leaves the
+                                        // default.
+                                        if (parts.Length > 4)
                                         {
                                             if (bool.TryParse(parts[4], out var directional))
                                             {
-                                                wi.DirectionalMode = directional ? WheelDirectionalTypes.SINGLE : WheelDirectionalTypes.DUAL;
+                                                wi.OneDirectionalWheel = directional;
                                             }
                                             else
                                             {
@@ -465,7 +465,7 @@ namespace Talon
                                             }
                                         }
 
-                                        if (version >= 2 && Enum.TryParse(parts[5], out WheelCallibrationType calibrationType))
+                                        if (version >= 2 && Enum.TryParse(parts[5], out WheelTriggerResolutionModes calibrationType))
                                         {
                                             wi.CalibrationType = calibrationType;
                                         }
@@ -475,7 +475,7 @@ namespace Talon
                                 }
                                 else
                                 {
-                                    Logger.WriteLog(LogLevelEnum.WARNING, string.Format("In file {0}: at row {1}. Mismatching number of fields. Should be 4!", filePathFull, lineNumber));
+                                    Logger.WriteLog(LogLevelEnum.Warning, string.Format("In file {0}: at row {1}. Mismatching number of fields. Should be 4!", filePathFull, lineNumber));
                                 }
                                 lineNumber++;
                             }
@@ -483,7 +483,7 @@ namespace Talon
                         else
                         {
                             error = string.Format("Invalid format of the wheel configuration file {0}. File format:{1}", filePathFull, version);
-                            Logger.WriteLog(LogLevelEnum.ERROR, error);
+                            Logger.WriteLog(LogLevelEnum.Error, error);
                         }
                     }
                     sr.Close();
@@ -492,7 +492,7 @@ namespace Talon
             catch (Exception ex)
             {
                 error = string.Format("Could not load wheel configurations. Error:{0}", ex.Message);
-                Logger.WriteLog(LogLevelEnum.ERROR, error, ex);
+                Logger.WriteLog(LogLevelEnum.Error, error, ex);
             }
             finally
             {
@@ -522,7 +522,7 @@ namespace Talon
                     double depth = 0;
                     if (parts.Length == 2 && uint.TryParse(parts[0], out var id) && id == receiverId)
                     {
-                        if (CoreService.TryConvertToDoubleFromInvariantCulture(parts[1], ref depth))
+                        if (CoreService.TryConvertToDoubleFromInvariantCulture(parts[1], out depth))
                             return depth;
                     }
                 }
@@ -553,7 +553,7 @@ namespace Talon
                     double distance = 0;
                     if (parts.Length == 2 && uint.TryParse(parts[0], out var id) && id == receiverId)
                     {
-                        if (CoreService.TryConvertToDoubleFromInvariantCulture(parts[1], ref distance))
+                        if (CoreService.TryConvertToDoubleFromInvariantCulture(parts[1], out distance))
                             return distance;
                     }
                 }
@@ -715,7 +715,7 @@ namespace Talon
         {
             error = null;
             StreamWriter sw = null;
-            Logger.WriteLog(LogLevelEnum.INFO, $"Writing channel configurations:{channelConfigurations.Count}");
+            Logger.WriteLog(LogLevelEnum.Info, $"Writing channel configurations:{channelConfigurations.Count}");
             try
             {
                 if (folder == null)
@@ -726,7 +726,7 @@ namespace Talon
                 {
                     Directory.CreateDirectory(folder);
                 }
-                Debug.Assert(channelConfigurations.All(o => o.ConfigurationType == ConfigurationTypeEnum.QUADALOR), "All elements must be quadalor type");
+                Debug.Assert(channelConfigurations.All(o => o.ConfigurationType == ConfigurationTypeEnum.FromDefinition), "All elements must be quadalor type");
                 foreach (ChannelConfigurationForArray channelConfiguration in channelConfigurations)
                 {
                     if (channelConfiguration.Id != Guid.Empty)
@@ -787,7 +787,7 @@ namespace Talon
             catch (Exception ex)
             {
                 error = string.Format("Could not save channel configurations. Error:{0}", ex.Message);
-                Logger.WriteLog(LogLevelEnum.ERROR, error, ex);
+                Logger.WriteLog(LogLevelEnum.Error, error, ex);
             }
             finally
             {
@@ -808,7 +808,7 @@ namespace Talon
             StreamWriter sw = null;
             try
             {
-                Logger.WriteLog(LogLevelEnum.INFO, $"Writing wheel configurations:{wheelConfigurations.Count}");
+                Logger.WriteLog(LogLevelEnum.Info, $"Writing wheel configurations:{wheelConfigurations.Count}");
 
                 if (string.IsNullOrEmpty(folder))
                 {
@@ -822,7 +822,7 @@ namespace Talon
 
                 sw = new StreamWriter(Path.Combine(folder, "wheels.cnf"), false);
                 sw.WriteLine("VERSION:2");
-                foreach (var wi in wheelConfigurations.Where(x => x.ConfigurationType == ConfigurationTypeEnum.QUADALOR))
+                foreach (var wi in wheelConfigurations.Where(x => x.ConfigurationType == ConfigurationTypeEnum.FromDefinition))
                 {
                     StringBuilder sb = new StringBuilder();
                     sb.Clear();
@@ -834,7 +834,7 @@ namespace Talon
                         .Append(wi.Calibration.ConvertToInvariantCultureFormat("F6"))
                         .Append('\t')
                         .Append(wi.Direction).Append('\t')
-                        .Append(wi.DirectionalMode == WheelDirectionalTypes.SINGLE).Append('\t')
+                        .Append(wi.OneDirectionalWheel).Append('\t')
                         .Append(wi.CalibrationType);
 
                     sw.WriteLine(sb.ToString());
@@ -844,7 +844,7 @@ namespace Talon
             catch (Exception e)
             {
                 error = string.Format("Could not save wheel configurations. Error:{0}", e.Message);
-                Logger.WriteLog(LogLevelEnum.ERROR, error, e);
+                Logger.WriteLog(LogLevelEnum.Error, error, e);
             }
             finally
             {
@@ -893,6 +893,30 @@ namespace Talon
         public static void ForgetTaskResultButNotExceptions(this System.Threading.Tasks.Task task)
         {
 
+        }
+
+        /// <summary>
+        /// One "key TAB value" line per entry, the form ConvertStringToDictionary reads back.
+        /// </summary>
+        public static string ConvertStringDictionaryToString(Dictionary<string, string> dictionary)
+        {
+            return string.Join("\n", dictionary.Select(o => o.Key + "\t" + o.Value));
+        }
+
+        /// <summary>
+        /// Reads what ConvertStringDictionaryToString wrote; lines without a TAB are skipped and a
+        /// repeated key keeps its last value.
+        /// </summary>
+        public static Dictionary<string, string> ConvertStringToDictionary(string text)
+        {
+            var dictionary = new Dictionary<string, string>();
+            foreach (var line in text.Split('\n'))
+            {
+                var index = line.IndexOf('\t');
+                if (index >= 0)
+                    dictionary[line.Substring(0, index)] = line.Substring(index + 1).TrimEnd('\r');
+            }
+            return dictionary;
         }
     }
 }

@@ -3,7 +3,6 @@ using System.Drawing;
 using System.Drawing.Imaging;
 using System.Threading;
 using CommonControls;
-using Radar.ImproveBitmap;
 using QuadaLor.Core;
 
 namespace Talon;
@@ -100,8 +99,8 @@ public class RadargramWorkCanvas
     {
         Monitor.Enter( lockObject );
 
-        if( MainForm._debugLogLevel != 0 && ( MainForm._debugLogLevel & LogLevelEnum.RadargramDetails ) != 0 )
-            Logger.WriteLog( LogLevelEnum.Debug,
+        if( MainForm._debugLogLevel != 0 && ( MainForm._debugLogLevel & DebugLoggingLevelsEnum.RadarDataViewEvents ) != 0 )
+            Logger.WriteLog( LogLevelEnum.Info,
                 $"Lock area for new traces. First trace:{firstTraceNumber}; count {traces}; next trace to plot:{NextTraceNumberToPlot}; Start trace in canvas:{StartTraceNumber}" );
 
         // A gap after the last plotted trace cannot join the columns already drawn, so the canvas
@@ -128,8 +127,8 @@ public class RadargramWorkCanvas
                 scrollAmount = ScrollAmountPerScroll;
             }
 
-            if( MainForm._debugLogLevel != 0 && ( MainForm._debugLogLevel & LogLevelEnum.RadargramDetails ) != 0 )
-                Logger.WriteLog( LogLevelEnum.Debug,
+            if( MainForm._debugLogLevel != 0 && ( MainForm._debugLogLevel & DebugLoggingLevelsEnum.RadarDataViewEvents ) != 0 )
+                Logger.WriteLog( LogLevelEnum.Info,
                     $"Lock area for new traces (count {traces}): Scroll.Rc={area}; total width:{TotalWidth}, scroll amount:{scrollAmount}, Scroll amount per scroll:{ScrollAmountPerScroll}" );
 
             ScrollCanvas( -scrollAmount );
@@ -167,8 +166,8 @@ public class RadargramWorkCanvas
 
         var area = new Rectangle( startTraceNumber - StartTraceNumber + StartXpositionForFirstTrace, 0, traces, Height );
 
-        if( MainForm._debugLogLevel != 0 && ( MainForm._debugLogLevel & LogLevelEnum.RadargramDetails ) != 0 )
-            Logger.WriteLog( LogLevelEnum.Debug, $"Lock area for existing traces:first trace:{startTraceNumber}; area:{area}" );
+        if( MainForm._debugLogLevel != 0 && ( MainForm._debugLogLevel & DebugLoggingLevelsEnum.RadarDataViewEvents ) != 0 )
+            Logger.WriteLog( LogLevelEnum.Info, $"Lock area for existing traces:first trace:{startTraceNumber}; area:{area}" );
 
         int scrollAmount = 0;
         // A redraw at least one visible width long cannot be placed beside the current content, so
@@ -390,8 +389,8 @@ public class RadargramWorkCanvas
         Rectangle rc;
         int overhang = 0;
 
-        if( MainForm._debugLogLevel != 0 && ( MainForm._debugLogLevel & LogLevelEnum.RadargramDetails ) != 0 )
-            Logger.WriteLog( LogLevelEnum.Debug,
+        if( MainForm._debugLogLevel != 0 && ( MainForm._debugLogLevel & DebugLoggingLevelsEnum.RadarDataViewEvents ) != 0 )
+            Logger.WriteLog( LogLevelEnum.Info,
                 $"BEFORE: Scroll work canvas by {amount} px. Start trace:{StartTraceNumber}, Start X pos:{StartXpositionForFirstTrace}, Number of traces:{NumberOfTraces}" );
 
         if( amount > 0 )
@@ -432,8 +431,8 @@ public class RadargramWorkCanvas
             NumberOfTraces -= overhang;
             StartXpositionForFirstTrace += amount;
 
-            if( MainForm._debugLogLevel != 0 && ( MainForm._debugLogLevel & LogLevelEnum.RadargramDetails ) != 0 )
-                Logger.WriteLog( LogLevelEnum.Debug,
+            if( MainForm._debugLogLevel != 0 && ( MainForm._debugLogLevel & DebugLoggingLevelsEnum.RadarDataViewEvents ) != 0 )
+                Logger.WriteLog( LogLevelEnum.Info,
                     $"--AFTER: Scroll work canvas by {amount} px. Start trace:{StartTraceNumber}, Start X pos:{StartXpositionForFirstTrace}, Number of traces:{NumberOfTraces}" );
 
             Canvas.MoveBmpRegion( rc, new Point( amount > 0 ? amount : 0, 0 ) );

@@ -12,14 +12,12 @@ using QuadaLor.Language;
 using RaptorData;
 using Talon.Controls;
 using Talon.ViewModels;
-using Talon.Data;
 using System.Management;
 using DevExpress.Images;
 using System.Security.Cryptography;
 using System.Security.Cryptography.X509Certificates;
 using DryIoc;
 using QuadaLor.Ethernet;
-using QuadaLor.Network;
 using Microsoft.Win32;
 using WindowsFirewallHelper;
 using Application = System.Windows.Forms.Application;
@@ -149,7 +147,7 @@ namespace Talon
 								ChannelConfigurationForArray newChannelConfig = new ChannelConfigurationForArray()
 								{
 									ReceiverId = Project == null ? 45u : Project.CurrentReceiverId,
-									ArrayPlacementType = ArrayPlacementTypeEnum.HorizontalOneLine,
+									ArrayPlacementType = ArrayPlacementTypeEnum.Inline,
 									Name = "Channel config"
 								};
 
@@ -163,7 +161,7 @@ namespace Talon
                                 // Option 0 selects a single horizontal line. Any other value
                                 // selects a circle layout, which is edited with custom positions
                                 // further down.
-                                ArrayPlacementTypeEnum placementType = settingsData.Option == 0 ? ArrayPlacementTypeEnum.HorizontalOneLine : ArrayPlacementTypeEnum.CircleCenterTop;
+                                ArrayPlacementTypeEnum placementType = settingsData.Option == 0 ? ArrayPlacementTypeEnum.Inline : ArrayPlacementTypeEnum.Free;
 
                                 newChannelConfig.ArrayPlacementType = placementType;
 								channelConfig = new ChannelConfigListViewModel(newChannelConfig);
@@ -390,7 +388,7 @@ namespace Talon
 						projectNameSetting.AddSetting(projectName);
 						containersToAdd.Add(projectNameSetting);
 
-						if(ReceiverManager.ReceiverMode == ReceiverConfigurationModeEnum.OneReceiverMode)
+						if(ReceiverManager.ReceiverMode == ReceiverConfigurationModeEnum.OneReceiver)
 						{
 							BaseSettingsContainerControl projectReceiverChannelSetting = new BaseSettingsContainerControl()
 							{
@@ -473,7 +471,7 @@ namespace Talon
 						BaseSettingControl acquireOverview = new BaseSettingControl("AcquireOverviewSetting", QuadaLor.Language.Resources.Acquire_Text, acquireInfo, AcquireOverviewClicked)
 						{
 							Name = "AcquireOverview",
-							Icon = Project.TriggerSourceType == TriggerSourceEnum.TimeMode ? Properties.Resources.time_32x32 : Properties.Resources.wheel_second_icon
+							Icon = Project.TriggerSourceType == TriggerSourceEnum.Time ? Properties.Resources.time_32x32 : Properties.Resources.wheel_second_icon
 						};
 						acquireOverviewSetting.AddSetting(acquireOverview);
 						containersToAdd.Add(acquireOverviewSetting);
@@ -507,7 +505,7 @@ namespace Talon
 							BaseSettingControl projectTriggerType = new BaseSettingControl("TriggerTypeSetting", QuadaLor.Language.Resources.TriggerType_Text, Project.TriggerSourceType.ToString(),
 								handler, null, !_settingsAreForNewProject && Project.DoesAnySwathExist)
 							{
-								Icon = Project.TriggerSourceType == TriggerSourceEnum.TimeMode ? Properties.Resources.time_32x32 : Properties.Resources.wheel_second_icon,
+								Icon = Project.TriggerSourceType == TriggerSourceEnum.Time ? Properties.Resources.time_32x32 : Properties.Resources.wheel_second_icon,
 								Name = "TriggerType"
 							};
 							projectAcquireSetting.AddSetting(projectTriggerType);
@@ -799,7 +797,7 @@ namespace Talon
 
 							string settingsText;
 
-							if(feature.MapObjectType == MapObjectTypeEnum.LineType)
+							if(feature.MapObjectType == MapObjectTypeEnum.Line)
 							{
 								// The width and size values are shown with a fixed meter suffix
 								// and are not converted to the unit system.

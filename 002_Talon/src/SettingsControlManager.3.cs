@@ -7,7 +7,6 @@ using QuadaLor.Language;
 using Talon;
 using Talon.Controls;
 using Talon.DialogBoxes;
-using Talon.MapAware;
 
 namespace Talon
 {

@@ -5,6 +5,7 @@ using ReceiverManager;
 using System;
 using Talon.Properties;
 using Talon.ViewModels;
+using Resources = QuadaLor.Language.Resources;
 
 namespace Talon
 {
@@ -33,7 +34,7 @@ namespace Talon
                     // In array mode the summary uses the channel configuration rather than the
                     // first receiver's settings, since the project then describes many receivers
                     // through one configuration.
-                    if (ReceiverManager.ReceiverMode == ReceiverConfigurationModeEnum.Array)
+                    if (ReceiverManager.ReceiverMode == ReceiverConfigurationModeEnum.Normal)
                     {
                         title = Resources.ChannelConfiguration_Text;
                         value = GetSettingValueAsText("ProjectChannel");
@@ -90,17 +91,17 @@ namespace Talon
                     {
                         case PositioningSystemEnum.None:
                             break;
-                        case PositioningSystemEnum.Dmi:
+                        case PositioningSystemEnum.TotalStation:
                             // A DMI positioning setup shows the total station format;
                             // ProjectTSFormat throws for formats other than Trimble and Leica, so
                             // that exception surfaces here too.
                             connectionTypeString += " (" + GetSettingValueAsText("ProjectTSFormat") + ")";
                             break;
-                        case PositioningSystemEnum.Gps:
+                        case PositioningSystemEnum.GPS:
                             if (Project.GpsConnectionMethod == GpsConnectionMethodEnum.MasterReceiver)
                             {
                                 string throughMasterReceiverString;
-                                if (ReceiverManager.ReceiverMode == ReceiverConfigurationModeEnum.Array)
+                                if (ReceiverManager.ReceiverMode == ReceiverConfigurationModeEnum.Normal)
                                 {
                                     throughMasterReceiverString = " - " + Resources.throughArray_Text;
                                 }
@@ -132,7 +133,7 @@ namespace Talon
                             // so the summary still renders, e.g. "... (- baud)".
                             gpsConnectionType = Resources.ThroughMasterReceiver_Text + " (" + (CoreService.SerialPortSettingsForExternalAppliance == null ? "-" : CoreService.SerialPortSettingsForExternalAppliance.BaudRate.ToString()) + " " + Resources.baud_Text + ")";
                             break;
-                        case GpsConnectionMethodEnum.PcComPort:
+                        case GpsConnectionMethodEnum.PcSerialPort:
                             gpsConnectionType = "PC " + (CoreService.SerialPortSettingsForExternalAppliance == null ? Resources.NoneTextWithSymbols_Text : CoreService.SerialPortSettingsForExternalAppliance.ComPortName) + " (" + (CoreService.SerialPortSettingsForExternalAppliance == null ? "-" : CoreService.SerialPortSettingsForExternalAppliance.BaudRate.ToString()) + " " + Resources.baud_Text + ")";
                             break;
                     }
@@ -167,12 +168,12 @@ namespace Talon
                 case "AcquireOverviewSetting":
                     switch (Project.TriggerSourceType)
                     {
-                        case TriggerSourceEnum.TimeInterval:
+                        case TriggerSourceEnum.Time:
                             // Interval is shown in seconds with three decimals, e.g. 0.05 gives
                             // "(0.050s)".
                             return Resources.Time_Text + " (" + string.Format("{0:N3}s", Project.TriggerIntervalTime) + ")";
 
-                        case TriggerSourceEnum.WheelMarker:
+                        case TriggerSourceEnum.Wheel:
                             if (Project.WheelConfiguration == null)
                                 return Resources.Wheel_NoWheelSelected_Text;
 
@@ -180,7 +181,7 @@ namespace Talon
                             // inches for the current unit system before formatting.
                             return Resources.Wheel_Text + " (" + Project.WheelConfiguration.Name + " - " + string.Format("{0:N3}", RaptorData.Utility.ConvertToMeterOrInchFromMeters(_unitSystem, Project.TriggerDistanceInMetersForWheel)) + Constants.DistanceUnitStringMeterOrInch + ")";
 
-                        case TriggerSourceEnum.Trid:
+                        case TriggerSourceEnum.Manual:
                             // Falls back to an empty string so a missing resource never yields
                             // null for this trigger source.
                             return Resources.ManualTrid_Text ?? "";
@@ -321,7 +322,7 @@ namespace Talon
                         case ArrayPlacementTypeEnum.Inline:
                             arrayPlacement = Resources.Inline_Text;
                             break;
-                        case ArrayPlacementTypeEnum.Parallel:
+                        case ArrayPlacementTypeEnum.Perpendicular:
                             arrayPlacement = Resources.Parallel_Text;
                             break;
                     }
@@ -390,7 +391,7 @@ namespace Talon
                     {
                         case TotalStationOutputFormatEnum.Trimble:
                             return "Trimble";
-                        case TotalStationOutputFormatEnum.Leica:
+                        case TotalStationOutputFormatEnum.LeicaPseudoNmea:
                             return "Leica with pseudo NMEA";
                         default:
                             // Only Trimble and Leica have text; any other format throws instead of
@@ -405,13 +406,13 @@ namespace Talon
                     // project's sample count and the configured soil velocity.
                     var depthScaleEnum = (DepthScaleEnum)Settings.Default.ScaleUnitForDepthInRadarGram;
                     double finalSignalDepth = RaptorData.Utility.GetDepthFromSamplesForProject(Project, depthScaleEnum, (int)Project.Samples, Settings.Default.SoilVelocity);
-                    if (depthScaleEnum == DepthScaleEnum.DepthInMeter)
+                    if (depthScaleEnum == DepthScaleEnum.Depth)
                         finalSignalDepth = CoreService.ConvertToMeterOrFeetFromMeter(_unitSystem, finalSignalDepth);
 
-                    var valueNVB = string.Format("{0:N3} {1}", finalSignalDepth, depthScaleEnum == DepthScaleEnum.DepthInNanoSecond ? "ns" : Constants.DistanceUnitStringMeterOrFeet);
-                    if (depthScaleEnum == DepthScaleEnum.DepthInMeter)
+                    var valueNVB = string.Format("{0:N3} {1}", finalSignalDepth, depthScaleEnum == DepthScaleEnum.Time ? "ns" : Constants.DistanceUnitStringMeterOrFeet);
+                    if (depthScaleEnum == DepthScaleEnum.Depth)
                     {
-                        double finalSignalDepthInNs = RaptorData.Utility.GetDepthFromSamplesForProject(Project, DepthScaleEnum.DepthInNanoSecond, (int)Project.Samples, Settings.Default.SoilVelocity);
+                        double finalSignalDepthInNs = RaptorData.Utility.GetDepthFromSamplesForProject(Project, DepthScaleEnum.Time, (int)Project.Samples, Settings.Default.SoilVelocity);
                         // For meter depths the one-way time in nanoseconds is also computed and
                         // doubled to give two-way travel time, e.g. 25 ns one-way is shown as
                         // 50.00ns.

@@ -41,7 +41,7 @@ namespace Talon
                     listControl.RemoveSetting("GpsConnectionTypeChannel");
                     break;
 
-                case PositioningSystemEnum.Gps:
+                case PositioningSystemEnum.GPS:
                     listControl.RemoveSetting("TotalStationConnectionSettings");
                     listControl.RemoveGroup("ProjectPositioningTotalStationIncomingFormatGroup");
                     break;
@@ -56,7 +56,7 @@ namespace Talon
             // the project value is expected to be set before this call.
             switch (Project.PositioningSystem)
             {
-                case PositioningSystemEnum.Gps:
+                case PositioningSystemEnum.GPS:
                     positionSystemSetting.Icon = ImageResourceCache.Default.GetImage(Constants.IconPositioningGps);
                     break;
 
@@ -100,7 +100,7 @@ namespace Talon
                     tsFormatGroup.AddSetting(projectPositioningTotalStationIncomingFormatSetting);
                     break;
 
-                case PositioningSystemEnum.Gps:
+                case PositioningSystemEnum.GPS:
                     value = GetSettingValueAsText("GpsConnectionTypeChannel");
                     var connectionTypeSetting = new BaseSettingControl("GpsConnectionTypeChannel",
                                                                         Resources.ConnectionType_Text,
@@ -186,7 +186,7 @@ namespace Talon
             {
                 // Polygons get a symbol group and a size group. Lines get only a width group, and
                 // no symbol.
-                case MapObjectTypeEnum.Polygon:
+                case MapObjectTypeEnum.Point:
                     var symbolSetting = new BaseSettingControl("SurfaceFeatureSymbol", surfaceFeature.Symbol.ToString(),
                         null,
                         SurfaceFeatureSettingClicked, surfaceFeature) {Name = "Symbol" };
@@ -247,9 +247,9 @@ namespace Talon
 
             // For GPS, the serial rows are cleared before the switch below. The NMEA case then
             // re-adds only what is missing, and the other connection methods keep none.
-            if (Project.PositioningSystem == PositioningSystemEnum.Gps)
+            if (Project.PositioningSystem == PositioningSystemEnum.GPS)
             {
-                if (Project.GpsConnectionMethod == GpsConnectionMethodEnum.UseNMEAInProjectSettings)
+                if (Project.GpsConnectionMethod == GpsConnectionMethodEnum.PcSerialPort)
                 {
                     //
                     // First remove any existing communication settings
@@ -364,11 +364,11 @@ namespace Talon
                     }
 
                     break;
-                case PositioningSystemEnum.Gps:
+                case PositioningSystemEnum.GPS:
                     //
                     // First add/remove gps external communication settings
                     //
-                    if (Project.GpsConnectionMethod == GpsConnectionMethodEnum.UseNMEAInProjectSettings)
+                    if (Project.GpsConnectionMethod == GpsConnectionMethodEnum.PcSerialPort)
                     {
                         //
                         // Add default communication settings for the positioning system
@@ -542,7 +542,7 @@ namespace Talon
                     // The interval can only be edited for a new project, in separate receiver
                     // modes, or while no swath exists yet. Otherwise it is shown as read-only text
                     // so recorded swaths keep their interval.
-                    if (settingForNewProject || ReceiverManager.ReceiverMode == ReceiverConfigurationModeEnum.SeperateReceiverModes || !(project.DoesAnySwathExist))
+                    if (settingForNewProject || ReceiverManager.ReceiverMode == ReceiverConfigurationModeEnum.Mixed || !(project.DoesAnySwathExist))
                     {
                         timeInterval = new BaseSettingControl("TimeIntervalSetting")
                         {
@@ -633,7 +633,7 @@ namespace Talon
                     // its firmware supports that functionality.
                     var master = Project.GetMasterReceiver(0);
                     if (master != null &&
-                        master.HasSupportedFirmwareForFunctionality(ReceiverFunctionality.TriggerResolutionSetting))
+                        master.HasSupportedFirmwareForFunctionality(ReceiverFunctionality.WheelTriggerHighResolutionMode))
                     {
                         var wheelTriggerResolution = new BaseSettingControl("WheelTriggerResolutionSetting",
                             "Wheel trigger resolution",
@@ -790,7 +790,7 @@ namespace Talon
             }
 
             // This runs only in separate receiver modes. In any other mode nothing is refreshed.
-            if (settings != null && ReceiverManager.ReceiverMode == ReceiverConfigurationModeEnum.SeperateReceiverModes)
+            if (settings != null && ReceiverManager.ReceiverMode == ReceiverConfigurationModeEnum.Mixed)
             {
                 if (settings.InvokeRequired)
                 {

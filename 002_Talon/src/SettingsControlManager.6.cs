@@ -11,6 +11,7 @@ using Talon.DialogBoxes;
 using Talon.Properties;
 using Talon.ViewModels;
 using CommonControls;
+using Resources = QuadaLor.Language.Resources;
 
 namespace Talon
 {
@@ -233,7 +234,7 @@ namespace Talon
 				case "CommunicationMethodSetting":
 					// Each entry is a pair of identifier and display text. The identifier is the
 					// enum name that is parsed back on selection.
-					valueList = new List<String[]> {new[]{ GpsConnectionMethodEnum.ThroughMasterReceiver.ToString(), Resources.ThroughMasterReceiver_Text}, new[] {GpsConnectionMethodEnum.ThroughPcComPort.ToString(), Resources.ThroughPcComPort_Text}};
+					valueList = new List<String[]> {new[]{ GpsConnectionMethodEnum.MasterReceiver.ToString(), Resources.ThroughMasterReceiver_Text}, new[] {GpsConnectionMethodEnum.PcSerialPort.ToString(), Resources.ThroughPcComPort_Text}};
 					currentValue = Project.GpsConnectionMethod.ToString();
 					break;
 			case "CommunicationParitySetting":
@@ -321,7 +322,7 @@ namespace Talon
 							if (Project.GpsConnectionMethod != newGpsConnectionMethod)
 							{
 								Project.GpsConnectionMethod = newGpsConnectionMethod;
-								if (Project.GpsConnectionMethod == GpsConnectionMethodEnum.ThroughMasterReceiver)
+								if (Project.GpsConnectionMethod == GpsConnectionMethodEnum.MasterReceiver)
 								{
 									// Routing through the master receiver always resets the
 									// external port name to COM1.

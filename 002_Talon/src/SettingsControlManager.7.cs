@@ -2,21 +2,17 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Windows.Forms;
-using System.Windows.Threading;
 using DevExpress.Xpo;
 using DevExpress.XtraBars;
 using DevExpress.XtraEditors;
 using QuadaLor.Core;
-using QuadaLor.Database.DAObjects;
-using QuadaLor.Hardware.Signal;
 using QuadaLor.Language;
 using Prism.Events;
 using Talon.Controls;
 using Talon.DialogBoxes;
 using Talon.ViewModels;
-using Utility = Talon.Classes.Utility;
 using Talon.Properties;
-using DialogResult = CommonControls.DialogResult;
+using Resources = QuadaLor.Language.Resources;
 
 namespace Talon
 {
@@ -49,7 +45,7 @@ namespace Talon
                         // too, except the one the project already uses, so the current choice
                         // stays visible and can be preselected.
                         var channelConfigssToDisplay = CoreService.DefinedChannelConfigurations.Where(
-                            o => o.Id != Guid.Empty && (o.ConfigurationType != ConfigurationTypeEnum.Custom ||
+                            o => o.Id != Guid.Empty && (o.ConfigurationType != ConfigurationTypeEnum.Reconstructed ||
                                                         (Project.ChannelConfiguration != null && o.Id == Project.ChannelConfiguration.Id))).ToList();
                         // Each connected receiver needs two channels in the configuration, so two
                         // receivers only match configurations with a Count of 4. A ReceiverId of 0
@@ -128,7 +124,7 @@ namespace Talon
                             // Uses the same filter as the channel configurations: no empty ids,
                             // and custom wheels only when the project already uses that wheel.
                             var wheelsToDisplay = CoreService.DefinedWheels.Where(
-                                o => o.Id != Guid.Empty && (o.ConfigurationType != ConfigurationTypeEnum.Custom ||
+                                o => o.Id != Guid.Empty && (o.ConfigurationType != ConfigurationTypeEnum.Reconstructed ||
                                                             (Project.WheelConfiguration != null &&
                                                              (o.Id == Project.WheelConfiguration.Id)))).ToList();
                             if (wheelsToDisplay != null)
@@ -144,7 +140,7 @@ namespace Talon
                     var model = (ChannelConfigListViewModel) clickEventArgs.HandledObject;
                     // Parallel and Inline can only be swapped for each other. Any other placement
                     // can only switch between Free and, when allowed, Mixed.
-                    if (model.ArrayPlacementType == ArrayPlacementTypeEnum.Parallel ||
+                    if (model.ArrayPlacementType == ArrayPlacementTypeEnum.Perpendicular ||
                         model.ArrayPlacementType == ArrayPlacementTypeEnum.Inline)
                     {
                         displayItems = new List<string[]>
@@ -156,7 +152,7 @@ namespace Talon
                                                    },
                                                new[]
                                                    {
-                                                       (ArrayPlacementTypeEnum.Parallel).ToString(),
+                                                       (ArrayPlacementTypeEnum.Perpendicular).ToString(),
                                                        Resources.Parallel_Text
                                                    }
                                            };
@@ -265,7 +261,7 @@ namespace Talon
                 case "TriggerTypeSetting":
 
                     // Manual trigger is offered only in single-receiver mode.
-                    if (ReceiverManager.ReceiverMode == ReceiverConfigurationModeEnum.SingleReceiver)
+                    if (ReceiverManager.ReceiverMode == ReceiverConfigurationModeEnum.OneReceiver)
                     {
                         displayItems = new List<string[]>
                                         {
@@ -281,7 +277,7 @@ namespace Talon
                                            },
                                            new[]
                                            {
-                                               (TriggerSourceEnum.ManualTrigger).ToString(),
+                                               (TriggerSourceEnum.Manual).ToString(),
                                                Resources.ManualTrid_Text
                                            }
                                        };

@@ -9,10 +9,6 @@ using Talon.Controls;
 using Talon.DialogBoxes;
 using Talon.Properties;
 using Talon.ViewModels;
-using DeviceDataProvider.Enums;
-using QuadaLor.Core.Devices;
-using QuadaLor.Core.Interfaces;
-using QuadaLor.Core.Interfaces.Commands;
 
 namespace Talon
 {
@@ -342,10 +338,10 @@ namespace Talon
 					// bistatic group. Both calls wait for the final answer, so the receiver has
 					// taken the new side before the firmware version is requested.
 					ReceiverManager.PerformCommandWithParameters(receiverInfo, CommandGroupEnum.AntennaGroup, CommandWithGroupsEnum.AntennaGroupSetRxChannel,
-						new uint[] { newInternalChannelSetting }, AnswerWaitModeEnum.WaitingForFinalAnswer);
+						new uint[] { newInternalChannelSetting }, AnswerWaitModeEnum.Wait);
 
 					ReceiverManager.PerformCommandWithParameters(receiverInfo, CommandGroupEnum.BistaticGroup, CommandWithGroupsEnum.BistaticGroupSetBistaticRxChannel,
-						new uint[] { newInternalChannelSetting }, AnswerWaitModeEnum.WaitingForFinalAnswer);
+						new uint[] { newInternalChannelSetting }, AnswerWaitModeEnum.Wait);
 
 					ReceiverManager.PerformCommand(receiverInfo, CommandGroupEnum.ReceiverGroup, CommandWithGroupsEnum.RecievergroupGetReceiverFwVersion);
 
@@ -368,7 +364,7 @@ namespace Talon
 					// including null, sends 0.
 					uint autostackSetting = selectedItem.SelectedItemId == "ON" ? (uint)1 : (uint)0;
 					ReceiverManager.PerformCommandWithParameters(receiver, CommandGroupEnum.DataProcessingGroup, CommandWithGroupsEnum.DataprocessingGroupSetAutostackSize,
-						new[] { autostackSetting }, AnswerWaitModeEnum.WaitingForFinalAnswer);
+						new[] { autostackSetting }, AnswerWaitModeEnum.Wait);
 					break;
 
 				case "WheelOneDirectionalSetting":

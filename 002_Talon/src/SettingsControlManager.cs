@@ -1,14 +1,6 @@
 using DevExpress.XtraEditors.DXErrorProvider;
-using QuadaLor.Configuration.FileFormat.v1;
 using QuadaLor.Core;
-using QuadaLor.CoreUtilities.JsonSafeFiles;
-using QuadaLor.DataProcessing.Profiler;
-using QuadaLor.ThirdParty.ThirdPartyRadarServices.CasaGrande;
-using QuadaLor.ThirdParty.ThirdPartyRadarServices.ExternalGps;
-using QuadaLor.ThirdParty.ThirdPartyRadarServices.ExternalGpsDataPostProcessing;
-using QuadaLor.ThirdParty.ThirdPartyRadarServices.KrakenScout;
 using Microsoft.Extensions.DependencyInjection;
-using ReceiverDriver.CommunicationPort.ComboBasedCommunicationPorts;
 using System;
 using System.Collections.Generic;
 using System.ComponentModel.DataAnnotations;
@@ -16,11 +8,9 @@ using System.Configuration;
 using System.Windows.Forms;
 using Talon.Controls;
 using Talon.DialogBoxes;
-using Talon.Overlays;
 
 namespace Talon
 {
-    using _Settings   = SpecificRadarSetupSettings;
 
 
     /// <summary>

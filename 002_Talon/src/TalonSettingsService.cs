@@ -48,9 +48,9 @@ namespace Talon
                 {
                     switch (o)
                     {
-                        case GpsFixLevelsEnum.None:
-                        case GpsFixLevelsEnum.FixRejected:
-                        case GpsFixLevelsEnum.SatelliteFix:
+                        case GpsFixLevelsEnum.Invalid:
+                        case GpsFixLevelsEnum.Estimated:
+                        case GpsFixLevelsEnum.SimulationMode:
                             return false;
                         default:
                             return true;
@@ -266,7 +266,7 @@ namespace Talon
             }
         }
 
-        public WindowModeEnum WindowMode
+        public QuadaLor.Core.WindowModeEnum WindowMode
         {
             get => throw new NotSupportedException();
             set => throw new NotSupportedException();

@@ -251,7 +251,7 @@ namespace RaptorData
         /// Formats with invariant culture so the decimal separator is always '.', whatever the
         /// machine locale.
         /// </summary>
-        public static string ConvertToInvariantCultureFormat(double fieldValue, string formatString = null)
+        public static string ConvertToInvariantCultureFormat(this double fieldValue, string formatString = null)
         {
             if (string.IsNullOrEmpty(formatString))
                 return fieldValue.ToString(CultureInfo.InvariantCulture);

@@ -53,6 +53,12 @@ namespace QuadaLor.Core
         public bool OneDirectionalWheel;
 
         /// <summary>
+        /// Wheel resolution the calibration was made in (ticks per metre differ between the modes);
+        /// kept in the wheel file.
+        /// </summary>
+        public WheelTriggerResolutionModes CalibrationType;
+
+        /// <summary>
         /// Zero calibration is the unset state; any nonzero value, including negative, counts as
         /// valid.
         /// </summary>

@@ -12,7 +12,7 @@ namespace Talon.DialogBoxes
         public AnalyzeSwathsForm()
         {
             InitializeComponent();
-            Icon = Helper.HostIcon;
+            Icon = CommonControls.Helper.HostIcon;
         }
 
         // Public properties
@@ -60,7 +60,7 @@ namespace Talon.DialogBoxes
         {
             // Only save data if we decided to use the filter result
             if (!swathPositionsFilterControl1.SaveData(out var error))
-                Logger.WriteLog(LogLevelEnum.ERROR, $"Save data for swath filter failed with error {error}");
+                Logger.WriteLog(LogLevelEnum.Error, $"Save data for swath filter failed with error {error}");
 
             // Save the filter results so it is accessible from the caller
             FilteredPositionsPerSwath = swathPositionsFilterControl1.FilteredPositionsPerSwath;

@@ -98,7 +98,7 @@ namespace Talon.DialogBoxes
                             case 1:
                                 // A failure here is reported through lastError. That ends the loop
                                 // and skips every later step, including log deletion.
-                                Logger.GetLastLogFile(folder, ref lastError);
+                                Logger.GetLastLogFile(folder, out lastError);
                                 break;
 
                             // Retrieve logged GPS data
@@ -160,9 +160,9 @@ namespace Talon.DialogBoxes
                                 // Success is also reported through SetError with NO_ERROR_OCCURED,
                                 // so its message reaches the message box after the await.
                                 if (string.IsNullOrEmpty(zipFileName))
-                                    resultStatus.SetError(ErrorCodesCommonEnum.UNABLE_TO_CREATE_FILE, "Debug data NOT collected. No files found to collect data for!");
+                                    resultStatus.SetError(ErrorCodesCommonEnum.GenericError, "Debug data NOT collected. No files found to collect data for!");
                                 else
-                                    resultStatus.SetError(ErrorCodesCommonEnum.NO_ERROR_OCCURED, "Debug data collected successfully and saved in file " + zipFileName +
+                                    resultStatus.SetError(ErrorCodesCommonEnum.NoError, "Debug data collected successfully and saved in file " + zipFileName +
                                       ".\nThe zip file containing data is copied, so it can be pasted into a mail or onto a thumbdrive!");
                                 break;
 

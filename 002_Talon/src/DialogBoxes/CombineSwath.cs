@@ -220,7 +220,7 @@ namespace Talon.DialogBoxes
 
 				if (continueCombine)
 				{
-					CoordinateSystemEnum outputPositioningSystem = CoordinateSystemEnum.LocalCoordinateSystem;
+					CoordinateSystemEnum outputPositioningSystem = CoordinateSystemEnum.CartesianCoordinates;
 					if (ProjectData.PositioningSystem == PositioningSystemEnum.GPS)
 					{
 						// No ValueMember is set on this lookup, so EditValue is the
@@ -369,7 +369,7 @@ namespace Talon.DialogBoxes
 			List<ConversionCoordinateSystemConversion> coordinateSystemConversions = new List<ConversionCoordinateSystemConversion>
 			{
 				new ConversionCoordinateSystemConversion(CoordinateSystemEnum.UTM, "UTM"),
-				new ConversionCoordinateSystemConversion(CoordinateSystemEnum.LocalCoordinateSystem, "Local coordinates")
+				new ConversionCoordinateSystemConversion(CoordinateSystemEnum.CartesianCoordinates, "Local coordinates")
 			};
 
 			this.lookUpEditCoordinateSystem.Properties.DataSource = coordinateSystemConversions;

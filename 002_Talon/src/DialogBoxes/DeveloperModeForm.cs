@@ -36,14 +36,14 @@ namespace Talon.DialogBoxes
 			// listed, in that order.
 			if (Settings.Default.AllowMixedChannels)
 			{
-				modeList.Add(new ReceiverModeInfo(ReceiverConfigurationModeEnum.Single, "One receiver"));
-				modeList.Add(new ReceiverModeInfo(ReceiverConfigurationModeEnum.Two, "Normal"));
+				modeList.Add(new ReceiverModeInfo(ReceiverConfigurationModeEnum.OneReceiver, "One receiver"));
+				modeList.Add(new ReceiverModeInfo(ReceiverConfigurationModeEnum.Normal, "Normal"));
 				modeList.Add(new ReceiverModeInfo(ReceiverConfigurationModeEnum.Mixed, "Mixed antenna types"));
 			}
 			else
 			{
-				modeList.Add(new ReceiverModeInfo(ReceiverConfigurationModeEnum.Single, "One receiver"));
-				modeList.Add(new ReceiverModeInfo(ReceiverConfigurationModeEnum.Two, "Normal"));
+				modeList.Add(new ReceiverModeInfo(ReceiverConfigurationModeEnum.OneReceiver, "One receiver"));
+				modeList.Add(new ReceiverModeInfo(ReceiverConfigurationModeEnum.Normal, "Normal"));
 			}
 
 			// ValueMember and DisplayMember are set before DataSource so the binding picks up the

@@ -37,8 +37,8 @@ namespace Talon.DialogBoxes
             // Stored as given so that Cancel leaves AdjustDistance in metres, unchanged; only OK
             // overwrites it.
             AdjustDistance = new PointF(x, y);
-            x = (float) UnitSystem.ConvertToMeterOrFeetFromMeter(x);
-            y = (float) UnitSystem.ConvertToMeterOrFeetFromMeter(y);
+            x = (float) CoreService.ConvertToMeterOrFeetFromMeter(UnitSystem, x);
+            y = (float) CoreService.ConvertToMeterOrFeetFromMeter(UnitSystem, y);
             upDownNumericEditXposAdjust.Value = (decimal) x;
             upDownNumericEditYposAdjust.Value = (decimal) y;
         }
@@ -59,8 +59,8 @@ namespace Talon.DialogBoxes
             // Runs before the OK button's DialogResult closes the form, converting the edited
             // values back to metres.
             AdjustDistance = new PointF(
-                (float) UnitSystem.ConvertToMeterFromMeterOrFeet((float) (float) upDownNumericEditXposAdjust.Value),
-                (float) UnitSystem.ConvertToMeterFromMeterOrFeet((float) (float) upDownNumericEditYposAdjust.Value));
+                (float) CoreService.ConvertToMeterFromMeterOrFeet(UnitSystem, (float) (float) upDownNumericEditXposAdjust.Value),
+                (float) CoreService.ConvertToMeterFromMeterOrFeet(UnitSystem, (float) (float) upDownNumericEditYposAdjust.Value));
         }
         
         protected override void Dispose(bool disposing)

@@ -307,8 +307,8 @@ namespace Talon.DialogBoxes
 		private void SimpleButtonSaveToFlash_Click(object sender, EventArgs e)
 		{
 			// Only the first receiver is saved to flash.
-			var result = ReceiverManager.PerformCommand(Project.Receivers[0], CommandGroupEnum.COMMANDGROUP_CONTROL,
-				CommandWithGroupsEnum.CMDGROUP_CONTROL_SAVE_DATA_TO_FLASH);
+			var result = ReceiverManager.PerformCommand(Project.Receivers[0], CommandGroupEnum.SYSTEM,
+				CommandWithGroupsEnum.SYSTEM_SAVE_PARAMETERS_TO_FLASH);
 			if (result.IsError)
 				XtraMessageBox.Show("Cold not save settings to flash:" + result.Error, "Save error", MessageBoxButtons.OK, MessageBoxIcon.Error);
 			else

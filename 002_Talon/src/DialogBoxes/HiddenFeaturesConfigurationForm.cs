@@ -22,7 +22,7 @@ namespace Talon.DialogBoxes
         public HiddenFeaturesConfigurationForm()
         {
             InitializeComponent();
-            Icon = Helper.HostIcon;
+            Icon = CommonControls.Helper.HostIcon;
 
         }
         /// <summary>

@@ -45,7 +45,7 @@ namespace Talon.DialogBoxes {
                 uint receiverType = Convert.ToUInt32(lookUpEditReceiverType.EditValue);
                 for (int i = 0; i < Project.Receivers.Count; ++i) {
                     receiver = Project.Receivers[i];
-                    Manager.PerformCommandWithParameters(receiver, CommandGroupEnum.SetInfo, CommandWithGroupsEnum.RaptorInfo_Type, new uint[] { receiverType });
+                    Manager.PerformCommandWithParameters(receiver, CommandGroupEnum.SYSTEM, CommandWithGroupsEnum.SYSTEM_ANTENNA_MODEL_ID, new uint[] { receiverType });
                     // The check sits after the send, so the first receiver in Project.Receivers is
                     // always sent before the loop stops.
                     if (checkEditOnlyFirstReceiver.Checked) //In case only the first selected receiver should be sent

@@ -1,4 +1,3 @@
-using QuadaLor.General;
 using QuadaLor.Language;
 using Talon.Controls;
 using Talon.Properties;

@@ -58,7 +58,7 @@ namespace Talon.DialogBoxes {
 			// 
 			// receiversListVerticalControl1
 			// 
-			this.receiversListVerticalControl1.ColumnMode = CommonControls.ReceiversListVerticalControl.ColumnModeEnum.Standard;
+			this.receiversListVerticalControl1.ColumnMode = CommonControls.ReceiversListVerticalControl.ColumnModeEnum.FromDataSource;
 			this.receiversListVerticalControl1.Dock = System.Windows.Forms.DockStyle.Fill;
 			this.receiversListVerticalControl1.Location = new System.Drawing.Point(0, 0);
 			this.receiversListVerticalControl1.Margin = new System.Windows.Forms.Padding(8, 9, 8, 9);

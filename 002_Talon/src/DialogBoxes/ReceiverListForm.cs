@@ -21,7 +21,7 @@ namespace Talon.DialogBoxes {
 		public ReceiverListForm() {
 			InitializeComponent();
 			InitLanguage();
-			this.Icon = Helper.HostIcon;
+			this.Icon = CommonControls.Helper.HostIcon;
 			var outerSize = Settings.Default.ReceiverListWindowSize;
 			// A saved size of 200 or less in either dimension, such as an unset default, is
 			// ignored and the designer size kept.
@@ -54,13 +54,13 @@ namespace Talon.DialogBoxes {
 			// The button shows only when some entry reports a missing or closed array; a null list
 			// hides it.
 			this.simpleButtonHelpResolveError.Visible = status?.FirstOrDefault(o =>
-				o.ArrayStatus == ArrayStatusEnum.NotExistArray
-				|| o.ArrayStatus == ArrayStatusEnum.ClosedArray) != null;
+				o.ArrayStatus == ArrayStatusEnum.NoReceivers
+				|| o.ArrayStatus == ArrayStatusEnum.ConnectionLeftRightBroken) != null;
 			// The first matching entry is stored in Tag for the click handler; it is null whenever
 			// the button is hidden.
 			this.simpleButtonHelpResolveError.Tag = status?.FirstOrDefault(o =>
-				o.ArrayStatus == ArrayStatusEnum.NotExistArray
-				|| o.ArrayStatus == ArrayStatusEnum.ClosedArray);
+				o.ArrayStatus == ArrayStatusEnum.NoReceivers
+				|| o.ArrayStatus == ArrayStatusEnum.ConnectionLeftRightBroken);
 			HelpHandler = handler;
 		}
 

@@ -17,7 +17,7 @@ namespace Talon.DialogBoxes
         public TotalStationSetupForm()
         {
             InitializeComponent();
-            Icon = Helper.HostIcon;
+            Icon = CommonControls.Helper.HostIcon;
         }
 
         private RaptorData.TotalStationSetupList totalStationSetups;

@@ -94,7 +94,7 @@ namespace Talon.DialogBoxes
         {
             // Only total station positions end the wait, and other positioning systems are
             // ignored.
-            if (data.PositioningSystem == PositioningSystemEnum.TS)
+            if (data.PositioningSystem == PositioningSystemEnum.TotalStation)
             {
                 ReceivedTotalStationData = data;
                 // DialogResult is set before closing so the caller reads OK together with

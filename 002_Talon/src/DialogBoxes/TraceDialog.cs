@@ -36,7 +36,7 @@ namespace Talon.DialogBoxes
         {
             InitializeComponent();
 
-            this.Icon = Helper.HostIcon;
+            this.Icon = CommonControls.Helper.HostIcon;
 
             // The activate button sits where the hidden adjustment panel will appear, and
             // activation swaps the two.
@@ -200,9 +200,9 @@ namespace Talon.DialogBoxes
                 for (var i = 0; i < ReceiverManager.ReceiverList.Count; i++)
                 {
                     ReceiverManager.PerformCommand(ReceiverManager.ReceiverList[i],
-                                                   CommandGroupEnum.Wizard,
-                                                   CommandWithGroupsEnum.DTM_DisableKeepAlitePolling,
-                                                   AnswerWaitModeEnum.NoAnswer);
+                                                   CommandGroupEnum.SYSTEM,
+                                                   CommandWithGroupsEnum.SYSTEM_KEEP_ALIVE_INTERVAL,
+                                                   AnswerWaitModeEnum.DoNotWaitAndIgnoreAnswer);
                 }
             }
             traceViewControl1.CleanUp();
@@ -400,9 +400,9 @@ namespace Talon.DialogBoxes
                 {
                     Stacks = Convert.ToUInt32(upDownStacks.upDownNumericEdit1.Value),
                     AutoStacks = upDownStacks.checkEdit.Checked,
-                    ChannelSettings = (byte)(mode == ReceiverConfigurationModeEnum.ExternalChannels ? receive.InternalChannelSetting : 255)
+                    ChannelSettings = (byte)(mode == ReceiverConfigurationModeEnum.OneReceiver ? receive.InternalChannelSetting : 255)
                 };
-                var result = traceViewControl1.SetSettingsForAllReceivers(receivers: null, settings: setting);
+                var result = traceViewControl1.SetSettingsForAllReceivers(settings: null, defaultSettings: setting);
                 upDownStacks.ShowTooltip(result.IsSuccess ? "Setting applied successfully" : "Setting failed to apply!", 1500);
             }
         }
@@ -419,9 +419,9 @@ namespace Talon.DialogBoxes
                 {
                     Stacks = Convert.ToUInt32(upDownStacks.upDownNumericEdit1.Value),
                     AutoStacks = upDownStacks.checkEdit.Checked,
-                    ChannelSettings = (byte)(mode == ReceiverConfigurationModeEnum.ExternalChannels ? receive.InternalChannelSetting : 255)
+                    ChannelSettings = (byte)(mode == ReceiverConfigurationModeEnum.OneReceiver ? receive.InternalChannelSetting : 255)
                 };
-                var result = traceViewControl1.SetSettingsForAllReceivers(receivers: null, settings: setting);
+                var result = traceViewControl1.SetSettingsForAllReceivers(settings: null, defaultSettings: setting);
                 upDownStacks.ShowTooltip(result.IsSuccess ? "Setting applied successfully" : "Setting failed to apply!", 1500);
             }
         }

@@ -6,7 +6,7 @@ using DevExpress.XtraEditors.Controls;
 using QuadaLor.Core;
 using Microsoft.Extensions.DependencyInjection;
 using QuadaLor.Language;
-using RaptorData.AsisCoordinate;
+using ReceiverManager;
 
 namespace Talon.DialogBoxes
 {
@@ -105,7 +105,7 @@ namespace Talon.DialogBoxes
                         case ModeEnum.PositioningSystem:
                             // Without a positioning system, the dialog falls back to a manually
                             // entered distance.
-                            if (Project.PositioningSystem == PositioningSystemEnum.NoPositioningSystemUsed)
+                            if (Project.PositioningSystem == PositioningSystemEnum.None)
                             {
                                 mode = ModeEnum.CalibrationWithManualDistance;
                             }
@@ -144,7 +144,7 @@ namespace Talon.DialogBoxes
                         
                         if (masterReceMasterReceiverInfo != null)
                         {
-                            var readResult = ReceiverManager.PerformCommand(masterReceMasterReceiverInfo, CommandGroupEnum.SystemConfiguration, CommandWithGroupsEnum.AdvMswpCalibrationWheelReadChannelTime, AnswerWaitModeEnum.AnswerExpected);
+                            var readResult = ReceiverManager.PerformCommand(masterReceMasterReceiverInfo, CommandGroupEnum.WHEEL_SETTINGS, CommandWithGroupsEnum.WHEEL_SETTINGS_WHEEL_TICKS, AnswerWaitModeEnum.Wait);
                             if (readResult.IsSuccess)
                             {
                                 // The first element of the returned array is the wheel tick count.
@@ -153,7 +153,7 @@ namespace Talon.DialogBoxes
                             }
                             else
                             {
-                                Logger.WriteLog(LogLevelEnum.ERROR, "Read wheel ticks issue: " + readResult.Error);
+                                Logger.WriteLog(LogLevelEnum.Error, "Read wheel ticks issue: " + readResult.Error);
                             }
                         }
 
@@ -287,9 +287,9 @@ namespace Talon.DialogBoxes
                     e.Cancel = true;
                 }
             }
-            if (Logger.ShallLevelBeLogged(DebugLoggingLevelsEnum.LOG_LEVEL_WHEEL_POS_TICKS))
+            if (Logger.ShallLevelBeLogged(DebugLoggingLevelsEnum.WheelCalibrationChanges))
             {
-                Logger.WriteLog(QuadaLor.Core.LogLevelEnum.INFO, string.Format("Wheel calibration form closing for wheel {0} with calibration {1} ticks/m", Wheel.Name, Wheel.Calibration));
+                Logger.WriteLog(QuadaLor.Core.LogLevelEnum.Info, string.Format("Wheel calibration form closing for wheel {0} with calibration {1} ticks/m", Wheel.Name, Wheel.Calibration));
             }
             
             // This runs on every close, including in manual mode, where listening was never
@@ -310,27 +310,27 @@ namespace Talon.DialogBoxes
             if (Wheel != null)
             {
                 var masterReceMasterReceiverInfo = Project.GetMasterReceiver(Project.ExternalGpsArrayIndex);
-                var wheelMode = Wheel.DirectionalMode == WheelDirectionalTypes.Directional ? WheelModeEnum.DIRECTIONAL_IN_PULL_DIRECTION : WheelModeEnum.FIXED_DIRECTION;
+                var wheelMode = Wheel.OneDirectionalWheel ? WheelMeasureModesEnum.OneWay : WheelMeasureModesEnum.TwoWay;
                 //Set wheel mode, set high precision if possible
                 _highPrecisionModeFactor = 1;
-                uint wheelMode1 = wheelMode == WheelModeEnum.DIRECTIONAL_IN_PULL_DIRECTION
+                uint wheelMode1 = wheelMode == WheelMeasureModesEnum.OneWay
                     ? (uint)2
                     : (uint)0;
                
                 // The wheel mode parameter is sent first. High precision is only considered if
                 // this command succeeds.
-                var readResult = ReceiverManager.PerformCommandWithParameters(masterReceMasterReceiverInfo, CommandGroupEnum.AdvMswp,
-                    CommandWithGroupsEnum.AdvSwpModeReadChannelTime, new uint[] {(uint) wheelMode1});
+                var readResult = ReceiverManager.PerformCommandWithParameters(masterReceMasterReceiverInfo, CommandGroupEnum.TRIG_SETTINGS,
+                    CommandWithGroupsEnum.TRIG_SETTINGS_WHEEL_MODE, new uint[] {(uint) wheelMode1});
 
                 if (readResult.IsSuccess)
                 {
                     var isHighPrecisionSupported =
                         masterReceMasterReceiverInfo.HasSupportedFirmwareForFunctionality(ReceiverFunctionality
-                            .WheelHighPrecisionMode);
+                            .WheelTriggerHighResolutionMode);
 
                     // A high precision wheel cannot be calibrated on firmware without that mode,
                     // so the dialog is closed.
-                    if (!isHighPrecisionSupported && Wheel.CalibrationType == WheelCallibrationType.HighPrecision)
+                    if (!isHighPrecisionSupported && Wheel.CalibrationType == WheelTriggerResolutionModes.High)
                     {
                         MessageBox.Show("The wheel is a high precision wheel, but the receiver does not support this. Calibration is not possible!", "High precision", MessageBoxButtons.OK, MessageBoxIcon.Error);
                         Close();
@@ -341,8 +341,8 @@ namespace Talon.DialogBoxes
                         // Switches the receiver's high precision wheel mode on or off to match the
                         // wheel's calibration type.
                         ReceiverManager.PerformCommandWithParameters(masterReceMasterReceiverInfo,
-                            CommandGroupEnum.SystemConfiguration, CommandWithGroupsEnum.SetHighPrecisionWheelMode,
-                            new uint[] {(uint) (Wheel.CalibrationType == WheelCallibrationType.HighPrecision ? 1 : 0)});
+                            CommandGroupEnum.WHEEL_SETTINGS, CommandWithGroupsEnum.WHEEL_SETTINGS_HIGH_PERCISION_MODE,
+                            new uint[] {(uint) (Wheel.CalibrationType == WheelTriggerResolutionModes.High ? 1 : 0)});
                     }
                 }
             }
@@ -355,7 +355,7 @@ namespace Talon.DialogBoxes
                 case ModeEnum.PositioningSystem:
                     // Qube3 is shown as GPS, and every other positioning system as a total
                     // station.
-                    labelControlGpsState.Text = Project.PositioningSystem == PositioningSystemEnum.Qube3 
+                    labelControlGpsState.Text = Project.PositioningSystem == PositioningSystemEnum.GPS 
                         ?  "GPS" : 
                         "Total station";
                     _positioningSystemService.StartListenOnIncomingPositioningMessages(Project, ReceiverManager,
@@ -404,13 +404,13 @@ namespace Talon.DialogBoxes
                         }
                     }
                     break;
-                case PositioningSystemEnum.Qube3:
+                case PositioningSystemEnum.GPS:
                     lock (lockGpsData)
                     {
-                        // Logs every raw GPS message when the Qube3 calibration debug bit is set.
-                        if (((int)MainForm._debugLogLevel & (int)DebugLoggingLevelsEnum.LOG_LEVEL_QUBE3_CALIBRATION) != 0)
+                        // Logs every raw GPS message when the wheel calibration debug bit is set.
+                        if (((int)MainForm._debugLogLevel & (int)DebugLoggingLevelsEnum.WheelCalibrationChanges) != 0)
                         {
-                            Logger.WriteLog(LogLevelEnum.INFO, "Wheel calibration - received GPS data:" + data.ToString());
+                            Logger.WriteLog(LogLevelEnum.Info, "Wheel calibration - received GPS data:" + data.ToString());
                         }
                         if (LastGpsPositionReceived == null)
                         {

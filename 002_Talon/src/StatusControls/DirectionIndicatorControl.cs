@@ -148,7 +148,7 @@ namespace Talon.StatusControls
       // must already be assigned by Initialize.
       if (StatusSymbol != null &&
           Enable &&
-          Project.TriggerSourceType == TriggerSourceEnum.ExternalWheel &&
+          Project.TriggerSourceType == TriggerSourceEnum.Wheel &&
           !string.IsNullOrEmpty(Project.ProjectDirectory))
       {
         using (var brush = new SolidBrush(ForeColor))
@@ -198,7 +198,7 @@ namespace Talon.StatusControls
 
     private void ProjectStatus_ValueChangedEvent(StatusValueTypeEnum valueType, int e)
     {
-      if (valueType == StatusValueTypeEnum.WheelDirection)
+      if (valueType == StatusValueTypeEnum.WheelTicksDirection)
       {
         _directionOfWheel = Project.ProjectStatus.WheelTicksDirection switch
         {

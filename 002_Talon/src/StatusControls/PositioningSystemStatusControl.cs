@@ -246,18 +246,18 @@ namespace Talon.StatusControls
       {
         switch (_status)
         {
-          case PositioningSystemStatusEnum.NotInitialized:
+          case PositioningSystemStatusEnum.None:
             bgColor = Color.Gray;
             break;
-          case PositioningSystemStatusEnum.Unusable:
-          case PositioningSystemStatusEnum.ConnectionFailure:
-          case PositioningSystemStatusEnum.StationUnreachable:
-          case PositioningSystemStatusEnum.UnableToStartStream:
+          case PositioningSystemStatusEnum.Failed:
+          case PositioningSystemStatusEnum.NoData:
+          case PositioningSystemStatusEnum.InternalLostSignal:
+          case PositioningSystemStatusEnum.NoSatellites:
             bgColor = Constants.ColorError;
             break;
-          case PositioningSystemStatusEnum.OK:
-          case PositioningSystemStatusEnum.UsableWithIssues:
-          case PositioningSystemStatusEnum.TotalStationBatteryWarning:
+          case PositioningSystemStatusEnum.OldData:
+          case PositioningSystemStatusEnum.WrongFixLevel:
+          case PositioningSystemStatusEnum.Warning:
             bgColor = Constants.ColorWarning;
             break;
         }

@@ -72,7 +72,7 @@ namespace Talon.StatusControls
 
 		private void Project_ArrayStatusChanged(int arrayIndex, ArrayStatusEnum obj)
 		{
-			arrayStatusOk = obj == ArrayStatusEnum.Ok;
+			arrayStatusOk = obj == ArrayStatusEnum.AllOk;
 			Invalidate();
 		}
 
@@ -157,11 +157,11 @@ namespace Talon.StatusControls
 
 		private void ProjectStatus_ValueChangedEvent(StatusValueTypeEnum valueType, int e)
 		{
-			if (valueType == StatusValueTypeEnum.Corrupted)
+			if (valueType == StatusValueTypeEnum.MeasureStarted)
 			{
 				this.Invalidate();
 			}
-			else if (valueType == StatusValueTypeEnum.CPLD)
+			else if (valueType == StatusValueTypeEnum.StacksUsed)
 			{
 				lock (stacksLock)
 				{

@@ -61,14 +61,14 @@ namespace Talon.ViewModels
             // ReceiverId setter.
             if (list.ReceiverId == uint.MaxValue)
             {
-                list.ArrayPlacementType = ArrayPlacementTypeEnum.OnlyCenter;
+                list.ArrayPlacementType = ArrayPlacementTypeEnum.Mixed;
             }
 
             foreach (var p in list)
             {
                 // In OnlyCenter mode only even-indexed channels (0, 2, 4, ...) stay active and get
                 // a view model. So this list holds half of the underlying channels, e.g. 3 of 6.
-                if (list.ArrayPlacementType != ArrayPlacementTypeEnum.OnlyCenter || chIndex % 2 == 0)
+                if (list.ArrayPlacementType != ArrayPlacementTypeEnum.Mixed || chIndex % 2 == 0)
                 {
                     p.Active = true;
                     Add(new ChannelConfigViewModel(p));
@@ -193,16 +193,16 @@ namespace Talon.ViewModels
                     double newSeparation = 0;
 
                     //if user leaves the simulation receiver type, switch placement type away from only center
-                    if (value != uint.MaxValue && ArrayPlacementType == ArrayPlacementTypeEnum.OnlyCenter)
+                    if (value != uint.MaxValue && ArrayPlacementType == ArrayPlacementTypeEnum.Mixed)
                     {
                         // This runs while baseList.ReceiverId is still the old id. Any separation
                         // it derives therefore comes from the old receiver's defaults.
-                        ArrayPlacementType = ArrayPlacementTypeEnum.Horizontal;
+                        ArrayPlacementType = ArrayPlacementTypeEnum.Inline;
                     }
 
                     // Receiver defaults are applied only to placement types other than Horizontal
                     // and OnlyCenter, and only when a separation is already set.
-                    if (this.ChannelSeparation > 0 && this.baseList.ArrayPlacementType != ArrayPlacementTypeEnum.Horizontal && this.baseList.ArrayPlacementType != ArrayPlacementTypeEnum.OnlyCenter)
+                    if (this.ChannelSeparation > 0 && this.baseList.ArrayPlacementType != ArrayPlacementTypeEnum.Inline && this.baseList.ArrayPlacementType != ArrayPlacementTypeEnum.Mixed)
                     {
                         var defViewModel = CoreService.GetDefaultsForReceiverType(value);
 
@@ -226,7 +226,7 @@ namespace Talon.ViewModels
                     {
                         // This runs after the new id is stored, so the placement setter looks up
                         // the defaults of the new receiver.
-                        ArrayPlacementType = ArrayPlacementTypeEnum.OnlyCenter;
+                        ArrayPlacementType = ArrayPlacementTypeEnum.Mixed;
                     }
 
                     if (newSeparation > 0)
