@@ -259,7 +259,7 @@ namespace Talon
 								channelSeparationSettingControl.LoadData(channelSeparation);
 								channelConfigParentSetting.AddSetting(channelSeparationSettingControl);
 
-								BaseSettingControl widthSetting = new BaseSettingControl("ChannelArrayWidth", QuadaLor.Language.Resources.Width_Text, GetSettingValueAsText("ChannelArrayWidth", channelConfig))
+								BaseSettingControl widthSetting = new BaseSettingControl("ChannelArrayWidth", QuadaLor.Language.Resources.Width_Text, GetSettingValueAsText("ChannelArrayWidth", channelConfig), null)
 								{
 									Icon = Properties.Resources.meassurement_icon,
 									Name = "ChannelWidth"
@@ -279,7 +279,7 @@ namespace Talon
 
                                 // The width is stored in meters and converted to the active unit
                                 // system for display.
-                                string meterOrFeet = CoreService.ConvertToMeterOrFeetFromMeter(Constants.UnitSystem, channelConfig.WidthBetweenOuterChannels);
+                                double meterOrFeet = CoreService.ConvertToMeterOrFeetFromMeter(Constants.UnitSystem, channelConfig.WidthBetweenOuterChannels);
                                 string widthValue = $"{meterOrFeet:N3} {Constants.DistanceUnitStringMeterOrFeet}";
 
                                 BaseSettingControl widthSetting = new BaseSettingControl("ChannelArrayWidth", QuadaLor.Language.Resources.ArrayCoverage_Text, widthValue, null, channelConfig)

@@ -12,7 +12,7 @@ namespace Talon
 {
     public static partial class SettingsControlManager
     {
-        public static void SettingControlLocationRequest(SettingDisplayInfo displayInfo, Action<object, CloseWithObjectEventArgs> settingClosed = null)
+        public static void SettingControlLocationRequest(SettingDisplayInfo displayInfo = null, Action<object, CloseWithObjectEventArgs> settingClosed = null)
         {
             if (displayInfo == null)
             { //Case, where existing setting should close
@@ -214,7 +214,7 @@ namespace Talon
                 var errorGroup = group.FindSettingGroup("ErrorGroup");
                 if (errorGroup == null)
                 {
-                    errorGroup = new BaseSettingsContainerControl(SettingsControlManager.Project, null) { Title = Resources.ErrorsDetected_Text };
+                    errorGroup = new BaseSettingsContainerControl(SettingsControlManager.Project, (BaseSettingControl)null) { Title = Resources.ErrorsDetected_Text };
                     var errorInfoSetting = new BaseSettingControl("ErrorInfo", Resources.Errors_Text, errorText, null, null) { Icon = errorIcon, BackColor = System.Drawing.Color.Red, Name = "ErrorInfo" };
                     errorGroup.AddSetting(errorInfoSetting, null);
                     group.AddSettings(errorGroup, "ErrorGroup");

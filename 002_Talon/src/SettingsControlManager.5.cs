@@ -599,9 +599,9 @@ namespace Talon
                     // Any direction outside the three known values is shown as "None".
                     var measurementDirection = Project.WheelMeasurementDirection switch
                     {
-                        MeasureDirectionEnum.Forward => "Forward",
-                        MeasureDirectionEnum.Backward => "Backward",
-                        MeasureDirectionEnum.Automatic => "Automatic",
+                        DirectionEnum.Forward => "Forward",
+                        DirectionEnum.Backward => "Backward",
+                        DirectionEnum.Automatic => "Automatic",
                         _ => "None"
                     };
 
@@ -618,7 +618,7 @@ namespace Talon
                         var trigIntervalNumber = new SettingWithUpDownControl("WheelIntervalSetting", Project,
                             SettingWithUpDownControl.SettingTypeEnum.TrigInterval);
                         trigSetting = new BaseSettingControl("WheelIntervalSetting",
-                            visible: !settingForNewProject && project.DoesAnySwathExist) { Name = "WheelDistanceInterval" };
+                            locked: !settingForNewProject && project.DoesAnySwathExist) { Name = "WheelDistanceInterval" };
                         trigSetting.LoadData(trigIntervalNumber);
                     }
                     else

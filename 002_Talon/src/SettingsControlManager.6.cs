@@ -98,12 +98,10 @@ namespace Talon
 						{
 							var receiver = Project.ReceiverList[0];
 							
-							// The average count is set first and the measure parameters are sent
-							// after it, so the receiver works with the new count. Both calls wait
-							// for the answer.
-							ReceiverManager.PerformCommandWithParameters(receiver, CommandGroupEnum.Configuration, CommandWithGroupsEnum.AverageCount,
+							// The receiver works with the new count as soon as it is set; the call
+							// waits for the answer.
+							ReceiverManager.PerformCommandWithParameters(receiver, CommandGroupEnum.MEASURE_SETTINGS, CommandWithGroupsEnum.MEASURE_SETTINGS_STACKS,
 								new []{ newValue }, AnswerWaitModeEnum.Wait);
-							ReceiverManager.PerformCommand(receiver, CommandGroupEnum.Service, CommandWithGroupsEnum.SendMeasureParameters, AnswerWaitModeEnum.Wait);
 						}
 
 					return;
@@ -115,7 +113,7 @@ namespace Talon
 							// The command result is handed back through e.result so that the
 							// caller of the event can see whether the receiver accepted the runs
 							// value.
-							var result = ReceiverManager.PerformCommandWithParameters(receiver, CommandGroupEnum.Configuration, CommandWithGroupsEnum.ScansPerStack,
+							var result = ReceiverManager.PerformCommandWithParameters(receiver, CommandGroupEnum.MEASURE_SETTINGS, CommandWithGroupsEnum.MEASURE_SETTINGS_RUNS,
 								new[] {(uint)e.NewValue}, AnswerWaitModeEnum.Wait);
 							e.result = result;
 						}
@@ -204,13 +202,12 @@ namespace Talon
 					if (Project.ReceiverList.Count > 0)
 					{
 						// Only the first receiver's SamplesToUse is compared. If it differs, every
-						// receiver gets the new scan size, each followed by SendMeasureParameters.
+						// receiver gets the new scan size, which it applies at once.
 						if (Project.ReceiverList[0].SamplesToUse != Project.Samples)
 						{
 							foreach (var receiver in Project.ReceiverList)
 							{
-								ReceiverManager.PerformCommandWithParameters(receiver, CommandGroupEnum.Configuration, CommandWithGroupsEnum.ScanProperties, new []{Project.Samples}, AnswerWaitModeEnum.Wait);
-								ReceiverManager.PerformCommand(receiver, CommandGroupEnum.Service, CommandWithGroupsEnum.SendMeasureParameters, AnswerWaitModeEnum.Wait);
+								ReceiverManager.PerformCommandWithParameters(receiver, CommandGroupEnum.MEASURE_SETTINGS, CommandWithGroupsEnum.MEASURE_SETTINGS_TRANSMISSION_SAMPLES, new uint[]{Project.Samples}, AnswerWaitModeEnum.Wait);
 							}
 						}
 					}

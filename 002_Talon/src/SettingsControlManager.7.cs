@@ -542,12 +542,12 @@ namespace Talon
 
                 // The position is worked out from the clicked control, with the main form as the
                 // base.
-                var parent = GetParentForCurrentSettings((Control) sender, useMainFormAsBase: true);
+                var parent = GetParentForCurrentSettings((Control) sender, topMost: true);
 
                 // No current setting is passed; the chosen value comes back through
                 // SettingSelected.
                 var requestInfo = new SettingDisplayInfo(interactionForm, parent,
-                                                         currentSetting: null,
+                                                         caption: null,
                                                          controlType: ControlTypeEnum.InputForm)
                                        {
                                            SettingClosedCallback = SettingSelected

@@ -275,7 +275,7 @@ namespace Talon
 								// shows a message.
 								if (mode != WheelCalibrationForm.ModeEnum.None)
 								{
-									WheelCalibrationForm wcForm = new WheelCalibrationForm(Project, ReceiverManager, wheel, mode);
+									WheelCalibrationForm wcForm = new WheelCalibrationForm(Project, ReceiverManager, wheel, mode, Project.ExternalGpsArrayIndex);
 									if (wcForm.ShowDialog() == DialogResult.OK)
 									{
 										updateValue = true;
@@ -337,16 +337,16 @@ namespace Talon
 					// The channel is sent twice, once to the antenna group and once to the
 					// bistatic group. Both calls wait for the final answer, so the receiver has
 					// taken the new side before the firmware version is requested.
-					ReceiverManager.PerformCommandWithParameters(receiverInfo, CommandGroupEnum.AntennaGroup, CommandWithGroupsEnum.AntennaGroupSetRxChannel,
+					ReceiverManager.PerformCommandWithParameters(receiverInfo, CommandGroupEnum.MEASURE_SETTINGS, CommandWithGroupsEnum.MEASURE_SETTINGS_ADC_CHANNEL,
 						new uint[] { newInternalChannelSetting }, AnswerWaitModeEnum.Wait);
 
-					ReceiverManager.PerformCommandWithParameters(receiverInfo, CommandGroupEnum.BistaticGroup, CommandWithGroupsEnum.BistaticGroupSetBistaticRxChannel,
+					ReceiverManager.PerformCommandWithParameters(receiverInfo, CommandGroupEnum.TRIG_SETTINGS, CommandWithGroupsEnum.TRIG_SETTINGS_SHOOTING_CHANNEL,
 						new uint[] { newInternalChannelSetting }, AnswerWaitModeEnum.Wait);
 
-					ReceiverManager.PerformCommand(receiverInfo, CommandGroupEnum.ReceiverGroup, CommandWithGroupsEnum.RecievergroupGetReceiverFwVersion);
+					ReceiverManager.PerformCommand(receiverInfo, CommandEnum.GetVersion);
 
 					// Worth trying to get the channel data right away when changing the antenna channel side
-					receiverInfo.SetChannelInfo(new[] { chData });
+					receiverInfo.SetChannelInfo(new[] { chData }, 0);
 
 					setting = _settingsCreated[SettingsTypeEnum.ReceiverSettings].FindSetting("ReceiverChannelSetting");
 					if (setting != null)
@@ -363,7 +363,7 @@ namespace Talon
 					// Only the exact text "ON" turns autostack on (size 1). Any other id,
 					// including null, sends 0.
 					uint autostackSetting = selectedItem.SelectedItemId == "ON" ? (uint)1 : (uint)0;
-					ReceiverManager.PerformCommandWithParameters(receiver, CommandGroupEnum.DataProcessingGroup, CommandWithGroupsEnum.DataprocessingGroupSetAutostackSize,
+					ReceiverManager.PerformCommandWithParameters(receiver, CommandGroupEnum.MEASURE_SETTINGS, CommandWithGroupsEnum.MEASURE_SETTINGS_AUTOSTACKS,
 						new[] { autostackSetting }, AnswerWaitModeEnum.Wait);
 					break;
 
@@ -544,7 +544,7 @@ namespace Talon
 
 		private static void EditSettings_ButtonClicked(object sender, DialogResult e)
 		{
-			SettingContainerListControl cont = CreateSettings(new SettingsData { Clear = true, Project = Project, SettingType = SettingsTypeEnum.ProjectSettings });
+			SettingContainerListControl cont = CreateSettings(new SettingsData { Clear = true, Project = Project, SettingType = SettingsTypeEnum.ProjectSettings }, 0);
 
 			// Looking this up throws if the overview container has not been created yet.
 			SettingContainerListControl overviewSettings = _settingsCreated[SettingsTypeEnum.ProjectOverview];
