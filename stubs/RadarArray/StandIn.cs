@@ -116,8 +116,10 @@ namespace RadarArray
 
         private static Socket Bind(IPEndPoint endPoint)
         {
+            // No address reuse: a second stand-in on the same address fails to start instead of
+            // sharing (and stealing) the first one's packets.
             var socket = new Socket(AddressFamily.InterNetwork, SocketType.Dgram, ProtocolType.Udp);
-            socket.SetSocketOption(SocketOptionLevel.Socket, SocketOptionName.ReuseAddress, true);
+            socket.SetSocketOption(SocketOptionLevel.Socket, SocketOptionName.ReuseAddress, false);
             socket.SendBufferSize = 1 << 20;
             socket.Bind(endPoint);
             return socket;
