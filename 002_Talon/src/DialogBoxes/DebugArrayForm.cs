@@ -256,7 +256,7 @@ namespace Talon.DialogBoxes
                                 {
                                     // Reading the collect/busy/select/reset status register
                                     arg = QuadaLor.Core.ByteOrderManager.ToBigEndian(18);
-                                    var resStatus = this.ReceiverManager.PerformCommand(this.ReceiverList[i].Receiver, QuadaLor.Core.CommandGroupEnum.AntennaControl, QuadaLor.Core.CommandWithGroupsEnum.GetByAddressInFpgaDebug, QuadaLor.Core.AnswerWaitModeEnum.Wait,arg);
+                                    var resStatus = this.ReceiverManager.PerformCommand(this.ReceiverList[i].Receiver, QuadaLor.Core.CommandGroupEnum.SYSTEM, QuadaLor.Core.CommandWithGroupsEnum.SYSTEM_REGISTER_FPGA, QuadaLor.Core.AnswerWaitModeEnum.Wait,arg);
                                     uiArgs = (uint[])resStatus.ReturnValue;
                                     this.ReceiverList[i].CollectFromReceiver = (uiArgs[0x01] & COLLECT_FROM_RADAR) != 0;
                                     this.ReceiverList[i].Busy = (uiArgs[0x01] & BUSY_TO_RADAR) != 0;
@@ -267,23 +267,23 @@ namespace Talon.DialogBoxes
 
                                     // Reading the leftmost/rightmost status register
                                     arg = QuadaLor.Core.ByteOrderManager.ToBigEndian(2);
-                                    resStatus = this.ReceiverManager.PerformCommand(this.ReceiverList[i].Receiver, QuadaLor.Core.CommandGroupEnum.AntennaControl, QuadaLor.Core.CommandWithGroupsEnum.GetByAddressInFpgaDebug, QuadaLor.Core.AnswerWaitModeEnum.Wait,arg);
+                                    resStatus = this.ReceiverManager.PerformCommand(this.ReceiverList[i].Receiver, QuadaLor.Core.CommandGroupEnum.SYSTEM, QuadaLor.Core.CommandWithGroupsEnum.SYSTEM_REGISTER_FPGA, QuadaLor.Core.AnswerWaitModeEnum.Wait,arg);
                                     uiArgs = (uint[])resStatus.ReturnValue;
                                     this.ReceiverList[i].LeftMostReceiver = (uiArgs[0x01] & LEFTMOST_RECEIVER) != 0;
                                     this.ReceiverList[i].RightMostReceiver = (uiArgs[0x01] & RIGHTMOST_RECEIVER) != 0;
 
                                     // Reading repetition rate from register
-                                    var resRepRate = this.ReceiverManager.PerformCommandWithParameters(this.ReceiverList[i].Receiver, QuadaLor.Core.CommandGroupEnum.AntennaControl, QuadaLor.Core.CommandWithGroupsEnum.GetByAddressInFpgaDebug,new uint[]{0x20}, QuadaLor.Core.AnswerWaitModeEnum.Wait);
+                                    var resRepRate = this.ReceiverManager.PerformCommand(this.ReceiverList[i].Receiver, QuadaLor.Core.CommandGroupEnum.SYSTEM, QuadaLor.Core.CommandWithGroupsEnum.SYSTEM_REGISTER_FPGA, QuadaLor.Core.AnswerWaitModeEnum.Wait, QuadaLor.Core.ByteOrderManager.ToBigEndian(0x20));
                                     // The (ushort) cast keeps only the low 16 bits of the register
                                     // word, so 0x00012345 shows as 0x2345 (9029).
                                     this.ReceiverList[i].SetRealRepRate((ushort)((uint[])resRepRate.ReturnValue)[0x01]);
 
                                     // Reading hold time window from register
-                                    var resHold = this.ReceiverManager.PerformCommandWithParameters(this.ReceiverList[i].Receiver, QuadaLor.Core.CommandGroupEnum.AntennaControl, QuadaLor.Core.CommandWithGroupsEnum.GetByAddressInFpgaDebug, new uint[]{0x18}, QuadaLor.Core.AnswerWaitModeEnum.Wait);
+                                    var resHold = this.ReceiverManager.PerformCommand(this.ReceiverList[i].Receiver, QuadaLor.Core.CommandGroupEnum.SYSTEM, QuadaLor.Core.CommandWithGroupsEnum.SYSTEM_REGISTER_FPGA, QuadaLor.Core.AnswerWaitModeEnum.Wait, QuadaLor.Core.ByteOrderManager.ToBigEndian(0x18));
                                     this.ReceiverList[i].HoldTimeWindow = (ushort)((uint[])resHold.ReturnValue)[0x01];
 
                                     // Reading rep rate setup from register
-                                    var resRep = this.ReceiverManager.PerformCommandWithParameters(this.ReceiverList[i].Receiver, QuadaLor.Core.CommandGroupEnum.AntennaControl, QuadaLor.Core.CommandWithGroupsEnum.GetByAddressInFpgaDebug,new uint[]{0x36}, QuadaLor.Core.AnswerWaitModeEnum.Wait);
+                                    var resRep = this.ReceiverManager.PerformCommand(this.ReceiverList[i].Receiver, QuadaLor.Core.CommandGroupEnum.SYSTEM, QuadaLor.Core.CommandWithGroupsEnum.SYSTEM_REGISTER_FPGA, QuadaLor.Core.AnswerWaitModeEnum.Wait, QuadaLor.Core.ByteOrderManager.ToBigEndian(0x36));
                                     this.ReceiverList[i].RepRateSetup = (ushort)((uint[])resRep.ReturnValue)[0x01];
                                 }
 
@@ -294,7 +294,7 @@ namespace Talon.DialogBoxes
                         case DebugCommandTypeEnum.SyncOut:
                             // Sync out is a fpga pin and not a register - no further need to look up at it.
                             arg = QuadaLor.Core.ByteOrderManager.ToBigEndian(receiver.SyncOut ? 1u : 0u);
-                            var resSyncOut = this.ReceiverManager.PerformCommand(receiver.Receiver, QuadaLor.Core.CommandGroupEnum.Ethernet, QuadaLor.Core.CommandWithGroupsEnum.SetDebugSyncOut, QuadaLor.Core.AnswerWaitModeEnum.Wait, arg);
+                            var resSyncOut = this.ReceiverManager.PerformCommand(receiver.Receiver, QuadaLor.Core.CommandGroupEnum.ARRAY_DETECTION, QuadaLor.Core.CommandWithGroupsEnum.ARRAY_DETECTION_SYNC, QuadaLor.Core.AnswerWaitModeEnum.Wait, arg);
 
                             // The other receivers' sync inputs are only re-read if the sync-out
                             // write reported success. The grid is refreshed either way.
@@ -307,7 +307,7 @@ namespace Talon.DialogBoxes
                                     // takes word 0 of the reply, not word 1. Bit 9 (0x200) is the
                                     // return signal and bit 12 (0x1000) is sync in, the same bit
                                     // as SYNC_IN.
-                                    resSyncOut = this.ReceiverManager.PerformCommand(this.ReceiverList[i].Receiver, QuadaLor.Core.CommandGroupEnum.Ethernet, QuadaLor.Core.CommandWithGroupsEnum.SetDebugSyncOut, QuadaLor.Core.AnswerWaitModeEnum.Wait);
+                                    resSyncOut = this.ReceiverManager.PerformCommand(this.ReceiverList[i].Receiver, QuadaLor.Core.CommandGroupEnum.ARRAY_DETECTION, QuadaLor.Core.CommandWithGroupsEnum.ARRAY_DETECTION_SYNC, QuadaLor.Core.AnswerWaitModeEnum.Wait);
                                     u = ((uint[])resSyncOut.ReturnValue)[0];
                                     this.ReceiverList[i].ReturnSignal = (u & (1 << 9)) != 0;
                                     this.ReceiverList[i].SyncIn = (u & (1 << 12)) != 0;
@@ -324,13 +324,13 @@ namespace Talon.DialogBoxes
                         case DebugCommandTypeEnum.Busy:
                         case DebugCommandTypeEnum.Select:
                         case DebugCommandTypeEnum.Reset:
-                            QuadaLor.Core.CommandWithGroupsEnum resetOption = QuadaLor.Core.CommandWithGroupsEnum.Unspecified;
+                            QuadaLor.Core.CommandWithGroupsEnum resetOption = QuadaLor.Core.CommandWithGroupsEnum.None;
                             int resetValue = 0;
 
                             switch (debugCommandType)
                             {
                                 case DebugCommandTypeEnum.Collect:
-                                    resetOption = QuadaLor.Core.CommandWithGroupsEnum.SetDebugCollect;
+                                    resetOption = QuadaLor.Core.CommandWithGroupsEnum.SYSTEM_PIN_COLLECT;
                                     // The requested state comes from the *StateToReceiver
                                     // property. GridView1_CellValueChanging assigns it before
                                     // calling in, because the cell value is not yet committed at
@@ -339,27 +339,27 @@ namespace Talon.DialogBoxes
                                     break;
 
                                 case DebugCommandTypeEnum.Busy:
-                                    resetOption = QuadaLor.Core.CommandWithGroupsEnum.SetDebugBusy;
+                                    resetOption = QuadaLor.Core.CommandWithGroupsEnum.SYSTEM_PIN_BUSY;
                                     resetValue = receiver.BusyStateToReceiver ? 1 : 0;
                                     break;
 
                                 case DebugCommandTypeEnum.Select:
-                                    resetOption = QuadaLor.Core.CommandWithGroupsEnum.SetDebugSelect;
+                                    resetOption = QuadaLor.Core.CommandWithGroupsEnum.SYSTEM_PIN_SELECT;
                                     resetValue = receiver.SelectStateToReceiver ? 1 : 0;
                                     break;
 
                                 case DebugCommandTypeEnum.Reset:
-                                    resetOption = QuadaLor.Core.CommandWithGroupsEnum.SetResetOfFpga;
+                                    resetOption = QuadaLor.Core.CommandWithGroupsEnum.SYSTEM_PIN_RESET;
                                     resetValue = receiver.ResetStateToReceiver ? 1 : 0;
                                     break;
                             }
 
                             // Unspecified stays only if the inner switch misses a case. Then
                             // nothing is sent and the grid is not refreshed.
-                            if (resetOption != QuadaLor.Core.CommandWithGroupsEnum.Unspecified)
+                            if (resetOption != QuadaLor.Core.CommandWithGroupsEnum.None)
                             {
                                 arg = QuadaLor.Core.ByteOrderManager.ToBigEndian(resetValue);
-                                var resSelect = this.ReceiverManager.PerformCommand(receiver.Receiver, QuadaLor.Core.CommandGroupEnum.AntennaControl, resetOption, QuadaLor.Core.AnswerWaitModeEnum.Wait, arg);
+                                var resSelect = this.ReceiverManager.PerformCommand(receiver.Receiver, QuadaLor.Core.CommandGroupEnum.SYSTEM, resetOption, QuadaLor.Core.AnswerWaitModeEnum.Wait, arg);
 
                                 // Sending 18 to request the status of collect/busy/select/reset
                                 arg = QuadaLor.Core.ByteOrderManager.ToBigEndian(18);
@@ -367,7 +367,7 @@ namespace Talon.DialogBoxes
                                 // Reads all commands that have changed
                                 for (int i = 0; i < this.ReceiverList.Count; i++)
                                 {
-                                    var resSelectAll = this.ReceiverManager.PerformCommand(this.ReceiverList[i].Receiver, QuadaLor.Core.CommandGroupEnum.AntennaControl, QuadaLor.Core.CommandWithGroupsEnum.GetByAddressInFpgaDebug, QuadaLor.Core.AnswerWaitModeEnum.Wait,arg);
+                                    var resSelectAll = this.ReceiverManager.PerformCommand(this.ReceiverList[i].Receiver, QuadaLor.Core.CommandGroupEnum.SYSTEM, QuadaLor.Core.CommandWithGroupsEnum.SYSTEM_REGISTER_FPGA, QuadaLor.Core.AnswerWaitModeEnum.Wait,arg);
                                     uiArgs = (uint[])resSelectAll.ReturnValue;
 
                                     this.ReceiverList[i].CollectFromReceiver = (uiArgs[0x01] & COLLECT_FROM_RADAR) != 0;
@@ -390,7 +390,7 @@ namespace Talon.DialogBoxes
                                 arg = QuadaLor.Core.ByteOrderManager.ToBigEndian(receiver.LeftMostReceiver ? 0x02u : 0x03u);
                             else
                                 arg = QuadaLor.Core.ByteOrderManager.ToBigEndian(receiver.LeftMostReceiver ? 0x01u : 0x03u);
-                            var resLeftMost = this.ReceiverManager.PerformCommand(receiver.Receiver, QuadaLor.Core.CommandGroupEnum.Ethernet, QuadaLor.Core.CommandWithGroupsEnum.SetDebugIsLeftMostControlBits, QuadaLor.Core.AnswerWaitModeEnum.Wait,arg);
+                            var resLeftMost = this.ReceiverManager.PerformCommand(receiver.Receiver, QuadaLor.Core.CommandGroupEnum.ARRAY_DETECTION, QuadaLor.Core.CommandWithGroupsEnum.ARRAY_DETECTION_ANTENNA_POSITION, QuadaLor.Core.AnswerWaitModeEnum.Wait,arg);
 
                             // Sending 2 to request the status of leftmost/rightmost
                             arg = QuadaLor.Core.ByteOrderManager.ToBigEndian(2);
@@ -398,7 +398,7 @@ namespace Talon.DialogBoxes
                             // Reads all commands that have changed 
                             for (int i = 0; i < this.ReceiverList.Count; i++)
                             {
-                                resLeftMost = this.ReceiverManager.PerformCommand(this.ReceiverList[i].Receiver, QuadaLor.Core.CommandGroupEnum.AntennaControl, QuadaLor.Core.CommandWithGroupsEnum.GetByAddressInFpgaDebug, QuadaLor.Core.AnswerWaitModeEnum.Wait,arg);
+                                resLeftMost = this.ReceiverManager.PerformCommand(this.ReceiverList[i].Receiver, QuadaLor.Core.CommandGroupEnum.SYSTEM, QuadaLor.Core.CommandWithGroupsEnum.SYSTEM_REGISTER_FPGA, QuadaLor.Core.AnswerWaitModeEnum.Wait,arg);
                                 uiArgs = (uint[])resLeftMost.ReturnValue;
 
                                 // Leftmost/Rightmost
@@ -515,12 +515,12 @@ namespace Talon.DialogBoxes
                 case "HoldTimeWindow":
                     // Sends register address 0x18 followed by the edited value as a two-element
                     // parameter array. The read path sends the address alone.
-                    this.ReceiverManager.PerformCommandWithParameters(r.Receiver, QuadaLor.Core.CommandGroupEnum.AntennaControl, QuadaLor.Core.CommandWithGroupsEnum.GetByAddressInFpgaDebug, new uint[] { 0x18, r.HoldTimeWindow }, QuadaLor.Core.AnswerWaitModeEnum.Wait);
+                    this.ReceiverManager.PerformCommandWithParameters(r.Receiver, QuadaLor.Core.CommandGroupEnum.SYSTEM, QuadaLor.Core.CommandWithGroupsEnum.SYSTEM_REGISTER_FPGA, new uint[] { 0x18, r.HoldTimeWindow }, QuadaLor.Core.AnswerWaitModeEnum.Wait);
                     needToRefresh = true;
                     break;
 
                 case "RepRateSetup":
-                    this.ReceiverManager.PerformCommandWithParameters(r.Receiver, QuadaLor.Core.CommandGroupEnum.AntennaControl, QuadaLor.Core.CommandWithGroupsEnum.GetByAddressInFpgaDebug, new uint[] { 0x36, r.RepRateSetup }, QuadaLor.Core.AnswerWaitModeEnum.Wait);
+                    this.ReceiverManager.PerformCommandWithParameters(r.Receiver, QuadaLor.Core.CommandGroupEnum.SYSTEM, QuadaLor.Core.CommandWithGroupsEnum.SYSTEM_REGISTER_FPGA, new uint[] { 0x36, r.RepRateSetup }, QuadaLor.Core.AnswerWaitModeEnum.Wait);
                     needToRefresh = true;
                     break;
 
