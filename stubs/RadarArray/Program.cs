@@ -44,8 +44,8 @@
 //     13 RepeatRate, 14 AdcFrequency, 15 ClockChipFrequency, 16 ClippedSamples, 17
 //     SignalPosition, 18 serial, 19 bit mode, 20 ADC channel, 21 shooting channel, 22 trigger
 //     source, 23 keep-alive interval, the rest 0 (ReceiverPropertyIndices must use 2..17 so).
-//     SYSTEM_STARTUP_STATUS answers 7 zero words (all checks passed); SYSTEM_PROTOCOLSTRUCTURE
-//     answers 1.
+//     SYSTEM_STARTUP_STATUS answers 18 zero words (every start-up check passed; StartupStatus
+//     reads 18); SYSTEM_PROTOCOLSTRUCTURE answers 1.
 //  7. Order detection: the receivers form a ring in command-line order (left to right): each
 //     sync-out drives the right neighbour's sync-in, the right end's runs back to the left end.
 //     ARRAY_DETECTION_SYNC: payload 1 sets the sync-out high, any other value (ClearSyncOut = 4)

@@ -391,9 +391,10 @@ namespace RadarArray
                     break;
 
                 case CommandWithGroupsEnum.SYSTEM_STARTUP_STATUS:
-                    // One word per start-up check (FPGA, battery 1, temperature, ADC, FPGA reset,
-                    // SRAM, battery); 0 = passed.
-                    reply = new uint[7];
+                    // One word per start-up check as StartupStatus reads them (FPGA, clock chip,
+                    // temperature sensor, ADC, FPGA reset, SRAM, battery, Ethernet, 2 spare,
+                    // antenna position, 7 internal GPS configuration steps); 0 = passed.
+                    reply = new uint[18];
                     break;
 
                 case CommandWithGroupsEnum.SYSTEM_TEMPERATURE:
