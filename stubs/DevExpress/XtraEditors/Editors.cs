@@ -597,6 +597,8 @@ namespace DevExpress.XtraEditors
             Properties.Changed += (s, e) => ApplyProperties();
             LookAndFeel = new UserLookAndFeel(this);
             ApplyProperties();
+            // Mono's TrackBar raises ValueChanged without calling OnValueChanged, so the event is handled.
+            ValueChanged += TrackBarControl_ValueChanged;
         }
 
         /// <summary>The repository item registered for EditorTypeName (EditorRegistrationInfo), else a plain one.</summary>
@@ -626,9 +628,8 @@ namespace DevExpress.XtraEditors
 
         public event EventHandler EditValueChanged;
 
-        protected override void OnValueChanged(EventArgs e)
+        private void TrackBarControl_ValueChanged(object sender, EventArgs e)
         {
-            base.OnValueChanged(e);
             if (Properties.ShowValueToolTip)
                 ToolTipController.SetControlToolTip(this, Value.ToString(CultureInfo.CurrentCulture));
             if (applying)
