@@ -18,13 +18,11 @@ using TalonLanguage = QuadaLor.Language.Resources;
 using System.IO.Ports;
 using System.Management;
 using WindowsFirewallHelper;
-using WindowsFirewallHelper.Addresses;
 using DevExpress.XtraGrid.Columns;
 using Talon.Controls;
 using DevExpress.Utils.Extensions;
 using DevExpress.XtraSplashScreen;
 using System.IO;
-using Async = CommonControls.Async;
 
 namespace Talon
 {
@@ -33,15 +31,6 @@ namespace Talon
     /// </summary>
     public partial class MainForm : XtraForm, ILevelAdjustmentOwner, ICommandController, IProcessSettings
     {
-        /// <summary>
-        /// Gate read by SetActiveView: while the mode is NoCommandsAllowed, view switches are
-        /// dropped rather than queued.
-        /// </summary>
-        enum CommandModeEnum
-        {
-            FullyActive,
-            NoCommandsAllowed
-        }
 
         #region ProjectHandling
         /// <summary>
@@ -59,7 +48,7 @@ namespace Talon
             // to meters per microsecond.
             if (_project.ProjectDirectory != null)
             {
-                _project.CloseMeasure(CoreService.SoilVelicityAsMetersPerMicrosecond(Talon.Properties.Settings.Default.SoilVelocity));
+                _project.CloseMeasure(CoreService.SoilVelicityAsMetersPerMicrosecond(Talon.Properties.Settings.Default.SoilVelocity), true);
             }
 
             _project.ClearData();
@@ -113,14 +102,14 @@ namespace Talon
             if (_mapViewControl != null)
             {
                 _mapViewControl.ZoomAllWhenLoadComplete = true;
-                _mapViewControl.Clear(Controls.MapViewControl.MapItemTypeEnum.All);
+                _mapViewControl.Clear(Talon.Controls.MapViewControl.MapItemTypeEnum.All);
             }
 
             // On error the project directory is reset to null, leaving no project open, and the
             // channel view is emptied.
             if (result.IsError)
             {
-                _project.SetProjectDirectory(null);
+                _project.SetProjectDirectory(null, false);
 
                 _channelViewControl?.CloseSwath();
 
@@ -131,7 +120,7 @@ namespace Talon
 
             if (_channelViewControl != null)
             {
-                var availableSwaths = _project.GetSwaths();
+                var availableSwaths = _project.GetSwaths(-1);
 
                 // The first swath in the list returned by GetSwaths is opened automatically; a
                 // project with no swaths leaves the channel view closed.
@@ -171,7 +160,7 @@ namespace Talon
             {
                 if (_raptorManager != null)
                 {
-                    _raptorManager.StopDetection(StopScanModeEnum.ThisApplicationOnly);
+                    _raptorManager.StopDetection(StopScanModeEnum.StopAsSoonAsPossibleAndClearDetectedReceivers);
                 }
 
                 var result = _project.OpenSwath(swathNumber, true);
@@ -409,7 +398,7 @@ namespace Talon
             //any information from devices, we will only get defaults.
             CoreService.GetDefaultsForAllReceiverTypes().ForEach(p =>
             {
-                var samples = (ushort)RaptorData.Utility.GetSamplesFromDepth(DepthScaleEnum.Centimeter, p.Value.AdcFrequency,
+                var samples = (ushort)RaptorData.Utility.GetSamplesFromDepth(DepthScaleEnum.Depth, p.Value.AdcFrequency,
                     (uint)p.Value.Runs, Helper.LoadDefaultDepthForReceiverId(p.Key), Talon.Properties.Settings.Default.SoilVelocity);
 
                 // Dictionary.Add throws on a duplicate key, so GetDefaultsForAllReceiverTypes must
@@ -440,7 +429,7 @@ namespace Talon
                 {
                     if (_project.Receivers[i].HasSupportedFirmware)
                     {
-                        var result = _raptorManager.PerformCommand(_project.Receivers[i], CommandGroupEnum.DescriptorControl, CommandWithGroupsEnum.GetTemperature);
+                        var result = _raptorManager.PerformCommand(_project.Receivers[i], CommandGroupEnum.SYSTEM, CommandWithGroupsEnum.SYSTEM_TEMPERATURE);
                         if (result.IsSuccess)
                         {
                             // The first element of the returned uint array is cast to int and
@@ -477,7 +466,7 @@ namespace Talon
                         }
                     }
 
-                    _channelViewControl.RefreshView(Controls.ChannelViewControl.RefreshEnum.RefreshSelector);
+                    _channelViewControl.RefreshView(Talon.Controls.ChannelViewControl.RefreshEnum.RefreshSelector);
 
                 }
             }
@@ -708,7 +697,7 @@ namespace Talon
             {
                 if (newView == MainViewEnum.UpgradeFirmware || newView == MainViewEnum.UpgradeFPGA || newView == MainViewEnum.SwathList)
                 {
-                    _measureControlsForSidePanel.CloseButtonFunction = Controls.MeasureControls.CloseButtonFunctionEnum.CloseCurrentView;
+                    _measureControlsForSidePanel.CloseButtonFunction = Talon.Controls.MeasureControls.CloseButtonFunctionEnum.CloseCurrentView;
                 }
                 else
                 {
@@ -716,16 +705,16 @@ namespace Talon
                     {
                         if (_project.TriggerSourceType == TriggerSourceEnum.Manual && _project.ProjectStatus.MeasureOngoing)
                         {
-                            _measureControlsForSidePanel.CloseButtonFunction = Controls.MeasureControls.CloseButtonFunctionEnum.StopManualTrigMeasure;
+                            _measureControlsForSidePanel.CloseButtonFunction = Talon.Controls.MeasureControls.CloseButtonFunctionEnum.StopManualTrigMeasure;
                         }
                         else
                         {
-                            _measureControlsForSidePanel.CloseButtonFunction = Controls.MeasureControls.CloseButtonFunctionEnum.CloseSwath;
+                            _measureControlsForSidePanel.CloseButtonFunction = Talon.Controls.MeasureControls.CloseButtonFunctionEnum.CloseSwath;
                         }
                     }
                     else
                     {
-                        _measureControlsForSidePanel.CloseButtonFunction = Controls.MeasureControls.CloseButtonFunctionEnum.CloseProject;
+                        _measureControlsForSidePanel.CloseButtonFunction = Talon.Controls.MeasureControls.CloseButtonFunctionEnum.CloseProject;
                     }
                 }
             }
@@ -835,14 +824,13 @@ namespace Talon
                 // Positioning systems not listed here leave MapMode unchanged.
                 switch (_project.PositioningSystem)
                 {
-                    case PositioningSystemEnum.GpsPps:
-                    case PositioningSystemEnum.GpsTimeMarker:
-                        _mapViewControl.MapMode = CoordinateSystemEnum.Latitude_Longitude_SI;
+                    case PositioningSystemEnum.GPS:
+                        _mapViewControl.MapMode = CoordinateSystemEnum.GPS;
                         break;
 
-                    case PositioningSystemEnum.Totalstation:
+                    case PositioningSystemEnum.TotalStation:
 
-                        _mapViewControl.MapMode = CoordinateSystemEnum.Kkj2_German;
+                        _mapViewControl.MapMode = CoordinateSystemEnum.CartesianCoordinates;
                         break;
                 }
             }
@@ -933,7 +921,7 @@ namespace Talon
 
                     case ToolTypeEnum.NewProject:
                         _toolControl = new Controls.MeasurePanelControl();
-                        ((Controls.MeasurePanelControl)_toolControl).ToolMode = Controls.MeasurePanelControl.ModeEnum.NewProject;
+                        ((Controls.MeasurePanelControl)_toolControl).ToolMode = Talon.Controls.MeasurePanelControl.ModeEnum.NewProject;
 
                         ((Control)_toolControl).Height = panelCenter.Height - 2;
 

@@ -1,6 +1,5 @@
 using CommonControls;
 using QuadaLor.Core;
-using QuadaLor.Core.Exceptions;
 using Microsoft.Win32;
 using RaptorData;
 using ReceiverManager;
@@ -78,7 +77,7 @@ namespace Talon
                 case Keys.Space:
                     // Space toggles measuring only when commands are allowed, the manager exists,
                     // receiver scanning is idle and the arrays are connected.
-                    if (CommandMode != CommandModeEnum.NoCommandsAllowed && _raptorManager != null && _raptorManager.StateForScanning == StateForScanningEnum.Idle && _project.IsArraysOkAndConnected())
+                    if (CommandMode != CommandModeEnum.NoCommandsAllowed && _raptorManager != null && _raptorManager.StateForScanning == StateForScanningEnum.None && _project.IsArraysOkAndConnected())
                     {
                         // Keeps the space from also reaching the focused control.
                         e.SuppressKeyPress = true;
@@ -107,24 +106,24 @@ namespace Talon
                             _debugLogLevel = (DebugLoggingLevelsEnum)debugSettingsForm.LoggingOptions;
                             // The single trace view receives only its own flag, never the other
                             // logging bits.
-                            SingleTraceViewControl.DebugLogLevel = (_debugLogLevel & DebugLoggingLevelsEnum.SingleTraceView) != 0
-                                ? DebugLoggingLevelsEnum.SingleTraceView
+                            SingleTraceViewControl.DebugLogLevel = (_debugLogLevel & DebugLoggingLevelsEnum.SingleTraceViewEvents) != 0
+                                ? DebugLoggingLevelsEnum.SingleTraceViewEvents
                                 : DebugLoggingLevelsEnum.None;
 
                             // Reset first, then OR in only the receiver, keep-alive, positioning,
                             // Ethernet and measure bits; other selected flags never reach the
                             // manager.
                             _raptorManager.DebugLogLevel = DebugLoggingLevelsEnum.None;
-                            _raptorManager.DebugLogLevel |= _debugLogLevel & DebugLoggingLevelsEnum.Receiver;
-                            _raptorManager.DebugLogLevel |= _debugLogLevel & DebugLoggingLevelsEnum.KeepAlive;
-                            _raptorManager.DebugLogLevel |= _debugLogLevel & DebugLoggingLevelsEnum.Positioning;
+                            _raptorManager.DebugLogLevel |= _debugLogLevel & (DebugLoggingLevelsEnum.SentPacketInformation | DebugLoggingLevelsEnum.ReceivedAnswerInformation);
+                            _raptorManager.DebugLogLevel |= _debugLogLevel & DebugLoggingLevelsEnum.KeepAlve;
+                            _raptorManager.DebugLogLevel |= _debugLogLevel & DebugLoggingLevelsEnum.UbloxMessages;
                             _raptorManager.DebugLogLevel |= _debugLogLevel & DebugLoggingLevelsEnum.Ethernet;
-                            _raptorManager.DebugLogLevel |= _debugLogLevel & DebugLoggingLevelsEnum.Measure;
+                            _raptorManager.DebugLogLevel |= _debugLogLevel & DebugLoggingLevelsEnum.CountDownEvents;
                             Logger.DebugLogLevel = _debugLogLevel;
 
                             // One flag drives both the GPS manager and the receiver manager.
                             // Passing null to SetLogging turns raw GPS logging off.
-                            bool writeGpsRaw = (_debugLogLevel & DebugLoggingLevelsEnum.GpsRaw) != 0;
+                            bool writeGpsRaw = (_debugLogLevel & DebugLoggingLevelsEnum.GpsData) != 0;
                             GpsManager.EnableLogging = writeGpsRaw;
                             _raptorManager.WriteGpsRaw = writeGpsRaw;
                             if (writeGpsRaw)
@@ -194,7 +193,7 @@ namespace Talon
                     // F3 needs an open project directory. From channel view it only switches when
                     // a positioning system is set.
                     if (!string.IsNullOrEmpty(_project.ProjectDirectory) &&
-                        (_currentViewType == MainViewEnum.ProjectView ||
+                        (_currentViewType == MainViewEnum.None ||
                          (_currentViewType == MainViewEnum.ChannelView && _project.PositioningSystem != PositioningSystemEnum.None) ||
                          _currentViewType == MainViewEnum.MapView))
                     {
@@ -216,7 +215,7 @@ namespace Talon
                     break;
 
                 case Keys.R:
-                    if (e.Control && e.Alt && _project.ReceiverList.Count > 0 && _raptorManager.StateForScanning == StateForScanningEnum.Idle)
+                    if (e.Control && e.Alt && _project.ReceiverList.Count > 0 && _raptorManager.StateForScanning == StateForScanningEnum.None)
                     {
                         // The reference is the first receiver whose antenna ID is neither 20 nor 0
                         // and has defaults. The Ctrl+Alt+R handler does nothing when no such

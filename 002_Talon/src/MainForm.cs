@@ -29,6 +29,7 @@ using QuadaLor.Language;
 using RaptorData;
 using ReceiverManager;
 using Talon.Properties;
+using Resources = QuadaLor.Language.Resources;
 using Talon.Controls;
 using MenuButtonControl = Talon.Controls.MenuButtonControl;
 using Talon.DialogBoxes;
@@ -53,7 +54,7 @@ namespace Talon
         private readonly Dictionary<LevelAdjustmentTypeEnum, int> _currentValueForAdjustableLevels = new Dictionary<LevelAdjustmentTypeEnum, int>();
         private Talon.StatusControls.DirectionIndicatorControl _directionIndicator;
         private readonly QuadaLor.Ethernet.Ethernet _eth;
-        private ArrayStatusEnum _lastArrayStatus = ArrayStatusEnum.NoConnection;
+        private ArrayStatusEnum _lastArrayStatus = ArrayStatusEnum.NoConnectedReceivers;
         private Talon.DialogBoxes.PositioningStatusForm _gpsStatusDialog;
         /// <summary>
         /// 0 when no channel configuration check is running. It is changed only through
@@ -183,7 +184,7 @@ namespace Talon
                 {
                     using (FileStream iconStream = File.OpenRead(iconFile))
                     {
-                        Helper.HostIcon = new Icon(iconStream);
+                        CommonControls.Helper.HostIcon = new Icon(iconStream);
                     }
                 }
             }
@@ -192,7 +193,7 @@ namespace Talon
                 // Ignore that, use default icon
             }
             // HostIcon keeps its default when the icon file is missing or cannot be read.
-            this.Icon = Helper.HostIcon;
+            this.Icon = CommonControls.Helper.HostIcon;
 
             _eth = new QuadaLor.Ethernet.Ethernet(_logger);
             _eth.StateChangedEvent += Eth_StateChangedEvent;
@@ -269,7 +270,7 @@ namespace Talon
                 // handled by the switch above.
                 Settings.Default.Save();
 
-                Logger.WriteLog(LogLevelEnum.Verbose, $"Filter levels changed. Type:{type}; New value:{newValue}");
+                Logger.WriteLog(LogLevelEnum.Info, $"Filter levels changed. Type:{type}; New value:{newValue}");
             }
         }
 
@@ -287,7 +288,7 @@ namespace Talon
         {
             // Any value other than NoCommandsAllowed lets commands run, for example marker
             // placement.
-            CommandMode = allowCommand ? CommandModeEnum.CommandAllowed : CommandModeEnum.NoCommandsAllowed;
+            CommandMode = allowCommand ? CommandModeEnum.Default : CommandModeEnum.NoCommandsAllowed;
         }
 
         #endregion
@@ -372,7 +373,7 @@ namespace Talon
 
         private void ArrayStatusHelpHandler(ArrayStatusEnum status)
         {
-            if (status == ArrayStatusEnum.UpgradingFirmware)
+            if (status == ArrayStatusEnum.MinimumRequiredFirmwareNotFulfilled)
             {
                 SetActiveView(MainViewEnum.UpgradeFirmware);
             }
@@ -457,7 +458,7 @@ namespace Talon
                     return;
                 }
 
-                Logger.WriteLog(LogLevelEnum.Verbose,
+                Logger.WriteLog(LogLevelEnum.Info,
                     $"Checking for updates. Current version {curVersion.FileMajorPart}.{curVersion.FileMinorPart:D2}.{curVersion.FileBuildPart}");
                 // Captured by the worker lambda and written on the pool thread. It is read only
                 // after the await, when the task has finished.
@@ -499,7 +500,7 @@ namespace Talon
                                                 // then turns the whole result into null, so no
                                                 // dialog is shown.
                                                 siteVersion = new Version(xmlReader.Value);
-                                                Logger.WriteLog(LogLevelEnum.Verbose,
+                                                Logger.WriteLog(LogLevelEnum.Info,
                                                     $"Checking for updates. Read version from site: {siteVersion.Major}.{siteVersion.Minor:D2}.{siteVersion.Revision}. Full version:{siteVersion}");
                                                 break;
                                             case "url":
@@ -546,19 +547,18 @@ namespace Talon
 
         /// <summary>Checks whether a usable position is returned by the positioning system</summary>
         /// <returns>A status that holds an error if no valid position data exists.</returns>
-        private ResultStatus IsPositioningSystemOk()
+        internal static ResultStatus IsPositioningSystemOk()
         {
             IPositioningSystemService positioningSystemService = Program.ServiceProvider.GetRequiredService<IPositioningSystemService>();
 
-            var resultStatus = new ResultStatus(ErrorCodesCommonEnum.NoError);
+            var resultStatus = new ResultStatus((int)ErrorCodesCommonEnum.NoError);
             // GpsHasQualityProblems still counts as a usable position. Every other status gives
             // NotAValidPosition.
             if (positioningSystemService.Status != PositioningSystemStatusEnum.Ok &&
-                positioningSystemService.Status != PositioningSystemStatusEnum.GpsQualityOk &&
-                positioningSystemService.Status != PositioningSystemStatusEnum.GpsHasQualityProblems
+                positioningSystemService.Status != PositioningSystemStatusEnum.Warning
             )
             {
-                resultStatus.SetError(ErrorCodesCommonEnum.NotAValidPosition, "Not a valid position!");
+                resultStatus.SetError(ErrorCodesCommonEnum.GenericError, "Not a valid position!");
             }
             return resultStatus;
         }
@@ -572,19 +572,19 @@ namespace Talon
             {
                 // ConnectionError retries the detection, and any state other than NoConnection
                 // stops it. Only NoConnection starts a new detection.
-                if (_raptorManager.StateForScanning == StateForScanningEnum.ConnectionError)
+                if (_raptorManager.StateForScanning == StateForScanningEnum.WaitForUserAction)
                 {
                     _raptorManager.RetryDetection();
                 }
                 else
                 {
-                    if (_raptorManager.StateForScanning != StateForScanningEnum.NoConnection)
+                    if (_raptorManager.StateForScanning != StateForScanningEnum.None)
                     {
-                        _raptorManager.StopDetection(StopScanModeEnum.Default);
+                        _raptorManager.StopDetection(StopScanModeEnum.StopAsSoonAsPossibleAndClearDetectedReceivers);
                     }
                     else
                     {
-                        ResultStatus status = _raptorManager.StartDetectionOfReceivers(ScanModeForReceiversEnum.Automatic
+                        ResultStatus status = _raptorManager.StartDetectionOfReceivers(ScanModeForReceiversEnum.FetchSettingsUponAbortion
                             , 1000, 1, true, true, null);
 
                         if (status.IsError)
@@ -791,7 +791,7 @@ namespace Talon
             statusBarControl1.AddStatusControl(levelAdjustmentControl);
 
             var systemComputerControl = new ComputerUtilizationControl {Dock = DockStyle.Right, Visible = true};
-            systemComputerControl.Initialize();
+            systemComputerControl.Initialize(null, null);
             statusBarControl1.AddStatusControl(systemComputerControl);
 
             statusBarControl1.Refresh();

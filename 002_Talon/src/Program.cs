@@ -48,7 +48,7 @@ namespace Talon
             {
                 // Anything thrown during startup or the message loop is logged, and then Main
                 // returns, ending the process.
-                Logger.WriteLog(LogLevelEnum.Fatal, "Fatal error. Application will quit!", ex);
+                Logger.WriteLog(LogLevelEnum.Error, "Fatal error. Application will quit!", ex);
             }
         }
         /// <summary>
@@ -72,6 +72,8 @@ namespace Talon
 
                     // arrays
                     services.AddSingleton<IReceiverManager, ReceiverManager.ReceiverManager>();
+                    // The receiver manager asks this before measuring whether the position is usable.
+                    services.AddSingleton<Func<ResultStatus>>(MainForm.IsPositioningSystemOk);
                     services.AddSingleton<IPositioningSystemService, PositioningSystemService>();
                     services.AddSingleton<ILogger, Logger2>();
                     services.AddSingleton<IDataCommunicationService, Ethernet>();
