@@ -1,8 +1,10 @@
 using System;
 using System.Collections.Generic;
 using System.Drawing;
+using System.Drawing.Imaging;
 using System.IO;
 using System.Linq;
+using System.Runtime.InteropServices;
 using System.Windows.Forms;
 
 using CommonControls;
@@ -316,15 +318,28 @@ namespace Talon.Controls
             {
                 return;
             }
-            var bitmap = new Bitmap(traces.Count, samples);
+            // The colours are collected row by row and copied into the bitmap in one go. The
+            // palette gives no alpha byte, so the bitmap format ignores it (as the radargram
+            // canvas format Helper.PixelFormat does).
+            int[] pixels = new int[traces.Count * samples];
             for (int x = 0; x < traces.Count; x++)
             {
                 ITraceData trace = traces[x];
+                // 16-bit samples take the palette's short scale, 32-bit ones its int scale.
+                bool shortSamples = trace.BitMode == 16;
                 for (int y = 0; y < trace.NumberOfSamples; y++)
                 {
-                    bitmap.SetPixel(x, y, _palette.ApplyPalette(trace[y]));
+                    Color colour = shortSamples ? _palette.ApplyPalette((short)trace[y]) : _palette.ApplyPalette(trace[y]);
+                    pixels[y * traces.Count + x] = colour.ToArgb();
                 }
             }
+            var bitmap = new Bitmap(traces.Count, samples, PixelFormat.Format32bppRgb);
+            BitmapData data = bitmap.LockBits(new Rectangle(0, 0, traces.Count, samples), ImageLockMode.WriteOnly, PixelFormat.Format32bppRgb);
+            for (int y = 0; y < samples; y++)
+            {
+                Marshal.Copy(pixels, y * traces.Count, data.Scan0 + y * data.Stride, traces.Count);
+            }
+            bitmap.UnlockBits(data);
             _radargram?.Dispose();
             _radargram = bitmap;
             _firstShownTrace = first;
