@@ -231,7 +231,7 @@ namespace Talon
                                                         cc.ArrayPlacementType = arrangement;
                                                     else
                                                     {
-                                                        cc.ArrayPlacementType = ArrayPlacementTypeEnum.Inline;
+                                                        cc.ArrayPlacementType = ArrayPlacementTypeEnum.EvenlySpaced;
 
                                                         // A file without a CONFIG line already lost its
                                                         // third line to the failed read. Rewinding and

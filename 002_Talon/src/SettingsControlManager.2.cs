@@ -147,7 +147,7 @@ namespace Talon
 								ChannelConfigurationForArray newChannelConfig = new ChannelConfigurationForArray()
 								{
 									ReceiverId = Project == null ? 45u : Project.CurrentReceiverId,
-									ArrayPlacementType = ArrayPlacementTypeEnum.Inline,
+									ArrayPlacementType = ArrayPlacementTypeEnum.EvenlySpaced,
 									Name = "Channel config"
 								};
 
@@ -161,7 +161,7 @@ namespace Talon
                                 // Option 0 selects a single horizontal line. Any other value
                                 // selects a circle layout, which is edited with custom positions
                                 // further down.
-                                ArrayPlacementTypeEnum placementType = settingsData.Option == 0 ? ArrayPlacementTypeEnum.Inline : ArrayPlacementTypeEnum.Free;
+                                ArrayPlacementTypeEnum placementType = settingsData.Option == 0 ? ArrayPlacementTypeEnum.EvenlySpaced : ArrayPlacementTypeEnum.Free;
 
                                 newChannelConfig.ArrayPlacementType = placementType;
 								channelConfig = new ChannelConfigListViewModel(newChannelConfig);

@@ -57,7 +57,7 @@ namespace Talon.ViewModels
         {
             this.baseList = list;
             int chIndex = 0;
-            // A uint.MaxValue receiver id always forces OnlyCenter placement, here and in the
+            // A uint.MaxValue receiver id always forces Mixed placement, here and in the
             // ReceiverId setter.
             if (list.ReceiverId == uint.MaxValue)
             {
@@ -66,7 +66,7 @@ namespace Talon.ViewModels
 
             foreach (var p in list)
             {
-                // In OnlyCenter mode only even-indexed channels (0, 2, 4, ...) stay active and get
+                // In Mixed mode only even-indexed channels (0, 2, 4, ...) stay active and get
                 // a view model. So this list holds half of the underlying channels, e.g. 3 of 6.
                 if (list.ArrayPlacementType != ArrayPlacementTypeEnum.Mixed || chIndex % 2 == 0)
                 {
@@ -197,12 +197,12 @@ namespace Talon.ViewModels
                     {
                         // This runs while baseList.ReceiverId is still the old id. Any separation
                         // it derives therefore comes from the old receiver's defaults.
-                        ArrayPlacementType = ArrayPlacementTypeEnum.Inline;
+                        ArrayPlacementType = ArrayPlacementTypeEnum.EvenlySpaced;
                     }
 
-                    // Receiver defaults are applied only to placement types other than Horizontal
-                    // and OnlyCenter, and only when a separation is already set.
-                    if (this.ChannelSeparation > 0 && this.baseList.ArrayPlacementType != ArrayPlacementTypeEnum.Inline && this.baseList.ArrayPlacementType != ArrayPlacementTypeEnum.Mixed)
+                    // Receiver defaults are applied only to placement types other than EvenlySpaced
+                    // and Mixed, and only when a separation is already set.
+                    if (this.ChannelSeparation > 0 && this.baseList.ArrayPlacementType != ArrayPlacementTypeEnum.EvenlySpaced && this.baseList.ArrayPlacementType != ArrayPlacementTypeEnum.Mixed)
                     {
                         var defViewModel = CoreService.GetDefaultsForReceiverType(value);
 
