@@ -40,7 +40,7 @@ namespace Talon
             var defaultGpsFixFilter = Properties.Settings.Default.DefaultGpsFixFilter;
             var defaultLevels = Enum.GetValues(typeof(GpsFixLevelsEnum)).Cast<GpsFixLevelsEnum>();
             // A missing array, or one whose length no longer matches the number of fix levels, is
-            // replaced by defaults. Every level is on except None, FixRejected and SatelliteFix.
+            // replaced by defaults. Every level is on except Invalid, Estimated and SimulationMode.
             if (defaultGpsFixFilter == null ||
                 defaultGpsFixFilter.Length != defaultLevels.Count())
             {
