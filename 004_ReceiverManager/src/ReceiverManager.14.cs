@@ -365,8 +365,9 @@ namespace ReceiverManager
 
         /// <summary>
         /// Runs every status timer tick (250 ms): releases awaited internal GPS messages that did
-        /// not come, checks the keep-alive age of the receivers, the traces of the channels
-        /// during measure and the positioning system.
+        /// not come, marks receivers whose keep-alive is too old as not connected (and connected
+        /// again when it comes), checks the traces of the channels during measure and the
+        /// positioning system.
         /// </summary>
         private void TimerDataReceiveCheck_Elapsed(object sender, ElapsedEventArgs e)
         {
@@ -397,9 +398,15 @@ namespace ReceiverManager
                 {
                     foreach (var receiver in Receivers.ToList())
                     {
-                        if ((DateTime.Now - receiver.Status.LastKeepAliveReceived).TotalMilliseconds > Constants.KeepAliveMaximumAge)
+                        var lost = (DateTime.Now - receiver.Status.LastKeepAliveReceived).TotalMilliseconds > Constants.KeepAliveMaximumAge;
+                        if (lost && receiver.Status.ConnectionStatus == ChannelStatusEnum.Connected)
                         {
+                            receiver.Status.ConnectionStatus = ChannelStatusEnum.NotConnected;
                             SendStatusEvent(LogLevelEnum.Warning, 0, $"No keep alive from receiver {receiver.Name} since {receiver.Status.LastKeepAliveReceived:HH:mm:ss}");
+                        }
+                        else if (!lost && receiver.Status.ConnectionStatus == ChannelStatusEnum.NotConnected)
+                        {
+                            receiver.Status.ConnectionStatus = ChannelStatusEnum.Connected;
                         }
                     }
                 }

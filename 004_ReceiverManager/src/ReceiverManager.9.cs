@@ -128,7 +128,7 @@ namespace ReceiverManager
                     // A pending stop keeps the already detected receivers and skips the broadcast.
                     // Execution then falls through to StopScanning, which still initializes
                     // whatever was found.
-                    if (_stateForScanning != StateForScanningEnum.WaitForUserAction && !_stopScanPending)
+                    if (_stateForScanning != StateForScanningEnum.StopScanningProcess && !_stopScanPending)
                     {
                         _project.ReceiverList.Clear();
                         _detectedReceivers.Clear();
@@ -212,14 +212,14 @@ namespace ReceiverManager
                             }
                             if (Receivers.Count == _scanSettings.ReceiverCountFoundLimit)
                             {
-                                StateForScanning = StateForScanningEnum.StopScanningProcess;
+                                StateForScanning = StateForScanningEnum.FetchInformationFromDetectedReceivers;
                             }
                         }
                         if (!_shallQuit)
                         {
-                            if (scanTimeout || _stateForScanning == StateForScanningEnum.WaitForUserAction)
+                            if (scanTimeout || _stateForScanning == StateForScanningEnum.StopScanningProcess)
                             {
-                                if (_stateForScanning != StateForScanningEnum.WaitForUserAction && StateForScanning != StateForScanningEnum.StopScanningProcess)
+                                if (_stateForScanning != StateForScanningEnum.StopScanningProcess && StateForScanning != StateForScanningEnum.FetchInformationFromDetectedReceivers)
                                 {
                                     _logger.WriteLog(LogLevelEnum.Info, string.Format("Scan timeout! Receivers detected:{0}. Scan mode:{1}", _project.ReceiverList.Count, _scanSettings.ScanModeForReceivers), null);
                                     // When ordering is required, fewer than 2 receivers is treated
@@ -233,7 +233,7 @@ namespace ReceiverManager
                                     }
                                     else if (_scanSettings.ScanModeForReceivers != ScanModeForReceiversEnum.FetchSettingsAfterElapsedTimeAndIgnoreSync)
                                     {
-                                        StateForScanning = StateForScanningEnum.StopScanningProcess;
+                                        StateForScanning = StateForScanningEnum.FetchInformationFromDetectedReceivers;
                                     }
                                     else
                                     {
@@ -257,16 +257,16 @@ namespace ReceiverManager
                 }
                 else
                 {
-                    StateForScanning = StateForScanningEnum.StopScanningProcess;
+                    StateForScanning = StateForScanningEnum.FetchInformationFromDetectedReceivers;
                 }
 
                 readParameters = false;
                 // Initialization runs after a normal stop. After an Error it runs only in modes
                 // that tolerate an incomplete order, and in every case at least one receiver is
                 // needed.
-                if ((_stateForScanning == StateForScanningEnum.StopScanningProcess && _project.ReceiverList.Count > 0) ||
-                    (_stateForScanning == StateForScanningEnum.WaitForUserAction && _project.ReceiverList.Count > 0 &&
-                     (_scanSettings.ScanModeForReceivers == ScanModeForReceiversEnum.FetchSettingsOnlyWhenNoErrorAndMultipleReceiversAreDetected || _scanSettings.ScanModeForReceivers == ScanModeForReceiversEnum.FetchSettingsAfterElapsedTimeAndIgnoreSync)))
+                if ((_stateForScanning == StateForScanningEnum.FetchInformationFromDetectedReceivers && _project.ReceiverList.Count > 0) ||
+                    (_stateForScanning == StateForScanningEnum.StopScanningProcess && _project.ReceiverList.Count > 0 &&
+                     (_scanSettings.ScanModeForReceivers == ScanModeForReceiversEnum.FetchSettingsUponAbortion || _scanSettings.ScanModeForReceivers == ScanModeForReceiversEnum.FetchSettingsAfterElapsedTimeAndIgnoreSync)))
                 {
                     var sb = new StringBuilder();
 
@@ -559,7 +559,7 @@ namespace ReceiverManager
                                 if ((!string.IsNullOrEmpty(strError) && !IsErrorForApprovedScanning(errorGroup)) || (!ConnectToCrossOver && _project.ReceiverList.Count <= 1 && _scanSettings.ReceiverCountFoundLimit != _project.ReceiverList.Count))
                                 {
                                     RetryCountForScanning++;
-                                    if (_stateForScanning != StateForScanningEnum.WaitForUserAction)
+                                    if (_stateForScanning != StateForScanningEnum.StopScanningProcess)
                                         StateForScanning = StateForScanningEnum.RestartScanning;
                                 }
                                 break;
@@ -588,7 +588,7 @@ namespace ReceiverManager
                                         }
                                     }
 
-                                    if (_stateForScanning != StateForScanningEnum.WaitForUserAction && string.IsNullOrEmpty(strError))
+                                    if (_stateForScanning != StateForScanningEnum.StopScanningProcess && string.IsNullOrEmpty(strError))
                                     {
                                         foreach (var item in _project.ReceiverList)
                                         {
@@ -696,7 +696,7 @@ namespace ReceiverManager
                             }
                         }
                     }
-                    if (StateForScanning != StateForScanningEnum.WaitForUserAction)
+                    if (StateForScanning != StateForScanningEnum.StopScanningProcess)
                     {
 
                         //for non_active receivers exclude them from connection statistics causing complete communication loss alarm.
@@ -728,7 +728,7 @@ namespace ReceiverManager
                         }
                         if (!string.IsNullOrEmpty(strError) && IsErrorForApprovedScanning(errorGroup) == false)
                         {
-                            if (StateForScanning == StateForScanningEnum.StopScanningProcess)
+                            if (StateForScanning == StateForScanningEnum.FetchInformationFromDetectedReceivers)
                             {
                                 // After a StopScanning pass ends in an error, the retry wait is
                                 // set to _errorCodeStartNumber instead of a random value.
@@ -808,7 +808,7 @@ namespace ReceiverManager
                         RetryCountForScanning++;
                         randomWaitTime = GetRandomWaitTimeForRestartScan();
                     }
-                    else if (StateForScanning == StateForScanningEnum.WaitForUserAction)
+                    else if (StateForScanning == StateForScanningEnum.StopScanningProcess)
                     {
                         foreach (var rec in Receivers)
                         {

@@ -23,6 +23,7 @@ namespace Talon.Tests.ReceiverManagerTests
     {
         private const int Port = 21366;
         private readonly Process _array;
+        private readonly ManualResetEventSlim _arrayListening = new ManualResetEventSlim();
         private readonly ProjectInfo _project;
         private readonly Ethernet _ethernet;
         private readonly global::ReceiverManager.ReceiverManager _manager;
@@ -38,6 +39,11 @@ namespace Talon.Tests.ReceiverManagerTests
                 RedirectStandardInput = true,
                 RedirectStandardOutput = true
             });
+            _array.OutputDataReceived += (sender, e) =>
+            {
+                if (e.Data != null && e.Data.Contains("listening for broadcasts"))
+                    _arrayListening.Set();
+            };
             _array.BeginOutputReadLine();
 
             NetworkAddressSettings.RequiredIpAddressForRaptor = "127.0.0.1";
@@ -70,7 +76,7 @@ namespace Talon.Tests.ReceiverManagerTests
                 if (state == StateForScanningEnum.None)
                     scanDone.Set();
             };
-            Thread.Sleep(500); // the stand-in binds its sockets
+            Assert.True(_arrayListening.Wait(20000), "the stand-in did not start");
 
             var start = _manager.StartDetectionOfReceivers(ScanModeForReceiversEnum.FetchSettingsUponAbortion, 1000, 1, false);
 
