@@ -353,6 +353,8 @@ namespace ReceiverManager
 
         private MeasureEventArgs RaiseMeasureProgress(MeasureStartAndStopStatesEnum state, SuccessEnum success, string error)
         {
+            // The keep-alive handling reads the state (wheel ticks while measuring).
+            _startAndStopMeasureState = state;
             var e = new MeasureEventArgs(state, success) { Error = error };
             _eventAggregator?.GetEvent<MeasureStartStopEvent>().Publish(e);
             StartAndStopMeasureProgressEvent?.Invoke(state, e);
@@ -423,11 +425,17 @@ namespace ReceiverManager
                         tracesReceived[i] = _project.GetChannelData(i)?.LastTracesNumber ?? 0;
                     }
                     int maxTracesReceived = tracesReceived.Max();
+                    var missedBeforeWarning = _measureSettingsToUse?.MissedTracesInRowBeforeWarning ?? 0;
                     for (int i = 0; i < tracesReceived.Length; i++)
                     {
-                        if (maxTracesReceived - tracesReceived[i] > Constants.MissedTracesInaRowBeforeError)
+                        var missed = maxTracesReceived - tracesReceived[i];
+                        if (missed > Constants.MissedTracesInaRowBeforeError)
                         {
                             Project_ChannelStateChangedEvent(ChannelStatusEnum.MissedTracesInaRowBeforeError, i);
+                        }
+                        else if (missedBeforeWarning > 0 && missed > missedBeforeWarning)
+                        {
+                            Project_ChannelStateChangedEvent(ChannelStatusEnum.MissedTracesForWarningLevel, i);
                         }
                     }
                 }
