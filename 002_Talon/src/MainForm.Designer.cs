@@ -61,7 +61,6 @@ namespace Talon
             this.hideContainerBottom.SuspendLayout();
             this.dockPanelLogView.SuspendLayout();
             this.dockPanel2_Container.SuspendLayout();
-            ((System.ComponentModel.ISupportInitialize)(this.listBoxControlLogMessages)).BeginInit();
             this.dockPanel2.SuspendLayout();
             this.controlContainer1.SuspendLayout();
             ((System.ComponentModel.ISupportInitialize)(this.panelControlTestTools)).BeginInit();
@@ -528,7 +527,6 @@ namespace Talon
             this.hideContainerBottom.ResumeLayout(false);
             this.dockPanelLogView.ResumeLayout(false);
             this.dockPanel2_Container.ResumeLayout(false);
-            ((System.ComponentModel.ISupportInitialize)(this.listBoxControlLogMessages)).EndInit();
             this.dockPanel2.ResumeLayout(false);
             this.controlContainer1.ResumeLayout(false);
             ((System.ComponentModel.ISupportInitialize)(this.panelControlTestTools)).EndInit();
