@@ -5,15 +5,16 @@ using System.Linq;
 using System.Net;
 using System.Threading;
 using System.Threading.Tasks;
-using Prism.Events;
-using QuadaLor.Core;
-using QuadaLor.Ethernet;
-using RaptorData;
-using ReceiverManager;
 using Xunit;
 
 namespace Talon.Tests.ReceiverManagerTests
 {
+    using global::Prism.Events;
+    using global::QuadaLor.Core;
+    using global::QuadaLor.Ethernet;
+    using global::RaptorData;
+    using global::ReceiverManager;
+
     /// <summary>
     /// The receiver manager finds the receivers of the radar array stand-in (stubs/RadarArray) over
     /// loopback, as it finds a real array.

@@ -1,15 +1,16 @@
 using System;
 using System.Collections.Generic;
-using Prism.Events;
-using QuadaLor.Core;
-using RaptorData;
-using ReceiverManager;
 using Xunit;
 using GpsManager = ReceiverManager.GpsManager;
 using TotalStationManager = ReceiverManager.TotalStationManager;
 
 namespace Talon.Tests.ReceiverManagerTests
 {
+    using global::Prism.Events;
+    using global::QuadaLor.Core;
+    using global::RaptorData;
+    using global::ReceiverManager;
+
     /// <summary>
     /// GPS (NMEA GGA) and total station (37/38/39 lines) input as the positioning service hands it
     /// to the project.

@@ -1,9 +1,10 @@
 using System;
 using System.ComponentModel;
-using QuadaLor.Core;
 
 namespace Talon.Tests.ReceiverManagerTests
 {
+    using global::QuadaLor.Core;
+
     /// <summary>
     /// Project settings with default values, for a receiver manager made outside the program.
     /// </summary>

@@ -3,15 +3,16 @@ using System.Linq;
 using System.Net;
 using System.Net.Sockets;
 using System.Threading.Tasks;
-using Prism.Events;
-using QuadaLor.Core;
-using QuadaLor.Ethernet;
-using RaptorData;
-using ReceiverManager;
 using Xunit;
 
 namespace Talon.Tests.ReceiverManagerTests
 {
+    using global::Prism.Events;
+    using global::QuadaLor.Core;
+    using global::QuadaLor.Ethernet;
+    using global::RaptorData;
+    using global::ReceiverManager;
+
     /// <summary>
     /// Commands of both packet structures as the receiver manager sends them over the UDP link,
     /// answered by a socket that stands where receiver 300 (127.10.1.44) would be.
