@@ -123,7 +123,7 @@ namespace Talon.Controls
             List<IChannelConfigurationForArray> definedChannelConfigurations = null;
             if (CoreService.DefinedChannelConfigurations != null)
             {
-                // Setups with an empty Id are always dropped. ConfigurationBuilder setups are
+                // Setups with an empty Id are always dropped. Reconstructed setups are
                 // hidden unless one is the currently selected setup, so the selection stays in the
                 // list.
                 definedChannelConfigurations = CoreService.DefinedChannelConfigurations.Where(o =>
@@ -415,7 +415,7 @@ namespace Talon.Controls
 
         private void LayoutView1_CustomCardLayout(object sender, LayoutViewCustomCardLayoutEventArgs e)
         {
-            // ConfigurationBuilder setups have their settings icon hidden on their own card.
+            // Reconstructed setups have their settings icon hidden on their own card.
             if (layoutView1.GetRow(e.RowHandle) is IChannelConfigurationForArray channelConfig && channelConfig.ConfigurationType == ConfigurationTypeEnum.Reconstructed)
             {
                 var name = layoutView1.Columns[layoutViewColumnSettingImage.Name].LayoutViewField.Name;

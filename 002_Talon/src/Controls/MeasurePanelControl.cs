@@ -285,7 +285,7 @@ namespace Talon.Controls
             if (CoreService.DefinedChannelConfigurations != null && CoreService.DefinedChannelConfigurations.Count > 0)
             {
                 Guid channelId = Properties.Settings.Default.LastSelectedChannelConfiguration;
-                // Only array configurations with a real id that are not MultiArray can be chosen.
+                // Only array configurations with a real id that are not Reconstructed can be chosen.
                 // When receivers are known, the list is narrowed to the current receiver or
                 // generic ones (ReceiverId 0) with exactly the current swath channel count. The
                 // list may end up empty.
@@ -299,7 +299,7 @@ namespace Talon.Controls
                          (o.Count == baseProject.ChannelCountForCurrentSwath))).ToList();
                 }
 
-                // With no stored choice, the cloned configuration is kept unless it is MultiArray.
+                // With no stored choice, the cloned configuration is kept unless it is Reconstructed.
                 // In that case it is replaced by the first candidate, or by null when there is
                 // none.
                 if (channelId == Guid.Empty)
@@ -324,7 +324,7 @@ namespace Talon.Controls
                         projectInfo.ChannelConfiguration = chConf;
 
                     // If the stored id is no longer a candidate, the cloned configuration stays,
-                    // but only if it is not MultiArray.
+                    // but only if it is not Reconstructed.
                     if (projectInfo.ChannelConfiguration == null ||
                         projectInfo.ChannelConfiguration.ConfigurationType == ConfigurationTypeEnum.Reconstructed)
                     {

@@ -111,7 +111,7 @@ namespace Talon.Controls
             switch (SettingType)
             {
                 case SettingTypeEnum.Depth:
-                    // When the scale is USUnit the field is a depth; for any other scale the title
+                    // When the scale is Depth the field is a depth; for any other scale the title
                     // reads as a time window in nanoseconds.
                     DepthScaleEnum depthScale = (DepthScaleEnum)Settings.Default.ScaleUnitForDepthInRadarGram;
                     if (depthScale == DepthScaleEnum.Depth)
@@ -178,7 +178,7 @@ namespace Talon.Controls
                     }
                     else
                     {
-                        // For scales other than Meters and USUnit, a 0.1 step is converted to a
+                        // For scales other than Depth, a 0.1 step is converted to a
                         // whole sample count and back, so each spin moves by a whole number of
                         // samples.
                         int sampleIncrease = Utility.GetSamplesFromDepthForProject(Project, depthScale, Constants.UnitSystem, CoreService.ConvertToMeterOrFeetFromMeter(unitSystem, increment), Settings.Default.SoilVelocity);
@@ -325,7 +325,7 @@ namespace Talon.Controls
                 {
                     case SettingTypeEnum.Depth:
                         DepthScaleEnum depthScale = (DepthScaleEnum)Settings.Default.ScaleUnitForDepthInRadarGram;
-                        // Depth is converted to meters only for the USUnit scale; any other scale
+                        // Depth is converted to meters only for the Depth scale; any other scale
                         // passes the value straight to the sample conversion.
                         if (depthScale == DepthScaleEnum.Depth)
                             value = CoreService.ConvertToMeterFromMeterOrFeet(unitSystem, value);

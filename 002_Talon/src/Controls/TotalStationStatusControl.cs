@@ -111,13 +111,13 @@ namespace Talon.Controls {
                 this.labelControlStatus.BeginInvoke(new Action(() => SetStatus(status)));
 
             } else {
-                // Normal, RtkUnknownData and GpsUnknownData all keep these defaults and show OK.
+                // Ok and None keep these defaults and show OK.
                 Color color = Constants.ColorOk;
                 string message = "OK";
 
                 switch (status) {
                     case PositioningSystemStatusEnum.Warning:
-                        // TsUnknownData is read against the last stored total station state.
+                        // Warning is read against the last stored total station state.
                         // Unknown means nothing has been received, so it is shown as an error,
                         // while other states are warnings named after the enum value.
                         if (_totalStationStatus != TotalStationManager.ReceivedDataStatusEnum.Unknown) {
@@ -158,8 +158,8 @@ namespace Talon.Controls {
         #region Events
         private void TotalStationManager_TotalStationStatusChangedEvent(TotalStationManager.ReceivedDataStatusEnum obj) {
             _totalStationStatus = obj;
-            // Only Unknown is reported as Normal; every other state, including Values, goes
-            // through the TsUnknownData branch.
+            // Only Unknown is reported as Ok; every other state, including Values, goes
+            // through the Warning branch.
             SetStatus(obj == TotalStationManager.ReceivedDataStatusEnum.Unknown ? PositioningSystemStatusEnum.Ok : PositioningSystemStatusEnum.Warning);
         }
 
