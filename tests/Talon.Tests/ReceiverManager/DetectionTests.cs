@@ -33,7 +33,7 @@ namespace Talon.Tests.ReceiverManagerTests
         {
             var exe = Path.GetFullPath(Path.Combine(Path.GetDirectoryName(typeof(DetectionTests).Assembly.Location), "../../../../../stubs/RadarArray/bin/Debug/net48/RadarArray.exe"));
             var onMono = Type.GetType("Mono.Runtime") != null;
-            var arguments = $"--serials 300,301 --bind-prefix 127.10 --broadcast 127.255.255.255 --port {Port} --stdin";
+            var arguments = $"--serials 300,301,302 --bind-prefix 127.10 --broadcast 127.255.255.255 --port {Port} --stdin";
             _array = Process.Start(new ProcessStartInfo(onMono ? "mono" : exe, (onMono ? $"\"{exe}\" " : "") + arguments)
             {
                 UseShellExecute = false,
@@ -90,12 +90,14 @@ namespace Talon.Tests.ReceiverManagerTests
         {
             Detect();
 
-            var receivers = _manager.ReceiverList;
-            Assert.Equal(new[] { "127.10.1.44", "127.10.1.45" }, receivers.Select(o => o.IpEndPoint.Address.ToString()).OrderBy(o => o));
-            var master = receivers.Single(o => o.IpEndPoint.Address.ToString() == "127.10.1.44");
-            Assert.Equal(ReceiverProductionLineEnum.Master, master.ReceiverProductionLine);
-            Assert.Equal(ReceiverRoleEnum.Left, master.ReceiverRole);
-            Assert.Equal(ReceiverRoleEnum.Right, receivers.Single(o => o != master).ReceiverRole);
+            // Left to right as the stand-in chains them: 300, 301, 302; the left one is the master.
+            var receivers = _manager.ReceiverList.ToDictionary(o => o.IpEndPoint.Address.ToString());
+            Assert.Equal(new[] { "127.10.1.44", "127.10.1.45", "127.10.1.46" }, receivers.Keys.OrderBy(o => o));
+            Assert.Equal(ReceiverRoleEnum.Left, receivers["127.10.1.44"].ReceiverRole);
+            Assert.Equal(ReceiverRoleEnum.Centre, receivers["127.10.1.45"].ReceiverRole);
+            Assert.Equal(ReceiverRoleEnum.Right, receivers["127.10.1.46"].ReceiverRole);
+            Assert.Same(receivers["127.10.1.44"], receivers["127.10.1.45"].ConnectionToLeft);
+            Assert.Equal(ReceiverProductionLineEnum.Master, receivers["127.10.1.44"].ReceiverProductionLine);
         }
 
         [Fact]
