@@ -4,6 +4,7 @@ using System.IO;
 using System.Linq;
 using System.Text;
 using QuadaLor.Core;
+using QuadaLor.Core.NET;
 using RaptorData;
 
 namespace ReceiverManager
@@ -66,7 +67,7 @@ namespace ReceiverManager
         {
             if (!CommandIds.TryGetValue(command, out var ids))
                 return null;
-            var payload = data as byte[] ?? new byte[0];
+            var payload = data as byte[] ?? CreatePayload(command, data);
             var frame = new byte[8 + payload.Length];
             frame[0] = Sync1;
             frame[1] = Sync2;
@@ -82,8 +83,35 @@ namespace ReceiverManager
         }
 
         /// <summary>
+        /// Payload of a command: CFG-MSG switching GGA on (class F0, id 00, rate 1), CFG-CFG saving
+        /// the whole configuration, CFG-GNSS from the configurations given; the other commands
+        /// without data are sent without payload (they poll the current setting).
+        /// </summary>
+        private static byte[] CreatePayload(UbloxCommandEnum command, object data)
+        {
+            switch (command)
+            {
+                case UbloxCommandEnum.EnableGGA:
+                    return new byte[] { 0xF0, 0x00, 0x01 };
+                case UbloxCommandEnum.SaveConfig:
+                    // clear mask, save mask (all sections), load mask
+                    return new byte[] { 0, 0, 0, 0, 0xFF, 0xFF, 0, 0, 0, 0, 0, 0 };
+                case UbloxCommandEnum.GNSSsystemConfiguration when data is GnssConfigurations configurations:
+                    var payload = new List<byte> { configurations.msgVer, configurations.numTrkChHw, configurations.numTrkChUse, (byte)configurations.Configurations.Count };
+                    foreach (var c in configurations.Configurations)
+                    {
+                        payload.AddRange(new[] { (byte)c.GnssSystem, c.ResTrkCh, c.MaxTrkCh, c.Reserved1 });
+                        payload.AddRange(BitConverter.GetBytes(c.Flags)); // UBX fields are little-endian
+                    }
+                    return payload.ToArray();
+                default:
+                    return new byte[0];
+            }
+        }
+
+        /// <summary>
         /// Interprets the message between start and end (inclusive): a UBX frame (ACK-ACK,
-        /// ACK-NAK, CFG-GNSS) or an NMEA sentence.
+        /// ACK-NAK, CFG-GNSS; other UBX messages are of unknown type) or an NMEA sentence.
         /// </summary>
         public static ResultStatus<UbloxMessage> InterpretMessage(byte[] data, int start, int end)
         {
@@ -118,15 +146,24 @@ namespace ReceiverManager
                     message.ClassId = data[start + 6];
                     message.MessageId = data[start + 7];
                 }
-                else if (classId == 0x06 && messageId == 0x3E)
+                else if (classId == 0x06 && messageId == 0x3E && length >= 4)
                 {
                     message.UbloxMessageType = UbloxMessageTypeEnum.GnssConfig;
-                    message.UbloxMessageResult = data.Skip(start + 6).Take(length).ToArray();
-                }
-                else
-                {
-                    result.SetError((int)ErrorCodes.UBlox_WrongClassId, $"Unexpected u-blox message {classId:X2}-{messageId:X2}");
-                    return result;
+                    var p = start + 6;
+                    var configurations = new GnssConfigurations { msgVer = data[p], numTrkChHw = data[p + 1], numTrkChUse = data[p + 2] };
+                    for (int i = 0; i < data[p + 3] && 4 + 8 * (i + 1) <= length; i++)
+                    {
+                        var block = p + 4 + 8 * i;
+                        configurations.Configurations.Add(new GnssConfig
+                        {
+                            GnssSystem = (GnssSystemEnum)data[block],
+                            ResTrkCh = data[block + 1],
+                            MaxTrkCh = data[block + 2],
+                            Reserved1 = data[block + 3],
+                            Flags = BitConverter.ToInt32(data, block + 4)
+                        });
+                    }
+                    message.UbloxMessageResult = configurations;
                 }
                 result.ReturnValue = message;
                 return result;
