@@ -1,0 +1,96 @@
+using System;
+using System.Drawing;
+using System.IO;
+using System.Linq;
+using System.Net;
+using System.Windows.Forms;
+using Microsoft.Extensions.DependencyInjection;
+using Prism.Events;
+using QuadaLor.Core;
+using RaptorData;
+using Talon.Controls;
+using Xunit;
+
+namespace Talon.Tests.App
+{
+    /// <summary>
+    /// The radargram view: the channel view, built as the main window builds it, draws the traces of
+    /// the project's first channel, one column per trace.
+    /// </summary>
+    public class RadargramTests : IDisposable
+    {
+        private readonly string _root = Path.Combine(Path.GetTempPath(), "RadargramTests_" + Guid.NewGuid().ToString("N"));
+
+        public void Dispose()
+        {
+            if (Directory.Exists(_root))
+                Directory.Delete(_root, true);
+        }
+
+        /// <summary>
+        /// A measuring project with one two-channel receiver; traces 1-10 are flat, 11-20 alternate
+        /// between strong positive and negative samples.
+        /// </summary>
+        private ProjectInfo ProjectWithTraces()
+        {
+            var services = new ServiceCollection();
+            services.AddSingleton<IProject, ProjectInfo>();
+            services.AddSingleton<IProjectDataManager, ProjectFileDataHandler>();
+            services.AddSingleton<ILogger, Logger2>();
+            services.AddSingleton<IEventAggregator, EventAggregator>();
+            var project = (ProjectInfo)services.BuildServiceProvider().GetRequiredService<IProject>();
+            Assert.True(project.SetProjectDirectory(_root, true).IsSuccess);
+            project.Samples = 64;
+            project.TriggerSourceType = TriggerSourceEnum.Time;
+            var receiver = ProjectInfo.CreateReceiver(new IPEndPoint(IPAddress.Loopback, 1365));
+            receiver.AntennaID = 45;
+            receiver.SamplesToUse = project.Samples;
+            receiver.InternalChannelSetting = 255;
+            project.Receivers.Add(receiver);
+            project.Receivers.ArrayInformation.Count = 1;
+            project.Receivers.ArrayInformation[0].MasterReceiverIndex = 0;
+            project.CreateOrUpdateChannelDataForReceivers(false);
+            Assert.True(project.PrepareForMeasure(100, false, false, false, out var error), error);
+            project.MeasureStarted();
+            foreach (var n in Enumerable.Range(1, 20))
+            {
+                var trace = new TraceData(16, project.Samples) { TraceNumber = (uint)n };
+                for (int i = 0; i < trace.Samples16.Length; i++)
+                    trace.Samples16[i] = (short)(n <= 10 ? 0 : (i % 2 == 0 ? 20000 : -20000));
+                project.GetChannelDataInternal(0).AddTrace(trace);
+            }
+            project.MeasureStopped();
+            return project;
+        }
+
+        [Fact]
+        public void ChannelView_DrawsEachTraceOfTheChannel()
+        {
+            var project = ProjectWithTraces();
+            var view = new ChannelViewControl(1) { Dock = DockStyle.Fill };
+            view.InitializeControl(project);
+            view.AddFilter(new GainAndContrastFilter(project.Samples, project.BitMode, project.SamplingFrequencyFromFirstChannel));
+            using (var form = new Form { ClientSize = new Size(400, 300) })
+            {
+                form.Controls.Add(view);
+                form.Show();
+                Application.DoEvents();
+                view.RefreshView(ChannelViewControl.RefreshEnum.ReloadRadarData);
+                Application.DoEvents();
+                view.LoadTraceDataFromProject();
+
+                var radargram = view.RadargramForFirstShownChannel;
+                Assert.Equal(20u, radargram.TraceCountReceived);
+                using (var bitmap = new Bitmap(radargram.Width, radargram.Height))
+                {
+                    radargram.DrawToBitmap(bitmap, new Rectangle(Point.Empty, radargram.Size));
+                    // Below the axis strip: column 2 holds trace 3 (flat), column 15 trace 16.
+                    int top = radargram.Height - project.Samples;
+                    Assert.Equal(bitmap.GetPixel(2, top + 10), bitmap.GetPixel(2, top + 11));
+                    Assert.NotEqual(bitmap.GetPixel(15, top + 10), bitmap.GetPixel(15, top + 11));
+                    Assert.NotEqual(bitmap.GetPixel(2, top + 10), bitmap.GetPixel(15, top + 10));
+                }
+            }
+        }
+    }
+}
