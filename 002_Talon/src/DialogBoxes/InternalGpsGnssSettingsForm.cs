@@ -11,16 +11,19 @@ namespace Talon.DialogBoxes
     /// <summary>
     /// Chooses which satellite systems the receiver's internal GNSS uses. The choice is kept as
     /// JSON in GnssSettingsForInternalGps, which the receiver manager sends to the internal GPS
-    /// when it initializes it.
+    /// when it initializes it. When a master receiver is connected, its current configuration
+    /// (CFG-GNSS, with the channel counts of the device) is asked for and shown.
     /// </summary>
     public class InternalGpsGnssSettingsForm : XtraForm
     {
+        private readonly IReceiverManager _receiverManager;
         private readonly IProjectSettingsService _projectSettingsService;
-        private readonly GnssConfigurations _configurations;
+        private GnssConfigurations _configurations;
         private readonly CheckEdit[] _checkEdits;
 
         public InternalGpsGnssSettingsForm(IReceiverManager receiverManager, IProjectSettingsService projectSettingsService)
         {
+            _receiverManager = receiverManager;
             _projectSettingsService = projectSettingsService;
 
             Text = "Internal GNSS settings";
@@ -69,6 +72,34 @@ namespace Talon.DialogBoxes
             AcceptButton = simpleButtonOk;
             CancelButton = simpleButtonCancel;
             ClientSize = new Size(224, y + 40);
+        }
+
+        protected override void OnLoad(EventArgs e)
+        {
+            base.OnLoad(e);
+            // Without data the command polls the current setting; the answer comes back through
+            // the callback.
+            var project = _receiverManager?.Project;
+            var master = project?.GetMasterReceiver(project.ExternalGpsArrayIndex);
+            if (master != null)
+            {
+                _ = _receiverManager.PerformUbloxCommandAsync(master, UbloxCommandEnum.GNSSsystemConfiguration, ConfigurationReceived);
+            }
+        }
+
+        private void ConfigurationReceived(object result)
+        {
+            if (result is GnssConfigurations configurations && !IsDisposed)
+            {
+                BeginInvoke(new Action(() =>
+                {
+                    _configurations = configurations;
+                    foreach (var checkEdit in _checkEdits)
+                    {
+                        checkEdit.Checked = _configurations.GetGnssConfig((GnssSystemEnum)checkEdit.Tag).IsEnabled;
+                    }
+                }));
+            }
         }
 
         private void SimpleButtonOk_Click(object sender, EventArgs e)
