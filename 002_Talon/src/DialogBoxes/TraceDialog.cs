@@ -192,9 +192,9 @@ namespace Talon.DialogBoxes
             // Runs on every close, whatever the result, and so does CleanUp below.
             traceViewControl1.SetFunctionalityLevel(SingleTraceViewControl.FunctionEnum.NonExclusive);
 
-            // Only a saved session that opened time-zero adjustment sends
-            // DTM_DisableKeepAlitePolling to every receiver, without waiting for replies. Cancel,
-            // Close or saving without activation skip it.
+            // Only a saved session that opened time-zero adjustment sends the keep-alive command
+            // (without a value: it asks for the interval) to every receiver, without waiting for
+            // replies. Cancel, Close or saving without activation skip it.
             if (DialogResult == DialogResult.OK && timeZeroAdjustmentActivated)
             {
                 for (var i = 0; i < ReceiverManager.ReceiverList.Count; i++)
