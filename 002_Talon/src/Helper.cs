@@ -798,7 +798,7 @@ namespace Talon
         }
 
         /// <summary>
-        /// Overwrites "wheels.cnf" in version 2 and keeps only QUADALOR wheels. The fields are
+        /// Overwrites "wheels.cnf" in version 2 and keeps only defined (FromDefinition) wheels. The fields are
         /// tab-separated in the order the loader expects, so a wheel name must not contain a tab. A
         /// null or empty folder means the default folder.
         /// </summary>

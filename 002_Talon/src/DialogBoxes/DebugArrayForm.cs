@@ -303,7 +303,7 @@ namespace Talon.DialogBoxes
                                 // Reading sync in
                                 for (int i = 0; i < this.ReceiverList.Count; i++)
                                 {
-                                    // This read-back sends SetDebugSyncOut without an argument and
+                                    // This read-back sends ARRAY_DETECTION_SYNC without an argument and
                                     // takes word 0 of the reply, not word 1. Bit 9 (0x200) is the
                                     // return signal and bit 12 (0x1000) is sync in, the same bit
                                     // as SYNC_IN.

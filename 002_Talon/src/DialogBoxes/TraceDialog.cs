@@ -393,7 +393,7 @@ namespace Talon.DialogBoxes
             {
                 // Settings are built from the first receiver and the two stack controls, then
                 // applied to all receivers. ChannelSettings takes the first receiver's
-                // InternalChannelSetting only in ExternalChannels mode, and 255 otherwise.
+                // InternalChannelSetting only in OneReceiver mode, and 255 otherwise.
                 var mode = (ReceiverConfigurationModeEnum)Settings.Default.ReceiverMode;
                 var receive = ProjectData.ReceiverList.First();
                 var setting = new ReceiverSettings

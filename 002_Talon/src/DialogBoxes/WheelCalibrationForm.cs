@@ -353,7 +353,7 @@ namespace Talon.DialogBoxes
                     labelControlGpsState.Text = Resources.ManualSetDistance_Text;
                     break;
                 case ModeEnum.PositioningSystem:
-                    // Qube3 is shown as GPS, and every other positioning system as a total
+                    // GPS is shown as GPS, and every other positioning system as a total
                     // station.
                     labelControlGpsState.Text = Project.PositioningSystem == PositioningSystemEnum.GPS 
                         ?  "GPS" : 
