@@ -20,7 +20,7 @@ namespace CommonControls
         #region Variables
         
         /// <summary>
-        /// Set on an abort click and cleared only when the scan state returns to NotScanning, so
+        /// Set on an abort click and cleared only when the scan state returns to None, so
         /// the button keeps showing the aborting caption until the stop completes.
         /// </summary>
         private bool abortPending;

@@ -76,6 +76,16 @@ namespace CommonControls
         public enum FunctionEnum
         {
             /// <summary>
+            /// Dragging up or down moves time zero of the channel. The default (0).
+            /// </summary>
+            Adjust,
+
+            /// <summary>
+            /// Shows the threshold and the first arrival found with it.
+            /// </summary>
+            Transform,
+
+            /// <summary>
             /// The raw trace, no filters and no mouse functions.
             /// </summary>
             Real,
@@ -84,16 +94,6 @@ namespace CommonControls
             /// Shows the filtered trace only; the mouse selects the view.
             /// </summary>
             NonExclusive,
-
-            /// <summary>
-            /// Dragging up or down moves time zero of the channel.
-            /// </summary>
-            Adjust,
-
-            /// <summary>
-            /// Shows the threshold and the first arrival found with it.
-            /// </summary>
-            Transform,
 
             /// <summary>
             /// For the HF test: clicks mark samples and report them.
