@@ -557,8 +557,14 @@ namespace DevExpress.XtraVerticalGrid
             PlaceEditor();
             _editor.Focus();
             InvalidateRow(row);
-            if (byMouse && _editor is TextBox && edit != null)
-                BeginInvoke(new Action(() => RepositoryItemEvents.RaiseClick(edit, _editor)));
+            if (byMouse && _editor is TextBox textEditor && edit != null)
+                BeginInvoke(new Action(() => RepositoryItemEvents.RaiseClick(edit, textEditor)));
+            if (byMouse && _editor is ComboBox combo)
+                BeginInvoke(new Action(() =>
+                {
+                    if (!combo.IsDisposed)
+                        combo.DroppedDown = true;
+                }));
         }
 
         private Control CreateLookUpEditor(BaseRow row, RepositoryItemLookUpEdit lookUp, object value)

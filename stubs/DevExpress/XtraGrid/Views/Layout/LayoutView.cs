@@ -389,7 +389,7 @@ namespace DevExpress.XtraGrid.Views.Layout
             {
                 var textBounds = new Rectangle(inner.X, inner.Y, field.TextSize.Width + 4, inner.Height);
                 TextRenderer.DrawText(graphics, column.GetTextCaption() + ":", Font, textBounds, SystemColors.GrayText,
-                    TextFormatFlags.VerticalCenter | TextFormatFlags.Left | TextFormatFlags.NoPrefix);
+                    TextFormatFlags.VerticalCenter | TextFormatFlags.Left | TextFormatFlags.NoPrefix | TextFormatFlags.SingleLine | TextFormatFlags.EndEllipsis);
                 int distance = (_view.TemplateCard?.OptionsItemText.TextToControlDistance ?? 5) + field.TextSize.Width;
                 inner = new Rectangle(inner.X + distance, inner.Y, Math.Max(1, inner.Width - distance), inner.Height);
             }
