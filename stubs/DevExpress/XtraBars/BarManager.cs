@@ -310,6 +310,7 @@ namespace DevExpress.XtraBars
                 strip = new ToolStrip { GripStyle = OptionsBar.DrawDragBorder ? ToolStripGripStyle.Visible : ToolStripGripStyle.Hidden };
             strip.Text = Text;
             strip.Visible = Visible;
+            strip.Tag = this;
             if (DockStyle == BarDockStyle.Left || DockStyle == BarDockStyle.Right)
             {
                 strip.LayoutStyle = ToolStripLayoutStyle.VerticalStackWithOverflow;
@@ -474,7 +475,8 @@ namespace DevExpress.XtraBars
             }
         }
 
-        /// <summary>Replaces the shown strips; the control grows to hold them.</summary>
+        /// <summary>Replaces the shown strips; the control grows to hold them (a strip counts when its bar
+        /// is visible: before the form is shown no strip reports itself visible).</summary>
         internal void SetStrips(IList<ToolStrip> strips)
         {
             SuspendLayout();
@@ -485,9 +487,9 @@ namespace DevExpress.XtraBars
             ResumeLayout(true);
             bool horizontal = Dock == System.Windows.Forms.DockStyle.Top || Dock == System.Windows.Forms.DockStyle.Bottom;
             if (horizontal)
-                Height = strips.Where(o => o.Visible).Sum(o => o.PreferredSize.Height);
+                Height = strips.Where(o => o.Tag is Bar bar ? bar.Visible : o.Visible).Sum(o => o.PreferredSize.Height);
             else
-                Width = strips.Where(o => o.Visible).Sum(o => o.PreferredSize.Width);
+                Width = strips.Where(o => o.Tag is Bar bar ? bar.Visible : o.Visible).Sum(o => o.PreferredSize.Width);
         }
     }
 
