@@ -172,7 +172,7 @@ namespace Talon.Controls
                 if (gpsLevelArray == null || gpsLevelArray.Length != levels.Length)
                 {
                     gpsLevelArray = levels
-                        .Select(o => o != GpsFixLevelsEnum.Invalid &&
+                        .Select(o => o != GpsFixLevelsEnum.Estimated &&
                                      o != GpsFixLevelsEnum.ManualInputMode &&
                                      o != GpsFixLevelsEnum.SimulationMode).ToArray();
                 }
