@@ -323,7 +323,7 @@ namespace Talon
 
         private void RaptorManager_StartAndStopMeasureProgressEvent(MeasureStartAndStopStatesEnum state, MeasureEventArgs e)
         {
-            // The side panel and the views follow the measure state (close button, channel view).
+            // A started measure shows the channel view; the side panel follows the measure state.
             if (state == MeasureStartAndStopStatesEnum.MeasureStarted)
             {
                 _stopMeasurePending = false;
@@ -331,7 +331,10 @@ namespace Talon
                 {
                     SetActiveView(MainViewEnum.ChannelView);
                 }
-                CreateOrUpdateRadarViews();
+                else
+                {
+                    CreateOrUpdateRadarViews();
+                }
             }
 
             UpdateSidePanel();
@@ -617,7 +620,7 @@ namespace Talon
 
         private void ChannelViewControl_ChannelSelected(int channelIndex)
         {
-            // The selected channel's receiver is shown in the bar; the map follows the channel.
+            // The selected channel is shown in the status line.
             SetBarItemText(barStaticItem1, $"Channel:{channelIndex + 1}");
         }
 
@@ -1001,7 +1004,7 @@ namespace Talon
 
         private void TraceViewForm_TraceAndSampleSelected(uint traceNumber, int sample, bool selected)
         {
-            // The sample picked in the calibration form is marked in the radargram as well.
+            // The trace and sample picked in the calibration form go to the log.
             Logger.WriteLog(LogLevelEnum.Info, $"Trace {traceNumber}, sample {sample} {(selected ? "selected" : "deselected")}");
         }
 
@@ -1016,8 +1019,7 @@ namespace Talon
 
         private void RadargramForFirstShownChannel_TraceSelected(uint traceNumber, int sample, bool selected)
         {
-            // Developer mode: the trace picked in the radargram is shown in the calibration form's
-            // single trace view when that form is open.
+            // Developer mode: the trace and sample picked in the radargram go to the log.
             if (selected)
             {
                 Logger.WriteLog(LogLevelEnum.Info, $"Radargram trace {traceNumber}, sample {sample} selected");
