@@ -875,6 +875,8 @@ namespace RaptorData
                     // when a manager exists.
                     throw new Exception("This is not a supported mode for flush data!");
                 case FlushModeEnum.CreateMissingTracesAndFlush:
+                    // The traces the manager still holds (fewer than a block of 200) are written out.
+                    _channelDataManager?.WriteTraces(null);
                     if (StopPendingUntilLastTrace > 0)
                     {
                         if (_channelDataManager != null)

@@ -153,6 +153,9 @@ namespace QuadaLor.Ethernet
                 {
                     socket = new Socket(AddressFamily.InterNetwork, SocketType.Dgram, ProtocolType.Udp) { EnableBroadcast = true };
                     socket.ReceiveBufferSize = Constants.MaxEthernetIncomingBufferSize;
+                    // Mono turns address reuse on by default; a port already in use must fail
+                    // (PortsNotFree) instead of sharing its packets with the other listener.
+                    socket.SetSocketOption(SocketOptionLevel.Socket, SocketOptionName.ReuseAddress, false);
                 }
                 catch (Exception e)
                 {

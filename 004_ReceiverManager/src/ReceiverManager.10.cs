@@ -466,11 +466,11 @@ namespace ReceiverManager
                         var useTimeout = timeout == 0 ? _timeoutForAnswer : timeout;
                         bool retry = false;
                         StatusMessageEnum messageEnum;
-                        // On the first timeout with the standard timeout, the global answer
-                        // timeout and KeepAliveMaximumAge are each raised by 100 ms. The wait is
-                        // then repeated for 100 ms, and this keeps going while the timeout stays
-                        // below 1500 ms. For example, 1000 ms grows to 1100 after one retry. A
-                        // timeout given by the caller is not retried.
+                        // On a timeout with the standard timeout, the global answer timeout and
+                        // KeepAliveMaximumAge are each raised by 100 ms for the commands that
+                        // follow, while the timeout stays below 1500 ms. For example, 1000 ms
+                        // grows to 1100. A timeout given by the caller raises nothing. The command
+                        // itself stays timed out: WaitForAnswers has dropped its pending packets.
                         while (true)
                         {
                             messageEnum = WaitForAnswers(useTimeout, out error, true);
@@ -491,8 +491,6 @@ namespace ReceiverManager
                                     retry = true;
                                     _timeoutForAnswer += 100;
                                     Constants.KeepAliveMaximumAge += 100;
-                                    useTimeout = 100;
-                                    continue;
                                 }
                             }
                             break;

@@ -418,7 +418,7 @@ namespace ReceiverManager
                             _project.ProjectStatus.MeasureOngoing = true;
                             _project.SetDataPacketsPerTrace(GetNumberOfFramesPerTrace(project.Samples));
                             _logger.WriteLog(LogLevelEnum.Info, $"Start measure prepared! Samples:{_project.Samples}");
-                            _project.ProjectStatus.Clear(ClearEnum.All);
+                            _project.ProjectStatus.Clear(ClearEnum.OnlyCurrentMeasureStatus);
 
 
                             if (project.TriggerSourceType != TriggerSourceEnum.Manual)

@@ -314,9 +314,19 @@ namespace ReceiverManager
                         return new MeasureEventArgs(MeasureStartAndStopStatesEnum.MeasureStopped, SuccessEnum.Error) { Error = posStatus.Error };
                     }
                 }
+                var verifyStatus = _project.VerifyBeforeMeasure(receiverMode, allowMeasureWithoutPositioning, this);
+                if (verifyStatus.IsError || (verifyStatus.IsWarning && (callbackIfAnyIssue == null || !callbackIfAnyIssue(verifyStatus.Error))))
+                {
+                    return new MeasureEventArgs(MeasureStartAndStopStatesEnum.MeasureStopped, SuccessEnum.Error) { Error = verifyStatus.Error };
+                }
                 if (channelActiveState != null)
                 {
                     AssignActiveChannels(channelActiveState);
+                }
+                // The new swath's files are opened before the receivers start.
+                if (!_project.PrepareForMeasure(CoreService.SoilVelicityAsMetersPerMicrosecond(_measureSettingsToUse.SoilVelocity), WriteGpsRaw, WriteTraceAndWheelTicks, _measureSettingsToUse.VirtualMode, out var prepareError))
+                {
+                    return new MeasureEventArgs(MeasureStartAndStopStatesEnum.MeasureStopped, SuccessEnum.Error) { Error = prepareError };
                 }
                 var mode = receiverMode == ReceiverConfigurationModeEnum.OneReceiver ? StartMeasureModeEnum.SingleReceiver
                     : receiverMode == ReceiverConfigurationModeEnum.Mixed ? StartMeasureModeEnum.SingleChannel : StartMeasureModeEnum.Normal;
@@ -336,6 +346,12 @@ namespace ReceiverManager
                 if (result.IsError && forceStop)
                 {
                     _project.ProjectStatus.MeasureOngoing = false;
+                }
+                // When the last traces are already in, the swath is closed now; otherwise the trace
+                // writer closes it once the last pending trace is written.
+                if (result.IsSuccess && _project.HasAllTracesBeenReceived)
+                {
+                    MeasureCompletedAsync().Wait();
                 }
                 var succeeded = result.IsSuccess || forceStop;
                 return RaiseMeasureProgress(succeeded ? MeasureStartAndStopStatesEnum.MeasureStopped : MeasureStartAndStopStatesEnum.MeasureStarted,

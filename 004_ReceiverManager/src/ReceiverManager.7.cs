@@ -468,18 +468,16 @@ namespace ReceiverManager
 
                     #region NonBatteryTraceStructure
 
+                    // AddTrace lets go of the trace being received, so the completed trace is
+                    // queued for writing in the same step.
                     if (channel.TraceBeingReceived != null)
                     {
                         channel.AddTrace(channel.TraceBeingReceived, true,
                             Project.TriggerSourceType == TriggerSourceEnum.Time);
+                        ProcessCompletedTraces(channel);
                     }
 
                     #endregion
-
-                    if (channel.TraceBeingReceived != null)
-                    {
-                        ProcessCompletedTraces(channel);
-                    }
                 }
                 else
                 {
@@ -494,7 +492,7 @@ namespace ReceiverManager
         /// <param name="channelData">Channel of logging</param>
         private void ProcessCompletedTraces(ChannelData channelData)
         {
-            if (_project.ProjectStatus.MeasureOngoing)
+            if (_project.ProjectStatus.MeasureOngoing || channelData.StopPendingUntilLastTrace > 0)
             {
                 lock (_lockWriteTraceQueue)
                 {
@@ -503,6 +501,7 @@ namespace ReceiverManager
                         _writeTraceQueue.Add((int) channelData.ChannelIndexInternal, channelData);
                     }
                 }
+                _waitTraceQueueWriter.Set();
             }
         }
 
@@ -680,8 +679,13 @@ namespace ReceiverManager
 
                             if (tracesForProjectStorage != null)
                             {
-                                _project.WriteData(channelDataToProcess.ArrayIndex,
+                                var writeResult = _project.WriteData(channelDataToProcess.ArrayIndex,
                                     tracesForProjectStorage, (int) channelDataToProcess.ChannelIndexInternal);
+                                // The last trace of a stopped measure is written: close the swath.
+                                if ((writeResult == WriteTraceResultEnum.LastTrace || writeResult == WriteTraceResultEnum.FailedAndLastTrace) && _project.HasAllTracesBeenWritten)
+                                {
+                                    MeasureCompletedAsync().Wait();
+                                }
                             }
 
                             if (token.IsCancellationRequested)

@@ -22,7 +22,7 @@ namespace Talon.Tests.ReceiverManagerTests
     [Collection("Loopback receivers")]
     public class DetectionTests : IDisposable
     {
-        private const int Port = 21366;
+        private readonly int Port = FreePort();
         private readonly Process _array;
         private readonly ManualResetEventSlim _arrayListening = new ManualResetEventSlim();
         private readonly ProjectInfo _project;
@@ -54,6 +54,15 @@ namespace Talon.Tests.ReceiverManagerTests
             _project = new ProjectInfo(logger, new ProjectFileDataHandler(logger), new EventAggregator());
             _ethernet = new Ethernet(logger) { Port = Port };
             _manager = new global::ReceiverManager.ReceiverManager(_ethernet, _project, null, new EventAggregator(), null, new ProjectSettingsForTests(), logger);
+        }
+
+        /// <summary>
+        /// A UDP port free on loopback now, so test runs side by side do not share one.
+        /// </summary>
+        internal static int FreePort()
+        {
+            using (var socket = new System.Net.Sockets.UdpClient(new IPEndPoint(IPAddress.Loopback, 0)))
+                return ((IPEndPoint)socket.Client.LocalEndPoint).Port;
         }
 
         public void Dispose()
@@ -101,7 +110,7 @@ namespace Talon.Tests.ReceiverManagerTests
         }
 
         [Fact]
-        public async Task TracesOfAMeasureAreJoinedFromTheirFrames()
+        public async Task TracesOfAMeasureAreJoinedFromTheirFramesAndWrittenToTheSwath()
         {
             var directory = Path.Combine(Path.GetTempPath(), "ReceiverManagerTests_" + Guid.NewGuid().ToString("N"));
             try
@@ -110,28 +119,41 @@ namespace Talon.Tests.ReceiverManagerTests
                 _project.Samples = 1024; // two frames per trace at 16 bits
                 _project.TriggerSourceType = TriggerSourceEnum.Time;
                 _project.TriggerIntervalTime = 0.05;
+                _project.PositioningSystem = PositioningSystemEnum.GPS; // the swath gets a trace and time file
+                _manager.SetMeasureSettingsToUse(5, 1, 100);
                 Detect();
                 // The receivers now use the project's sample count; the channels follow it.
                 Assert.All(_manager.ReceiverList, o => Assert.Equal(1024, o.SamplesToUse));
                 _project.CreateOrUpdateChannelDataForReceivers(false);
-                Assert.True(_project.PrepareForMeasure(100, false, false, false, out var error), error);
+                _project.CreateChannelConfigFromConnectedReceivers();
 
-                var started = await _manager.StartMeasureAsync();
-                Assert.Equal(SuccessEnum.Ok, started.ResultState);
+                var started = await _manager.StartMeasureAsync(issue => true, null, true);
+                Assert.True(started.ResultState == SuccessEnum.Ok, started.Error);
                 var channel = _project.GetChannelDataInternal(0);
                 for (int i = 0; i < 100 && channel.LastTracesNumber < 5; i++)
                     Thread.Sleep(100);
-                var trace = channel.LastReceivedTrace;
+                var trace = (TraceData)channel.LastReceivedTrace;
                 var stopped = await _manager.StopMeasureAsync(false);
 
                 Assert.True(channel.LastTracesNumber >= 5, $"{channel.LastTracesNumber} traces");
                 Assert.Equal(1024, trace.NumberOfSamples);
                 Assert.Equal(MeasureStartAndStopStatesEnum.MeasureStopped, stopped.StartStopState);
                 Assert.Equal(0, channel.MissedTracesOccationsCount);
+                // The swath's files hold the traces; read back as the program opens a swath.
+                var swath = _project.ProjectStatus.Swath;
+                var traces = channel.LastTracesNumber;
+                var files = Path.Combine(directory, $"{Path.GetFileName(directory)}_{swath:000}");
+                Assert.Equal(traces * 1024 * 2, new FileInfo(files + "_A01.iprb").Length);
+                Assert.True(File.Exists(files + "_A01.iprh"));
+                Assert.Equal(traces, File.ReadAllLines(files + ".time").Length);
+                Assert.True(_project.OpenSwath(swath).IsSuccess);
+                Assert.Equal(traces, _project.GetChannelData(0).LastTracesNumber);
+                var read = _project.GetTraceData(0, (int)trace.TraceNumber - 1, (int)trace.TraceNumber - 1, out var error);
+                Assert.True(error == null, error);
+                Assert.Equal(trace.Samples16, ((TraceData)read.Single()).Samples16);
             }
             finally
             {
-                _project.CloseMeasure(100, false);
                 Directory.Delete(directory, true);
             }
         }

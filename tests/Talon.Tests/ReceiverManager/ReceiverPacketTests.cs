@@ -20,7 +20,7 @@ namespace Talon.Tests.ReceiverManagerTests
     [Collection("Loopback receivers")]
     public class ReceiverPacketTests : IDisposable
     {
-        private const int Port = 21365;
+        private readonly int Port = DetectionTests.FreePort();
         private readonly global::ReceiverManager.ReceiverManager _manager;
         private readonly Ethernet _ethernet;
         private readonly UdpClient _receiver;
