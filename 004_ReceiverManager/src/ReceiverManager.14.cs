@@ -242,6 +242,7 @@ namespace ReceiverManager
         /// </summary>
         public ResultStatus TriggerPulseNewStructure(IReceiverInfo receiver, bool waitForAnswer)
         {
+            PrepareForTriggeredTrace(receiver);
             return CreateAndSendPacketForReceiverNewStructure(receiver, CommandGroupEnum.CONTROL_COMMANDS, CommandWithGroupsEnum.CONTROL_COMMANDS_TRIG_SINGLE_TRACE,
                 waitForAnswer ? AnswerWaitModeEnum.Wait : AnswerWaitModeEnum.DoNotWait, null, false);
         }
@@ -251,10 +252,21 @@ namespace ReceiverManager
         /// </summary>
         public ResultStatus TriggerPulseOldStructure(IReceiverInfo receiver, byte channel, bool waitForAnswer, out ushort packetNumber)
         {
+            PrepareForTriggeredTrace(receiver);
             var data = CreatePacketForReceiverCommand((ushort)CommandEnum.DoTrig, new uint[] { channel }, out packetNumber);
             var status = SendPacketToReceiver(data, receiver.IpEndPoint, null, packetNumber, CommandEnum.DoTrig,
                 waitForAnswer ? AnswerWaitModeEnum.Wait : AnswerWaitModeEnum.DoNotWait, out string error);
             return status == StatusMessageEnum.Ok ? new ResultStatus() : new ResultStatus((int)ErrorCodesCommonEnum.GenericError, error ?? status.ToString(), status);
+        }
+
+        /// <summary>
+        /// As a measure's start does: the frames of the receiver's trace and the bytes per sample,
+        /// which the reassembly of the triggered trace needs (also before any measure).
+        /// </summary>
+        private void PrepareForTriggeredTrace(IReceiverInfo receiver)
+        {
+            _project.SetDataPacketsPerTrace(GetNumberOfFramesPerTrace(receiver.SamplesToUse));
+            _processTraceData.bytePerSample = _project.BitMode / 8;
         }
 
         /// <summary>
