@@ -77,9 +77,9 @@ namespace Talon
 
                         for (int i = 0; i < source.Length; i++)
                         {
-                            // Cast to int before clamping; a very large mask value times a sample
-                            // could exceed the int range.
-                            int newVal = (int)(_activeFilterMask[i] * source[i]);
+                            // Clamped as a double, so a product beyond the int range still ends
+                            // at the limit of its own sign.
+                            double newVal = _activeFilterMask[i] * source[i];
                             if (newVal < short.MinValue)
                             {
                                 newVal = short.MinValue;
@@ -98,7 +98,7 @@ namespace Talon
 
                         for (int i = 0; i < source.Length; i++)
                         {
-                            long newVal = (long)(_activeFilterMask[i] * source[i]);
+                            double newVal = _activeFilterMask[i] * source[i];
                             if (newVal < int.MinValue)
                             {
                                 newVal = int.MinValue;

@@ -98,9 +98,9 @@ namespace Talon
 
                             for (int i = 0; i < source.Length; i++)
                             {
-                                // The product is cast to int before clamping; a very large gain
-                                // can exceed the int range, and that cast does not clamp.
-                                int newVal = (int)(FilterMask[i] * source[i]);
+                                // Clamped as a double, so a product beyond the int range still
+                                // ends at the limit of its own sign.
+                                double newVal = FilterMask[i] * source[i];
                                 if (newVal < short.MinValue)
                                 {
                                     newVal = short.MinValue;
@@ -119,9 +119,7 @@ namespace Talon
 
                             for (int i = 0; i < source.Length; i++)
                             {
-                                // A double far outside the long range gives an unspecified value
-                                // when cast, so the clamp assumes reasonable gain.
-                                long newVal = (long)(FilterMask[i] * source[i]);
+                                double newVal = FilterMask[i] * source[i];
                                 if (newVal < int.MinValue)
                                 {
                                     newVal = int.MinValue;
