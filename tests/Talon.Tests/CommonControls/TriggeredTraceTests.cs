@@ -1,0 +1,94 @@
+using System;
+using System.Diagnostics;
+using System.IO;
+using System.Linq;
+using System.Threading;
+using Xunit;
+
+namespace Talon.Tests.CommonControls
+{
+    using global::CommonControls;
+    using global::Prism.Events;
+    using global::QuadaLor.Core;
+    using global::QuadaLor.Ethernet;
+    using global::RaptorData;
+    using global::ReceiverManager;
+    using Talon.Tests.ReceiverManagerTests;
+
+    /// <summary>
+    /// The single trace view triggers a trace on a receiver of the radar array stand-in
+    /// (stubs/RadarArray, over loopback) and shows it.
+    /// </summary>
+    [Collection("Loopback receivers")]
+    public class TriggeredTraceTests : IDisposable
+    {
+        private const int Port = 21367;
+        private readonly Process _array;
+        private readonly ProjectInfo _project;
+        private readonly Ethernet _ethernet;
+        private readonly global::ReceiverManager.ReceiverManager _manager;
+
+        public TriggeredTraceTests()
+        {
+            var exe = Path.GetFullPath(Path.Combine(Path.GetDirectoryName(typeof(TriggeredTraceTests).Assembly.Location), "../../../../../stubs/RadarArray/bin/Debug/net48/RadarArray.exe"));
+            var onMono = Type.GetType("Mono.Runtime") != null;
+            var arguments = $"--serials 300,301,302 --bind-prefix 127.10 --broadcast 127.255.255.255 --port {Port} --stdin";
+            _array = Process.Start(new ProcessStartInfo(onMono ? "mono" : exe, (onMono ? $"\"{exe}\" " : "") + arguments)
+            {
+                UseShellExecute = false,
+                RedirectStandardInput = true,
+                RedirectStandardOutput = true
+            });
+            var listening = new ManualResetEventSlim();
+            _array.OutputDataReceived += (sender, e) =>
+            {
+                if (e.Data != null && e.Data.Contains("listening for broadcasts"))
+                    listening.Set();
+            };
+            _array.BeginOutputReadLine();
+            Assert.True(listening.Wait(20000), "the stand-in did not start");
+
+            NetworkAddressSettings.RequiredIpAddressForRaptor = "127.0.0.1";
+            NetworkAddressSettings.ReceiverIpPrefix = "127.10";
+            NetworkAddressSettings.BroadcastIpAddress = "127.255.255.255";
+            ILogger logger = new Logger2();
+            _project = new ProjectInfo(logger, new ProjectFileDataHandler(logger), new EventAggregator());
+            _ethernet = new Ethernet(logger) { Port = Port };
+            _manager = new global::ReceiverManager.ReceiverManager(_ethernet, _project, null, new EventAggregator(), null, new ProjectSettingsForTests(), logger);
+        }
+
+        public void Dispose()
+        {
+            _manager.StopDetection(StopScanModeEnum.StopAsSoonAsPossibleAndClearDetectedReceivers);
+            _manager.CloseAsync().Wait(2000);
+            _ethernet.StopServer();
+            _array.StandardInput.Close();
+            if (!_array.WaitForExit(5000))
+                _array.Kill();
+        }
+
+        [Fact]
+        public void TriggeredTrace_IsShownWithItsFirstArrival()
+        {
+            var scanDone = new ManualResetEventSlim();
+            _manager.ScanningStateChangedEvent += (sender, state) =>
+            {
+                if (state == StateForScanningEnum.None)
+                    scanDone.Set();
+            };
+            Assert.True(_manager.StartDetectionOfReceivers(ScanModeForReceiversEnum.FetchSettingsUponAbortion, 1000, 1, false).IsSuccess);
+            Assert.True(scanDone.Wait(30000), "scan did not end");
+            _project.CreateOrUpdateChannelDataForReceivers(false);
+
+            using var view = new SingleTraceViewControl { MeasurePeakAutomatically = true, Threshold = 10000 };
+            view.InitializeControl(_project, _manager);
+            view.SetChannelSource(_manager.ReceiverList.First(), 0, 0);
+            view.TriggerPulse();
+            for (int i = 0; i < 50 && view.FirstArrivalSample == 0; i++)
+                Thread.Sleep(100);
+
+            Assert.Null(view.MessageText);
+            Assert.True(view.FirstArrivalSample > 0, "no trace with a first arrival shown");
+        }
+    }
+}
