@@ -259,9 +259,12 @@ namespace DevExpress.Utils.Layout
                 var e = entities[i];
                 if (!e.Visible)
                     e.Actual = 0;
-                else if (e.Style == TablePanelEntityStyle.Absolute)
+                else if (e.Style == TablePanelEntityStyle.Absolute && e.SizeValue > 0)
                     e.Actual = (int)Math.Round(e.SizeValue);
-                else if (e.Style == TablePanelEntityStyle.AutoSize)
+                // An Absolute row of size 0 (SettingContainerListControl adds one per settings group)
+                // takes its content's size: the group sets its own height, and a 0-pixel cell made it
+                // and the panel resize each other without end.
+                else if (e.Style == TablePanelEntityStyle.AutoSize || e.Style == TablePanelEntityStyle.Absolute)
                     e.Actual = autoSize(i);
                 else
                 {
