@@ -243,6 +243,10 @@ namespace ReceiverManager
         public ResultStatus TriggerPulseNewStructure(IReceiverInfo receiver, bool waitForAnswer)
         {
             PrepareForTriggeredTrace(receiver);
+            // Outside a measure a channel keeps a received trace only when it is marked for a
+            // manual trigger; one trigger brings a trace on each channel of the receiver.
+            foreach (var channelData in receiver.GetChannelData() ?? new IChannelData[0])
+                channelData?.SetChannelForManualTrig();
             return CreateAndSendPacketForReceiverNewStructure(receiver, CommandGroupEnum.CONTROL_COMMANDS, CommandWithGroupsEnum.CONTROL_COMMANDS_TRIG_SINGLE_TRACE,
                 waitForAnswer ? AnswerWaitModeEnum.Wait : AnswerWaitModeEnum.DoNotWait, null, false);
         }
@@ -253,6 +257,7 @@ namespace ReceiverManager
         public ResultStatus TriggerPulseOldStructure(IReceiverInfo receiver, byte channel, bool waitForAnswer, out ushort packetNumber)
         {
             PrepareForTriggeredTrace(receiver);
+            receiver.GetChannelData(channel)?.SetChannelForManualTrig();
             var data = CreatePacketForReceiverCommand((ushort)CommandEnum.DoTrig, new uint[] { channel }, out packetNumber);
             var status = SendPacketToReceiver(data, receiver.IpEndPoint, null, packetNumber, CommandEnum.DoTrig,
                 waitForAnswer ? AnswerWaitModeEnum.Wait : AnswerWaitModeEnum.DoNotWait, out string error);
