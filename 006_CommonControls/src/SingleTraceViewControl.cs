@@ -442,9 +442,6 @@ namespace CommonControls
             }
 
             LogEvent("Trigger pulse");
-            // Outside a measure a channel keeps a received trace only when it is marked for a
-            // manual trigger.
-            Channel?.SetChannelForManualTrig();
             ResultStatus result;
             if (Receiver.FirmwareVersion >= FirmwareForTriggerPulseNewStructure)
             {
