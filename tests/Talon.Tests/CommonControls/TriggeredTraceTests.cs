@@ -2,6 +2,7 @@ using System;
 using System.Diagnostics;
 using System.IO;
 using System.Linq;
+using System.Reflection;
 using System.Threading;
 using Xunit;
 
@@ -16,8 +17,8 @@ namespace Talon.Tests.CommonControls
     using Talon.Tests.ReceiverManagerTests;
 
     /// <summary>
-    /// The single trace view triggers a trace on a receiver of the radar array stand-in
-    /// (stubs/RadarArray, over loopback) and shows it.
+    /// The connect button and the single trace view with the receivers of the radar array
+    /// stand-in (stubs/RadarArray, over loopback).
     /// </summary>
     [Collection("Loopback receivers")]
     public class TriggeredTraceTests : IDisposable
@@ -67,8 +68,7 @@ namespace Talon.Tests.CommonControls
                 _array.Kill();
         }
 
-        [Fact]
-        public void TriggeredTrace_IsShownWithItsFirstArrival()
+        private ManualResetEventSlim ScanDone()
         {
             var scanDone = new ManualResetEventSlim();
             _manager.ScanningStateChangedEvent += (sender, state) =>
@@ -76,6 +76,35 @@ namespace Talon.Tests.CommonControls
                 if (state == StateForScanningEnum.None)
                     scanDone.Set();
             };
+            return scanDone;
+        }
+
+        [Fact]
+        public void ConnectButton_FindsTheArrayAndShowsItConnected()
+        {
+            using var connect = new ConnectControl();
+            Assert.NotEqual(IntPtr.Zero, connect.Handle); // scan events reach the button through BeginInvoke
+            connect.LoadData(_project, _manager);
+            T Field<T>(string name) => (T)typeof(ConnectControl).GetField(name, BindingFlags.NonPublic | BindingFlags.Instance).GetValue(connect);
+            var scanDone = ScanDone();
+
+            typeof(ConnectControl).GetMethod("SimpleButtonConnect_Click", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(connect, new object[] { connect, EventArgs.Empty });
+
+            Assert.True(scanDone.Wait(30000), "scan did not end");
+            // The project's receiver list and array status follow the scan's end.
+            for (int i = 0; i < 50 && Field<string>("buttonText") != "Connected (3)"; i++)
+            {
+                System.Windows.Forms.Application.DoEvents();
+                Thread.Sleep(100);
+            }
+            Assert.Equal("Connected (3)", Field<string>("buttonText"));
+            Assert.Equal(Constants.ColorOk, Field<global::DevExpress.XtraEditors.SimpleButton>("simpleButtonConnect").Appearance.BackColor);
+        }
+
+        [Fact]
+        public void TriggeredTrace_IsShownWithItsFirstArrival()
+        {
+            var scanDone = ScanDone();
             Assert.True(_manager.StartDetectionOfReceivers(ScanModeForReceiversEnum.FetchSettingsUponAbortion, 1000, 1, false).IsSuccess);
             Assert.True(scanDone.Wait(30000), "scan did not end");
             _project.CreateOrUpdateChannelDataForReceivers(false);
