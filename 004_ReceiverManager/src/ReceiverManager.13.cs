@@ -22,7 +22,8 @@ namespace ReceiverManager
         private const int _maxTimePosInterval = 3;
         private const int _errorCodeStartNumber = 1000;
 
-        public DebugLoggingLevelsEnum DebugLogLevel;
+        // The manager's log checks ask its logger (_logger.ShallLog), so the level is the logger's.
+        public DebugLoggingLevelsEnum DebugLogLevel { get => _logger.DebugLogLevel; set => _logger.DebugLogLevel = value; }
         public bool NoWheelPosFromTrace;
         public ScanResultEnum ScanResult;
         public bool WriteGpsRaw;
