@@ -178,7 +178,6 @@ namespace Talon
                     Settings.Default.SoilVelocity);
                 _raptorManager.IssueEvent += RaptorManager_IssueEvent;
                 _raptorManager.StartAndStopMeasureProgressEvent += RaptorManager_StartAndStopMeasureProgressEvent;
-                ApplyDebugSettings();
             }
         }
 
@@ -191,6 +190,12 @@ namespace Talon
                 XtraMessageBox.Show(this, eRun.Error.Message, Text, MessageBoxButtons.OK, MessageBoxIcon.Error);
                 Close();
                 return;
+            }
+
+            // The debug settings colour the centre panel, so they are applied on the UI thread.
+            if (_raptorManager != null)
+            {
+                ApplyDebugSettings();
             }
 
             Logger.WriteLog(LogLevelEnum.Info, "Start initializing window controls");
@@ -212,6 +217,15 @@ namespace Talon
         {
             _appMenu?.GetPreferences()?.SaveData();
             _updateTimer?.Stop();
+
+            // The project is the container's singleton and outlives the form.
+            if (_project != null)
+            {
+                _project.PropertyChangedEvent -= Project_PropertyChangedEvent;
+                _project.ArrayStatusChanged -= Project_ArrayStatusChanged;
+                _project.ProjectDirectoryChangedEvent -= Project_ProjectDirectoryChangedEvent;
+                _project.ProjectStatus.ValueChangedEvent -= ProjectStatus_ValueChangedEvent;
+            }
 
             if (_project != null && _project.ProjectStatus.MeasureOngoing)
             {
