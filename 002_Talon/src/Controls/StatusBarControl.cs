@@ -36,10 +36,11 @@ namespace Talon.Controls
         {
             var control = (Control)statusControl;
             _statusControls.Add(statusControl);
-            // In a flow panel a control fills the bar's height instead of docking.
+            // In a flow panel a control takes the bar's height instead of docking (anchored to top
+            // and bottom, Mono's flow layout shrank every control of the bar to height 0).
             control.Dock = DockStyle.None;
             control.Height = flowLayoutPanelStatus.ClientSize.Height;
-            control.Anchor = AnchorStyles.Top | AnchorStyles.Bottom | AnchorStyles.Left;
+            control.Anchor = AnchorStyles.Top | AnchorStyles.Left;
             flowLayoutPanelStatus.Controls.Add(control);
             toolTipStatus.SetToolTip(control, statusControl.TooltipText);
         }

@@ -17,7 +17,7 @@ namespace DevExpress.XtraEditors
     {
     }
 
-    public class ListBoxControl : ListBox
+    public class ListBoxControl : ListBox, System.ComponentModel.ISupportInitialize
     {
         public ListBoxControl()
         {
@@ -39,6 +39,14 @@ namespace DevExpress.XtraEditors
                 TopIndex = index;
             else if (index >= TopIndex + visible)
                 TopIndex = Math.Max(0, index - visible + 1);
+        }
+
+        public void BeginInit()
+        {
+        }
+
+        public void EndInit()
+        {
         }
     }
 
@@ -70,7 +78,7 @@ namespace DevExpress.XtraEditors
 
     public delegate void ListBoxDrawItemEventHandler(object sender, ListBoxDrawItemEventArgs e);
 
-    public class CheckedListBoxControl : ListBoxControl, System.ComponentModel.ISupportInitialize
+    public class CheckedListBoxControl : ListBoxControl
     {
         public CheckedListBoxControl()
         {
@@ -150,14 +158,6 @@ namespace DevExpress.XtraEditors
                 Rectangle text = Rectangle.FromLTRB(e.Bounds.X + glyph + 4, e.Bounds.Y, e.Bounds.Right, e.Bounds.Bottom);
                 TextRenderer.DrawText(e.Graphics, GetItemText(e.Index), e.Font, text, e.ForeColor, TextFormatFlags.VerticalCenter | TextFormatFlags.Left);
             }
-        }
-
-        public void BeginInit()
-        {
-        }
-
-        public void EndInit()
-        {
         }
     }
 }

@@ -250,7 +250,7 @@ namespace DevExpress.Utils.Layout
         }
 
         /// <summary>Works out the pixel size of each row or column for the given space.</summary>
-        private static void Distribute<T>(List<T> entities, int space, Func<int, int> autoSize) where T : TablePanelEntity
+        private static void Distribute<T>(List<T> entities, int space, Func<int, int> autoSize, bool growAbsolute = false) where T : TablePanelEntity
         {
             int used = 0;
             float relative = 0;
@@ -259,8 +259,11 @@ namespace DevExpress.Utils.Layout
                 var e = entities[i];
                 if (!e.Visible)
                     e.Actual = 0;
+                // In an AutoSize panel the controls' own sizes set the layout: an Absolute row is at
+                // least as high as its content (SettingContainerListControl's first group sits in the
+                // designer's 26-pixel row and was cut off, the next group drawn over it).
                 else if (e.Style == TablePanelEntityStyle.Absolute && e.SizeValue > 0)
-                    e.Actual = (int)Math.Round(e.SizeValue);
+                    e.Actual = growAbsolute ? Math.Max((int)Math.Round(e.SizeValue), autoSize(i)) : (int)Math.Round(e.SizeValue);
                 // An Absolute row of size 0 (SettingContainerListControl adds one per settings group)
                 // takes its content's size: the group sets its own height, and a 0-pixel cell made it
                 // and the panel resize each other without end.
@@ -295,7 +298,7 @@ namespace DevExpress.Utils.Layout
                 .Select(c => ControlSize(c, int.MaxValue / 2).Width).DefaultIfEmpty(0).Max());
             Distribute(Rows.List, area.Height, row => controls
                 .Where(c => CellOf(c).Row == row && CellOf(c).RowSpan == 1)
-                .Select(c => ControlSize(c, SpanSize(Columns.List, CellOf(c).Column, CellOf(c).ColumnSpan)).Height).DefaultIfEmpty(0).Max());
+                .Select(c => ControlSize(c, SpanSize(Columns.List, CellOf(c).Column, CellOf(c).ColumnSpan)).Height).DefaultIfEmpty(0).Max(), AutoSize);
         }
 
         private static int Offset<T>(List<T> entities, int index) where T : TablePanelEntity
