@@ -1,0 +1,156 @@
+using System;
+using System.IO;
+using System.Linq;
+using System.Net;
+using System.Reflection;
+using System.Threading;
+using System.Windows.Forms;
+using Microsoft.Extensions.DependencyInjection;
+using Microsoft.Extensions.Hosting;
+using Prism.Events;
+using QuadaLor.Core;
+using RaptorData;
+using Talon.Controls;
+using Talon.DialogBoxes;
+using Talon.StatusControls;
+using Xunit;
+
+namespace Talon.Tests.App
+{
+    /// <summary>
+    /// The map view, the swath list and the positioning status of a project with two GPS swaths,
+    /// continued from the start screen of the main window built by Program's registrations.
+    /// </summary>
+    public class MapAndSwathTests : IDisposable
+    {
+        private readonly string _directory = Path.Combine(Path.GetTempPath(), "MapAndSwathTests_" + Guid.NewGuid().ToString("N"));
+
+        public void Dispose() => Directory.Delete(_directory, true);
+
+        private static T Find<T>(Control parent) where T : Control
+            => parent.Controls.OfType<T>().FirstOrDefault() ?? parent.Controls.Cast<Control>().Select(Find<T>).FirstOrDefault(o => o != null);
+
+        private static T Pump<T>(Func<T> find, Func<T, bool> done) where T : class
+        {
+            T found = null;
+            for (var deadline = DateTime.Now.AddSeconds(60); (found == null || !done(found)) && DateTime.Now < deadline; found = find())
+            {
+                Application.DoEvents();
+                Thread.Sleep(20);
+            }
+            return found;
+        }
+
+        private static object Field(object owner, string name)
+            => owner.GetType().GetField(name, BindingFlags.Instance | BindingFlags.NonPublic).GetValue(owner);
+
+        /// <summary>
+        /// Two swaths of 20 GPS-stamped traces side by side, measured into the project's folder.
+        /// </summary>
+        private void MeasureTwoSwaths()
+        {
+            var services = new ServiceCollection();
+            services.AddSingleton<IProject, ProjectInfo>();
+            services.AddSingleton<IProjectDataManager, ProjectFileDataHandler>();
+            services.AddSingleton<ILogger, Logger2>();
+            services.AddSingleton<IEventAggregator, EventAggregator>();
+            var project = (ProjectInfo)services.BuildServiceProvider().GetRequiredService<IProject>();
+            Assert.True(project.SetProjectDirectory(_directory, true).IsSuccess);
+            project.Samples = 64;
+            project.PositioningSystem = PositioningSystemEnum.GPS;
+            var receiver = ProjectInfo.CreateReceiver(new IPEndPoint(IPAddress.Loopback, 1365));
+            receiver.AntennaID = 45;
+            receiver.SamplesToUse = project.Samples;
+            receiver.InternalChannelSetting = 255;
+            project.Receivers.Add(receiver);
+            project.Receivers.ArrayInformation.Count = 1;
+            project.Receivers.ArrayInformation[0].MasterReceiverIndex = 0;
+            project.CreateOrUpdateChannelDataForReceivers(false);
+            project.CreateChannelConfigFromConnectedReceivers();
+            var gpsEpoch = new DateTime(1980, 1, 6, 0, 0, 0, DateTimeKind.Utc);
+            for (int swath = 0; swath < 2; swath++)
+            {
+                Assert.True(project.PrepareForMeasure(100, false, false, false, out var error), error);
+                project.MeasureStarted();
+                var start = DateTime.UtcNow - gpsEpoch;
+                var traces = Enumerable.Range(1, 20).Select(n =>
+                {
+                    var time = start + TimeSpan.FromMilliseconds(n * 100);
+                    var trace = new TraceData(16, project.Samples) { TraceNumber = (uint)n, GpsTicksPerSecond = 1,
+                        GpsWeekNumber = (ushort)(time.Days / 7), GpsWeekTimeInMilliseconds = (uint)(time - TimeSpan.FromDays(time.Days / 7 * 7)).TotalMilliseconds };
+                    project.GetChannelDataInternal(0).AddTrace(trace);
+                    project.GetChannelDataInternal(1).AddTrace(new TraceData(trace));
+                    project.ExternalPositionReceived(new PosData(gpsEpoch + time, PositioningSystemEnum.GPS)
+                        { Latitude = 59 + n * 0.00001, Longitude = 10 + swath * 0.0002, FixQuality = 4, TraceNumber = (uint)n });
+                    return trace;
+                }).ToList();
+                receiver.SetStopPending(20, 20);
+                project.WriteData(0, traces, 0);
+                project.WriteData(0, traces.Select(o => new TraceData(o)).ToList(), 1);
+                project.MeasureStopped();
+                Assert.True(project.CloseMeasure(100, true).IsSuccess);
+            }
+        }
+
+        /// <summary>
+        /// The main window as Main makes it, with the project continued from its start screen.
+        /// </summary>
+        private MainForm ContinueProject()
+        {
+            MeasureTwoSwaths();
+            Talon.Properties.Settings.Default.LastProjectDirectory = _directory;
+            var program = typeof(MainForm).Assembly.GetType("Talon.Program");
+            var serviceProvider = program.GetProperty("ServiceProvider");
+            if (serviceProvider.GetValue(null) == null)
+            {
+                var host = (IHostBuilder)program.GetMethod("CreateHostBuilder", BindingFlags.NonPublic | BindingFlags.Static).Invoke(null, null);
+                serviceProvider.SetValue(null, host.Build().Services);
+            }
+            var form = ((IServiceProvider)serviceProvider.GetValue(null)).GetRequiredService<MainForm>();
+            form.Show();
+            var startScreen = Pump(() => Find<NewOrContinueProjectControl>(form), o => o.Visible);
+            startScreen.Controls.Find("simpleButtonContinue", true).OfType<Button>().Single().PerformClick();
+            Assert.NotNull(Pump(() => Find<MeasurePanelControl>(form), o => o.Visible));
+            return form;
+        }
+
+        [Fact]
+        public void MapViewShowsTheSwaths_SwathListOpensTheSelectedSwath()
+        {
+            using (var form = ContinueProject())
+            {
+                // Map view (as the switch-view key and button reach it): one path per swath.
+                typeof(MainForm).GetMethod("SetActiveView", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(form, new object[] { MainViewEnum.MapView });
+                var map = Pump(() => (MapViewControl)Field(form, "_mapViewControl"), o => ((System.Collections.ICollection)Field(o, "_swathsPlotted")).Count == 2);
+                Assert.True(map.Visible);
+                Assert.Equal(2, ((System.Collections.ICollection)Field(map, "_swathsPlotted")).Count);
+
+                // The side panel's swath list button, then the list's open button on its second row.
+                var sidePanel = (MeasureControls)Field(form, "_measureControlsForSidePanel");
+                typeof(MainForm).GetMethod("MeasureControlsForSidePanel_ActionRequestedEvent", BindingFlags.Instance | BindingFlags.NonPublic)
+                    .Invoke(form, new object[] { sidePanel, MeasureControls.ActionTypeEnum.SwathList });
+                var swathList = Pump(() => Find<SwathListWithHandlingControl>(form), o => o.Visible);
+                var rows = swathList.Controls.Find("swathListControl1", true).OfType<ListBox>().Single();
+                Assert.Equal(new[] { 2, 1 }, rows.Items.Cast<ISwath>().Select(o => o.SwathNumber));
+                rows.ClearSelected();
+                rows.SelectedIndex = 1;
+                swathList.Controls.Find("simpleButtonOpen", true).OfType<Button>().Single().PerformClick();
+
+                var project = (IProject)Field(form, "_project");
+                Assert.Equal(1, Pump(() => (object)project.ProjectStatus.Swath, o => (int)o == 1));
+                Assert.NotNull(Pump(() => Find<ChannelViewControl>(form), o => o.Visible));
+
+                // The status bar's positioning status opens the GPS status form.
+                var status = (PositioningSystemStatusControl)Field(form, "_positioningSystemStatus");
+                Assert.True(status.Visible);
+                typeof(PositioningSystemStatusControl).GetMethod("PositioningSystemStatusControl_MouseClick", BindingFlags.Instance | BindingFlags.NonPublic)
+                    .Invoke(status, new object[] { status, new MouseEventArgs(MouseButtons.Left, 1, 5, 5, 0) });
+                var statusForm = Pump(() => Application.OpenForms.OfType<PositioningStatusForm>().FirstOrDefault(), o => o.Visible);
+                Assert.NotNull(Find<GpsStatusControl>(statusForm));
+                statusForm.Close();
+                form.Close();
+                Application.DoEvents();
+            }
+        }
+    }
+}
