@@ -115,6 +115,10 @@ namespace Talon.Controls
                         break;
                 }
 
+            // The grid edits a copy; the setup the form saves and checks is the edited points.
+            if (string.IsNullOrEmpty(error))
+                TotalStationSetupConfiguration = new TotalStationSetup(TotalStationSetupInfo.Cast<ITotalStationReferencePoint>().ToList());
+
             return string.IsNullOrEmpty(error);
         }
 
