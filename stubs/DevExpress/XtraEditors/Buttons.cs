@@ -76,6 +76,8 @@ namespace DevExpress.XtraEditors
     public class SimpleButton : Button
     {
         private bool hovered, pressed, allowFocus = true;
+        // While Mono's own button painter runs it reads Text: it gets the shown (tag-free) text then.
+        private bool systemPainting;
         private DefaultBoolean showFocusRectangle = DefaultBoolean.Default, allowHtmlDraw = DefaultBoolean.Default;
         private PaintStyles paintStyle;
         private SuperToolTip superTip;
@@ -154,7 +156,7 @@ namespace DevExpress.XtraEditors
 
         public override string Text
         {
-            get => rawText;
+            get => systemPainting ? base.Text : rawText;
             set
             {
                 rawText = value ?? string.Empty;
@@ -296,7 +298,9 @@ namespace DevExpress.XtraEditors
         {
             if (!IsPainted)
             {
-                base.OnPaint(e);
+                systemPainting = true;
+                try { base.OnPaint(e); }
+                finally { systemPainting = false; }
                 return;
             }
             // UltraFlat: background, then the look-and-feel's button painter, then image and text.

@@ -626,6 +626,13 @@ namespace DevExpress.XtraEditors
             set => Value = Math.Max(Minimum, Math.Min(Maximum, value == null ? Minimum : Convert.ToInt32(value, CultureInfo.InvariantCulture)));
         }
 
+        /// <summary>The position; a value outside the range is clamped to it (the Windows Forms track bar throws).</summary>
+        public new int Value
+        {
+            get => base.Value;
+            set => base.Value = Math.Max(Minimum, Math.Min(Maximum, value));
+        }
+
         public event EventHandler EditValueChanged;
 
         private void TrackBarControl_ValueChanged(object sender, EventArgs e)
