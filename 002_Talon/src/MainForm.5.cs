@@ -1066,6 +1066,12 @@ namespace Talon
                 _receiverListWindow = new ReceiverListForm();
                 _receiverListWindow.FormClosed += ReceiverListWindow_ClosingPanel;
                 var control = _receiverListWindow.ReceiverListControl;
+                // The grid's rows are the project's receivers as they are now.
+                _receiverViewList.Clear();
+                foreach (var receiver in _project.ReceiverList)
+                {
+                    _receiverViewList.Add(new ReceiverViewInfo(receiver));
+                }
                 control.CheckAndDisplayErrors(status, message);
 
                 control.SetReceiversToShow(_receiverViewList, _raptorManager);
