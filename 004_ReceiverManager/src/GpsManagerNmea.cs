@@ -10,13 +10,13 @@ namespace ReceiverManager
     public static partial class GpsManager
     {
         /// <summary>
-        /// Interprets an external GGA sentence. A sentence that passes the checksum counts as
-        /// received, even if its fields cannot be used.
+        /// Interprets a GGA sentence of the external or the internal GPS. A sentence that passes
+        /// the checksum counts as received, even if its fields cannot be used.
         /// </summary>
         /// <param name="nmea">The sentence, "$..*hh".</param>
-        /// <param name="useRawCoordinates">True keeps latitude and longitude as sent (ddmm.mmmm).</param>
+        /// <param name="internalGps">True when the sentence comes from the internal GPS (as the callers pass it).</param>
         /// <param name="reason">Why no position was returned, otherwise null.</param>
-        public static PosData InterpretNmeaString(string nmea, bool useRawCoordinates, out string reason)
+        public static PosData InterpretNmeaString(string nmea, bool internalGps, out string reason)
         {
             if (!IsStringValid(nmea, out reason))
             {
@@ -25,9 +25,9 @@ namespace ReceiverManager
             }
 
             // If we have found a valid nmea string, we set to last time we got one. Other methods depend on this.
-            LastGpsReceivedTime[1] = DateTime.Now;
+            LastGpsReceivedTime[internalGps ? 0 : 1] = DateTime.Now;
 
-            var posData = InterpretNmeaCoordinated(nmea, useRawCoordinates);
+            var posData = InterpretNmeaCoordinated(nmea, false);
             if (posData == null)
             {
                 reason = $"Could not interpret nmea string {nmea}";

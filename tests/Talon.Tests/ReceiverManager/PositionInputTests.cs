@@ -37,6 +37,17 @@ namespace Talon.Tests.ReceiverManagerTests
         }
 
         [Fact]
+        public void InternalGpsSentenceGivesDegreesAndCountsAsInternal()
+        {
+            // As the positioning status form's internal GPS panel passes it.
+            var before = DateTime.Now;
+            var pos = GpsManager.InterpretNmeaString(Gga, true, out _);
+
+            Assert.Equal(11 + 31.0 / 60, pos.Longitude, 6);
+            Assert.True(GpsManager.LastInternalReceivedTime >= before);
+        }
+
+        [Fact]
         public void SouthAndWestGiveNegativeCoordinates()
         {
             var pos = GpsManager.InterpretNmeaString("$GNGGA,123519.00,4807.038,S,01131.000,W,4,12,0.9,545.4,M,46.9,M,,*76", false, out _);
