@@ -181,7 +181,7 @@ namespace QuadaLor.Core
 		{
 			get
 			{
-				return Path.Combine(System.Environment.GetFolderPath(System.Environment.SpecialFolder.ApplicationData), @"Talon\ChannelConfigurations");
+				return Path.Combine(System.Environment.GetFolderPath(System.Environment.SpecialFolder.ApplicationData), "Talon", "ChannelConfigurations");
 			}
 		}
 
@@ -198,14 +198,14 @@ namespace QuadaLor.Core
 		{
 			get
 			{
-				return Path.Combine(System.Environment.GetFolderPath(System.Environment.SpecialFolder.ApplicationData), @"Talon\WheelConfigurations");
+				return Path.Combine(System.Environment.GetFolderPath(System.Environment.SpecialFolder.ApplicationData), "Talon", "WheelConfigurations");
 			}
 		}
 		public static string FolderForZeroLevelSettings
 		{
 			get
 			{
-				return Path.Combine(System.Environment.GetFolderPath(System.Environment.SpecialFolder.ApplicationData), @"Talon\ZeroLevels");
+				return Path.Combine(System.Environment.GetFolderPath(System.Environment.SpecialFolder.ApplicationData), "Talon", "ZeroLevels");
 			}
 		}
 

@@ -238,9 +238,11 @@ namespace Talon.Controls
                     DefaultsPerReceiverId dr = CoreService.GetDefaultsForReceiverType(ChannelConfig.ReceiverId);
                     if (dr != null)
                     {
-                        // Indexes the per-placement array by the enum value, so the array must
-                        // contain an entry for every placement type.
-                        var propertiesPerPlacementType = dr.PropertiesPerPlacementType[(int)ChannelConfig.ArrayPlacementType];
+                        // The receiver's defaults for the placement type (its indexer), or those of
+                        // the default placement type when it has none, as
+                        // ChannelConfigListViewModel.SetDefaultValuesForChannelType takes them (a
+                        // new configuration's evenly spaced line has no entry).
+                        var propertiesPerPlacementType = dr[ChannelConfig.ArrayPlacementType] ?? dr[default(ArrayPlacementTypeEnum)];
                         // The lower limit is the receiver's channel width, so channels cannot be
                         // set closer than one channel. The maximum of 10 is the same in either
                         // unit.
