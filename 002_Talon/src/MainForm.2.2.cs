@@ -389,6 +389,9 @@ namespace Talon
 
             }
 
+            // The preference the project's developer mode follows (SetDefaultMode clears both).
+            _project.DeveloperMode = Talon.Properties.Settings.Default.DeveloperMode;
+
 
             Dictionary<UInt32, CoreService.SampleAndDistanceInfo> sampleValues =
                 new Dictionary<uint, CoreService.SampleAndDistanceInfo>();
