@@ -130,5 +130,24 @@ namespace Talon.Tests.App
 
             Assert.Contains(_arrayLines, o => o.Contains("127.10.1.44") && o.Contains("MEASURE_SETTINGS_STACKS [8]"));
         }
+
+        [Fact]
+        public void SetReceiverIdForm_SetsTheProposedTypeAndStoresIt()
+        {
+            Detect();
+            var before = _arrayLines.Count;
+            using (var form = new global::CommonControls.SetReceiverIdForm())
+            {
+                // As Ctrl+Alt+R loads it for a receiver of another type than the reference (80 here).
+                form.LoadData(_project.ReceiverList.Last(), _manager, 80);
+                form.Show();
+                form.Controls.Find("simpleButtonOk", true).OfType<Button>().Single().PerformClick();
+                Pump(() => _arrayLines.Skip(before).Any(o => o.Contains("127.10.1.46") && o.Contains("SYSTEM_SAVE_PARAMETERS_TO_FLASH")));
+            }
+
+            var sent = _arrayLines.Skip(before).Where(o => o.Contains("127.10.1.46")).ToList();
+            Assert.Contains(sent, o => o.Contains("SYSTEM_ANTENNA_ID [80]"));
+            Assert.Contains(sent, o => o.Contains("SYSTEM_SAVE_PARAMETERS_TO_FLASH"));
+        }
     }
 }
