@@ -25,7 +25,15 @@ namespace Talon.Tests.App
     {
         private readonly string _directory = Path.Combine(Path.GetTempPath(), "MapAndSwathTests_" + Guid.NewGuid().ToString("N"));
 
-        public void Dispose() => Directory.Delete(_directory, true);
+        private static readonly PropertyInfo ServiceProvider = typeof(MainForm).Assembly.GetType("Talon.Program").GetProperty("ServiceProvider");
+
+        private readonly object _otherServices = ServiceProvider.GetValue(null);
+
+        public void Dispose()
+        {
+            ServiceProvider.SetValue(null, _otherServices);
+            Directory.Delete(_directory, true);
+        }
 
         private static T Find<T>(Control parent) where T : Control
             => parent.Controls.OfType<T>().FirstOrDefault() ?? parent.Controls.Cast<Control>().Select(Find<T>).FirstOrDefault(o => o != null);
@@ -99,14 +107,11 @@ namespace Talon.Tests.App
         {
             MeasureTwoSwaths();
             Talon.Properties.Settings.Default.LastProjectDirectory = _directory;
-            var program = typeof(MainForm).Assembly.GetType("Talon.Program");
-            var serviceProvider = program.GetProperty("ServiceProvider");
-            if (serviceProvider.GetValue(null) == null)
-            {
-                var host = (IHostBuilder)program.GetMethod("CreateHostBuilder", BindingFlags.NonPublic | BindingFlags.Static).Invoke(null, null);
-                serviceProvider.SetValue(null, host.Build().Services);
-            }
-            var form = ((IServiceProvider)serviceProvider.GetValue(null)).GetRequiredService<MainForm>();
+            // A container of its own (restored after the test): the project is its singleton, and the
+            // status controls of a main window closed before stay subscribed to theirs.
+            var host = (IHostBuilder)ServiceProvider.DeclaringType.GetMethod("CreateHostBuilder", BindingFlags.NonPublic | BindingFlags.Static).Invoke(null, null);
+            ServiceProvider.SetValue(null, host.Build().Services);
+            var form = ((IServiceProvider)ServiceProvider.GetValue(null)).GetRequiredService<MainForm>();
             form.Show();
             var startScreen = Pump(() => Find<NewOrContinueProjectControl>(form), o => o.Visible);
             startScreen.Controls.Find("simpleButtonContinue", true).OfType<Button>().Single().PerformClick();
