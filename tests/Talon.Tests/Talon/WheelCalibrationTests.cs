@@ -1,0 +1,86 @@
+using System;
+using System.Diagnostics;
+using System.IO;
+using System.Reflection;
+using System.Threading;
+using System.Windows.Forms;
+using Microsoft.Extensions.Hosting;
+using Xunit;
+
+namespace Talon.Tests.App
+{
+    using global::Prism.Events;
+    using global::QuadaLor.Core;
+    using global::QuadaLor.Ethernet;
+    using global::ReceiverManager;
+    using global::RaptorData;
+    using Talon.DialogBoxes;
+    using Talon.Tests.ReceiverManagerTests;
+
+    /// <summary>
+    /// Wheel calibration over a measured distance (the wheel settings page's "Measured distance")
+    /// with the wheel ticks of the RadarArray stand-in's master receiver.
+    /// </summary>
+    [Collection("Loopback receivers")]
+    public class WheelCalibrationTests
+    {
+        [Fact]
+        public void MeasuredDistance_CalibratesTheWheelFromTheMastersTicks()
+        {
+            var port = DetectionTests.FreePort();
+            var exe = Path.GetFullPath(Path.Combine(Path.GetDirectoryName(typeof(WheelCalibrationTests).Assembly.Location), "../../../../../stubs/RadarArray/bin/Debug/net48/RadarArray.exe"));
+            var array = Process.Start(new ProcessStartInfo("mono", $"\"{exe}\" --serials 300,301,302 --bind-prefix 127.10 --broadcast 127.255.255.255 --port {port} --stdin")
+                { UseShellExecute = false, RedirectStandardInput = true, RedirectStandardOutput = true });
+            var listening = new ManualResetEventSlim();
+            array.OutputDataReceived += (s, e) => { if (e.Data != null && e.Data.Contains("listening for broadcasts")) listening.Set(); };
+            array.BeginOutputReadLine();
+            var program = typeof(MainForm).Assembly.GetType("Talon.Program");
+            if (program.GetProperty("ServiceProvider").GetValue(null) == null)
+                program.GetProperty("ServiceProvider").SetValue(null, ((IHostBuilder)program.GetMethod("CreateHostBuilder", BindingFlags.NonPublic | BindingFlags.Static).Invoke(null, null)).Build().Services);
+            ILogger logger = new Logger2();
+            var project = new ProjectInfo(logger, new ProjectFileDataHandler(logger), new EventAggregator());
+            var ethernet = new Ethernet(logger) { Port = port };
+            var manager = new global::ReceiverManager.ReceiverManager(ethernet, project, null, new EventAggregator(), null, new ProjectSettingsForTests(), logger);
+            try
+            {
+                Assert.True(listening.Wait(20000), "the stand-in did not start");
+                NetworkAddressSettings.RequiredIpAddressForRaptor = "127.0.0.1";
+                NetworkAddressSettings.ReceiverIpPrefix = "127.10";
+                NetworkAddressSettings.BroadcastIpAddress = "127.255.255.255";
+                var scanDone = new ManualResetEventSlim();
+                manager.ScanningStateChangedEvent += (s, state) => { if (state == StateForScanningEnum.None) scanDone.Set(); };
+                Assert.True(manager.StartDetectionOfReceivers(ScanModeForReceiversEnum.FetchSettingsUponAbortion, 1000, 1, false).IsSuccess);
+                Assert.True(scanDone.Wait(30000), "scan did not end");
+
+                var wheel = new WheelInfo { Name = "Wheel" };
+                using (var form = new WheelCalibrationForm(project, manager, wheel, WheelCalibrationForm.ModeEnum.CalibrationWithManualDistance, 0))
+                {
+                    form.Show();
+                    var ticks = form.Controls.Find("labelControlTicksValue", true)[0];
+                    // The cart of the stand-in is pushed all the time: wait until the ticks moved on.
+                    string first = null;
+                    for (var end = DateTime.Now.AddSeconds(20); (first == null || ticks.Text == first) && DateTime.Now < end; Thread.Sleep(50))
+                    {
+                        Application.DoEvents();
+                        if (first == null && int.TryParse(ticks.Text, out _)) first = ticks.Text;
+                    }
+                    ((DevExpress.XtraEditors.SpinEdit)form.Controls.Find("spinEditDistance", true)[0]).Value = 2;
+                    Application.DoEvents();
+                    ((Button)form.Controls.Find("buttonOk", true)[0]).PerformClick();
+
+                    Assert.True(wheel.Calibration > 0, "no calibration from the wheel ticks");
+                    Assert.Equal(int.Parse(ticks.Text) / 2.0, wheel.Calibration, 0);
+                }
+            }
+            finally
+            {
+                manager.StopDetection(StopScanModeEnum.StopAsSoonAsPossibleAndClearDetectedReceivers);
+                manager.CloseAsync().Wait(2000);
+                ethernet.StopServer();
+                array.StandardInput.Close();
+                if (!array.WaitForExit(5000))
+                    array.Kill();
+            }
+        }
+    }
+}
