@@ -308,6 +308,14 @@ namespace CommonControls
             {
                 components.Dispose();
             }
+            // The project is the container's singleton and outlives the control (and its window).
+            if (disposing && Project != null)
+            {
+                Project.ArrayStatusChanged -= Project_ArrayStatusChanged;
+                Project.ReceiverList.ListChanged -= Receivers_ListChanged;
+                ArrayController.ScanningStateChangedEvent -= ArrayController_ScanningStateChangedEvent;
+                ArrayController.PropertyChangedEvent -= ArrayController_PropertyChangedEvent;
+            }
             base.Dispose(disposing);
         }
 

@@ -63,40 +63,45 @@ namespace Talon.Tests.App
         [Fact]
         public void ReceiverList_FromMainWindow_ShowsTheProjectsReceivers()
         {
+            // A container of its own: the project singleton of the other tests' windows keeps their
+            // controls' subscriptions after they closed.
             var program = typeof(MainForm).Assembly.GetType("Talon.Program");
             var serviceProvider = program.GetProperty("ServiceProvider");
-            if (serviceProvider.GetValue(null) == null)
-            {
-                var host = (IHostBuilder)program.GetMethod("CreateHostBuilder", BindingFlags.NonPublic | BindingFlags.Static).Invoke(null, null);
-                serviceProvider.SetValue(null, host.Build().Services);
-            }
-            var services = (IServiceProvider)serviceProvider.GetValue(null);
+            var previous = serviceProvider.GetValue(null);
+            var host = (IHostBuilder)program.GetMethod("CreateHostBuilder", BindingFlags.NonPublic | BindingFlags.Static).Invoke(null, null);
+            var services = host.Build().Services;
+            serviceProvider.SetValue(null, services);
             var project = (ProjectInfo)services.GetRequiredService<IProject>();
 
-            using (var form = services.GetRequiredService<MainForm>())
+            try
             {
-                // Shown and pumped until its start-up has run and the start screen is up.
-                form.Show();
-                var deadline = DateTime.Now.AddSeconds(60);
-                while (!All(form).OfType<Talon.Controls.NewOrContinueProjectControl>().Any(o => o.Visible) && DateTime.Now < deadline)
+                using (var form = services.GetRequiredService<MainForm>())
                 {
+                    // Shown and pumped until its start-up has run and the start screen is up.
+                    form.Show();
+                    var deadline = DateTime.Now.AddSeconds(60);
+                    while (!All(form).OfType<Talon.Controls.NewOrContinueProjectControl>().Any(o => o.Visible) && DateTime.Now < deadline)
+                    {
+                        Application.DoEvents();
+                        Thread.Sleep(20);
+                    }
+                    foreach (var address in new[] { "127.10.1.44", "127.10.1.45" })
+                        project.Receivers.Add(ProjectInfo.CreateReceiver(new IPEndPoint(IPAddress.Parse(address), 1365)));
+                    project.Receivers.ArrayInformation.Count = 1;
+                    var commandRequested = typeof(MainForm).GetMethod("MainForm_MeasurePanelCommandRequested", BindingFlags.NonPublic | BindingFlags.Instance);
+                    commandRequested.Invoke(form, new object[] { project, ApplicationCommandEnum.ReceiverList, null });
                     Application.DoEvents();
-                    Thread.Sleep(20);
+                    var listForm = Application.OpenForms.OfType<ReceiverListForm>().Single();
+                    var rows = (BindingList<global::CommonControls.ReceiverViewInfo>)typeof(MainForm).GetField("_receiverViewList", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(form);
+                    Assert.Equal(new[] { "127.10.1.44", "127.10.1.45" }, rows.Select(o => o.Receiver.IpEndPoint.Address.ToString()));
+                    listForm.Close();
+                    form.Close();
+                    Application.DoEvents();
                 }
-                project.Receivers.Clear();
-                foreach (var address in new[] { "127.10.1.44", "127.10.1.45" })
-                    project.Receivers.Add(ProjectInfo.CreateReceiver(new IPEndPoint(IPAddress.Parse(address), 1365)));
-                project.Receivers.ArrayInformation.Count = 1;
-                var commandRequested = typeof(MainForm).GetMethod("MainForm_MeasurePanelCommandRequested", BindingFlags.NonPublic | BindingFlags.Instance);
-                commandRequested.Invoke(form, new object[] { project, ApplicationCommandEnum.ReceiverList, null });
-                Application.DoEvents();
-                var listForm = Application.OpenForms.OfType<ReceiverListForm>().Single();
-                var rows = (BindingList<global::CommonControls.ReceiverViewInfo>)typeof(MainForm).GetField("_receiverViewList", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(form);
-                Assert.Equal(new[] { "127.10.1.44", "127.10.1.45" }, rows.Select(o => o.Receiver.IpEndPoint.Address.ToString()));
-                listForm.Close();
-                project.Receivers.Clear();
-                form.Close();
-                Application.DoEvents();
+            }
+            finally
+            {
+                serviceProvider.SetValue(null, previous);
             }
         }
     }
