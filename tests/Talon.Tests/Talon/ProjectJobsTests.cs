@@ -57,10 +57,10 @@ namespace Talon.Tests.App
             {
                 // The projects' root folder must exist (the project folder is made inside it).
                 Directory.CreateDirectory(root);
-                // A container of its own: the project is the container's singleton, and one left
-                // open by an earlier test would skip the start screen.
-                var provider = ((IHostBuilder)typeof(MainForm).Assembly.GetType("Talon.Program").GetMethod("CreateHostBuilder", BindingFlags.NonPublic | BindingFlags.Static).Invoke(null, null)).Build().Services;
-                typeof(MainForm).Assembly.GetType("Talon.Program").GetProperty("ServiceProvider").SetValue(null, provider);
+                // The project is the container's singleton: one left open by an earlier test is
+                // closed, or the main window would skip the start screen.
+                var provider = ProgramServices();
+                provider.GetRequiredService<IProject>().SetProjectDirectory(null, false);
                 using (var form = provider.GetRequiredService<MainForm>())
                 {
                     form.Show();
@@ -118,6 +118,31 @@ namespace Talon.Tests.App
             {
                 File.Delete(file);
                 CoreService.DefinedChannelConfigurations?.RemoveAll(o => o.Name == "Channel config");
+            }
+        }
+            [Fact]
+        public void Preferences_ClosedMenu_SavesTheEditedValueToTheSettings()
+        {
+            ProgramServices();
+            var settings = Properties.Settings.Default;
+            var old = settings.MissedTracesInRowBeforeWarning;
+            try
+            {
+                // As ApplicationMenuControl shows it (Preferences) and saves it when the menu closes.
+                using (var preferences = new PreferencesControl { ShowWindowSettings = false })
+                {
+                    preferences.LoadData();
+                    var values = typeof(PreferencesControl).GetField("p", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(preferences);
+                    var missed = values.GetType().GetProperty("MissedTracesBeforeWarning");
+                    missed.SetValue(values, Convert.ChangeType(old + 3, missed.PropertyType));
+                    preferences.SaveData();
+                }
+                Assert.Equal(old + 3, (int)settings.MissedTracesInRowBeforeWarning);
+            }
+            finally
+            {
+                settings.MissedTracesInRowBeforeWarning = old;
+                settings.Save();
             }
         }
     }
