@@ -672,6 +672,53 @@ namespace Talon
             _mapViewControl?.Clear(Talon.Controls.MapViewControl.MapItemTypeEnum.All);
         }
 
+        private void BarButtonItemDeleteSwath_ItemClick(object sender, ItemClickEventArgs e)
+        {
+            var deleteSwathForm = new DeleteSwathForm();
+            deleteSwathForm.LoadData(_project);
+            if (deleteSwathForm.ShowDialog() == DialogResult.OK)
+            {
+                SwathDeleteEvent(this, deleteSwathForm.DeletedSwaths);
+            }
+        }
+
+        private void BarButtonItemCombineSwaths_ItemClick(object sender, ItemClickEventArgs e)
+        {
+            ((BarButtonItemLink)e.Link).ShowPopup();
+        }
+
+        private void BarButtonItemCreateCombinedFilesCurrentSwath_ItemClick(object sender, ItemClickEventArgs e)
+        {
+            CreateCombinedData(_project.ProjectStatus.Swath);
+        }
+
+        private void BarButtonItemCombineAllSwaths_ItemClick(object sender, ItemClickEventArgs e)
+        {
+            CreateCombinedData();
+        }
+
+        private void PopupMenuCombineSwaths_Popup(object sender, EventArgs e)
+        {
+            try
+            {
+                // Exceptions here are swallowed, which leaves both items in their previous state.
+                barButtonItemCreateCombinedFilesCurrentSwath.Enabled = _project.ProjectStatus.Swath >= 1;
+                barButtonItemCombineAllSwaths.Enabled = _project.ProjectDirectory != null;
+            }
+            catch (Exception)
+            {
+            }
+        }
+
+        /// <summary>
+        /// Shows the combine dialog for one swath (0, the default, for all swaths of the project).
+        /// </summary>
+        private void CreateCombinedData(int swath = 0)
+        {
+            CombineSwath combineSwath = new CombineSwath(_project, swath);
+            combineSwath.ShowDialog();
+        }
+
         private void SwathList_CloseEvent(object sender, EventArgs e)
         {
             SetActiveView(MainViewEnum.None);

@@ -28,6 +28,10 @@ namespace Talon
             this.barDockControlLeft = new DevExpress.XtraBars.BarDockControl();
             this.barDockControlRight = new DevExpress.XtraBars.BarDockControl();
             this.popupMenuCombineSwaths = new DevExpress.XtraBars.PopupMenu(this.components);
+            this.barButtonItemCombineSwaths = new DevExpress.XtraBars.BarButtonItem();
+            this.barButtonItemCombineAllSwaths = new DevExpress.XtraBars.BarButtonItem();
+            this.barButtonItemCreateCombinedFilesCurrentSwath = new DevExpress.XtraBars.BarButtonItem();
+            this.barButtonItemDeleteSwath = new DevExpress.XtraBars.BarButtonItem();
             this.dockManager1 = new DevExpress.XtraBars.Docking.DockManager(this.components);
             this.hideContainerBottom = new DevExpress.XtraBars.Docking.AutoHideContainer();
             this.dockPanelLogView = new DevExpress.XtraBars.Docking.DockPanel();
@@ -104,8 +108,12 @@ namespace Talon
             this.barStaticItemCurrentPosition,
             this.barStaticItemSpeed,
             this.barStaticItemBattery,
-            this.barEditItem1});
-            this.barManager1.MaxItemId = 7;
+            this.barEditItem1,
+            this.barButtonItemCombineSwaths,
+            this.barButtonItemCombineAllSwaths,
+            this.barButtonItemCreateCombinedFilesCurrentSwath,
+            this.barButtonItemDeleteSwath});
+            this.barManager1.MaxItemId = 11;
             this.barManager1.StatusBar = this.bar3;
             this.barManager1.ToolTipController = this.toolTipController1;
             // 
@@ -115,6 +123,9 @@ namespace Talon
             this.bar1.DockCol = 0;
             this.bar1.DockRow = 0;
             this.bar1.DockStyle = DevExpress.XtraBars.BarDockStyle.Top;
+            this.bar1.LinksPersistInfo.AddRange(new DevExpress.XtraBars.LinkPersistInfo[] {
+            new DevExpress.XtraBars.LinkPersistInfo(this.barButtonItemCombineSwaths),
+            new DevExpress.XtraBars.LinkPersistInfo(this.barButtonItemDeleteSwath)});
             this.bar1.Text = "Tools";
             this.bar1.Visible = false;
             // 
@@ -187,6 +198,37 @@ namespace Talon
             this.barEditItem1.Id = 6;
             this.barEditItem1.Name = "barEditItem1";
             // 
+            // barButtonItemCombineSwaths
+            // 
+            this.barButtonItemCombineSwaths.ActAsDropDown = true;
+            this.barButtonItemCombineSwaths.ButtonStyle = DevExpress.XtraBars.BarButtonStyle.DropDown;
+            this.barButtonItemCombineSwaths.Caption = "Combine swaths";
+            this.barButtonItemCombineSwaths.DropDownControl = this.popupMenuCombineSwaths;
+            this.barButtonItemCombineSwaths.Id = 7;
+            this.barButtonItemCombineSwaths.Name = "barButtonItemCombineSwaths";
+            this.barButtonItemCombineSwaths.ItemClick += new DevExpress.XtraBars.ItemClickEventHandler(this.BarButtonItemCombineSwaths_ItemClick);
+            // 
+            // barButtonItemCombineAllSwaths
+            // 
+            this.barButtonItemCombineAllSwaths.Caption = "Combine all swaths";
+            this.barButtonItemCombineAllSwaths.Id = 8;
+            this.barButtonItemCombineAllSwaths.Name = "barButtonItemCombineAllSwaths";
+            this.barButtonItemCombineAllSwaths.ItemClick += new DevExpress.XtraBars.ItemClickEventHandler(this.BarButtonItemCombineAllSwaths_ItemClick);
+            // 
+            // barButtonItemCreateCombinedFilesCurrentSwath
+            // 
+            this.barButtonItemCreateCombinedFilesCurrentSwath.Caption = "Combine files for current swath";
+            this.barButtonItemCreateCombinedFilesCurrentSwath.Id = 9;
+            this.barButtonItemCreateCombinedFilesCurrentSwath.Name = "barButtonItemCreateCombinedFilesCurrentSwath";
+            this.barButtonItemCreateCombinedFilesCurrentSwath.ItemClick += new DevExpress.XtraBars.ItemClickEventHandler(this.BarButtonItemCreateCombinedFilesCurrentSwath_ItemClick);
+            // 
+            // barButtonItemDeleteSwath
+            // 
+            this.barButtonItemDeleteSwath.Caption = "Delete Swath";
+            this.barButtonItemDeleteSwath.Id = 10;
+            this.barButtonItemDeleteSwath.Name = "barButtonItemDeleteSwath";
+            this.barButtonItemDeleteSwath.ItemClick += new DevExpress.XtraBars.ItemClickEventHandler(this.BarButtonItemDeleteSwath_ItemClick);
+            // 
             // barDockControlTop
             // 
             this.barDockControlTop.CausesValidation = false;
@@ -221,8 +263,11 @@ namespace Talon
             // 
             // popupMenuCombineSwaths
             // 
+            this.popupMenuCombineSwaths.ItemLinks.Add(this.barButtonItemCombineAllSwaths);
+            this.popupMenuCombineSwaths.ItemLinks.Add(this.barButtonItemCreateCombinedFilesCurrentSwath);
             this.popupMenuCombineSwaths.Manager = this.barManager1;
             this.popupMenuCombineSwaths.Name = "popupMenuCombineSwaths";
+            this.popupMenuCombineSwaths.Popup += new System.EventHandler(this.PopupMenuCombineSwaths_Popup);
             // 
             // dockManager1
             // 

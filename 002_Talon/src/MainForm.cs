@@ -111,6 +111,10 @@ namespace Talon
         private DevExpress.XtraEditors.SimpleButton buttonTestMode;
         private DevExpress.XtraEditors.SimpleButton buttonDisableKeepAliveAndAdditionalData;
         private DevExpress.XtraBars.PopupMenu popupMenuCombineSwaths;
+        private DevExpress.XtraBars.BarButtonItem barButtonItemCombineSwaths;
+        private DevExpress.XtraBars.BarButtonItem barButtonItemCombineAllSwaths;
+        private DevExpress.XtraBars.BarButtonItem barButtonItemCreateCombinedFilesCurrentSwath;
+        private DevExpress.XtraBars.BarButtonItem barButtonItemDeleteSwath;
         private DevExpress.XtraEditors.ZoomTrackBarControl zoomTrackBarControlContrast;
         private DevExpress.XtraEditors.PanelControl panelControlTestTools;
         private DevExpress.XtraEditors.LabelControl labelControlTestControlsTitle;
