@@ -185,5 +185,23 @@ namespace Talon.Tests.App
                 Application.DoEvents();
             }
         }
+
+        [Fact]
+        public void CombineSwathsButton_OpensItsMenu_CurrentSwathItemOffWhileNoSwathIsOpen()
+        {
+            using (var form = ContinueProject())
+            {
+                var combine = (DevExpress.XtraBars.BarButtonItem)Field(form, "barButtonItemCombineSwaths");
+                var menu = (DevExpress.XtraBars.PopupMenu)Field(form, "popupMenuCombineSwaths");
+                combine.PerformClick();
+                Assert.True(Pump(() => menu, o => o.Visible).Visible);
+                // A project is open but no swath yet: all swaths can be combined, the current swath not.
+                Assert.True(((DevExpress.XtraBars.BarButtonItem)Field(form, "barButtonItemCombineAllSwaths")).Enabled);
+                Assert.False(((DevExpress.XtraBars.BarButtonItem)Field(form, "barButtonItemCreateCombinedFilesCurrentSwath")).Enabled);
+                menu.HidePopup();
+                form.Close();
+                Application.DoEvents();
+            }
+        }
     }
 }
