@@ -127,7 +127,7 @@ namespace Talon
             new DevExpress.XtraBars.LinkPersistInfo(this.barButtonItemCombineSwaths),
             new DevExpress.XtraBars.LinkPersistInfo(this.barButtonItemDeleteSwath)});
             this.bar1.Text = "Tools";
-            this.bar1.Visible = false;
+            this.bar1.Visible = true;
             // 
             // bar2
             // 
