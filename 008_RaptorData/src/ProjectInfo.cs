@@ -2486,9 +2486,14 @@ namespace RaptorData
                 Logger.WriteLog(LogLevelEnum.Error, error);
         }
 
+        /// <summary>
+        /// The receiver list's status holds the frame mask the channel data checks each added
+        /// trace against (a trace short of it counts as incomplete and is converted there).
+        /// </summary>
         public void SetDataPacketsPerTrace(ushort packets)
         {
             dataPacketsPerTrace = packets;
+            ReceiverInfoListStatus.FramesPerTrace = packets;
         }
 
         public void SetReceiversList(IReceiverList list)

@@ -139,6 +139,8 @@ namespace Talon.Tests.ReceiverManagerTests
                 Assert.Equal(1024, trace.NumberOfSamples);
                 Assert.Equal(MeasureStartAndStopStatesEnum.MeasureStopped, stopped.StartStopState);
                 Assert.Equal(0, channel.MissedTracesOccationsCount);
+                // Signed once as they came: after the reflections only the receiver's noise, near zero.
+                Assert.All(trace.Samples16.Skip(900), o => Assert.InRange(o, (short)-1000, (short)1000));
                 // The swath's files hold the traces; read back as the program opens a swath.
                 var swath = _project.ProjectStatus.Swath;
                 var traces = channel.LastTracesNumber;
