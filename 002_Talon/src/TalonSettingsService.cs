@@ -68,6 +68,8 @@ namespace Talon
             GpsLevels.Level6 = defaultGpsFixFilter[6];
             GpsLevels.Level7 = defaultGpsFixFilter[7];
             GpsLevels.Level8 = defaultGpsFixFilter[8];
+            // A fix filter saved later (Preferences) is handed on to GpsLevels at once.
+            Properties.Settings.Default.PropertyChanged += Settings_PropertyChanged;
 
             MeasureMode = (ReceiverConfigurationModeEnum)Properties.Settings.Default.ReceiverMode;
             BitMode = Properties.Settings.Default.DefaultBitMode;
@@ -300,7 +302,8 @@ namespace Talon
             // not written by this method.
             Properties.Settings.Default.UnitSystemMetric = UnitSystem == UnitSystemEnum.Metric;
             Properties.Settings.Default.ScaleUnitForDepthInRadarGram = (byte)DepthScaleUnit;
-            Properties.Settings.Default.DefaultGpsFixFilter = GpsLevels.GetSettings().ToArray();
+            // Slot 0 is unused: Level1 to Level8 go to slots 1 to 8, where the constructor reads them.
+            Properties.Settings.Default.DefaultGpsFixFilter = new[] { false }.Concat(GpsLevels.GetSettings()).ToArray();
 
             Properties.Settings.Default.AutoProposeProjectName = AutoProposeProjectName;
             Properties.Settings.Default.ProjectRootPath = DefaultProjectRootFolder;
@@ -354,6 +357,20 @@ namespace Talon
                 }
             }
             return count;
+        }
+
+        void Settings_PropertyChanged(object sender, PropertyChangedEventArgs e)
+        {
+            var filter = Properties.Settings.Default.DefaultGpsFixFilter;
+            // Read as the constructor reads it (slots 1 to 8). A filter the constructor would
+            // replace by the defaults (none saved yet) leaves GpsLevels as they are.
+            if (e.PropertyName == nameof(Properties.Settings.DefaultGpsFixFilter) &&
+                filter?.Length == Enum.GetValues(typeof(GpsFixLevelsEnum)).Length)
+            {
+                GpsLevels = new GpsLevelList { Level1 = filter[1], Level2 = filter[2], Level3 = filter[3], Level4 = filter[4],
+                    Level5 = filter[5], Level6 = filter[6], Level7 = filter[7], Level8 = filter[8] };
+                NotifyPropertyChanged(nameof(GpsLevels));
+            }
         }
 
         void NotifyPropertyChanged(string propertyName)

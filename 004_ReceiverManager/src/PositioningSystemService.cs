@@ -595,7 +595,7 @@ namespace ReceiverManager
                         {
                             if (_project.ReceiverList.ArrayInformation[i].MasterReceiverIndex >= 0 && _project
                                 .ReceiverList[_project.ReceiverList.ArrayInformation[i].MasterReceiverIndex].Status
-                                .ConnectionStatus == ChannelStatusEnum.NotConnected)
+                                .ConnectionStatus != ChannelStatusEnum.NotConnected)
                             {
                                 if (_internalGpsState == InternalGpsStateEnum.OkButLostSignal)
                                 {

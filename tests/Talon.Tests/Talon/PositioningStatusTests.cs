@@ -1,0 +1,79 @@
+using System;
+using System.Linq;
+using System.Net;
+using System.Reflection;
+using Microsoft.Extensions.DependencyInjection;
+using Microsoft.Extensions.Hosting;
+using QuadaLor.Core;
+using RaptorData;
+using Talon.Controls;
+using Talon.Properties;
+using Xunit;
+using GpsManager = ReceiverManager.GpsManager;
+
+namespace Talon.Tests.App
+{
+    /// <summary>
+    /// The positioning status that the main window's start check and status bar read, for GPS
+    /// through the master receiver.
+    /// </summary>
+    public class PositioningStatusTests
+    {
+        // Fix 4 (RTK), 12 satellites.
+        private const string Gga = "$GNGGA,123519.00,4807.038,S,01131.000,W,4,12,0.9,545.4,M,46.9,M,,*76";
+
+        [Fact]
+        public void GpsThroughConnectedMaster_FreshFix_IsOkUntilItsLevelIsUntickedInPreferences()
+        {
+            var program = typeof(MainForm).Assembly.GetType("Talon.Program");
+            var serviceProvider = program.GetProperty("ServiceProvider");
+            var previous = serviceProvider.GetValue(null);
+            var services = ((IHostBuilder)program.GetMethod("CreateHostBuilder", BindingFlags.NonPublic | BindingFlags.Static).Invoke(null, null)).Build().Services;
+            serviceProvider.SetValue(null, services);
+            var settings = Settings.Default;
+            var oldFilter = settings.DefaultGpsFixFilter;
+            try
+            {
+                // Slot 0 unused, levels 1 to 5 accepted.
+                settings.DefaultGpsFixFilter = Enumerable.Range(0, 9).Select(o => o >= 1 && o <= 5).ToArray();
+                var project = (ProjectInfo)services.GetRequiredService<IProject>();
+                var positioning = services.GetRequiredService<IPositioningSystemService>();
+
+                // A connected master receiver whose internal GPS is OK relays the GGA sentences.
+                var master = ProjectInfo.CreateReceiver(new IPEndPoint(IPAddress.Parse("127.10.1.44"), 1365));
+                master.Status.ConnectionStatus = ChannelStatusEnum.Connected;
+                project.Receivers.Add(master);
+                project.Receivers.ArrayInformation.Count = 1;
+                project.Receivers.ArrayInformation[0].MasterReceiverIndex = 0;
+                project.GpsConnectionMethod = GpsConnectionMethodEnum.MasterReceiver;
+                project.PositioningSystem = PositioningSystemEnum.GPS;
+                project.ProjectStatus.InternalGpsState = InternalGpsStateEnum.Ok;
+                GpsManager.AddReceivedStringAndInterpret(Gga + "\r\n");
+
+                Assert.Equal(PositioningSystemStatusEnum.Ok, positioning.Status);
+                var startCheck = MainForm.IsPositioningSystemOk();
+                Assert.False(startCheck.IsError, startCheck.Error);
+
+                // Level 4 unticked in Preferences and saved, as closing the menu saves it.
+                using (var preferences = new PreferencesControl { ShowWindowSettings = false })
+                {
+                    preferences.LoadData();
+                    var values = typeof(PreferencesControl).GetField("p", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(preferences);
+                    var levels = values.GetType().GetProperty("GpsLevels").GetValue(values);
+                    levels.GetType().GetProperty("Level4").SetValue(levels, false);
+                    preferences.SaveData();
+                }
+                GpsManager.AddReceivedStringAndInterpret(Gga + "\r\n");
+
+                Assert.Equal(PositioningSystemStatusEnum.WrongFixLevel, positioning.GetCurrentStatus(false));
+                Assert.Equal(PositioningSystemStatusEnum.Warning, positioning.Status);
+            }
+            finally
+            {
+                settings.DefaultGpsFixFilter = oldFilter;
+                settings.Save();
+                serviceProvider.SetValue(null, previous);
+            }
+        }
+    }
+}
