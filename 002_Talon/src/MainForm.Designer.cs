@@ -511,7 +511,7 @@ namespace Talon
             this.statusBarControl1.Dock = System.Windows.Forms.DockStyle.Bottom;
             this.statusBarControl1.Location = new System.Drawing.Point(0, 707);
             this.statusBarControl1.Name = "statusBarControl1";
-            this.statusBarControl1.Size = new System.Drawing.Size(1000, 24);
+            this.statusBarControl1.Size = new System.Drawing.Size(1000, 42);
             this.statusBarControl1.TabIndex = 1;
             // 
             // labelControlTitle

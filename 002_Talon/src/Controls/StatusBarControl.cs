@@ -36,10 +36,10 @@ namespace Talon.Controls
         {
             var control = (Control)statusControl;
             _statusControls.Add(statusControl);
-            // In a flow panel a control takes the bar's height instead of docking (anchored to top
-            // and bottom, Mono's flow layout shrank every control of the bar to height 0).
+            // In a flow panel a control takes the bar's height, less its margins, instead of docking
+            // (anchored to top and bottom, Mono's flow layout shrank every control of the bar to height 0).
             control.Dock = DockStyle.None;
-            control.Height = flowLayoutPanelStatus.ClientSize.Height;
+            control.Height = flowLayoutPanelStatus.ClientSize.Height - control.Margin.Vertical;
             control.Anchor = AnchorStyles.Top | AnchorStyles.Left;
             flowLayoutPanelStatus.Controls.Add(control);
             toolTipStatus.SetToolTip(control, statusControl.TooltipText);

@@ -400,6 +400,8 @@ namespace Talon.StatusControls
     private void PositioningSystemStatusControl_Load(object sender, EventArgs e)
     {
       _enableEvents = true;
+      // The resizes so far came before Load; the bubble and the fix label are laid out now.
+      OnResize(EventArgs.Empty);
     }
 
     private void PositioningSystemStatusControl_MouseClick(object sender, MouseEventArgs e)
