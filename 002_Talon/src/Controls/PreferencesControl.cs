@@ -370,11 +370,10 @@ namespace Talon.Controls
                 }
                 if (row != null)
                 {
-                    // v is in meters. The samples call takes it scaled by 1,000,000 while the
-                    // depth call takes it unscaled, so the two calls must stay paired this way.
+                    // v is in meters per microsecond; both calls take it scaled by 1,000,000 (m/s).
                     double v = CoreService.ConvertToMeterFromMeterOrFeet(p.UnitSystem, p.GroundVelocity);
-                    int samples = RaptorData.Utility.GetSamplesFromDepth(DepthScaleEnum.Trace, sampleRate, runs, newDepth, v * 1000000.0);
-                    double dist = RaptorData.Utility.GetDepthFromSamples(DepthScaleEnum.Depth, sampleRate, runs, samples, v);
+                    int samples = RaptorData.Utility.GetSamplesFromDepth(DepthScaleEnum.Depth, sampleRate, runs, newDepth, v * 1000000.0);
+                    double dist = RaptorData.Utility.GetDepthFromSamples(DepthScaleEnum.Depth, sampleRate, runs, samples, v * 1000000.0);
 
                     // N0 drops the fraction and groups thousands per the current culture, so 12.6
                     // shows as "13".
