@@ -444,6 +444,12 @@ namespace Talon
             return;
         }
 
+        /// <summary>
+        /// Address of the version file the update check reads (a URL or a file path): the
+        /// environment variable TALON_UPDATE_URL, or this property.
+        /// </summary>
+        public static string UpdateVersionFileAddress { get; set; } = Environment.GetEnvironmentVariable("TALON_UPDATE_URL") ?? "http://updates.example/TalonIIVersion.xml";
+
         private async Task CheckForUpdatesAsync(bool showDialogOnlyForNewVersion)
         {
             try
@@ -473,7 +479,7 @@ namespace Talon
                     Version siteVersion = null;
                     try
                     {
-                        XmlTextReader xmlReader = new XmlTextReader("http://updates.example/TalonIIVersion.xml");
+                        XmlTextReader xmlReader = new XmlTextReader(UpdateVersionFileAddress);
                         xmlReader.DtdProcessing = DtdProcessing.Ignore;
                         xmlReader.MoveToContent();
                         string elementName = "";
