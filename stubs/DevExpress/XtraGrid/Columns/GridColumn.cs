@@ -255,13 +255,10 @@ namespace DevExpress.XtraGrid.Columns
             return builder.ToString();
         }
 
-        /// <summary>Sizes the column to its caption and, when shown, its cell texts.</summary>
+        /// <summary>Sizes the shown column to its caption and cell texts; a column in no view keeps its width.</summary>
         public void BestFit()
         {
-            if (View != null && View.BestFitColumn(this))
-                return;
-            int width = TextRenderer.MeasureText(GetTextCaption(), Control.DefaultFont).Width + 20;
-            Width = width;
+            View?.BestFitColumn(this);
         }
 
         internal void Changed(bool structure)
