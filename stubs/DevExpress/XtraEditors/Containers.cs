@@ -41,6 +41,8 @@ namespace DevExpress.XtraEditors
 
     public class XtraUserControl : UserControl
     {
+        private bool fontScaling;
+
         public XtraUserControl()
         {
             Appearance = AppearanceBinding.Create(this);
@@ -50,6 +52,35 @@ namespace DevExpress.XtraEditors
         public AppearanceObject Appearance { get; }
 
         public UserLookAndFeel LookAndFeel { get; }
+
+        /// <summary>As in Windows Forms, the maximum size is scaled with the control, and a control inside
+        /// another keeps its bounds when its own font changes (only its controls are scaled). Mono kept the
+        /// maximum size (NewOrContinueProjectControl stayed at its designer size while its table grew past
+        /// it) and scaled ConnectControl by its fitted font past the start screen's panel.</summary>
+        protected override void ScaleControl(SizeF factor, BoundsSpecified specified)
+        {
+            if (fontScaling)
+                return;
+            if ((specified & BoundsSpecified.Size) != 0)
+                MaximumSize = new Size((int)Math.Round(MaximumSize.Width * factor.Width), (int)Math.Round(MaximumSize.Height * factor.Height));
+            base.ScaleControl(factor, specified);
+        }
+
+        protected override void OnFontChanged(EventArgs e)
+        {
+            fontScaling = Parent != null;
+            try
+            {
+                base.OnFontChanged(e);
+            }
+            finally
+            {
+                fontScaling = false;
+            }
+
+            // The controls the new font scaled are laid out again (Mono scales them after its layout).
+            PerformLayout();
+        }
     }
 
     public class PanelControl : Panel, ISupportInitialize
