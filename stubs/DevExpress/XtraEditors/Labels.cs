@@ -24,6 +24,7 @@ namespace DevExpress.XtraEditors
         private bool hovered, pressed;
         private string rawText = string.Empty;
         private bool allowHtmlString;
+        private bool showing;
 
         public LabelControl()
         {
@@ -61,9 +62,10 @@ namespace DevExpress.XtraEditors
             }
         }
 
+        /// <summary>The text with its tags; while the label is drawn or measured, the text shown.</summary>
         public override string Text
         {
-            get => rawText;
+            get => showing ? base.Text : rawText;
             set
             {
                 rawText = value ?? string.Empty;
@@ -111,6 +113,33 @@ namespace DevExpress.XtraEditors
             int height = size.Height + Padding.Vertical;
             if (Height != height)
                 Height = height;
+        }
+
+        // Windows Forms draws and measures a label by its Text, which holds the tags.
+        protected override void OnPaint(PaintEventArgs e)
+        {
+            showing = true;
+            try
+            {
+                base.OnPaint(e);
+            }
+            finally
+            {
+                showing = false;
+            }
+        }
+
+        public override Size GetPreferredSize(Size proposedSize)
+        {
+            showing = true;
+            try
+            {
+                return base.GetPreferredSize(proposedSize);
+            }
+            finally
+            {
+                showing = false;
+            }
         }
 
         protected override void OnSizeChanged(EventArgs e)
