@@ -52,6 +52,15 @@ namespace DevExpress.XtraEditors
             properties.RaiseEditValueChanged(this);
         }
 
+        /// <summary>A numeric mask takes digits, the minus sign and, when it has decimals, the decimal separator.</summary>
+        protected override void OnKeyPress(KeyPressEventArgs e)
+        {
+            base.OnKeyPress(e);
+            if (properties.Mask.MaskType == Mask.MaskType.Numeric && !char.IsControl(e.KeyChar) && !char.IsDigit(e.KeyChar) && e.KeyChar != '-'
+                && !(properties.Mask.GetDecimalPlaces() != 0 && CultureInfo.CurrentCulture.NumberFormat.NumberDecimalSeparator.IndexOf(e.KeyChar) >= 0))
+                e.Handled = true;
+        }
+
         protected override void OnGotFocus(EventArgs e)
         {
             focused = true;
