@@ -293,9 +293,12 @@ namespace DevExpress.Utils.Layout
         private void CalcSizes(Size area)
         {
             var controls = Controls.Cast<Control>().Where(Participates).ToList();
+            // An Absolute column is at least as wide as its content: GpsStatusControl's and
+            // TotalStationStatusControl's 5-pixel first column holds the "Coordinates:" caption, which
+            // their designer places 68 pixels wide (it was drawn over the latitude value).
             Distribute(Columns.List, area.Width, column => controls
                 .Where(c => CellOf(c).Column == column && CellOf(c).ColumnSpan == 1)
-                .Select(c => ControlSize(c, int.MaxValue / 2).Width).DefaultIfEmpty(0).Max());
+                .Select(c => ControlSize(c, int.MaxValue / 2).Width).DefaultIfEmpty(0).Max(), true);
             Distribute(Rows.List, area.Height, row => controls
                 .Where(c => CellOf(c).Row == row && CellOf(c).RowSpan == 1)
                 .Select(c => ControlSize(c, SpanSize(Columns.List, CellOf(c).Column, CellOf(c).ColumnSpan)).Height).DefaultIfEmpty(0).Max(), AutoSize);
