@@ -2489,6 +2489,8 @@ namespace RaptorData
         public void SetDataPacketsPerTrace(ushort packets)
         {
             dataPacketsPerTrace = packets;
+            // The channels check a completed trace against the frame mask of this count.
+            ReceiverInfoListStatus.FramesPerTrace = packets;
         }
 
         public void SetReceiversList(IReceiverList list)
