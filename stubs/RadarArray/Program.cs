@@ -66,7 +66,7 @@
 //     wheel ticks/m; the wheel is read with WHEEL_SETTINGS_WHEEL_TICKS). Trace numbers start at
 //     1 per channel at each start. STOP answers [last trace channel 0, last trace channel 1];
 //     TRIG_SINGLE_TRACE sends one trace on each active channel after its answer, legacy DoTrig
-//     [channel] one on that channel.
+//     [channel] one on that channel; outside a measure such a trace is numbered 1.
 // 11. Traces (MEASUREMENT_DATA_TRACE_DATA 0x7000): payload = sequence (u32), frame (1-based),
 //     channel, then in frame 1 only wheel position (u32), stacks (u16), GPS week (u16), week ms
 //     (u32), ticks in second (u32), ticks per second (u32): 26 bytes before the samples

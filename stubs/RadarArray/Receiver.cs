@@ -244,7 +244,7 @@ namespace RadarArray
                 case CommandEnum.DoTrig:
                     // Parameter 0 is the channel to trigger.
                     words = new uint[] { 0 };
-                    _array.AfterReply(() => _array.EmitTrace(this, parameters.Length > 0 ? (int)(parameters[0] & 1) : -1));
+                    _array.AfterReply(() => EmitTriggeredTrace(parameters.Length > 0 ? (int)(parameters[0] & 1) : -1));
                     break;
 
                 case CommandEnum.ResetWheelPosition:
@@ -387,7 +387,7 @@ namespace RadarArray
 
                 case CommandWithGroupsEnum.CONTROL_COMMANDS_TRIG_SINGLE_TRACE:
                     reply = new uint[] { 0 };
-                    _array.AfterReply(() => _array.EmitTrace(this));
+                    _array.AfterReply(() => EmitTriggeredTrace(-1));
                     break;
 
                 case CommandWithGroupsEnum.SYSTEM_STARTUP_STATUS:
@@ -600,6 +600,21 @@ namespace RadarArray
             LastTrace[0] = 0;
             LastTrace[1] = 0;
             _array.MeasureStarted(this);
+        }
+
+        /// <summary>
+        /// A trace triggered outside a measure is numbered 1: the program's channel expects trace 1
+        /// after each trigger (ChannelData.SetChannelForManualTrig).
+        /// </summary>
+        private void EmitTriggeredTrace(int onlyChannel)
+        {
+            if (Mode == MeasureMode.Off)
+            {
+                LastTrace[0] = 0;
+                LastTrace[1] = 0;
+            }
+
+            _array.EmitTrace(this, onlyChannel);
         }
 
         private void StopMeasure()
