@@ -58,13 +58,13 @@ namespace Talon.Controls
                 return;
             }
             // Enabled only when idle: no measurement running, at least one receiver, all arrays
-            // reported OK, scanner not in use, and at least one receiver not connected. An empty
+            // reported OK, scanner not in use, and at least one receiver connected. An empty
             // receiver list always leaves the control disabled.
             this.Enabled = !Project.ProjectStatus.MeasureOngoing
                 && Project.ReceiverList.Count > 0
                 && Project.ReceiverList.ArrayInformation.AreAllArraysOk
                 && ArrayController.StateForScanning == StateForScanningEnum.None
-                && Project.ReceiverList.Any(o => o.Status.ConnectionStatus != ChannelStatusEnum.Connected);
+                && Project.ReceiverList.Any(o => o.Status.ConnectionStatus == ChannelStatusEnum.Connected);
         }
 
         public void RefreshData() { }

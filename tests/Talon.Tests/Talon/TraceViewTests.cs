@@ -1,0 +1,114 @@
+using System;
+using System.Collections.Generic;
+using System.Diagnostics;
+using System.IO;
+using System.Linq;
+using System.Reflection;
+using System.Threading;
+using System.Windows.Forms;
+using Microsoft.Extensions.DependencyInjection;
+using Microsoft.Extensions.Hosting;
+using Xunit;
+
+namespace Talon.Tests.App
+{
+    using global::CommonControls;
+    using global::QuadaLor.Core;
+    using global::QuadaLor.Ethernet;
+    using global::ReceiverManager;
+    using Talon.Controls;
+    using Talon.DialogBoxes;
+    using Talon.Tests.ReceiverManagerTests;
+
+    /// <summary>
+    /// The trace view from the start screen, with the receivers of the RadarArray stand-in
+    /// (stubs/RadarArray, over loopback) connected by the start screen's connect button.
+    /// </summary>
+    [Collection("Loopback receivers")]
+    public class TraceViewTests
+    {
+        private static IEnumerable<Control> All(Control parent) => parent.Controls.Cast<Control>().SelectMany(c => new[] { c }.Concat(All(c)));
+
+        private static void Pump(Func<bool> done)
+        {
+            for (var deadline = DateTime.Now.AddSeconds(60); !done() && DateTime.Now < deadline; Thread.Sleep(20))
+                Application.DoEvents();
+        }
+
+        [Fact]
+        public void TraceViewButton_WithConnectedArray_OpensTheTraceDialogWithTheReceiversTraces()
+        {
+            var port = DetectionTests.FreePort();
+            var exe = Path.GetFullPath(Path.Combine(Path.GetDirectoryName(typeof(TraceViewTests).Assembly.Location), "../../../../../stubs/RadarArray/bin/Debug/net48/RadarArray.exe"));
+            var array = Process.Start(new ProcessStartInfo("mono", $"\"{exe}\" --serials 300,301,302 --bind-prefix 127.10 --broadcast 127.255.255.255 --port {port} --stdin")
+                { UseShellExecute = false, RedirectStandardInput = true, RedirectStandardOutput = true });
+            var listening = new ManualResetEventSlim();
+            array.OutputDataReceived += (s, e) => { if (e.Data != null && e.Data.Contains("listening for broadcasts")) listening.Set(); };
+            array.BeginOutputReadLine();
+            NetworkAddressSettings.RequiredIpAddressForRaptor = "127.0.0.1";
+            NetworkAddressSettings.ReceiverIpPrefix = "127.10";
+            NetworkAddressSettings.BroadcastIpAddress = "127.255.255.255";
+
+            // The program's own container; the main window's link to the array on the stand-in's port.
+            var program = typeof(MainForm).Assembly.GetType("Talon.Program");
+            var serviceProvider = program.GetProperty("ServiceProvider");
+            var previous = serviceProvider.GetValue(null);
+            var host = (IHostBuilder)program.GetMethod("CreateHostBuilder", BindingFlags.NonPublic | BindingFlags.Static).Invoke(null, null);
+            var services = host.Build().Services;
+            serviceProvider.SetValue(null, services);
+            try
+            {
+                Assert.True(listening.Wait(20000), "the stand-in did not start");
+                using (var form = services.GetRequiredService<MainForm>())
+                {
+                    ((Ethernet)typeof(MainForm).GetField("_eth", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(form)).Port = port;
+                    form.Show();
+                    Pump(() => All(form).OfType<NewOrContinueProjectControl>().Any(o => o.Visible));
+                    var startScreen = All(form).OfType<NewOrContinueProjectControl>().Single(o => o.Visible);
+                    var traceViewButton = All(startScreen).OfType<TraceViewButtonControl>().Single();
+
+                    ((Button)All(startScreen).OfType<ConnectControl>().Single().Controls.Find("simpleButtonConnect", true).Single()).PerformClick();
+                    Pump(() => traceViewButton.Enabled);
+                    Assert.True(traceViewButton.Enabled, "the trace view button stays disabled with the array connected");
+
+                    // The dialog is modal: it is looked at from a timer running in its message loop.
+                    var shown = new List<(string Serial, bool HasTrace, ITraceData Trace)>();
+                    var timer = new System.Windows.Forms.Timer { Interval = 50 };
+                    var deadline = DateTime.Now.AddSeconds(60);
+                    timer.Tick += (s, e) =>
+                    {
+                        var dialog = Application.OpenForms.OfType<TraceDialog>().SingleOrDefault();
+                        if (dialog == null)
+                            return;
+                        var views = All(dialog).OfType<SingleTraceViewControl>().ToList();
+                        if ((views.Count == 6 && views.All(o => o.HasValidTrace)) || DateTime.Now > deadline)
+                        {
+                            timer.Stop();
+                            shown.AddRange(views.Select(o => (o.Receiver.SerialNumber, o.HasValidTrace, o.Channel.LastReceivedTrace)));
+                            dialog.Close();
+                        }
+                    };
+                    timer.Start();
+                    ((Button)traceViewButton.Controls.Find("simpleButtonTraceView", true).Single()).PerformClick();
+                    timer.Dispose();
+
+                    // One view per channel of each receiver, each showing the receiver's samples (not
+                    // shifted by half the 16-bit range: most lie near the zero line).
+                    Assert.Equal(new[] { "300", "300", "301", "301", "302", "302" }, shown.Select(o => o.Serial).OrderBy(o => o));
+                    Assert.All(shown, o => Assert.True(o.HasTrace, $"no trace shown for {o.Serial}"));
+                    Assert.All(shown.Select(o => o.Trace), o => Assert.InRange(Enumerable.Range(0, o.NumberOfSamples).Select(i => Math.Abs(o[i])).OrderBy(v => v).ElementAt(o.NumberOfSamples / 2), 0, 8192));
+
+                    form.Close();
+                    Application.DoEvents();
+                }
+            }
+            finally
+            {
+                serviceProvider.SetValue(null, previous);
+                array.StandardInput.Close();
+                if (!array.WaitForExit(5000))
+                    array.Kill();
+            }
+        }
+    }
+}
