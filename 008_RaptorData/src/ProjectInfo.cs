@@ -2373,6 +2373,8 @@ namespace RaptorData
                     }
 
                     receivers[iReceiver].SetChannelInfo(channelData, channelDataCurrentCount);
+                    // The zero levels kept for this receiver (trace view) go to its new channels.
+                    ZeroLevelPerReceiver.ApplyZeroLevelToReceiver(receivers[iReceiver]);
                 }
             }
 
