@@ -207,7 +207,7 @@ namespace Talon.Controls
                 {
                     // UpdateBinary runs on a worker thread so the UI stays responsive and the
                     // marquee keeps animating during the transfer.
-                    var task = Task.Run(() => ReceiverManager.UpdateBinary(upgradeType == UpgradeTypeEnum.Firmware ? UpdateBinaryTypeEnum.Firmware : UpdateBinaryTypeEnum.FPGA, fileName, Project.ReceiverList, null));
+                    var task = Task.Run(() => ReceiverManager.UpdateBinary(upgradeType == UpgradeTypeEnum.Firmware ? UpdateBinaryTypeEnum.Firmware : UpdateBinaryTypeEnum.FPGA, fileName, Project.ReceiverList.ToList(), null));
                     await task;
 
                     if (task.Result.IsError)

@@ -86,10 +86,9 @@ namespace Talon.Controls
                 case ModeEnum.NewProject:
                 {
                     // NewProject mode edits a clone built from the given project. The receiver
-                    // manager is switched to that clone, and scanning-state changes are watched so
+                    // manager stays on the given project, and scanning-state changes are watched so
                     // the clone can pick up receivers found later.
                     _project = CreateProjectWithDefaultSettings(project);
-                    arrayController.SetProject(_project, true);
                     arrayController.ScanningStateChangedEvent += ArrayController_ScanningStateChangedEvent;
                 }
                 break;
@@ -616,8 +615,7 @@ namespace Talon.Controls
                         ToolMode = ModeEnum.CurrentProjectSettings;
                         _arrayController.ScanningStateChangedEvent -= ArrayController_ScanningStateChangedEvent;
                         // Unlike SettingsConfirmedForNewProject, this hands the original project
-                        // back to the receiver manager, which was switched to the clone in
-                        // LoadData.
+                        // to the receiver manager (LoadData leaves the manager on it).
                         _arrayController.SetProject(_project, false);
                     }
 

@@ -1,0 +1,165 @@
+using System;
+using System.Collections.Generic;
+using System.Diagnostics;
+using System.IO;
+using System.Linq;
+using System.Reflection;
+using System.Threading;
+using System.Threading.Tasks;
+using System.Windows.Forms;
+using Microsoft.Extensions.DependencyInjection;
+using Microsoft.Extensions.Hosting;
+using Xunit;
+
+namespace Talon.Tests.App
+{
+    using global::Prism.Events;
+    using global::QuadaLor.Core;
+    using global::QuadaLor.Ethernet;
+    using global::RaptorData;
+    using global::ReceiverManager;
+    using Talon.Controls;
+    using Talon.Tests.ReceiverManagerTests;
+
+    /// <summary>
+    /// The receivers of the RadarArray stand-in stay with the program's project: while the
+    /// New-project page is open (it edits a copy of the project) and when an FPGA upgrade refuses
+    /// the file.
+    /// </summary>
+    [Collection("Loopback receivers")]
+    public class NewProjectReceiversTests : IDisposable
+    {
+        private readonly int _port = DetectionTests.FreePort();
+        private readonly Process _array;
+        private readonly ManualResetEventSlim _arrayListening = new ManualResetEventSlim();
+
+        public NewProjectReceiversTests()
+        {
+            var exe = Path.GetFullPath(Path.Combine(Path.GetDirectoryName(typeof(NewProjectReceiversTests).Assembly.Location), "../../../../../stubs/RadarArray/bin/Debug/net48/RadarArray.exe"));
+            _array = Process.Start(new ProcessStartInfo("mono", $"\"{exe}\" --serials 300,301,302 --bind-prefix 127.10 --broadcast 127.255.255.255 --port {_port} --stdin")
+                { UseShellExecute = false, RedirectStandardInput = true, RedirectStandardOutput = true });
+            _array.OutputDataReceived += (sender, e) => { if (e.Data != null && e.Data.Contains("listening for broadcasts")) _arrayListening.Set(); };
+            _array.BeginOutputReadLine();
+            NetworkAddressSettings.RequiredIpAddressForRaptor = "127.0.0.1";
+            NetworkAddressSettings.ReceiverIpPrefix = "127.10";
+            NetworkAddressSettings.BroadcastIpAddress = "127.255.255.255";
+        }
+
+        public void Dispose()
+        {
+            _array.StandardInput.Close();
+            if (!_array.WaitForExit(5000))
+                _array.Kill();
+        }
+
+        private static IEnumerable<Control> All(Control parent) => parent.Controls.Cast<Control>().SelectMany(c => new[] { c }.Concat(All(c)));
+
+        private static T Pump<T>(Func<T> find) where T : class
+        {
+            T found = null;
+            for (var deadline = DateTime.Now.AddSeconds(60); found == null && DateTime.Now < deadline; Thread.Sleep(20))
+            {
+                Application.DoEvents();
+                found = find();
+            }
+            return found;
+        }
+
+        /// <summary>
+        /// Connected from the start screen, the New-project page opened and cancelled: the master's
+        /// keep-alives are read in full all the while (its battery level comes with them on a GPS
+        /// project) and the receivers stay connected.
+        /// </summary>
+        [Fact]
+        public void NewProjectPage_OpenedAndCancelledWhileConnected_KeepAlivesStillReachTheReceivers()
+        {
+            Assert.True(_arrayListening.Wait(20000), "the stand-in did not start");
+            // A container of its own, as Main builds it: its project singleton is the program's project.
+            var program = typeof(MainForm).Assembly.GetType("Talon.Program");
+            var serviceProvider = program.GetProperty("ServiceProvider");
+            var previous = serviceProvider.GetValue(null);
+            var services = ((IHostBuilder)program.GetMethod("CreateHostBuilder", BindingFlags.NonPublic | BindingFlags.Static).Invoke(null, null)).Build().Services;
+            serviceProvider.SetValue(null, services);
+            var project = (ProjectInfo)services.GetRequiredService<IProject>();
+            try
+            {
+                using (var form = services.GetRequiredService<MainForm>())
+                {
+                    ((Ethernet)typeof(MainForm).GetField("_eth", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(form)).Port = _port;
+                    form.Show();
+                    var startScreen = Pump(() => All(form).OfType<NewOrContinueProjectControl>().FirstOrDefault(o => o.Visible));
+                    var manager = (IReceiverManager)typeof(MainForm).GetField("_raptorManager", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(form);
+                    project.PositioningSystem = PositioningSystemEnum.GPS;
+                    All(form).OfType<global::CommonControls.ConnectControl>().First(o => o.Visible).Controls.Find("simpleButtonConnect", true).OfType<Button>().Single().PerformClick();
+                    Pump(() => project.Receivers.Count == 3 && manager.StateForScanning == StateForScanningEnum.None ? project : null);
+                    Assert.All(project.Receivers, o => Assert.Equal(ChannelStatusEnum.Connected, o.Status.ConnectionStatus));
+
+                    startScreen.Controls.Find("simpleButtonNewProject", true).OfType<Button>().Single().PerformClick();
+                    var newProjectPage = Pump(() => All(form).OfType<ContainerControlWithConfirmCancel>().FirstOrDefault(o => o.Visible));
+                    var master = project.Receivers[project.Receivers.ArrayInformation[0].MasterReceiverIndex];
+                    master.Status.BatteryLevel = 0;
+                    Pump(() => master.Status.BatteryLevel != 0 ? master : null);
+                    Assert.NotEqual(0u, master.Status.BatteryLevel);
+
+                    newProjectPage.Controls.Find("simpleButtonAbort", true).OfType<Button>().Single().PerformClick();
+                    Assert.Null(newProjectPage.Parent);
+                    master.Status.BatteryLevel = 0;
+                    Pump(() => master.Status.BatteryLevel != 0 ? master : null);
+                    Assert.NotEqual(0u, master.Status.BatteryLevel);
+                    Assert.Equal(3, project.Receivers.Count);
+                    Assert.All(project.Receivers, o => Assert.Equal(ChannelStatusEnum.Connected, o.Status.ConnectionStatus));
+                    form.Close();
+                    Application.DoEvents();
+                }
+            }
+            finally
+            {
+                serviceProvider.SetValue(null, previous);
+            }
+        }
+
+        /// <summary>
+        /// An FPGA file of another family than the receivers' is refused, and the project keeps its
+        /// receivers.
+        /// </summary>
+        [Fact]
+        public void FpgaUpgrade_FileOfAnotherFamily_IsRefusedAndTheReceiversStayListed()
+        {
+            Assert.True(_arrayListening.Wait(20000), "the stand-in did not start");
+            ILogger logger = new Logger2();
+            var project = new ProjectInfo(logger, new ProjectFileDataHandler(logger), new EventAggregator());
+            var ethernet = new Ethernet(logger) { Port = _port };
+            var manager = new global::ReceiverManager.ReceiverManager(ethernet, project, null, new EventAggregator(), null, new ProjectSettingsForTests(), logger);
+            // The receivers' FPGA is of family 01; this file names family 0A.
+            var file = Path.Combine(Path.GetTempPath(), $"fpga_{Guid.NewGuid():N}_0A1F.bin");
+            File.WriteAllBytes(file, new byte[] { 1, 2, 3, 4 });
+            try
+            {
+                var scanDone = new ManualResetEventSlim();
+                manager.ScanningStateChangedEvent += (s, state) => { if (state == StateForScanningEnum.None) scanDone.Set(); };
+                Assert.True(manager.StartDetectionOfReceivers(ScanModeForReceiversEnum.FetchSettingsUponAbortion, 1000, 1, false).IsSuccess);
+                Assert.True(scanDone.Wait(30000), "scan did not end");
+                Assert.Equal(3, project.ReceiverList.Count);
+
+                using (var upgrade = new BinaryUpgradeControl(BinaryUpgradeControl.UpgradeTypeEnum.FPGA))
+                {
+                    // As the main window shows it (the upgrade button runs PerformUpgradeAsync with the chosen file).
+                    upgrade.InitializeControl(project, manager);
+                    var task = (Task<ResultStatus>)typeof(BinaryUpgradeControl).GetMethod("PerformUpgradeAsync", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(upgrade, new object[] { file });
+                    Pump(() => task.IsCompleted ? task : null);
+
+                    Assert.True(task.Result.IsError);
+                    Assert.Contains("same FPGA family", task.Result.Error);
+                }
+                Assert.Equal(3, project.ReceiverList.Count);
+            }
+            finally
+            {
+                File.Delete(file);
+                manager.StopDetection(StopScanModeEnum.StopAsSoonAsPossibleAndClearDetectedReceivers);
+                manager.CloseAsync().Wait(2000);
+                ethernet.StopServer();
+            }
+        }
+    }
+}
