@@ -1,0 +1,101 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using System.Reflection;
+using System.Threading;
+using System.Windows.Forms;
+using Microsoft.Extensions.DependencyInjection;
+using Microsoft.Extensions.Hosting;
+using QuadaLor.Core;
+using RaptorData;
+using Talon.Controls;
+using Talon.DialogBoxes;
+using Xunit;
+
+namespace Talon.Tests.App
+{
+    /// <summary>
+    /// The settings of an open project, changed on the project page (the measure panel in
+    /// CurrentProjectSettings mode) as the main window shows it.
+    /// </summary>
+    public class ProjectSettingsTests
+    {
+        private static IEnumerable<Control> All(Control parent) => parent.Controls.Cast<Control>().SelectMany(c => new[] { c }.Concat(All(c)));
+
+        private static T Pump<T>(Func<T> find) where T : class
+        {
+            T found = null;
+            for (var deadline = DateTime.Now.AddSeconds(60); found == null && DateTime.Now < deadline; Thread.Sleep(20))
+            {
+                Application.DoEvents();
+                found = find();
+            }
+            return found;
+        }
+
+        /// <summary>A click on the tile's text, where BaseSettingControl takes the clicks.</summary>
+        private static void ClickTile(Control panel, string identifier)
+        {
+            var tile = Pump(() => All(panel).OfType<BaseSettingControl>().FirstOrDefault(o => o.Identifier == identifier && o.Visible));
+            Assert.NotNull(tile);
+            var text = All(tile).OfType<DevExpress.XtraEditors.LabelControl>().First();
+            typeof(Control).GetMethod("OnMouseClick", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(text, new object[] { new MouseEventArgs(MouseButtons.Left, 1, 2, 2, 0) });
+        }
+
+        /// <summary>
+        /// On an open project without swaths, the trigger type tile of the Acquire page opens its
+        /// choice list; the choice reaches the project and its settings file.
+        /// </summary>
+        [Fact]
+        public void OpenProject_TriggerTypeChosenOnTheAcquirePage_ReachesTheProjectAndItsSettingsFile()
+        {
+            var directory = Path.Combine(Path.GetTempPath(), "ProjectSettingsTests_" + Guid.NewGuid().ToString("N"));
+            var settings = Properties.Settings.Default;
+            var (oldLast, oldTrigger) = (settings.LastProjectDirectory, settings.LastSetTriggerType);
+            var program = typeof(MainForm).Assembly.GetType("Talon.Program");
+            var serviceProvider = program.GetProperty("ServiceProvider");
+            var previous = serviceProvider.GetValue(null);
+            var services = ((IHostBuilder)program.GetMethod("CreateHostBuilder", BindingFlags.NonPublic | BindingFlags.Static).Invoke(null, null)).Build().Services;
+            serviceProvider.SetValue(null, services);
+            var project = (ProjectInfo)services.GetRequiredService<IProject>();
+            try
+            {
+                Directory.CreateDirectory(directory);
+                using (var form = services.GetRequiredService<MainForm>())
+                {
+                    // The last project as the start screen offers it (set after the window's first-start settings upgrade).
+                    settings.LastProjectDirectory = directory;
+                    form.Show();
+                    var startScreen = Pump(() => All(form).OfType<NewOrContinueProjectControl>().FirstOrDefault(o => o.Visible));
+                    startScreen.Controls.Find("simpleButtonContinue", true).OfType<Button>().Single().PerformClick();
+                    var projectPage = Pump(() => All(form).OfType<MeasurePanelControl>().FirstOrDefault(o => o.Visible && o.ToolMode == MeasurePanelControl.ModeEnum.CurrentProjectSettings));
+                    Assert.Equal(directory, project.ProjectDirectory);
+                    var other = project.TriggerSourceType == TriggerSourceEnum.Time ? TriggerSourceEnum.Wheel : TriggerSourceEnum.Time;
+
+                    ClickTile(projectPage, "AcquireOverviewSetting");
+                    ClickTile(projectPage, "TriggerTypeSetting");
+                    var choices = Pump(() => Application.OpenForms.OfType<SelectionForm>().FirstOrDefault(o => o.Identifier == "TriggerTypeSetting"));
+                    Assert.NotNull(choices);
+                    All(choices).OfType<CheckButtonControl>().Single(o => (string)o.Tag == other.ToString()).Checked = true;
+                    Application.DoEvents();
+
+                    Assert.Equal(other, project.TriggerSourceType);
+                    Assert.True(services.GetRequiredService<IProjectDataManager>().WriteProjectSettings().IsSuccess);
+                    Assert.Contains("ACQUIRE TYPE:" + other, File.ReadAllLines(Path.Combine(directory, project.Name + ".irp")));
+                    form.Close();
+                    Application.DoEvents();
+                }
+            }
+            finally
+            {
+                serviceProvider.SetValue(null, previous);
+                settings.LastProjectDirectory = oldLast;
+                settings.LastSetTriggerType = oldTrigger;
+                settings.Save();
+                if (Directory.Exists(directory))
+                    Directory.Delete(directory, true);
+            }
+        }
+    }
+}
