@@ -578,6 +578,9 @@ namespace RaptorData
             string[] fileList = Directory.GetFiles(_project.ProjectDirectory, searchFilter);
             if (fileList != null && fileList.Length > 0)
             {
+                // Setup n is file Ref_Gnn (the number the writer gives it); the folder's order is
+                // not the name order everywhere (on Linux Ref_G02 can come first).
+                Array.Sort(fileList, StringComparer.Ordinal);
                 StreamReader reader = null;
                 string row;
                 string[] rowData;

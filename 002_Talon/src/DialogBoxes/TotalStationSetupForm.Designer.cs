@@ -62,7 +62,6 @@ namespace Talon.DialogBoxes
             // simpleButtonOK
             // 
             this.simpleButtonOK.Anchor = ((System.Windows.Forms.AnchorStyles)((System.Windows.Forms.AnchorStyles.Top | System.Windows.Forms.AnchorStyles.Right)));
-            this.simpleButtonOK.DialogResult = System.Windows.Forms.DialogResult.OK;
             this.simpleButtonOK.Location = new System.Drawing.Point(425, 16);
             this.simpleButtonOK.Margin = new System.Windows.Forms.Padding(5);
             this.simpleButtonOK.Name = "simpleButtonOK";

@@ -43,8 +43,6 @@ namespace Talon.DialogBoxes
             if (!totalStationSetupControl1.SaveData(out string error))
             {
                 MessageBox.Show(error, Resources.TotalStationSetup_Text, MessageBoxButtons.OK, MessageBoxIcon.Error);
-                // None overrides the OK button's DialogResult and keeps the dialog open.
-                DialogResult = DialogResult.None;
             }
             else
             {
@@ -78,13 +76,16 @@ namespace Talon.DialogBoxes
                         }
                         message += $"{Resources.M_CurrentSetupWillNotBeSaved_Text}";
                         MessageBox.Show(message, Resources.TotalStationSetups_Text, MessageBoxButtons.OK, MessageBoxIcon.Warning);
-                        DialogResult = DialogResult.None;
                         return;
                     }
                 }
                 // Points are stored sorted by ID.
                 List<QuadaLor.Core.NET.ITotalStationReferencePoint> ListToSave = totalStationSetupControl1.TotalStationSetupConfiguration.OrderBy(o => o.ID).ToList();
                 totalStationSetups.Add(new RaptorData.TotalStationSetup(ListToSave));
+                // The OK button has no DialogResult of its own: Mono closes a modal form as soon as
+                // one is set, before this handler, so a refused setup closed the dialog. The dialog
+                // closes here, once the setup is accepted; a refused one keeps it open.
+                DialogResult = DialogResult.OK;
             }
         }
 
