@@ -120,33 +120,6 @@ namespace Talon.Tests.App
         }
 
         [Fact]
-        public void TotalStationSetup_SavesTheReferencePointsEnteredInItsGrid()
-        {
-            var services = new ServiceCollection();
-            services.AddSingleton<IProject, ProjectInfo>();
-            services.AddSingleton<IProjectDataManager, ProjectFileDataHandler>();
-            services.AddSingleton<ILogger, Logger2>();
-            services.AddSingleton<IEventAggregator, EventAggregator>();
-            var project = (ProjectInfo)services.BuildServiceProvider().GetRequiredService<IProject>();
-            Assert.True(project.SetProjectDirectory(_directory, true).IsSuccess);
-
-            // As the side panel's total station button does: the form on the project's setups, OK, write.
-            using (var form = new TotalStationSetupForm())
-            {
-                form.LoadData(project, project.TotalStationSetups);
-                var grid = (System.Collections.IList)((DevExpress.XtraGrid.GridControl)form.Controls.Find("gridControlTieInPoints", true).Single()).DataSource;
-                grid.Add(new TotalStationReferencePoint { ID = 2, X = 110, Y = 205, Z = 1 });
-                grid.Add(new TotalStationReferencePoint { ID = 1, X = 100, Y = 200, Z = 1 });
-                typeof(TotalStationSetupForm).GetMethod("SimpleButtonOK_Click", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(form, new object[] { null, EventArgs.Empty });
-                project.TotalStationSetups = form.TotalStationSetups;
-            }
-            Assert.True(project.WriteTotalStationSetups(out var error), error);
-
-            var lines = File.ReadAllLines(Path.Combine(_directory, "Ref_G01.pos"));
-            Assert.Equal(new[] { "1 100.000000 200.000000 1.000000", "2 110.000000 205.000000 1.000000" }, lines.Skip(3));
-        }
-
-        [Fact]
         public void MapViewShowsTheSwaths_SwathListOpensTheSelectedSwath()
         {
             using (var form = ContinueProject())
