@@ -1,7 +1,9 @@
 // Stand-in for DevExpress.Images.ImageResourceCache (DevExpress WinForms, not served by any package
 // registry), the library of built-in icons addressed by paths such as
 // "images/status/error_32x32.png". The icons themselves cannot be had: each path gets a blank
-// placeholder of the size its name gives (16x16 when it names none), made once and kept.
+// placeholder of the size its name gives (16x16 when it names none), made once and kept. The
+// permission icon (a padlock, which the settings tiles draw beside a setting that is locked) is
+// drawn as a simple padlock, so a locked tile does not look like a check box.
 using System.Collections.Generic;
 using System.Drawing;
 using System.Text.RegularExpressions;
@@ -26,7 +28,16 @@ namespace DevExpress.Images
                 int height = match.Success ? int.Parse(match.Groups[2].Value) : 16;
                 var bitmap = new Bitmap(width, height);
                 using (var g = Graphics.FromImage(bitmap))
-                    g.DrawRectangle(Pens.Gray, 0, 0, width - 1, height - 1);
+                {
+                    if (path != null && path.Contains("bopermission"))
+                    {
+                        using (var shackle = new Pen(Color.DimGray, width / 8f))
+                            g.DrawArc(shackle, width / 4f, 1, width / 2f, height / 2f, 180, 180);
+                        g.FillRectangle(Brushes.Goldenrod, width / 8f, height / 2f - 1, width * 3 / 4f, height / 2f);
+                    }
+                    else
+                        g.DrawRectangle(Pens.Gray, 0, 0, width - 1, height - 1);
+                }
                 if (path != null)
                     images[path] = bitmap;
                 return bitmap;
