@@ -206,23 +206,36 @@ namespace DevExpress.Utils
 
 namespace DevExpress.Utils.Win
 {
-    /// <summary>The window a ToolTipController shows its hint in.</summary>
-    public class ToolTipControllerBaseWindow : Form
+    /// <summary>
+    /// The window a ToolTipController shows its hint in: a topmost popup window that takes no
+    /// keyboard focus (a Form shown under Mono takes it, whatever ShowWithoutActivation says, and
+    /// keys meant for the window below then went to the hint).
+    /// </summary>
+    public class ToolTipControllerBaseWindow : Control
     {
         private readonly Label label;
 
         public ToolTipControllerBaseWindow()
         {
-            FormBorderStyle = FormBorderStyle.None;
-            ShowInTaskbar = false;
-            StartPosition = FormStartPosition.Manual;
-            TopMost = true;
             BackColor = SystemColors.Info;
             label = new Label { Dock = DockStyle.Fill, ForeColor = SystemColors.InfoText, Padding = new Padding(4), AutoSize = false };
             Controls.Add(label);
+            // Made at once, hidden: Show makes no window for a control without a parent under Mono.
+            CreateControl();
+            Visible = false;
         }
 
-        protected override bool ShowWithoutActivation => true;
+        protected override CreateParams CreateParams
+        {
+            get
+            {
+                CreateParams cp = base.CreateParams;
+                // WS_POPUP in place of WS_CHILD; WS_EX_TOOLWINDOW | WS_EX_TOPMOST.
+                cp.Style = (cp.Style & ~0x40000000) | unchecked((int)0x80000000);
+                cp.ExStyle = 0x80 | 0x08;
+                return cp;
+            }
+        }
 
         internal Size SetText(string text)
         {
