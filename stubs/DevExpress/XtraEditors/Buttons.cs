@@ -227,6 +227,17 @@ namespace DevExpress.XtraEditors
             SetState(hovered, pressed);
         }
 
+        // A click that closes the page the button is on (OK, Cancel, Back) hands the keyboard focus
+        // back to the window, as Windows gives it to the window's next control: under Mono the
+        // removed button kept it, and the window's keys (KeyPreview) went to no window.
+        protected override void OnClick(EventArgs e)
+        {
+            Form form = FindForm();
+            base.OnClick(e);
+            if (form != null && !form.IsDisposed && Focused && FindForm() != form)
+                form.Focus();
+        }
+
         // ---- mapping onto Windows Forms ----
 
         /// <summary>The look for the current state (checked buttons show the pressed look).</summary>
