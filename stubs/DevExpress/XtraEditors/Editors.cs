@@ -164,7 +164,7 @@ namespace DevExpress.XtraEditors
 
     public class SpinEdit : NumericUpDown
     {
-        private bool applying;
+        private bool applying, typing, formatting;
 
         public SpinEdit()
         {
@@ -193,6 +193,29 @@ namespace DevExpress.XtraEditors
                 return;
             EditValueChanged?.Invoke(this, EventArgs.Empty);
             Properties.RaiseEditValueChanged(this);
+        }
+
+        // A number typed into the box is the value at once, as the editor's value follows what is
+        // typed (NumericUpDown took it only when the box was left, and under Mono not at all when
+        // one keystroke replaced the shown value); the typed text stays as it is typed.
+        protected override void OnTextChanged(EventArgs e)
+        {
+            base.OnTextChanged(e);
+            if (!formatting && !typing && decimal.TryParse(Text, NumberStyles.Number, CultureInfo.CurrentCulture, out decimal typed) && typed == Clamp(typed))
+            {
+                typing = true;
+                try { Value = typed; }
+                finally { typing = false; }
+            }
+        }
+
+        protected override void UpdateEditText()
+        {
+            if (typing)
+                return;
+            formatting = true;
+            try { base.UpdateEditText(); }
+            finally { formatting = false; }
         }
 
         private void ApplyProperties()
