@@ -1,0 +1,217 @@
+using System;
+using System.Collections.Concurrent;
+using System.Diagnostics;
+using System.IO;
+using System.Linq;
+using System.Reflection;
+using System.Threading;
+using System.Windows.Forms;
+using Microsoft.Extensions.DependencyInjection;
+using Microsoft.Extensions.Hosting;
+using Prism.Events;
+using QuadaLor.Core;
+using QuadaLor.Ethernet;
+using RaptorData;
+using ReceiverManager;
+using Talon.Controls;
+using Talon.DialogBoxes;
+using Talon.Tests.ReceiverManagerTests;
+using Xunit;
+
+namespace Talon.Tests.App
+{
+    /// <summary>
+    /// Keys and typed text as the keyboard gives them: to the window that has the keyboard focus,
+    /// through its own key processing (the main window's keys through its KeyPreview), with the
+    /// RadarArray stand-in on loopback.
+    /// </summary>
+    [Collection("Loopback receivers")]
+    public class KeyboardInputTests : IDisposable
+    {
+        private const int WM_KEYDOWN = 0x100, WM_CHAR = 0x102;
+
+        private static readonly PropertyInfo ServiceProvider = typeof(MainForm).Assembly.GetType("Talon.Program").GetProperty("ServiceProvider");
+
+        private readonly object _otherServices = ServiceProvider.GetValue(null);
+        private readonly int _port = DetectionTests.FreePort();
+        private readonly Process _array;
+        private readonly ConcurrentQueue<string> _arrayLines = new ConcurrentQueue<string>();
+
+        public KeyboardInputTests()
+        {
+            var exe = Path.GetFullPath(Path.Combine(Path.GetDirectoryName(typeof(KeyboardInputTests).Assembly.Location), "../../../../../stubs/RadarArray/bin/Debug/net48/RadarArray.exe"));
+            _array = Process.Start(new ProcessStartInfo("mono", $"\"{exe}\" --serials 300,301,302 --bind-prefix 127.10 --broadcast 127.255.255.255 --port {_port} --stdin")
+            {
+                UseShellExecute = false,
+                RedirectStandardInput = true,
+                RedirectStandardOutput = true
+            });
+            _array.OutputDataReceived += (sender, e) => { if (e.Data != null) _arrayLines.Enqueue(e.Data); };
+            _array.BeginOutputReadLine();
+            NetworkAddressSettings.RequiredIpAddressForRaptor = "127.0.0.1";
+            NetworkAddressSettings.ReceiverIpPrefix = "127.10";
+            NetworkAddressSettings.BroadcastIpAddress = "127.255.255.255";
+            // A container of its own (restored afterwards), built as Main builds it.
+            var host = (IHostBuilder)ServiceProvider.DeclaringType.GetMethod("CreateHostBuilder", BindingFlags.NonPublic | BindingFlags.Static).Invoke(null, null);
+            ServiceProvider.SetValue(null, host.Build().Services);
+            Pump(() => _arrayLines.Any(o => o.Contains("listening for broadcasts")));
+        }
+
+        public void Dispose()
+        {
+            ServiceProvider.SetValue(null, _otherServices);
+            _array.StandardInput.Close();
+            if (!_array.WaitForExit(5000))
+                _array.Kill();
+        }
+
+        private static IServiceProvider Services => (IServiceProvider)ServiceProvider.GetValue(null);
+
+        private static void Pump(Func<bool> done)
+        {
+            for (var deadline = DateTime.Now.AddSeconds(60); !done() && DateTime.Now < deadline; Thread.Sleep(20))
+                Application.DoEvents();
+        }
+
+        private static T Find<T>(Control parent) where T : Control
+            => parent.Controls.OfType<T>().FirstOrDefault(o => o.Visible) ?? parent.Controls.Cast<Control>().Select(Find<T>).FirstOrDefault(o => o != null);
+
+        /// <summary>
+        /// A key message to the window that has the keyboard focus (Mono's focus window, where the
+        /// display's keys go), handled as the message loop does: PreProcessMessage, then the window.
+        /// </summary>
+        private static void Send(int message, int code)
+        {
+            var focus = (IntPtr)typeof(Control).Assembly.GetType("System.Windows.Forms.XplatUI").GetMethod("GetFocus", BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic).Invoke(null, null);
+            Control target = Control.FromHandle(focus);
+            Assert.True(target != null, "no window has the keyboard focus");
+            var m = Message.Create(target.Handle, message, (IntPtr)code, IntPtr.Zero);
+            if (target.PreProcessControlMessage(ref m) != PreProcessControlState.MessageProcessed)
+                target.WindowTarget.OnMessage(ref m);
+            Application.DoEvents();
+        }
+
+        private static void Press(Keys key) => Send(WM_KEYDOWN, (int)key);
+
+        /// <summary>
+        /// From the start screen: F2 connects the array, a new project is accepted, F3 shows the
+        /// channel view, Space starts measuring, F6 sets a marker (its hint pops up), F4 selects the
+        /// next channel, Space stops measuring.
+        /// </summary>
+        [Fact]
+        public void MainWindowKeys_MarkerWhileMeasuringAndNextChannel()
+        {
+            var root = Path.Combine(Path.GetTempPath(), "KeyboardInputTests_" + Guid.NewGuid().ToString("N"));
+            Directory.CreateDirectory(root);
+            var settings = Properties.Settings.Default;
+            var (oldRoot, oldAuto, oldChannels, oldLast) = (settings.ProjectRootPath, settings.AutoProposeProjectName, settings.LastSelectedChannelConfiguration, settings.LastProjectDirectory);
+            settings.ProjectRootPath = root;
+            settings.AutoProposeProjectName = true;
+            IChannelConfigurationForArray channels = null;
+            try
+            {
+                var project = (ProjectInfo)Services.GetRequiredService<IProject>();
+                using (var form = Services.GetRequiredService<MainForm>())
+                {
+                    ((Ethernet)typeof(MainForm).GetField("_eth", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(form)).Port = _port;
+                    form.Show();
+                    var startScreen = Find<NewOrContinueProjectControl>(form);
+                    Pump(() => (startScreen = Find<NewOrContinueProjectControl>(form)) != null);
+
+                    Press(Keys.F2);
+                    Pump(() => project.ReceiverList.Count == 3 && project.IsArraysOkAndConnected());
+                    Assert.Equal(3, project.ReceiverList.Count);
+                    // The channel configuration made for the connected receivers is the last chosen
+                    // one, so the new project takes it without asking.
+                    channels = project.FindOrCreateChannelConfigurationFromDetectedReceivers(Guid.Empty, out _);
+                    settings.LastSelectedChannelConfiguration = channels.Id;
+
+                    startScreen.Controls.Find("simpleButtonNewProject", true).OfType<Button>().Single().PerformClick();
+                    ContainerControlWithConfirmCancel newProject = null;
+                    Pump(() => (newProject = Find<ContainerControlWithConfirmCancel>(form)) != null);
+                    // Clicked: the button takes the focus, and the page it is on closes.
+                    var accept = newProject.Controls.Find("simpleButtonAccept", true).OfType<Button>().Single();
+                    accept.Focus();
+                    accept.PerformClick();
+                    Assert.False(string.IsNullOrEmpty(project.ProjectDirectory));
+
+                    Press(Keys.F3);
+                    ChannelSelectorControl selector = null;
+                    Pump(() => (selector = Find<ChannelSelectorControl>(form)) != null);
+                    Assert.NotNull(selector);
+                    Assert.Equal(0, selector.SelectedChannelIndex);
+
+                    Press(Keys.Space);
+                    Pump(() => project.ProjectStatus.MeasureOngoing);
+                    Assert.True(project.ProjectStatus.MeasureOngoing);
+
+                    Press(Keys.F6);
+                    Assert.Single(project.Markers);
+
+                    Press(Keys.F4);
+                    Assert.Equal(1, selector.SelectedChannelIndex);
+
+                    Press(Keys.Space);
+                    Pump(() => !project.ProjectStatus.MeasureOngoing);
+                    Assert.False(project.ProjectStatus.MeasureOngoing);
+                    form.Close();
+                    Application.DoEvents();
+                }
+            }
+            finally
+            {
+                if (channels != null)
+                    CoreService.DefinedChannelConfigurations.Remove(channels);
+                (settings.ProjectRootPath, settings.AutoProposeProjectName, settings.LastSelectedChannelConfiguration, settings.LastProjectDirectory) = (oldRoot, oldAuto, oldChannels, oldLast);
+                settings.Save();
+                Directory.Delete(root, true);
+            }
+        }
+
+        /// <summary>
+        /// A distance typed into the wheel calibration form (over a measured distance) gives the
+        /// calibration from the master receiver's ticks, shown as it is typed and taken by OK.
+        /// </summary>
+        [Fact]
+        public void WheelCalibration_TypedDistanceGivesTheCalibration()
+        {
+            ILogger logger = new Logger2();
+            var project = new ProjectInfo(logger, new ProjectFileDataHandler(logger), new EventAggregator());
+            var ethernet = new Ethernet(logger) { Port = _port };
+            var manager = new global::ReceiverManager.ReceiverManager(ethernet, project, null, new EventAggregator(), null, new ProjectSettingsForTests(), logger);
+            try
+            {
+                var scanned = false;
+                manager.ScanningStateChangedEvent += (s, state) => scanned |= state == StateForScanningEnum.None;
+                Assert.True(manager.StartDetectionOfReceivers(ScanModeForReceiversEnum.FetchSettingsUponAbortion, 1000, 1, false).IsSuccess);
+                Pump(() => scanned);
+
+                var wheel = new WheelInfo { Name = "Wheel" };
+                using (var form = new WheelCalibrationForm(project, manager, wheel, WheelCalibrationForm.ModeEnum.CalibrationWithManualDistance, 0))
+                {
+                    form.Show();
+                    var ticks = form.Controls.Find("labelControlTicksValue", true)[0];
+                    var calibration = form.Controls.Find("labelControlCalibrationResultValue", true)[0];
+                    Pump(() => int.TryParse(ticks.Text, out int t) && t > 0);
+
+                    // The distance field has the focus; its text is selected and 2 is typed over it.
+                    var distance = (DevExpress.XtraEditors.SpinEdit)form.Controls.Find("spinEditDistance", true)[0];
+                    distance.Select(0, distance.Text.Length);
+                    Send(WM_CHAR, '2');
+                    Assert.Equal("2", distance.Text);
+                    Assert.Equal((int.Parse(ticks.Text) / 2.0).ToString("F2"), calibration.Text.Split(' ')[0]);
+
+                    var shown = double.Parse(calibration.Text.Split(' ')[0]);
+                    ((Button)form.Controls.Find("buttonOk", true)[0]).PerformClick();
+                    Assert.Equal(shown, wheel.Calibration, 2);
+                }
+            }
+            finally
+            {
+                manager.StopDetection(StopScanModeEnum.StopAsSoonAsPossibleAndClearDetectedReceivers);
+                manager.CloseAsync().Wait(2000);
+                ethernet.StopServer();
+            }
+        }
+    }
+}
