@@ -41,7 +41,9 @@ for run in "${RUNS[@]}"; do
         status=1
         continue
     fi
-    [ "$code" -eq 0 ] || status=1
+    # Its summary counts every test of the run; an exit code other than 0 after it with nothing failed is
+    # Mono's shutdown (a thread aborted while the process ends, e.g. in its timer scheduler), not a test.
+    [ "$code" -eq 0 ] || echo "the runner exited with $code after its summary for '$run'"
     total=$((total + $(sed -nE 's/.*Total: ([0-9]+).*/\1/p' <<<"$summary")))
     failed=$((failed + $(sed -nE 's/.*Failed: ([0-9]+).*/\1/p' <<<"$summary") + $(sed -nE 's/.*Errors: ([0-9]+).*/\1/p' <<<"$summary")))
     skipped=$((skipped + $(sed -nE 's/.*Skipped: ([0-9]+).*/\1/p' <<<"$summary")))

@@ -31,27 +31,9 @@ namespace Talon.Tests.CommonControls
 
         public TriggeredTraceTests()
         {
-            var exe = Path.GetFullPath(Path.Combine(Path.GetDirectoryName(typeof(TriggeredTraceTests).Assembly.Location), "../../../../../stubs/RadarArray/bin/Debug/net48/RadarArray.exe"));
-            var onMono = Type.GetType("Mono.Runtime") != null;
-            var arguments = $"--serials 300,301,302 --bind-prefix 127.10 --broadcast 127.255.255.255 --port {Port} --stdin";
-            _array = Process.Start(new ProcessStartInfo(onMono ? "mono" : exe, (onMono ? $"\"{exe}\" " : "") + arguments)
-            {
-                UseShellExecute = false,
-                RedirectStandardInput = true,
-                RedirectStandardOutput = true
-            });
             var listening = new ManualResetEventSlim();
-            _array.OutputDataReceived += (sender, e) =>
-            {
-                if (e.Data != null && e.Data.Contains("listening for broadcasts"))
-                    listening.Set();
-            };
-            _array.BeginOutputReadLine();
+            _array = DetectionTests.StartRadarArray(Port, line => { if (line.Contains("listening for broadcasts")) listening.Set(); });
             Assert.True(listening.Wait(20000), "the stand-in did not start");
-
-            NetworkAddressSettings.RequiredIpAddressForRaptor = "127.0.0.1";
-            NetworkAddressSettings.ReceiverIpPrefix = "127.10";
-            NetworkAddressSettings.BroadcastIpAddress = "127.255.255.255";
             ILogger logger = new Logger2();
             _project = new ProjectInfo(logger, new ProjectFileDataHandler(logger), new EventAggregator());
             _ethernet = new Ethernet(logger) { Port = Port };

@@ -31,25 +31,8 @@ namespace Talon.Tests.ReceiverManagerTests
 
         public DetectionTests()
         {
-            var exe = Path.GetFullPath(Path.Combine(Path.GetDirectoryName(typeof(DetectionTests).Assembly.Location), "../../../../../stubs/RadarArray/bin/Debug/net48/RadarArray.exe"));
-            var onMono = Type.GetType("Mono.Runtime") != null;
-            var arguments = $"--serials 300,301,302 --bind-prefix 127.10 --broadcast 127.255.255.255 --port {Port} --stdin";
-            _array = Process.Start(new ProcessStartInfo(onMono ? "mono" : exe, (onMono ? $"\"{exe}\" " : "") + arguments)
-            {
-                UseShellExecute = false,
-                RedirectStandardInput = true,
-                RedirectStandardOutput = true
-            });
-            _array.OutputDataReceived += (sender, e) =>
-            {
-                if (e.Data != null && e.Data.Contains("listening for broadcasts"))
-                    _arrayListening.Set();
-            };
-            _array.BeginOutputReadLine();
+            _array = StartRadarArray(Port, line => { if (line.Contains("listening for broadcasts")) _arrayListening.Set(); });
 
-            NetworkAddressSettings.RequiredIpAddressForRaptor = "127.0.0.1";
-            NetworkAddressSettings.ReceiverIpPrefix = "127.10";
-            NetworkAddressSettings.BroadcastIpAddress = "127.255.255.255";
             ILogger logger = new Logger2();
             _project = new ProjectInfo(logger, new ProjectFileDataHandler(logger), new EventAggregator());
             _ethernet = new Ethernet(logger) { Port = Port };
@@ -63,6 +46,30 @@ namespace Talon.Tests.ReceiverManagerTests
         {
             using (var socket = new System.Net.Sockets.UdpClient(new IPEndPoint(IPAddress.Loopback, 0)))
                 return ((IPEndPoint)socket.Client.LocalEndPoint).Port;
+        }
+
+        /// <summary>
+        /// Starts the RadarArray stand-in (receivers 300, 301 and 302 at 127.10.x.y) on the port until its
+        /// standard input closes, hands each line it logs to onLine, and points the program's addresses at
+        /// loopback as start.sh does.
+        /// </summary>
+        internal static Process StartRadarArray(int port, Action<string> onLine)
+        {
+            var exe = Path.GetFullPath(Path.Combine(Path.GetDirectoryName(typeof(DetectionTests).Assembly.Location), "../../../../../stubs/RadarArray/bin/Debug/net48/RadarArray.exe"));
+            var onMono = Type.GetType("Mono.Runtime") != null;
+            var arguments = $"--serials 300,301,302 --bind-prefix 127.10 --broadcast 127.255.255.255 --port {port} --stdin";
+            var array = Process.Start(new ProcessStartInfo(onMono ? "mono" : exe, (onMono ? $"\"{exe}\" " : "") + arguments)
+            {
+                UseShellExecute = false,
+                RedirectStandardInput = true,
+                RedirectStandardOutput = true
+            });
+            array.OutputDataReceived += (sender, e) => { if (e.Data != null) onLine(e.Data); };
+            array.BeginOutputReadLine();
+            NetworkAddressSettings.RequiredIpAddressForRaptor = "127.0.0.1";
+            NetworkAddressSettings.ReceiverIpPrefix = "127.10";
+            NetworkAddressSettings.BroadcastIpAddress = "127.255.255.255";
+            return array;
         }
 
         public void Dispose()

@@ -33,19 +33,7 @@ namespace Talon.Tests.App
         public DeveloperToolsTests()
         {
             var port = DetectionTests.FreePort();
-            var exe = Path.GetFullPath(Path.Combine(Path.GetDirectoryName(typeof(DeveloperToolsTests).Assembly.Location), "../../../../../stubs/RadarArray/bin/Debug/net48/RadarArray.exe"));
-            _array = Process.Start(new ProcessStartInfo("mono", $"\"{exe}\" --serials 300,301,302 --bind-prefix 127.10 --broadcast 127.255.255.255 --port {port} --stdin")
-            {
-                UseShellExecute = false,
-                RedirectStandardInput = true,
-                RedirectStandardOutput = true
-            });
-            _array.OutputDataReceived += (sender, e) => { if (e.Data != null) _arrayLines.Enqueue(e.Data); };
-            _array.BeginOutputReadLine();
-
-            NetworkAddressSettings.RequiredIpAddressForRaptor = "127.0.0.1";
-            NetworkAddressSettings.ReceiverIpPrefix = "127.10";
-            NetworkAddressSettings.BroadcastIpAddress = "127.255.255.255";
+            _array = DetectionTests.StartRadarArray(port, _arrayLines.Enqueue);
             _project = new ProjectInfo(_logger, new ProjectFileDataHandler(_logger), new EventAggregator());
             _ethernet = new Ethernet(_logger) { Port = port };
             _manager = new ReceiverManager.ReceiverManager(_ethernet, _project, null, new EventAggregator(), null, new ProjectSettingsForTests(), _logger);

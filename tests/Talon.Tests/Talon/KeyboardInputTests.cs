@@ -39,18 +39,7 @@ namespace Talon.Tests.App
 
         public KeyboardInputTests()
         {
-            var exe = Path.GetFullPath(Path.Combine(Path.GetDirectoryName(typeof(KeyboardInputTests).Assembly.Location), "../../../../../stubs/RadarArray/bin/Debug/net48/RadarArray.exe"));
-            _array = Process.Start(new ProcessStartInfo("mono", $"\"{exe}\" --serials 300,301,302 --bind-prefix 127.10 --broadcast 127.255.255.255 --port {_port} --stdin")
-            {
-                UseShellExecute = false,
-                RedirectStandardInput = true,
-                RedirectStandardOutput = true
-            });
-            _array.OutputDataReceived += (sender, e) => { if (e.Data != null) _arrayLines.Enqueue(e.Data); };
-            _array.BeginOutputReadLine();
-            NetworkAddressSettings.RequiredIpAddressForRaptor = "127.0.0.1";
-            NetworkAddressSettings.ReceiverIpPrefix = "127.10";
-            NetworkAddressSettings.BroadcastIpAddress = "127.255.255.255";
+            _array = DetectionTests.StartRadarArray(_port, _arrayLines.Enqueue);
             // A container of its own (restored afterwards), built as Main builds it.
             var host = (IHostBuilder)ServiceProvider.DeclaringType.GetMethod("CreateHostBuilder", BindingFlags.NonPublic | BindingFlags.Static).Invoke(null, null);
             ServiceProvider.SetValue(null, host.Build().Services);

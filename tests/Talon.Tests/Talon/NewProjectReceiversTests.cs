@@ -35,14 +35,7 @@ namespace Talon.Tests.App
 
         public NewProjectReceiversTests()
         {
-            var exe = Path.GetFullPath(Path.Combine(Path.GetDirectoryName(typeof(NewProjectReceiversTests).Assembly.Location), "../../../../../stubs/RadarArray/bin/Debug/net48/RadarArray.exe"));
-            _array = Process.Start(new ProcessStartInfo("mono", $"\"{exe}\" --serials 300,301,302 --bind-prefix 127.10 --broadcast 127.255.255.255 --port {_port} --stdin")
-                { UseShellExecute = false, RedirectStandardInput = true, RedirectStandardOutput = true });
-            _array.OutputDataReceived += (sender, e) => { if (e.Data != null && e.Data.Contains("listening for broadcasts")) _arrayListening.Set(); };
-            _array.BeginOutputReadLine();
-            NetworkAddressSettings.RequiredIpAddressForRaptor = "127.0.0.1";
-            NetworkAddressSettings.ReceiverIpPrefix = "127.10";
-            NetworkAddressSettings.BroadcastIpAddress = "127.255.255.255";
+            _array = DetectionTests.StartRadarArray(_port, line => { if (line.Contains("listening for broadcasts")) _arrayListening.Set(); });
         }
 
         public void Dispose()

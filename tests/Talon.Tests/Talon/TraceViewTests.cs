@@ -39,15 +39,8 @@ namespace Talon.Tests.App
         public void TraceViewButton_WithConnectedArray_OpensTheTraceDialogWithTheReceiversTraces()
         {
             var port = DetectionTests.FreePort();
-            var exe = Path.GetFullPath(Path.Combine(Path.GetDirectoryName(typeof(TraceViewTests).Assembly.Location), "../../../../../stubs/RadarArray/bin/Debug/net48/RadarArray.exe"));
-            var array = Process.Start(new ProcessStartInfo("mono", $"\"{exe}\" --serials 300,301,302 --bind-prefix 127.10 --broadcast 127.255.255.255 --port {port} --stdin")
-                { UseShellExecute = false, RedirectStandardInput = true, RedirectStandardOutput = true });
             var listening = new ManualResetEventSlim();
-            array.OutputDataReceived += (s, e) => { if (e.Data != null && e.Data.Contains("listening for broadcasts")) listening.Set(); };
-            array.BeginOutputReadLine();
-            NetworkAddressSettings.RequiredIpAddressForRaptor = "127.0.0.1";
-            NetworkAddressSettings.ReceiverIpPrefix = "127.10";
-            NetworkAddressSettings.BroadcastIpAddress = "127.255.255.255";
+            var array = DetectionTests.StartRadarArray(port, line => { if (line.Contains("listening for broadcasts")) listening.Set(); });
 
             // The program's own container; the main window's link to the array on the stand-in's port.
             var program = typeof(MainForm).Assembly.GetType("Talon.Program");

@@ -28,12 +28,8 @@ namespace Talon.Tests.App
         public void MeasuredDistance_CalibratesTheWheelFromTheMastersTicks()
         {
             var port = DetectionTests.FreePort();
-            var exe = Path.GetFullPath(Path.Combine(Path.GetDirectoryName(typeof(WheelCalibrationTests).Assembly.Location), "../../../../../stubs/RadarArray/bin/Debug/net48/RadarArray.exe"));
-            var array = Process.Start(new ProcessStartInfo("mono", $"\"{exe}\" --serials 300,301,302 --bind-prefix 127.10 --broadcast 127.255.255.255 --port {port} --stdin")
-                { UseShellExecute = false, RedirectStandardInput = true, RedirectStandardOutput = true });
             var listening = new ManualResetEventSlim();
-            array.OutputDataReceived += (s, e) => { if (e.Data != null && e.Data.Contains("listening for broadcasts")) listening.Set(); };
-            array.BeginOutputReadLine();
+            var array = DetectionTests.StartRadarArray(port, line => { if (line.Contains("listening for broadcasts")) listening.Set(); });
             var program = typeof(MainForm).Assembly.GetType("Talon.Program");
             if (program.GetProperty("ServiceProvider").GetValue(null) == null)
                 program.GetProperty("ServiceProvider").SetValue(null, ((IHostBuilder)program.GetMethod("CreateHostBuilder", BindingFlags.NonPublic | BindingFlags.Static).Invoke(null, null)).Build().Services);
@@ -44,9 +40,6 @@ namespace Talon.Tests.App
             try
             {
                 Assert.True(listening.Wait(20000), "the stand-in did not start");
-                NetworkAddressSettings.RequiredIpAddressForRaptor = "127.0.0.1";
-                NetworkAddressSettings.ReceiverIpPrefix = "127.10";
-                NetworkAddressSettings.BroadcastIpAddress = "127.255.255.255";
                 var scanDone = new ManualResetEventSlim();
                 manager.ScanningStateChangedEvent += (s, state) => { if (state == StateForScanningEnum.None) scanDone.Set(); };
                 Assert.True(manager.StartDetectionOfReceivers(ScanModeForReceiversEnum.FetchSettingsUponAbortion, 1000, 1, false).IsSuccess);
