@@ -57,17 +57,7 @@ namespace Talon
                     }
                 }).ToArray();
             }
-            // Indexes 1 to 8 are read and index 0 is never used. The array length equals the enum
-            // count here, so the fix level enum must have at least nine values or this throws
-            // IndexOutOfRangeException.
-            GpsLevels.Level1 = defaultGpsFixFilter[1];
-            GpsLevels.Level2 = defaultGpsFixFilter[2];
-            GpsLevels.Level3 = defaultGpsFixFilter[3];
-            GpsLevels.Level4 = defaultGpsFixFilter[4];
-            GpsLevels.Level5 = defaultGpsFixFilter[5];
-            GpsLevels.Level6 = defaultGpsFixFilter[6];
-            GpsLevels.Level7 = defaultGpsFixFilter[7];
-            GpsLevels.Level8 = defaultGpsFixFilter[8];
+            SetGpsLevels(defaultGpsFixFilter);
             // A fix filter saved later (Preferences) is handed on to GpsLevels at once.
             Properties.Settings.Default.PropertyChanged += Settings_PropertyChanged;
 
@@ -367,10 +357,24 @@ namespace Talon
             if (e.PropertyName == nameof(Properties.Settings.DefaultGpsFixFilter) &&
                 filter?.Length == Enum.GetValues(typeof(GpsFixLevelsEnum)).Length)
             {
-                GpsLevels = new GpsLevelList { Level1 = filter[1], Level2 = filter[2], Level3 = filter[3], Level4 = filter[4],
-                    Level5 = filter[5], Level6 = filter[6], Level7 = filter[7], Level8 = filter[8] };
+                SetGpsLevels(filter);
                 NotifyPropertyChanged(nameof(GpsLevels));
             }
+        }
+
+        private void SetGpsLevels(bool[] filter)
+        {
+            // Indexes 1 to 8 are read and index 0 is never used. The array length equals the enum
+            // count here, so the fix level enum must have at least nine values or this throws
+            // IndexOutOfRangeException.
+            GpsLevels.Level1 = filter[1];
+            GpsLevels.Level2 = filter[2];
+            GpsLevels.Level3 = filter[3];
+            GpsLevels.Level4 = filter[4];
+            GpsLevels.Level5 = filter[5];
+            GpsLevels.Level6 = filter[6];
+            GpsLevels.Level7 = filter[7];
+            GpsLevels.Level8 = filter[8];
         }
 
         void NotifyPropertyChanged(string propertyName)
