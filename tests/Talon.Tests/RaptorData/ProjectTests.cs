@@ -26,7 +26,7 @@ namespace Talon.Tests.RaptorData
         /// <summary>
         /// The project as the program's container builds it (registrations of Program.cs).
         /// </summary>
-        private static ProjectInfo NewProject()
+        internal static ProjectInfo NewProject()
         {
             var services = new ServiceCollection();
             services.AddSingleton<IProject, ProjectInfo>();
@@ -37,18 +37,15 @@ namespace Talon.Tests.RaptorData
         }
 
         /// <summary>
-        /// Creates the project in the directory with one two-channel receiver whose GPS (on the
-        /// master) stamps the traces, and measures swath 1: ten traces with a GPS position each, a
-        /// marker at trace 5 and one map object.
+        /// The project (as the container builds it) in the directory, with 64 samples, the settings
+        /// given, and one two-channel receiver (45 MHz) that is the master of its array; its channels made.
         /// </summary>
-        private static List<TraceData> MeasureOneSwath(string directory)
+        internal static ProjectInfo NewProjectWithOneReceiver(string directory, Action<ProjectInfo> settings)
         {
             var project = NewProject();
             Assert.True(project.SetProjectDirectory(directory, true).IsSuccess);
             project.Samples = 64;
-            project.TriggerSourceType = TriggerSourceEnum.Time;
-            project.TriggerIntervalTime = 0.1;
-            project.PositioningSystem = PositioningSystemEnum.GPS;
+            settings(project);
             var receiver = ProjectInfo.CreateReceiver(new IPEndPoint(IPAddress.Loopback, 1365));
             receiver.AntennaID = 45;
             receiver.SamplesToUse = project.Samples;
@@ -57,6 +54,22 @@ namespace Talon.Tests.RaptorData
             project.Receivers.ArrayInformation.Count = 1;
             project.Receivers.ArrayInformation[0].MasterReceiverIndex = 0;
             project.CreateOrUpdateChannelDataForReceivers(false);
+            return project;
+        }
+
+        /// <summary>
+        /// Creates the project in the directory with one two-channel receiver whose GPS (on the
+        /// master) stamps the traces, and measures swath 1: ten traces with a GPS position each, a
+        /// marker at trace 5 and one map object.
+        /// </summary>
+        private static List<TraceData> MeasureOneSwath(string directory)
+        {
+            var project = NewProjectWithOneReceiver(directory, o =>
+            {
+                o.TriggerSourceType = TriggerSourceEnum.Time;
+                o.TriggerIntervalTime = 0.1;
+                o.PositioningSystem = PositioningSystemEnum.GPS;
+            });
             project.CreateChannelConfigFromConnectedReceivers();
 
             Assert.True(project.PrepareForMeasure(100, false, false, false, out var error), error);
@@ -76,7 +89,7 @@ namespace Talon.Tests.RaptorData
                     { Latitude = 59 + n * 0.00001, Longitude = 10, FixQuality = 4, TraceNumber = (uint)n });
                 return trace;
             }).ToList();
-            receiver.SetStopPending(10, 10);
+            project.Receivers[0].SetStopPending(10, 10);
             project.WriteData(0, traces, 0);
             project.WriteData(0, traces.Select(o => new TraceData(o)).ToList(), 1);
             project.AddMarker(new MarkerInfo(5) { Type = 1 });

@@ -1,8 +1,6 @@
 using System;
 using System.IO;
 using System.Linq;
-using Microsoft.Extensions.DependencyInjection;
-using Prism.Events;
 using QuadaLor.Core;
 using QuadaLor.Core.NET;
 using RaptorData;
@@ -19,16 +17,6 @@ namespace Talon.Tests.RaptorData
 
         public void Dispose() => Directory.Delete(_directory, true);
 
-        private static ProjectInfo NewProject()
-        {
-            var services = new ServiceCollection();
-            services.AddSingleton<IProject, ProjectInfo>();
-            services.AddSingleton<IProjectDataManager, ProjectFileDataHandler>();
-            services.AddSingleton<ILogger, Logger2>();
-            services.AddSingleton<IEventAggregator, EventAggregator>();
-            return (ProjectInfo)services.BuildServiceProvider().GetRequiredService<IProject>();
-        }
-
         private static TotalStationSetup Setup(params int[] ids)
             => new TotalStationSetup(ids.Select(o => (ITotalStationReferencePoint)new TotalStationReferencePoint { ID = o, X = 10 * o }).ToList());
 
@@ -36,12 +24,12 @@ namespace Talon.Tests.RaptorData
         public void SetupsReadBack_AreInTheOrderOfTheirFileNumbers()
         {
             // Setup 1 at the first station, setup 2 after the station was moved (sharing points 1 and 2).
-            var project = NewProject();
+            var project = ProjectTests.NewProject();
             Assert.True(project.SetProjectDirectory(_directory, true).IsSuccess);
             project.TotalStationSetups = new TotalStationSetupList { Setup(1, 2), Setup(1, 2, 3) };
             Assert.True(project.WriteTotalStationSetups(out var error), error);
 
-            var reopened = NewProject();
+            var reopened = ProjectTests.NewProject();
             Assert.True(reopened.SetProjectDirectory(_directory, false).IsSuccess);
             Assert.Equal(new[] { "1,2", "1,2,3" }, reopened.TotalStationSetups.Select(o => string.Join(",", o.Select(p => p.ID))));
         }

@@ -7,10 +7,10 @@ using System.Threading;
 using System.Windows.Forms;
 using Microsoft.Extensions.DependencyInjection;
 using Microsoft.Extensions.Hosting;
-using Prism.Events;
 using QuadaLor.Core;
 using RaptorData;
 using Talon.Controls;
+using Talon.Tests.RaptorData;
 using Xunit;
 
 namespace Talon.Tests.App
@@ -102,12 +102,7 @@ namespace Talon.Tests.App
         public void ContinueLastProject_OpensItWithTheProjectTools()
         {
             var directory = Path.Combine(Path.GetTempPath(), "MainFormStartTests_" + Guid.NewGuid().ToString("N"));
-            var services = new ServiceCollection();
-            services.AddSingleton<IProject, ProjectInfo>();
-            services.AddSingleton<IProjectDataManager, ProjectFileDataHandler>();
-            services.AddSingleton<QuadaLor.Core.ILogger, Logger2>();
-            services.AddSingleton<IEventAggregator, EventAggregator>();
-            var lastProject = (ProjectInfo)services.BuildServiceProvider().GetRequiredService<IProject>();
+            var lastProject = ProjectTests.NewProject();
             Assert.True(lastProject.SetProjectDirectory(directory, true).IsSuccess);
             Assert.True(lastProject.CheckAndWriteProjectSettings().IsSuccess);
             Talon.Properties.Settings.Default.LastProjectDirectory = directory;

@@ -7,12 +7,12 @@ using System.Threading;
 using System.Windows.Forms;
 using Microsoft.Extensions.DependencyInjection;
 using Microsoft.Extensions.Hosting;
-using Prism.Events;
 using QuadaLor.Core;
 using RaptorData;
 using Talon.Controls;
 using Talon.DialogBoxes;
 using Talon.StatusControls;
+using Talon.Tests.RaptorData;
 using Xunit;
 
 namespace Talon.Tests.App
@@ -57,23 +57,7 @@ namespace Talon.Tests.App
         /// </summary>
         private void MeasureTwoSwaths()
         {
-            var services = new ServiceCollection();
-            services.AddSingleton<IProject, ProjectInfo>();
-            services.AddSingleton<IProjectDataManager, ProjectFileDataHandler>();
-            services.AddSingleton<ILogger, Logger2>();
-            services.AddSingleton<IEventAggregator, EventAggregator>();
-            var project = (ProjectInfo)services.BuildServiceProvider().GetRequiredService<IProject>();
-            Assert.True(project.SetProjectDirectory(_directory, true).IsSuccess);
-            project.Samples = 64;
-            project.PositioningSystem = PositioningSystemEnum.GPS;
-            var receiver = ProjectInfo.CreateReceiver(new IPEndPoint(IPAddress.Loopback, 1365));
-            receiver.AntennaID = 45;
-            receiver.SamplesToUse = project.Samples;
-            receiver.InternalChannelSetting = 255;
-            project.Receivers.Add(receiver);
-            project.Receivers.ArrayInformation.Count = 1;
-            project.Receivers.ArrayInformation[0].MasterReceiverIndex = 0;
-            project.CreateOrUpdateChannelDataForReceivers(false);
+            var project = ProjectTests.NewProjectWithOneReceiver(_directory, o => o.PositioningSystem = PositioningSystemEnum.GPS);
             project.CreateChannelConfigFromConnectedReceivers();
             var gpsEpoch = new DateTime(1980, 1, 6, 0, 0, 0, DateTimeKind.Utc);
             for (int swath = 0; swath < 2; swath++)
@@ -92,7 +76,7 @@ namespace Talon.Tests.App
                         { Latitude = 59 + n * 0.00001, Longitude = 10 + swath * 0.0002, FixQuality = 4, TraceNumber = (uint)n });
                     return trace;
                 }).ToList();
-                receiver.SetStopPending(20, 20);
+                project.Receivers[0].SetStopPending(20, 20);
                 project.WriteData(0, traces, 0);
                 project.WriteData(0, traces.Select(o => new TraceData(o)).ToList(), 1);
                 project.MeasureStopped();

@@ -4,11 +4,10 @@ using System.IO;
 using System.Linq;
 using System.Net;
 using System.Windows.Forms;
-using Microsoft.Extensions.DependencyInjection;
-using Prism.Events;
 using QuadaLor.Core;
 using RaptorData;
 using Talon.Controls;
+using Talon.Tests.RaptorData;
 using Xunit;
 
 namespace Talon.Tests.App
@@ -34,23 +33,7 @@ namespace Talon.Tests.App
         /// </summary>
         private ProjectInfo ProjectWithTraces()
         {
-            var services = new ServiceCollection();
-            services.AddSingleton<IProject, ProjectInfo>();
-            services.AddSingleton<IProjectDataManager, ProjectFileDataHandler>();
-            services.AddSingleton<ILogger, Logger2>();
-            services.AddSingleton<IEventAggregator, EventAggregator>();
-            var project = (ProjectInfo)services.BuildServiceProvider().GetRequiredService<IProject>();
-            Assert.True(project.SetProjectDirectory(_root, true).IsSuccess);
-            project.Samples = 64;
-            project.TriggerSourceType = TriggerSourceEnum.Time;
-            var receiver = ProjectInfo.CreateReceiver(new IPEndPoint(IPAddress.Loopback, 1365));
-            receiver.AntennaID = 45;
-            receiver.SamplesToUse = project.Samples;
-            receiver.InternalChannelSetting = 255;
-            project.Receivers.Add(receiver);
-            project.Receivers.ArrayInformation.Count = 1;
-            project.Receivers.ArrayInformation[0].MasterReceiverIndex = 0;
-            project.CreateOrUpdateChannelDataForReceivers(false);
+            var project = ProjectTests.NewProjectWithOneReceiver(_root, o => o.TriggerSourceType = TriggerSourceEnum.Time);
             Assert.True(project.PrepareForMeasure(100, false, false, false, out var error), error);
             project.MeasureStarted();
             foreach (var n in Enumerable.Range(1, 20))

@@ -9,11 +9,11 @@ using DevExpress.XtraGrid;
 using DevExpress.XtraGrid.Views.Base;
 using Microsoft.Extensions.DependencyInjection;
 using Microsoft.Extensions.Hosting;
-using Prism.Events;
 using QuadaLor.Core;
 using RaptorData;
 using Talon.Controls;
 using Talon.DialogBoxes;
+using Talon.Tests.RaptorData;
 using Xunit;
 
 namespace Talon.Tests.App
@@ -45,16 +45,6 @@ namespace Talon.Tests.App
         {
             return parent.Controls.OfType<T>().FirstOrDefault(o => o.Visible)
                 ?? parent.Controls.Cast<Control>().Select(Find<T>).FirstOrDefault(o => o != null);
-        }
-
-        private static ProjectInfo NewProject()
-        {
-            var services = new ServiceCollection();
-            services.AddSingleton<IProject, ProjectInfo>();
-            services.AddSingleton<IProjectDataManager, ProjectFileDataHandler>();
-            services.AddSingleton<ILogger, Logger2>();
-            services.AddSingleton<IEventAggregator, EventAggregator>();
-            return (ProjectInfo)services.BuildServiceProvider().GetRequiredService<IProject>();
         }
 
         /// <summary>
@@ -174,7 +164,7 @@ namespace Talon.Tests.App
                     Assert.Equal(QuadaLor.Language.Resources.MoveTotalStation_Text, setupButton.Text);
 
                     // The project opened again from its folder has the setup with its points.
-                    var reopened = NewProject();
+                    var reopened = ProjectTests.NewProject();
                     Assert.True(reopened.SetProjectDirectory(directory, false).IsSuccess);
                     Assert.Equal(new[] { "1 100 200 1", "2 110.25 205.5 1.5" },
                         reopened.TotalStationSetups.Single().Select(o => FormattableString.Invariant($"{o.ID} {o.X} {o.Y} {o.Z}")));
@@ -194,7 +184,7 @@ namespace Talon.Tests.App
         [Fact]
         public void RefusedSetup_TellsTheUserAndKeepsTheFormOpenWithItsPoints()
         {
-            var project = NewProject();
+            var project = ProjectTests.NewProject();
             Assert.True(project.SetProjectDirectory(Path.Combine(_root, "Site"), true).IsSuccess);
             int pointsAfterRefusal = -1;
             DialogResult result;
