@@ -17,6 +17,7 @@ using Talon.Controls;
 using Talon.DialogBoxes;
 using Talon.Tests.ReceiverManagerTests;
 using Xunit;
+using static Talon.Tests.App.WindowPump;
 
 namespace Talon.Tests.App
 {
@@ -55,12 +56,6 @@ namespace Talon.Tests.App
         }
 
         private static IServiceProvider Services => (IServiceProvider)ServiceProvider.GetValue(null);
-
-        private static void Pump(Func<bool> done)
-        {
-            for (var deadline = DateTime.Now.AddSeconds(60); !done() && DateTime.Now < deadline; Thread.Sleep(20))
-                Application.DoEvents();
-        }
 
         private static T Find<T>(Control parent) where T : Control
             => parent.Controls.OfType<T>().FirstOrDefault(o => o.Visible) ?? parent.Controls.Cast<Control>().Select(Find<T>).FirstOrDefault(o => o != null);

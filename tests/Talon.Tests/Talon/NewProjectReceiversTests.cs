@@ -10,6 +10,7 @@ using System.Windows.Forms;
 using Microsoft.Extensions.DependencyInjection;
 using Microsoft.Extensions.Hosting;
 using Xunit;
+using static Talon.Tests.App.WindowPump;
 
 namespace Talon.Tests.App
 {
@@ -43,19 +44,6 @@ namespace Talon.Tests.App
             _array.StandardInput.Close();
             if (!_array.WaitForExit(5000))
                 _array.Kill();
-        }
-
-        private static IEnumerable<Control> All(Control parent) => parent.Controls.Cast<Control>().SelectMany(c => new[] { c }.Concat(All(c)));
-
-        private static T Pump<T>(Func<T> find) where T : class
-        {
-            T found = null;
-            for (var deadline = DateTime.Now.AddSeconds(60); found == null && DateTime.Now < deadline; Thread.Sleep(20))
-            {
-                Application.DoEvents();
-                found = find();
-            }
-            return found;
         }
 
         /// <summary>

@@ -9,6 +9,7 @@ using Microsoft.Extensions.Hosting;
 using QuadaLor.Core;
 using Talon.Controls;
 using Xunit;
+using static Talon.Tests.App.WindowPump;
 
 namespace Talon.Tests.App
 {
@@ -18,17 +19,6 @@ namespace Talon.Tests.App
     /// </summary>
     public class ProjectJobsTests
     {
-        private static T Pump<T>(Func<T> find) where T : class
-        {
-            T found = null;
-            for (var deadline = DateTime.Now.AddSeconds(60); found == null && DateTime.Now < deadline; Thread.Sleep(20))
-            {
-                Application.DoEvents();
-                found = find();
-            }
-            return found;
-        }
-
         private static T Find<T>(Control parent) where T : Control
         {
             return parent.Controls.OfType<T>().FirstOrDefault(o => o.Visible)

@@ -12,6 +12,7 @@ using RaptorData;
 using Talon.Controls;
 using Talon.DialogBoxes;
 using Xunit;
+using static Talon.Tests.App.WindowPump;
 
 namespace Talon.Tests.App
 {
@@ -21,19 +22,6 @@ namespace Talon.Tests.App
     /// </summary>
     public class ProjectSettingsTests
     {
-        private static IEnumerable<Control> All(Control parent) => parent.Controls.Cast<Control>().SelectMany(c => new[] { c }.Concat(All(c)));
-
-        private static T Pump<T>(Func<T> find) where T : class
-        {
-            T found = null;
-            for (var deadline = DateTime.Now.AddSeconds(60); found == null && DateTime.Now < deadline; Thread.Sleep(20))
-            {
-                Application.DoEvents();
-                found = find();
-            }
-            return found;
-        }
-
         /// <summary>A click on the tile's text, where BaseSettingControl takes the clicks.</summary>
         private static void ClickTile(Control panel, string identifier)
         {

@@ -12,6 +12,7 @@ using QuadaLor.Core;
 using RaptorData;
 using Talon.DialogBoxes;
 using Xunit;
+using static Talon.Tests.App.WindowPump;
 
 namespace Talon.Tests.App
 {
@@ -28,8 +29,6 @@ namespace Talon.Tests.App
             public void LevelsChanged(LevelAdjustmentTypeEnum type, int newValue) => Changes.Add((type, newValue));
             public void SendKeyUp(KeyEventArgs e) { }
         }
-
-        private static IEnumerable<Control> All(Control parent) => parent.Controls.Cast<Control>().SelectMany(c => new[] { c }.Concat(All(c)));
 
         /// <summary>
         /// The status bar's level control opens the form for an owner whose levels were never set

@@ -15,6 +15,7 @@ using Talon.Controls;
 using Talon.DialogBoxes;
 using Talon.Tests.RaptorData;
 using Xunit;
+using static Talon.Tests.App.WindowPump;
 
 namespace Talon.Tests.App
 {
@@ -29,17 +30,6 @@ namespace Talon.Tests.App
         public TotalStationSetupTests() => Directory.CreateDirectory(_root);
 
         public void Dispose() => Directory.Delete(_root, true);
-
-        private static T Pump<T>(Func<T> find) where T : class
-        {
-            T found = null;
-            for (var deadline = DateTime.Now.AddSeconds(60); found == null && DateTime.Now < deadline; Thread.Sleep(20))
-            {
-                Application.DoEvents();
-                found = find();
-            }
-            return found;
-        }
 
         private static T Find<T>(Control parent) where T : Control
         {

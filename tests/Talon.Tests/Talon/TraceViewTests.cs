@@ -9,6 +9,7 @@ using System.Windows.Forms;
 using Microsoft.Extensions.DependencyInjection;
 using Microsoft.Extensions.Hosting;
 using Xunit;
+using static Talon.Tests.App.WindowPump;
 
 namespace Talon.Tests.App
 {
@@ -27,14 +28,6 @@ namespace Talon.Tests.App
     [Collection("Loopback receivers")]
     public class TraceViewTests
     {
-        private static IEnumerable<Control> All(Control parent) => parent.Controls.Cast<Control>().SelectMany(c => new[] { c }.Concat(All(c)));
-
-        private static void Pump(Func<bool> done)
-        {
-            for (var deadline = DateTime.Now.AddSeconds(60); !done() && DateTime.Now < deadline; Thread.Sleep(20))
-                Application.DoEvents();
-        }
-
         [Fact]
         public void TraceViewButton_WithConnectedArray_OpensTheTraceDialogWithTheReceiversTraces()
         {
