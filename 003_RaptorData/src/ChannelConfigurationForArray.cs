@@ -10,6 +10,7 @@ namespace RaptorData
     /// Placement of the channels of an array (one entry per channel, relative X and Y in metres),
     /// with the receiver settings the configuration was made for.
     /// </summary>
+    [Serializable]
     public class ChannelConfigurationForArray : IChannelConfigurationForArray
     {
         private readonly List<IChannelPositionsInfo> _channels = new List<IChannelPositionsInfo>();
@@ -135,6 +136,7 @@ namespace RaptorData
     /// <summary>
     /// Position of one channel relative to the array origin, in metres.
     /// </summary>
+    [Serializable]
     public class ChannelPositionsInfo : IChannelPositionsInfo
     {
         public ChannelPositionsInfo(double x, double y)
