@@ -1212,6 +1212,10 @@ namespace Talon
                         _measureControlsForSidePanel?.RefreshContent();
                         Constants.VelocityGroundInMeterPerSecond = Settings.Default.SoilVelocity;
                     }
+
+                    // Channel configurations and wheels deleted in the menu leave their files here.
+                    Helper.SaveChannelConfigurations(null, CoreService.DefinedChannelConfigurations, out _);
+                    Helper.SaveWheelConfigurations(null, CoreService.DefinedWheels, out _);
                     break;
             }
         }
