@@ -1,13 +1,18 @@
 using System;
+using System.Drawing;
 using System.IO;
 using System.Linq;
 using System.Reflection;
 using System.Threading;
 using System.Windows.Forms;
+using DevExpress.XtraBars.Navigation;
+using DevExpress.XtraGrid;
+using DevExpress.XtraGrid.Views.Layout;
 using Microsoft.Extensions.DependencyInjection;
 using Microsoft.Extensions.Hosting;
 using QuadaLor.Core;
 using Talon.Controls;
+using Talon.ViewModels;
 using Xunit;
 using static Talon.Tests.App.WindowPump;
 
@@ -81,33 +86,71 @@ namespace Talon.Tests.App
             }
         }
 
+        /// <summary>A click where the pointer is put on the control's first point that at takes.</summary>
+        private static void Click(Control control, Func<Point, bool> at)
+        {
+            var point = Enumerable.Range(0, control.Height / 2).SelectMany(y => Enumerable.Range(0, control.Width / 2).Select(x => new Point(2 * x, 2 * y))).First(at);
+            Cursor.Position = control.PointToScreen(point);
+            foreach (var name in new[] { "OnMouseDown", "OnMouseUp", "OnClick" })
+                typeof(Control).GetMethod(name, BindingFlags.NonPublic | BindingFlags.Instance).Invoke(control,
+                    new object[] { name == "OnClick" ? EventArgs.Empty : new MouseEventArgs(MouseButtons.Left, 1, point.X, point.Y, 0) });
+        }
+
         [Fact]
-        public void ChannelList_NewConfigurationConfirmed_IsSavedAsChcFile()
+        public void ChannelList_InTheApplicationMenu_NewConfigurationIsSavedItsGearOpensItsEditorAndADeletionLasts()
         {
             var file = Path.Combine(Constants.FolderForChannelConfigurations, "Channel config.chc");
-            CoreService.DefinedChannelConfigurations?.RemoveAll(o => o.Name == "Channel config");
-            ProgramServices();
+            File.Delete(file);
+            var provider = ProgramServices();
+            provider.GetRequiredService<IProject>().SetProjectDirectory(null, false);
             try
             {
-                using (var form = new Form { Size = new System.Drawing.Size(900, 700) })
+                using (var form = provider.GetRequiredService<MainForm>())
+                using (var answer = new System.Windows.Forms.Timer { Interval = 50 })
                 {
-                    // As ApplicationMenuControl shows it (Channels).
-                    var channels = new ChannelListControl { Dock = DockStyle.Fill };
-                    form.Controls.Add(channels);
-                    channels.LoadData(null);
                     form.Show();
+                    Pump(() => Find<NewOrContinueProjectControl>(form));
+                    form.Controls.Find("menuButtonControl1", true).OfType<Button>().Single().PerformClick();
+                    var menu = Find<ApplicationMenuControl>(form);
+                    var accordion = Find<AccordionControl>(menu);
+                    void Choose(string element) => Click(accordion, p => accordion.CalcHitInfo(p).ItemInfo?.Element.Name == element);
+                    Choose("accordionControlChannels");
+                    var channels = Pump(() => Find<ChannelListControl>(menu));
                     channels.Controls.Find("simpleButtonNew", true).OfType<Button>().Single().PerformClick();
-                    var editor = Pump(() => Find<ContainerControlWithBackOk>(form));
-                    editor.Controls.Find("simpleButtonOk", true).OfType<Button>().Single().PerformClick();
-
+                    Pump(() => Find<ContainerControlWithBackOk>(form)).Controls.Find("simpleButtonOk", true).OfType<Button>().Single().PerformClick();
                     Assert.True(File.Exists(file));
-                    Assert.Contains(CoreService.DefinedChannelConfigurations, o => o.Name == "Channel config");
+
+                    // The card's gear and its red cross, as the user clicks them.
+                    var view = (LayoutView)((GridControl)channels.Controls.Find("gridControlChannels", true).Single()).MainView;
+                    var cards = All(channels).Single(o => o.GetType().Name == "LayoutViewPresenter");
+                    var saved = CoreService.DefinedChannelConfigurations.Single(o => o.Name == "Channel config");
+                    void ClickCard(string column) => Click(cards, p => view.CalcHitInfo(p).Column?.Name == column && view.GetRow(view.CalcHitInfo(p).RowHandle) == saved);
+                    ClickCard("layoutViewColumnSettingImage");
+                    var editor = Pump(() => Find<ContainerControlWithBackOk>(form));
+                    Assert.Equal(saved.Id, ((ChannelConfigListViewModel)editor.Tag).InnerList.Id);
+                    editor.Controls.Find("simpleButtonCancel", true).OfType<Button>().Single().PerformClick();
+
+                    // The question is a modal message box: it is answered from its own loop.
+                    answer.Tick += (s, e) =>
+                    {
+                        var question = Application.OpenForms.Cast<Form>().FirstOrDefault(o => o.Visible && o.Text == QuadaLor.Language.Resources.DeleteItem_Text);
+                        if (question != null)
+                            question.DialogResult = DialogResult.Yes;
+                    };
+                    answer.Start();
+                    ClickCard("layoutViewColumnDeleteImage");
+                    Assert.DoesNotContain(saved, CoreService.DefinedChannelConfigurations);
+                    Choose("accordionControlCloseMenu");
+                    Assert.False(menu.Visible);
+                    Assert.False(File.Exists(file));
+                    form.Close();
+                    Application.DoEvents();
                 }
             }
             finally
             {
                 File.Delete(file);
-                CoreService.DefinedChannelConfigurations?.RemoveAll(o => o.Name == "Channel config");
+                CoreService.DefinedChannelConfigurations.RemoveAll(o => o.Name == "Channel config");
             }
         }
             [Fact]
