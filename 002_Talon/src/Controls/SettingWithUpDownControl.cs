@@ -170,10 +170,6 @@ namespace Talon.Controls
                     double increment = (double)0.1;
                     if (depthScale == DepthScaleEnum.Depth)
                     {
-                        this.upDownNumericEdit.Properties.Increment = (decimal)increment;
-                    }
-                    else if(depthScale == DepthScaleEnum.Depth)
-                    {
                         this.upDownNumericEdit.Properties.Increment = (decimal)CoreService.ConvertToMeterOrFeetFromMeter(unitSystem, increment);
                     }
                     else
@@ -181,8 +177,8 @@ namespace Talon.Controls
                         // For scales other than Depth, a 0.1 step is converted to a
                         // whole sample count and back, so each spin moves by a whole number of
                         // samples.
-                        int sampleIncrease = Utility.GetSamplesFromDepthForProject(Project, depthScale, Constants.UnitSystem, CoreService.ConvertToMeterOrFeetFromMeter(unitSystem, increment), Settings.Default.SoilVelocity);
-                        var valueTemp = Utility.GetDepthFromSamplesForProject(Project, DepthScaleEnum.Depth, sampleIncrease, Settings.Default.SoilVelocity);
+                        int sampleIncrease = Utility.GetSamplesFromDepthForProject(Project, DepthScaleEnum.Depth, Constants.UnitSystem, CoreService.ConvertToMeterOrFeetFromMeter(unitSystem, increment), Settings.Default.SoilVelocity);
+                        var valueTemp = Utility.GetDepthFromSamplesForProject(Project, depthScale, sampleIncrease, Settings.Default.SoilVelocity);
                         this.upDownNumericEdit.Properties.Increment = (decimal)valueTemp;
                     }
                     // Value is set last, after the format, maximum and increment are in place.
