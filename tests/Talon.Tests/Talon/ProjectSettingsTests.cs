@@ -32,15 +32,14 @@ namespace Talon.Tests.App
         }
 
         /// <summary>
-        /// On an open project without swaths, the trigger type tile of the Acquire page opens its
-        /// choice list; the choice reaches the project and its settings file.
+        /// Runs test on the project page of a project without swaths, continued from the start
+        /// screen of the main window as the program builds it.
         /// </summary>
-        [Fact]
-        public void OpenProject_TriggerTypeChosenOnTheAcquirePage_ReachesTheProjectAndItsSettingsFile()
+        private static void WithOpenProject(Action<MeasurePanelControl, ProjectInfo, IServiceProvider> test)
         {
             var directory = Path.Combine(Path.GetTempPath(), "ProjectSettingsTests_" + Guid.NewGuid().ToString("N"));
             var settings = Properties.Settings.Default;
-            var (oldLast, oldTrigger) = (settings.LastProjectDirectory, settings.LastSetTriggerType);
+            var (oldLast, oldTrigger, oldScale) = (settings.LastProjectDirectory, settings.LastSetTriggerType, settings.ScaleUnitForDepthInRadarGram);
             var program = typeof(MainForm).Assembly.GetType("Talon.Program");
             var serviceProvider = program.GetProperty("ServiceProvider");
             var previous = serviceProvider.GetValue(null);
@@ -59,18 +58,7 @@ namespace Talon.Tests.App
                     startScreen.Controls.Find("simpleButtonContinue", true).OfType<Button>().Single().PerformClick();
                     var projectPage = Pump(() => All(form).OfType<MeasurePanelControl>().FirstOrDefault(o => o.Visible && o.ToolMode == MeasurePanelControl.ModeEnum.CurrentProjectSettings));
                     Assert.Equal(directory, project.ProjectDirectory);
-                    var other = project.TriggerSourceType == TriggerSourceEnum.Time ? TriggerSourceEnum.Wheel : TriggerSourceEnum.Time;
-
-                    ClickTile(projectPage, "AcquireOverviewSetting");
-                    ClickTile(projectPage, "TriggerTypeSetting");
-                    var choices = Pump(() => Application.OpenForms.OfType<SelectionForm>().FirstOrDefault(o => o.Identifier == "TriggerTypeSetting"));
-                    Assert.NotNull(choices);
-                    All(choices).OfType<CheckButtonControl>().Single(o => (string)o.Tag == other.ToString()).Checked = true;
-                    Application.DoEvents();
-
-                    Assert.Equal(other, project.TriggerSourceType);
-                    Assert.True(services.GetRequiredService<IProjectDataManager>().WriteProjectSettings().IsSuccess);
-                    Assert.Contains("ACQUIRE TYPE:" + other, File.ReadAllLines(Path.Combine(directory, project.Name + ".irp")));
+                    test(projectPage, project, services);
                     form.Close();
                     Application.DoEvents();
                 }
@@ -80,10 +68,66 @@ namespace Talon.Tests.App
                 serviceProvider.SetValue(null, previous);
                 settings.LastProjectDirectory = oldLast;
                 settings.LastSetTriggerType = oldTrigger;
+                settings.ScaleUnitForDepthInRadarGram = oldScale;
                 settings.Save();
                 if (Directory.Exists(directory))
                     Directory.Delete(directory, true);
             }
+        }
+
+        /// <summary>
+        /// On an open project without swaths, the trigger type tile of the Acquire page opens its
+        /// choice list; the choice reaches the project and its settings file.
+        /// </summary>
+        [Fact]
+        public void OpenProject_TriggerTypeChosenOnTheAcquirePage_ReachesTheProjectAndItsSettingsFile()
+        {
+            WithOpenProject((projectPage, project, services) =>
+            {
+                var other = project.TriggerSourceType == TriggerSourceEnum.Time ? TriggerSourceEnum.Wheel : TriggerSourceEnum.Time;
+                ClickTile(projectPage, "AcquireOverviewSetting");
+                ClickTile(projectPage, "TriggerTypeSetting");
+                var choices = Pump(() => Application.OpenForms.OfType<SelectionForm>().FirstOrDefault(o => o.Identifier == "TriggerTypeSetting"));
+                Assert.NotNull(choices);
+                All(choices).OfType<CheckButtonControl>().Single(o => (string)o.Tag == other.ToString()).Checked = true;
+                Application.DoEvents();
+
+                Assert.Equal(other, project.TriggerSourceType);
+                Assert.True(services.GetRequiredService<IProjectDataManager>().WriteProjectSettings().IsSuccess);
+                Assert.Contains("ACQUIRE TYPE:" + other, File.ReadAllLines(Path.Combine(project.ProjectDirectory, project.Name + ".irp")));
+            });
+        }
+
+        /// <summary>
+        /// On an open project without swaths, one click on the Acquire page's time window up button
+        /// raises it by a whole number of samples on the Time scale and by 0.1 m on the Depth scale;
+        /// the project's samples follow.
+        /// </summary>
+        [Fact]
+        public void OpenProject_TimeWindowUpButton_StepsByWholeSamplesOnTheTimeScaleAndByATenthOfAMetreOnTheDepthScale()
+        {
+            WithOpenProject((projectPage, project, services) =>
+            {
+                foreach (var scale in new[] { DepthScaleEnum.Time, DepthScaleEnum.Depth })
+                {
+                    Properties.Settings.Default.ScaleUnitForDepthInRadarGram = (byte)scale;
+                    ClickTile(projectPage, "AcquireOverviewSetting");
+                    var page = Pump(() => All(projectPage).OfType<ContainerControlWithBackOk>().FirstOrDefault(o => o.Visible));
+                    var edit = All(page).OfType<BaseSettingControl>().Single(o => o.Identifier == "ProjectMeasureDepthSetting").Controls.Find("upDownNumericEdit", true).OfType<global::CommonControls.UpDownNumericEdit>().Single();
+                    var (value, samples) = (edit.Value, project.Samples);
+                    // A mouse click's OnClick (the button takes no focus, so PerformClick would not click it).
+                    typeof(Control).GetMethod("OnClick", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(edit.Controls.Find("simpleButtonIncrease", true).Single(), new object[] { EventArgs.Empty });
+
+                    // The project's samples are those of the new value (a sample is value / samples
+                    // of it): on the Time scale exactly, a whole number of samples more.
+                    Assert.True(project.Samples > samples);
+                    Assert.Equal(project.Samples, Math.Round(edit.Value * samples / value, scale == DepthScaleEnum.Time ? 6 : 0));
+                    if (scale == DepthScaleEnum.Depth)
+                        Assert.Equal(value + 0.1m, edit.Value);
+                    page.Controls.Find("simpleButton1", true).OfType<Button>().Single().PerformClick();
+                    Pump(() => page.Parent == null);
+                }
+            });
         }
     }
 }
