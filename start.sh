@@ -1,6 +1,7 @@
 #!/usr/bin/env bash
 # Starts Talon under Mono with the radar array stand-in (stubs/RadarArray) on loopback (see README.md).
-# The receivers' serial numbers can be chosen with TALON_ARRAY_SERIALS (default 300,301,302).
+# The receivers' serial numbers can be chosen with TALON_ARRAY_SERIALS (default 300,301,302), each
+# with its antenna ID after a colon (300,301:80,302; 160 when not given).
 set -euo pipefail
 cd "$(dirname "$0")"
 

@@ -6,7 +6,8 @@
 //                       [--port 1365] [--seconds N] [--stdin]
 //
 // Runs until killed, for N seconds (--seconds), or until standard input closes (--stdin).
-// Writes one line per request to standard output.
+// Writes one line per request to standard output. A serial may carry its receiver's antenna ID
+// after a colon (--serials 300,301:80,302); without one the ID is 160.
 //
 // WIRE CHOICES. The layouts come from ReceiverManager (004: ReceiverManager.5 CreatePacket*,
 // .10 Send*, .3.2 InterpretMessage, .6 ProcessAnswer, .7 ProcessAnswerNewStructure and
@@ -55,7 +56,7 @@
 //     and answers [setting]; ARRAY_DETECTION_ANTENNA_POSITION (Right 1, Left 2, SetSyncOut 3) and
 //     TRIG_SETTINGS_SYNC_CONTROL (array shooting flag) only keep their value.
 //  8. The first serial is the master (SYSTEM_PRODUCTION_LINE 101), the others slaves (100).
-//     Firmware 0x50201000, FPGA 0x00020105, antenna id 160, model 1.
+//     Firmware 0x50201000, FPGA 0x00020105, antenna id 160 (or the one given with the serial), model 1.
 //  9. Keep-alive (OTHER_DATA_KEEP_ALIVE 0x80FF) every SYSTEM_KEEP_ALIVE_INTERVAL ms once set
 //     (0xFFFFFFFF = off, the power-up value): temperature, raw battery level, wheel ticks,
 //     internal GPS state (1 for the first 20 s, then 2 = Ok).
@@ -92,6 +93,7 @@ namespace RadarArray
     internal sealed class Options
     {
         public List<uint> Serials { get; } = new List<uint>();
+        public List<uint> AntennaIds { get; } = new List<uint>();
         public string BindPrefix { get; set; } = "127.10";
         public IPAddress Broadcast { get; set; } = IPAddress.Parse("127.255.255.255");
         public int Port { get; set; } = 1365;
@@ -108,7 +110,11 @@ namespace RadarArray
                 switch (args[i])
                 {
                     case "--serials":
-                        options.Serials.AddRange(Value().Split(new[] { ',' }, StringSplitOptions.RemoveEmptyEntries).Select(o => uint.Parse(o.Trim())));
+                        foreach (var parts in Value().Split(new[] { ',' }, StringSplitOptions.RemoveEmptyEntries).Select(o => o.Split(':')))
+                        {
+                            options.Serials.Add(uint.Parse(parts[0].Trim()));
+                            options.AntennaIds.Add(parts.Length > 1 ? uint.Parse(parts[1].Trim()) : Receiver.DefaultAntennaId);
+                        }
                         break;
                     case "--bind-prefix":
                         options.BindPrefix = Value().TrimEnd('.');
@@ -156,7 +162,7 @@ namespace RadarArray
             catch (Exception ex) when (ex is ArgumentException || ex is FormatException || ex is OverflowException)
             {
                 Console.Error.WriteLine(ex.Message);
-                Console.Error.WriteLine("usage: mono RadarArray.exe --serials 300,301,302 [--bind-prefix 127.10] [--broadcast 127.255.255.255] [--port 1365] [--seconds N] [--stdin]");
+                Console.Error.WriteLine("usage: mono RadarArray.exe --serials 300,301[:ANTENNAID],302 [--bind-prefix 127.10] [--broadcast 127.255.255.255] [--port 1365] [--seconds N] [--stdin]");
                 return 2;
             }
 

@@ -59,6 +59,7 @@ namespace RadarArray
         public const uint ProductionLineMaster = 101;
         public const uint ProductionLineSlave = 100;
         public const uint KeepAliveOff = 0xFFFFFFFF;
+        public const uint DefaultAntennaId = 160;
 
         /// <summary>
         /// Commands whose first payload word selects a channel or register: one word reads
@@ -92,14 +93,14 @@ namespace RadarArray
         private ushort _packetNumber;
         private uint _uploadedBytes;
 
-        public Receiver(StandIn array, int index, uint serial, IPAddress address, Socket socket)
+        public Receiver(StandIn array, int index, uint serial, uint antennaId, IPAddress address, Socket socket)
         {
             _array = array;
             Index = index;
             Serial = serial;
             Address = address;
             Socket = socket;
-            SetDefaults();
+            SetDefaults(antennaId);
         }
 
         public int Index { get; }
@@ -134,7 +135,7 @@ namespace RadarArray
 
         public string Name => $"{Address} #{Serial}";
 
-        private void SetDefaults()
+        private void SetDefaults(uint antennaId)
         {
             // The settings a receiver keeps in flash, as it comes out of production.
             Put(CommandWithGroupsEnum.MEASURE_SETTINGS_RUNS, 2);
@@ -162,7 +163,7 @@ namespace RadarArray
             Put(CommandWithGroupsEnum.ANTENNA_SETTINGS_GPS_MODE, 0);
             Put(CommandWithGroupsEnum.SYSTEM_PRODUCTION_LINE, Index == 0 ? ProductionLineMaster : ProductionLineSlave);
             Put(CommandWithGroupsEnum.SYSTEM_ANTENNA_SERIAL, Serial);
-            Put(CommandWithGroupsEnum.SYSTEM_ANTENNA_ID, 160);
+            Put(CommandWithGroupsEnum.SYSTEM_ANTENNA_ID, antennaId);
             Put(CommandWithGroupsEnum.SYSTEM_ANTENNA_MODEL_ID, 1);
             Put(CommandWithGroupsEnum.SYSTEM_KEEP_ALIVE_INTERVAL, KeepAliveOff);
             _indexed[(CommandWithGroupsEnum.SYSTEM_ANTENNA_FREQUENCY, 0)] = 400;

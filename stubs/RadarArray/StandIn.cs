@@ -88,10 +88,10 @@ namespace RadarArray
                 var serial = _options.Serials[i];
                 var address = IPAddress.Parse($"{_options.BindPrefix}.{(serial >> 8) & 0xFF}.{serial & 0xFF}");
                 var socket = Bind(new IPEndPoint(address, _options.Port));
-                var receiver = new Receiver(this, i, serial, address, socket);
+                var receiver = new Receiver(this, i, serial, _options.AntennaIds[i], address, socket);
                 _receivers.Add(receiver);
                 StartThread(() => ReceiveLoop(socket, receiver), $"rx {address}");
-                Log($"receiver {serial} at {address}:{_options.Port} ({(receiver.IsMaster ? "master" : "slave")}, position {i + 1} from the left)");
+                Log($"receiver {serial} at {address}:{_options.Port} ({(receiver.IsMaster ? "master" : "slave")}, position {i + 1} from the left, antenna ID {_options.AntennaIds[i]})");
             }
 
             _broadcastSocket = Bind(new IPEndPoint(_options.Broadcast, _options.Port));

@@ -49,15 +49,15 @@ namespace Talon.Tests.ReceiverManagerTests
         }
 
         /// <summary>
-        /// Starts the RadarArray stand-in (receivers 300, 301 and 302 at 127.10.x.y) on the port until its
-        /// standard input closes, hands each line it logs to onLine, and points the program's addresses at
-        /// loopback as start.sh does.
+        /// Starts the RadarArray stand-in (receivers 300, 301 and 302 at 127.10.x.y, or serials) on the port
+        /// until its standard input closes, hands each line it logs to onLine, and points the program's
+        /// addresses at loopback as start.sh does.
         /// </summary>
-        internal static Process StartRadarArray(int port, Action<string> onLine)
+        internal static Process StartRadarArray(int port, Action<string> onLine, string serials = "300,301,302")
         {
             var exe = Path.GetFullPath(Path.Combine(Path.GetDirectoryName(typeof(DetectionTests).Assembly.Location), "../../../../../stubs/RadarArray/bin/Debug/net48/RadarArray.exe"));
             var onMono = Type.GetType("Mono.Runtime") != null;
-            var arguments = $"--serials 300,301,302 --bind-prefix 127.10 --broadcast 127.255.255.255 --port {port} --stdin";
+            var arguments = $"--serials {serials} --bind-prefix 127.10 --broadcast 127.255.255.255 --port {port} --stdin";
             var array = Process.Start(new ProcessStartInfo(onMono ? "mono" : exe, (onMono ? $"\"{exe}\" " : "") + arguments)
             {
                 UseShellExecute = false,

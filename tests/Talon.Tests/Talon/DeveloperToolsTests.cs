@@ -1,10 +1,15 @@
 using System;
 using System.Collections.Concurrent;
+using System.Collections.Generic;
 using System.Diagnostics;
 using System.IO;
 using System.Linq;
+using System.Reflection;
 using System.Threading;
 using System.Windows.Forms;
+using CommonControls;
+using Microsoft.Extensions.DependencyInjection;
+using Microsoft.Extensions.Hosting;
 using Prism.Events;
 using QuadaLor.Core;
 using QuadaLor.Ethernet;
@@ -17,12 +22,14 @@ using Xunit;
 namespace Talon.Tests.App
 {
     /// <summary>
-    /// Developer tools: the debug levels chosen with Ctrl+D and the array debug form of Ctrl+Alt+Z,
-    /// with the receiver manager of the radar array stand-in (stubs/RadarArray) on loopback.
+    /// Developer tools: the debug levels chosen with Ctrl+D, the array debug form of Ctrl+Alt+Z and
+    /// the receiver type form of Ctrl+Alt+R, with the radar array stand-in (stubs/RadarArray) on
+    /// loopback, whose receiver 301 is of another antenna type (80) than 300 and 302 (160).
     /// </summary>
     [Collection("Loopback receivers")]
     public class DeveloperToolsTests : IDisposable
     {
+        private readonly int _port = DetectionTests.FreePort();
         private readonly Process _array;
         private readonly ConcurrentQueue<string> _arrayLines = new ConcurrentQueue<string>();
         private readonly ILogger _logger = new Logger2();
@@ -32,10 +39,9 @@ namespace Talon.Tests.App
 
         public DeveloperToolsTests()
         {
-            var port = DetectionTests.FreePort();
-            _array = DetectionTests.StartRadarArray(port, _arrayLines.Enqueue);
+            _array = DetectionTests.StartRadarArray(_port, _arrayLines.Enqueue, "300,301:80,302");
             _project = new ProjectInfo(_logger, new ProjectFileDataHandler(_logger), new EventAggregator());
-            _ethernet = new Ethernet(_logger) { Port = port };
+            _ethernet = new Ethernet(_logger) { Port = _port };
             _manager = new ReceiverManager.ReceiverManager(_ethernet, _project, null, new EventAggregator(), null, new ProjectSettingsForTests(), _logger);
         }
 
@@ -120,22 +126,60 @@ namespace Talon.Tests.App
         }
 
         [Fact]
-        public void SetReceiverIdForm_SetsTheProposedTypeAndStoresIt()
+        public void ReceiverTypeKey_OpensTheFormForTheOddReceiverAndStoresTheChosenId()
         {
-            Detect();
-            var before = _arrayLines.Count;
-            using (var form = new global::CommonControls.SetReceiverIdForm())
+            // The main window as the program builds it, in a container of its own (restored afterwards).
+            var serviceProvider = typeof(MainForm).Assembly.GetType("Talon.Program").GetProperty("ServiceProvider");
+            var previous = serviceProvider.GetValue(null);
+            var host = (IHostBuilder)serviceProvider.DeclaringType.GetMethod("CreateHostBuilder", BindingFlags.NonPublic | BindingFlags.Static).Invoke(null, null);
+            var services = host.Build().Services;
+            serviceProvider.SetValue(null, services);
+            try
             {
-                // As Ctrl+Alt+R loads it for a receiver of another type than the reference (80 here).
-                form.LoadData(_project.ReceiverList.Last(), _manager, 80);
-                form.Show();
-                form.Controls.Find("simpleButtonOk", true).OfType<Button>().Single().PerformClick();
-                Pump(() => _arrayLines.Skip(before).Any(o => o.Contains("127.10.1.46") && o.Contains("SYSTEM_SAVE_PARAMETERS_TO_FLASH")));
-            }
+                var project = services.GetRequiredService<IProject>();
+                using (var form = services.GetRequiredService<MainForm>())
+                {
+                    ((Ethernet)typeof(MainForm).GetField("_eth", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(form)).Port = _port;
+                    form.Show();
+                    Pump(() => _arrayLines.Any(o => o.Contains("listening for broadcasts")) && WindowPump.All(form).OfType<ConnectControl>().Any(o => o.Visible));
+                    ((Button)WindowPump.All(form).OfType<ConnectControl>().Single(o => o.Visible).Controls.Find("simpleButtonConnect", true).Single()).PerformClick();
+                    var manager = (IReceiverManager)typeof(MainForm).GetField("_raptorManager", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(form);
+                    Pump(() => project.ReceiverList.Count == 3 && project.ReceiverList.Any(o => o.AntennaID == 80) && manager.StateForScanning == StateForScanningEnum.None);
 
-            var sent = _arrayLines.Skip(before).Where(o => o.Contains("127.10.1.46")).ToList();
-            Assert.Contains(sent, o => o.Contains("SYSTEM_ANTENNA_ID [80]"));
-            Assert.Contains(sent, o => o.Contains("SYSTEM_SAVE_PARAMETERS_TO_FLASH"));
+                    // Ctrl+Alt+R (the main window's KeyDown, as its KeyPreview raises it): each form shown
+                    // is read and stored with its OK button from a timer running in the dialog's loop.
+                    var shown = new List<string>();
+                    var before = _arrayLines.Count;
+                    using (var timer = new System.Windows.Forms.Timer { Interval = 50 })
+                    {
+                        timer.Tick += (s, e) =>
+                        {
+                            var dialog = Application.OpenForms.OfType<SetReceiverIdForm>().FirstOrDefault(o => o.Visible);
+                            if (dialog == null)
+                                return;
+                            shown.Add(dialog.Controls.Find("labelControlInfo", true).Single().Text);
+                            ((Button)dialog.Controls.Find("simpleButtonOk", true).Single()).PerformClick();
+                        };
+                        timer.Start();
+                        typeof(Control).GetMethod("OnKeyDown", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(form, new object[] { new KeyEventArgs(Keys.Control | Keys.Alt | Keys.R) });
+                    }
+
+                    // Only receiver 301 (ID 80) differs from the others (160); it gets 160, stored to flash.
+                    Assert.Single(shown);
+                    Assert.StartsWith("Receiver 301 ", shown[0]);
+                    Pump(() => _arrayLines.Skip(before).Any(o => o.Contains("127.10.1.45") && o.Contains("SYSTEM_SAVE_PARAMETERS_TO_FLASH")));
+                    var sent = _arrayLines.Skip(before).Where(o => o.Contains("127.10.1.45")).ToList();
+                    var set = sent.FindIndex(o => o.Contains("SYSTEM_ANTENNA_ID [160]"));
+                    Assert.True(set >= 0, "the chosen ID did not reach receiver 301");
+                    Assert.Contains(sent.Skip(set), o => o.Contains("SYSTEM_SAVE_PARAMETERS_TO_FLASH"));
+                    form.Close();
+                    Application.DoEvents();
+                }
+            }
+            finally
+            {
+                serviceProvider.SetValue(null, previous);
+            }
         }
     }
 }
