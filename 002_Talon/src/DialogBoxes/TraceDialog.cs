@@ -241,8 +241,17 @@ namespace Talon.DialogBoxes
             }
         }
 
+        /// <summary>
+        /// A dragged time zero is written into its channel at once, so the channels get back the
+        /// zero levels they had when the dialog opened.
+        /// </summary>
         private void SimpleButtonCancel_Click(object sender, EventArgs e)
         {
+            var chs = _zeroLevelsAtStart != null ? ((RaptorData.ProjectInfo)ProjectData).GetChannels() : null;
+            for (var i = 0; chs != null && i < chs.Count && i < _zeroLevelsAtStart.Length; i++)
+            {
+                chs[i].ZeroLevel = _zeroLevelsAtStart[i];
+            }
         }
 
 

@@ -29,7 +29,7 @@ namespace Talon.Tests.App
     public class TraceViewTests
     {
         [Fact]
-        public void TraceViewButton_WithConnectedArray_OpensTheTraceDialogWithTheReceiversTraces()
+        public void TraceViewButton_WithConnectedArray_OpensTheTraceDialogWithTheReceiversTraces_CancelUndoesADrag()
         {
             var port = DetectionTests.FreePort();
             var listening = new ManualResetEventSlim();
@@ -57,8 +57,11 @@ namespace Talon.Tests.App
                     Pump(() => traceViewButton.Enabled);
                     Assert.True(traceViewButton.Enabled, "the trace view button stays disabled with the array connected");
 
-                    // The dialog is modal: it is looked at from a timer running in its message loop.
+                    // The dialog is modal: it is looked at from a timer running in its message loop. Receiver
+                    // 300's first time zero line is dragged down, then the dialog is cancelled.
                     var shown = new List<(string Serial, bool HasTrace, ITraceData Trace)>();
+                    IChannelData dragged = null;
+                    ushort zeroLevel = 0, draggedZeroLevel = 0;
                     var timer = new System.Windows.Forms.Timer { Interval = 50 };
                     var deadline = DateTime.Now.AddSeconds(60);
                     timer.Tick += (s, e) =>
@@ -71,7 +74,12 @@ namespace Talon.Tests.App
                         {
                             timer.Stop();
                             shown.AddRange(views.Select(o => (o.Receiver.SerialNumber, o.HasValidTrace, o.Channel.LastReceivedTrace)));
-                            dialog.Close();
+                            var view = views.First(o => o.Receiver.SerialNumber == "300");
+                            (dragged, zeroLevel) = (view.Channel, view.Channel.ZeroLevel);
+                            foreach (var (handler, y) in new[] { ("OnMouseDown", view.Height / 3), ("OnMouseMove", view.Height / 2), ("OnMouseUp", view.Height / 2) })
+                                typeof(Control).GetMethod(handler, BindingFlags.NonPublic | BindingFlags.Instance).Invoke(view, new object[] { new MouseEventArgs(MouseButtons.Left, 1, view.Width / 2, y, 0) });
+                            draggedZeroLevel = dragged.ZeroLevel;
+                            ((Button)dialog.Controls.Find("simpleButtonCancel", true).Single()).PerformClick();
                         }
                     };
                     timer.Start();
@@ -83,6 +91,9 @@ namespace Talon.Tests.App
                     Assert.Equal(new[] { "300", "300", "301", "301", "302", "302" }, shown.Select(o => o.Serial).OrderBy(o => o));
                     Assert.All(shown, o => Assert.True(o.HasTrace, $"no trace shown for {o.Serial}"));
                     Assert.All(shown.Select(o => o.Trace), o => Assert.InRange(Enumerable.Range(0, o.NumberOfSamples).Select(i => Math.Abs(o[i])).OrderBy(v => v).ElementAt(o.NumberOfSamples / 2), 0, 8192));
+                    // The drag moved the channel's time zero; Cancel gave it back the one it had.
+                    Assert.True(draggedZeroLevel > zeroLevel, $"the drag did not move time zero ({zeroLevel} -> {draggedZeroLevel})");
+                    Assert.Equal(zeroLevel, dragged.ZeroLevel);
 
                     form.Close();
                     Application.DoEvents();
