@@ -247,8 +247,10 @@ namespace ReceiverManager
             // manual trigger; one trigger brings a trace on each channel of the receiver.
             foreach (var channelData in receiver.GetChannelData() ?? new IChannelData[0])
                 channelData?.SetChannelForManualTrig();
+            // Nobody reads the answer, so it is awaited but not stored: a stored one stayed queued
+            // and the next command read it for its own.
             return CreateAndSendPacketForReceiverNewStructure(receiver, CommandGroupEnum.CONTROL_COMMANDS, CommandWithGroupsEnum.CONTROL_COMMANDS_TRIG_SINGLE_TRACE,
-                waitForAnswer ? AnswerWaitModeEnum.Wait : AnswerWaitModeEnum.DoNotWait, null, false);
+                waitForAnswer ? AnswerWaitModeEnum.WaitAndIgnoreAnswer : AnswerWaitModeEnum.DoNotWait, null, false);
         }
 
         /// <summary>
@@ -260,7 +262,7 @@ namespace ReceiverManager
             receiver.GetChannelData(channel)?.SetChannelForManualTrig();
             var data = CreatePacketForReceiverCommand((ushort)CommandEnum.DoTrig, new uint[] { channel }, out packetNumber);
             var status = SendPacketToReceiver(data, receiver.IpEndPoint, null, packetNumber, CommandEnum.DoTrig,
-                waitForAnswer ? AnswerWaitModeEnum.Wait : AnswerWaitModeEnum.DoNotWait, out string error);
+                waitForAnswer ? AnswerWaitModeEnum.WaitAndIgnoreAnswer : AnswerWaitModeEnum.DoNotWait, out string error);
             return status == StatusMessageEnum.Ok ? new ResultStatus() : new ResultStatus((int)ErrorCodesCommonEnum.GenericError, error ?? status.ToString(), status);
         }
 

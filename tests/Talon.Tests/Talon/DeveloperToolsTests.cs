@@ -88,31 +88,12 @@ namespace Talon.Tests.App
         }
 
         [Fact]
-        public void DebugArrayForm_ReadsTheRegistersOfEveryDetectedReceiver()
-        {
-            Detect();
-
-            var before = _arrayLines.Count;
-            using (var form = new DebugArrayForm())
-            {
-                form.LoadData(_project, _manager);
-                form.Show();
-                Pump(() => _arrayLines.Skip(before).Count(o => o.Contains("SYSTEM_REGISTER_FPGA")) >= 15);
-            }
-
-            // Five register reads per receiver (Ctrl+Alt+Z's initial read).
-            var reads = _arrayLines.Skip(before).Where(o => o.Contains("SYSTEM_REGISTER_FPGA")).ToList();
-            foreach (var address in new[] { "127.10.1.44", "127.10.1.45", "127.10.1.46" })
-                Assert.Equal(5, reads.Count(o => o.Contains(address)));
-        }
-
-        [Fact]
-        public void CalibrationForm_SendsAChangedStackCountToTheReceiver()
+        public void CalibrationForm_SendsAChangedStackCount_ThenTheArrayDebugFormReadsEveryReceiversRegisters()
         {
             Detect();
             using (var form = new HFTestForm())
             {
-                // As Ctrl+Alt+S opens it.
+                // As Ctrl+Alt+S opens it; it triggers a single trace when shown and after each change.
                 _project.SetReceiverUseMode(ProjectInfo.ReceiverUseEnum.Normal);
                 form.InitializeControl(_project, _manager);
                 form.Show();
@@ -123,6 +104,20 @@ namespace Talon.Tests.App
             }
 
             Assert.Contains(_arrayLines, o => o.Contains("127.10.1.44") && o.Contains("MEASURE_SETTINGS_STACKS [8]"));
+            Assert.Contains(_arrayLines, o => o.Contains("CONTROL_COMMANDS_TRIG_SINGLE_TRACE"));
+
+            // Then Ctrl+Alt+Z: its initial read asks each receiver for five FPGA registers.
+            var before = _arrayLines.Count;
+            using (var form = new DebugArrayForm())
+            {
+                form.LoadData(_project, _manager);
+                form.Show();
+                Pump(() => _arrayLines.Skip(before).Count(o => o.Contains("SYSTEM_REGISTER_FPGA")) >= 15);
+            }
+
+            var reads = _arrayLines.Skip(before).Where(o => o.Contains("SYSTEM_REGISTER_FPGA")).ToList();
+            foreach (var address in new[] { "127.10.1.44", "127.10.1.45", "127.10.1.46" })
+                Assert.Equal(5, reads.Count(o => o.Contains(address)));
         }
 
         [Fact]
