@@ -392,9 +392,9 @@ namespace ReceiverManager
         /// </summary>
         private void SetCommunicationForPositioningSystem()
         {
-            // The rate is 0 unless a centimeter GPS is connected through a physical serial port.
+            // The rate is 0 unless a centimeter GPS is connected through the master receiver.
             var baudRate = _project.PositioningSystem == PositioningSystemEnum.GPS &&
-                           _project.GpsConnectionMethod == GpsConnectionMethodEnum.PcSerialPort ?
+                           _project.GpsConnectionMethod == GpsConnectionMethodEnum.MasterReceiver ?
                            CoreService.SerialPortSettingsForExternalAppliance.BaudRate : 0;
 
             foreach (var item in Receivers.GroupBy(o => o.ArrayIndex))

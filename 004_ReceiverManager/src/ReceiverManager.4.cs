@@ -594,10 +594,10 @@ namespace ReceiverManager
             // the method returns true with no error.
             if (ri != null && _project.ExternalGpsArrayIndex >= 0)
             {
-                if (_project.GpsConnectionMethod != GpsConnectionMethodEnum.PcSerialPort || _project.PositioningSystem != PositioningSystemEnum.GPS)
+                if (_project.GpsConnectionMethod != GpsConnectionMethodEnum.MasterReceiver || _project.PositioningSystem != PositioningSystemEnum.GPS)
                 {
                     // A baudrate of 0 disables the receiver's navigation port whenever the project
-                    // does not use an external GPS over a serial port.
+                    // does not use an external GPS through the master receiver.
                     baudrate = 0;
                 }
 

@@ -1,8 +1,10 @@
 using System;
+using System.Collections.Concurrent;
 using System.Diagnostics;
 using System.IO;
 using System.Linq;
 using System.Net;
+using System.Text.RegularExpressions;
 using System.Threading;
 using System.Threading.Tasks;
 using Xunit;
@@ -25,18 +27,20 @@ namespace Talon.Tests.ReceiverManagerTests
         private readonly int Port = FreePort();
         private readonly Process _array;
         private readonly ManualResetEventSlim _arrayListening = new ManualResetEventSlim();
+        private readonly ConcurrentQueue<string> _arrayLines = new ConcurrentQueue<string>();
+        private readonly EventAggregator _events = new EventAggregator();
         private readonly ProjectInfo _project;
         private readonly Ethernet _ethernet;
         private readonly global::ReceiverManager.ReceiverManager _manager;
 
         public DetectionTests()
         {
-            _array = StartRadarArray(Port, line => { if (line.Contains("listening for broadcasts")) _arrayListening.Set(); });
+            _array = StartRadarArray(Port, line => { _arrayLines.Enqueue(line); if (line.Contains("listening for broadcasts")) _arrayListening.Set(); });
 
             ILogger logger = new Logger2();
             _project = new ProjectInfo(logger, new ProjectFileDataHandler(logger), new EventAggregator());
             _ethernet = new Ethernet(logger) { Port = Port };
-            _manager = new global::ReceiverManager.ReceiverManager(_ethernet, _project, null, new EventAggregator(), null, new ProjectSettingsForTests(), logger);
+            _manager = new global::ReceiverManager.ReceiverManager(_ethernet, _project, null, _events, null, new ProjectSettingsForTests(), logger);
         }
 
         /// <summary>
@@ -114,6 +118,47 @@ namespace Talon.Tests.ReceiverManagerTests
             Assert.Equal(ReceiverRoleEnum.Right, receivers["127.10.1.46"].ReceiverRole);
             Assert.Same(receivers["127.10.1.44"], receivers["127.10.1.45"].ConnectionToLeft);
             Assert.Equal(ReceiverProductionLineEnum.Master, receivers["127.10.1.44"].ReceiverProductionLine);
+        }
+
+        /// <summary>
+        /// The external GPS baud rates the master (127.10.1.44) was set to, as the stand-in logged them.
+        /// </summary>
+        private string[] BaudRatesSetOnMaster() =>
+            _arrayLines.Where(o => o.Contains("127.10.1.44")).Select(o => Regex.Match(o, @"EXTERNAL_GPS_BAUDRATE \[(\d+)\]"))
+                .Where(o => o.Success).Select(o => o.Groups[1].Value).ToArray();
+
+        private bool WaitForBaudRateOnMaster(string rate, int after)
+        {
+            for (var deadline = DateTime.Now.AddSeconds(10); DateTime.Now < deadline; Thread.Sleep(50))
+                if (BaudRatesSetOnMaster().Skip(after).Contains(rate))
+                    return true;
+            return false;
+        }
+
+        [Fact]
+        public void GpsThroughTheMasterKeepsItsBaudRateAndOneOnThePcSerialPortSwitchesItOff()
+        {
+            // Built before the receivers are found, as the program builds it at start.
+            var positioning = new PositioningSystemService(new Logger2(), _project, _events, new ProjectSettingsForTests());
+            var rate = CoreService.SerialPortSettingsForExternalAppliance.BaudRate.ToString();
+            _project.GpsConnectionMethod = GpsConnectionMethodEnum.MasterReceiver;
+            _project.PositioningSystem = PositioningSystemEnum.GPS;
+            // Connect hands the master the baud rate of the GPS plugged into it.
+            Detect();
+            Assert.True(WaitForBaudRateOnMaster(rate, 0));
+
+            // A total station project, then the GPS project opened again: the positioning service applies it.
+            var sent = BaudRatesSetOnMaster().Length;
+            _project.PositioningSystem = PositioningSystemEnum.TotalStation;
+            _project.PositioningSystem = PositioningSystemEnum.GPS;
+            Assert.True(WaitForBaudRateOnMaster(rate, sent));
+            Assert.DoesNotContain("0", BaudRatesSetOnMaster().Skip(sent));
+
+            // Through the PC's serial port, as the positioning settings apply it: the master's port is switched off.
+            sent = BaudRatesSetOnMaster().Length;
+            _project.GpsConnectionMethod = GpsConnectionMethodEnum.PcSerialPort;
+            positioning.StartListenOnIncomingPositioningMessages(_project, _manager);
+            Assert.True(WaitForBaudRateOnMaster("0", sent));
         }
 
         [Fact]
