@@ -874,7 +874,8 @@ namespace ReceiverManager
                     _statusLevelExternal = PositionSystemStateEnum.NotInitialized;
                     _statusLevelInternal = PositionSystemStateEnum.NotInitialized;
                     _statusLevel = PositionSystemStateEnum.NotInitialized;
-                    _internalGpsState = InternalGpsStateEnum.None;
+                    // The master's last reported state: its event is raised only when the state changes.
+                    _internalGpsState = _project.ProjectStatus.InternalGpsState;
                     PositioningSystemChanged?.Invoke(_project.PositioningSystem);
                     _logger.WriteLog(LogLevelEnum.Info,
                         $"Pos.system service: Positining system changed to {_project.PositioningSystem}");

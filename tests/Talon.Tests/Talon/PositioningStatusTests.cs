@@ -46,8 +46,10 @@ namespace Talon.Tests.App
                 project.Receivers.ArrayInformation.Count = 1;
                 project.Receivers.ArrayInformation[0].MasterReceiverIndex = 0;
                 project.GpsConnectionMethod = GpsConnectionMethodEnum.MasterReceiver;
-                project.PositioningSystem = PositioningSystemEnum.GPS;
                 project.ProjectStatus.InternalGpsState = InternalGpsStateEnum.Ok;
+                // A total station project before it: the GPS project is applied with the master's GPS already OK.
+                project.PositioningSystem = PositioningSystemEnum.TotalStation;
+                project.PositioningSystem = PositioningSystemEnum.GPS;
                 GpsManager.AddReceivedStringAndInterpret(Gga + "\r\n");
 
                 Assert.Equal(PositioningSystemStatusEnum.Ok, positioning.Status);
