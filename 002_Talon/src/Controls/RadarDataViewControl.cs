@@ -164,7 +164,8 @@ namespace Talon.Controls
         }
 
         /// <summary>
-        /// Points the view at another channel of the project, e.g. after another swath was opened.
+        /// Points the view at another channel of the project, e.g. after another swath was opened,
+        /// and draws its stored traces.
         /// </summary>
         public void InitializeNewData(IProject project, int channelIndex)
         {
@@ -175,6 +176,7 @@ namespace Talon.Controls
             SetChannelData(project.GetChannelData(channelIndex));
             AutoSizeDiagram();
             Clear();
+            BuildRadargram();
         }
 
         public void LoadTraceDataFromProject(IChannelData channelData, bool redraw)

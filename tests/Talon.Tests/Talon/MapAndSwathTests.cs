@@ -1,4 +1,5 @@
 using System;
+using System.Drawing;
 using System.IO;
 using System.Linq;
 using System.Net;
@@ -53,6 +54,20 @@ namespace Talon.Tests.App
             => owner.GetType().GetField(name, BindingFlags.Instance | BindingFlags.NonPublic).GetValue(owner);
 
         /// <summary>
+        /// The colours of samples 10 and 11 of the radargram's third trace as the view shows them.
+        /// </summary>
+        private static Color[] Samples(RadarDataViewControl radargram, uint samples)
+        {
+            Application.DoEvents();
+            using (var bitmap = new Bitmap(radargram.Width, radargram.Height))
+            {
+                radargram.DrawToBitmap(bitmap, new Rectangle(Point.Empty, radargram.Size));
+                int top = radargram.Height - (int)samples;
+                return new[] { bitmap.GetPixel(2, top + 10), bitmap.GetPixel(2, top + 11) };
+            }
+        }
+
+        /// <summary>
         /// Two swaths of 20 GPS-stamped traces side by side, measured into the project's folder.
         /// </summary>
         private void MeasureTwoSwaths()
@@ -78,7 +93,13 @@ namespace Talon.Tests.App
                 }).ToList();
                 project.Receivers[0].SetStopPending(20, 20);
                 project.WriteData(0, traces, 0);
-                project.WriteData(0, traces.Select(o => new TraceData(o)).ToList(), 1);
+                // The second channel's samples alternate between strong positive and negative values.
+                project.WriteData(0, traces.Select(o => new TraceData(o)).Select(o =>
+                {
+                    for (int i = 0; i < o.Samples16.Length; i++)
+                        o.Samples16[i] = (short)(i % 2 == 0 ? 20000 : -20000);
+                    return o;
+                }).ToList(), 1);
                 project.MeasureStopped();
                 Assert.True(project.CloseMeasure(100, true).IsSuccess);
             }
@@ -128,7 +149,18 @@ namespace Talon.Tests.App
 
                 var project = (IProject)Field(form, "_project");
                 Assert.Equal(1, Pump(() => (object)project.ProjectStatus.Swath, o => (int)o == 1));
-                Assert.NotNull(Pump(() => Find<ChannelViewControl>(form), o => o.Visible));
+                var channelView = Pump(() => Find<ChannelViewControl>(form), o => o.Visible);
+                // The swath's first channel is drawn (flat traces: grey, not the empty view's white),
+                // and a click on channel button 2 draws that channel's traces.
+                var flat = Samples(channelView.RadargramForFirstShownChannel, project.Samples);
+                Assert.NotEqual(Color.White.ToArgb(), flat[0].ToArgb());
+                Assert.Equal(flat[0], flat[1]);
+                var selector = channelView.Controls.Find("channelSelectorControl1", true).Single();
+                typeof(Control).GetMethod("OnMouseUp", BindingFlags.Instance | BindingFlags.NonPublic)
+                    .Invoke(selector, new object[] { new MouseEventArgs(MouseButtons.Left, 1, selector.Width * 3 / 4, 10, 0) });
+                Assert.Equal(1, channelView.RadargramForFirstShownChannel.ChannelIndex);
+                var alternating = Samples(channelView.RadargramForFirstShownChannel, project.Samples);
+                Assert.NotEqual(alternating[0], alternating[1]);
 
                 // The status bar's positioning status opens the GPS status form.
                 var status = (PositioningSystemStatusControl)Field(form, "_positioningSystemStatus");
