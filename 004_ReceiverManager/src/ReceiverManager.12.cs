@@ -507,7 +507,7 @@ namespace ReceiverManager
             }
 
 
-            _project.ProjectStatus.MeasureOngoing = false;
+            _project.MeasureStopped();
 
             if (status != null && status.IsError)
             {

@@ -153,7 +153,8 @@ namespace Talon.Tests.ReceiverManagerTests
                 var traces = channel.LastTracesNumber;
                 var files = Path.Combine(directory, $"{Path.GetFileName(directory)}_{swath:000}");
                 Assert.Equal(traces * 1024 * 2, new FileInfo(files + "_A01.iprb").Length);
-                Assert.True(File.Exists(files + "_A01.iprh"));
+                // The header carries the time the measure was stopped.
+                Assert.Matches(@"^STOP TIME:\d\d:\d\d:\d\d$", File.ReadAllLines(files + "_A01.iprh").Single(o => o.StartsWith("STOP TIME:")));
                 Assert.Equal(traces, File.ReadAllLines(files + ".time").Length);
                 Assert.True(_project.OpenSwath(swath).IsSuccess);
                 Assert.Equal(traces, _project.GetChannelData(0).LastTracesNumber);
