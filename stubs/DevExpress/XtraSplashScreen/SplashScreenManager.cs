@@ -1,6 +1,7 @@
 // Stand-in for DevExpress.XtraSplashScreen.SplashScreenManager (DevExpress WinForms, not served by any
 // package registry). It shows a splash form or a wait form (created from the given type) on the UI
-// thread, centred on the parent form, and closes it after ClosingDelay milliseconds.
+// thread, centred on the parent form (a wait form in a topmost popup window that takes no keyboard
+// focus), and closes it after ClosingDelay milliseconds.
 using System;
 using System.ComponentModel;
 using System.Drawing;
@@ -31,12 +32,16 @@ namespace DevExpress.XtraSplashScreen
             if (IsSplashFormVisible || waitFormType == null)
                 return;
             waitForm = (Form)Activator.CreateInstance(waitFormType);
-            Show(waitForm, parentForm);
+            var window = new WaitFormWindow(waitForm);
+            Rectangle r = parentForm != null && parentForm.Visible ? parentForm.Bounds : Screen.PrimaryScreen.WorkingArea;
+            window.Location = new Point(r.X + (r.Width - window.Width) / 2, r.Y + (r.Height - window.Height) / 2);
+            window.Show();
+            window.Refresh();
         }
 
         public void CloseWaitForm()
         {
-            Close(waitForm, ClosingDelay);
+            Close(waitForm?.Parent, ClosingDelay);
             waitForm = null;
         }
 
@@ -74,23 +79,61 @@ namespace DevExpress.XtraSplashScreen
             form.Refresh();
         }
 
-        private static void Close(Form form, int delay)
+        /// <summary>
+        /// Disposes the window, not sends it a close: Mono drops a Form's close while a modal dialog
+        /// (a message box) is up, and the wait form stayed on screen.
+        /// </summary>
+        private static void Close(Control window, int delay)
         {
-            if (form == null || form.IsDisposed)
+            if (window == null || window.IsDisposed)
                 return;
             if (delay <= 0)
             {
-                form.Close();
+                window.Dispose();
                 return;
             }
             var timer = new Timer { Interval = delay };
             timer.Tick += (s, e) =>
             {
                 timer.Dispose();
-                if (!form.IsDisposed)
-                    form.Close();
+                if (!window.IsDisposed)
+                    window.Dispose();
             };
             timer.Start();
+        }
+
+        /// <summary>
+        /// The window a wait form is shown in, the form a child of it: a topmost popup window that
+        /// takes no keyboard focus. A Form shown under Mono takes it, and when the wait form closed
+        /// no window had it: the main window's keys stopped, and clicks on its buttons did not bring
+        /// them back (Mono focuses a clicked control only in a form that has the focus).
+        /// </summary>
+        private class WaitFormWindow : Control
+        {
+            public WaitFormWindow(Form form)
+            {
+                form.TopLevel = false;
+                form.Location = Point.Empty;
+                Controls.Add(form);
+                // Made at once, hidden: Show makes no window for a control without a parent under Mono.
+                CreateControl();
+                Visible = false;
+                // Shown while this window is hidden, so Mono finds nothing in it to focus.
+                form.Show();
+                Size = form.Size;
+            }
+
+            protected override CreateParams CreateParams
+            {
+                get
+                {
+                    CreateParams cp = base.CreateParams;
+                    // WS_POPUP in place of WS_CHILD; WS_EX_TOOLWINDOW | WS_EX_TOPMOST.
+                    cp.Style = (cp.Style & ~0x40000000) | unchecked((int)0x80000000);
+                    cp.ExStyle = 0x80 | 0x08;
+                    return cp;
+                }
+            }
         }
     }
 }
