@@ -78,9 +78,10 @@ namespace Talon.Tests.App
         private static void Press(Keys key) => Send(WM_KEYDOWN, (int)key);
 
         /// <summary>
-        /// From the start screen: F2 connects the array, a new project is accepted, F3 shows the
+        /// From the start screen: F2 connects the array, a new GPS project is accepted, F3 shows the
         /// channel view, Space starts measuring, F6 sets a marker (its hint pops up), F4 selects the
-        /// next channel, Space stops measuring.
+        /// next channel, Space stops measuring; F3 shows the map (its wait form pops up), F3 the
+        /// channel view again and F4 selects the next channel.
         /// </summary>
         [Fact]
         public void MainWindowKeys_MarkerWhileMeasuringAndNextChannel()
@@ -88,9 +89,10 @@ namespace Talon.Tests.App
             var root = Path.Combine(Path.GetTempPath(), "KeyboardInputTests_" + Guid.NewGuid().ToString("N"));
             Directory.CreateDirectory(root);
             var settings = Properties.Settings.Default;
-            var (oldRoot, oldAuto, oldChannels, oldLast) = (settings.ProjectRootPath, settings.AutoProposeProjectName, settings.LastSelectedChannelConfiguration, settings.LastProjectDirectory);
+            var (oldRoot, oldAuto, oldChannels, oldLast, oldPositioning) = (settings.ProjectRootPath, settings.AutoProposeProjectName, settings.LastSelectedChannelConfiguration, settings.LastProjectDirectory, settings.LastSetPositioningSystem);
             settings.ProjectRootPath = root;
             settings.AutoProposeProjectName = true;
+            settings.LastSetPositioningSystem = (int)PositioningSystemEnum.GPS;
             IChannelConfigurationForArray channels = null;
             try
             {
@@ -138,6 +140,14 @@ namespace Talon.Tests.App
                     Press(Keys.Space);
                     Pump(() => !project.ProjectStatus.MeasureOngoing);
                     Assert.False(project.ProjectStatus.MeasureOngoing);
+
+                    Press(Keys.F3);
+                    Assert.NotNull(Find<MapViewControl>(form));
+                    Press(Keys.F3);
+                    Assert.Null(Find<MapViewControl>(form));
+                    Assert.NotNull(Find<ChannelViewControl>(form));
+                    Press(Keys.F4);
+                    Assert.Equal(2, selector.SelectedChannelIndex);
                     form.Close();
                     Application.DoEvents();
                 }
@@ -146,7 +156,7 @@ namespace Talon.Tests.App
             {
                 if (channels != null)
                     CoreService.DefinedChannelConfigurations.Remove(channels);
-                (settings.ProjectRootPath, settings.AutoProposeProjectName, settings.LastSelectedChannelConfiguration, settings.LastProjectDirectory) = (oldRoot, oldAuto, oldChannels, oldLast);
+                (settings.ProjectRootPath, settings.AutoProposeProjectName, settings.LastSelectedChannelConfiguration, settings.LastProjectDirectory, settings.LastSetPositioningSystem) = (oldRoot, oldAuto, oldChannels, oldLast, oldPositioning);
                 settings.Save();
                 Directory.Delete(root, true);
             }
