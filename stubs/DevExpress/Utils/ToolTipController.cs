@@ -211,7 +211,7 @@ namespace DevExpress.Utils.Win
     /// keyboard focus (a Form shown under Mono takes it, whatever ShowWithoutActivation says, and
     /// keys meant for the window below then went to the hint).
     /// </summary>
-    public class ToolTipControllerBaseWindow : Control
+    public class ToolTipControllerBaseWindow : TopmostPopupControl
     {
         private readonly Label label;
 
@@ -223,18 +223,6 @@ namespace DevExpress.Utils.Win
             // Made at once, hidden: Show makes no window for a control without a parent under Mono.
             CreateControl();
             Visible = false;
-        }
-
-        protected override CreateParams CreateParams
-        {
-            get
-            {
-                CreateParams cp = base.CreateParams;
-                // WS_POPUP in place of WS_CHILD; WS_EX_TOOLWINDOW | WS_EX_TOPMOST.
-                cp.Style = (cp.Style & ~0x40000000) | unchecked((int)0x80000000);
-                cp.ExStyle = 0x80 | 0x08;
-                return cp;
-            }
         }
 
         internal Size SetText(string text)

@@ -108,7 +108,7 @@ namespace DevExpress.XtraSplashScreen
         /// no window had it: the main window's keys stopped, and clicks on its buttons did not bring
         /// them back (Mono focuses a clicked control only in a form that has the focus).
         /// </summary>
-        private class WaitFormWindow : Control
+        private class WaitFormWindow : DevExpress.Utils.TopmostPopupControl
         {
             public WaitFormWindow(Form form)
             {
@@ -121,18 +121,6 @@ namespace DevExpress.XtraSplashScreen
                 // Shown while this window is hidden, so Mono finds nothing in it to focus.
                 form.Show();
                 Size = form.Size;
-            }
-
-            protected override CreateParams CreateParams
-            {
-                get
-                {
-                    CreateParams cp = base.CreateParams;
-                    // WS_POPUP in place of WS_CHILD; WS_EX_TOOLWINDOW | WS_EX_TOPMOST.
-                    cp.Style = (cp.Style & ~0x40000000) | unchecked((int)0x80000000);
-                    cp.ExStyle = 0x80 | 0x08;
-                    return cp;
-                }
             }
         }
     }
