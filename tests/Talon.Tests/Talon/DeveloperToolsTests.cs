@@ -9,7 +9,6 @@ using System.Threading;
 using System.Windows.Forms;
 using CommonControls;
 using Microsoft.Extensions.DependencyInjection;
-using Microsoft.Extensions.Hosting;
 using Prism.Events;
 using QuadaLor.Core;
 using QuadaLor.Ethernet;
@@ -124,11 +123,8 @@ namespace Talon.Tests.App
         public void ReceiverTypeKey_OpensTheFormForTheOddReceiverAndStoresTheChosenId()
         {
             // The main window as the program builds it, in a container of its own (restored afterwards).
-            var serviceProvider = typeof(MainForm).Assembly.GetType("Talon.Program").GetProperty("ServiceProvider");
-            var previous = serviceProvider.GetValue(null);
-            var host = (IHostBuilder)serviceProvider.DeclaringType.GetMethod("CreateHostBuilder", BindingFlags.NonPublic | BindingFlags.Static).Invoke(null, null);
-            var services = host.Build().Services;
-            serviceProvider.SetValue(null, services);
+            var container = new ProgramContainer();
+            var services = container.Services;
             try
             {
                 var project = services.GetRequiredService<IProject>();
@@ -173,7 +169,7 @@ namespace Talon.Tests.App
             }
             finally
             {
-                serviceProvider.SetValue(null, previous);
+                container.Dispose();
             }
         }
     }

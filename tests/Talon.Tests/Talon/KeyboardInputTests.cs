@@ -7,7 +7,6 @@ using System.Reflection;
 using System.Threading;
 using System.Windows.Forms;
 using Microsoft.Extensions.DependencyInjection;
-using Microsoft.Extensions.Hosting;
 using Prism.Events;
 using QuadaLor.Core;
 using QuadaLor.Ethernet;
@@ -31,31 +30,28 @@ namespace Talon.Tests.App
     {
         private const int WM_KEYDOWN = 0x100, WM_CHAR = 0x102;
 
-        private static readonly PropertyInfo ServiceProvider = typeof(MainForm).Assembly.GetType("Talon.Program").GetProperty("ServiceProvider");
-
-        private readonly object _otherServices = ServiceProvider.GetValue(null);
         private readonly int _port = DetectionTests.FreePort();
         private readonly Process _array;
+        private readonly ProgramContainer _container;
         private readonly ConcurrentQueue<string> _arrayLines = new ConcurrentQueue<string>();
 
         public KeyboardInputTests()
         {
             _array = DetectionTests.StartRadarArray(_port, _arrayLines.Enqueue);
             // A container of its own (restored afterwards), built as Main builds it.
-            var host = (IHostBuilder)ServiceProvider.DeclaringType.GetMethod("CreateHostBuilder", BindingFlags.NonPublic | BindingFlags.Static).Invoke(null, null);
-            ServiceProvider.SetValue(null, host.Build().Services);
+            _container = new ProgramContainer();
             Pump(() => _arrayLines.Any(o => o.Contains("listening for broadcasts")));
         }
 
         public void Dispose()
         {
-            ServiceProvider.SetValue(null, _otherServices);
+            _container.Dispose();
             _array.StandardInput.Close();
             if (!_array.WaitForExit(5000))
                 _array.Kill();
         }
 
-        private static IServiceProvider Services => (IServiceProvider)ServiceProvider.GetValue(null);
+        private IServiceProvider Services => _container.Services;
 
         private static T Find<T>(Control parent) where T : Control
             => parent.Controls.OfType<T>().FirstOrDefault(o => o.Visible) ?? parent.Controls.Cast<Control>().Select(Find<T>).FirstOrDefault(o => o != null);

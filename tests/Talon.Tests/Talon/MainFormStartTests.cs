@@ -2,11 +2,9 @@ using System;
 using System.Collections.Concurrent;
 using System.IO;
 using System.Linq;
-using System.Reflection;
 using System.Threading;
 using System.Windows.Forms;
 using Microsoft.Extensions.DependencyInjection;
-using Microsoft.Extensions.Hosting;
 using QuadaLor.Core;
 using RaptorData;
 using Talon.Controls;
@@ -56,15 +54,7 @@ namespace Talon.Tests.App
         /// </summary>
         private static MainForm StartMainWindow(out NewOrContinueProjectControl startScreen)
         {
-            var program = typeof(MainForm).Assembly.GetType("Talon.Program");
-            var serviceProvider = program.GetProperty("ServiceProvider");
-            if (serviceProvider.GetValue(null) == null)
-            {
-                var host = (IHostBuilder)program.GetMethod("CreateHostBuilder", BindingFlags.NonPublic | BindingFlags.Static).Invoke(null, null);
-                serviceProvider.SetValue(null, host.Build().Services);
-            }
-
-            var form = ((IServiceProvider)serviceProvider.GetValue(null)).GetRequiredService<MainForm>();
+            var form = ProgramContainer.Shared().GetRequiredService<MainForm>();
             SynchronizationContext.SetSynchronizationContext(Context);
             form.Show();
             startScreen = Pump(form, () => FindControl<NewOrContinueProjectControl>(form), o => o.Visible);
@@ -117,7 +107,7 @@ namespace Talon.Tests.App
                     var projectTools = Pump(form, () => FindControl<MeasurePanelControl>(form), o => o.Visible);
                     Assert.NotNull(projectTools);
                     Assert.Null(FindControl<NewOrContinueProjectControl>(form)?.Parent);
-                    var project = (IProject)((IServiceProvider)typeof(MainForm).Assembly.GetType("Talon.Program").GetProperty("ServiceProvider").GetValue(null)).GetRequiredService<IProject>();
+                    var project = (IProject)ProgramContainer.Shared().GetRequiredService<IProject>();
                     Assert.Equal(directory, project.ProjectDirectory);
                     form.Close();
                     Application.DoEvents();

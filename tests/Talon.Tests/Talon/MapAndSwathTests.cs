@@ -7,7 +7,6 @@ using System.Reflection;
 using System.Threading;
 using System.Windows.Forms;
 using Microsoft.Extensions.DependencyInjection;
-using Microsoft.Extensions.Hosting;
 using QuadaLor.Core;
 using RaptorData;
 using Talon.Controls;
@@ -26,13 +25,11 @@ namespace Talon.Tests.App
     {
         private readonly string _directory = Path.Combine(Path.GetTempPath(), "MapAndSwathTests_" + Guid.NewGuid().ToString("N"));
 
-        private static readonly PropertyInfo ServiceProvider = typeof(MainForm).Assembly.GetType("Talon.Program").GetProperty("ServiceProvider");
-
-        private readonly object _otherServices = ServiceProvider.GetValue(null);
+        private ProgramContainer _container;
 
         public void Dispose()
         {
-            ServiceProvider.SetValue(null, _otherServices);
+            _container?.Dispose();
             Directory.Delete(_directory, true);
         }
 
@@ -114,9 +111,8 @@ namespace Talon.Tests.App
             Talon.Properties.Settings.Default.LastProjectDirectory = _directory;
             // A container of its own (restored after the test): the project is its singleton, and the
             // status controls of a main window closed before stay subscribed to theirs.
-            var host = (IHostBuilder)ServiceProvider.DeclaringType.GetMethod("CreateHostBuilder", BindingFlags.NonPublic | BindingFlags.Static).Invoke(null, null);
-            ServiceProvider.SetValue(null, host.Build().Services);
-            var form = ((IServiceProvider)ServiceProvider.GetValue(null)).GetRequiredService<MainForm>();
+            _container = new ProgramContainer();
+            var form = _container.Services.GetRequiredService<MainForm>();
             form.Show();
             var startScreen = Pump(() => Find<NewOrContinueProjectControl>(form), o => o.Visible);
             startScreen.Controls.Find("simpleButtonContinue", true).OfType<Button>().Single().PerformClick();

@@ -8,7 +8,6 @@ using System.Threading;
 using System.Threading.Tasks;
 using System.Windows.Forms;
 using Microsoft.Extensions.DependencyInjection;
-using Microsoft.Extensions.Hosting;
 using Xunit;
 using static Talon.Tests.App.WindowPump;
 
@@ -56,11 +55,8 @@ namespace Talon.Tests.App
         {
             Assert.True(_arrayListening.Wait(20000), "the stand-in did not start");
             // A container of its own, as Main builds it: its project singleton is the program's project.
-            var program = typeof(MainForm).Assembly.GetType("Talon.Program");
-            var serviceProvider = program.GetProperty("ServiceProvider");
-            var previous = serviceProvider.GetValue(null);
-            var services = ((IHostBuilder)program.GetMethod("CreateHostBuilder", BindingFlags.NonPublic | BindingFlags.Static).Invoke(null, null)).Build().Services;
-            serviceProvider.SetValue(null, services);
+            var container = new ProgramContainer();
+            var services = container.Services;
             var project = (ProjectInfo)services.GetRequiredService<IProject>();
             try
             {
@@ -95,7 +91,7 @@ namespace Talon.Tests.App
             }
             finally
             {
-                serviceProvider.SetValue(null, previous);
+                container.Dispose();
             }
         }
 

@@ -3,7 +3,6 @@ using System.Linq;
 using System.Net;
 using System.Reflection;
 using Microsoft.Extensions.DependencyInjection;
-using Microsoft.Extensions.Hosting;
 using QuadaLor.Core;
 using RaptorData;
 using Talon.Controls;
@@ -25,11 +24,8 @@ namespace Talon.Tests.App
         [Fact]
         public void GpsThroughConnectedMaster_FreshFix_IsOkUntilItsLevelIsUntickedInPreferences()
         {
-            var program = typeof(MainForm).Assembly.GetType("Talon.Program");
-            var serviceProvider = program.GetProperty("ServiceProvider");
-            var previous = serviceProvider.GetValue(null);
-            var services = ((IHostBuilder)program.GetMethod("CreateHostBuilder", BindingFlags.NonPublic | BindingFlags.Static).Invoke(null, null)).Build().Services;
-            serviceProvider.SetValue(null, services);
+            var container = new ProgramContainer();
+            var services = container.Services;
             var settings = Settings.Default;
             var oldFilter = settings.DefaultGpsFixFilter;
             try
@@ -74,7 +70,7 @@ namespace Talon.Tests.App
             {
                 settings.DefaultGpsFixFilter = oldFilter;
                 settings.Save();
-                serviceProvider.SetValue(null, previous);
+                container.Dispose();
             }
         }
     }

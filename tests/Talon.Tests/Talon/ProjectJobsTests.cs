@@ -9,7 +9,6 @@ using DevExpress.XtraBars.Navigation;
 using DevExpress.XtraGrid;
 using DevExpress.XtraGrid.Views.Layout;
 using Microsoft.Extensions.DependencyInjection;
-using Microsoft.Extensions.Hosting;
 using QuadaLor.Core;
 using Talon.Controls;
 using Talon.ViewModels;
@@ -30,16 +29,6 @@ namespace Talon.Tests.App
                 ?? parent.Controls.Cast<Control>().Select(Find<T>).FirstOrDefault(o => o != null);
         }
 
-        /// <summary>Program.ServiceProvider as Main sets it (the controls read it).</summary>
-        private static IServiceProvider ProgramServices()
-        {
-            var program = typeof(MainForm).Assembly.GetType("Talon.Program");
-            var services = program.GetProperty("ServiceProvider");
-            if (services.GetValue(null) == null)
-                services.SetValue(null, ((IHostBuilder)program.GetMethod("CreateHostBuilder", BindingFlags.NonPublic | BindingFlags.Static).Invoke(null, null)).Build().Services);
-            return (IServiceProvider)services.GetValue(null);
-        }
-
         [Fact]
         public void NewProject_AcceptedOnTheStartScreen_CreatesAndOpensTheProjectFolder()
         {
@@ -54,7 +43,7 @@ namespace Talon.Tests.App
                 Directory.CreateDirectory(root);
                 // The project is the container's singleton: one left open by an earlier test is
                 // closed, or the main window would skip the start screen.
-                var provider = ProgramServices();
+                var provider = ProgramContainer.Shared();
                 provider.GetRequiredService<IProject>().SetProjectDirectory(null, false);
                 using (var form = provider.GetRequiredService<MainForm>())
                 {
@@ -101,7 +90,7 @@ namespace Talon.Tests.App
         {
             var file = Path.Combine(Constants.FolderForChannelConfigurations, "Channel config.chc");
             File.Delete(file);
-            var provider = ProgramServices();
+            var provider = ProgramContainer.Shared();
             provider.GetRequiredService<IProject>().SetProjectDirectory(null, false);
             try
             {
@@ -156,7 +145,7 @@ namespace Talon.Tests.App
             [Fact]
         public void Preferences_ClosedMenu_SavesTheEditedValueToTheSettings()
         {
-            ProgramServices();
+            ProgramContainer.Shared();
             var settings = Properties.Settings.Default;
             var old = settings.MissedTracesInRowBeforeWarning;
             try

@@ -6,7 +6,6 @@ using System.Reflection;
 using System.Threading;
 using System.Windows.Forms;
 using Microsoft.Extensions.DependencyInjection;
-using Microsoft.Extensions.Hosting;
 using QuadaLor.Core;
 using RaptorData;
 using Talon.Controls;
@@ -40,11 +39,8 @@ namespace Talon.Tests.App
             var directory = Path.Combine(Path.GetTempPath(), "ProjectSettingsTests_" + Guid.NewGuid().ToString("N"));
             var settings = Properties.Settings.Default;
             var (oldLast, oldTrigger, oldScale) = (settings.LastProjectDirectory, settings.LastSetTriggerType, settings.ScaleUnitForDepthInRadarGram);
-            var program = typeof(MainForm).Assembly.GetType("Talon.Program");
-            var serviceProvider = program.GetProperty("ServiceProvider");
-            var previous = serviceProvider.GetValue(null);
-            var services = ((IHostBuilder)program.GetMethod("CreateHostBuilder", BindingFlags.NonPublic | BindingFlags.Static).Invoke(null, null)).Build().Services;
-            serviceProvider.SetValue(null, services);
+            var container = new ProgramContainer();
+            var services = container.Services;
             var project = (ProjectInfo)services.GetRequiredService<IProject>();
             try
             {
@@ -65,7 +61,7 @@ namespace Talon.Tests.App
             }
             finally
             {
-                serviceProvider.SetValue(null, previous);
+                container.Dispose();
                 settings.LastProjectDirectory = oldLast;
                 settings.LastSetTriggerType = oldTrigger;
                 settings.ScaleUnitForDepthInRadarGram = oldScale;

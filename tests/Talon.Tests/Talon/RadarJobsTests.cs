@@ -7,7 +7,6 @@ using System.Reflection;
 using System.Threading;
 using System.Windows.Forms;
 using Microsoft.Extensions.DependencyInjection;
-using Microsoft.Extensions.Hosting;
 using QuadaLor.Core;
 using RaptorData;
 using Talon.DialogBoxes;
@@ -64,12 +63,8 @@ namespace Talon.Tests.App
         {
             // A container of its own: the project singleton of the other tests' windows keeps their
             // controls' subscriptions after they closed.
-            var program = typeof(MainForm).Assembly.GetType("Talon.Program");
-            var serviceProvider = program.GetProperty("ServiceProvider");
-            var previous = serviceProvider.GetValue(null);
-            var host = (IHostBuilder)program.GetMethod("CreateHostBuilder", BindingFlags.NonPublic | BindingFlags.Static).Invoke(null, null);
-            var services = host.Build().Services;
-            serviceProvider.SetValue(null, services);
+            var container = new ProgramContainer();
+            var services = container.Services;
             var project = (ProjectInfo)services.GetRequiredService<IProject>();
 
             try
@@ -100,7 +95,7 @@ namespace Talon.Tests.App
             }
             finally
             {
-                serviceProvider.SetValue(null, previous);
+                container.Dispose();
             }
         }
     }

@@ -8,7 +8,6 @@ using System.Windows.Forms;
 using DevExpress.XtraGrid;
 using DevExpress.XtraGrid.Views.Base;
 using Microsoft.Extensions.DependencyInjection;
-using Microsoft.Extensions.Hosting;
 using QuadaLor.Core;
 using RaptorData;
 using Talon.Controls;
@@ -113,14 +112,12 @@ namespace Talon.Tests.App
         [Fact]
         public void SetupFromTheSidePanel_SavedWithItsSaveButton_IsWrittenToRefG01AndReadBackWithTheProject()
         {
-            var program = typeof(MainForm).Assembly.GetType("Talon.Program").GetProperty("ServiceProvider");
-            var previous = program.GetValue(null);
+            var container = new ProgramContainer();
             var settings = Properties.Settings.Default;
             var (oldRoot, oldAuto) = (settings.ProjectRootPath, settings.AutoProposeProjectName);
             try
             {
-                program.SetValue(null, ((IHostBuilder)program.DeclaringType.GetMethod("CreateHostBuilder", BindingFlags.NonPublic | BindingFlags.Static).Invoke(null, null)).Build().Services);
-                var provider = (IServiceProvider)program.GetValue(null);
+                var provider = container.Services;
                 using (var form = provider.GetRequiredService<MainForm>())
                 {
                     // Set after the main window is made (on a first start it upgrades the settings).
@@ -164,7 +161,7 @@ namespace Talon.Tests.App
             }
             finally
             {
-                program.SetValue(null, previous);
+                container.Dispose();
                 settings.ProjectRootPath = oldRoot;
                 settings.AutoProposeProjectName = oldAuto;
                 settings.Save();

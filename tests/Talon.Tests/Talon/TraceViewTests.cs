@@ -7,7 +7,6 @@ using System.Reflection;
 using System.Threading;
 using System.Windows.Forms;
 using Microsoft.Extensions.DependencyInjection;
-using Microsoft.Extensions.Hosting;
 using Xunit;
 using static Talon.Tests.App.WindowPump;
 
@@ -36,12 +35,8 @@ namespace Talon.Tests.App
             var array = DetectionTests.StartRadarArray(port, line => { if (line.Contains("listening for broadcasts")) listening.Set(); });
 
             // The program's own container; the main window's link to the array on the stand-in's port.
-            var program = typeof(MainForm).Assembly.GetType("Talon.Program");
-            var serviceProvider = program.GetProperty("ServiceProvider");
-            var previous = serviceProvider.GetValue(null);
-            var host = (IHostBuilder)program.GetMethod("CreateHostBuilder", BindingFlags.NonPublic | BindingFlags.Static).Invoke(null, null);
-            var services = host.Build().Services;
-            serviceProvider.SetValue(null, services);
+            var container = new ProgramContainer();
+            var services = container.Services;
             try
             {
                 Assert.True(listening.Wait(20000), "the stand-in did not start");
@@ -101,7 +96,7 @@ namespace Talon.Tests.App
             }
             finally
             {
-                serviceProvider.SetValue(null, previous);
+                container.Dispose();
                 array.StandardInput.Close();
                 if (!array.WaitForExit(5000))
                     array.Kill();

@@ -6,7 +6,6 @@ using System.Threading;
 using System.Threading.Tasks;
 using System.Windows.Forms;
 using Microsoft.Extensions.DependencyInjection;
-using Microsoft.Extensions.Hosting;
 using Xunit;
 
 namespace Talon.Tests.App
@@ -51,10 +50,6 @@ namespace Talon.Tests.App
         [Fact]
         public void CheckForUpdates_AsksOnlyForAHigherVersion()
         {
-            var program = typeof(MainForm).Assembly.GetType("Talon.Program");
-            var services = program.GetProperty("ServiceProvider");
-            if (services.GetValue(null) == null)
-                services.SetValue(null, ((IHostBuilder)program.GetMethod("CreateHostBuilder", BindingFlags.NonPublic | BindingFlags.Static).Invoke(null, null)).Build().Services);
             var directory = Path.Combine(Path.GetTempPath(), "UpdateCheckTests_" + Guid.NewGuid().ToString("N"));
             var higher = Path.Combine(directory, "higher", "TalonIIVersion.xml");
             var lower = Path.Combine(directory, "lower", "TalonIIVersion.xml");
@@ -63,7 +58,7 @@ namespace Talon.Tests.App
             var oldAddress = MainForm.UpdateVersionFileAddress;
             try
             {
-                using (var form = ((IServiceProvider)services.GetValue(null)).GetRequiredService<MainForm>())
+                using (var form = ProgramContainer.Shared().GetRequiredService<MainForm>())
                 {
                     form.Show();
                     // The check compares with the program's (entry assembly's) file version.

@@ -1,10 +1,8 @@
 using System;
 using System.Diagnostics;
 using System.IO;
-using System.Reflection;
 using System.Threading;
 using System.Windows.Forms;
-using Microsoft.Extensions.Hosting;
 using Xunit;
 
 namespace Talon.Tests.App
@@ -30,9 +28,7 @@ namespace Talon.Tests.App
             var port = DetectionTests.FreePort();
             var listening = new ManualResetEventSlim();
             var array = DetectionTests.StartRadarArray(port, line => { if (line.Contains("listening for broadcasts")) listening.Set(); });
-            var program = typeof(MainForm).Assembly.GetType("Talon.Program");
-            if (program.GetProperty("ServiceProvider").GetValue(null) == null)
-                program.GetProperty("ServiceProvider").SetValue(null, ((IHostBuilder)program.GetMethod("CreateHostBuilder", BindingFlags.NonPublic | BindingFlags.Static).Invoke(null, null)).Build().Services);
+            ProgramContainer.Shared();
             ILogger logger = new Logger2();
             var project = new ProjectInfo(logger, new ProjectFileDataHandler(logger), new EventAggregator());
             var ethernet = new Ethernet(logger) { Port = port };

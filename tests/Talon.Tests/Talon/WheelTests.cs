@@ -2,9 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Globalization;
 using System.IO;
-using System.Reflection;
 using System.Threading;
-using Microsoft.Extensions.Hosting;
 using QuadaLor.Core;
 using Xunit;
 
@@ -55,25 +53,11 @@ namespace Talon.Tests.App
             Assert.Contains("calibration value for wheel Wheel", error);
         }
 
-        /// <summary>
-        /// The settings pages resolve their services from Program.ServiceProvider, which Main builds
-        /// from the program's host; done here the same way.
-        /// </summary>
-        private static void StartProgramServices()
-        {
-            var program = typeof(SettingsControlManager).Assembly.GetType("Talon.Program");
-            var serviceProvider = program.GetProperty("ServiceProvider");
-            if (serviceProvider.GetValue(null) == null)
-            {
-                var host = (IHostBuilder)program.GetMethod("CreateHostBuilder", BindingFlags.NonPublic | BindingFlags.Static).Invoke(null, null);
-                serviceProvider.SetValue(null, host.Build().Services);
-            }
-        }
-
         [Fact]
         public void WheelSettingsPage_ShowsCalibrationPerMetreAndDirection()
         {
-            StartProgramServices();
+            // The settings pages resolve their services from Program.ServiceProvider, built as Main builds it.
+            ProgramContainer.Shared();
             var culture = Thread.CurrentThread.CurrentCulture;
             Thread.CurrentThread.CurrentCulture = CultureInfo.InvariantCulture;
             try

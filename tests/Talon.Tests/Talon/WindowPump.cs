@@ -1,8 +1,10 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
+using System.Reflection;
 using System.Threading;
 using System.Windows.Forms;
+using Microsoft.Extensions.Hosting;
 
 namespace Talon.Tests.App
 {
@@ -32,5 +34,35 @@ namespace Talon.Tests.App
             for (var deadline = DateTime.Now.AddSeconds(60); !done() && DateTime.Now < deadline; Thread.Sleep(20))
                 Application.DoEvents();
         }
+    }
+
+    /// <summary>
+    /// Program.ServiceProvider, which the main window and the controls read: the program's own
+    /// container, built as Main builds it (Program.CreateHostBuilder). An instance makes a container
+    /// of its own the program's (its project singleton is the program's project) until it is
+    /// disposed, which puts the earlier one back.
+    /// </summary>
+    internal sealed class ProgramContainer : IDisposable
+    {
+        private static readonly PropertyInfo ServiceProvider = typeof(MainForm).Assembly.GetType("Talon.Program").GetProperty("ServiceProvider");
+
+        private readonly object _previous = ServiceProvider.GetValue(null);
+
+        internal ProgramContainer() => ServiceProvider.SetValue(null, Services = Build());
+
+        internal IServiceProvider Services { get; }
+
+        public void Dispose() => ServiceProvider.SetValue(null, _previous);
+
+        /// <summary>Program.ServiceProvider as Main sets it, built once when nothing set it before.</summary>
+        internal static IServiceProvider Shared()
+        {
+            if (ServiceProvider.GetValue(null) == null)
+                ServiceProvider.SetValue(null, Build());
+            return (IServiceProvider)ServiceProvider.GetValue(null);
+        }
+
+        private static IServiceProvider Build() =>
+            ((IHostBuilder)ServiceProvider.DeclaringType.GetMethod("CreateHostBuilder", BindingFlags.NonPublic | BindingFlags.Static).Invoke(null, null)).Build().Services;
     }
 }
