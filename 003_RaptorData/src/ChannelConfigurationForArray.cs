@@ -14,6 +14,7 @@ namespace RaptorData
     public class ChannelConfigurationForArray : IChannelConfigurationForArray
     {
         private readonly List<IChannelPositionsInfo> _channels = new List<IChannelPositionsInfo>();
+        private double _channelSeparation;
 
         /// <summary>
         /// The "no configuration" entry that channel configuration lists begin with.
@@ -34,7 +35,30 @@ namespace RaptorData
         public long AdcFrequency { get; set; }
         public string AntennaType => ReceiverId == 0 ? string.Empty : ReceiverId.ToString();
         public ArrayPlacementTypeEnum ArrayPlacementType { get; set; }
-        public double ChannelSeparation { get; set; }
+
+        /// <summary>
+        /// Distance between adjacent channels as they stand (rounded to 5 decimals, as the editor
+        /// compares it, so -0.090 to 0.090 across 6 channels gives 0.036), the stored value while
+        /// there are fewer than two. A new value lays the channels out again at that distance
+        /// about their present centre, as ChannelConfigListViewModel.SetReceiverCount lays out a
+        /// symmetric array.
+        /// </summary>
+        public double ChannelSeparation
+        {
+            get => _channels.Count < 2 ? _channelSeparation : Math.Round(WidthBetweenOuterChannels / (_channels.Count - 1), 5);
+            set
+            {
+                _channelSeparation = value;
+                if (_channels.Count < 2)
+                    return;
+
+                var centre = _channels.Min(o => o.XposRelative) + WidthBetweenOuterChannels / 2;
+                _channels[0].XposRelative = centre - (value / 2) * (_channels.Count - 1);
+                for (int i = 1; i < _channels.Count; i++)
+                    _channels[i].XposRelative = _channels[i - 1].XposRelative + value;
+            }
+        }
+
         public Guid Id { get; private set; }
         public ConfigurationTypeEnum ConfigurationType { get; }
         public string DisplayName => Name;

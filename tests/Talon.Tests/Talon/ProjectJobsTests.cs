@@ -86,7 +86,7 @@ namespace Talon.Tests.App
         }
 
         [Fact]
-        public void ChannelList_InTheApplicationMenu_NewConfigurationIsSavedItsGearOpensItsEditorAndADeletionLasts()
+        public void ChannelList_InTheApplicationMenu_NewConfigurationIsSavedItsGearOpensItsEditorANewSeparationIsANewConfigurationAndADeletionLasts()
         {
             var file = Path.Combine(Constants.FolderForChannelConfigurations, "Channel config.chc");
             File.Delete(file);
@@ -116,8 +116,19 @@ namespace Talon.Tests.App
                     void ClickCard(string column) => Click(cards, p => view.CalcHitInfo(p).Column?.Name == column && view.GetRow(view.CalcHitInfo(p).RowHandle) == saved);
                     ClickCard("layoutViewColumnSettingImage");
                     var editor = Pump(() => Find<ContainerControlWithBackOk>(form));
-                    Assert.Equal(saved.Id, ((ChannelConfigListViewModel)editor.Tag).InnerList.Id);
-                    editor.Controls.Find("simpleButtonCancel", true).OfType<Button>().Single().PerformClick();
+                    var model = (ChannelConfigListViewModel)editor.Tag;
+                    Assert.Equal(saved.Id, model.InnerList.Id);
+
+                    // A new separation kept under a new name is a new configuration, its channels
+                    // that distance apart; the name is set as its text input form sets it.
+                    All(editor).OfType<BaseSettingControl>().Single(o => o.Name == "ChannelSeparation").Controls.Find("upDownNumericEdit", true).OfType<global::CommonControls.UpDownNumericEdit>().Single().Value = 0.3m;
+                    model.Name = "Wide config";
+                    editor.Controls.Find("simpleButtonOk", true).OfType<Button>().Single().PerformClick();
+                    Assert.NotEqual(saved.Id, CoreService.DefinedChannelConfigurations.Single(o => o.Name == "Wide config").Id);
+                    Assert.Equal("Channel config", saved.Name);
+                    var wide = Helper.LoadChannelConfigurations(Constants.FolderForChannelConfigurations, out _).Single(o => o.Name == "Wide config");
+                    Assert.Equal(0.3, wide.ChannelSeparation);
+                    Assert.All(wide.Skip(1).Zip(wide, (b, a) => Math.Round(b.XposRelative - a.XposRelative, 3)), d => Assert.Equal(0.3, d));
 
                     // The question is a modal message box: it is answered from its own loop.
                     answer.Tick += (s, e) =>
@@ -139,7 +150,8 @@ namespace Talon.Tests.App
             finally
             {
                 File.Delete(file);
-                CoreService.DefinedChannelConfigurations.RemoveAll(o => o.Name == "Channel config");
+                File.Delete(Path.Combine(Constants.FolderForChannelConfigurations, "Wide config.chc"));
+                CoreService.DefinedChannelConfigurations.RemoveAll(o => o.Name == "Channel config" || o.Name == "Wide config");
             }
         }
             [Fact]
