@@ -75,7 +75,8 @@ namespace DevExpress.XtraEditors
 
     public class SimpleButton : Button
     {
-        private bool hovered, pressed, allowFocus = true;
+        private bool hovered, pressed, allowFocus = true, spaceDown;
+        private Form focusForm;
         // While Mono's own button painter runs it reads Text: it gets the shown (tag-free) text then.
         private bool systemPainting;
         private DefaultBoolean showFocusRectangle = DefaultBoolean.Default, allowHtmlDraw = DefaultBoolean.Default;
@@ -227,15 +228,44 @@ namespace DevExpress.XtraEditors
             SetState(hovered, pressed);
         }
 
-        // A click that closes the page the button is on (OK, Cancel, Back) hands the keyboard focus
-        // back to the window, as Windows gives it to the window's next control: under Mono the
-        // removed button kept it, and the window's keys (KeyPreview) went to no window.
-        protected override void OnClick(EventArgs e)
+        // A focused button that leaves its window (its page removed or hidden, by its own click on
+        // OK, Cancel, Back or later by a view switch) hands the keyboard focus back to the window,
+        // as Windows gives it to the window's next control: under Mono the button kept it, and the
+        // window's keys (KeyPreview) went to no window. This is done once the page has gone: while
+        // it goes, the window's active controls still name it.
+        protected override void OnGotFocus(EventArgs e)
         {
-            Form form = FindForm();
-            base.OnClick(e);
-            if (form != null && !form.IsDisposed && Focused && FindForm() != form)
-                form.Focus();
+            focusForm = FindForm();
+            spaceDown = false;
+            base.OnGotFocus(e);
+        }
+
+        protected override void OnVisibleChanged(EventArgs e)
+        {
+            base.OnVisibleChanged(e);
+            Form form = focusForm;
+            if (Focused && form != null && form.IsHandleCreated)
+                form.BeginInvoke((Action)(() =>
+                {
+                    if (!form.IsDisposed && Focused && (!Visible || FindForm() != form))
+                        form.Focus();
+                }));
+        }
+
+        // As on Windows, a Space clicks the button when it comes up only if the button saw it go
+        // down: under Mono a Space the window took (KeyPreview, SuppressKeyPress) clicked it.
+        protected override void OnKeyDown(KeyEventArgs e)
+        {
+            spaceDown |= e.KeyData == Keys.Space;
+            base.OnKeyDown(e);
+        }
+
+        protected override void OnKeyUp(KeyEventArgs e)
+        {
+            if (e.KeyData == Keys.Space && !spaceDown)
+                return;
+            spaceDown = false;
+            base.OnKeyUp(e);
         }
 
         // ---- mapping onto Windows Forms ----

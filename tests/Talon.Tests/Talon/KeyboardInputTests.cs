@@ -28,7 +28,7 @@ namespace Talon.Tests.App
     [Collection("Loopback receivers")]
     public class KeyboardInputTests : IDisposable
     {
-        private const int WM_KEYDOWN = 0x100, WM_CHAR = 0x102;
+        private const int WM_KEYDOWN = 0x100, WM_KEYUP = 0x101, WM_CHAR = 0x102;
 
         private readonly int _port = DetectionTests.FreePort();
         private readonly Process _array;
@@ -71,16 +71,31 @@ namespace Talon.Tests.App
             Application.DoEvents();
         }
 
-        private static void Press(Keys key) => Send(WM_KEYDOWN, (int)key);
+        /// <summary>A key pressed and let go.</summary>
+        private static void Press(Keys key)
+        {
+            Send(WM_KEYDOWN, (int)key);
+            Send(WM_KEYUP, (int)key);
+        }
 
         /// <summary>
-        /// From the start screen: F2 connects the array, a new GPS project is accepted, F3 shows the
-        /// channel view, Space starts measuring, F6 sets a marker (its hint pops up), F4 selects the
-        /// next channel, Space stops measuring; F3 shows the map (its wait form pops up), F3 the
-        /// channel view again and F4 selects the next channel.
+        /// The button of that name clicked once it is shown and enabled: it takes the focus, as
+        /// under the mouse.
         /// </summary>
-        [Fact]
-        public void MainWindowKeys_MarkerWhileMeasuringAndNextChannel()
+        private static void Click(Control parent, string name)
+        {
+            var button = Pump(() => All(parent).OfType<Button>().SingleOrDefault(o => o.Name == name && o.Visible && o.Enabled));
+            Assert.NotNull(button);
+            button.Focus();
+            button.PerformClick();
+            Application.DoEvents();
+        }
+
+        /// <summary>
+        /// From the start screen: connect connects the array, a new GPS project is accepted, and
+        /// test goes on in the main window.
+        /// </summary>
+        private void WithNewProject(Action<MainForm> connect, Action<MainForm, ProjectInfo> test)
         {
             var root = Path.Combine(Path.GetTempPath(), "KeyboardInputTests_" + Guid.NewGuid().ToString("N"));
             Directory.CreateDirectory(root);
@@ -97,10 +112,9 @@ namespace Talon.Tests.App
                 {
                     ((Ethernet)typeof(MainForm).GetField("_eth", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(form)).Port = _port;
                     form.Show();
-                    var startScreen = Find<NewOrContinueProjectControl>(form);
-                    Pump(() => (startScreen = Find<NewOrContinueProjectControl>(form)) != null);
+                    Pump(() => Find<NewOrContinueProjectControl>(form));
 
-                    Press(Keys.F2);
+                    connect(form);
                     Pump(() => project.ReceiverList.Count == 3 && project.IsArraysOkAndConnected());
                     Assert.Equal(3, project.ReceiverList.Count);
                     // The channel configuration made for the connected receivers is the last chosen
@@ -108,42 +122,12 @@ namespace Talon.Tests.App
                     channels = project.FindOrCreateChannelConfigurationFromDetectedReceivers(Guid.Empty, out _);
                     settings.LastSelectedChannelConfiguration = channels.Id;
 
-                    startScreen.Controls.Find("simpleButtonNewProject", true).OfType<Button>().Single().PerformClick();
-                    ContainerControlWithConfirmCancel newProject = null;
-                    Pump(() => (newProject = Find<ContainerControlWithConfirmCancel>(form)) != null);
+                    Click(form, "simpleButtonNewProject");
                     // Clicked: the button takes the focus, and the page it is on closes.
-                    var accept = newProject.Controls.Find("simpleButtonAccept", true).OfType<Button>().Single();
-                    accept.Focus();
-                    accept.PerformClick();
+                    Click(form, "simpleButtonAccept");
                     Assert.False(string.IsNullOrEmpty(project.ProjectDirectory));
 
-                    Press(Keys.F3);
-                    ChannelSelectorControl selector = null;
-                    Pump(() => (selector = Find<ChannelSelectorControl>(form)) != null);
-                    Assert.NotNull(selector);
-                    Assert.Equal(0, selector.SelectedChannelIndex);
-
-                    Press(Keys.Space);
-                    Pump(() => project.ProjectStatus.MeasureOngoing);
-                    Assert.True(project.ProjectStatus.MeasureOngoing);
-
-                    Press(Keys.F6);
-                    Assert.Single(project.Markers);
-
-                    Press(Keys.F4);
-                    Assert.Equal(1, selector.SelectedChannelIndex);
-
-                    Press(Keys.Space);
-                    Pump(() => !project.ProjectStatus.MeasureOngoing);
-                    Assert.False(project.ProjectStatus.MeasureOngoing);
-
-                    Press(Keys.F3);
-                    Assert.NotNull(Find<MapViewControl>(form));
-                    Press(Keys.F3);
-                    Assert.Null(Find<MapViewControl>(form));
-                    Assert.NotNull(Find<ChannelViewControl>(form));
-                    Press(Keys.F4);
-                    Assert.Equal(2, selector.SelectedChannelIndex);
+                    test(form, project);
                     form.Close();
                     Application.DoEvents();
                 }
@@ -156,6 +140,81 @@ namespace Talon.Tests.App
                 settings.Save();
                 Directory.Delete(root, true);
             }
+        }
+
+        /// <summary>
+        /// F2 connects the array; in the new project F3 shows the channel view, Space starts
+        /// measuring, F6 sets a marker (its hint pops up), F4 selects the next channel, Space stops
+        /// measuring; F3 shows the map (its wait form pops up), F3 the channel view again and F4
+        /// selects the next channel.
+        /// </summary>
+        [Fact]
+        public void MainWindowKeys_MarkerWhileMeasuringAndNextChannel()
+        {
+            WithNewProject(form => Press(Keys.F2), (form, project) =>
+            {
+                Press(Keys.F3);
+                ChannelSelectorControl selector = null;
+                Pump(() => (selector = Find<ChannelSelectorControl>(form)) != null);
+                Assert.NotNull(selector);
+                Assert.Equal(0, selector.SelectedChannelIndex);
+
+                Press(Keys.Space);
+                Pump(() => project.ProjectStatus.MeasureOngoing);
+                Assert.True(project.ProjectStatus.MeasureOngoing);
+
+                Press(Keys.F6);
+                Assert.Single(project.Markers);
+
+                Press(Keys.F4);
+                Assert.Equal(1, selector.SelectedChannelIndex);
+
+                Press(Keys.Space);
+                Pump(() => !project.ProjectStatus.MeasureOngoing);
+                Assert.False(project.ProjectStatus.MeasureOngoing);
+
+                Press(Keys.F3);
+                Assert.NotNull(Find<MapViewControl>(form));
+                Press(Keys.F3);
+                Assert.Null(Find<MapViewControl>(form));
+                Assert.NotNull(Find<ChannelViewControl>(form));
+                Press(Keys.F4);
+                Assert.Equal(2, selector.SelectedChannelIndex);
+            });
+        }
+
+        /// <summary>
+        /// The Connect button clicked (it keeps the focus, also on the new project's page): Space
+        /// measures (the swath gets traces) and Space stops, and neither presses the button (no
+        /// new scan). After the swath and the project are closed and the last project is
+        /// continued, F3 shows the channel view, F3 the map and F4 selects the next channel.
+        /// </summary>
+        [Fact]
+        public void MainWindowKeys_AfterTheConnectButtonIsClicked()
+        {
+            WithNewProject(form => Click(form, "simpleButtonConnect"), (form, project) =>
+            {
+                Func<int> broadcasts = () => _arrayLines.Count(o => o.Contains("(broadcast)"));
+                var scanned = broadcasts();
+                Press(Keys.Space);
+                Pump(() => project.ProjectStatus.MeasureOngoing && project.GetChannelDataInternal(0).LastTracesNumber > 0);
+                Assert.True(project.GetChannelDataInternal(0).LastTracesNumber > 0);
+                Press(Keys.Space);
+                Pump(() => !project.ProjectStatus.MeasureOngoing);
+                Assert.False(project.ProjectStatus.MeasureOngoing);
+
+                Click(form, "simpleButtonClose");
+                Click(form, "simpleButtonClose");
+                Click(form, "simpleButtonContinue");
+                Press(Keys.F3);
+                var selector = Find<ChannelSelectorControl>(form);
+                Assert.NotNull(selector);
+                Press(Keys.F3);
+                Assert.NotNull(Find<MapViewControl>(form));
+                Press(Keys.F4);
+                Assert.Equal(1, selector.SelectedChannelIndex);
+                Assert.Equal(scanned, broadcasts());
+            });
         }
 
         /// <summary>
