@@ -502,6 +502,10 @@ namespace ReceiverManager
 
         private void Project_PropertyChangedEvent(string propertyName)
         {
+            // A project accepted, opened or changed to another positioning system or connection
+            // method brings the receivers' external GPS rate to it, as a scan does.
+            if (propertyName == nameof(IProject.PositioningSystem) || propertyName == nameof(IProject.GpsConnectionMethod))
+                SetCommunicationForPositioningSystem();
             PropertyChangedEvent?.Invoke(propertyName);
         }
 

@@ -618,7 +618,7 @@ namespace ReceiverManager
                                     {
                                         // The argument is 0 for ViprLidar receivers and 9600 for
                                         // all others.
-                                        PerformCommandWithParameters(rec, CommandGroupEnum.EXTERNAL_GPS, CommandWithGroupsEnum.EXTERNAL_GPS_BAUDRATE, 
+                                        PerformCommandWithParameters(rec, CommandGroupEnum.INTERNAL_GPS, CommandWithGroupsEnum.INTERNAL_GPS_INTERNAL_GPS_BAUDRATE, 
                                             new uint[] { (uint)(rec.ReceiverProductionLine == ReceiverProductionLineEnum.Slave ? 0 : 9600) });
                                     }
                                 }

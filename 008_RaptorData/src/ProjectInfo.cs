@@ -63,10 +63,38 @@ namespace RaptorData
         #region Public fields
 
         public double AntennaSeparation = 0.25;
-        public CoordinateOrientationForTotalStationEnum CoordinateOrientationForTotalStation { get; set; } = CoordinateOrientationForTotalStationEnum.LeftHanded;
+        public CoordinateOrientationForTotalStationEnum CoordinateOrientationForTotalStation
+        {
+            get
+            {
+                return coordinateOrientationForTotalStation;
+            }
+            set
+            {
+                if (coordinateOrientationForTotalStation != value)
+                {
+                    coordinateOrientationForTotalStation = value;
+                    NotifyPropertyChanged(nameof(CoordinateOrientationForTotalStation));
+                }
+            }
+        }
         // The defined map objects, channel configurations and wheels shared by all projects are
         // CoreService.DefinedMapObjects, DefinedChannelConfigurations and DefinedWheels.
-        public GpsConnectionMethodEnum GpsConnectionMethod { get; set; }
+        public GpsConnectionMethodEnum GpsConnectionMethod
+        {
+            get
+            {
+                return gpsConnectionMethod;
+            }
+            set
+            {
+                if (gpsConnectionMethod != value)
+                {
+                    gpsConnectionMethod = value;
+                    NotifyPropertyChanged(nameof(GpsConnectionMethod));
+                }
+            }
+        }
         public List<MarkerInfo> Markers { get; set; }
         public MapObjectList MapObjects { get; set; } = new MapObjectList();
         public ReceiverInfoList Receivers = new ReceiverInfoList();
@@ -90,6 +118,7 @@ namespace RaptorData
         private readonly IEventAggregator _eventAggregator;
         private byte bitMode = 16;
         private IChannelConfigurationForArray channelConfiguration;
+        private CoordinateOrientationForTotalStationEnum coordinateOrientationForTotalStation = CoordinateOrientationForTotalStationEnum.LeftHanded;
         internal ChannelDataList ChannelDataList;
         private List<IPosData> CoordinatesGpsForCurrentSwath;
         private List<IPosData> CoordinatesTotalStationForCurrentSwath;
@@ -98,6 +127,7 @@ namespace RaptorData
         private ushort dataPacketsPerTrace = 1;
         private int lastWrittenMarkerIndex;
         private DefaultProperties DefaultPropertyValues;
+        private GpsConnectionMethodEnum gpsConnectionMethod;
         private string name;
         private double positionPoleHeight;
         private PositioningSystemEnum positioningSystem;

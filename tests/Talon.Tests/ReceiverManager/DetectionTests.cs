@@ -1,10 +1,8 @@
 using System;
-using System.Collections.Concurrent;
 using System.Diagnostics;
 using System.IO;
 using System.Linq;
 using System.Net;
-using System.Text.RegularExpressions;
 using System.Threading;
 using System.Threading.Tasks;
 using Xunit;
@@ -27,7 +25,6 @@ namespace Talon.Tests.ReceiverManagerTests
         private readonly int Port = FreePort();
         private readonly Process _array;
         private readonly ManualResetEventSlim _arrayListening = new ManualResetEventSlim();
-        private readonly ConcurrentQueue<string> _arrayLines = new ConcurrentQueue<string>();
         private readonly EventAggregator _events = new EventAggregator();
         private readonly ProjectInfo _project;
         private readonly Ethernet _ethernet;
@@ -35,7 +32,7 @@ namespace Talon.Tests.ReceiverManagerTests
 
         public DetectionTests()
         {
-            _array = StartRadarArray(Port, line => { _arrayLines.Enqueue(line); if (line.Contains("listening for broadcasts")) _arrayListening.Set(); });
+            _array = StartRadarArray(Port, line => { if (line.Contains("listening for broadcasts")) _arrayListening.Set(); });
 
             ILogger logger = new Logger2();
             _project = new ProjectInfo(logger, new ProjectFileDataHandler(logger), new EventAggregator());
@@ -121,44 +118,29 @@ namespace Talon.Tests.ReceiverManagerTests
         }
 
         /// <summary>
-        /// The external GPS baud rates the master (127.10.1.44) was set to, as the stand-in logged them.
+        /// The external GPS baud rate the master receiver holds, read from it as a scan reads it.
         /// </summary>
-        private string[] BaudRatesSetOnMaster() =>
-            _arrayLines.Where(o => o.Contains("127.10.1.44")).Select(o => Regex.Match(o, @"EXTERNAL_GPS_BAUDRATE \[(\d+)\]"))
-                .Where(o => o.Success).Select(o => o.Groups[1].Value).ToArray();
-
-        private bool WaitForBaudRateOnMaster(string rate, int after)
-        {
-            for (var deadline = DateTime.Now.AddSeconds(10); DateTime.Now < deadline; Thread.Sleep(50))
-                if (BaudRatesSetOnMaster().Skip(after).Contains(rate))
-                    return true;
-            return false;
-        }
+        private uint BaudRateOfMaster() =>
+            ((uint[])_manager.PerformCommand(_project.GetMasterReceiver(0), CommandGroupEnum.EXTERNAL_GPS, CommandWithGroupsEnum.EXTERNAL_GPS_BAUDRATE).ReturnValue)[0];
 
         [Fact]
-        public void GpsThroughTheMasterKeepsItsBaudRateAndOneOnThePcSerialPortSwitchesItOff()
+        public void GpsThroughTheMasterGetsTheProjectsBaudRateAndOneOnThePcSerialPortSwitchesItOff()
         {
             // Built before the receivers are found, as the program builds it at start.
-            var positioning = new PositioningSystemService(new Logger2(), _project, _events, new ProjectSettingsForTests());
-            var rate = CoreService.SerialPortSettingsForExternalAppliance.BaudRate.ToString();
+            new PositioningSystemService(new Logger2(), _project, _events, new ProjectSettingsForTests());
+            var rate = (uint)CoreService.SerialPortSettingsForExternalAppliance.BaudRate;
             _project.GpsConnectionMethod = GpsConnectionMethodEnum.MasterReceiver;
             _project.PositioningSystem = PositioningSystemEnum.GPS;
-            // Connect hands the master the baud rate of the GPS plugged into it.
+            // Connect leaves the master at the baud rate of the GPS plugged into it.
             Detect();
-            Assert.True(WaitForBaudRateOnMaster(rate, 0));
+            Assert.Equal(rate, BaudRateOfMaster());
 
-            // A total station project, then the GPS project opened again: the positioning service applies it.
-            var sent = BaudRatesSetOnMaster().Length;
-            _project.PositioningSystem = PositioningSystemEnum.TotalStation;
-            _project.PositioningSystem = PositioningSystemEnum.GPS;
-            Assert.True(WaitForBaudRateOnMaster(rate, sent));
-            Assert.DoesNotContain("0", BaudRatesSetOnMaster().Skip(sent));
-
-            // Through the PC's serial port, as the positioning settings apply it: the master's port is switched off.
-            sent = BaudRatesSetOnMaster().Length;
+            // The connection method alone, as the project settings change it: through the PC's serial port the
+            // master's port is switched off, back through the master it has the rate again.
             _project.GpsConnectionMethod = GpsConnectionMethodEnum.PcSerialPort;
-            positioning.StartListenOnIncomingPositioningMessages(_project, _manager);
-            Assert.True(WaitForBaudRateOnMaster("0", sent));
+            Assert.Equal(0u, BaudRateOfMaster());
+            _project.GpsConnectionMethod = GpsConnectionMethodEnum.MasterReceiver;
+            Assert.Equal(rate, BaudRateOfMaster());
         }
 
         [Fact]
