@@ -414,7 +414,7 @@ namespace RaptorData
                 if (projectDirectory != value)
                 {
                     projectDirectory = value;
-                    Name = GetProjectNameFromDirectoryName(value);
+                    Name = value == null ? null : GetProjectNameFromDirectoryName(value);
 
                     if (DataManager != null)
                         DataManager.CombinedDirectory = null;
@@ -1896,8 +1896,9 @@ namespace RaptorData
             // stored data version.
             CoordinateOrientationForTotalStation = CoordinateOrientationForTotalStationEnum.NA;
 
+            // A null directory closes the project.
             if (directory == null)
-                error = "Directory for project is not valid (contains nothing)!\n";
+                ProjectDirectory = null;
             else
             {
                 ChannelDataList = null;

@@ -24,7 +24,7 @@ namespace Talon.Tests.App
     /// <summary>
     /// The receivers of the RadarArray stand-in stay with the program's project: while the
     /// New-project page is open (it edits a copy of the project) and when an FPGA upgrade refuses
-    /// the file.
+    /// the file; a closed project gets no swath from them.
     /// </summary>
     [Collection("Loopback receivers")]
     public class NewProjectReceiversTests : IDisposable
@@ -91,6 +91,63 @@ namespace Talon.Tests.App
             }
             finally
             {
+                container.Dispose();
+            }
+        }
+
+        /// <summary>
+        /// Connected, a new project accepted and closed with the side panel's Close project: the
+        /// project has no folder, and Space on the start screen starts no measure and writes no swath.
+        /// </summary>
+        [Fact]
+        public void CloseProject_ThenSpaceOnTheStartScreen_MeasuresNothing()
+        {
+            Assert.True(_arrayListening.Wait(20000), "the stand-in did not start");
+            var container = new ProgramContainer();
+            var project = (ProjectInfo)container.Services.GetRequiredService<IProject>();
+            var settings = Properties.Settings.Default;
+            var (oldRoot, oldChannels, oldLast) = (settings.ProjectRootPath, settings.LastSelectedChannelConfiguration, settings.LastProjectDirectory);
+            var root = Directory.CreateDirectory(Path.Combine(Path.GetTempPath(), "NewProjectReceiversTests_" + Guid.NewGuid().ToString("N"))).FullName;
+            IChannelConfigurationForArray channels = null;
+            try
+            {
+                using (var form = container.Services.GetRequiredService<MainForm>())
+                {
+                    // Set after the window is made (on a first start it reloads the settings).
+                    settings.ProjectRootPath = root;
+                    ((Ethernet)typeof(MainForm).GetField("_eth", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(form)).Port = _port;
+                    form.Show();
+                    Button Shown(string name) => Pump(() => All(form).OfType<Button>().FirstOrDefault(o => o.Name == name && o.Visible && o.Enabled));
+                    Shown("simpleButtonConnect").PerformClick();
+                    Pump(() => project.ReceiverList.Count == 3 && project.IsArraysOkAndConnected());
+                    // The configuration made for the receivers is the last chosen one: the new
+                    // project takes it without asking.
+                    channels = project.FindOrCreateChannelConfigurationFromDetectedReceivers(Guid.Empty, out _);
+                    settings.LastSelectedChannelConfiguration = channels.Id;
+                    Shown("simpleButtonNewProject").PerformClick();
+                    Shown("simpleButtonAccept").PerformClick();
+                    var directory = project.ProjectDirectory;
+                    Assert.True(Directory.Exists(directory));
+
+                    Shown("simpleButtonClose").PerformClick();
+                    Assert.Null(project.ProjectDirectory);
+                    Assert.NotNull(Shown("simpleButtonNewProject"));
+                    typeof(Control).GetMethod("OnKeyDown", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(form, new object[] { new KeyEventArgs(Keys.Space) });
+                    var until = DateTime.Now.AddSeconds(3);
+                    Pump(() => project.ProjectStatus.MeasureOngoing || DateTime.Now > until);
+                    Assert.False(project.ProjectStatus.MeasureOngoing);
+                    Assert.Empty(Directory.GetFiles(directory, "*_001*"));
+                    form.Close();
+                    Application.DoEvents();
+                }
+            }
+            finally
+            {
+                if (channels != null)
+                    CoreService.DefinedChannelConfigurations.Remove(channels);
+                Directory.Delete(root, true);
+                (settings.ProjectRootPath, settings.LastSelectedChannelConfiguration, settings.LastProjectDirectory) = (oldRoot, oldChannels, oldLast);
+                settings.Save();
                 container.Dispose();
             }
         }
