@@ -343,7 +343,14 @@ namespace Talon
                 _stopMeasurePending = false;
                 if (_currentViewType != MainViewEnum.ChannelView && _currentViewType != MainViewEnum.MapView)
                 {
+                    // A channel view made before is reloaded once shown (a scan since then made new
+                    // channel objects); one this start makes is loaded as it is made.
+                    var channelViewExisted = _channelViewControl != null;
                     SetActiveView(MainViewEnum.ChannelView);
+                    if (channelViewExisted)
+                    {
+                        CreateOrUpdateRadarViews();
+                    }
                 }
                 else
                 {

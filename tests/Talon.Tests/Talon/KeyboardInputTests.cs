@@ -101,15 +101,16 @@ namespace Talon.Tests.App
             Directory.CreateDirectory(root);
             var settings = Properties.Settings.Default;
             var (oldRoot, oldAuto, oldChannels, oldLast, oldPositioning) = (settings.ProjectRootPath, settings.AutoProposeProjectName, settings.LastSelectedChannelConfiguration, settings.LastProjectDirectory, settings.LastSetPositioningSystem);
-            settings.ProjectRootPath = root;
-            settings.AutoProposeProjectName = true;
-            settings.LastSetPositioningSystem = (int)PositioningSystemEnum.GPS;
             IChannelConfigurationForArray channels = null;
             try
             {
                 var project = (ProjectInfo)Services.GetRequiredService<IProject>();
                 using (var form = Services.GetRequiredService<MainForm>())
                 {
+                    // Set after the main window is made (on a first start it upgrades the settings).
+                    settings.ProjectRootPath = root;
+                    settings.AutoProposeProjectName = true;
+                    settings.LastSetPositioningSystem = (int)PositioningSystemEnum.GPS;
                     ((Ethernet)typeof(MainForm).GetField("_eth", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(form)).Port = _port;
                     form.Show();
                     Pump(() => Find<NewOrContinueProjectControl>(form));
@@ -180,6 +181,35 @@ namespace Talon.Tests.App
                 Assert.NotNull(Find<ChannelViewControl>(form));
                 Press(Keys.F4);
                 Assert.Equal(2, selector.SelectedChannelIndex);
+            });
+        }
+
+        /// <summary>
+        /// A measure started on the project page, its swath closed (the project page again), F2 (a
+        /// new scan makes new channel objects) and Space: the radargram draws the new swath's
+        /// channel while it is measured.
+        /// </summary>
+        [Fact]
+        public void MainWindowKeys_MeasureAfterAScanOnTheProjectPageIsDrawn()
+        {
+            WithNewProject(form => Press(Keys.F2), (form, project) =>
+            {
+                Press(Keys.Space);
+                Pump(() => project.ProjectStatus.MeasureOngoing);
+                Press(Keys.Space);
+                Pump(() => !project.ProjectStatus.MeasureOngoing);
+                Click(form, "simpleButtonClose");
+                var before = project.GetChannelDataInternal(0);
+                Press(Keys.F2);
+                Pump(() => project.GetChannelDataInternal(0) != before && project.IsArraysOkAndConnected());
+
+                Press(Keys.Space);
+                Pump(() => project.ProjectStatus.MeasureOngoing && project.GetChannelDataInternal(0).LastTracesNumber > 0);
+                var radargram = Find<ChannelViewControl>(form).RadargramForFirstShownChannel;
+                Assert.Same(project.GetChannelData(radargram.ChannelIndex), typeof(RadarDataViewControl).GetField("_channelData", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(radargram));
+                Assert.True(project.ProjectStatus.MeasureOngoing && radargram.TraceCountReceived > 0);
+                Press(Keys.Space);
+                Pump(() => !project.ProjectStatus.MeasureOngoing);
             });
         }
 
