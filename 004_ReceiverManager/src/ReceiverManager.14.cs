@@ -492,6 +492,10 @@ namespace ReceiverManager
 
         private void Receivers_ListChanged()
         {
+            // The project's list cleared outside a scan (e.g. by an opened swath) empties the
+            // detected set too, so that the two stay in step.
+            if (_detectReceiverTask == null && _project.ReceiverList.Count == 0)
+                _detectedReceivers.Clear();
             ReceiverListChangedEvent?.Invoke(this, ReceiverList);
         }
 

@@ -2294,9 +2294,10 @@ namespace RaptorData
 
         /// <summary>
         /// The defined channel configuration that fits the connected receivers (same active channel
-        /// count and receiver type), preferring the one with proposedId; when none fits, a new one
-        /// made from the receivers is added to the defined configurations. message tells the user
-        /// when another configuration than the proposed one is returned. Null without receivers.
+        /// count and receiver type), preferring the one with proposedId, or with Guid.Empty (no
+        /// configuration chosen yet) the project's own; when none fits, a new one made from the
+        /// receivers is added to the defined configurations. message tells the user when another
+        /// configuration than the chosen one is returned. Null without receivers.
         /// </summary>
         public IChannelConfigurationForArray FindOrCreateChannelConfigurationFromDetectedReceivers(Guid proposedId, out string message)
         {
@@ -2307,14 +2308,15 @@ namespace RaptorData
 
             var receiverId = CurrentReceiverId;
             var fitting = CoreService.DefinedChannelConfigurations.Where(o => o.Id != Guid.Empty && o.ActiveChannelCount == channelCount && (o.ReceiverId == 0 || o.ReceiverId == receiverId)).ToList();
-            var config = fitting.FirstOrDefault(o => o.Id == proposedId) ?? fitting.FirstOrDefault();
+            var preferredId = proposedId == Guid.Empty && ChannelConfiguration != null ? ChannelConfiguration.Id : proposedId;
+            var config = fitting.FirstOrDefault(o => o.Id == preferredId) ?? fitting.FirstOrDefault();
             if (config == null)
             {
                 config = BuildChannelConfigFromConnectedReceivers();
                 CoreService.DefinedChannelConfigurations.Add(config);
                 message = string.Format("No channel configuration fits the {0} detected channels. The channel configuration {1} was created.", channelCount, config.Name);
             }
-            else if (config.Id != proposedId)
+            else if (proposedId != Guid.Empty && config.Id != proposedId)
                 message = string.Format("The last used channel configuration does not fit the detected receivers. The channel configuration {0} is used.", config.Name);
 
             return config;

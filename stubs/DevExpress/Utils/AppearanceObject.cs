@@ -153,9 +153,16 @@ namespace DevExpress.Utils
             }
             Color back = state != null && !state.backColor.IsEmpty ? state.backColor : backColor;
             if (!back.IsEmpty)
+            {
                 SetBackColor(control, back);
-            else if (state != null)
+                backColorSetBy.Remove(control);
+                backColorSetBy.Add(control, this);
+            }
+            else if (state != null || backColorSetBy.TryGetValue(control, out _))
+            {
+                backColorSetBy.Remove(control);
                 control.ResetBackColor();
+            }
             Color fore = state != null && !state.foreColor.IsEmpty ? state.foreColor : foreColor;
             if (!fore.IsEmpty)
                 control.ForeColor = fore;
@@ -177,6 +184,10 @@ namespace DevExpress.Utils
 
         // Controls whose font an appearance has set (so it may be reset when no appearance sets one).
         private static readonly System.Runtime.CompilerServices.ConditionalWeakTable<Control, AppearanceObject> fontSetBy =
+            new System.Runtime.CompilerServices.ConditionalWeakTable<Control, AppearanceObject>();
+
+        // Controls whose back colour an appearance has set (so a colour set back to Empty restores the default).
+        private static readonly System.Runtime.CompilerServices.ConditionalWeakTable<Control, AppearanceObject> backColorSetBy =
             new System.Runtime.CompilerServices.ConditionalWeakTable<Control, AppearanceObject>();
 
         private static int ColumnOf(ContentAlignment a)

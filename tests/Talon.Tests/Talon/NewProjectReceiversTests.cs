@@ -24,7 +24,7 @@ namespace Talon.Tests.App
     /// <summary>
     /// The receivers of the RadarArray stand-in stay with the program's project: while the
     /// New-project page is open (it edits a copy of the project) and when an FPGA upgrade refuses
-    /// the file.
+    /// the file; a project continued while connected drops them without errors.
     /// </summary>
     [Collection("Loopback receivers")]
     public class NewProjectReceiversTests : IDisposable
@@ -92,6 +92,101 @@ namespace Talon.Tests.App
             finally
             {
                 container.Dispose();
+            }
+        }
+
+        /// <summary>
+        /// Connected, a new project measured, closed and continued (its stored swath opened) with
+        /// no channel configuration chosen: no "does not fit" message, the project keeps its
+        /// configuration, the receivers' packets log no error and Connect is back on its default
+        /// colour; connected again, it measures.
+        /// </summary>
+        [Fact]
+        public void ProjectContinuedWhileConnected_KeepsItsConfigurationAndLogsNoPacketErrors()
+        {
+            Assert.True(_arrayListening.Wait(20000), "the stand-in did not start");
+            var settings = Talon.Properties.Settings.Default;
+            var (oldRoot, oldAuto, oldChannels, oldLast) = (settings.ProjectRootPath, settings.AutoProposeProjectName, settings.LastSelectedChannelConfiguration, settings.LastProjectDirectory);
+            var root = Path.Combine(Path.GetTempPath(), "NewProjectReceiversTests_" + Guid.NewGuid().ToString("N"));
+            Directory.CreateDirectory(root);
+            (settings.ProjectRootPath, settings.AutoProposeProjectName, settings.LastSelectedChannelConfiguration) = (root, true, Guid.Empty);
+            var configurations = CoreService.DefinedChannelConfigurations.ToList();
+            var container = new ProgramContainer();
+            var project = (ProjectInfo)container.Services.GetRequiredService<IProject>();
+            var messages = new List<string>();
+            var errors = new NLog.Targets.MemoryTarget("errors") { Layout = "${message}" };
+            try
+            {
+                using (var form = container.Services.GetRequiredService<MainForm>())
+                using (var answer = new System.Windows.Forms.Timer { Interval = 50 })
+                {
+                    ((Ethernet)typeof(MainForm).GetField("_eth", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(form)).Port = _port;
+                    form.Show();
+                    NLog.LogManager.Configuration.AddRuleForOneLevel(NLog.LogLevel.Error, errors);
+                    NLog.LogManager.ReconfigExistingLoggers();
+                    // Message boxes are modal: read and answered from their own loop.
+                    answer.Tick += (s, e) =>
+                    {
+                        var box = Application.OpenForms.Cast<Form>().FirstOrDefault(o => o.Visible && o.GetType().GetField("msgbox_text", BindingFlags.NonPublic | BindingFlags.Instance) != null);
+                        if (box == null)
+                            return;
+                        messages.Add((string)box.GetType().GetField("msgbox_text", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(box));
+                        box.DialogResult = DialogResult.OK;
+                    };
+                    answer.Start();
+                    Action<string> click = name => Pump(() => All(form).OfType<Button>().FirstOrDefault(o => o.Name == name && o.Visible && o.Enabled)).PerformClick();
+                    Action connect = () =>
+                    {
+                        click("simpleButtonConnect");
+                        Pump(() => project.Receivers.Count == 3 && project.IsArraysOkAndConnected());
+                    };
+                    Action measure = () =>
+                    {
+                        click("startStopMeasureButton1");
+                        Pump(() => project.ProjectStatus.MeasureOngoing && project.GetChannelDataInternal(0).LastTracesNumber > 0);
+                        Assert.True(project.GetChannelDataInternal(0).LastTracesNumber > 0);
+                        click("startStopMeasureButton1");
+                        Pump(() => !project.ProjectStatus.MeasureOngoing);
+                    };
+
+                    Pump(() => All(form).OfType<NewOrContinueProjectControl>().FirstOrDefault(o => o.Visible));
+                    connect();
+                    click("simpleButtonNewProject");
+                    click("simpleButtonAccept");
+                    measure();
+                    var configuration = project.ChannelConfiguration;
+                    // Another configuration that fits, first in the list, is not taken instead.
+                    var other = new ChannelConfigurationForArray();
+                    for (int i = 0; i < configuration.Count; i++)
+                        other.AddNewChannel();
+                    CoreService.DefinedChannelConfigurations.Insert(0, other);
+                    click("simpleButtonClose");
+                    click("simpleButtonClose");
+                    click("simpleButtonContinue");
+                    // The stored swath is opened; the receivers' keep-alives go on for two seconds.
+                    Pump(() => project.Receivers.Count == 0 && All(form).OfType<MeasurePanelControl>().Any(o => o.Visible));
+                    var until = DateTime.Now.AddSeconds(2);
+                    Pump(() => DateTime.Now > until);
+
+                    Assert.DoesNotContain(messages, o => o.Contains("does not fit"));
+                    Assert.Equal(configuration.Id, project.ChannelConfiguration.Id);
+                    Assert.Empty(errors.Logs);
+                    var button = All(form).OfType<Button>().Single(o => o.Name == "simpleButtonConnect" && o.Visible);
+                    Assert.Equal(button.Parent.BackColor, button.BackColor);
+                    connect();
+                    measure();
+                    form.Close();
+                    Application.DoEvents();
+                }
+            }
+            finally
+            {
+                NLog.LogManager.Configuration.RemoveTarget(errors.Name);
+                CoreService.DefinedChannelConfigurations.RemoveAll(o => !configurations.Contains(o));
+                (settings.ProjectRootPath, settings.AutoProposeProjectName, settings.LastSelectedChannelConfiguration, settings.LastProjectDirectory) = (oldRoot, oldAuto, oldChannels, oldLast);
+                settings.Save();
+                container.Dispose();
+                Directory.Delete(root, true);
             }
         }
 
