@@ -108,11 +108,12 @@ namespace Talon.Tests.App
         private MainForm ContinueProject()
         {
             MeasureTwoSwaths();
-            Talon.Properties.Settings.Default.LastProjectDirectory = _directory;
             // A container of its own (restored after the test): the project is its singleton, and the
             // status controls of a main window closed before stay subscribed to theirs.
             _container = new ProgramContainer();
             var form = _container.Services.GetRequiredService<MainForm>();
+            // Set after the window is made (on a first start it reloads the settings).
+            Talon.Properties.Settings.Default.LastProjectDirectory = _directory;
             form.Show();
             var startScreen = Pump(() => Find<NewOrContinueProjectControl>(form), o => o.Visible);
             startScreen.Controls.Find("simpleButtonContinue", true).OfType<Button>().Single().PerformClick();

@@ -35,8 +35,6 @@ namespace Talon.Tests.App
             var root = Path.Combine(Path.GetTempPath(), "ProjectJobsTests_" + Guid.NewGuid().ToString("N"));
             var settings = Properties.Settings.Default;
             var (oldRoot, oldAuto) = (settings.ProjectRootPath, settings.AutoProposeProjectName);
-            settings.ProjectRootPath = root;
-            settings.AutoProposeProjectName = true;
             try
             {
                 // The projects' root folder must exist (the project folder is made inside it).
@@ -47,6 +45,9 @@ namespace Talon.Tests.App
                 provider.GetRequiredService<IProject>().SetProjectDirectory(null, false);
                 using (var form = provider.GetRequiredService<MainForm>())
                 {
+                    // Set after the window is made (on a first start it reloads the settings).
+                    settings.ProjectRootPath = root;
+                    settings.AutoProposeProjectName = true;
                     form.Show();
                     var startScreen = Pump(() => Find<NewOrContinueProjectControl>(form));
                     startScreen.Controls.Find("simpleButtonNewProject", true).OfType<Button>().Single().PerformClick();
