@@ -96,6 +96,10 @@ namespace Talon.Tests.App
             }
         }
 
+        /// <summary>The button of that name once it is shown and enabled.</summary>
+        private static Button Shown(Control form, string name) =>
+            Pump(() => All(form).OfType<Button>().FirstOrDefault(o => o.Name == name && o.Visible && o.Enabled));
+
         /// <summary>
         /// Connected, a new project accepted and closed with the side panel's Close project: the
         /// project has no folder, and Space on the start screen starts no measure and writes no swath.
@@ -118,21 +122,20 @@ namespace Talon.Tests.App
                     settings.ProjectRootPath = root;
                     ((Ethernet)typeof(MainForm).GetField("_eth", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(form)).Port = _port;
                     form.Show();
-                    Button Shown(string name) => Pump(() => All(form).OfType<Button>().FirstOrDefault(o => o.Name == name && o.Visible && o.Enabled));
-                    Shown("simpleButtonConnect").PerformClick();
+                    Shown(form, "simpleButtonConnect").PerformClick();
                     Pump(() => project.ReceiverList.Count == 3 && project.IsArraysOkAndConnected());
                     // The configuration made for the receivers is the last chosen one: the new
                     // project takes it without asking.
                     channels = project.FindOrCreateChannelConfigurationFromDetectedReceivers(Guid.Empty, out _);
                     settings.LastSelectedChannelConfiguration = channels.Id;
-                    Shown("simpleButtonNewProject").PerformClick();
-                    Shown("simpleButtonAccept").PerformClick();
+                    Shown(form, "simpleButtonNewProject").PerformClick();
+                    Shown(form, "simpleButtonAccept").PerformClick();
                     var directory = project.ProjectDirectory;
                     Assert.True(Directory.Exists(directory));
 
-                    Shown("simpleButtonClose").PerformClick();
+                    Shown(form, "simpleButtonClose").PerformClick();
                     Assert.Null(project.ProjectDirectory);
-                    Assert.NotNull(Shown("simpleButtonNewProject"));
+                    Assert.NotNull(Shown(form, "simpleButtonNewProject"));
                     typeof(Control).GetMethod("OnKeyDown", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(form, new object[] { new KeyEventArgs(Keys.Space) });
                     var until = DateTime.Now.AddSeconds(3);
                     Pump(() => project.ProjectStatus.MeasureOngoing || DateTime.Now > until);
@@ -193,7 +196,7 @@ namespace Talon.Tests.App
                         box.DialogResult = DialogResult.OK;
                     };
                     answer.Start();
-                    Action<string> click = name => Pump(() => All(form).OfType<Button>().FirstOrDefault(o => o.Name == name && o.Visible && o.Enabled)).PerformClick();
+                    Action<string> click = name => Shown(form, name).PerformClick();
                     Action connect = () =>
                     {
                         click("simpleButtonConnect");
