@@ -93,7 +93,12 @@ namespace RaptorData
             return channel;
         }
 
-        public bool AreRunsAndAdcFreqCorrect(uint runs, long adcFrequency) => Runs == runs && AdcFrequency == adcFrequency;
+        /// <summary>
+        /// A value that is not known (0) on either side, as in a configuration read from a .chc, is
+        /// not compared.
+        /// </summary>
+        public bool AreRunsAndAdcFreqCorrect(uint runs, long adcFrequency) =>
+            (Runs == 0 || runs == 0 || Runs == runs) && (AdcFrequency == 0 || adcFrequency == 0 || AdcFrequency == adcFrequency);
 
         /// <summary>
         /// Channels missing up to channelIndex are added.

@@ -24,8 +24,8 @@ namespace Talon.Tests.App
     /// <summary>
     /// The receivers of the RadarArray stand-in stay with the program's project: while the
     /// New-project page is open (it edits a copy of the project) and when an FPGA upgrade refuses
-    /// the file; a closed project gets no swath from them, and a project continued while connected
-    /// drops them without errors.
+    /// the file; a closed project gets no swath from them, a project continued while connected
+    /// drops them without errors, and one continued after a restart keeps its configuration.
     /// </summary>
     [Collection("Loopback receivers")]
     public class NewProjectReceiversTests : IDisposable
@@ -249,6 +249,71 @@ namespace Talon.Tests.App
                 settings.Save();
                 container.Dispose();
                 Directory.Delete(root, true);
+            }
+        }
+
+        /// <summary>
+        /// Connected, a new project made with the configuration made from the detected receivers
+        /// and measured; its configurations saved (as Menu > Close menu does) and the program
+        /// started again (the new window reads them back): Continue opens the project with that
+        /// configuration by name.
+        /// </summary>
+        [Fact]
+        public void ProjectContinuedAfterARestart_KeepsItsOwnConfigurationByName()
+        {
+            Assert.True(_arrayListening.Wait(20000), "the stand-in did not start");
+            var settings = Properties.Settings.Default;
+            var (oldRoot, oldChannels, oldLast) = (settings.ProjectRootPath, settings.LastSelectedChannelConfiguration, settings.LastProjectDirectory);
+            var root = Directory.CreateDirectory(Path.Combine(Path.GetTempPath(), "NewProjectReceiversTests_" + Guid.NewGuid().ToString("N"))).FullName;
+            var configurations = CoreService.DefinedChannelConfigurations.ToList();
+            IChannelConfigurationForArray channels = null;
+            try
+            {
+                using (var container = new ProgramContainer())
+                using (var form = container.Services.GetRequiredService<MainForm>())
+                {
+                    var project = (ProjectInfo)container.Services.GetRequiredService<IProject>();
+                    // Set after the window is made (on a first start it reloads the settings).
+                    settings.ProjectRootPath = root;
+                    ((Ethernet)typeof(MainForm).GetField("_eth", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(form)).Port = _port;
+                    form.Show();
+                    Shown(form, "simpleButtonConnect").PerformClick();
+                    Pump(() => project.ReceiverList.Count == 3 && project.IsArraysOkAndConnected());
+                    channels = project.FindOrCreateChannelConfigurationFromDetectedReceivers(Guid.Empty, out _);
+                    settings.LastSelectedChannelConfiguration = channels.Id;
+                    Shown(form, "simpleButtonNewProject").PerformClick();
+                    Shown(form, "simpleButtonAccept").PerformClick();
+                    Shown(form, "startStopMeasureButton1").PerformClick();
+                    Pump(() => project.ProjectStatus.MeasureOngoing && project.GetChannelDataInternal(0).LastTracesNumber > 0);
+                    Shown(form, "startStopMeasureButton1").PerformClick();
+                    Pump(() => !project.ProjectStatus.MeasureOngoing);
+                    Helper.SaveChannelConfigurations(null, CoreService.DefinedChannelConfigurations, out _);
+                    form.Close();
+                    Application.DoEvents();
+                }
+
+                using (var container = new ProgramContainer())
+                using (var form = container.Services.GetRequiredService<MainForm>())
+                {
+                    var project = (ProjectInfo)container.Services.GetRequiredService<IProject>();
+                    ((Ethernet)typeof(MainForm).GetField("_eth", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(form)).Port = _port;
+                    form.Show();
+                    Shown(form, "simpleButtonContinue").PerformClick();
+                    Pump(() => All(form).OfType<MeasurePanelControl>().Any(o => o.Visible));
+
+                    Assert.Equal(channels.Name, project.ChannelConfiguration.Name);
+                    form.Close();
+                    Application.DoEvents();
+                }
+            }
+            finally
+            {
+                if (channels != null)
+                    File.Delete(Path.ChangeExtension(Path.Combine(Constants.FolderForChannelConfigurations, channels.Name), "chc"));
+                CoreService.SetChannelConfigurations(configurations);
+                Directory.Delete(root, true);
+                (settings.ProjectRootPath, settings.LastSelectedChannelConfiguration, settings.LastProjectDirectory) = (oldRoot, oldChannels, oldLast);
+                settings.Save();
             }
         }
 
