@@ -56,7 +56,9 @@
 //     and answers [setting]; ARRAY_DETECTION_ANTENNA_POSITION (Right 1, Left 2, SetSyncOut 3) and
 //     TRIG_SETTINGS_SYNC_CONTROL (array shooting flag) only keep their value.
 //  8. The first serial is the master (SYSTEM_PRODUCTION_LINE 101), the others slaves (100).
-//     Firmware 0x50201000, FPGA 0x00020105, antenna id 160 (or the one given with the serial), model 1.
+//     Firmware 0x50201000, FPGA 0x00020105, antenna id 160 (or the one given with the serial), model 1;
+//     ADC frequency and runs are those CoreService.GetDefaultsForReceiverType gives the antenna id
+//     (the default id's when it gives none), set again when SYSTEM_ANTENNA_ID changes.
 //  9. Keep-alive (OTHER_DATA_KEEP_ALIVE 0x80FF) every SYSTEM_KEEP_ALIVE_INTERVAL ms once set
 //     (0xFFFFFFFF = off, the power-up value): temperature, raw battery level, wheel ticks,
 //     internal GPS state (1 for the first 20 s, then 2 = Ok).

@@ -55,7 +55,6 @@ namespace RadarArray
         public const uint Firmware = 0x50201000;
         public const uint FpgaVersion = 0x00020105;
         public const uint FpgaRevision = 3;
-        public const uint AdcFrequency = 250000000;
         public const uint ProductionLineMaster = 101;
         public const uint ProductionLineSlave = 100;
         public const uint KeepAliveOff = 0xFFFFFFFF;
@@ -133,12 +132,27 @@ namespace RadarArray
 
         public int Samples => (int)Setting(CommandWithGroupsEnum.MEASURE_SETTINGS_TRANSMISSION_SAMPLES);
 
+        /// <summary>
+        /// The ADC frequency of the receiver's antenna ID, as the program's defaults for that type
+        /// give it (the default ID's when the ID has none).
+        /// </summary>
+        public uint AdcFrequency => (uint)Defaults(Setting(CommandWithGroupsEnum.SYSTEM_ANTENNA_ID)).AdcFrequency;
+
         public string Name => $"{Address} #{Serial}";
+
+        /// <summary>
+        /// The program's defaults for a receiver type (ADC frequency, production runs), the default
+        /// ID's for an ID it does not know.
+        /// </summary>
+        private static DefaultsPerReceiverId Defaults(uint antennaId)
+        {
+            return CoreService.GetDefaultsForReceiverType(antennaId) ?? CoreService.GetDefaultsForReceiverType(DefaultAntennaId);
+        }
 
         private void SetDefaults(uint antennaId)
         {
             // The settings a receiver keeps in flash, as it comes out of production.
-            Put(CommandWithGroupsEnum.MEASURE_SETTINGS_RUNS, 2);
+            Put(CommandWithGroupsEnum.MEASURE_SETTINGS_RUNS, Defaults(antennaId).Runs);
             Put(CommandWithGroupsEnum.MEASURE_SETTINGS_TRANSMISSION_SAMPLES, 512);
             Put(CommandWithGroupsEnum.MEASURE_SETTINGS_STACKS, 4);
             Put(CommandWithGroupsEnum.MEASURE_SETTINGS_AUTOSTACKS, 1);
@@ -535,6 +549,12 @@ namespace RadarArray
                 if (command == CommandWithGroupsEnum.SYSTEM_KEEP_ALIVE_INTERVAL)
                 {
                     NextKeepAlive = DateTime.UtcNow;
+                }
+
+                if (command == CommandWithGroupsEnum.SYSTEM_ANTENNA_ID)
+                {
+                    // Another type runs with its own production runs.
+                    Put(CommandWithGroupsEnum.MEASURE_SETTINGS_RUNS, Defaults(payload[0]).Runs);
                 }
             }
 

@@ -76,16 +76,6 @@ namespace Talon.Tests.App
             }
         }
 
-        /// <summary>A click where the pointer is put on the control's first point that at takes.</summary>
-        private static void Click(Control control, Func<Point, bool> at)
-        {
-            var point = Enumerable.Range(0, control.Height / 2).SelectMany(y => Enumerable.Range(0, control.Width / 2).Select(x => new Point(2 * x, 2 * y))).First(at);
-            Cursor.Position = control.PointToScreen(point);
-            foreach (var name in new[] { "OnMouseDown", "OnMouseUp", "OnClick" })
-                typeof(Control).GetMethod(name, BindingFlags.NonPublic | BindingFlags.Instance).Invoke(control,
-                    new object[] { name == "OnClick" ? EventArgs.Empty : new MouseEventArgs(MouseButtons.Left, 1, point.X, point.Y, 0) });
-        }
-
         [Fact]
         public void ChannelList_InTheApplicationMenu_NewConfigurationIsSavedItsGearOpensItsEditorANewSeparationIsANewConfigurationAndADeletionLasts()
         {

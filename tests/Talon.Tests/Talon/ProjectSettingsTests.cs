@@ -7,9 +7,11 @@ using System.Threading;
 using System.Windows.Forms;
 using Microsoft.Extensions.DependencyInjection;
 using QuadaLor.Core;
+using QuadaLor.Ethernet;
 using RaptorData;
 using Talon.Controls;
 using Talon.DialogBoxes;
+using Talon.Tests.ReceiverManagerTests;
 using Xunit;
 using static Talon.Tests.App.WindowPump;
 
@@ -124,6 +126,80 @@ namespace Talon.Tests.App
                     Pump(() => page.Parent == null);
                 }
             });
+        }
+
+        /// <summary>
+        /// Connected to the RadarArray stand-in, the time window of a new project raised one step on
+        /// the Acquire page (it keeps the depth as the receiver type's default) and the preferences
+        /// looked at in the application menu: the next new project gets the samples the receivers
+        /// take, and its swath has traces.
+        /// </summary>
+        [Fact]
+        public void TimeWindowRaised_NextNewProject_HasTheReceiversSamplesAndTraces()
+        {
+            var port = DetectionTests.FreePort();
+            var listening = new ManualResetEventSlim();
+            var array = DetectionTests.StartRadarArray(port, line => { if (line.Contains("listening for broadcasts")) listening.Set(); });
+            var settings = Properties.Settings.Default;
+            var (oldRoot, oldChannels, oldLast, oldScale, oldDepths) = (settings.ProjectRootPath, settings.LastSelectedChannelConfiguration, settings.LastProjectDirectory, settings.ScaleUnitForDepthInRadarGram, settings.MeasureDepthInMeterPerReceiverType);
+            var root = Directory.CreateDirectory(Path.Combine(Path.GetTempPath(), "ProjectSettingsTests_" + Guid.NewGuid().ToString("N"))).FullName;
+            var container = new ProgramContainer();
+            var project = (ProjectInfo)container.Services.GetRequiredService<IProject>();
+            IChannelConfigurationForArray channels = null;
+            try
+            {
+                Assert.True(listening.Wait(20000), "the stand-in did not start");
+                using (var form = container.Services.GetRequiredService<MainForm>())
+                {
+                    Action<string> click = name => Pump(() => All(form).OfType<Button>().FirstOrDefault(o => o.Name == name && o.Visible && o.Enabled)).PerformClick();
+                    // Set after the window is made (on a first start it reloads the settings).
+                    (settings.ProjectRootPath, settings.ScaleUnitForDepthInRadarGram) = (root, (byte)DepthScaleEnum.Time);
+                    ((Ethernet)typeof(MainForm).GetField("_eth", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(form)).Port = port;
+                    form.Show();
+                    click("simpleButtonConnect");
+                    Pump(() => project.ReceiverList.Count == 3 && project.IsArraysOkAndConnected());
+                    channels = project.FindOrCreateChannelConfigurationFromDetectedReceivers(Guid.Empty, out _);
+                    settings.LastSelectedChannelConfiguration = channels.Id;
+                    click("simpleButtonNewProject");
+                    click("simpleButtonAccept");
+                    var projectPage = Pump(() => All(form).OfType<MeasurePanelControl>().FirstOrDefault(o => o.Visible && o.ToolMode == MeasurePanelControl.ModeEnum.CurrentProjectSettings));
+                    ClickTile(projectPage, "AcquireOverviewSetting");
+                    var page = Pump(() => All(projectPage).OfType<ContainerControlWithBackOk>().FirstOrDefault(o => o.Visible));
+                    var edit = All(page).OfType<BaseSettingControl>().Single(o => o.Identifier == "ProjectMeasureDepthSetting").Controls.Find("upDownNumericEdit", true).Single();
+                    typeof(Control).GetMethod("OnClick", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(edit.Controls.Find("simpleButtonIncrease", true).Single(), new object[] { EventArgs.Empty });
+                    page.Controls.Find("simpleButton1", true).OfType<Button>().Single().PerformClick();
+                    // The preferences looked at in the application menu, which is then closed.
+                    click("menuButtonControl1");
+                    var accordion = All(form).OfType<DevExpress.XtraBars.Navigation.AccordionControl>().Single();
+                    foreach (var element in new[] { "accordionControlPreferences", "accordionControlCloseMenu" })
+                        Click(accordion, p => accordion.CalcHitInfo(p).ItemInfo?.Element.Name == element);
+                    click("simpleButtonClose");
+
+                    click("simpleButtonNewProject");
+                    click("simpleButtonAccept");
+                    click("startStopMeasureButton1");
+                    Pump(() => project.ProjectStatus.MeasureOngoing && project.GetChannelDataInternal(0).LastTracesNumber > 0);
+                    click("startStopMeasureButton1");
+                    Pump(() => !project.ProjectStatus.MeasureOngoing);
+
+                    Assert.All(project.ReceiverList, o => Assert.Equal(project.Samples, o.SamplesToUse));
+                    Assert.Contains(Directory.GetFiles(project.ProjectDirectory, "*.iprb"), o => new FileInfo(o).Length > 0);
+                    form.Close();
+                    Application.DoEvents();
+                }
+            }
+            finally
+            {
+                if (channels != null)
+                    CoreService.DefinedChannelConfigurations.Remove(channels);
+                (settings.ProjectRootPath, settings.LastSelectedChannelConfiguration, settings.LastProjectDirectory, settings.ScaleUnitForDepthInRadarGram, settings.MeasureDepthInMeterPerReceiverType) = (oldRoot, oldChannels, oldLast, oldScale, oldDepths);
+                settings.Save();
+                container.Dispose();
+                array.StandardInput.Close();
+                if (!array.WaitForExit(5000))
+                    array.Kill();
+                Directory.Delete(root, true);
+            }
         }
     }
 }

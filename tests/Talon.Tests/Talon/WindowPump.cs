@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Drawing;
 using System.Linq;
 using System.Reflection;
 using System.Threading;
@@ -33,6 +34,16 @@ namespace Talon.Tests.App
         {
             for (var deadline = DateTime.Now.AddSeconds(60); !done() && DateTime.Now < deadline; Thread.Sleep(20))
                 Application.DoEvents();
+        }
+
+        /// <summary>A click where the pointer is put on the control's first point that at takes.</summary>
+        internal static void Click(Control control, Func<Point, bool> at)
+        {
+            var point = Enumerable.Range(0, control.Height / 2).SelectMany(y => Enumerable.Range(0, control.Width / 2).Select(x => new Point(2 * x, 2 * y))).First(at);
+            Cursor.Position = control.PointToScreen(point);
+            foreach (var name in new[] { "OnMouseDown", "OnMouseUp", "OnClick" })
+                typeof(Control).GetMethod(name, BindingFlags.NonPublic | BindingFlags.Instance).Invoke(control,
+                    new object[] { name == "OnClick" ? EventArgs.Empty : new MouseEventArgs(MouseButtons.Left, 1, point.X, point.Y, 0) });
         }
     }
 
