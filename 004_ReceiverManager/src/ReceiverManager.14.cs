@@ -125,17 +125,30 @@ namespace ReceiverManager
         /// completely received, or the timeout has expired.
         /// </summary>
         /// <param name="timeoutInMilliSeconds">Timeout; 0 uses the default answer timeout.</param>
-        /// <param name="error">Description of a timeout, otherwise null.</param>
+        /// <param name="error">Description of a timeout or of the error status a receiver answered, otherwise null.</param>
         /// <param name="newStructure">True when the awaited commands use the command group structure.</param>
         private StatusMessageEnum WaitForAnswers(int timeoutInMilliSeconds, out string error, bool newStructure)
         {
             error = null;
             int command = 0;
 
+            // A refused command is answered with an error status and no parameters: its text is
+            // handed back (the sender then fails the command) and the answer taken off the queue,
+            // as no caller reads a failed command's answer.
+            string ErrorOfAnswer()
+            {
+                var answer = _receivedAnswers.GetTail(false);
+                if (answer == null || answer.Status == StatusMessageEnum.Ok)
+                    return null;
+                _receivedAnswers.GetTail();
+                return $"Receiver {answer.IpEndPoint?.Address} answered command 0x{answer.CommandID:X4} with {answer.Status}";
+            }
+
             _mutexAnswers.WaitOne();
             var sentCount = newStructure ? _sentPacketsNewStructure.Count : _sentPackets.Count;
             if (sentCount == 0 && _cdeWaitAnswer.CurrentCount <= 1)
             {
+                error = ErrorOfAnswer();
                 _mutexAnswers.ReleaseMutex();
                 ReleaseWaitToSend();
                 return StatusMessageEnum.Ok;
@@ -188,6 +201,10 @@ namespace ReceiverManager
                     _sentPackets.Clear();
                 }
                 error = $"Timeout ({timeoutInMilliSeconds} ms) when waiting for answer to command 0x{command:X4}";
+            }
+            else
+            {
+                error = ErrorOfAnswer();
             }
 
             ReleaseWaitToSend();

@@ -144,6 +144,21 @@ namespace Talon.Tests.ReceiverManagerTests
         }
 
         [Fact]
+        public void SamplesTheReceiverRefusesFailTheCommandAndTheNextCommandReadsItsOwnAnswer()
+        {
+            Detect();
+            var receiver = _manager.ReceiverList.First();
+
+            // Beyond the receiver's range: it answers with an error status and no parameters.
+            var refused = _manager.PerformCommandWithParameters(receiver, CommandGroupEnum.MEASURE_SETTINGS, CommandWithGroupsEnum.MEASURE_SETTINGS_TRANSMISSION_SAMPLES, new uint[] { 20000 });
+            Assert.True(refused.IsError);
+            // The accepted value is echoed in the next answer, which the command reads as its own.
+            var accepted = _manager.PerformCommandWithParameters(receiver, CommandGroupEnum.MEASURE_SETTINGS, CommandWithGroupsEnum.MEASURE_SETTINGS_TRANSMISSION_SAMPLES, new uint[] { 768 });
+            Assert.True(accepted.IsSuccess, accepted.Error);
+            Assert.Equal(768, receiver.SamplesToUse);
+        }
+
+        [Fact]
         public async Task TracesOfAMeasureAreJoinedFromTheirFramesAndWrittenToTheSwath()
         {
             var directory = Path.Combine(Path.GetTempPath(), "ReceiverManagerTests_" + Guid.NewGuid().ToString("N"));
