@@ -11,27 +11,54 @@ namespace DevExpress.XtraEditors
     {
         public static DialogResult Show(string text)
         {
-            return MessageBox.Show(text);
+            return Shown(() => MessageBox.Show(text));
         }
 
         public static DialogResult Show(string text, string caption)
         {
-            return MessageBox.Show(text, caption);
+            return Shown(() => MessageBox.Show(text, caption));
         }
 
         public static DialogResult Show(string text, string caption, MessageBoxButtons buttons, MessageBoxIcon icon)
         {
-            return MessageBox.Show(text, caption, buttons, icon);
+            return Shown(() => MessageBox.Show(text, caption, buttons, icon));
         }
 
         public static DialogResult Show(string text, string caption, MessageBoxButtons buttons, MessageBoxIcon icon, MessageBoxDefaultButton defaultButton)
         {
-            return MessageBox.Show(text, caption, buttons, icon, defaultButton);
+            return Shown(() => MessageBox.Show(text, caption, buttons, icon, defaultButton));
         }
 
         public static DialogResult Show(IWin32Window owner, string text, string caption, MessageBoxButtons buttons, MessageBoxIcon icon)
         {
-            return MessageBox.Show(owner, text, caption, buttons, icon);
+            return Shown(() => MessageBox.Show(owner, text, caption, buttons, icon));
+        }
+
+        // As on Windows, a Space clicks a button of the box only on a key-up that follows a key-down
+        // the box saw: Mono's buttons click on every Space key-up, also that of the Space that opened it.
+        private static DialogResult Shown(Func<DialogResult> show)
+        {
+            var filter = new SpaceUpFilter();
+            Application.AddMessageFilter(filter);
+            try
+            {
+                return show();
+            }
+            finally
+            {
+                Application.RemoveMessageFilter(filter);
+            }
+        }
+
+        private sealed class SpaceUpFilter : IMessageFilter
+        {
+            private bool spaceDown;
+
+            public bool PreFilterMessage(ref Message m)
+            {
+                spaceDown |= m.Msg == 0x100 && (Keys)(int)m.WParam == Keys.Space;
+                return m.Msg == 0x101 && (Keys)(int)m.WParam == Keys.Space && !spaceDown;
+            }
         }
     }
 

@@ -71,6 +71,18 @@ namespace Talon.Tests.App
             Application.DoEvents();
         }
 
+        /// <summary>
+        /// A key message put in the queue of the window that has the keyboard focus, as the display
+        /// puts it there: a modal window's own message loop takes it.
+        /// </summary>
+        private static void Post(int message, Keys key)
+        {
+            var xplatUI = typeof(Control).Assembly.GetType("System.Windows.Forms.XplatUI");
+            var focus = xplatUI.GetMethod("GetFocus", BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic).Invoke(null, null);
+            var post = xplatUI.GetMethods(BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic).Single(o => o.Name == "PostMessage" && o.GetParameters().Length == 4);
+            post.Invoke(null, new[] { focus, Enum.ToObject(post.GetParameters()[1].ParameterType, message), (IntPtr)(int)key, IntPtr.Zero });
+        }
+
         /// <summary>A key pressed and let go.</summary>
         private static void Press(Keys key)
         {
@@ -244,6 +256,46 @@ namespace Talon.Tests.App
                 Press(Keys.F4);
                 Assert.Equal(1, selector.SelectedChannelIndex);
                 Assert.Equal(scanned, broadcasts());
+            });
+        }
+
+        /// <summary>
+        /// In a total station project (no position under Mono) Space asks whether to measure
+        /// anyway; the release of that Space leaves the question open and starts no measure, and a
+        /// second Space answers it (Yes): the measure starts.
+        /// </summary>
+        [Fact]
+        public void MainWindowKeys_TheSpaceThatAsksDoesNotAnswer()
+        {
+            WithNewProject(form =>
+            {
+                Properties.Settings.Default.LastSetPositioningSystem = (int)PositioningSystemEnum.TotalStation;
+                Press(Keys.F2);
+            }, (form, project) =>
+            {
+                // The position the switch from GPS left counts until it is old (a few seconds).
+                Pump(() => MainForm.IsPositioningSystemOk().IsError);
+                var (keyUps, stillAsked) = (0, false);
+                using (var keys = new System.Windows.Forms.Timer { Interval = 200 })
+                {
+                    // The question is modal: its keys come through its own message loop.
+                    keys.Tick += (s, e) =>
+                    {
+                        if (!Application.OpenForms.Cast<Form>().Any(o => o.Visible && o.Text == "Start measure"))
+                            return;
+                        if (keyUps++ == 1)
+                        {
+                            stillAsked = !project.ProjectStatus.MeasureOngoing;
+                            Post(WM_KEYDOWN, Keys.Space);
+                        }
+                        Post(WM_KEYUP, Keys.Space);
+                    };
+                    keys.Start();
+                    Send(WM_KEYDOWN, (int)Keys.Space);
+                    Pump(() => project.ProjectStatus.MeasureOngoing);
+                }
+                Assert.True(stillAsked);
+                Assert.True(project.ProjectStatus.MeasureOngoing);
             });
         }
 
