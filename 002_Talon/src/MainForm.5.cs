@@ -668,10 +668,11 @@ namespace Talon
 
         private void SwathDeleteEvent(object sender, List<ISwath> deletedSwaths)
         {
-            // The open swath is closed when it is among those just deleted.
+            // The open swath is cleared when it is among those just deleted; nothing of it is written.
             if (deletedSwaths != null && deletedSwaths.Any(o => o.SwathNumber == _project.ProjectStatus.Swath))
             {
-                _project.CloseMeasure(CoreService.SoilVelicityAsMetersPerMicrosecond(Settings.Default.SoilVelocity), true);
+                _project.ClearData();
+                _project.ProjectStatus.Clear(ClearEnum.All);
                 _channelViewControl?.CloseSwath();
                 ShowSwathInfoControl(false, 0);
             }

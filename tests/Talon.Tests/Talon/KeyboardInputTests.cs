@@ -214,6 +214,54 @@ namespace Talon.Tests.App
         }
 
         /// <summary>
+        /// F2, a new project positioned by nothing and two swaths (Space, Space twice); the swath
+        /// list deletes swath 2, still the open swath: none of its files stay in the project
+        /// folder, and the status bar shows no swath.
+        /// </summary>
+        [Fact]
+        public void SwathList_DeletingTheOpenSwath_LeavesNoFileOfIt()
+        {
+            WithNewProject(form =>
+            {
+                Properties.Settings.Default.LastSetPositioningSystem = (int)PositioningSystemEnum.None;
+                Press(Keys.F2);
+            }, (form, project) =>
+            {
+                for (int swath = 1; swath <= 2; swath++)
+                {
+                    Press(Keys.Space);
+                    Pump(() => project.ProjectStatus.MeasureOngoing);
+                    Press(Keys.Space);
+                    Pump(() => !project.ProjectStatus.MeasureOngoing);
+                }
+                Assert.Equal(2, project.ProjectStatus.Swath);
+                Assert.NotEmpty(Directory.GetFiles(project.ProjectDirectory, "*_002*"));
+
+                // The side panel's swath list, swath 2 selected; the question is a modal message
+                // box, answered Yes from its own loop.
+                var sidePanel = typeof(MainForm).GetField("_measureControlsForSidePanel", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(form);
+                typeof(MainForm).GetMethod("MeasureControlsForSidePanel_ActionRequestedEvent", BindingFlags.Instance | BindingFlags.NonPublic)
+                    .Invoke(form, new[] { sidePanel, MeasureControls.ActionTypeEnum.SwathList });
+                var swathList = Pump(() => Find<SwathListWithHandlingControl>(form));
+                var rows = All(swathList).OfType<SwathListControl>().Single();
+                rows.SelectedIndex = rows.Items.Cast<ISwath>().ToList().FindIndex(o => o.SwathNumber == 2);
+                using (var answer = new System.Windows.Forms.Timer { Interval = 50 })
+                {
+                    answer.Tick += (s, e) =>
+                    {
+                        var question = Application.OpenForms.Cast<Form>().FirstOrDefault(o => o.Visible && o.Text == QuadaLor.Language.Resources.DeleteSwaths_Text);
+                        if (question != null)
+                            question.DialogResult = DialogResult.Yes;
+                    };
+                    answer.Start();
+                    Click(swathList, "simpleButtonDelete");
+                }
+                Assert.Empty(Directory.GetFiles(project.ProjectDirectory, "*_002*"));
+                Assert.Equal("Swath:--", ((DevExpress.XtraBars.BarStaticItem)typeof(MainForm).GetField("barStaticItemSwathNumber", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(form)).Caption);
+            });
+        }
+
+        /// <summary>
         /// The Connect button clicked (it keeps the focus, also on the new project's page): Space
         /// measures (the swath gets traces) and Space stops, and neither presses the button (no
         /// new scan). After the swath and the project are closed and the last project is
