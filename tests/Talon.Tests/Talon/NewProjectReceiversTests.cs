@@ -96,30 +96,6 @@ namespace Talon.Tests.App
             }
         }
 
-        /// <summary>The button of that name once it is shown and enabled.</summary>
-        private static Button Shown(Control form, string name) =>
-            Pump(() => All(form).OfType<Button>().FirstOrDefault(o => o.Name == name && o.Visible && o.Enabled));
-
-        /// <summary>
-        /// The window shown and connected by its Connect button, and a new project accepted under
-        /// root with the configuration made for the detected receivers, the last chosen one, so the
-        /// project takes it without asking; that configuration is returned.
-        /// </summary>
-        private IChannelConfigurationForArray ConnectedNewProject(MainForm form, ProjectInfo project, string root)
-        {
-            // Set after the window is made (on a first start it reloads the settings).
-            Properties.Settings.Default.ProjectRootPath = root;
-            ((Ethernet)typeof(MainForm).GetField("_eth", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(form)).Port = _port;
-            form.Show();
-            Shown(form, "simpleButtonConnect").PerformClick();
-            Pump(() => project.ReceiverList.Count == 3 && project.IsArraysOkAndConnected());
-            var channels = project.FindOrCreateChannelConfigurationFromDetectedReceivers(Guid.Empty, out _);
-            Properties.Settings.Default.LastSelectedChannelConfiguration = channels.Id;
-            Shown(form, "simpleButtonNewProject").PerformClick();
-            Shown(form, "simpleButtonAccept").PerformClick();
-            return channels;
-        }
-
         /// <summary>
         /// Connected, a new project accepted and closed with the side panel's Close project: the
         /// project has no folder, and Space on the start screen starts no measure and writes no swath.
@@ -138,7 +114,7 @@ namespace Talon.Tests.App
             {
                 using (var form = container.Services.GetRequiredService<MainForm>())
                 {
-                    channels = ConnectedNewProject(form, project, root);
+                    channels = ConnectedNewProject(form, project, root, _port);
                     var directory = project.ProjectDirectory;
                     Assert.True(Directory.Exists(directory));
 
@@ -282,7 +258,7 @@ namespace Talon.Tests.App
                 using (var form = container.Services.GetRequiredService<MainForm>())
                 {
                     var project = (ProjectInfo)container.Services.GetRequiredService<IProject>();
-                    channels = ConnectedNewProject(form, project, root);
+                    channels = ConnectedNewProject(form, project, root, _port);
                     Shown(form, "startStopMeasureButton1").PerformClick();
                     Pump(() => project.ProjectStatus.MeasureOngoing && project.GetChannelDataInternal(0).LastTracesNumber > 0);
                     Shown(form, "startStopMeasureButton1").PerformClick();

@@ -7,7 +7,6 @@ using System.Threading;
 using System.Windows.Forms;
 using Microsoft.Extensions.DependencyInjection;
 using QuadaLor.Core;
-using QuadaLor.Ethernet;
 using RaptorData;
 using Talon.Controls;
 using Talon.DialogBoxes;
@@ -151,17 +150,10 @@ namespace Talon.Tests.App
                 Assert.True(listening.Wait(20000), "the stand-in did not start");
                 using (var form = container.Services.GetRequiredService<MainForm>())
                 {
-                    Action<string> click = name => Pump(() => All(form).OfType<Button>().FirstOrDefault(o => o.Name == name && o.Visible && o.Enabled)).PerformClick();
+                    Action<string> click = name => Shown(form, name).PerformClick();
                     // Set after the window is made (on a first start it reloads the settings).
-                    (settings.ProjectRootPath, settings.ScaleUnitForDepthInRadarGram) = (root, (byte)DepthScaleEnum.Time);
-                    ((Ethernet)typeof(MainForm).GetField("_eth", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(form)).Port = port;
-                    form.Show();
-                    click("simpleButtonConnect");
-                    Pump(() => project.ReceiverList.Count == 3 && project.IsArraysOkAndConnected());
-                    channels = project.FindOrCreateChannelConfigurationFromDetectedReceivers(Guid.Empty, out _);
-                    settings.LastSelectedChannelConfiguration = channels.Id;
-                    click("simpleButtonNewProject");
-                    click("simpleButtonAccept");
+                    settings.ScaleUnitForDepthInRadarGram = (byte)DepthScaleEnum.Time;
+                    channels = ConnectedNewProject(form, project, root, port);
                     var projectPage = Pump(() => All(form).OfType<MeasurePanelControl>().FirstOrDefault(o => o.Visible && o.ToolMode == MeasurePanelControl.ModeEnum.CurrentProjectSettings));
                     ClickTile(projectPage, "AcquireOverviewSetting");
                     var page = Pump(() => All(projectPage).OfType<ContainerControlWithBackOk>().FirstOrDefault(o => o.Visible));

@@ -6,6 +6,9 @@ using System.Reflection;
 using System.Threading;
 using System.Windows.Forms;
 using Microsoft.Extensions.Hosting;
+using QuadaLor.Core;
+using QuadaLor.Ethernet;
+using RaptorData;
 
 namespace Talon.Tests.App
 {
@@ -44,6 +47,31 @@ namespace Talon.Tests.App
             foreach (var name in new[] { "OnMouseDown", "OnMouseUp", "OnClick" })
                 typeof(Control).GetMethod(name, BindingFlags.NonPublic | BindingFlags.Instance).Invoke(control,
                     new object[] { name == "OnClick" ? EventArgs.Empty : new MouseEventArgs(MouseButtons.Left, 1, point.X, point.Y, 0) });
+        }
+
+        /// <summary>The button of that name once it is shown and enabled.</summary>
+        internal static Button Shown(Control form, string name) =>
+            Pump(() => All(form).OfType<Button>().FirstOrDefault(o => o.Name == name && o.Visible && o.Enabled));
+
+        /// <summary>
+        /// The window shown and connected by its Connect button to the RadarArray stand-in on port,
+        /// and a new project accepted under root with the configuration made for the detected
+        /// receivers, the last chosen one, so the project takes it without asking; that
+        /// configuration is returned.
+        /// </summary>
+        internal static IChannelConfigurationForArray ConnectedNewProject(MainForm form, ProjectInfo project, string root, int port)
+        {
+            // Set after the window is made (on a first start it reloads the settings).
+            Properties.Settings.Default.ProjectRootPath = root;
+            ((Ethernet)typeof(MainForm).GetField("_eth", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(form)).Port = port;
+            form.Show();
+            Shown(form, "simpleButtonConnect").PerformClick();
+            Pump(() => project.ReceiverList.Count == 3 && project.IsArraysOkAndConnected());
+            var channels = project.FindOrCreateChannelConfigurationFromDetectedReceivers(Guid.Empty, out _);
+            Properties.Settings.Default.LastSelectedChannelConfiguration = channels.Id;
+            Shown(form, "simpleButtonNewProject").PerformClick();
+            Shown(form, "simpleButtonAccept").PerformClick();
+            return channels;
         }
     }
 
