@@ -175,6 +175,8 @@ namespace Talon.Tests.App
                     Pump(() => !project.ProjectStatus.MeasureOngoing);
 
                     Assert.All(project.ReceiverList, o => Assert.Equal(project.Samples, o.SamplesToUse));
+                    // The swath's traces are written once its last pending trace is in, after the stop.
+                    Pump(() => Directory.GetFiles(project.ProjectDirectory, "*.iprb").Any(o => new FileInfo(o).Length > 0));
                     Assert.Contains(Directory.GetFiles(project.ProjectDirectory, "*.iprb"), o => new FileInfo(o).Length > 0);
                     form.Close();
                     Application.DoEvents();
