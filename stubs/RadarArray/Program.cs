@@ -76,7 +76,9 @@
 //     (LengthOfTraceInfoFirstFrame must be 26), 1436 sample bytes in frame 1 and 1456 in each
 //     later frame (6-byte header). Samples: MEASURE_SETTINGS_TRANSMISSION_SAMPLES of them, 16-bit
 //     (or 32-bit when MEASURE_SETTINGS_DATA_MODE is 32) big-endian unsigned offset. Channels:
-//     ANTENNA_SETTINGS_CHANNEL_ACTIVATED 0, 1 or 0xFF (both, the power-up value).
+//     ANTENNA_SETTINGS_CHANNEL_ACTIVATED 0, 1 or 0xFF (both, the power-up value). Week ms run up
+//     to the start of the second, with no leap seconds: week + ms + ticks give the UTC time of
+//     the GGA sentences, as the program's ProjectInfo.WriteData reads them.
 // 12. External GPS: while the master's EXTERNAL_GPS_BAUDRATE is not 0 it relays a GGA sentence
 //     every second (OTHER_DATA_RELAY_MESSAGE_FROM_EXTERNAL_GPS 0x8092; payload = 4-byte counter,
 //     then the text) along lanes 60 m long driven back and forth. A UBX frame sent with

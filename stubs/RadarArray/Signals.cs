@@ -120,13 +120,14 @@ namespace RadarArray
         }
 
         /// <summary>
-        /// GPS week and milliseconds within the week (GPS time runs 18 s ahead of UTC).
+        /// GPS week and milliseconds within the week up to the start of the current second, as
+        /// the program reads them: week + milliseconds + ticks within the second give UTC.
         /// </summary>
         public static void GpsTime(DateTime utc, out ushort week, out uint weekMilliseconds)
         {
-            var sinceEpoch = utc.AddSeconds(18) - new DateTime(1980, 1, 6, 0, 0, 0, DateTimeKind.Utc);
+            var sinceEpoch = utc - new DateTime(1980, 1, 6, 0, 0, 0, DateTimeKind.Utc);
             week = (ushort)(sinceEpoch.Days / 7);
-            weekMilliseconds = (uint)(sinceEpoch.TotalMilliseconds - week * 7.0 * 86400000.0);
+            weekMilliseconds = (uint)(sinceEpoch.Ticks / TimeSpan.TicksPerSecond - week * 7L * 86400L) * 1000u;
         }
 
         public static byte[] Ascii(string text)
