@@ -1475,10 +1475,12 @@ namespace ReceiverManager
                     while (!cdeWaitAnswer.Signal()) ;
                     cdeWaitAnswer.Reset();
                     SentPackets.Clear();
-                    while (AbortCommandPending)
+                    var abortWatch = Stopwatch.StartNew();
+                    while (AbortCommandPending && abortWatch.ElapsedMilliseconds < timeoutForAnswer)
                     {
                         Thread.Sleep(20);
                     }
+                    AbortCommandPending = false;
                 }
 
                 mutexAnswers.ReleaseMutex();
@@ -3966,6 +3968,19 @@ namespace ReceiverManager
                 if (!messageSender.SendCommand(data, endPoint))
                 {
                     error = "Could not send data!";
+                    if (answerWaitMode != AnswerWaitModeEnum.SentToNonConnectedUnit)
+                    {
+                        mutexAnswers.WaitOne();
+                        if (SentPackets.Remove(packetNumber) && cdeWaitAnswer.CurrentCount > 0)
+                        {
+                            cdeWaitAnswer.Signal();
+                        }
+                        if (SentPackets.Count == 0)
+                        {
+                            ReleaseWaitToSend(-1);
+                        }
+                        mutexAnswers.ReleaseMutex();
+                    }
                     var failedReceiver = Receivers
                         .SingleOrDefault(o => o.IpEndPoint == endPoint);
                     if (failedReceiver != null)
@@ -4043,15 +4058,17 @@ namespace ReceiverManager
                 if (i != Project.Receivers.MasterReceiverIndex)
                 {
                     byte[] data = CreatePacketForReceiverCommand(12, null, out packetNumber);
+                    string sendError;
                     if (!SendPacketToReceiver(data, Project.Receivers[i].IpEndPoint, packetNumber,
-                        CommandEnum.StartMeasure, 0, AnswerWaitModeEnum.DoNotWait, out res.Error))
+                        CommandEnum.StartMeasure, 0, AnswerWaitModeEnum.DoNotWait, out sendError))
                     {
+                        res.Error = sendError;
                         res.SerialNumberOfReceiver = Project.Receivers[i].SerialNumberAsNumber;
                     }
                 }
             }
 
-            if (Project.Receivers.MasterReceiverIndex >= 0 && res.Success == SuccessEnum.Success)
+            if (Project.Receivers.MasterReceiverIndex >= 0 && string.IsNullOrEmpty(res.Error))
             {
                 var data = CreatePacketForReceiverCommand(12, null, out packetNumber);
                 if (!SendPacketToReceiver(data, Project.Receivers[Project.Receivers.MasterReceiverIndex].IpEndPoint,
@@ -4073,6 +4090,7 @@ namespace ReceiverManager
                     res.Error = "Timeout when starting measure!";
                 }
             }
+            res.Success = string.IsNullOrEmpty(res.Error) ? SuccessEnum.Success : SuccessEnum.SendCommandFailed;
             return res;
         }
         /// <summary>
@@ -4311,7 +4329,7 @@ namespace ReceiverManager
                     res.Error = "Unsuccessful call to set samples. It returned code " + answer.AnswerParameters[0];
                 }
 
-                if (saveInReceiver)
+                if (saveInReceiver && string.IsNullOrEmpty(res.Error))
                 {
                     CreateAndSendPacketForReceiver(ri, CommandEnum.SaveSettings, out res.Error);
                     answer = receivedAnswers.GetHeadAndAdvanceToNext();
