@@ -290,6 +290,7 @@ namespace ReceiverManager
                             else
                             {
                                 // This was not a valid message anyway
+                                seemsToBeAValidNmeaString = false;
                                 ExpectedPositionIndentifier = PositionStringIdentifierEnum.X37;
                             }
                         }
