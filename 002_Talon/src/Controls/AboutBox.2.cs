@@ -31,7 +31,9 @@ namespace Talon.Controls
 
 			// Minor and build parts are padded to two digits, so file version 1.2.3 shows as
 			// "1.02.03" after the localized prefix.
-			string aboutVersionText = (string.Format("{0} {1}.{2:D2}.{3:D2}", QuadaLor.Language.Resources.Version_Text, versionInfo.FileMajorPart, versionInfo.FileMinorPart, versionInfo.FileBuildPart));
+			string aboutVersionText = versionInfo != null
+				? (string.Format("{0} {1}.{2:D2}.{3:D2}", QuadaLor.Language.Resources.Version_Text, versionInfo.FileMajorPart, versionInfo.FileMinorPart, versionInfo.FileBuildPart))
+				: (string.Format("{0} {1}.{2:D2}.{3:D2}", QuadaLor.Language.Resources.Version_Text, assemblyName.Version.Major, assemblyName.Version.Minor, assemblyName.Version.Build));
 			labelControlVersion.Text = aboutVersionText;
 		}
 
