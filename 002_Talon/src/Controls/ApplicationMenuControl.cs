@@ -42,9 +42,9 @@ namespace Talon.Controls
             get { return _controlType; }
             set
             {
-                // Setting the same value again does nothing. Choosing Close, CloseMenu or an
-                // upgrade item twice in a row raises no second event until another item is chosen
-                // in between.
+                // Setting the same value again does nothing. Close, CloseMenu and the upgrade
+                // items are not kept as the current type, so choosing one again raises the event
+                // again.
                 if (_controlType != value)
                 {
                     if (_currentPropertyControl != null)
@@ -69,6 +69,8 @@ namespace Talon.Controls
                     RemoveCurrentPropertyControl();
                     _controlType = value;
                     _currentPropertyControl = this.ShowProperty(_controlType);
+                    if (_currentPropertyControl == null)
+                        _controlType = ControlTypeEnum.None;
                 }
             }
         }
