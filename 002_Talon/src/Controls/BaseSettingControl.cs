@@ -253,9 +253,9 @@ namespace Talon.Controls
             }
         }
 
-        public override Color ForeColor { get { return base.ForeColor; } set { base.ForeColor = value; labelCurrentValue.ForeColor = value; if (labelTitle != null) labelTitle.ForeColor = value; } }
+        public override Color ForeColor { get { return base.ForeColor; } set { base.ForeColor = value; if (labelCurrentValue != null) labelCurrentValue.ForeColor = value; if (labelTitle != null) labelTitle.ForeColor = value; } }
 
-        public override Font Font { get { return base.Font; } set { base.Font = value; labelCurrentValue.Font = value; } }
+        public override Font Font { get { return base.Font; } set { base.Font = value; if (labelCurrentValue != null) labelCurrentValue.Font = value; } }
 
         /// <summary>
         /// Setting an image, even null, makes the picture box visible again.
