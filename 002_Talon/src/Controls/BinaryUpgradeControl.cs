@@ -370,9 +370,22 @@ namespace Talon.Controls
             // afterwards; the order around the await matters.
             ReceiverManager.EnableKeepAliveChecks = false;
             var task = PerformUpgradeAsync(Convert.ToString(labelControlFile.Text));
-            // If PerformUpgradeAsync threw, keep-alive checks and the buttons would stay disabled,
-            // since nothing here restores them.
-            await task;
+            // If PerformUpgradeAsync throws, keep-alive checks, the progress bar and the buttons
+            // are restored before the error is shown.
+            try
+            {
+                await task;
+            }
+            catch (Exception ex)
+            {
+                ReceiverManager.EnableKeepAliveChecks = true;
+                marqueeProgressBarControlUpdateProgress.Visible = false;
+                simpleButtonUpgrade.Enabled = true;
+                simpleButtonSelectFile.Enabled = true;
+                Logger.WriteLog(LogLevelEnum.Error, $"Error in upgrade:{ex.Message}", ex);
+                MessageBox.Show(ex.Message, Resources.FailedUpgrade_Text, MessageBoxButtons.OK, MessageBoxIcon.Error);
+                return;
+            }
             ReceiverManager.EnableKeepAliveChecks = true;
             marqueeProgressBarControlUpdateProgress.Visible = false;
 
