@@ -285,9 +285,12 @@ namespace Talon.Controls
                     SelectItemInList(config);
                 }
 
-                // The whole defined list is saved after each accepted edit; the save error is not
-                // acted on here.
+                // The whole defined list is saved after each accepted edit; a save error is shown
+                // to the user.
                 Helper.SaveChannelConfigurations(null, CoreService.DefinedChannelConfigurations, out error);
+                if (!string.IsNullOrEmpty(error))
+                    XtraMessageBox.Show(error, Resources.ConfigurationError_Text,
+                        MessageBoxButtons.OK, MessageBoxIcon.Error);
                 // Renaming in place raises no list change, so the bindings are reset to repaint
                 // the cards.
                 channelConfigurations.ResetBindings();
