@@ -122,13 +122,17 @@ namespace Talon.Controls
 
             if (receiverManager != null)
             {
+                ReceiverManager.IssueEvent -= ReceiverManager_IssueEvent;
                 ReceiverManager.IssueEvent += ReceiverManager_IssueEvent;
+                receiverManager.StartAndStopMeasureProgressEvent -= ReceiverManager_StartAndStopMeasureProgressEvent;
                 receiverManager.StartAndStopMeasureProgressEvent += ReceiverManager_StartAndStopMeasureProgressEvent;
             }
 
             if (projectInfo != null)
             {
+                Project.ReceiverList.ListChanged -= Receivers_ListChanged;
                 Project.ReceiverList.ListChanged += Receivers_ListChanged;
+                Project.ChannelStateChangedEvent -= ProjectData_ChannelStateChangedEvent;
                 Project.ChannelStateChangedEvent += ProjectData_ChannelStateChangedEvent;
                 SetChannels(Project.ChannelCountForCurrentSwath, MaximumHeightForChannel);
             }
@@ -634,6 +638,19 @@ namespace Talon.Controls
             if (disposing && (components != null))
             {
                 components.Dispose();
+            }
+            if (disposing)
+            {
+                if (ReceiverManager != null)
+                {
+                    ReceiverManager.IssueEvent -= ReceiverManager_IssueEvent;
+                    ReceiverManager.StartAndStopMeasureProgressEvent -= ReceiverManager_StartAndStopMeasureProgressEvent;
+                }
+                if (Project != null)
+                {
+                    Project.ReceiverList.ListChanged -= Receivers_ListChanged;
+                    Project.ChannelStateChangedEvent -= ProjectData_ChannelStateChangedEvent;
+                }
             }
             // The pen is owned by the control and is disposed on every call, whatever the value of
             // disposing.
