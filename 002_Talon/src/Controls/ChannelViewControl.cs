@@ -48,9 +48,10 @@ namespace Talon.Controls
                     }
                 }
                 // The value is only applied when it lies within 1 to the channel count of the
-                // current swath. The display list is reset to channels 0..value-1, but the
-                // selector still receives the raw value either way.
-                if (Project != null && value >= 1 && value <= Project.ChannelCountForCurrentSwath && value != numberOfChannelsToShow)
+                // current swath; without a project only the lower bound is checked. The display
+                // list is reset to channels 0..value-1, but the selector still receives the raw
+                // value either way.
+                if ((Project == null || value <= Project.ChannelCountForCurrentSwath) && value >= 1 && value != numberOfChannelsToShow)
                 {
                     ChannelIndexesToDisplay = new List<int>();
                     for (int i = 0; i < value; i++)
@@ -783,9 +784,9 @@ namespace Talon.Controls
                 var channelData = Project.GetChannelData(channelViews[0].ChannelIndex);
                 if (channelData != null)
                 {
-                    // The horizontal position comes from the control's own HorizontalScroll rather
-                    // than hScrollBarTraces.
-                    SetHorizontalScrollbarValues(HorizontalScroll.Value, (int) channelData.LastTracesNumber - 1,
+                    // The bar takes the first view's own position, so it stays in step with the
+                    // traces drawn (a view pointed at new data starts at 0).
+                    SetHorizontalScrollbarValues(channelViews[0].HorizontalScrollPosition, (int) channelData.LastTracesNumber - 1,
                         channelViews[0].TracesThatCanBeDisplayed);
                 }
                 else
