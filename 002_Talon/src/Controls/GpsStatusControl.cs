@@ -84,6 +84,8 @@ namespace Talon.Controls
                                 GpsManager.InternalUbloxMessageReceived += this.GpsManager_InternalUbloxMessageReceived;
                             }
                             this.labelControlTitle.Text = Resources.Internal_Text + " GPS";
+                            this.checkBoxUbloxLogging.Visible = true;
+                            this.buttonInternalGnssConfig.Visible = true;
                             break;
                         case GpsFunctionEnum.ExternalGps:
                             _posStatusManager.ExternalPositioningSystemStatusChanged += PosStatusManager_ExternalPositioningSystemStatusChanged;
@@ -390,6 +392,10 @@ namespace Talon.Controls
 
         protected override void Dispose(bool disposing)
         {
+            if (disposing)
+            {
+                this.Close();
+            }
             if (disposing && (components != null))
             {
                 components.Dispose();
