@@ -76,8 +76,11 @@ namespace Talon.Controls
             public void Close()
             {
                 _tokenSource.Cancel();
-                // The release here can throw SemaphoreFullException if the count is already 1.
-                _waitForRotation?.Release();
+                // The release is skipped when the count is already 1, so it cannot exceed the maximum.
+                if (_waitForRotation != null && _waitForRotation.CurrentCount == 0)
+                {
+                    _waitForRotation.Release();
+                }
             }
 
             public void SetRotationSettings(int rotateTo)
