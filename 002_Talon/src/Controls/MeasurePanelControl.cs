@@ -593,17 +593,18 @@ namespace Talon.Controls
                 // With auto-propose on, the name replaces the last folder of the proposal. With it
                 // off, the name becomes a subfolder of the proposed directory stored when the
                 // project was created.
+                string projectDirectory;
                 if (Properties.Settings.Default.AutoProposeProjectName)
                 {
-                    _projectDirectoryForNewProject = Path.GetDirectoryName(Helper.GetAutoProposedProjectDirectory());
-                    _projectDirectoryForNewProject = Path.Combine(_projectDirectoryForNewProject, _project.Name);
+                    projectDirectory = Path.GetDirectoryName(Helper.GetAutoProposedProjectDirectory());
+                    projectDirectory = Path.Combine(projectDirectory, _project.Name);
                 }
                 else
                 {
-                    _projectDirectoryForNewProject = Path.Combine(_projectDirectoryForNewProject, _project.Name);
+                    projectDirectory = Path.Combine(_projectDirectoryForNewProject, _project.Name);
                 }
 
-                CommandArgs ca = new CommandArgs {Arguments = new object[] {_project, _projectDirectoryForNewProject}};
+                CommandArgs ca = new CommandArgs {Arguments = new object[] {_project, projectDirectory}};
                 CommandRequested.Invoke(_project, ApplicationCommandEnum.CreateProject, ca);
                 // Failed or cancelled creation leaves the container open with the entered values.
                 e.Cancel = ca.Cancel;
