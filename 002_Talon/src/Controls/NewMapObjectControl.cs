@@ -495,7 +495,14 @@ namespace Talon.Controls
             lastReceivedCoordinateTimeSpan = value;
             if (!timerPositionReceived.Enabled)
             {
-                timerPositionReceived.Start();
+                if (this.InvokeRequired)
+                {
+                    this.BeginInvoke(new MethodInvoker(() => timerPositionReceived.Start()));
+                }
+                else
+                {
+                    timerPositionReceived.Start();
+                }
             }
 
             StateEnum state = StateEnum.Ok;
@@ -607,7 +614,7 @@ namespace Talon.Controls
         /// </summary>
         private void RenameLastObject(string newName)
         {
-            if (!string.IsNullOrEmpty(newName))
+            if (!string.IsNullOrEmpty(newName) && this.MapObjectBeingAdded != null)
             {
                 this.MapObjectBeingAdded.ObjectName = newName;
                 _mapObjectRenamed = true;
@@ -778,9 +785,9 @@ namespace Talon.Controls
                                     else
                                     {
                                         GeoPoint gp = (GeoPoint)LastReceivedCoordinateFromExternalDevice;
-                                        // The stored point has no altitude, so 0 is passed for its
-                                        // height while the new fix passes its real altitude.
-                                        double dist = CoordinateHelper.CalculateGeoLocationDistance(gp.Latitude, gp.Longitude, 0, data.Latitude, data.Longitude, data.Altitude);
+                                        // The stored point has no altitude, so 0 is passed for both
+                                        // heights and only the horizontal distance is compared.
+                                        double dist = CoordinateHelper.CalculateGeoLocationDistance(gp.Latitude, gp.Longitude, 0, data.Latitude, data.Longitude, 0);
                                         if (dist > 0.02)
                                         {
                                             moveToPoint = true;
