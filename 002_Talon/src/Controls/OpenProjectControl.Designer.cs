@@ -139,7 +139,7 @@ namespace Talon.Controls
             // 
             // simpleButtonBrowse
             // 
-            this.simpleButtonBrowse.DialogResult = System.Windows.Forms.DialogResult.OK;
+            this.simpleButtonBrowse.DialogResult = System.Windows.Forms.DialogResult.None;
             this.simpleButtonBrowse.ImageOptions.Image = global::Talon.Properties.Resources.open2_32x321;
             this.simpleButtonBrowse.Location = new System.Drawing.Point(5, 115);
             this.simpleButtonBrowse.Name = "simpleButtonBrowse";
