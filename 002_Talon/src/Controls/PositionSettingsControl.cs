@@ -38,6 +38,10 @@ namespace Talon.Controls
         /// </summary>
         private bool _pauseSerialDataListing;
         private PositioningSystemEnum _selectedPositioningSystem;
+        /// <summary>
+        /// Full list of positioning sources built in the constructor
+        /// </summary>
+        private List<PositionSourceInfo> _positionSourcesAll;
         private class PositionSourceInfo
         {
             /// <summary>Specifies possible values of positioning data sources.</summary>
@@ -80,6 +84,7 @@ namespace Talon.Controls
             lookUpEditPositioningSource.Properties.DisplayMember = "Name";
             lookUpEditPositioningSource.Properties.ValueMember = "PositioningDataSource";
             lookUpEditPositioningSource.Properties.DataSource = opts;
+            _positionSourcesAll = opts;
 
             _positioningSystemService = Program.ServiceProvider.GetRequiredService<IPositioningSystemService>();
 
@@ -112,11 +117,11 @@ namespace Talon.Controls
                     _allowedPositioningSystem = value;
                     if(lookUpEditPositioningSource.Properties.DataSource != null)
                     {
-                        // Filters whatever list is currently bound, so each setter call narrows
-                        // the previous result and never widens it back to the full four options.
-                        var posSourcesAvailable = (List<PositionSourceInfo>)lookUpEditPositioningSource.Properties.DataSource;
-                        // Any value not named in a case leaves the list as it is, though it is
-                        // still rebound.
+                        // Filters the full list built in the constructor, so each setter call
+                        // starts again from all four options.
+                        var posSourcesAvailable = _positionSourcesAll;
+                        // Any value not named in a case (Default) keeps all four, though the
+                        // list is still rebound.
                         switch (_allowedPositioningSystem)
                         {
                             case PositioningSystemEnum.GPS:
@@ -390,8 +395,8 @@ namespace Talon.Controls
             {
                 if (c.Visible)
                 {
-                    if (c.ClientRectangle.Bottom > height)
-                        height = c.ClientRectangle.Bottom;
+                    if (c.Bottom > height)
+                        height = c.Bottom;
                 }
             }
             this.Height = height;
