@@ -537,7 +537,7 @@ namespace Talon.Controls
                     UpdateCaptions(false);
                     break;
                 case "rowDepthScale":
-                    DepthScaleEnum ds = (DepthScaleEnum)e.Value;
+                    DepthScalePreferencesEnum ds = (DepthScalePreferencesEnum)e.Value;
 
                     p.DepthScale = (DepthScalePreferencesEnum)ds;
 
@@ -584,7 +584,7 @@ namespace Talon.Controls
             if (e.Row.Name == "rowDepthFor17" || e.Row.Name == "rowDepthFor45" || e.Row.Name == "rowDepthFor80" || e.Row.Name == "rowDepthFor160")
             {
                 double newDepth;
-                if (double.TryParse((string)e.Value, out newDepth))
+                if (double.TryParse(Convert.ToString(e.Value), out newDepth))
                 {
 
                     switch (e.Row.Name)
