@@ -150,7 +150,18 @@ namespace Talon.Controls
                     // Port IDs are list positions, so the stored name maps to its index; FindIndex
                     // gives -1 when the saved port is not among the present ports.
                     var comPortIndex = ports.FindIndex(t => t.Name == CoreService.SerialPortSettingsForExternalAppliance.ComPortName);
-                    this.lookUpEdit1.EditValue = comPortIndex;
+                    if (comPortIndex < 0)
+                    {
+                        // Show no selection without writing anything back to the saved setting.
+                        var wasLoaded = loadComplete;
+                        loadComplete = false;
+                        this.lookUpEdit1.EditValue = null;
+                        loadComplete = wasLoaded;
+                    }
+                    else
+                    {
+                        this.lookUpEdit1.EditValue = comPortIndex;
+                    }
                     break;
                 case SettingTypeEnum.ConnectionMethod:
 
