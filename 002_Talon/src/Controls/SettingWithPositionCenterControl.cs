@@ -191,12 +191,12 @@ namespace Talon.Controls
 
         private void UpDownNumericEditYpos_EditValueChanged(object sender, EventArgs e)
         {
-            if (EnableEvents && ChannelConfig.Count > 0)
+            if (EnableEvents && ChannelConfig?.Count > 0)
             {
                 // Values are rounded to 4 decimals before being stored, so spurious decimal tails
                 // do not reach the configuration.
-                var x = (double)Math.Round(upDownNumericEditXpos.Value, 4);
-                var y = (double)Math.Round(upDownNumericEditYpos.Value, 4);
+                var x = Math.Round((double)upDownNumericEditXpos.Value / CoreService.ConvertToMeterOrFeetFromMeter(unitSystem, 1.0), 4);
+                var y = Math.Round((double)upDownNumericEditYpos.Value / CoreService.ConvertToMeterOrFeetFromMeter(unitSystem, 1.0), 4);
                 ChannelConfig?.SetPrismOffsetFromCenter(x, y);
                 Invalidate();
             }
@@ -204,10 +204,10 @@ namespace Talon.Controls
 
         private void UpDownNumericEditXpos_EditValueChanged(object sender, EventArgs e)
         {
-            if (EnableEvents && ChannelConfig.Count > 0)
+            if (EnableEvents && ChannelConfig?.Count > 0)
             {
-                var x = (double)Math.Round(upDownNumericEditXpos.Value, 4);
-                var y = (double)Math.Round(upDownNumericEditYpos.Value, 4);
+                var x = Math.Round((double)upDownNumericEditXpos.Value / CoreService.ConvertToMeterOrFeetFromMeter(unitSystem, 1.0), 4);
+                var y = Math.Round((double)upDownNumericEditYpos.Value / CoreService.ConvertToMeterOrFeetFromMeter(unitSystem, 1.0), 4);
                 ChannelConfig?.SetPrismOffsetFromCenter(x, y);
                 Invalidate();
             }
@@ -218,7 +218,7 @@ namespace Talon.Controls
         {
             e.Graphics.Clear(Constants.ColorBackgroundTouchControls);
 
-            if (ChannelConfig.Count > 1 && rcArray != Rectangle.Empty)
+            if (ChannelConfig?.Count > 1 && rcArray != Rectangle.Empty)
             {
 
                 var h = (int)Math.Ceiling(e.Graphics.MeasureString("1", _fontChannelText).Height);
@@ -336,6 +336,10 @@ namespace Talon.Controls
                         CheckBoxRenderer.DrawCheckBox(e.Graphics, new Point(rectChk.X, rectChk.Y), b ? CheckBoxState.CheckedNormal : CheckBoxState.UncheckedNormal);
                         e.Graphics.DrawString((i * 2 + 1).ToString(), Font, Brushes.Blue, rectChk.Location.X + rectChk.Width / 2, rectChk.Location.Y - h / 2, stringFormat);
 
+                        if (i * 2 + 1 >= ChannelConfig.Count)
+                        {
+                            break;
+                        }
                         rectChk.X = rc.X + w - (spaceCheckBoxFromSide + ptrSize.Width / 2);
                         if (rectChk.Left > rcArray.Right)
                         {
@@ -432,7 +436,7 @@ namespace Talon.Controls
                     if (pt.X == 0)
                     {
                         //Y from center to the axis of the line of antennas is the radius
-                        strToDraw = string.Format("{0:0.###}", Math.Abs(ChannelConfig.YposRelative));
+                        strToDraw = string.Format("{0:0.###}", Math.Abs(CoreService.ConvertToMeterOrFeetFromMeter(unitSystem, ChannelConfig.YposRelative)));
                     }
                     else
                     {
