@@ -127,7 +127,7 @@ namespace Talon.Controls
                     {
                         receiverId = Project.ChannelConfiguration.ReceiverId;
                     }
-                    else if (Project.ReceiverList.Count > 0)
+                    else if (Project != null && Project.ReceiverList.Count > 0)
                     {
                         receiverId = Project.CurrentReceiverId;
                     }
@@ -284,19 +284,19 @@ namespace Talon.Controls
                     }
                     break;
                 case SettingTypeEnum.TrigInterval:
-                    labelControlTitle.Text = $"{Resources.TrigInterval_Text} ({Constants.DistanceUnitStringMeterOrFeet})";
+                    labelControlTitle.Text = $"{Resources.TrigInterval_Text} ({Constants.DistanceUnitStringMeterOrInch})";
                     upDownNumericEdit.SetNumericFormat(FormatTypeEnum.LengthMeterOrFeet, 0.01m);
                     upDownNumericEdit.Value = (decimal)Utility.ConvertToMeterOrInchFromMeters(unitSystem, Project.TriggerDistanceInMetersForWheel);
                     break;
                 case SettingTypeEnum.SurfaceFeatureWidth:
                     labelControlTitle.Text = $"{Resources.LineWidth_Text} ({Constants.DistanceUnitStringMeterOrFeet})";
                     upDownNumericEdit.SetNumericFormat(FormatTypeEnum.LengthMeterOrFeet, 0.01m);
-                    upDownNumericEdit.Value = (decimal)Utility.ConvertToMeterOrInchFromMeters(unitSystem, _surfaceFeature.Width);
+                    upDownNumericEdit.Value = (decimal)CoreService.ConvertToMeterOrFeetFromMeter(unitSystem, _surfaceFeature.Width);
                     break;
                 case SettingTypeEnum.SurfaceFeatureSize:
                     labelControlTitle.Text = $"{Resources.PointSize_Text} ({Constants.DistanceUnitStringMeterOrFeet})";
                     upDownNumericEdit.SetNumericFormat(FormatTypeEnum.LengthMeterOrFeet, 0.01m);
-                    upDownNumericEdit.Value = (decimal)Utility.ConvertToMeterOrInchFromMeters(unitSystem, _surfaceFeature.SymbolSize);
+                    upDownNumericEdit.Value = (decimal)CoreService.ConvertToMeterOrFeetFromMeter(unitSystem, _surfaceFeature.SymbolSize);
                     break;
             }
             InvalidateControl();
