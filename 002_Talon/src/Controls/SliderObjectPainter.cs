@@ -38,9 +38,9 @@ namespace Talon.Controls
 		public void DrawPercentage(TrackBarObjectInfoArgs e)
 		{
 			Graphics cache = e.Graphics;
-			// The + 1 keeps the divisor nonzero when Maximum equals Minimum; min 0, max 99, value
+			// Math.Max keeps the divisor nonzero when Maximum equals Minimum; min 0, max 100, value
 			// 50 gives 50/100.
-			string percentageString = String.Format("{0:P0}", (float)(e.ViewInfo.Value - e.ViewInfo.Item.Minimum) / (float)(e.ViewInfo.Item.Maximum - e.ViewInfo.Item.Minimum + 1));
+			string percentageString = String.Format("{0:P0}", (float)(e.ViewInfo.Value - e.ViewInfo.Item.Minimum) / (float)Math.Max(1, e.ViewInfo.Item.Maximum - e.ViewInfo.Item.Minimum));
 			using (Font fnt = new Font("Arial", 8))
 			{
 				SizeF sz = cache.MeasureString(percentageString, fnt);
