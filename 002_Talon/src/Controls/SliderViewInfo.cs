@@ -67,7 +67,7 @@ namespace Talon.Controls
 				{
 					height = ContentRect.Height - 2;
 				}
-				// Every listed style gives the same span; TickStyle.None leaves both values at 0.
+				// Every listed style, TickStyle.None included, gives the same span.
 				switch (TickStyle)
 				{
 					case TickStyle.BottomRight:
@@ -78,6 +78,7 @@ namespace Talon.Controls
 						topt2 = Yt2 - height / 2;
 						btmt2 = Yt2 + height / 2;
 						break;
+					case TickStyle.None:
 					case TickStyle.Both:
 						topt2 = Yt2 - height / 2;
 						btmt2 = Yt2 + height / 2;
