@@ -197,15 +197,15 @@ namespace Talon.Controls
                     MessageBoxButtons.YesNo, MessageBoxIcon.Question, MessageBoxDefaultButton.Button2) == DialogResult.Yes)
             {
                 _surfaceFeatureList.Remove(_surfaceFeatureBeingHandled);
-                // Also drops the first matching code from the shared definitions at once, before
-                // any save.
+                // For a feature that is not new, also drops the first matching code from the shared
+                // definitions at once, before any save.
                 var mapSurfaceFeature =
                     CoreService
                         .DefinedMapObjects
                         .FirstOrDefault(o =>
                             o.FeatureCode ==
                             _surfaceFeatureBeingHandled.FeatureCode);
-                if (mapSurfaceFeature != null)
+                if (mapSurfaceFeature != null && !_surfaceFeatureBeingHandled.NewFeature)
                 {
                     CoreService.DefinedMapObjects.Remove(mapSurfaceFeature);
                 }
