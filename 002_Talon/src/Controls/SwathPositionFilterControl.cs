@@ -127,7 +127,8 @@ namespace Talon.Controls
             GpsFixFilter = gpsFixFilter;
 
             // Started only once; a second LoadData after the views exist does not rebuild them.
-            if (!backgroundWorker1.IsBusy && SwathControlList.Count == 0)
+            // Before Load, the Load handler starts it instead.
+            if (FormLoaded && !backgroundWorker1.IsBusy && SwathControlList.Count == 0)
                 backgroundWorker1.RunWorkerAsync();
             // Enabled only after the spin edit is set, so loading the stored distance fires
             // neither the refilter nor MinimumDistanceChangedEvent.
@@ -343,8 +344,7 @@ namespace Talon.Controls
             var gpsValidFixVals = (int[])Enum.GetValues(typeof(Core.GpsFixLevelsEnum));
             GpsFixColors = CreateGpsFixColors(gpsValidFixVals.Length);
             labelControlMinimumDistance.Text = Language.MinimumDistanceBetweenPoints_Text + " (" + Core.Constants.DistanceUnitStringMeterOrFeet + ")";
-            // A worker started earlier from LoadData built nothing because FormLoaded was still
-            // false, so the load runs again here.
+            // LoadData does not start the worker before Load, so the load starts here.
             if (Project != null)
                 backgroundWorker1.RunWorkerAsync();
         }
@@ -385,7 +385,7 @@ namespace Talon.Controls
             var swath = (SwathPositionViewControl)sender;
             // The scale runs to the longest swath still in use; views and scale are redrawn only
             // when that length changes.
-            double max = (SwathControlList.Where(o => o.FilterResult != null && o.FilterResult.Use).Select(o => o.SwathDistance).Max());
+            double max = (SwathControlList.Where(o => o.FilterResult != null && o.FilterResult.Use).Select(o => o.SwathDistance).DefaultIfEmpty(0).Max());
             if (distanceScaleControl1.DistanceTo != max)
             {
                 foreach (var o in SwathControlList)
@@ -515,6 +515,8 @@ namespace Talon.Controls
 
         private void panelSwathControls_Scroll(object sender, XtraScrollEventArgs e)
         {
+            // The scrolling panel moves its views, so their Top is already relative to the visible
+            // area and the range starts at this control's own (unscrolled) offset.
             SwathPositionViewControl.VisibleRangeYdirection = new int[] { this.VerticalScroll.Value, this.VerticalScroll.Value + this.Height };
         }
         #endregion
