@@ -148,8 +148,11 @@ namespace Talon.Controls
                 }
                 // cd is non-null here, since an empty message means the open step gave data.
                 if (string.IsNullOrEmpty(MessageToPrintInCanvas))
+                {
                     FilterResult = coordinateList = CoordinateHelper.CreatePositionsForNoPositionSystem(swathNumber, cd!, 
                         project.ProjectStatus.ArraySizeAndPosition.Width, (uint)cd!.LastTracesNumber, out error);
+                    ApplyFilters();
+                }
             }
             else
             {
@@ -465,7 +468,7 @@ namespace Talon.Controls
                         if (coordinateTraces != null && coordinateTraces.CoordinateTraceList.Count > 1)
                         {
                             // First draw available data
-                            double widthPerMeter = ((int)Math.Ceiling(SwathDistance / PlotDistance * (Width - widthForColumns - FrameThickness - Padding.Horizontal))) / PlotDistance;
+                            double widthPerMeter = ((int)Math.Ceiling(SwathDistance / PlotDistance * (Width - widthForColumns - FrameThickness - Padding.Horizontal))) / SwathDistance;
                             double distanceToPosition = 0;
                             int xpositionForPlot = 0;
                             if (Project.PositioningSystem != PositioningSystemEnum.GPS)
