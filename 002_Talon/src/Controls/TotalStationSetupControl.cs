@@ -174,7 +174,7 @@ namespace Talon.Controls
             DevExpress.XtraGrid.Views.Grid.ViewInfo.GridHitInfo hi = this.gridView1.CalcHitInfo(pt);
 
             // We only want to focus on a specific column of the selected row so let's see if we have hit one.
-            if (hi.InRow)
+            if (hi.InRow && hi.Column != null)
             {
                 GridColumn column = hi.Column;
 
