@@ -178,7 +178,7 @@ namespace Talon.Controls
             }
         }
 
-        private int ChannelWidth => Math.Max(Width / TotalChannels, 140);
+        private int ChannelWidth => Math.Max(Width / Math.Max(TotalChannels, 1), 140);
 
         public override void CleanUp()
         {
@@ -303,7 +303,7 @@ namespace Talon.Controls
             if (LayoutRefreshNeeded)
             {
                 LayoutRefreshNeeded = false;
-                var extraWidth = Width % this.TotalChannels;
+                var extraWidth = Width % Math.Max(this.TotalChannels, 1);
 
                 if (Width < ChannelWidth * TotalChannels)
                 {
@@ -423,6 +423,7 @@ namespace Talon.Controls
 
                 if (_zeroLevelCalibrationOngoing)
                 {
+                    ReceiverManager.EnableKeepAliveChecks = keepAliveEnabled;
                     return;
                 }
 
@@ -458,7 +459,7 @@ namespace Talon.Controls
                 }
 
 
-                await Task.Run(() =>
+                var adjustTask = Task.Run(() =>
                 {
                     Dictionary<IChannelData, (bool, int, uint)> resultPerChannel = new Dictionary<IChannelData, (bool, int, uint)>();
 
@@ -521,8 +522,10 @@ namespace Talon.Controls
                     }
 
                     _zeroLevelCalibrationOngoing = false;
-                }).ContinueWith(x =>
+                });
+                await adjustTask.ContinueWith(x =>
                 {
+                    _zeroLevelCalibrationOngoing = false;
                     // Make sure to restore stacking
                     foreach (var item in stacksPerReceiver)
                     {
@@ -534,6 +537,7 @@ namespace Talon.Controls
                 ReceiverManager.EnableKeepAliveChecks = keepAliveEnabled;
 
                 timer1.Start();
+                await adjustTask;
             }
         }
 
@@ -569,81 +573,87 @@ namespace Talon.Controls
 
         private async Task TrigTraceForAllChannelsAsync(CancellationToken token)
         {
-            if (Interlocked.Increment(ref lockTrigPulse) == 1)
+            try
             {
-                if (!_zeroLevelCalibrationOngoing)
+                if (Interlocked.Increment(ref lockTrigPulse) == 1)
                 {
-                    if (((int)MainForm._debugLogLevel & TraceTriggerLogFlag) != 0)
+                    if (!_zeroLevelCalibrationOngoing)
                     {
-                        Logger.WriteLog(LogLevelEnum.Info, string.Format("Trig trace for all channels"));
-                    }
-
-                    await Task.Run(() =>
-                    {
-                        byte channel = 0;
-                        IReceiverInfo ri = null;
-                        do
+                        if (((int)MainForm._debugLogLevel & TraceTriggerLogFlag) != 0)
                         {
-                            for (int i = 0; i < Project.ReceiverList.Count; i++)
+                            Logger.WriteLog(LogLevelEnum.Info, string.Format("Trig trace for all channels"));
+                        }
+
+                        await Task.Run(() =>
+                        {
+                            byte channel = 0;
+                            IReceiverInfo ri = null;
+                            do
                             {
-                                ri = Project.ReceiverList[i];
-                                if (!token.IsCancellationRequested && ri.Status.ConnectionStatus == ChannelStatusEnum.Connected)
+                                for (int i = 0; i < Project.ReceiverList.Count; i++)
                                 {
-                                    if (ri.FirmwareVersion >= 1344274723 || ri.InternalChannelSetting == 255 || ri.InternalChannelSetting == channel)
+                                    ri = Project.ReceiverList[i];
+                                    if (!token.IsCancellationRequested && ri.Status.ConnectionStatus == ChannelStatusEnum.Connected)
                                     {
-
-                                        if (((int)MainForm._debugLogLevel & TraceTriggerLogFlag) != 0)
+                                        if (ri.FirmwareVersion >= 1344274723 || ri.InternalChannelSetting == 255 || ri.InternalChannelSetting == channel)
                                         {
-                                            Logger.WriteLog(LogLevelEnum.Info, string.Format("Trig trace for {0} channel {1}", Project.ReceiverList[i].Name, "all"));
-                                        }
 
-                                        ResultStatus trigResult;
-                                        if (ri.FirmwareVersion >= 1344274723)
-                                        {
-                                            if (!this._receiversInTestMode.Contains(ri.SerialNumberAsNumber))
+                                            if (((int)MainForm._debugLogLevel & TraceTriggerLogFlag) != 0)
                                             {
-                                                trigResult = this.ReceiverManager.TriggerPulseNewStructure(ri, true);
+                                                Logger.WriteLog(LogLevelEnum.Info, string.Format("Trig trace for {0} channel {1}", Project.ReceiverList[i].Name, "all"));
+                                            }
+
+                                            ResultStatus trigResult;
+                                            if (ri.FirmwareVersion >= 1344274723)
+                                            {
+                                                if (!this._receiversInTestMode.Contains(ri.SerialNumberAsNumber))
+                                                {
+                                                    trigResult = this.ReceiverManager.TriggerPulseNewStructure(ri, true);
+                                                }
+                                                else
+                                                {
+                                                    trigResult = new ResultStatus(0);
+                                                }
                                             }
                                             else
                                             {
-                                                trigResult = new ResultStatus(0);
+                                                trigResult = this.ReceiverManager.TriggerPulseOldStructure(ri, channel, true, out ushort receiverSerialNumber);
+                                            }
+
+                                            if (trigResult.IsError)
+                                            {
+                                                Logger.WriteLog(LogLevelEnum.Error, "Error when trigger pulse for " + Project.ReceiverList[i].Name + ":" + trigResult.Error);
                                             }
                                         }
-                                        else
-                                        {
-                                            trigResult = this.ReceiverManager.TriggerPulseOldStructure(ri, channel, true, out ushort receiverSerialNumber);
-                                        }
-
-                                        if (trigResult.IsError)
-                                        {
-                                            Logger.WriteLog(LogLevelEnum.Error, "Error when trigger pulse for " + Project.ReceiverList[i].Name + ":" + trigResult.Error);
-                                        }
+                                    }
+                                    if (_zeroLevelCalibrationPending)
+                                    {
+                                        break;
                                     }
                                 }
-                                if (_zeroLevelCalibrationPending)
-                                {
-                                    break;
-                                }
-                            }
-                            channel++;
-                        } while (ri != null && ri.FirmwareVersion < 1344274723 && channel <= 1 && !token.IsCancellationRequested && !_zeroLevelCalibrationPending);
+                                channel++;
+                            } while (ri != null && ri.FirmwareVersion < 1344274723 && channel <= 1 && !token.IsCancellationRequested && !_zeroLevelCalibrationPending);
 
-                        if (++_updateViewCheckCounter > 10 || _firstRefresh)
-                        {
-                            _firstRefresh = false;
-                            _updateViewCheckCounter = 0;
-                            foreach (var tvC in this.TraceViewControls)
+                            if (++_updateViewCheckCounter > 10 || _firstRefresh)
                             {
-                                if (!tvC.HasValidTrace)
+                                _firstRefresh = false;
+                                _updateViewCheckCounter = 0;
+                                foreach (var tvC in this.TraceViewControls)
                                 {
-                                    tvC.FetchAndPrintTrace();
+                                    if (!tvC.HasValidTrace)
+                                    {
+                                        tvC.FetchAndPrintTrace();
+                                    }
                                 }
                             }
-                        }
-                    }, token);
+                        }, token);
+                    }
                 }
             }
-            Interlocked.Decrement(ref lockTrigPulse);
+            finally
+            {
+                Interlocked.Decrement(ref lockTrigPulse);
+            }
         }
 
         private void UpdateSelectedState(SingleTraceViewControl view)
