@@ -225,7 +225,7 @@ namespace Talon.DialogBoxes
             {
                 // Add this to make sure this code is thread safe.
                 if (taskCommand != null)
-                    taskCommand.Wait();
+                    ((IAsyncResult)taskCommand).AsyncWaitHandle.WaitOne();
 
                 // All hardware traffic runs on a pool thread. Grid updates from inside it must go
                 // through RefreshDataBinding, which marshals to the UI thread.
@@ -389,7 +389,7 @@ namespace Talon.DialogBoxes
                             if (debugCommandType == DebugCommandTypeEnum.LeftMost)
                                 arg = QuadaLor.Core.ByteOrderManager.ToBigEndian(receiver.LeftMostReceiver ? 0x02u : 0x03u);
                             else
-                                arg = QuadaLor.Core.ByteOrderManager.ToBigEndian(receiver.LeftMostReceiver ? 0x01u : 0x03u);
+                                arg = QuadaLor.Core.ByteOrderManager.ToBigEndian(receiver.RightMostReceiver ? 0x01u : 0x03u);
                             var resLeftMost = this.ReceiverManager.PerformCommand(receiver.Receiver, QuadaLor.Core.CommandGroupEnum.ARRAY_DETECTION, QuadaLor.Core.CommandWithGroupsEnum.ARRAY_DETECTION_ANTENNA_POSITION, QuadaLor.Core.AnswerWaitModeEnum.Wait,arg);
 
                             // Sending 2 to request the status of leftmost/rightmost
@@ -413,7 +413,15 @@ namespace Talon.DialogBoxes
                             break;
                     }
                 });
-                await taskCommand;
+                try
+                {
+                    await taskCommand;
+                }
+                finally
+                {
+                    Interlocked.Decrement(ref this.lockDataRefresh);
+                }
+                return;
             }
             Interlocked.Decrement(ref this.lockDataRefresh);
         }
@@ -808,9 +816,22 @@ namespace Talon.DialogBoxes
                 {
                     updateTimer.Enabled = false;
                     updateTimer.Stop();
+                    updateTimer.Dispose();
                 }
                 updateTimer = null;
             }
+        }
+
+        /// <summary>
+        /// Closing with auto update on stops the timer: the dialog is shown with ShowDialog and
+        /// not disposed, so Dispose alone would leave it refreshing the hardware.
+        /// </summary>
+        protected override void OnFormClosed(FormClosedEventArgs e)
+        {
+            updateTimer?.Stop();
+            updateTimer?.Dispose();
+            updateTimer = null;
+            base.OnFormClosed(e);
         }
 
         private void UpdateTimer_Elapsed(object sender, ElapsedEventArgs e)
@@ -848,6 +869,12 @@ namespace Talon.DialogBoxes
             if (disposing && (components != null))
             {
                 components.Dispose();
+            }
+            if (disposing && (updateTimer != null))
+            {
+                updateTimer.Stop();
+                updateTimer.Dispose();
+                updateTimer = null;
             }
             base.Dispose(disposing);
         }
