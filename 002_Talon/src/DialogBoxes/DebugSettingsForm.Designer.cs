@@ -46,6 +46,10 @@ namespace Talon.DialogBoxes
         private void DebugSettingsForm_Load(object sender, EventArgs e)
         {
             _checkBoxSettings = new BitVector32(Properties.Settings.Default.DebugSettings);
+            checkEditRadargramDisabled.Checked = _checkBoxSettings[Helper.RadarGramDisabledFlag];
+            checkEditMapDisabled.Checked = _checkBoxSettings[Helper.MapDisabledFlag];
+            checkEditNoWheelPositionFromTrace.Checked = _checkBoxSettings[Helper.NoWheelPosFromTraceFlag];
+            checkEditWriteTraceAndWheelTicks.Checked = _checkBoxSettings[Helper.WriteTraceAndWheelTicksFlag];
             var debugLoggingLevelsArray =
                 (QuadaLor.Core.DebugLoggingLevelsEnum[])Enum.GetValues(
                     typeof(QuadaLor.Core.DebugLoggingLevelsEnum));
