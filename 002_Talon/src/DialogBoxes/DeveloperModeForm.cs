@@ -55,8 +55,12 @@ namespace Talon.DialogBoxes
 
 			var mode = (ReceiverConfigurationModeEnum)Settings.Default.ReceiverMode;
 			// If the saved mode is not in the list, such as Mixed when mixed channels are not
-			// allowed, no item matches and ReceiverMode then casts a null SelectedValue.
+			// allowed, no item matches and the Normal mode is selected instead.
 			this.comboBoxReceiverMode.SelectedValue = mode;
+			if (this.comboBoxReceiverMode.SelectedValue == null)
+			{
+				this.comboBoxReceiverMode.SelectedValue = ReceiverConfigurationModeEnum.Normal;
+			}
 
 			this.checkEditAllowMeasureWithoutPosition.Checked = Settings.Default.AllowMeasureWithoutPositioning;
 		}
