@@ -203,7 +203,8 @@ namespace Talon.DialogBoxes
             var button = sender as CheckButtonControl;
 
             // NB this does not operate on a radio group. So for now we only pass the value back if this is checked
-            if (button.Checked)
+            // Click and CheckedChanged both arrive for one selection, so the second is skipped.
+            if (button.Checked && !(DialogResult == DialogResult.OK && clickedButtonValue == button.Tag as string))
             {
                 clickedButtonValue = button.Tag as string;
                 SelectedEvent?.Invoke(this, clickedButtonValue);
