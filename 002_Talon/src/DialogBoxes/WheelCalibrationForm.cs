@@ -108,6 +108,7 @@ namespace Talon.DialogBoxes
                             if (Project.PositioningSystem == PositioningSystemEnum.None)
                             {
                                 mode = ModeEnum.CalibrationWithManualDistance;
+                                break;
                             }
                             spinEditDistance.Properties.TextEditStyle = TextEditStyles.HideTextEditor;
                             spinEditDistance.Properties.Buttons[0].Visible = false;
@@ -185,10 +186,10 @@ namespace Talon.DialogBoxes
 
         private void SetWheelTicks(int ticks)
         {
-            if (wheelTicks != ticks)
+            if (wheelTicks != ticks || !_wheelTicksReceived)
             {
                 wheelTicks = ticks;
-                // The first tick count that differs from the stored one becomes the origin. Later
+                // The first tick count read becomes the origin. Later
                 // counts are measured against it, so the dial starts at zero wherever the counter
                 // stood when the dialog opened.
                 if (!_wheelTicksReceived)
