@@ -163,7 +163,7 @@ namespace Talon
                 if (tmpLine != null) break;
             }
 
-            if (streamReader.EndOfStream == false)
+            if (line != null)
             {
                 string[] words = line.Split(':');
                 if (words.Length == 2 && words[0].Trim().ToUpper() == key)
@@ -528,7 +528,7 @@ namespace Talon
                         }
                     }
 
-                    streamReader.Close();
+                    streamReader?.Close();
                 }
             }
             catch (Exception ex)
