@@ -161,10 +161,8 @@ public partial class MainFormRS : RibbonForm, ICommandController, IProcessSettin
                     var point = StatusBar.PointToScreen(barStaticItemSwathNumber.Links[0].Bounds.Location);
 
                     // We want the tool tip to appear ABOVE the field and not below it
-                    toolTipController1.CalcSize += (object sender, ToolTipControllerCalcSizeEventArgs e) =>
-                    {
-                        e.Position = new System.Drawing.Point(e.Position.X, e.Position.Y - e.Size.Height);
-                    };
+                    toolTipController1.CalcSize -= ToolTipController1_CalcSizeAbove;
+                    toolTipController1.CalcSize += ToolTipController1_CalcSizeAbove;
 
                     barStaticItemSwathNumber.SuperTip = _swathInfoToolTip;
                     toolTipController1.ShowHint(argsShow, point);
@@ -178,6 +176,11 @@ public partial class MainFormRS : RibbonForm, ICommandController, IProcessSettin
         }
     }
 
+
+    private void ToolTipController1_CalcSizeAbove(object sender, ToolTipControllerCalcSizeEventArgs e)
+    {
+        e.Position = new System.Drawing.Point(e.Position.X, e.Position.Y - e.Size.Height);
+    }
 
     private void ShowTraceDialog()
     {
@@ -690,13 +693,16 @@ public partial class MainFormRS : RibbonForm, ICommandController, IProcessSettin
 
                         // The receiver manager level is rebuilt from zero with only bits 1, 2, 4,
                         // 16 and 1024 of the chosen level, so other bits are never passed to it.
-                        _raptorManager.DebugLogLevel = DebugLoggingLevelsEnum.NoLogging;
+                        if (_raptorManager != null)
+                        {
+                            _raptorManager.DebugLogLevel = DebugLoggingLevelsEnum.NoLogging;
 
-                        _raptorManager.DebugLogLevel |= (DebugLoggingLevelsEnum)((int)MainForm._debugLogLevel & 1);
-                        _raptorManager.DebugLogLevel |= (DebugLoggingLevelsEnum)((int)MainForm._debugLogLevel & 1024);
-                        _raptorManager.DebugLogLevel |= (DebugLoggingLevelsEnum)((int)MainForm._debugLogLevel & 16);
-                        _raptorManager.DebugLogLevel |= (DebugLoggingLevelsEnum)((int)MainForm._debugLogLevel & 4);
-                        _raptorManager.DebugLogLevel |= (DebugLoggingLevelsEnum)((int)MainForm._debugLogLevel & 2);
+                            _raptorManager.DebugLogLevel |= (DebugLoggingLevelsEnum)((int)MainForm._debugLogLevel & 1);
+                            _raptorManager.DebugLogLevel |= (DebugLoggingLevelsEnum)((int)MainForm._debugLogLevel & 1024);
+                            _raptorManager.DebugLogLevel |= (DebugLoggingLevelsEnum)((int)MainForm._debugLogLevel & 16);
+                            _raptorManager.DebugLogLevel |= (DebugLoggingLevelsEnum)((int)MainForm._debugLogLevel & 4);
+                            _raptorManager.DebugLogLevel |= (DebugLoggingLevelsEnum)((int)MainForm._debugLogLevel & 2);
+                        }
                     }
                 }
                 break;
