@@ -374,7 +374,7 @@ namespace Talon
 
 
             //Clean up last Views
-            switch (_currentViewType)
+            switch (newView != _currentViewType ? _currentViewType : MainViewEnum.None)
             {
                 case MainViewEnum.ChannelView:
                     _channelViewControl.Visible = false;
@@ -705,6 +705,7 @@ namespace Talon
                 {
                     case ToolTypeEnum.ProjectOverviewTools:
                         ((MeasurePanelControl)_toolControl).ToolMode = MeasurePanelControl.ModeEnum.CurrentProjectSettings;
+                        ((MeasurePanelControl)_toolControl).CommandRequested -= MainForm_MeasurePanelCommandRequested;
                         ((MeasurePanelControl)_toolControl).CommandRequested += MainForm_MeasurePanelCommandRequested;
 
                         if (control != null)
