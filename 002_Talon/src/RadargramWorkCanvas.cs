@@ -134,7 +134,7 @@ public class RadargramWorkCanvas
             ScrollCanvas( -scrollAmount );
             if( scrollAmount < TotalWidth )
             {
-                area.Offset( scrollAmount, 0 );
+                area.Offset( -scrollAmount, 0 );
                 if( area.X < 0 )
                 {
                     area.X = 0;
@@ -418,6 +418,7 @@ public class RadargramWorkCanvas
                 // moves.
                 if( numberOfTraces - overhang < 0 )
                 {
+                    StartTraceNumber -= overhang;
                     overhang = 0;
                     amount = 0;
                 }
