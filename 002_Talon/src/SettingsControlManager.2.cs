@@ -112,7 +112,7 @@ namespace Talon
 			}
 
 			// Layout is suspended while groups are added and resumed at the end of the method. The
-			// early return in the receiver case leaves it suspended.
+			// early return in the receiver case resumes it before returning.
 			container.SuspendLayout();
 
 			int widthForGroupContainers = container.WidthForContainerControl;
@@ -723,6 +723,7 @@ namespace Talon
 							}
 							else
 							{
+								container.ResumeLayout();
 								return null; // The settings are created but not displayed, so the error is not shown
 							}
 						}
