@@ -85,11 +85,11 @@ namespace Talon
                         overlayForm.BackColor = System.Drawing.Color.Black;
 
                         overlayForm.Size = displayInfo.ControlWhereToDisplay.Size;
-                        // A host without a parent is positioned through PointToClient, any other
+                        // A host without a parent is positioned at its own screen location, any other
                         // host through its parent's PointToScreen, so the dimmed form covers the
                         // host on screen.
                         overlayForm.Location = displayInfo.ControlWhereToDisplay.Parent == null
-                            ? displayInfo.ControlWhereToDisplay.PointToClient(displayInfo.ControlWhereToDisplay.Location)
+                            ? displayInfo.ControlWhereToDisplay.Location
                             : displayInfo.ControlWhereToDisplay.Parent.PointToScreen(displayInfo.ControlWhereToDisplay.Location);
                         overlayForm.ShowInTaskbar = false;
                         _overlayForm = overlayForm;
