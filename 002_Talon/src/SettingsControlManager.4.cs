@@ -214,7 +214,7 @@ namespace Talon
                     return Resources.NoneTextWithSymbols_Text;
 
                 case "WheelIntervalSetting":
-                    return string.Format("{0:N3}", RaptorData.Utility.ConvertToMeterFromMeterOrInch(_unitSystem, Project.TriggerDistanceInMetersForWheel));
+                    return string.Format("{0:N3}", RaptorData.Utility.ConvertToMeterOrInchFromMeters(_unitSystem, Project.TriggerDistanceInMetersForWheel));
 
                 case "WheelCalibrationSetting":
                     WheelInfo wheelInfoCalibration = (WheelInfo)objectWithSetting;
