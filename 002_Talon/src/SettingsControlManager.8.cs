@@ -663,13 +663,15 @@ namespace Talon
 								surfaceFeature.FeatureCode = textEntryForm.TextEntered;
 								break;
 							case "SurfaceFeatureSymbol":
-								// An empty entry for the symbol throws here, because there is no
-								// first character to read.
-								surfaceFeature.Symbol = textEntryForm.TextEntered[0];
+								// An empty entry for the symbol keeps the current symbol, because
+								// there is no first character to read.
+								if (!string.IsNullOrEmpty(textEntryForm.TextEntered))
+									surfaceFeature.Symbol = textEntryForm.TextEntered[0];
 								break;
 						}
 
-						((BaseSettingControl)sender).CurrentValue = textEntryForm.TextEntered;
+						// The symbol shows the symbol kept, also after an empty entry.
+						((BaseSettingControl)sender).CurrentValue = clickEventArgs.Identifier == "SurfaceFeatureSymbol" ? surfaceFeature.Symbol.ToString() : textEntryForm.TextEntered;
 					}
 
 					SettingControlLocationRequest();
