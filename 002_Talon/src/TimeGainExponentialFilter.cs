@@ -47,8 +47,8 @@ namespace Talon
                 if (this.gain != value)
                 {
                     this.gain = value;
-                    // Uses the current Samples and SamplingFrequency, so UpdateFilterSettings has
-                    // no effect until Gain changes again.
+                    // Uses the current Samples and SamplingFrequency; UpdateFilterSettings
+                    // rebuilds an existing mask with the new values.
                     CreateMask(this.gain, this.Samples);
                 }
             }
@@ -146,6 +146,10 @@ namespace Talon
         {
             this.Samples = samples;
             this.SamplingFrequency = samplingFrequency;
+            if (FilterMask != null)
+            {
+                CreateMask(this.gain, this.Samples);
+            }
         }
 
         public override string ToString()
