@@ -110,9 +110,12 @@ namespace Talon.ViewModels
                         {
                             // Both defaults are read before the placement type is overwritten
                             // below. Swapping the order would look up the new type twice.
-                            var oldProp = defViewModel.PropertiesPerPlacementType[(int)this.baseList.ArrayPlacementType];
-                            var newProp = defViewModel.PropertiesPerPlacementType[(int)value];
-                            newSeparation = ChannelSeparationForNewSettings(oldProp, newProp);
+                            var oldProp = defViewModel[this.baseList.ArrayPlacementType];
+                            var newProp = defViewModel[value];
+                            if (oldProp != null && newProp != null)
+                            {
+                                newSeparation = ChannelSeparationForNewSettings(oldProp, newProp);
+                            }
                         }
                     }
 
@@ -208,7 +211,7 @@ namespace Talon.ViewModels
 
                         if (defViewModel != null)
                         {
-                            var prop = defViewModel.PropertiesPerPlacementType[(int)this.baseList.ArrayPlacementType];
+                            var prop = defViewModel[this.baseList.ArrayPlacementType];
 
                             if (prop != null)
                             {
