@@ -322,10 +322,10 @@ namespace RaptorData
                             // A trace that does not fit in what is left of the buffer is partly
                             // copied now. Its copied length is kept in remainder, and the next
                             // read fills the rest from the start of the new buffer.
-                            if (traceSize > bufferSize)
+                            if (traceSize - remainder > bufferSize)
                             {
-                                td.CopyDataToTraceArray(buffer, indBufferRead, 0, bufferSize);
-                                remainder = bufferSize;
+                                td.CopyDataToTraceArray(buffer, indBufferRead, remainder, bufferSize);
+                                remainder += bufferSize;
                             }
                             else
                             {
@@ -389,12 +389,17 @@ namespace RaptorData
 
                 var fileStream = new BufferedStream(DataFileHandle);
 
-                // The buffer holds endIndex - startIndex + 1 whole traces. A single Read may
-                // return fewer bytes than asked, and the return count is not checked, so the tail
-                // can stay zero.
+                // The buffer holds endIndex - startIndex + 1 whole traces. Reads repeat until the
+                // buffer is full or the file ends, and a short file is reported as an error.
                 ret = new byte[samples * bitMode / 8 * (endIndex - startIndex + 1)];
 
-                DataFileHandle.Read(ret, 0, ret.Length);
+                var totalRead = 0;
+                int readNow;
+                while (totalRead < ret.Length &&
+                       (readNow = DataFileHandle.Read(ret, totalRead, ret.Length - totalRead)) > 0)
+                    totalRead += readNow;
+                if (totalRead < ret.Length)
+                    error = $"Data file {fileName} does not contain enough traces!";
             }
             catch (Exception ex)
             {
@@ -468,9 +473,11 @@ namespace RaptorData
                 }
 
                 var remainingTracesInBuffer = _cachedTracesUntilWritten.Count;
-                // Traces are removed from the cache even when the write failed, so a Retry result
-                // does not keep them for another attempt.
-                _cachedTracesUntilWritten.RemoveRange(0, tracesToBeWritten);
+                // A failed write keeps its traces for the flush that follows it (null list, which
+                // ChannelData sends before it closes the file); that flush removes them whatever
+                // its result, so the cache stays bounded once the file is closed.
+                if (traces == null || (ret != WriteTraceResultEnum.Failed && ret != WriteTraceResultEnum.FailedAndLastTrace))
+                    _cachedTracesUntilWritten.RemoveRange(0, tracesToBeWritten);
             }
 
             return ret;
