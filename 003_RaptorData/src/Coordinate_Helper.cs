@@ -134,7 +134,7 @@ namespace RaptorData
             // First we need to locate all the positions that have multiple positions for the same trace and create a mean value position
             List<uint> fixPointsList = coordinateList
                 .GroupBy(x => x.TraceNumber)
-                .Where(g => g.Count() > 1)
+                .Where(g => g.Key != 0 && g.Count() > 1)
                 .Select(y => y.Key)
                 .ToList();
 
