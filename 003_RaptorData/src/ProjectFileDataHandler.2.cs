@@ -590,6 +590,7 @@ namespace RaptorData
                     TotalStationSetup totalStationInfo = null;
                     for(fileNumber = 0; fileNumber < fileList.Length; fileNumber++)
                     {
+                         reader?.Close();
                          reader = new StreamReader(fileList[fileNumber]);
                          int state = 0;
                         int version = 0;
@@ -707,13 +708,13 @@ namespace RaptorData
                                                 }
                                                 // For version 0 rows, X and Y are swapped. The unit
                                                 // conversion runs only when the total station unit
-                                                // system is Metric.
+                                                // system is not Metric.
                                                 if (version == 0)
                                                 {
                                                     // total station unit file written in ft, flip X- and Y- Values
                                                     (referencePoint.Y, referencePoint.X) = (referencePoint.X, referencePoint.Y);
                                                     // and convert from feet to meters
-                                                    if (_project.UnitSystemForTotalStation == UnitSystemEnum.Metric)
+                                                    if (_project.UnitSystemForTotalStation != UnitSystemEnum.Metric)
                                                     {
                                                         referencePoint.X = CoreService.ConvertToMeterFromMeterOrFeet(_project.UnitSystemForTotalStation, referencePoint.X);
                                                         referencePoint.Y = CoreService.ConvertToMeterFromMeterOrFeet(_project.UnitSystemForTotalStation, referencePoint.Y);
