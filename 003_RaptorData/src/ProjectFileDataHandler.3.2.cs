@@ -513,6 +513,7 @@ namespace RaptorData
                     TotalStationSetup tss = null;
                     for (fileI = 0; fileI < refFiles.Length; fileI++)
                     {
+                        if (sr != null) sr.Close();
                         sr = new StreamReader(refFiles[fileI]);
                         int step = 0;
                         int intTemp = 0;
@@ -654,6 +655,7 @@ namespace RaptorData
                                         {
                                             newRef.X = CoreService.ConvertToMeterFromMeterOrFeet(_project.UnitSystemForTotalStation, newRef.X);
                                             newRef.Y = CoreService.ConvertToMeterFromMeterOrFeet(_project.UnitSystemForTotalStation, newRef.Y);
+                                            newRef.Z = CoreService.ConvertToMeterFromMeterOrFeet(_project.UnitSystemForTotalStation, newRef.Z);
 
                                         }
                                     }
