@@ -39,7 +39,7 @@ namespace RaptorData
 
         /// <summary>
         /// A null nmea only flushes the cache. Otherwise sentences are collected and written in
-        /// batches of 20, joined by CRLF, and the stream is flushed after each batch.
+        /// batches of 20, each ending in CRLF, and the stream is flushed after each batch.
         /// </summary>
         public void WriteGpsRaw(string nmea)
         {
@@ -55,7 +55,7 @@ namespace RaptorData
                         }
                         if (nmea == null || _cachedGpsRawData.Count >= 20)
                         {
-                            _gpsRawDataFileHandle.Write(string.Join("\r\n", _cachedGpsRawData));
+                            _gpsRawDataFileHandle.Write(string.Concat(_cachedGpsRawData.Select(s => s + "\r\n")));
                             _gpsRawDataFileHandle.Flush();
                             _cachedGpsRawData.Clear();
                         }
@@ -230,6 +230,7 @@ namespace RaptorData
                 }
             }
 
+            var featuresError = error;
             // Then also handle saving of map object definitions in (new) format
             if (objectList != null && objectList.Count > 0)
             {
@@ -292,8 +293,10 @@ namespace RaptorData
                 }
             }
 
-            // error holds the last failure, which may come from the features step or the
+            // error holds the features failure if there was one, otherwise the last failure of the
             // definitions step.
+            if (!string.IsNullOrEmpty(featuresError))
+                error = featuresError;
             return (string.IsNullOrEmpty(error));
         }
 
@@ -335,8 +338,10 @@ namespace RaptorData
                 psStream.WriteLine(string.Format("PURPOSE:ReceiverMeasure"));
                 psStream.WriteLine(string.Format($"WHEEL TRIGGER RESOLUTION MODE:{_project.WheelTriggerResolutionMode}"));
             }
-            catch (IOException)
+            catch (IOException ex)
             {
+                errorReturn.SetError(ErrorCodes.ProjectSettingsCouldNotBeWritten, ex.Message);
+                _logger.WriteLog(LogLevelEnum.Error, "Could not write to project setting file. Error:" + ex.Message, ex);
             }
             catch (Exception ex)
             {
@@ -451,7 +456,7 @@ namespace RaptorData
                             _cachedTraceAndBatteryLevelData.Add((trace, batteryVoltage));
                         if (trace == 0 || _cachedTraceAndBatteryLevelData.Count >= 200)
                         {
-                            _traceAndBatteryLevelFileHandle.Write(string.Join("\r\n", _cachedTraceAndBatteryLevelData.Select(o => $"{o.trace}\t{o.batteryVoltage}")));
+                            _traceAndBatteryLevelFileHandle.Write(string.Concat(_cachedTraceAndBatteryLevelData.Select(o => $"{o.trace}\t{o.batteryVoltage}\r\n")));
                             _traceAndBatteryLevelFileHandle.Flush();
                             _cachedTraceAndBatteryLevelData.Clear();
                         }
@@ -478,7 +483,7 @@ namespace RaptorData
                             _cachedTraceAndWheelTicksData.Add((trace, wheelTicks));
                         if (trace == 0 || _cachedTraceAndWheelTicksData.Count >= 200)
                         {
-                            _traceAndWheelTicksFileHandle.Write(string.Join("\r\n", _cachedTraceAndWheelTicksData.Select(o => $"{o.trace}\t{o.wheelTicks}")));
+                            _traceAndWheelTicksFileHandle.Write(string.Concat(_cachedTraceAndWheelTicksData.Select(o => $"{o.trace}\t{o.wheelTicks}\r\n")));
                             _traceAndWheelTicksFileHandle.Flush();
                             _cachedTraceAndWheelTicksData.Clear();
                         }
@@ -523,7 +528,7 @@ namespace RaptorData
                     // The cache is written in batches of 30 entries, or at once when the master
                     // receiver reports a pending stop, so the last partial batch still reaches the
                     // file.
-                    if (_cachedTracesForTotalStationWritten.Count >= 30 || _project.Receivers[_project.Receivers.ArrayInformation[0].MasterReceiverIndex].Status.StopMeasurePending)
+                    if (_cachedTracesForTotalStationWritten.Count >= 30 || (_project.Receivers.ArrayInformation.Count > 0 && _project.Receivers.ArrayInformation[0].MasterReceiverIndex >= 0 && _project.Receivers[_project.Receivers.ArrayInformation[0].MasterReceiverIndex].Status.StopMeasurePending))
                     {
                         for (var i = 0; i < _cachedTracesForTotalStationWritten.Count; i++)
                         {
@@ -718,6 +723,12 @@ namespace RaptorData
                             // written to the file in batches of 200, or early when the master
                             // receiver has a stop pending.
                             WriteTraceNumberAndTime(traceTimeList[i].TraceNumber, traceTimeList[i].Time);
+                        }
+                        lock (_lockFileWriteLockForTraceAndTime)
+                        {
+                            foreach (var cached in _cachedTracesNumberAndTimeWritten)
+                                _traceInfoFileHandle.WriteLine(string.Format($"{cached.TraceNumber}{'\t'}{cached.Time.ToString("yyyy-MM-dd")}{'\t'}{cached.Time.ToString("HH:mm:ss:fff", CultureInfo.InvariantCulture)}"));
+                            _cachedTracesNumberAndTimeWritten.Clear();
                         }
                     }
                     catch (Exception ex)
