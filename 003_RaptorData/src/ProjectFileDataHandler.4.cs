@@ -68,6 +68,10 @@ namespace RaptorData
                 {
                     error = ex.Message;
                 }
+                catch (Exception ex)
+                {
+                    error = ex.Message;
+                }
                 if (string.IsNullOrEmpty(error) && iniData != null)
                 {
                     //we'll temporarily create a channel data object, because we need to read data for it during the file data reading
@@ -379,8 +383,8 @@ namespace RaptorData
                                 break;
 
                             // Each row is parsed on its own, and only its global keys are merged.
-                            // Reading stops at the first row whose read or parse throws, and the
-                            // rows before it are kept.
+                            // Reading stops at the end of the file or at the first row whose read
+                            // or parse throws, and the rows before it are kept.
                             case ReadSettingFileMode.UntilError:
                                 iniData = new IniParser.Model.IniData();
                                 bool continueRead;
@@ -392,6 +396,10 @@ namespace RaptorData
                                     try
                                     {
                                         row = reader.ReadLine();
+                                        if (row == null)
+                                        {
+                                            break;
+                                        }
                                         oneRowIniData = iniParser.Parse(row);
                                     }
                                     catch
