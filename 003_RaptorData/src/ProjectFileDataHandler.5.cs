@@ -264,8 +264,7 @@ namespace RaptorData
 
         private OperationResult<List<ChannelHeaderData>> CreateChannelDataFromHeaderInformation(int swathNumber, out double positionPoleHeight, ProjectInfo project = null)
         {
-            // The project passed in is used for the first header only. Later channels are read
-            // with the reader's default project.
+            // The project passed in is used for every channel header of the swath.
             var actualProject = project ?? Project;
 
             var returnValue = new OperationResult<List<ChannelHeaderData>>();
@@ -308,7 +307,7 @@ namespace RaptorData
                         fileName = ConstructSwathFileName(swathNumber, channelNumber);
                         fullFileName = Path.Combine(Project.ProjectDirectory, fileName) + "." + Constants.HeaderFileExtension;
 
-                        mainChannelData = ReadHeaderFile(fullFileName, false, out error);
+                        mainChannelData = ReadHeaderFile(fullFileName, false, out error, actualProject);
 
                         if (!string.IsNullOrEmpty(error))
                         {
@@ -452,11 +451,16 @@ namespace RaptorData
             if (fileName.Length >= swathNumberStart)
             {
                 int lastIndexOfUnderscoreInFileName = fileName.LastIndexOf('_');
+                if (lastIndexOfUnderscoreInFileName <= projectNameLength)
+                {
+                    lastIndexOfUnderscoreInFileName = fileName.Length;
+                }
 
                 // The swath number is the text between the underscore after the project name and
-                // the last underscore. For project "Proj" and "Proj_007_A01", this is Substring(5,
-                // 3), which is "007", giving 7. If parsing fails, TryParse sets swathNumber to 0,
-                // so 0 means "no swath number".
+                // the last underscore (or the end of a name without one, as "Proj_007"). For
+                // project "Proj" and "Proj_007_A01", this is Substring(5, 3), which is "007",
+                // giving 7. If parsing fails, TryParse sets swathNumber to 0, so 0 means "no swath
+                // number".
                 if (!int.TryParse(fileName.Substring(projectNameLength + 1, lastIndexOfUnderscoreInFileName - projectNameLength - 1), out swathNumber))
                 {
                     _logger.WriteLog(LogLevelEnum.Warning, string.Format("The file name {0} didn't contain a swath number!", fileName));
