@@ -363,17 +363,21 @@ namespace RaptorData
 							{
 								_project.PositionPoleHeight = doubleValue;
 							}
-							// STACKS is optional. If it is missing or unreadable, the stream is
-							// moved back so the search for CHANNEL starts from the same place. The
-							// reader's internal buffer can still be ahead of this position, so
-							// this restore only holds as far as Utility.ReadValue reads from the
-							// stream.
-							var position = streamReader.BaseStream.Position;
+							// STACKS is optional. If it is missing or unreadable, the reader is
+							// rewound to the start, its buffer discarded, and read again up to
+							// POSITION POLE HEIGHT, so the search for CHANNEL starts from the same
+							// place.
 							value = Utility.ReadValue(streamReader, "STACKS");
 							if (!string.IsNullOrEmpty(value) && int.TryParse(value, out var intValue))
 								_project.StacksForSingleReceiverMode = intValue;
 							else
-								streamReader.BaseStream.Position = position;
+							{
+								streamReader.BaseStream.Position = 0;
+								streamReader.DiscardBufferedData();
+								while (!streamReader.EndOfStream && Utility.ReadValue(streamReader, "POSITION POLE HEIGHT") == null)
+								{
+								}
+							}
 							value = Utility.ReadValue(streamReader, "CHANNEL");
 							if (!string.IsNullOrEmpty(value))
 							{
