@@ -252,8 +252,10 @@ namespace RaptorData
 				_gpsRawDataFileHandle = null;
 			}
 
+			string wheelTicksFileName = null;
 			if (_traceAndWheelTicksFileHandle != null && _traceAndWheelTicksFileHandle.BaseStream != null && _traceAndWheelTicksFileHandle.BaseStream.CanWrite)
 			{
+				wheelTicksFileName = ((FileStream)_traceAndWheelTicksFileHandle.BaseStream).Name;
 				// A zero entry forces the cached wheel-tick values to be written before the handle
 				// is closed.
 				WriteTraceAndWheelTicks(0, 0);	// Push remaining values
@@ -261,8 +263,10 @@ namespace RaptorData
 				_traceAndWheelTicksFileHandle.Close();
 				_traceAndWheelTicksFileHandle = null;
 			}
+			string batteryLevelFileName = null;
 			if (_traceAndBatteryLevelFileHandle != null && _traceAndBatteryLevelFileHandle.BaseStream != null && _traceAndBatteryLevelFileHandle.BaseStream.CanWrite)
 			{
+				batteryLevelFileName = ((FileStream)_traceAndBatteryLevelFileHandle.BaseStream).Name;
 				// A zero entry forces the cached battery values to be written before the handle is
 				// closed.
 				WriteTraceAndBatteryVoltage(0, 0);		// Push remaining values
@@ -303,8 +307,8 @@ namespace RaptorData
 			}
 			else
 			{
-				// Files are deleted only if a trace handle was ever created. In a swath without
-				// GPS, the GPS and marker files are therefore left in place on discard.
+				// Trace and GPS files are deleted only if a trace handle was ever created. Marker,
+				// battery and wheel-tick files are deleted in any case.
 				if (_traceInfoFileHandle != null)
 				{
 					if (traceFileName != null && File.Exists(traceFileName))		// Written file, delete!
@@ -314,9 +318,13 @@ namespace RaptorData
 						File.Delete(gpsFileName);
 					if (gpsRawFileName != null && File.Exists(gpsRawFileName))		// Written file, delete!
 						File.Delete(gpsRawFileName);
-					if (markerFileName != null && File.Exists(markerFileName))
-						File.Delete(markerFileName);
 				}
+				if (markerFileName != null && File.Exists(markerFileName))
+					File.Delete(markerFileName);
+				if (batteryLevelFileName != null && File.Exists(batteryLevelFileName))
+					File.Delete(batteryLevelFileName);
+				if (wheelTicksFileName != null && File.Exists(wheelTicksFileName))
+					File.Delete(wheelTicksFileName);
 			}
 			_logger.WriteLog(LogLevelEnum.Info, "File handler: Swath closed: " + (status.IsSuccess ? "Success" : status.ErrorCode.ToString()));
 			return status;
