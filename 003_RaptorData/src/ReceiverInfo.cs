@@ -1007,6 +1007,10 @@ namespace RaptorData
             HardwareInfo[0] = systemVoltage;
             HardwareInfo[1] = mcuRev;
             HardwareInfo[2] = adcRev;
+            HardwareInfo[3] = highVoltageRev;
+            HardwareInfo[4] = txRev;
+            HardwareInfo[5] = ampLf;
+            HardwareInfo[6] = ampHf;
         }
 
         /// <summary>
