@@ -180,9 +180,13 @@ namespace RaptorData
                 // pair.
                 lock (locksForTSindexes[sourceTotalStationSetupIndex])
                 {
-                    if (CalculatedTransformHelpers.ContainsKey(sourceTotalStationSetupIndex))
+                    // Another source's transform may be cached meanwhile under the global lock.
+                    lock (TransformCheckLock)
                     {
-                        tstpil = CalculatedTransformHelpers[sourceTotalStationSetupIndex].FirstOrDefault(o => o.DestinationIndex == destTotalStationSetupIndex);
+                        if (CalculatedTransformHelpers.ContainsKey(sourceTotalStationSetupIndex))
+                        {
+                            tstpil = CalculatedTransformHelpers[sourceTotalStationSetupIndex].FirstOrDefault(o => o.DestinationIndex == destTotalStationSetupIndex);
+                        }
                     }
 
                     if (tstpil == null)
@@ -218,9 +222,12 @@ namespace RaptorData
             if (sourceTotalStationSetupIndex != destTotalStationSetupIndex)
             {
                 TotalStationTransformPositionInfoList tstpil = null;
-                if (CalculatedTransformHelpers.ContainsKey(sourceTotalStationSetupIndex))
+                lock (TransformCheckLock)
                 {
-                    tstpil = CalculatedTransformHelpers[sourceTotalStationSetupIndex].FirstOrDefault(o => o.DestinationIndex == destTotalStationSetupIndex);
+                    if (CalculatedTransformHelpers.ContainsKey(sourceTotalStationSetupIndex))
+                    {
+                        tstpil = CalculatedTransformHelpers[sourceTotalStationSetupIndex].FirstOrDefault(o => o.DestinationIndex == destTotalStationSetupIndex);
+                    }
                 }
 
                 if (tstpil != null)
@@ -248,9 +255,12 @@ namespace RaptorData
             if (sourceTotalStationSetupIndex != destTotalStationSetupIndex)
             {
                 TotalStationTransformPositionInfoList tstpil = null;
-                if (CalculatedTransformHelpers.ContainsKey(sourceTotalStationSetupIndex))
+                lock (TransformCheckLock)
                 {
-                    tstpil = CalculatedTransformHelpers[sourceTotalStationSetupIndex].FirstOrDefault(o => o.DestinationIndex == destTotalStationSetupIndex);
+                    if (CalculatedTransformHelpers.ContainsKey(sourceTotalStationSetupIndex))
+                    {
+                        tstpil = CalculatedTransformHelpers[sourceTotalStationSetupIndex].FirstOrDefault(o => o.DestinationIndex == destTotalStationSetupIndex);
+                    }
                 }
 
                 if (tstpil != null)
