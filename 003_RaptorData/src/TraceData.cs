@@ -415,7 +415,7 @@ namespace RaptorData
             int index, v;
             int samples, lastValue, sample;
             sbyte z, lastSlope;
-            bool quit;
+            bool quit, leftPeak = false;
             var kSamples = 0;
             do
             {
@@ -454,10 +454,13 @@ namespace RaptorData
                                 if (direction == 0)
                                 {
                                     if (dir < 0)
+                                    {
+                                        leftPeak = true;
                                         break;
+                                    }
                                     // On the second pass of a two-way search, the nearer of the
                                     // two peaks wins; ties go to the left peak.
-                                    if (samples < kSamples || kSamples == 0)
+                                    if (!leftPeak || samples < kSamples)
                                         return index - dir;
                                     return original - (kSamples - 1);
                                 }
@@ -488,7 +491,9 @@ namespace RaptorData
             if (samples == 0 && kSamples != 0) return original - (kSamples - 1);
 
             index = (int) Math.Ceiling(fromSample);
-            return index - kSamples;
+            // The left peak lies one sample nearer than the left pass went; without one, the
+            // search ends where the left pass stopped.
+            return leftPeak ? index - (kSamples - 1) : index - kSamples;
         }
 
         /// <summary>
@@ -520,9 +525,17 @@ namespace RaptorData
                         return Tuple.Create(z.Index, (int) z.Obj);
                     }
 
-                    // For 32-bit samples startSample and maxSamplesToCheck are ignored and the
-                    // absolute type returns the largest signed value, not the largest magnitude.
-                    return Tuple.Create(Array.IndexOf(Samples32, Samples32.Max()), Samples32.Max());
+                    // int.MinValue has no positive int, so its magnitude is taken as
+                    // int.MaxValue; the original signed value is kept for the result.
+                    var a32 = Samples32.Select((o, i) => new m<int, int, int>(i, o == int.MinValue ? int.MaxValue : Math.Abs(o), o))
+                        .Skip(startSample)
+                        .Take(maxSamplesToCheck == 0 ? Samples32.Length - startSample :
+                            startSample + maxSamplesToCheck >= Samples32.Length
+                                ? Samples32.Length - startSample
+                                : maxSamplesToCheck);
+                    var a32Max = a32.Max(o => o.AbsObj);
+                    var a32Peak = a32.FirstOrDefault(o => o.AbsObj == a32Max);
+                    return Tuple.Create(a32Peak.Index, a32Peak.Obj);
                 case PeakTypeEnum.Maximum:
                     if (Samples16 != null)
                     {
