@@ -499,7 +499,7 @@ namespace RaptorData
                 if (nextEOLIdx >= 0)
                 {
                     // The + 1 skips the one separator character that follows the key.
-                    value = text.Substring(idx + key.Length + 1, nextEOLIdx - key.Length - idx);
+                    value = text.Substring(idx + key.Length + 1, nextEOLIdx - key.Length - idx - 1);
                 }
                 else
                 {
@@ -559,13 +559,17 @@ namespace RaptorData
                 runningTasks.Add(Task.Run(() => asyncFunc.Invoke(input)));
             }
 
-            // Waits for the last batch; their return values are collected, but their error states
-            // are not checked.
+            // Waits for the last batch; their error states are checked and their return values
+            // collected in the same way.
             await Task.WhenAll(runningTasks);
 
             foreach (var completedTask in runningTasks)
             {
-                if (completedTask.Result.ReturnValue != null)
+                if (completedTask.Result.IsError && resStatus.IsSuccess)
+                {
+                    resStatus.SetError(ErrorCodesCommonEnum.GenericError, completedTask.Result.Error);
+                }
+                else if (completedTask.Result.ReturnValue != null)
                 {
                     returnValues.Add(completedTask.Result.ReturnValue);
                 }
