@@ -41,6 +41,7 @@ namespace ReceiverManager
         {
             CommandType = type;
             commandName = type.ToString().ToUpper();
+            ID = GetUniqueIDFromCommandID(type);
 
             if (parameterNames != null && parameterNames.Length > 0)
             {
