@@ -226,8 +226,8 @@ namespace ReceiverManager
             // The command process starts last, so that queued commands find every field already
             // initialised.
             StartReceiverCommandProcess();
-            // The logger is used here without a null check, even though it defaults to null.
-            _logger.WriteLog(LogLevelEnum.Info, $"Receiver manager started! Enable/use keep alive:{_enableKeepAliveChecks}/ {_shallUseKeepAlive}");
+            // The logger may be null, since it defaults to null.
+            _logger?.WriteLog(LogLevelEnum.Info, $"Receiver manager started! Enable/use keep alive:{_enableKeepAliveChecks}/ {_shallUseKeepAlive}");
         }
 
         private void Init()
@@ -301,7 +301,7 @@ namespace ReceiverManager
             {
                 if (_enableKeepAliveChecks == value)
                     return;
-                _logger.WriteLog(LogLevelEnum.Info, $"Enable keep alive changed to {value}");
+                _logger?.WriteLog(LogLevelEnum.Info, $"Enable keep alive changed to {value}");
                 // Keep-alive timestamps are reset before the flag flips, so enabling checks does
                 // not count the time they were off as a missed keep-alive.
                 foreach (var receiver in Receivers)
@@ -514,13 +514,13 @@ namespace ReceiverManager
                                     if (rec.ReceiverProductionLine == ReceiverProductionLineEnum.Master && _project.PositioningSystem == PositioningSystemEnum.GPS
                                         || rec.ReceiverProductionLine == ReceiverProductionLineEnum.Master && (_projectSettingsService == null || !_projectSettingsService.AllowMeasureWithoutPositioning))
                                     {
-                                        _logger.WriteLog(LogLevelEnum.Info, $"Initializing internal GPS for {rec.Name} - (prod line {rec.ReceiverProductionLine})");
+                                        _logger?.WriteLog(LogLevelEnum.Info, $"Initializing internal GPS for {rec.Name} - (prod line {rec.ReceiverProductionLine})");
                                         SetInternalGpsMode(rec, true);
                                     }
                                 }
 
                             if (!CheckAndAssignProjectSettingsToReceivers(out warningText))
-                                _logger.WriteLog(LogLevelEnum.Warning, "Could not set receiver properties for number of samples to use!");
+                                _logger?.WriteLog(LogLevelEnum.Warning, "Could not set receiver properties for number of samples to use!");
                         }
 
                         ScanningStateChangedEvent?.Invoke(this, value);
