@@ -199,7 +199,7 @@ namespace ReceiverManager
                                 // received.
                                 while (TriggerPulseNewStructure(channel.Receiver, true).IsError)
                                 {
-                                    if (--attempts == 0)
+                                    if (--attempts <= 0)
                                     {
                                         lastCalibrationError = "Could not trig a new trace\n";
                                         break;
@@ -296,6 +296,7 @@ namespace ReceiverManager
                             // loop is skipped. calibrationComplete then acts as a done flag that
                             // the later error check can clear.
                             calibrationComplete = true;
+                            lastCalibrationError = lastCalibrationError ?? "No signal found for auto-calibration!";
                         }
                     }
 
@@ -480,14 +481,14 @@ namespace ReceiverManager
                                 // Find zero-crossing to side of first max peak
                                 zeroCrossing = channel.LastReceivedTrace.FindNearestPeak(calibrationPoints[0] + 1, channel.Samples, -1, 1);
                                 // The search result is shifted one sample further along. A result
-                                // of -1 (not found) becomes 0, so the >= 0 test below always
-                                // passes.
+                                // of -1 (not found) becomes 0, which the test below treats as
+                                // not found.
                                 zeroCrossing++;
                                 //Write debug log
                                 _logger.WriteLog(LogLevelEnum.Info,
                                     $"Nearest peak up found at sample {zeroCrossing}");
 
-                                if (zeroCrossing >= 0)
+                                if (zeroCrossing > 0)
                                 {
                                     // Peak in detemrined direction found, write to result view
                                     calibrationPoints[1] = zeroCrossing;
@@ -684,9 +685,10 @@ namespace ReceiverManager
                 });
 
                 await task;
-                // This copies the result value but not the task's error state, so the returned
-                // status never reports "Calibration incomplete".
+                // This copies the result value and the task's error state.
                 result.ReturnValue = task.Result.ReturnValue;
+                if (task.Result.IsError)
+                    result.SetError(ErrorCodesCommonEnum.GenericError, "Calibration incomplete");
 
                 _logger.WriteLog(LogLevelEnum.Info, "Calibration task ended.");
 
