@@ -636,7 +636,7 @@ namespace ReceiverManager
                                 else if (_scanSettings.MultiArrayAllowed)
                                 {
                                     //This receiver is the rightmost receiver of it's array. It cannot have a position index.
-                                    nbr = 0;
+                                    nbr = 1;
                                     currentReceiverInfo = null;
                                 }
 
