@@ -97,7 +97,7 @@ namespace ReceiverManager
                             // Drops answers left from the failed attempt so the repeated step does
                             // not read them.
                             _receivedAnswers.Clear();
-                            if (--retries == 0)
+                            if (--retries <= 0)
                             {
                                 _logger.WriteLog(LogLevelEnum.Warning, $"Receiver {receiver.Name} could not apply default settings before binary upgrade!");
                                 errorsDuringDefaultSettings += $"Receiver {receiver.Name} could not apply default settings before binary upgrade!\n";
@@ -189,8 +189,17 @@ namespace ReceiverManager
                         // file it is 197 packets at 508 bytes and 108 at 930.
                         receiverStatus.Add(receiver, new BinaryUpdateStatus { TotalPackets = (int)Math.Ceiling((double)length / payloadSize), PacketsSent = 0 });
                     }
-                    int bytesRead;
-                    if ((bytesRead = stream.Read(buffer, 0, buffer.Length)) > 0)
+                    int bytesRead = 0;
+                    if (stream.Length > buffer.Length)
+                    {
+                        buffer = new byte[stream.Length];
+                    }
+                    int chunk;
+                    while (bytesRead < buffer.Length && (chunk = stream.Read(buffer, bytesRead, buffer.Length - bytesRead)) > 0)
+                    {
+                        bytesRead += chunk;
+                    }
+                    if (bytesRead > 0)
                     {
                         stream.Close();
                         bool lastPacketForBinary;
@@ -325,8 +334,8 @@ namespace ReceiverManager
                             }
                             packetNumber++;
                             // Both counters step once per pass, so every receiver gets the same
-                            // number for the same chunk. With at most 400000 / 508 ≈ 788 passes,
-                            // the ushort never wraps.
+                            // number for the same chunk. The ushort wraps only after 65535 passes,
+                            // about 33 MB at 508 bytes per packet.
                             internalPacketNumber++;
                             if (!updateHasFinished && packetFound)
                             {
