@@ -175,7 +175,16 @@ namespace ReceiverManager
             {
                 // Incoming text is appended to the pending buffer. A message cut across several
                 // DataReceived events is reassembled before it is split on Delimiter.
-                var readExisting = serialPort.ReadExisting();
+                string readExisting;
+                try
+                {
+                    readExisting = ((SerialPort)sender).ReadExisting();
+                }
+                catch (InvalidOperationException)
+                {
+                    // The port was closed before or while this handler ran.
+                    return;
+                }
 
                 receivedUncompleteData += readExisting;
                 int index = -1;
