@@ -150,13 +150,13 @@ namespace QuadaLor.Core
         public static short ToShort(byte[] data, int index, bool incomingIsLittleEndian)
         {
             // Like ToUint32, this swaps bytes in place inside data.
-            if (BitConverter.IsLittleEndian == incomingIsLittleEndian)
+            if (BitConverter.IsLittleEndian != incomingIsLittleEndian)
                 Array.Reverse(data, index, 2);
             return BitConverter.ToInt16(data, index);
         }
         public static int ToInt(byte[] data, int index, bool incomingIsLittleEndian)
         {
-            if (BitConverter.IsLittleEndian == incomingIsLittleEndian)
+            if (BitConverter.IsLittleEndian != incomingIsLittleEndian)
                 Array.Reverse(data, index, 4);
             return BitConverter.ToInt32(data, index);
         }
