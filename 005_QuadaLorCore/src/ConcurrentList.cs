@@ -57,15 +57,27 @@ namespace QuadaLor.Core
         public void RemoveAt(int index)
         {
             rwl.EnterWriteLock();
-            innerList.RemoveAt(index);
-            rwl.ExitWriteLock();
+            try
+            {
+                innerList.RemoveAt(index);
+            }
+            finally
+            {
+                rwl.ExitWriteLock();
+            }
         }
 
         public void RemoveRange(int index, int count)
         {
             rwl.EnterWriteLock();
-            innerList.RemoveRange(index, count);
-            rwl.ExitWriteLock();
+            try
+            {
+                innerList.RemoveRange(index, count);
+            }
+            finally
+            {
+                rwl.ExitWriteLock();
+            }
         }
 
         public void RemoveAll(Predicate<T> func)
@@ -97,9 +109,15 @@ namespace QuadaLor.Core
             get
             {
                 rwl.EnterReadLock();
-                T value = innerList[index];
-                rwl.ExitReadLock();
-                return value;
+                try
+                {
+                    T value = innerList[index];
+                    return value;
+                }
+                finally
+                {
+                    rwl.ExitReadLock();
+                }
             }
         }
 
@@ -113,8 +131,14 @@ namespace QuadaLor.Core
         public void InsertRange(int index, List<T> items)
         {
             rwl.EnterWriteLock();
-            innerList.InsertRange(index, items);
-            rwl.ExitWriteLock();
+            try
+            {
+                innerList.InsertRange(index, items);
+            }
+            finally
+            {
+                rwl.ExitWriteLock();
+            }
         }
 
         public void AddRange(List<T> items)
