@@ -201,24 +201,24 @@ namespace QuadaLor.Core
 				else if (index > 0)
 				{
 					targetCoordinate = coordinates[index - 1];// lesser
-					// Interpolates each axis as step = |diff| / (gap + 1), times (trace - lesser +
-					// 1), signed by direction. Example: lesser trace 10 at Y=0, greater trace 20
-					// at Y=11, trace 15 gives 11/11*6 = 6.
-					uint fullTracesDifference = greater.TraceNumber - targetCoordinate.TraceNumber + 1;
+					// Interpolates each axis as step = |diff| / gap, times (trace - lesser),
+					// signed by direction. Example: lesser trace 10 at Y=0, greater trace 20
+					// at Y=11, trace 15 gives 11/10*5 = 5.5.
+					uint fullTracesDifference = greater.TraceNumber - targetCoordinate.TraceNumber;
 					// Only the three axes are filled. Every other member keeps the default a new
 					// instance gets.
 					CoordinateTraceInfo calcCoordinate = new();
 					var difference = Math.Abs(greater.LatitudeOrY - targetCoordinate.LatitudeOrY);
 					calcCoordinate.LatitudeOrY = targetCoordinate.LatitudeOrY +
-						(((difference) / fullTracesDifference) * (traceNumber - targetCoordinate.TraceNumber + 1) *
+						(((difference) / fullTracesDifference) * (traceNumber - targetCoordinate.TraceNumber) *
 						(targetCoordinate.LatitudeOrY < greater.LatitudeOrY ? 1 : -1));
 					difference = Math.Abs(greater.LongitudeOrX - targetCoordinate.LongitudeOrX);
 					calcCoordinate.LongitudeOrX = targetCoordinate.LongitudeOrX +
-						(((difference) / fullTracesDifference) * (traceNumber - targetCoordinate.TraceNumber + 1) *
+						(((difference) / fullTracesDifference) * (traceNumber - targetCoordinate.TraceNumber) *
 						(targetCoordinate.LongitudeOrX < greater.LongitudeOrX ? 1 : -1));
 					difference = Math.Abs(greater.AltitudeOrZ - targetCoordinate.AltitudeOrZ);
 					calcCoordinate.AltitudeOrZ = targetCoordinate.AltitudeOrZ +
-						(((difference) / fullTracesDifference) * (traceNumber - targetCoordinate.TraceNumber + 1) *
+						(((difference) / fullTracesDifference) * (traceNumber - targetCoordinate.TraceNumber) *
 						(targetCoordinate.AltitudeOrZ < greater.AltitudeOrZ ? 1 : -1));
 					targetCoordinate = calcCoordinate;
 				}
@@ -256,7 +256,7 @@ namespace QuadaLor.Core
 				{
 					// Distance per trace is averaged from trace 0 up to previous. Example: 2.0
 					// covered by trace 100 gives 0.02, so trace 110 adds 0.2.
-					var unitDistance = distanceFromSwathStart / previous.TraceNumber;
+					var unitDistance = previous.TraceNumber > 0 ? distanceFromSwathStart / previous.TraceNumber : 0;
 					distanceFromSwathStart += (traceNumber - previous.TraceNumber) * unitDistance;
 				}
 			}
