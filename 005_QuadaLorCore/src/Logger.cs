@@ -182,9 +182,9 @@ namespace QuadaLor.Core
                 using (FileStream fs = new FileStream(path, FileMode.Open))
                 {
                     long tokenCount = 0;
-                    // Scanning stops at this bound, so it is a count of characters, not a byte
-                    // offset.
-                    long endPos = fs.Length / sizeOfChar;
+                    // Scanning stops at this bound, a byte offset counted from the end of the
+                    // file.
+                    long endPos = fs.Length;
 
                     for (long position = sizeOfChar; position < endPos; position += sizeOfChar)
                     {
