@@ -83,12 +83,14 @@ namespace Talon
         }
 
         /// <summary>
-        /// This stores new settings without rebuilding the mask.
+        /// This stores new settings and rebuilds the mask once filter values are set.
         /// </summary>
         public void UpdateFilterSettings(int samples, long samplingFrequency)
         {
             _samples = samples;
             _samplingFrequency = samplingFrequency;
+            if (_values != null)
+                CreateMask(_values[0], _values[1], _values[2], 0, _bitMode, _samples);
         }
 
         public void SetFilterValue(int type, double value)
