@@ -34,7 +34,7 @@ namespace CommonControls
                 resizing = ongoing;
                 if (!resizing)
                 {
-                    resizeTimer.Start();
+                    resizeTimer?.Start();
                 }
             }
         }
