@@ -140,8 +140,11 @@ namespace CommonControls
                     // Only the first three bytes of each pixel are set, so a 32-bit alpha byte
                     // keeps its value.
                     _lockedPixels[start + offset] = color[0];
-                    _lockedPixels[start + offset + 1] = color[1];
-                    _lockedPixels[start + offset + 2] = color[2];
+                    if (bytesPerPixel > 1)
+                    {
+                        _lockedPixels[start + offset + 1] = color[1];
+                        _lockedPixels[start + offset + 2] = color[2];
+                    }
                     offset += bytesPerPixel;
                 }
             }
@@ -156,13 +159,12 @@ namespace CommonControls
         /// </summary>
         public void CopyBmpRegion(Bitmap destBmp, Rectangle srcRect)
         {
-            BitmapData data = LockBits(srcRect);
-
             if (srcRect.X < 0 || srcRect.Y < 0 ||
                srcRect.X + srcRect.Width > Width || srcRect.Y + srcRect.Height > Height)
             {
                 throw new ArgumentException("Source rectangle isn't within the image bounds.");
             }
+            BitmapData data = LockBits(srcRect);
             BitmapData destData = destBmp.LockBits(new Rectangle(0, 0, srcRect.Width, srcRect.Height), ImageLockMode.WriteOnly, destBmp.PixelFormat);
             int bytesPerPixel = Image.GetPixelFormatSize(data.PixelFormat) / 8;
             for (int j = 0; j < srcRect.Height; j++)
@@ -273,7 +275,7 @@ namespace CommonControls
                 {
                     using (var graphics2 = Graphics.FromImage(this._canvas))
                     {
-                        graphics2.DrawString(text, font, textBrush, rect);
+                        graphics2.DrawString(text, font, textBrush, rect, format);
                     }
                     ReleaseLock();
                     return;
@@ -444,7 +446,7 @@ namespace CommonControls
                         // A full-width region is copied in one block, a narrower one row by row,
                         // keeping the canvas stride between buffer rows.
                         if (rc.Width == this._canvas.Width)
-                            Marshal.Copy(this._lockedBitmapData.Scan0, this._lockedPixels, 0, this._lockedPixels.Length);
+                            Marshal.Copy(this._lockedBitmapData.Scan0, this._lockedPixels, 0, this._lockedBitmapData.Stride * rc.Height);
                         else
                         {
                             IntPtr ptr = this._lockedBitmapData.Scan0;
@@ -483,7 +485,6 @@ namespace CommonControls
         /// </summary>
         public void MergeBitmap(Bitmap bmp, Point srcLocation, Rectangle destination)
         {
-            BitmapData tile = this.LockBits(destination);
             if (destination.X < 0 ||
                destination.Y < 0 ||
                destination.X + destination.Width > this.Width ||
@@ -491,6 +492,7 @@ namespace CommonControls
             {
                 throw new ArgumentException("Destination rectangle isn't within the image bounds.");
             }
+            BitmapData tile = this.LockBits(destination);
             Rectangle rc = new Rectangle(0, 0, bmp.Width, bmp.Height);
             BitmapData data = bmp.LockBits(rc, ImageLockMode.ReadOnly, this._pixelFormat);
             for (int j = 0; j < tile.Height; j++)
@@ -550,10 +552,11 @@ namespace CommonControls
             else
                 rc.Y = srcRect.Y;
             rc.Width = Math.Abs(destLocation.X - srcRect.X);
-            rc.Height = rc.Height - Math.Abs(destLocation.Y - srcRect.Y);
+            rc.Height = Math.Abs(destLocation.Y - srcRect.Y);
             // Passing data makes Clear write into the same buffer without relocking. The single
             // UnlockBits below writes everything back.
-            Clear(rc, data);
+            Clear(new Rectangle(rc.X, srcRect.Y, rc.Width, srcRect.Height), data);
+            Clear(new Rectangle(srcRect.X, rc.Y, srcRect.Width, rc.Height), data);
             UnlockBits(data);
         }
         #endregion
@@ -573,7 +576,7 @@ namespace CommonControls
             {
                 var ptr = tile.Scan0;
                 if (this._lockedArea.Width == this.Width)
-                    Marshal.Copy(this._lockedPixels, 0, ptr, this._lockedPixels.Length);
+                    Marshal.Copy(this._lockedPixels, 0, ptr, tile.Stride * this._lockedArea.Height);
                 else
                 {
                     ptr = tile.Scan0;
