@@ -12,7 +12,7 @@ namespace CommonControls
         public static void InsertVisibleColumn(this GridColumnCollection columns, string insertBeforeColumnFieldName, GridColumn newColumn)
         {
             var insertBeforeColumn = columns.FirstOrDefault(c => c.FieldName == insertBeforeColumnFieldName);
-            if (insertBeforeColumn != null)
+            if (insertBeforeColumn != null && insertBeforeColumn.VisibleIndex >= 0)
             {
                 newColumn.VisibleIndex = insertBeforeColumn.VisibleIndex;
                 foreach(GridColumn col in columns)
@@ -26,7 +26,7 @@ namespace CommonControls
             }
             else
             {
-                // If no column matches, the column is placed after the last by using the
+                // If no visible column matches, the column is placed after the last by using the
                 // collection count.
                 newColumn.VisibleIndex = columns.Count;
             }
