@@ -1194,7 +1194,7 @@ namespace CommonControls
         private void GridView1_MouseUp(object sender, MouseEventArgs e)
         {
             GridHitInfo hit = gridView1.CalcHitInfo(e.Location);
-            if (hit.InColumnPanel)
+            if (hit.InColumnPanel && hit.Column != null)
             {
                 // Columns without a field name are looked up by caption.
                 string field = string.IsNullOrEmpty(hit.Column.FieldName) ? hit.Column.Caption : hit.Column.FieldName;
