@@ -55,8 +55,15 @@ namespace QuadaLor.Core
             get
             {
                 rwl.EnterReadLock();
-                var item = this.innerList[index];
-                rwl.ExitReadLock();
+                T item;
+                try
+                {
+                    item = this.innerList[index];
+                }
+                finally
+                {
+                    rwl.ExitReadLock();
+                }
 
                 return item;
             }
@@ -72,8 +79,14 @@ namespace QuadaLor.Core
         public void InsertRange(int index, List<T> items)
         {
             rwl.EnterWriteLock();
-            this.innerList.InsertRange(index, items);
-            rwl.ExitWriteLock();
+            try
+            {
+                this.innerList.InsertRange(index, items);
+            }
+            finally
+            {
+                rwl.ExitWriteLock();
+            }
         }
 
         public void AddRange(List<T> items)
