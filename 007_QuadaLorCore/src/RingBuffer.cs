@@ -102,10 +102,15 @@ namespace QuadaLor.Core
         {
             lock (this.lockObject)
             {
+                // An item already handled or already waiting is not stored again.
+                if (orderIndex <= this.lastHandledPacket || this.outOfOrderBuffer.ContainsKey(orderIndex))
+                {
+                    return false;
+                }
+
                 // If received item is out of order.
                 if (orderIndex != this.lastHandledPacket + 1)
                 {
-                    // Dictionary.Add throws if this order index is already waiting.
                     this.outOfOrderBuffer.Add(orderIndex, o);
                     this.lengthOutOfOrder++;
 
@@ -222,7 +227,8 @@ namespace QuadaLor.Core
         {
             lock (this.lockObject)
             {
-                // skippedItemOrderIndexes and lengthOutOfOrder are not reset here.
+                this.skippedItemOrderIndexes.Clear();
+                this.lengthOutOfOrder = 0;
                 this.head = this.bufferLength - 1;
                 this.tail = 0;
                 this.CurrentLength = 0;
