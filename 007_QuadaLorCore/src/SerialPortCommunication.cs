@@ -49,6 +49,7 @@ namespace QuadaLor.Core
             error = null;
             // Closing always sets the port to null, so a new SerialPort is created on each open.
             this.CloseComPort();
+            this.receivedUncompleteData = null;
             if (settings != null)
             {
                 if (this.serialPort == null)
@@ -104,7 +105,16 @@ namespace QuadaLor.Core
         {
             if (e.EventType == SerialData.Chars && this.SerialDataReceivedEvent != null)
             {
-                string receivedData = this.serialPort.ReadExisting();
+                string receivedData;
+                try
+                {
+                    receivedData = ((SerialPort)sender).ReadExisting();
+                }
+                catch (InvalidOperationException)
+                {
+                    // The port was closed before or while this handler ran.
+                    return;
+                }
                 // Appending to null gives just the new text.
                 this.receivedUncompleteData += receivedData;
 
