@@ -679,7 +679,8 @@ namespace RaptorData
                     fileNameWithoutExtenstion = ConstructFileName(FileContentTypeEnum.GpsData, info.SwathNumber, FilePathTypeEnum.ProjectPath);
                     File.Delete(fileNameWithoutExtenstion);
                     fileNameWithoutExtenstion = ConstructFileName(FileContentTypeEnum.CoordinateAndTraceInfo, info.SwathNumber, FilePathTypeEnum.ProjectPath);
-                    File.Delete(fileNameWithoutExtenstion);
+                    if (fileNameWithoutExtenstion != null)
+                        File.Delete(fileNameWithoutExtenstion);
                     fileNameWithoutExtenstion = ConstructFileName(FileContentTypeEnum.ChannelOrderInfo, info.SwathNumber, FilePathTypeEnum.ProjectPath);
                     File.Delete(fileNameWithoutExtenstion);
                 }
@@ -1236,11 +1237,11 @@ namespace RaptorData
 
                                     StreamReader file = new StreamReader(fileHandle);
                                     string str = Utility.ReadValue(file, "$VERSION");
-                                    // The version must be 1. The next two lines (date and time)
+                                    // The version must be 1 or 2. The next two lines (date and time)
                                     // are skipped to reach "$TS Position".
                                     if (Int32.TryParse(str, out int version))
                                     {
-                                        if (!String.IsNullOrEmpty(str) && Int32.TryParse(str, out version) && version == 1)
+                                        if (!String.IsNullOrEmpty(str) && Int32.TryParse(str, out version) && (version == 1 || version == 2))
                                         {
                                             file.ReadLine(); // Read the date row
                                             file.ReadLine();// Read the time row
@@ -1261,7 +1262,7 @@ namespace RaptorData
                                         else
                                         {
                                             if (version != 0)
-                                                error += string.Format("Total station position file has file format version {0}, which isn't supported. Version must be 1. File {1}\n", version, corFileName);
+                                                error += string.Format("Total station position file has file format version {0}, which isn't supported. Version must be 1 or 2. File {1}\n", version, corFileName);
                                             else
                                                 error += string.Format("Could not read version information from positioning file {0}. Read value:{1}\n", corFileName, str == null ? "Nothing" : str);
                                         }
@@ -2359,11 +2360,11 @@ namespace RaptorData
                         TraceInfoFileHandle = new StreamWriter(fileName);
                         for (int i = 0; i < traceTimeList.Count; i++)
                         {
-                            // Rows go through the 200-row cache. The finally block closes the
-                            // handle right after, and StreamWriter.Close writes what is still in
-                            // its own buffer, but not rows still held in the cache.
+                            // Rows go through the 200-row cache. FlushData below writes the rows
+                            // still held in the cache before the finally block closes the handle.
                             WriteTraceNumberAndTime(traceTimeList[i].TraceNumber, traceTimeList[i].Time);
                         }
+                        FlushData();
                     }
                     catch (Exception e)
                     {
@@ -4809,8 +4810,8 @@ namespace RaptorData
             }
 
             /// <summary>
-            /// Writes traces one after another and flushes so the data is on disk. The buffer is
-            /// sized on the first call and always written in full.
+            /// Writes traces one after another and flushes so the data is on disk. The buffer grows
+            /// when needed, and only its filled part is written.
             /// </summary>
             private bool WriteTraces(List<TraceData> traces)
             {
@@ -4823,7 +4824,7 @@ namespace RaptorData
                 {
 
                     int length = traces[0].TraceLengthInBytes;
-                    if (SampleDataBuffer == null)
+                    if (SampleDataBuffer == null || SampleDataBuffer.Length < length * traces.Count)
                     {
                         SampleDataBuffer = new byte[length * traces.Count];
                     }
@@ -4833,7 +4834,7 @@ namespace RaptorData
                         trace.CopyDataFromTraceArray(0, SampleDataBuffer, index, length);
                         index += length;
                     }
-                    DataFileHandle.Write(SampleDataBuffer, 0, SampleDataBuffer.Length);
+                    DataFileHandle.Write(SampleDataBuffer, 0, index);
                     tracesWritten = tracesWritten + traces.Count;
                     DataFileHandle.Flush();
 
