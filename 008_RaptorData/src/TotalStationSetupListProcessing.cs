@@ -51,10 +51,10 @@ namespace RaptorData
                             o1 => o1.ID, 
                             o2 => o2.ID,
                             (o1, o2) => new { First = o1, Second = o2 }).Where(o => o.First.ID == o.Second.ID).ToList();
-						// One shared point is enough to return true here, while
+						// Two shared points are needed here, as
 						// TransformPositionBetweenTotalStationSetups needs two to build a
 						// transform.
-						if (commonPoints == null || commonPoints.Count() == 0)
+						if (commonPoints == null || commonPoints.Count() < 2)
 						{
 						    return false;
 						}
