@@ -111,7 +111,7 @@ namespace RaptorData
             CoordinateTraceInfo fixPoint = null;
 
             // Find the traces with more than one coordinate
-            List<uint> fixPointsList = coordinateList.GroupBy(x => x.TraceNumber).Where(g => g.Count() > 1).Select(y => y.Key).ToList();
+            List<uint> fixPointsList = coordinateList.Where(x => x.TraceNumber > 0).GroupBy(x => x.TraceNumber).Where(g => g.Count() > 1).Select(y => y.Key).ToList();
 
             // Add the first coordinate of the coordinate list if the trace does not already exist
             if (!fixPointsList.Contains(firstValidCoordinate.TraceNumber))
