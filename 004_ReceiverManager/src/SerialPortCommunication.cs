@@ -75,6 +75,7 @@ namespace ReceiverManager
             // Any earlier port is closed first, which also removes its handler, so handlers are
             // never attached twice.
             CloseComPort();
+            receivedUncompleteData = null;
             try
             {
                 if ((Constants.DebugLogLevel & DebugLoggingLevelsEnum.SerialData) != DebugLoggingLevelsEnum.None)
