@@ -280,8 +280,17 @@ namespace ReceiverManager
                     {
                         failedReceiver.CommunicationStatusInfo.CommunicationFailureCommand = (int)command;
                     }
-                    // On a send failure the count and _sentPackets entry added above are not
-                    // removed here, and the lock is not released.
+                    // The count and _sentPackets entry added above are taken back, and the lock is
+                    // released when nothing else is pending, so the next command is not blocked.
+                    if (answerWaitMode != AnswerWaitModeEnum.SentToNonConnectedUnit)
+                    {
+                        _mutexAnswers.WaitOne();
+                        if (_sentPackets.Remove(packetNumber) && _cdeWaitAnswer.CurrentCount > 1)
+                            _cdeWaitAnswer.Signal();
+                        if (_sentPackets.Count == 0)
+                            ReleaseWaitToSend();
+                        _mutexAnswers.ReleaseMutex();
+                    }
                     return StatusMessageEnum.Other;
                 }
                 // Only the waiting modes block here. OKOrTimeout and NoWait return OK once the
@@ -448,8 +457,17 @@ namespace ReceiverManager
                     }
                     operationResult.SetError(ErrorCodes.SendDataError, endPoint);
                     // Removes the pending entry so a later identical command is not refused as a
-                    // duplicate. The _cdeWaitAnswer count added above is not signalled back here.
-                    _sentPacketsNewStructure.Remove(sessionIdAsLong);
+                    // duplicate, takes back the _cdeWaitAnswer count added above and releases the
+                    // lock when nothing else is pending, so the next command is not blocked.
+                    if (answerWaitMode != AnswerWaitModeEnum.SentToNonConnectedUnit)
+                    {
+                        _mutexAnswers.WaitOne();
+                        if (_sentPacketsNewStructure.Remove(sessionIdAsLong) && _cdeWaitAnswer.CurrentCount > 1)
+                            _cdeWaitAnswer.Signal();
+                        if (_sentPacketsNewStructure.Count == 0)
+                            ReleaseWaitToSend();
+                        _mutexAnswers.ReleaseMutex();
+                    }
                     return operationResult;
                 }
                 switch (answerWaitMode)
