@@ -146,6 +146,18 @@ namespace Talon.Tests.ReceiverManagerTests
         }
 
         [Fact]
+        public void TotalStationValueThatIsNoNumberGivesNoPosition()
+        {
+            Line("37 1.0");
+            Line("38 2.0");
+            Assert.Null(Line("39 ----"));
+
+            Line("37 4.0");
+            Line("38 5.0");
+            Assert.Equal(6.0, Line("39 6.0").Altitude, 6);
+        }
+
+        [Fact]
         public void GpsAndTotalStationInputReachTheProjectThroughThePositioningService()
         {
             ILogger logger = new Logger2();

@@ -114,6 +114,21 @@ namespace Talon.Tests.ReceiverManagerTests
         }
 
         [Fact]
+        public async Task CommandThatCouldNotBeSentDoesNotHoldUpTheNext()
+        {
+            // The link is on loopback: sending to a receiver at 10.10.1.45 fails at once.
+            var unreachable = ProjectInfo.CreateReceiver(new IPEndPoint(IPAddress.Parse("10.10.1.45"), Port));
+            Assert.True(_manager.PerformCommandWithParameters(unreachable, CommandGroupEnum.SYSTEM,
+                CommandWithGroupsEnum.SYSTEM_LED_MANUAL, new uint[] { 1 }, AnswerWaitModeEnum.Wait).IsError);
+
+            var command = Task.Run(() => _manager.PerformCommand(_receiverInfo, CommandGroupEnum.SYSTEM, CommandWithGroupsEnum.SYSTEM_TEMPERATURE, AnswerWaitModeEnum.Wait));
+            Receive(out var from);
+            var reply = NewStructurePacket(0xAA, 0x01, 0, 0, 0, 42);
+            _receiver.Send(reply, reply.Length, from);
+            Assert.True((await command).IsSuccess);
+        }
+
+        [Fact]
         public async Task OldStructureCommandIsMatchedByItsPacketNumber()
         {
             var command = Task.Run(() => _manager.PerformCommand(_receiverInfo, CommandEnum.GetClockChipPhase));
