@@ -718,6 +718,7 @@ namespace RaptorData
                                                     {
                                                         referencePoint.X = CoreService.ConvertToMeterFromMeterOrFeet(_project.UnitSystemForTotalStation, referencePoint.X);
                                                         referencePoint.Y = CoreService.ConvertToMeterFromMeterOrFeet(_project.UnitSystemForTotalStation, referencePoint.Y);
+                                                        referencePoint.Z = CoreService.ConvertToMeterFromMeterOrFeet(_project.UnitSystemForTotalStation, referencePoint.Z);
                                                     }
                                                 }
                                             }
