@@ -51,11 +51,11 @@ namespace RaptorData
                         {
                             _cachedGpsRawData.Add(nmea);
                         }
-                        // Raw sentences are written in batches of 20. A null sentence is not
-                        // stored and forces whatever is cached out to the file.
+                        // Raw sentences are written in batches of 20, each ending its line. A null
+                        // sentence is not stored and forces whatever is cached out to the file.
                         if (nmea == null || _cachedGpsRawData.Count >= 20)
                         {
-                            _gpsRawDataFileHandle.Write(string.Join("\r\n", _cachedGpsRawData));
+                            _gpsRawDataFileHandle.Write(string.Concat(_cachedGpsRawData.Select(o => o + "\r\n")));
                             _gpsRawDataFileHandle.Flush();
                             _cachedGpsRawData.Clear();
                         }
@@ -487,8 +487,8 @@ namespace RaptorData
                         }
                         if (trace == 0 || _cachedTraceAndBatteryLevelData.Count >= 200)
                         {
-                            _traceAndBatteryLevelFileHandle.Write(string.Join("\r\n",
-                                _cachedTraceAndBatteryLevelData.Select(o => $"{o.Item1}\t{o.Item2}")));
+                            _traceAndBatteryLevelFileHandle.Write(string.Concat(
+                                _cachedTraceAndBatteryLevelData.Select(o => $"{o.Item1}\t{o.Item2}\r\n")));
                             _traceAndBatteryLevelFileHandle.Flush();
                             _cachedTraceAndBatteryLevelData.Clear();
                         }
@@ -517,8 +517,8 @@ namespace RaptorData
                         }
                         if (trace == 0 || _cachedTraceAndWheelTicksData.Count >= 200)
                         {
-                            _traceAndWheelTicksFileHandle.Write(string.Join("\r\n",
-                                _cachedTraceAndWheelTicksData.Select(o => $"{o.Item1}\t{o.Item2}")));
+                            _traceAndWheelTicksFileHandle.Write(string.Concat(
+                                _cachedTraceAndWheelTicksData.Select(o => $"{o.Item1}\t{o.Item2}\r\n")));
                             _traceAndWheelTicksFileHandle.Flush();
                             _cachedTraceAndWheelTicksData.Clear();
                         }
