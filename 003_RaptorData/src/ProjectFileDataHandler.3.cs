@@ -254,6 +254,7 @@ namespace RaptorData
                 File.Move(fileToWritePoint, realFilePoint);
             }
 
+            var featuresError = error;
             // Definitions are handled only when there is at least one object; an empty list writes
             // no definitions.
             if (objectList != null && objectList.Count > 0)
@@ -329,6 +330,9 @@ namespace RaptorData
                 }
             }
 
+            // A failure of the features step is kept; the definitions step must not clear it.
+            if (!string.IsNullOrEmpty(featuresError))
+                error = featuresError;
             return string.IsNullOrEmpty(error);
         }
 
