@@ -374,9 +374,6 @@ namespace RaptorData
 
                 sw.WriteLine("WHEEL TRIGGER RESOLUTION MODE:Normal"); //this is obsolete and is just a stub for backwards compability.
             }
-            catch (IOException)
-            {
-            }
             catch (Exception exception)
             {
                 result.SetError(ErrorCodes.ProjectSettingsCouldNotBeWritten, exception.Message);
