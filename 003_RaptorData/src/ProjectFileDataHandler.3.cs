@@ -563,7 +563,7 @@ namespace RaptorData
                     // Total station rows are cached and written 30 at a time, or at once when the
                     // master receiver has a stop pending, so the last rows reach the file before
                     // measuring ends.
-                    if (_cachedTracesForTotalStationWritten.Count >= 30 || _project.Receivers[_project.Receivers.ArrayInformation[0].MasterReceiverIndex].Status.StopMeasurePending)
+                    if (_cachedTracesForTotalStationWritten.Count >= 30 || (_project.Receivers.ArrayInformation.Count > 0 && _project.Receivers.ArrayInformation[0].MasterReceiverIndex >= 0 && _project.Receivers[_project.Receivers.ArrayInformation[0].MasterReceiverIndex].Status.StopMeasurePending))
                     {
                         for (var index = 0; index < _cachedTracesForTotalStationWritten.Count; index++)
                         {
