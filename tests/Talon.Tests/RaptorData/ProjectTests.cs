@@ -187,6 +187,22 @@ namespace Talon.Tests.RaptorData
         }
 
         [Fact]
+        public void WheelTicksOfMoreThanOneBatchAreWrittenOneLineEach()
+        {
+            var directory = Path.Combine(_root, "Site");
+            var project = NewProjectWithOneReceiver(directory, o => o.TriggerSourceType = TriggerSourceEnum.Wheel);
+            project.CreateChannelConfigFromConnectedReceivers();
+            Assert.True(project.PrepareForMeasure(100, false, true, false, out var error), error);
+
+            // The ticks go out 200 at a time, the rest when the swath is closed.
+            for (uint n = 1; n <= 250; n++)
+                project.WriteTraceAndWheelTicks(n, 10 * n);
+            project.CloseMeasure(100, true);
+
+            Assert.Equal(Enumerable.Range(1, 250).Select(n => $"{n}\t{10 * n}"), File.ReadAllLines(Path.Combine(directory, "TraceAndWheelTicks_001.twf")));
+        }
+
+        [Fact]
         public void VerifyArrayReportsALoneReceiverInArrayMode()
         {
             var project = NewProject();

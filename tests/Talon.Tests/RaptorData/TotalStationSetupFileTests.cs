@@ -33,5 +33,20 @@ namespace Talon.Tests.RaptorData
             Assert.True(reopened.SetProjectDirectory(_directory, false).IsSuccess);
             Assert.Equal(new[] { "1,2", "1,2,3" }, reopened.TotalStationSetups.Select(o => string.Join(",", o.Select(p => p.ID))));
         }
+
+        [Fact]
+        public void OldSetupFileOfAnImperialProjectIsReadInMeters()
+        {
+            // The oldest layout (no VERSION, no date, X and Y swapped), written in feet.
+            Directory.CreateDirectory(_directory);
+            File.WriteAllLines(Path.Combine(_directory, "Ref_G01.pos"), new[] { "UNITS:ft", "1 32.808399 65.616798 3.2808399" });
+            var project = ProjectTests.NewProject();
+            project.UnitSystemForTotalStation = UnitSystemEnum.Imperial;
+
+            Assert.True(project.SetProjectDirectory(_directory, false).IsSuccess);
+
+            var point = project.TotalStationSetups.Single().Single();
+            Assert.Equal(new[] { 20.0, 10.0, 1.0 }, new[] { point.X, point.Y, point.Z }.Select(o => Math.Round(o, 6)));
+        }
     }
 }
