@@ -1345,17 +1345,17 @@ namespace RaptorData
 
                                                                                     var newPos = new CoordinateTraceInfo();
 
-                                                                                    var diff = Math.Abs(posCurrent.LatitudeOrY - pos.LatitudeOrY);
+                                                                                    var diff = posCurrent.LatitudeOrY - pos.LatitudeOrY;
                                                                                     // For example, positions at traces 10 and 20 with Y
                                                                                     // 0 and 10, and a marker at trace 15, give 0 +
-                                                                                    // 10/10·6 = 6.
-                                                                                    newPos.LatitudeOrY = Math.Min(pos.LatitudeOrY, posCurrent.LatitudeOrY) + (diff / traceCountBetweenMarkerAndTrace * (traceMarker.TraceNumber - pos.TraceNumber + 1));
+                                                                                    // 10/10·5 = 5.
+                                                                                    newPos.LatitudeOrY = pos.LatitudeOrY + (diff / traceCountBetweenMarkerAndTrace * (traceMarker.TraceNumber - pos.TraceNumber));
 
                                                                                     diff = posCurrent.LongitudeOrX - pos.LongitudeOrX;
-                                                                                    newPos.LongitudeOrX = Math.Min(pos.LongitudeOrX, posCurrent.LongitudeOrX) + (diff / traceCountBetweenMarkerAndTrace * (traceMarker.TraceNumber - pos.TraceNumber + 1));
+                                                                                    newPos.LongitudeOrX = pos.LongitudeOrX + (diff / traceCountBetweenMarkerAndTrace * (traceMarker.TraceNumber - pos.TraceNumber));
 
                                                                                     diff = posCurrent.AltitudeOrZ - pos.AltitudeOrZ;
-                                                                                    newPos.AltitudeOrZ = Math.Min(pos.AltitudeOrZ, posCurrent.AltitudeOrZ) + (diff / traceCountBetweenMarkerAndTrace * (traceMarker.TraceNumber - pos.TraceNumber + 1));
+                                                                                    newPos.AltitudeOrZ = pos.AltitudeOrZ + (diff / traceCountBetweenMarkerAndTrace * (traceMarker.TraceNumber - pos.TraceNumber));
                                                                                     pos = newPos;
                                                                                 }
                                                                                 else
