@@ -782,8 +782,8 @@ namespace RaptorData
                 if (enterAfterFoundKeyPosition >= 0)
                 {
                     // The value starts one character past the key, which skips the separator. It
-                    // runs through the '\n', so the newline is part of the returned string.
-                    value = text.Substring(foundKeyPosition + key.Length + 1, enterAfterFoundKeyPosition - key.Length - foundKeyPosition);
+                    // ends before the '\n'.
+                    value = text.Substring(foundKeyPosition + key.Length + 1, enterAfterFoundKeyPosition - key.Length - foundKeyPosition - 1);
                 }
                 else
                 {
