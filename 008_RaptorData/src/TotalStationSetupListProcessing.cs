@@ -37,9 +37,12 @@ namespace RaptorData
                     sourceTotalStationSetupIndex = 0;
                 }
 
-                if (CalculatedTransformHelpers.ContainsKey(sourceTotalStationSetupIndex))
+                lock (TransformCheckLock)
                 {
-                    transformInfo = CalculatedTransformHelpers[sourceTotalStationSetupIndex].FirstOrDefault(o => o.DestinationIndex == destTotalStationSetupIndex);
+                    if (CalculatedTransformHelpers.ContainsKey(sourceTotalStationSetupIndex))
+                    {
+                        transformInfo = CalculatedTransformHelpers[sourceTotalStationSetupIndex].FirstOrDefault(o => o.DestinationIndex == destTotalStationSetupIndex);
+                    }
                 }
                 if (transformInfo == null)
                 {
@@ -79,9 +82,12 @@ namespace RaptorData
             {
                 TotalStationTransformPositionInfo transformInfo = null;
 
-                if (CalculatedTransformHelpers.ContainsKey(sourceTotalStationSetupIndex))
+                lock (TransformCheckLock)
                 {
-                    transformInfo = CalculatedTransformHelpers[sourceTotalStationSetupIndex].FirstOrDefault(o => o.DestinationIndex == destTotalStationSetupIndex);
+                    if (CalculatedTransformHelpers.ContainsKey(sourceTotalStationSetupIndex))
+                    {
+                        transformInfo = CalculatedTransformHelpers[sourceTotalStationSetupIndex].FirstOrDefault(o => o.DestinationIndex == destTotalStationSetupIndex);
+                    }
                 }
                 if (transformInfo == null)
                 {
@@ -115,8 +121,7 @@ namespace RaptorData
                         transformInfo.FactorA = firstCommonPoint.Second.X - (firstCommonPoint.First.X * transformInfo.CosAlfa - firstCommonPoint.First.Y * transformInfo.SinAlfa);
                         transformInfo.FactorB = firstCommonPoint.Second.Y - (firstCommonPoint.First.X * transformInfo.SinAlfa + firstCommonPoint.First.Y * transformInfo.CosAlfa);
 
-                        // Only the write is locked; lookups elsewhere read the dictionary
-                        // unlocked, and two threads may both add an entry for the same pair.
+                        // Two threads may both add an entry for the same pair.
                         lock (TransformCheckLock)
                         {
                             if (CalculatedTransformHelpers.ContainsKey(sourceTotalStationSetupIndex))
