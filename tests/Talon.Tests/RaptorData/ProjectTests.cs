@@ -143,6 +143,24 @@ namespace Talon.Tests.RaptorData
         }
 
         [Fact]
+        public void TotalStationReadingsBeforeTheFirstTraceMakeNoPositionOfTheSwath()
+        {
+            // Two readings before the first trace (trace number 0), then one at traces 10 and 20.
+            var readings = new List<CoordinateTraceInfo>
+            {
+                new CoordinateTraceInfo(0), new CoordinateTraceInfo(0),
+                new CoordinateTraceInfo(10) { LongitudeOrX = 10 },
+                new CoordinateTraceInfo(20) { LongitudeOrX = 15 },
+            };
+
+            var result = CoordinateHelper.CalculatePositionAndTraceDataList(PositioningSystemEnum.TotalStation, readings, 0, 0, out var error);
+
+            Assert.Null(error);
+            Assert.Equal(new uint[] { 10, 20 }, result.CoordinateTraceList.Select(o => o.TraceNumber));
+            Assert.Equal(0.5, result.AverageDistanceBetweenEachTrace, 9);
+        }
+
+        [Fact]
         public void TraceTimesSteppingBackAreMovedOnByWholeSeconds()
         {
             var directory = Path.Combine(_root, "Site");
