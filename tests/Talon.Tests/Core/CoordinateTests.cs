@@ -70,6 +70,21 @@ namespace Talon.Tests.Core
         }
 
         [Fact]
+        public void GetCoordinateForTraceNumber_InterpolatesLinearlyBetweenEntries()
+        {
+            var coordinates = new List<CoordinateTraceInfo>
+            {
+                new CoordinateTraceInfo(10) { LatitudeOrY = 0, LongitudeOrX = 20 },
+                new CoordinateTraceInfo(20) { LatitudeOrY = 10, LongitudeOrX = 0 },
+            };
+
+            var between = CoreService.GetCoordinateForTraceNumber(12, coordinates);
+
+            Assert.Equal(2, between.LatitudeOrY, 9);
+            Assert.Equal(16, between.LongitudeOrX, 9);
+        }
+
+        [Fact]
         public void GetDistanceFromSwathStartForTraceNumber_AddsYStepsAndExtrapolatesBetweenEntries()
         {
             var coordinates = new List<CoordinateTraceInfo>
