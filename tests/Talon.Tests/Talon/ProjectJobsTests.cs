@@ -77,6 +77,74 @@ namespace Talon.Tests.App
         }
 
         [Fact]
+        public void NewProject_AcceptedAgainAfterARefusedName_GoesUnderTheProjectsRoot()
+        {
+            var root = Path.Combine(Path.GetTempPath(), "ProjectJobsTests_" + Guid.NewGuid().ToString("N"));
+            var settings = Properties.Settings.Default;
+            var (oldRoot, oldAuto) = (settings.ProjectRootPath, settings.AutoProposeProjectName);
+            try
+            {
+                // "Site A" holds a project already, so its creation is refused.
+                Directory.CreateDirectory(Path.Combine(root, "Site A"));
+                File.WriteAllText(Path.Combine(root, "Site A", "x.txt"), "");
+                var provider = ProgramContainer.Shared();
+                provider.GetRequiredService<IProject>().SetProjectDirectory(null, false);
+                using (var form = provider.GetRequiredService<MainForm>())
+                using (var answer = new System.Windows.Forms.Timer { Interval = 50 })
+                {
+                    settings.ProjectRootPath = root;
+                    settings.AutoProposeProjectName = false;
+                    form.Show();
+                    Pump(() => Find<NewOrContinueProjectControl>(form)).Controls.Find("simpleButtonNewProject", true).OfType<Button>().Single().PerformClick();
+                    var newProject = Pump(() => Find<ContainerControlWithConfirmCancel>(form));
+                    var project = (IProject)typeof(MeasurePanelControl).GetField("_project", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(Find<MeasurePanelControl>(form));
+                    answer.Tick += (s, e) => Application.OpenForms.Cast<Form>().FirstOrDefault(o => o.Visible && o.Text == QuadaLor.Language.Resources.Project_Text)?.Close();
+                    answer.Start();
+                    project.Name = "Site A";
+                    newProject.Controls.Find("simpleButtonAccept", true).OfType<Button>().Single().PerformClick();
+                    project.Name = "Site B";
+                    newProject.Controls.Find("simpleButtonAccept", true).OfType<Button>().Single().PerformClick();
+
+                    Assert.Equal(Path.Combine(root, "Site B"), provider.GetRequiredService<IProject>().ProjectDirectory);
+                    form.Close();
+                    Application.DoEvents();
+                }
+            }
+            finally
+            {
+                settings.ProjectRootPath = oldRoot;
+                settings.AutoProposeProjectName = oldAuto;
+                settings.Save();
+                if (Directory.Exists(root))
+                    Directory.Delete(root, true);
+            }
+        }
+
+        [Fact]
+        public void ApplicationMenu_OpenedAgain_ClosesAgain()
+        {
+            var provider = ProgramContainer.Shared();
+            provider.GetRequiredService<IProject>().SetProjectDirectory(null, false);
+            using (var form = provider.GetRequiredService<MainForm>())
+            {
+                form.Show();
+                Pump(() => Find<NewOrContinueProjectControl>(form));
+                var menuButton = form.Controls.Find("menuButtonControl1", true).OfType<Button>().Single();
+                menuButton.PerformClick();
+                var menu = Find<ApplicationMenuControl>(form);
+                var accordion = Find<AccordionControl>(menu);
+                void CloseMenu() => Click(accordion, p => accordion.CalcHitInfo(p).ItemInfo?.Element.Name == "accordionControlCloseMenu");
+                CloseMenu();
+                Assert.False(menu.Visible);
+                menuButton.PerformClick();
+                CloseMenu();
+                Assert.False(menu.Visible);
+                form.Close();
+                Application.DoEvents();
+            }
+        }
+
+        [Fact]
         public void ChannelList_InTheApplicationMenu_NewConfigurationIsSavedItsGearOpensItsEditorANewSeparationIsANewConfigurationAndADeletionLasts()
         {
             var file = Path.Combine(Constants.FolderForChannelConfigurations, "Channel config.chc");
