@@ -23,6 +23,7 @@ namespace Talon
         private bool _filterMaskChanged = false;
         private long SamplingFrequency;
         private int Samples;
+        private int[] _sliderValues;
 
         #endregion Fields
 
@@ -121,6 +122,10 @@ namespace Talon
         {
             this.Samples = samples;
             this.SamplingFrequency = samplingFrequency;
+            if (_sliderValues != null)
+            {
+                CreateMask(_sliderValues[0], _sliderValues[1], _sliderValues[2], 0, Samples);
+            }
         }
 
         /// <summary>
@@ -129,6 +134,7 @@ namespace Talon
         /// </summary>
         public void SetGainAndContrastValues(int linearSliderValue, int exponentialSliderValue, int contrastSliderValue)
         {
+            _sliderValues = new[] { linearSliderValue, exponentialSliderValue, contrastSliderValue };
             CreateMask(
                 linearSliderValue,
                 exponentialSliderValue,
