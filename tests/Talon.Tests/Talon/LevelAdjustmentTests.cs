@@ -42,6 +42,19 @@ namespace Talon.Tests.App
         }
 
         [Fact]
+        public void GainSliders_StillApplyAfterTheSampleCountChanges()
+        {
+            var filter = new GainAndContrastFilter(8, 16, 1000000000);
+            filter.SetGainAndContrastValues(0, 255, 0);
+
+            // A longer time window: the view reloads and passes the new sample count on.
+            filter.UpdateFilterSettings(16, 1000000000);
+            var gained = filter.ApplyFilter(new List<ITraceData> { Trace(16, 1000) }, 0, 0)[0].Samples16Array.ToArray();
+            Assert.Equal(1000, gained[0]);
+            Assert.Equal(short.MaxValue, gained[15]);
+        }
+
+        [Fact]
         public void Palette_MapsZeroToMidGrey_AndContrastStretchesAroundIt()
         {
             var maxContrast = Palette.MaxContrast;
