@@ -79,5 +79,16 @@ namespace Talon.Tests.Core
                 await Assert.ThrowsAnyAsync<TaskCanceledException>(() => neverSet.WaitOneAsync(CancellationToken.None, 50));
             }
         }
+
+        [Fact]
+        public void ConcurrentList_StaysUsableAfterAReadPastItsEnd()
+        {
+            // A trace list read at an index another thread has just cleared away.
+            var list = new ConcurrentList<int>();
+            Assert.ThrowsAny<System.ArgumentOutOfRangeException>(() => list[0]);
+
+            Assert.True(Task.Run(() => list.Add(1)).Wait(2000), "a later Add waited for the lock forever");
+            Assert.Equal(1, list[0]);
+        }
     }
 }
