@@ -84,6 +84,17 @@ namespace Talon.Tests.CommonControls
         }
 
         [Fact]
+        public void ClickOnTheHeaderCornerWithoutAColumn_IsIgnored()
+        {
+            using var control = new ReceiversListVerticalControl { Size = new System.Drawing.Size(600, 300) };
+            control.SetReceiversToShow(new BindingList<ReceiverViewInfo> { new ReceiverViewInfo(NewReceiver("R1")) }, null);
+            control.CreateControl();
+            var mouseUp = typeof(ReceiversListVerticalControl).GetMethod("GridView1_MouseUp", BindingFlags.NonPublic | BindingFlags.Instance);
+
+            mouseUp.Invoke(control, new object[] { null, new System.Windows.Forms.MouseEventArgs(System.Windows.Forms.MouseButtons.Left, 1, 2, 2, 0) });
+        }
+
+        [Fact]
         public void InternChannelSetting_WritesTheReceiverAndNotifiesOnlyOnAChange()
         {
             var receiver = NewReceiver("R1");
