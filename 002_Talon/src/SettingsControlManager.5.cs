@@ -612,7 +612,7 @@ namespace Talon
                     BaseSettingControl trigSetting;
                     // As with the time interval, the wheel interval is editable only for a new
                     // project or before any swath exists. After that it becomes read-only text in
-                    // metres or feet.
+                    // metres or inches.
                     if (settingForNewProject || !project.DoesAnySwathExist)
                     {
                         var trigIntervalNumber = new SettingWithUpDownControl("WheelIntervalSetting", Project,
@@ -623,7 +623,7 @@ namespace Talon
                     }
                     else
                     {
-                        trigSetting = new BaseSettingControl("WheelIntervalSetting", Resources.TrigInterval_Text + " (" + Constants.DistanceUnitStringMeterOrFeet + ")",
+                        trigSetting = new BaseSettingControl("WheelIntervalSetting", Resources.TrigInterval_Text + " (" + Constants.DistanceUnitStringMeterOrInch + ")",
                             GetSettingValueAsText("WheelIntervalSetting", null), null, null, !settingForNewProject && project.DoesAnySwathExist) { Name = "TrigInterval" };
                     }
 
