@@ -164,6 +164,8 @@ namespace Talon.Controls
                             // The upper limit is the depth equivalent of 1920 samples under the
                             // same scale and soil velocity.
                             double maxValue = Utility.GetDepthFromSamples(depthScale, adcFrequency, runs, 1920, Settings.Default.SoilVelocity);
+                            if (depthScale == DepthScaleEnum.Depth)
+                                maxValue = CoreService.ConvertToMeterOrFeetFromMeter(unitSystem, maxValue);
                             upDownNumericEdit.Properties.MaxValue = (decimal)maxValue;
                         }
                     }
@@ -323,11 +325,12 @@ namespace Talon.Controls
                 {
                     case SettingTypeEnum.Depth:
                         DepthScaleEnum depthScale = (DepthScaleEnum)Settings.Default.ScaleUnitForDepthInRadarGram;
-                        // Depth is converted to meters only for the Depth scale; any other scale
-                        // passes the value straight to the sample conversion.
+                        // Depth is converted to meters only for the Depth scale (once: the sample
+                        // conversion takes it as metric); any other scale passes the value
+                        // straight to the sample conversion.
                         if (depthScale == DepthScaleEnum.Depth)
                             value = CoreService.ConvertToMeterFromMeterOrFeet(unitSystem, value);
-                        var valueSample = Utility.GetSamplesFromDepthForProject(Project, depthScale, Constants.UnitSystem, value, Settings.Default.SoilVelocity);
+                        var valueSample = Utility.GetSamplesFromDepthForProject(Project, depthScale, UnitSystemEnum.Metric, value, Settings.Default.SoilVelocity);
                         // A non-positive sample count is discarded and the previous Samples value
                         // is kept.
                         if (valueSample > 0)
