@@ -128,6 +128,51 @@ namespace Talon.Tests.App
         }
 
         /// <summary>
+        /// With imperial units the editors show feet and store metres: one click on the up button
+        /// of a line width of 1 m and of a time window on the Depth scale raises what is stored by
+        /// the step shown (0.01 ft; 0.1 m in feet, with the project's samples that depth's).
+        /// </summary>
+        [Fact]
+        public void ImperialUnits_UpButton_StoresTheShownStepInMetres()
+        {
+            var settings = Properties.Settings.Default;
+            var (oldMetric, oldScale, oldDepths, oldUnits) = (settings.UnitSystemMetric, settings.ScaleUnitForDepthInRadarGram, settings.MeasureDepthInMeterPerReceiverType, Constants.UnitSystem);
+            var container = new ProgramContainer();
+            Action<Control> clickUp = editor => typeof(Control).GetMethod("OnClick", BindingFlags.NonPublic | BindingFlags.Instance)
+                .Invoke(editor.Controls.Find("simpleButtonIncrease", true).Single(), new object[] { EventArgs.Empty });
+            try
+            {
+                (settings.UnitSystemMetric, Constants.UnitSystem, settings.ScaleUnitForDepthInRadarGram) = (false, UnitSystemEnum.Imperial, (byte)DepthScaleEnum.Depth);
+                var line = new MapObjectDefinition("Line", MapObjectTypeEnum.Line) { Width = 1 };
+                using (var width = new SettingWithUpDownControl("SurfaceFeatureWidth", null, SettingWithUpDownControl.SettingTypeEnum.SurfaceFeatureWidth))
+                {
+                    width.LoadData(line);
+                    clickUp(width);
+                    Assert.Equal(1 + 0.01 / 3.2808399, line.Width, 6);
+                }
+
+                var project = (ProjectInfo)container.Services.GetRequiredService<IProject>();
+                project.Samples = 400;
+                using (var depth = new SettingWithUpDownControl("ProjectMeasureDepthSetting", project, SettingWithUpDownControl.SettingTypeEnum.Depth))
+                {
+                    depth.LoadData(project);
+                    var edit = depth.Controls.Find("upDownNumericEdit", true).OfType<global::CommonControls.UpDownNumericEdit>().Single();
+                    var feet = edit.Value;
+                    clickUp(depth);
+                    Assert.Equal((double)feet + 0.1 * 3.2808399, (double)edit.Value, 4);
+                    Assert.Equal(Utility.GetSamplesFromDepthForProject(project, DepthScaleEnum.Depth, UnitSystemEnum.Imperial, (double)edit.Value, settings.SoilVelocity), project.Samples);
+                    Assert.True(project.Samples > 400);
+                }
+            }
+            finally
+            {
+                container.Dispose();
+                (settings.UnitSystemMetric, Constants.UnitSystem, settings.ScaleUnitForDepthInRadarGram, settings.MeasureDepthInMeterPerReceiverType) = (oldMetric, oldUnits, oldScale, oldDepths);
+                settings.Save();
+            }
+        }
+
+        /// <summary>
         /// Connected to the RadarArray stand-in, the time window of a new project raised one step on
         /// the Acquire page (it keeps the depth as the receiver type's default) and the preferences
         /// looked at in the application menu: the next new project gets the samples the receivers
