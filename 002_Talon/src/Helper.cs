@@ -486,7 +486,7 @@ namespace Talon
                             Logger.WriteLog(LogLevelEnum.Error, error);
                         }
                     }
-                    sr.Close();
+                    sr?.Close();
                 }
             }
             catch (Exception ex)
@@ -677,8 +677,7 @@ namespace Talon
         /// Reads exactly one line and treats it as "KEY:value". The key is trimmed and upper-cased
         /// before comparison, so the key argument must already be upper case. The line is consumed
         /// even when the key does not match. Null is returned when the line has no colon or more
-        /// than one colon, or when it was the last line of the file, because EndOfStream is checked
-        /// after the read. The value is returned untrimmed.
+        /// than one colon, or when there was no line left to read. The value is returned untrimmed.
         /// </summary>
         private static string ReadValue(StreamReader streamReader, string key)
         {
@@ -691,7 +690,7 @@ namespace Talon
                     break;
             }
 
-            if (!streamReader.EndOfStream)
+            if (ret != null)
             {
                 var tmp = ret.Split(':');
                 if (tmp.Length == 2)
