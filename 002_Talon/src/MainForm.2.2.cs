@@ -656,8 +656,8 @@ namespace Talon
             // The outgoing view is hidden only after the new one has been created or shown, so the
             // center panel always holds a visible view while switching. This switch dereferences
             // the control for the previous view without a null check, so _currentViewType must
-            // only name a view whose control was created.
-            switch (_currentViewType)
+            // only name a view whose control was created. A view chosen again stays shown.
+            switch (newView != _currentViewType ? _currentViewType : MainViewEnum.None)
             {
                 case MainViewEnum.SwathList:
                     _swathList.Visible = false;
