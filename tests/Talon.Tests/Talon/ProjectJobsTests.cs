@@ -213,6 +213,30 @@ namespace Talon.Tests.App
                 CoreService.DefinedChannelConfigurations.RemoveAll(o => o.Name == "Channel config" || o.Name == "Wide config");
             }
         }
+        [Fact]
+        public void NewChannelConfiguration_PlacementChosenAsFree_IsTaken()
+        {
+            // The editor of a new configuration (evenly spaced, a separation from its receiver
+            // type), in a window; its placement tile offers Free in a choice list.
+            ProgramContainer.Shared();
+            var data = new SettingsControlManager.SettingsData { SettingType = SettingsTypeEnum.ChannelConfiguration, Clear = true };
+            using (var form = new Form { Size = new Size(400, 700) })
+            {
+                form.Controls.Add(SettingsControlManager.CreateSettings(data, 300));
+                form.Show();
+                var model = (ChannelConfigListViewModel)data.SettingObject;
+                Assert.True(model.ChannelSeparation > 0);
+                var tile = All(form).OfType<BaseSettingControl>().Single(o => o.Identifier == "ChannelArrayPlacementType");
+                typeof(Control).GetMethod("OnMouseClick", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(All(tile).OfType<DevExpress.XtraEditors.LabelControl>().First(), new object[] { new MouseEventArgs(MouseButtons.Left, 1, 2, 2, 0) });
+                var choices = Pump(() => Application.OpenForms.OfType<DialogBoxes.SelectionForm>().FirstOrDefault(o => o.Identifier == "ChannelArrayPlacementType"));
+                All(choices).OfType<CheckButtonControl>().Single(o => (string)o.Tag == nameof(ArrayPlacementTypeEnum.Free)).Checked = true;
+                Application.DoEvents();
+
+                Assert.Equal(ArrayPlacementTypeEnum.Free, model.ArrayPlacementType);
+                form.Close();
+            }
+        }
+
             [Fact]
         public void Preferences_ClosedMenu_SavesTheEditedValueToTheSettings()
         {
