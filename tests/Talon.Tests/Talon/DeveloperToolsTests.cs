@@ -120,6 +120,37 @@ namespace Talon.Tests.App
         }
 
         [Fact]
+        public void ArrayDebugForm_ClosedWithAutoUpdateOn_ReadsNoMoreRegisters()
+        {
+            Detect();
+            // As Ctrl+Alt+Z shows it (ShowDialog, which does not dispose it): auto update ticked, closed.
+            using (var form = new DebugArrayForm())
+            using (var timer = new System.Windows.Forms.Timer { Interval = 500 })
+            {
+                form.LoadData(_project, _manager);
+                var ticks = 0;
+                timer.Tick += (s, e) =>
+                {
+                    if (++ticks == 1)
+                        form.Controls.Find("checkEditAutoUpdate", true).OfType<CheckBox>().Single().Checked = true;
+                    else if (ticks == 5)
+                        form.Close();
+                };
+                timer.Start();
+                form.ShowDialog();
+                timer.Stop();
+
+                int Reads() => _arrayLines.Count(o => o.Contains("SYSTEM_REGISTER_FPGA"));
+                var end = DateTime.Now.AddSeconds(1.5);
+                Pump(() => DateTime.Now > end);
+                var afterClose = Reads();
+                end = DateTime.Now.AddSeconds(3);
+                Pump(() => DateTime.Now > end);
+                Assert.Equal(afterClose, Reads());
+            }
+        }
+
+        [Fact]
         public void ReceiverTypeKey_OpensTheFormForTheOddReceiverAndStoresTheChosenId()
         {
             // The main window as the program builds it, in a container of its own (restored afterwards).
