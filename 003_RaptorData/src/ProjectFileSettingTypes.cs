@@ -36,32 +36,32 @@ namespace RaptorData
     /// <summary>
     /// A sample of a trace with its index, its magnitude and its signed value (FindPeak).
     /// </summary>
-    internal struct m<TIndex, TAbs, TObj>
+    internal struct IndexedSampleMagnitude<TIndex, TMagnitude, TValue>
     {
-        public m(TIndex index, TAbs absObj, TObj obj)
+        public IndexedSampleMagnitude(TIndex index, TMagnitude magnitude, TValue value)
         {
             Index = index;
-            AbsObj = absObj;
-            Obj = obj;
+            Magnitude = magnitude;
+            Value = value;
         }
 
         public TIndex Index;
-        public TAbs AbsObj;
-        public TObj Obj;
+        public TMagnitude Magnitude;
+        public TValue Value;
     }
 
     /// <summary>
     /// A sample of a trace with its index and its value (FindPeak).
     /// </summary>
-    internal struct n<TIndex, TObj>
+    internal struct IndexedSample<TIndex, TValue>
     {
-        public n(TIndex index, TObj obj)
+        public IndexedSample(TIndex index, TValue value)
         {
             Index = index;
-            Obj = obj;
+            Value = value;
         }
 
         public TIndex Index;
-        public TObj Obj;
+        public TValue Value;
     }
 }

@@ -512,57 +512,57 @@ namespace RaptorData
                     {
                         // short.MinValue has no positive short, so its magnitude is taken as
                         // short.MaxValue; the original signed value is kept for the result.
-                        var x = Samples16.Select((o, i) => new m<int, short, short>(i, o == short.MinValue ? short.MaxValue : Math.Abs(o), o))
+                        var x = Samples16.Select((o, i) => new IndexedSampleMagnitude<int, short, short>(i, o == short.MinValue ? short.MaxValue : Math.Abs(o), o))
                             .Skip(startSample)
                             .Take(maxSamplesToCheck == 0 ? Samples16.Length - startSample :
                                 startSample + maxSamplesToCheck >= Samples16.Length
                                     ? Samples16.Length - startSample
                                     : maxSamplesToCheck);
-                        var xmax = x.Max(o => o.AbsObj);
+                        var xmax = x.Max(o => o.Magnitude);
                         // Returns the earliest sample with the largest value; the index is the
                         // position in the whole trace, not in the window.
-                        var z = x.FirstOrDefault(o => o.AbsObj == xmax);
-                        return Tuple.Create(z.Index, (int) z.Obj);
+                        var z = x.FirstOrDefault(o => o.Magnitude == xmax);
+                        return Tuple.Create(z.Index, (int) z.Value);
                     }
 
                     // int.MinValue has no positive int, so its magnitude is taken as
                     // int.MaxValue; the original signed value is kept for the result.
-                    var a32 = Samples32.Select((o, i) => new m<int, int, int>(i, o == int.MinValue ? int.MaxValue : Math.Abs(o), o))
+                    var a32 = Samples32.Select((o, i) => new IndexedSampleMagnitude<int, int, int>(i, o == int.MinValue ? int.MaxValue : Math.Abs(o), o))
                         .Skip(startSample)
                         .Take(maxSamplesToCheck == 0 ? Samples32.Length - startSample :
                             startSample + maxSamplesToCheck >= Samples32.Length
                                 ? Samples32.Length - startSample
                                 : maxSamplesToCheck);
-                    var a32Max = a32.Max(o => o.AbsObj);
-                    var a32Peak = a32.FirstOrDefault(o => o.AbsObj == a32Max);
-                    return Tuple.Create(a32Peak.Index, a32Peak.Obj);
+                    var a32Max = a32.Max(o => o.Magnitude);
+                    var a32Peak = a32.FirstOrDefault(o => o.Magnitude == a32Max);
+                    return Tuple.Create(a32Peak.Index, a32Peak.Value);
                 case PeakTypeEnum.Maximum:
                     if (Samples16 != null)
                     {
-                        var x = Samples16.Select((o, i) => new n<int, short>(i, o))
+                        var x = Samples16.Select((o, i) => new IndexedSample<int, short>(i, o))
                             .Skip(startSample)
                             .Take(maxSamplesToCheck == 0 ? Samples16.Length - startSample :
                                 startSample + maxSamplesToCheck >= Samples16.Length
                                     ? Samples16.Length - startSample
                                     : maxSamplesToCheck);
-                        var xmax = x.Max(o => o.Obj);
-                        var z = x.FirstOrDefault(o => o.Obj == xmax);
-                        return Tuple.Create(z.Index, (int) z.Obj);
+                        var xmax = x.Max(o => o.Value);
+                        var z = x.FirstOrDefault(o => o.Value == xmax);
+                        return Tuple.Create(z.Index, (int) z.Value);
                     }
 
                     return Tuple.Create(Array.IndexOf(Samples32, Samples32.Max()), Samples32.Max());
                 case PeakTypeEnum.Minimum:
                     if (Samples16 != null)
                     {
-                        var x = Samples16.Select((o, i) => new n<int, short>(i, o))
+                        var x = Samples16.Select((o, i) => new IndexedSample<int, short>(i, o))
                             .Skip(startSample)
                             .Take(maxSamplesToCheck == 0 ? Samples16.Length - startSample :
                                 startSample + maxSamplesToCheck >= Samples16.Length
                                     ? Samples16.Length - startSample
                                     : maxSamplesToCheck);
-                        var xmin = x.Min(o => o.Obj);
-                        var z = x.FirstOrDefault(o => o.Obj == xmin);
-                        return Tuple.Create(z.Index, (int) z.Obj);
+                        var xmin = x.Min(o => o.Value);
+                        var z = x.FirstOrDefault(o => o.Value == xmin);
+                        return Tuple.Create(z.Index, (int) z.Value);
                     }
 
                     return Tuple.Create(Array.IndexOf(Samples32, Samples32.Min()), Samples32.Min());
