@@ -512,17 +512,17 @@ namespace RaptorData
                     {
                         // short.MinValue has no positive short, so its magnitude is taken as
                         // short.MaxValue; the original signed value is kept for the result.
-                        var x = Samples16.Select((o, i) => new IndexedSampleMagnitude<int, short, short>(i, o == short.MinValue ? short.MaxValue : Math.Abs(o), o))
+                        var window = Samples16.Select((o, i) => new IndexedSampleMagnitude<int, short, short>(i, o == short.MinValue ? short.MaxValue : Math.Abs(o), o))
                             .Skip(startSample)
                             .Take(maxSamplesToCheck == 0 ? Samples16.Length - startSample :
                                 startSample + maxSamplesToCheck >= Samples16.Length
                                     ? Samples16.Length - startSample
                                     : maxSamplesToCheck);
-                        var xmax = x.Max(o => o.Magnitude);
+                        var maxMagnitude = window.Max(o => o.Magnitude);
                         // Returns the earliest sample with the largest value; the index is the
                         // position in the whole trace, not in the window.
-                        var z = x.FirstOrDefault(o => o.Magnitude == xmax);
-                        return Tuple.Create(z.Index, (int) z.Value);
+                        var peak = window.FirstOrDefault(o => o.Magnitude == maxMagnitude);
+                        return Tuple.Create(peak.Index, (int) peak.Value);
                     }
 
                     // int.MinValue has no positive int, so its magnitude is taken as
@@ -539,30 +539,30 @@ namespace RaptorData
                 case PeakTypeEnum.Maximum:
                     if (Samples16 != null)
                     {
-                        var x = Samples16.Select((o, i) => new IndexedSample<int, short>(i, o))
+                        var window = Samples16.Select((o, i) => new IndexedSample<int, short>(i, o))
                             .Skip(startSample)
                             .Take(maxSamplesToCheck == 0 ? Samples16.Length - startSample :
                                 startSample + maxSamplesToCheck >= Samples16.Length
                                     ? Samples16.Length - startSample
                                     : maxSamplesToCheck);
-                        var xmax = x.Max(o => o.Value);
-                        var z = x.FirstOrDefault(o => o.Value == xmax);
-                        return Tuple.Create(z.Index, (int) z.Value);
+                        var maxValue = window.Max(o => o.Value);
+                        var peak = window.FirstOrDefault(o => o.Value == maxValue);
+                        return Tuple.Create(peak.Index, (int) peak.Value);
                     }
 
                     return Tuple.Create(Array.IndexOf(Samples32, Samples32.Max()), Samples32.Max());
                 case PeakTypeEnum.Minimum:
                     if (Samples16 != null)
                     {
-                        var x = Samples16.Select((o, i) => new IndexedSample<int, short>(i, o))
+                        var window = Samples16.Select((o, i) => new IndexedSample<int, short>(i, o))
                             .Skip(startSample)
                             .Take(maxSamplesToCheck == 0 ? Samples16.Length - startSample :
                                 startSample + maxSamplesToCheck >= Samples16.Length
                                     ? Samples16.Length - startSample
                                     : maxSamplesToCheck);
-                        var xmin = x.Min(o => o.Value);
-                        var z = x.FirstOrDefault(o => o.Value == xmin);
-                        return Tuple.Create(z.Index, (int) z.Value);
+                        var minValue = window.Min(o => o.Value);
+                        var peak = window.FirstOrDefault(o => o.Value == minValue);
+                        return Tuple.Create(peak.Index, (int) peak.Value);
                     }
 
                     return Tuple.Create(Array.IndexOf(Samples32, Samples32.Min()), Samples32.Min());
