@@ -177,7 +177,7 @@ namespace RaptorData
         /// <returns>System.UInt16.</returns>
         public ushort CalculateFirstArrivalPeak(int threshold)
         {
-            var fap = (ushort) 0;
+            var firstArrivalPeak = (ushort) 0;
             // A zero threshold disables the search and returns 0, which is also the "not found"
             // result.
             if (threshold != 0)
@@ -192,16 +192,16 @@ namespace RaptorData
                     for (var x = 1; x < Samples16.Length; x++)
                     {
                         v = Samples16[x];
-                        if (fap == 0)
+                        if (firstArrivalPeak == 0)
                         {
                             if (aboveThreshold && slope != 0)
                             {
                                 if (v >= p && slope == -1)
-                                    fap = (ushort) (x - 1);
-                                else if (v <= p && slope == 1) fap = (ushort) (x - 1);
-                                // A reversal at index 1 gives fap 0, which looks like "not found",
+                                    firstArrivalPeak = (ushort) (x - 1);
+                                else if (v <= p && slope == 1) firstArrivalPeak = (ushort) (x - 1);
+                                // A reversal at index 1 gives firstArrivalPeak 0, which looks like "not found",
                                 // so the search keeps going.
-                                if (fap != 0)
+                                if (firstArrivalPeak != 0)
                                     break;
                             }
                             else
@@ -228,14 +228,14 @@ namespace RaptorData
                     for (var x = 1; x < Samples32.Length; x++)
                     {
                         v = Samples32[x];
-                        if (fap == 0)
+                        if (firstArrivalPeak == 0)
                         {
                             if (aboveThreshold && slope != 0)
                             {
                                 if (v >= p && slope == -1)
-                                    fap = (ushort) (x - 1);
-                                else if (v <= p && slope == 1) fap = (ushort) (x - 1);
-                                if (fap != 0)
+                                    firstArrivalPeak = (ushort) (x - 1);
+                                else if (v <= p && slope == 1) firstArrivalPeak = (ushort) (x - 1);
+                                if (firstArrivalPeak != 0)
                                     break;
                             }
                             else
@@ -256,7 +256,7 @@ namespace RaptorData
                 }
             }
 
-            return fap;
+            return firstArrivalPeak;
         }
 
         /// <summary>
