@@ -246,14 +246,14 @@ namespace RaptorData
 
                 // Settings shared by every channel are taken from the first receiver. Receivers
                 // must therefore be non-empty, or this line throws.
-                var xyz = _project.Receivers[0];
-                data.Global["SAMPLES"] = xyz.SamplesToUse.ToString();
-                data.Global["RUNS"] = xyz.Runs.ToString();
-                data.Global["AUTOSTACKS"] = xyz.AutoStacks ? "1" : "0";
-                data.Global["MAX STACKS"] = xyz.Stacks.ToString();
+                var firstReceiver = _project.Receivers[0];
+                data.Global["SAMPLES"] = firstReceiver.SamplesToUse.ToString();
+                data.Global["RUNS"] = firstReceiver.Runs.ToString();
+                data.Global["AUTOSTACKS"] = firstReceiver.AutoStacks ? "1" : "0";
+                data.Global["MAX STACKS"] = firstReceiver.Stacks.ToString();
                 // AdcFrequency is divided as an integer before the cast, so any fraction of a MHz
                 // is dropped before multiplying by Runs.
-                data.Global["FREQUENCY"] = Utility.ConvertToInvariantCultureFormat((double)(xyz.AdcFrequency / 1000000) * xyz.Runs, "F3");
+                data.Global["FREQUENCY"] = Utility.ConvertToInvariantCultureFormat((double)(firstReceiver.AdcFrequency / 1000000) * firstReceiver.Runs, "F3");
                 bool lastChannel = true;
                 // One IniData object is reused for every channel. Any key a channel does not
                 // overwrite keeps the previous channel's value, for example offsets when the
