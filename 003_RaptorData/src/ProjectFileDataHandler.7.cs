@@ -361,7 +361,7 @@ namespace RaptorData
             CombinedDirectory
         }
 
-        private OperationResult WriteSingReceiverModeFile(int swathNumber)
+        private OperationResult WriteSingleReceiverModeFile(int swathNumber)
         {
             OperationResult operationResult = new OperationResult(ErrorCodes.None);
 

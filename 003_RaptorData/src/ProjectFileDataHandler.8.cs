@@ -303,7 +303,7 @@ namespace RaptorData
 				// The single-receiver file is written even when writeRemainingData is false, as
 				// long as data is kept.
 				if (_project.ReceiverList.Count == 1)
-					WriteSingReceiverModeFile(_project.ProjectStatus.Swath);
+					WriteSingleReceiverModeFile(_project.ProjectStatus.Swath);
 			}
 			else
 			{
