@@ -466,20 +466,20 @@ namespace RaptorData
                                 break;
                             }
                             //all receivers are disconnected or any mode (even multiple)
-                            var cou = rl.Count(o => o.Status.ConnectionStatus != ChannelStatusEnum.NotConnected);
-                            if (cou == 0)
+                            var connectedCount = rl.Count(o => o.Status.ConnectionStatus != ChannelStatusEnum.NotConnected);
+                            if (connectedCount == 0)
                             {
                                 a = ArrayStatusEnum.NoConnectedReceivers;
                                 break;
                             }
                             //Only one connected receiver
-                            if (cou == 1 && receiverMode != ReceiverConfigurationModeEnum.OneReceiver)
+                            if (connectedCount == 1 && receiverMode != ReceiverConfigurationModeEnum.OneReceiver)
                             {
                                 a = ArrayStatusEnum.OnlyOneReceiver;
                                 break;
                             }
                             //General error, check later
-                            if (cou > 1 && receiverMode == ReceiverConfigurationModeEnum.OneReceiver)
+                            if (connectedCount > 1 && receiverMode == ReceiverConfigurationModeEnum.OneReceiver)
                             {
                                 a = ArrayStatusEnum.TooManyReceiversInSingleMode;
                                 break;
@@ -583,10 +583,10 @@ namespace RaptorData
                                     // receivers with the same AntennaID. For example, one ID at
                                     // 512 and another at 1024 passes, but one ID with both 512 and
                                     // 1024 fails.
-                                    var anyb = rl.GroupBy(o => o.ArrayIndex).Select(g => (g.Key, g.GroupBy(o => o.AntennaID).Select(g1=>
+                                    var samplesEqualPerAntennaType = rl.GroupBy(o => o.ArrayIndex).Select(g => (g.Key, g.GroupBy(o => o.AntennaID).Select(g1=>
                                         (g.Key,g1.Select(o => o.SamplesToUse).All(o1 => o1 == g1.First().SamplesToUse))))).SelectMany(o=>o.Item2);
                                     //if there are different samples within an antenna type of an array
-                                    if (anyb.Any(o => !o.Item2))
+                                    if (samplesEqualPerAntennaType.Any(o => !o.Item2))
                                     {
                                         a = ArrayStatusEnum.SamplesMismatch;
                                         break;
