@@ -25,7 +25,7 @@ namespace RaptorData
         /// </summary>
         private TotalStationTransformPositionInfoList CreateAndCalculateTransformBetweenSetups(int sourceTotalStationSetupIndex, int destTotalStationSetupIndex)
         {
-            TotalStationTransformPositionInfoList tstpil = new TotalStationTransformPositionInfoList(destTotalStationSetupIndex);
+            TotalStationTransformPositionInfoList transforms = new TotalStationTransformPositionInfoList(destTotalStationSetupIndex);
             List<TotalStationSetup> FrontierNodes = new List<TotalStationSetup>() { base[sourceTotalStationSetupIndex] };
             List<TotalStationSetup> VisitedNodes = new List<TotalStationSetup>();
             TotalStationSetup currentNode = null;
@@ -34,13 +34,13 @@ namespace RaptorData
             {
                 // Back-links from any earlier search must be cleared, or stale links would be
                 // followed as path steps.
-                foreach (TotalStationSetup tss in this)
+                foreach (TotalStationSetup setup in this)
                 {
-                    tss.PreviousIndexWhenChained = -1;
+                    setup.PreviousIndexWhenChained = -1;
                 }
 
                 // Stays NotPossible unless the destination is dequeued.
-                tstpil.TransformStatus = TransformStatusEnum.NotPossible;
+                transforms.TransformStatus = TransformStatusEnum.NotPossible;
                 while (FrontierNodes.Count > 0)
                 {
                     currentNode = FrontierNodes[0];
@@ -51,7 +51,7 @@ namespace RaptorData
                     // held at that index.
                     if (currentNode == this[destTotalStationSetupIndex])
                     {
-                        tstpil.TransformStatus = TransformStatusEnum.Possible;
+                        transforms.TransformStatus = TransformStatusEnum.Possible;
                         break;
                     }
 
@@ -76,20 +76,20 @@ namespace RaptorData
                     }
                 }
 
-                if (tstpil.TransformStatus == TransformStatusEnum.Possible)
+                if (transforms.TransformStatus == TransformStatusEnum.Possible)
                 {
                     List<TotalStationSetup> ConversionPathSetups = new List<TotalStationSetup>();
                     TotalStationSetup ts = currentNode;
                     // Walks the back-links from the destination to the source; each setup except
-                    // the source gets one step, so tstpil[k] maps ConversionPathSetups[k] into
+                    // the source gets one step, so transforms[k] maps ConversionPathSetups[k] into
                     // ConversionPathSetups[k+1].
                     while (ts != null)
                     {
                         ConversionPathSetups.Insert(0, ts);
                         if (ts.PreviousIndexWhenChained >= 0)
                         {
-                            var newtstpi = new TotalStationTransformPositionInfo(IndexOf(ts));
-                            tstpil.Insert(0, newtstpi);
+                            var newTransform = new TotalStationTransformPositionInfo(IndexOf(ts));
+                            transforms.Insert(0, newTransform);
                             ts = base[ts.PreviousIndexWhenChained];
                         }
                         else
@@ -121,13 +121,13 @@ namespace RaptorData
                             // sin and cos here carry the scale |d2|/|d1| as well as the angle.
                             // Example: d1 = (1,0), d2 = (0,2) gives SinAlfa 2, CosAlfa 0, a 90°
                             // turn doubled in length.
-                            TotalStationTransformPositionInfo tstpi = tstpil[partNdx - 1];
+                            TotalStationTransformPositionInfo transform = transforms[partNdx - 1];
 
-                            tstpi.SinAlfa = ((dY2 * dX1) - (dX2 * dY1)) / ((dX1 * dX1) + (dY1 * dY1));
-                            tstpi.CosAlfa = ((dY2 * dY1) + (dX2 * dX1)) / ((dX1 * dX1) + (dY1 * dY1));
+                            transform.SinAlfa = ((dY2 * dX1) - (dX2 * dY1)) / ((dX1 * dX1) + (dY1 * dY1));
+                            transform.CosAlfa = ((dY2 * dY1) + (dX2 * dX1)) / ((dX1 * dX1) + (dY1 * dY1));
                             // The offsets make the first shared point land exactly on its partner.
-                            tstpi.FactorA = firstRefs.Second.X - ((firstRefs.First.X * tstpi.CosAlfa) - (firstRefs.First.Y * tstpi.SinAlfa));
-                            tstpi.FactorB = firstRefs.Second.Y - ((firstRefs.First.X * tstpi.SinAlfa) + (firstRefs.First.Y * tstpi.CosAlfa));
+                            transform.FactorA = firstRefs.Second.X - ((firstRefs.First.X * transform.CosAlfa) - (firstRefs.First.Y * transform.SinAlfa));
+                            transform.FactorB = firstRefs.Second.Y - ((firstRefs.First.X * transform.SinAlfa) + (firstRefs.First.Y * transform.CosAlfa));
                         }
                     }
 
@@ -135,15 +135,15 @@ namespace RaptorData
                     // on every check.
                     if (CalculatedTransformHelpers.ContainsKey(sourceTotalStationSetupIndex))
                     {
-                        CalculatedTransformHelpers[sourceTotalStationSetupIndex].Add(tstpil);
+                        CalculatedTransformHelpers[sourceTotalStationSetupIndex].Add(transforms);
                     }
                     else
                     {
-                        CalculatedTransformHelpers.Add(sourceTotalStationSetupIndex, new List<TotalStationTransformPositionInfoList>() { tstpil });
+                        CalculatedTransformHelpers.Add(sourceTotalStationSetupIndex, new List<TotalStationTransformPositionInfoList>() { transforms });
                     }
                 }
             }
-            return tstpil;
+            return transforms;
         }
 
         /// <summary>
@@ -160,7 +160,7 @@ namespace RaptorData
 
             if (sourceTotalStationSetupIndex != destTotalStationSetupIndex)
             {
-                TotalStationTransformPositionInfoList tstpil = null;
+                TotalStationTransformPositionInfoList transforms = null;
                 if (sourceTotalStationSetupIndex < 0)
                 {
                     error = string.Format("A total station setup index of {0} is invalid! First index will be used.", sourceTotalStationSetupIndex);
@@ -185,17 +185,17 @@ namespace RaptorData
                     {
                         if (CalculatedTransformHelpers.ContainsKey(sourceTotalStationSetupIndex))
                         {
-                            tstpil = CalculatedTransformHelpers[sourceTotalStationSetupIndex].FirstOrDefault(o => o.DestinationIndex == destTotalStationSetupIndex);
+                            transforms = CalculatedTransformHelpers[sourceTotalStationSetupIndex].FirstOrDefault(o => o.DestinationIndex == destTotalStationSetupIndex);
                         }
                     }
 
-                    if (tstpil == null)
+                    if (transforms == null)
                     {
                         // Only the source index is range-checked here; the destination is not.
                         if (sourceTotalStationSetupIndex < Count)
                         {
-                            tstpil = CreateAndCalculateTransformBetweenSetups(sourceTotalStationSetupIndex, destTotalStationSetupIndex);
-                            return tstpil.TransformStatus == TransformStatusEnum.Possible;
+                            transforms = CreateAndCalculateTransformBetweenSetups(sourceTotalStationSetupIndex, destTotalStationSetupIndex);
+                            return transforms.TransformStatus == TransformStatusEnum.Possible;
                         }
                         else
                         {
@@ -221,20 +221,20 @@ namespace RaptorData
 
             if (sourceTotalStationSetupIndex != destTotalStationSetupIndex)
             {
-                TotalStationTransformPositionInfoList tstpil = null;
+                TotalStationTransformPositionInfoList transforms = null;
                 lock (TransformCheckLock)
                 {
                     if (CalculatedTransformHelpers.ContainsKey(sourceTotalStationSetupIndex))
                     {
-                        tstpil = CalculatedTransformHelpers[sourceTotalStationSetupIndex].FirstOrDefault(o => o.DestinationIndex == destTotalStationSetupIndex);
+                        transforms = CalculatedTransformHelpers[sourceTotalStationSetupIndex].FirstOrDefault(o => o.DestinationIndex == destTotalStationSetupIndex);
                     }
                 }
 
-                if (tstpil != null)
+                if (transforms != null)
                 {
                     // Converts a copy, so the caller's position stays as it was.
                     var p = new QuadaLor.Core.Position3D(pos);
-                    tstpil.ConvertPosition(p);
+                    transforms.ConvertPosition(p);
                     return p;
                 }
             }
@@ -254,19 +254,19 @@ namespace RaptorData
 
             if (sourceTotalStationSetupIndex != destTotalStationSetupIndex)
             {
-                TotalStationTransformPositionInfoList tstpil = null;
+                TotalStationTransformPositionInfoList transforms = null;
                 lock (TransformCheckLock)
                 {
                     if (CalculatedTransformHelpers.ContainsKey(sourceTotalStationSetupIndex))
                     {
-                        tstpil = CalculatedTransformHelpers[sourceTotalStationSetupIndex].FirstOrDefault(o => o.DestinationIndex == destTotalStationSetupIndex);
+                        transforms = CalculatedTransformHelpers[sourceTotalStationSetupIndex].FirstOrDefault(o => o.DestinationIndex == destTotalStationSetupIndex);
                     }
                 }
 
-                if (tstpil != null)
+                if (transforms != null)
                 {
                     var p = new QuadaLor.Core.NET.Coord(pos);
-                    p = tstpil.ConvertPosition(p);
+                    p = transforms.ConvertPosition(p);
                     return p;
                 }
             }
