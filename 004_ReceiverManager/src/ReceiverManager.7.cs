@@ -82,9 +82,9 @@ namespace ReceiverManager
                 }
                 else
                 {
-                    var nea = _processedAnswer.NumberOfExpectedAnswers - 1;
-                    _processedAnswer.NumberOfExpectedAnswers = nea;
-                    if (nea > 0)
+                    var remainingAnswers = _processedAnswer.NumberOfExpectedAnswers - 1;
+                    _processedAnswer.NumberOfExpectedAnswers = remainingAnswers;
+                    if (remainingAnswers > 0)
                     {
                         _processedAnswer = null;
                     }
@@ -710,17 +710,17 @@ namespace ReceiverManager
         /// </summary>
         private void ReleaseWaitToSend()
         {
-            var sacl = Interlocked.Exchange(ref _sendAndReceiveCommandLocked, 0);
+            var previousLockState = Interlocked.Exchange(ref _sendAndReceiveCommandLocked, 0);
             lock (_sendInitializeLock)
                 while (_waitForSendCounter > 0)
                 {
                     if (_logger.ShallLog(DebugLoggingLevelsEnum.ReceivedAnswerInformation))
                     {
                         _logger.WriteLog(LogLevelEnum.Info,
-                            $"Release wait for send process - send command lock: {sacl}!");
+                            $"Release wait for send process - send command lock: {previousLockState}!");
                     }
 
-                    sacl = Interlocked.CompareExchange(ref _sendAndReceiveCommandLocked, -1,
+                    previousLockState = Interlocked.CompareExchange(ref _sendAndReceiveCommandLocked, -1,
                         0);
                     --_waitForSendCounter;
                     _waitForSend.Set();
