@@ -196,16 +196,16 @@ namespace ReceiverManager
                 _doTrigSent = true;
             }
 
-            const int dummy = 0;
+            const int notLocked = 0;
             // OKOrTimeoutAndStopSend skips the send lock. Every other mode first takes exclusive
             // ownership of _sendAndReceiveCommandLocked through compare-and-swap.
             if (answerWaitMode != AnswerWaitModeEnum.SentToNonConnectedUnit)
             {
-                result = Interlocked.CompareExchange(ref _sendAndReceiveCommandLocked, newSendingState, dummy);
+                result = Interlocked.CompareExchange(ref _sendAndReceiveCommandLocked, newSendingState, notLocked);
                 // Waiting only happens when a different command holds the lock. A resend of the
                 // same state goes straight through, because a matching result counts as owning the
                 // lock.
-                while (result != dummy && result != newSendingState)
+                while (result != notLocked && result != newSendingState)
                 {
                     lock (_sendInitializeLock)//Use this lock for synchronizing the counter.
                     {
@@ -242,7 +242,7 @@ namespace ReceiverManager
                 }
             }
 
-            if (result == dummy || result == newSendingState)
+            if (result == notLocked || result == newSendingState)
             {
                 CommandInfo commandInfo = new CommandInfo(command, 0, answerWaitMode, _scanSettings.NumberOfAnswersExpectedPerCommand);
                 if (answerWaitMode != AnswerWaitModeEnum.SentToNonConnectedUnit)
@@ -330,12 +330,12 @@ namespace ReceiverManager
             // _sendAndReceiveCommandLocked with the old structure.
             ushort newSendingState = (ushort)((ushort)commandGroup << 8 | (ushort)command);
             int result = 0;
-            const int dummy = 0;
+            const int notLocked = 0;
 
             if (answerWaitMode != AnswerWaitModeEnum.SentToNonConnectedUnit)
             {
-                result = Interlocked.CompareExchange(ref _sendAndReceiveCommandLocked, newSendingState, dummy);                                              
-                while (result != dummy && result != newSendingState)
+                result = Interlocked.CompareExchange(ref _sendAndReceiveCommandLocked, newSendingState, notLocked);                                              
+                while (result != notLocked && result != newSendingState)
                 {
                     lock (_sendInitializeLock)//Use this lock for synchronizing the counter. 
                     {
@@ -373,7 +373,7 @@ namespace ReceiverManager
                 }
             }
 
-            if (result == dummy || result == newSendingState)
+            if (result == notLocked || result == newSendingState)
             {
                 CommandInfo commandInfo = new CommandInfo(commandGroup, command, answerWaitMode, _scanSettings.NumberOfAnswersExpectedPerCommand);
                 if (resultAsRawData)
