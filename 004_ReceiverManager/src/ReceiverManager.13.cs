@@ -52,7 +52,7 @@ namespace ReceiverManager
         private readonly ILogger _logger;
         private readonly IPositioningSystemService _positioningSystemService;
         private readonly IEventAggregator _eventAggregator;
-        private int _numberOfTimesouts;
+        private int _numberOfTimeouts;
         private byte[] _packetHeaderForDataToReceivers;
         private byte[] _packetHeaderForDataToReceiversNewStructure;
         private CommandInfo _processedAnswer;
