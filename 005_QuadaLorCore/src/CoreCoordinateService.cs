@@ -140,14 +140,14 @@ namespace QuadaLor.Core
             double sinBearing = Math.Sin(bearingRadians);
             double cosBearing = Math.Cos(bearingRadians);
             //Calc new coordinates and return
-            double newLat = sinLat * cosDistance + cosLat * sinDistance * cosBearing;
-            double latOffsetRadians = Math.Asin(newLat);
-            double unask = sinBearing * sinDistance * cosLat;
-            double unask2 = cosDistance - sinLat * newLat;
-            double lonOffsetRadians = lonRadians + Math.Atan2(unask, unask2);
+            double sinNewLat = sinLat * cosDistance + cosLat * sinDistance * cosBearing;
+            double newLatRadians = Math.Asin(sinNewLat);
+            double atanY = sinBearing * sinDistance * cosLat;
+            double atanX = cosDistance - sinLat * sinNewLat;
+            double newLonRadians = lonRadians + Math.Atan2(atanY, atanX);
             // The +540, %360, -180 sequence wraps longitude to [-180, 180). For example, 190
             // becomes 730 % 360 = 10, then -170.
-            return new double[] { latOffsetRadians.ToDegrees(), ((lonOffsetRadians.ToDegrees() + 540) % 360) - 180 };
+            return new double[] { newLatRadians.ToDegrees(), ((newLonRadians.ToDegrees() + 540) % 360) - 180 };
         }
     }
 }
