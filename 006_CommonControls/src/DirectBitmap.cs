@@ -103,9 +103,9 @@ namespace CommonControls
         /// </summary>
         public bool AcquireLock()
         {
-            bool lokFlag = false;
-            Monitor.Enter(this._bitmapLock, ref lokFlag);
-            return lokFlag;
+            bool lockTaken = false;
+            Monitor.Enter(this._bitmapLock, ref lockTaken);
+            return lockTaken;
         }
 
         /// <summary>
@@ -182,14 +182,14 @@ namespace CommonControls
         /// </summary>
         public void FillCircle(Rectangle rc, bool lockAlreadyAcquired, Brush brush = null)
         {
-            bool lok = false;
+            bool lockTaken = false;
             if (!lockAlreadyAcquired)
-                Monitor.Enter(this._bitmapLock, ref lok);
+                Monitor.Enter(this._bitmapLock, ref lockTaken);
             using (var graphics = Graphics.FromImage(this._canvas))
             {
                 graphics.FillEllipse(brush ?? new SolidBrush(LinePen.Color), rc);
             }
-            if (!lockAlreadyAcquired && lok)
+            if (!lockAlreadyAcquired && lockTaken)
                 Monitor.Exit(this._bitmapLock);
 
             Interlocked.Increment(ref BitmapDirtyIndex);
@@ -219,28 +219,28 @@ namespace CommonControls
 
         public void DrawRectangle(Rectangle rc, bool lockAlreadyAcquired, Pen pen = null)
         {
-            bool lok = false;
+            bool lockTaken = false;
             if (!lockAlreadyAcquired)
-                Monitor.Enter(this._bitmapLock, ref lok);
+                Monitor.Enter(this._bitmapLock, ref lockTaken);
             using (var graphics = Graphics.FromImage(this._canvas))
             {
                 graphics.DrawRectangle(pen ?? LinePen, rc);
             }
-            if (!lockAlreadyAcquired && lok)
+            if (!lockAlreadyAcquired && lockTaken)
                 Monitor.Exit(this._bitmapLock);
             Interlocked.Increment(ref BitmapDirtyIndex);
         }
 
         public void FillRectangle(Brush brush, Rectangle rc, bool lockAlreadyAcquired)
         {
-            bool lok = false;
+            bool lockTaken = false;
             if (!lockAlreadyAcquired)
-                Monitor.Enter(this._bitmapLock, ref lok);
+                Monitor.Enter(this._bitmapLock, ref lockTaken);
             using (var graphics = Graphics.FromImage(this._canvas))
             {
                 graphics.FillRectangle(brush, rc);
             }
-            if (!lockAlreadyAcquired && lok)
+            if (!lockAlreadyAcquired && lockTaken)
                 Monitor.Exit(this._bitmapLock);
             Interlocked.Increment(ref BitmapDirtyIndex);
         }
@@ -305,9 +305,9 @@ namespace CommonControls
 
         public void SetSize(int width, int height)
         {
-            bool lok = false;
-            Monitor.Enter(this._bitmapLock, ref lok);
-            if (lok)
+            bool lockTaken = false;
+            Monitor.Enter(this._bitmapLock, ref lockTaken);
+            if (lockTaken)
             {
                 // A new canvas is made only on the first call or a real size change, and its old
                 // pixels are lost.
@@ -428,9 +428,9 @@ namespace CommonControls
         /// </summary>
         public BitmapData LockBits(Rectangle rc)
         {
-            bool lok = false;
-            Monitor.Enter(this._bitmapLock, ref lok);
-            if (lok)
+            bool lockTaken = false;
+            Monitor.Enter(this._bitmapLock, ref lockTaken);
+            if (lockTaken)
             {
                 this._lockedArea = rc;
                 if (rc.Left >= 0 && rc.Top >= 0)
