@@ -93,8 +93,8 @@ public partial class SettingWithColorControl : DevExpress.XtraEditors.XtraUserCo
 
         // The swatch takes the middle half of the width with a 2-pixel margin top and bottom, e.g.
         // Width 372, Height 17 gives x 93, width 186, height 13.
-        int hank = Width / 4;
-        _colorRect = new Rectangle(hank, 2, Width - (hank * 2), Height - 4);
+        int quarterWidth = Width / 4;
+        _colorRect = new Rectangle(quarterWidth, 2, Width - (quarterWidth * 2), Height - 4);
     }
 
     protected override void OnMouseClick(MouseEventArgs e)
