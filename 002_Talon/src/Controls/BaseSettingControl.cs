@@ -407,11 +407,11 @@ namespace Talon.Controls
             //Delimiter line
             if (delimiterLine)
             {
-                using(Pen dent = new Pen(new SolidBrush(Constants.ColorBackgroundBehindTouchControls)))
+                using(Pen delimiterPen = new Pen(new SolidBrush(Constants.ColorBackgroundBehindTouchControls)))
                 {
                     // The separator is a line 4 pixels from the top and inset 5 pixels on each
                     // side. It lies inside the 8-pixel band reserved by DelimiterLine.
-                    e.Graphics.DrawLine(dent, 5, 4, Width - 5, 4);
+                    e.Graphics.DrawLine(delimiterPen, 5, 4, Width - 5, 4);
                 }
             }
             // The lock icon is drawn just right of the centred title text, 2 pixels after it. It
