@@ -503,7 +503,7 @@ namespace Talon.Controls
             if (Project != null && Project.ChannelCountForCurrentSwath > 0)
             {
                 const int startX = 10;
-                const int stopTax = 5;
+                const int viewGap = 5;
                 labelControlEmptyInfo.Visible = false;
                 // Width per view is the client width minus a 10 px margin on each side, split
                 // evenly. For example, 1795 px with 2 channels gives (1795 - 20) / 2 = 887 px per
@@ -530,7 +530,7 @@ namespace Talon.Controls
                         view.SetPaletteManager(new Palette());
                         view.SetFilters(Filters);
 
-                        view.Width = plotSizeX - stopTax;
+                        view.Width = plotSizeX - viewGap;
                         view.Location = new System.Drawing.Point(x, 0);
                         view.ApplyFiltersDuringTraceCollect =
                             applyFiltersDuringTraceCollect;
@@ -552,7 +552,7 @@ namespace Talon.Controls
                     {
                         var view = channelViews[i];
 
-                        view.Width = plotSizeX - stopTax;
+                        view.Width = plotSizeX - viewGap;
                         view.Location = new System.Drawing.Point(x, 0);
                         // Existing views are reused and re-pointed at channel startIndex + i
                         // rather than recreated, so their filters, palette and settings carry
