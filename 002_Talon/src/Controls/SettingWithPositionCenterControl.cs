@@ -233,12 +233,12 @@ namespace Talon.Controls
                 scrollOffset = hScrollBar1.Visible ? -scrollOffset - hScrollBar1.Value : 0;
 
                 var h2 = (rcArray.Height - 4) / 2;
-                var tstH = h2;
+                var rowHeight = h2;
                 double numPixelsForSeparation = 0;
                 var w = widthPerAntennaIncSpace;
                 // The antenna width is capped at the row height plus its 4 px gap, so wide panels
                 // do not stretch antennas into bars.
-                if (w - 4 > tstH) w = tstH + 4;
+                if (w - 4 > rowHeight) w = rowHeight + 4;
                 if (ChannelConfig.WidthBetweenOuterChannels != 0)
                 {
                     //try to find out how many pixels will be reserved for the slip space between two antennas.
@@ -265,7 +265,7 @@ namespace Talon.Controls
                 {
                     // A shortened transmitter is pushed down so it sits on the lower edge of its
                     // row, next to the receivers.
-                    rc.Y += tstH - h2;
+                    rc.Y += rowHeight - h2;
                 }
                 rc.Height = h2;
 
@@ -537,27 +537,27 @@ namespace Talon.Controls
         {
             if (mouseDownPosition != Point.Empty && hScrollBar1.Visible)
             {
-                int tst = e.Location.X - mouseDownPosition.X;
+                int dragDelta = e.Location.X - mouseDownPosition.X;
                 // Moves of 3 px or less are ignored so a plain click on a checkbox does not
                 // scroll.
-                if (Math.Abs(tst) > 3)
+                if (Math.Abs(dragDelta) > 3)
                 {
                     // Dragging right scrolls left, like pulling the array. The value is clamped to
                     // 0 and Maximum - LargeChange, the range a user can reach with the bar.
-                    tst = hScrollBar1.Value - tst;
-                    if (tst < 0)
+                    int newScrollValue = hScrollBar1.Value - dragDelta;
+                    if (newScrollValue < 0)
                     {
-                        tst = 0;
+                        newScrollValue = 0;
                     }
-                    else if (tst > hScrollBar1.Maximum - hScrollBar1.LargeChange)
+                    else if (newScrollValue > hScrollBar1.Maximum - hScrollBar1.LargeChange)
                     {
-                        tst = hScrollBar1.Maximum - hScrollBar1.LargeChange;
+                        newScrollValue = hScrollBar1.Maximum - hScrollBar1.LargeChange;
                     }
 
                     // The anchor follows the mouse after each step, so each move scrolls only by
                     // its own delta.
                     mouseDownPosition.X = e.X;
-                    hScrollBar1.Value = tst;
+                    hScrollBar1.Value = newScrollValue;
                 }
             }
         }
