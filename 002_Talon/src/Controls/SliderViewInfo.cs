@@ -57,9 +57,9 @@ namespace Talon.Controls
 			{
 				SliderObjectPainter painter = SliderPainter;
 				Rectangle ContentRect = ((BaseControlViewInfo)this).ContentRect;
-				int topt2 = 0;
-				int btmt2 = 0;
-				int Yt2 = (TrackLineRect.Bottom - TrackLineRect.Top) / 2 + TrackLineRect.Top;
+				int thumbTop = 0;
+				int thumbBottom = 0;
+				int trackCenterY = (TrackLineRect.Bottom - TrackLineRect.Top) / 2 + TrackLineRect.Top;
 				// Leaves 4 px of margin, or 2 px if that would fall below 10 px; a content height
 				// of 11 gives 9.
 				int height = ContentRect.Height - 4;
@@ -71,20 +71,20 @@ namespace Talon.Controls
 				switch (TickStyle)
 				{
 					case TickStyle.BottomRight:
-						topt2 = Yt2 - height / 2;
-						btmt2 = Yt2 + height / 2;
+						thumbTop = trackCenterY - height / 2;
+						thumbBottom = trackCenterY + height / 2;
 						break;
 					case TickStyle.TopLeft:
-						topt2 = Yt2 - height / 2;
-						btmt2 = Yt2 + height / 2;
+						thumbTop = trackCenterY - height / 2;
+						thumbBottom = trackCenterY + height / 2;
 						break;
 					case TickStyle.None:
 					case TickStyle.Both:
-						topt2 = Yt2 - height / 2;
-						btmt2 = Yt2 + height / 2;
+						thumbTop = trackCenterY - height / 2;
+						thumbBottom = trackCenterY + height / 2;
 						break;
 				}
-				int thumbHeight = Math.Max(painter.GetThumbBestHeight(this), btmt2 - topt2);
+				int thumbHeight = Math.Max(painter.GetThumbBestHeight(this), thumbBottom - thumbTop);
 				int thumbWidth = painter.GetThumbBestWidth(this);
 				int val = Math.Max(thumbHeight, thumbWidth);
 				int delta = val / 2;
@@ -98,11 +98,11 @@ namespace Talon.Controls
 				TransformPoints(pnts, rect, ThumbPos);
 				// X comes from the template at ThumbPos, while Y is replaced so that the height is
 				// centred on the track line.
-				rect[0].Y = topt2;
-				rect[1].Y = btmt2;
-				rect[2].Y = btmt2;
-				rect[3].Y = topt2;
-				rect[4].Y = topt2;
+				rect[0].Y = thumbTop;
+				rect[1].Y = thumbBottom;
+				rect[2].Y = thumbBottom;
+				rect[3].Y = thumbTop;
+				rect[4].Y = thumbTop;
 				return rect;
 			}
 		}
