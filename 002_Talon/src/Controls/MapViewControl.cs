@@ -215,7 +215,7 @@ namespace Talon.Controls
         private Point _selectedMapItemPosition = Point.Empty;
 
         private readonly RotateHandler _rotateHandler = new RotateHandler();
-        private bool _rotateNaoAutomatically = true;
+        private bool _rotateMapAutomatically = true;
 
         private bool _showCurrentSwath;
 
@@ -438,15 +438,15 @@ namespace Talon.Controls
         /// </summary>
         public bool RotateMapAutomatically
         {
-            get => _rotateNaoAutomatically;
+            get => _rotateMapAutomatically;
 
             set
             {
-                _rotateNaoAutomatically = value;
+                _rotateMapAutomatically = value;
 
                 try
                 {
-                    if (!_rotateNaoAutomatically)
+                    if (!_rotateMapAutomatically)
                     {
                         _rotateHandler.CurrentBearing = 0;
                         mapControl.RotateAt(0, mapControl.CenterPoint);
@@ -3265,7 +3265,7 @@ namespace Talon.Controls
 
         private void RotationDegreeChanged(double obj)
         {
-            if (_rotateNaoAutomatically)
+            if (_rotateMapAutomatically)
             {
                 if (mapControl.InvokeRequired)
                 {
