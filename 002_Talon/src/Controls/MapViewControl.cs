@@ -3000,10 +3000,10 @@ namespace Talon.Controls
                             break;
 
                         case CoordinateSystemEnum.CartesianCoordinates:
-                            var car = new CartesianPoint(pos.GetX(), pos.GetY());
+                            var cartesian = new CartesianPoint(pos.GetX(), pos.GetY());
                             var converted = new Position3D
                             {
-                                X = car.X, Y = car.Y
+                                X = cartesian.X, Y = cartesian.Y
                             };
 
                             if (Project.TotalStationSetups != null && Project.TotalStationSetups.CanConversionBeDoneBetweenSetups(Project.TotalStationSetups.Count - 1, 0, out var error))
@@ -3011,10 +3011,10 @@ namespace Talon.Controls
                                 converted = Project.TotalStationSetups.TransformPositionBetweenTotalStationSetups(converted, Project.TotalStationSetups.Count - 1, 0);
                             }
 
-                            // car is converted, but pos is what gets plotted, and
+                            // cartesian is converted, but pos is what gets plotted, and
                             // PlotCurrentPositionMarker does its own setup conversion.
-                            car.X = converted.X;
-                            car.Y = converted.Y;
+                            cartesian.X = converted.X;
+                            cartesian.Y = converted.Y;
 
                             if (bearing == double.MinValue || !Project.ProjectStatus.MeasureOngoing)
                             {
