@@ -141,11 +141,11 @@ namespace Talon.DialogBoxes
                     {
                         // If there is no master receiver, nothing is read, and the guard is still
                         // released below.
-                        var masterReceMasterReceiverInfo = Project.GetMasterReceiver(Project.ExternalGpsArrayIndex);
+                        var masterReceiver = Project.GetMasterReceiver(Project.ExternalGpsArrayIndex);
                         
-                        if (masterReceMasterReceiverInfo != null)
+                        if (masterReceiver != null)
                         {
-                            var readResult = ReceiverManager.PerformCommand(masterReceMasterReceiverInfo, CommandGroupEnum.WHEEL_SETTINGS, CommandWithGroupsEnum.WHEEL_SETTINGS_WHEEL_TICKS, AnswerWaitModeEnum.Wait);
+                            var readResult = ReceiverManager.PerformCommand(masterReceiver, CommandGroupEnum.WHEEL_SETTINGS, CommandWithGroupsEnum.WHEEL_SETTINGS_WHEEL_TICKS, AnswerWaitModeEnum.Wait);
                             if (readResult.IsSuccess)
                             {
                                 // The first element of the returned array is the wheel tick count.
@@ -310,7 +310,7 @@ namespace Talon.DialogBoxes
         {
             if (Wheel != null)
             {
-                var masterReceMasterReceiverInfo = Project.GetMasterReceiver(Project.ExternalGpsArrayIndex);
+                var masterReceiver = Project.GetMasterReceiver(Project.ExternalGpsArrayIndex);
                 var wheelMode = Wheel.OneDirectionalWheel ? WheelMeasureModesEnum.OneWay : WheelMeasureModesEnum.TwoWay;
                 //Set wheel mode, set high precision if possible
                 _highPrecisionModeFactor = 1;
@@ -320,13 +320,13 @@ namespace Talon.DialogBoxes
                
                 // The wheel mode parameter is sent first. High precision is only considered if
                 // this command succeeds.
-                var readResult = ReceiverManager.PerformCommandWithParameters(masterReceMasterReceiverInfo, CommandGroupEnum.TRIG_SETTINGS,
+                var readResult = ReceiverManager.PerformCommandWithParameters(masterReceiver, CommandGroupEnum.TRIG_SETTINGS,
                     CommandWithGroupsEnum.TRIG_SETTINGS_WHEEL_MODE, new uint[] {(uint) wheelMode1});
 
                 if (readResult.IsSuccess)
                 {
                     var isHighPrecisionSupported =
-                        masterReceMasterReceiverInfo.HasSupportedFirmwareForFunctionality(ReceiverFunctionality
+                        masterReceiver.HasSupportedFirmwareForFunctionality(ReceiverFunctionality
                             .WheelTriggerHighResolutionMode);
 
                     // A high precision wheel cannot be calibrated on firmware without that mode,
@@ -341,7 +341,7 @@ namespace Talon.DialogBoxes
                     {
                         // Switches the receiver's high precision wheel mode on or off to match the
                         // wheel's calibration type.
-                        ReceiverManager.PerformCommandWithParameters(masterReceMasterReceiverInfo,
+                        ReceiverManager.PerformCommandWithParameters(masterReceiver,
                             CommandGroupEnum.WHEEL_SETTINGS, CommandWithGroupsEnum.WHEEL_SETTINGS_HIGH_PERCISION_MODE,
                             new uint[] {(uint) (Wheel.CalibrationType == WheelTriggerResolutionModes.High ? 1 : 0)});
                     }
