@@ -409,16 +409,16 @@ namespace Talon
                     if (depthScaleEnum == DepthScaleEnum.Depth)
                         finalSignalDepth = CoreService.ConvertToMeterOrFeetFromMeter(_unitSystem, finalSignalDepth);
 
-                    var valueNVB = string.Format("{0:N3} {1}", finalSignalDepth, depthScaleEnum == DepthScaleEnum.Time ? "ns" : Constants.DistanceUnitStringMeterOrFeet);
+                    var depthText = string.Format("{0:N3} {1}", finalSignalDepth, depthScaleEnum == DepthScaleEnum.Time ? "ns" : Constants.DistanceUnitStringMeterOrFeet);
                     if (depthScaleEnum == DepthScaleEnum.Depth)
                     {
                         double finalSignalDepthInNs = RaptorData.Utility.GetDepthFromSamplesForProject(Project, DepthScaleEnum.Time, (int)Project.Samples, Settings.Default.SoilVelocity);
                         // For meter depths the one-way time in nanoseconds is also computed and
                         // doubled to give two-way travel time, e.g. 25 ns one-way is shown as
                         // 50.00ns.
-                        valueNVB += string.Format(" (Two-way travel:{0:N2}ns)", finalSignalDepthInNs * 2);
+                        depthText += string.Format(" (Two-way travel:{0:N2}ns)", finalSignalDepthInNs * 2);
                     }
-                    return valueNVB;
+                    return depthText;
 
                 case "BitMode":
                     return string.Format("{0} {1}", Project.BitMode, Resources.bitsPerSample_Text);
