@@ -1785,10 +1785,10 @@ namespace RaptorData
                             Receivers.ArrayInformation[arrayIndex].InternalGpsChannelIndex = Receivers[masterIndex].Status.StartIndexForChannelData;
                     }
                     ProjectStatus.StartTimeForCurrentSwath = DateTime.Now;
-                    foreach (var driver in ChannelDataList)
+                    foreach (var channelData in ChannelDataList)
                     {
-                        driver.DateCreated = ProjectStatus.StartTimeForCurrentSwath;
-                        driver.ClearData();
+                        channelData.DateCreated = ProjectStatus.StartTimeForCurrentSwath;
+                        channelData.ClearData();
                     }
                     ProjectStatus.StopTimeForCurrentSwath = DateTime.MinValue;
 
