@@ -436,7 +436,7 @@ namespace RaptorData
             // A flush happens in three cases: 200 or more traces are cached, the caller passes
             // null to force out whatever is left, or the stop trace is set and the cache reaches
             // exactly that total.
-            if (_cachedTracesUntilWritten.Count >= 200 ||
+            if (_cachedTracesUntilWritten.Count >= Constants.MaximumTraceCachedBeforeWrite ||
                 traces == null ||
                 ChannelData.StopPendingUntilLastTrace > 0 &&
                 _tracesWritten + _cachedTracesUntilWritten.Count == ChannelData.StopPendingUntilLastTrace)
@@ -447,7 +447,7 @@ namespace RaptorData
                 int tracesToBeWritten =
                     ChannelData.StopPendingUntilLastTrace > 0
                         ? _cachedTracesUntilWritten.Count
-                        : _cachedTracesUntilWritten.Count / 200 * 200;
+                        : _cachedTracesUntilWritten.Count / Constants.MaximumTraceCachedBeforeWrite * Constants.MaximumTraceCachedBeforeWrite;
 
                 // A null list writes everything left in the cache, whatever its size.
                 if (traces == null)

@@ -486,7 +486,7 @@ namespace RaptorData
                         {
                             _cachedTraceAndBatteryLevelData.Add((trace, batteryVoltage));
                         }
-                        if (trace == 0 || _cachedTraceAndBatteryLevelData.Count >= 200)
+                        if (trace == 0 || _cachedTraceAndBatteryLevelData.Count >= Constants.MaximumTraceCachedBeforeWrite)
                         {
                             _traceAndBatteryLevelFileHandle.Write(string.Concat(
                                 _cachedTraceAndBatteryLevelData.Select(o => $"{o.Item1}\t{o.Item2}\r\n")));
@@ -516,7 +516,7 @@ namespace RaptorData
                         {
                             _cachedTraceAndWheelTicksData.Add((trace, wheelTicks));
                         }
-                        if (trace == 0 || _cachedTraceAndWheelTicksData.Count >= 200)
+                        if (trace == 0 || _cachedTraceAndWheelTicksData.Count >= Constants.MaximumTraceCachedBeforeWrite)
                         {
                             _traceAndWheelTicksFileHandle.Write(string.Concat(
                                 _cachedTraceAndWheelTicksData.Select(o => $"{o.Item1}\t{o.Item2}\r\n")));
@@ -563,7 +563,7 @@ namespace RaptorData
                     // Total station rows are cached and written 30 at a time, or at once when the
                     // master receiver has a stop pending, so the last rows reach the file before
                     // measuring ends.
-                    if (_cachedTracesForTotalStationWritten.Count >= 30 || (_project.Receivers.ArrayInformation.Count > 0 && _project.Receivers.ArrayInformation[0].MasterReceiverIndex >= 0 && _project.Receivers[_project.Receivers.ArrayInformation[0].MasterReceiverIndex].Status.StopMeasurePending))
+                    if (_cachedTracesForTotalStationWritten.Count >= Constants.MaximumTotalStationTraceCachedBeforeWrite || (_project.Receivers.ArrayInformation.Count > 0 && _project.Receivers.ArrayInformation[0].MasterReceiverIndex >= 0 && _project.Receivers[_project.Receivers.ArrayInformation[0].MasterReceiverIndex].Status.StopMeasurePending))
                     {
                         for (var index = 0; index < _cachedTracesForTotalStationWritten.Count; index++)
                         {
@@ -679,7 +679,7 @@ namespace RaptorData
                     // Rows are written in batches of 200, or immediately once the master receiver
                     // has a stop pending. The master index is checked for a negative value before
                     // it is used.
-                    if (_cachedTracesNumberAndTimeWritten.Count >= 200 || (_project.Receivers.ArrayInformation.Count > 0 && (_project.Receivers.ArrayInformation[0].MasterReceiverIndex) >= 0 && _project.Receivers[_project.Receivers.ArrayInformation[0].MasterReceiverIndex].Status.StopMeasurePending))
+                    if (_cachedTracesNumberAndTimeWritten.Count >= Constants.MaximumTraceCachedBeforeWrite || (_project.Receivers.ArrayInformation.Count > 0 && (_project.Receivers.ArrayInformation[0].MasterReceiverIndex) >= 0 && _project.Receivers[_project.Receivers.ArrayInformation[0].MasterReceiverIndex].Status.StopMeasurePending))
                     {
                         for (var index = 0; index < _cachedTracesNumberAndTimeWritten.Count; index++)
                         {

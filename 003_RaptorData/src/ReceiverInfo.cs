@@ -474,7 +474,7 @@ namespace RaptorData
         /// <value>
         ///     <c>true</c> if [firmware support new system command structure for binary upgrade]; otherwise, <c>false</c>.
         /// </value>
-        public bool IsNewCommandStructureSupportedForBinaryUpgrade => FirmwareVersion >= 0x48001268;
+        public bool IsNewCommandStructureSupportedForBinaryUpgrade => FirmwareVersion >= Constants.StartFirmwareForNewBinaryUpgrade;
 
         /// <summary>
         ///     Gets or sets a value indicating whether [has supported firmware].
@@ -526,8 +526,8 @@ namespace RaptorData
             // ProductionLineSlave and ProductionLineMaster.
             get => ProductionLine switch
                    {
-                       100 => ReceiverProductionLineEnum.Slave,
-                       101 => ReceiverProductionLineEnum.Master,
+                       ReceiverInfoProductionLine.ProductionLineForSlaveReceiver => ReceiverProductionLineEnum.Slave,
+                       ReceiverInfoProductionLine.ProductionLineForMasterReceiver => ReceiverProductionLineEnum.Master,
                        _ => ReceiverProductionLineEnum.Other
                    };
             set
@@ -539,13 +539,13 @@ namespace RaptorData
                     switch (value)
                     {
                         case ReceiverProductionLineEnum.Master:
-                            ProductionLine = 101;
+                            ProductionLine = ReceiverInfoProductionLine.ProductionLineForMasterReceiver;
                             break;
                         case ReceiverProductionLineEnum.Slave:
-                            ProductionLine = 100;
+                            ProductionLine = ReceiverInfoProductionLine.ProductionLineForSlaveReceiver;
                             break;
                         case ReceiverProductionLineEnum.Other:
-                            ProductionLine = 1;
+                            ProductionLine = ReceiverInfoProductionLine.ProductionLineForOtherReceiver;
                             break;
                     }
 

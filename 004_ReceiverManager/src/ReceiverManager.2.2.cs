@@ -53,7 +53,7 @@ namespace ReceiverManager
                 var originalClippedSamples = channel.Receiver.ClippedSamples;
                 // Loads fixed capture settings (128, 1024, 50) before the task starts. Case 3
                 // later sends the same values to the receiver: 50 stacks, 1024 samples, 128 runs.
-                SetPredefinedCalibrationValues(channel.Receiver, 128u, 1024u, 50u);
+                SetPredefinedCalibrationValues(channel.Receiver, Constants.CalibrationValueRuns, Constants.CalibrationValueSamples, Constants.CalibrationValueStacks);
 
                 var task = Task.Run(() =>
                 {
@@ -141,13 +141,13 @@ namespace ReceiverManager
                                 case 3:
                                     _logger.WriteLog(LogLevelEnum.Info, "Set calibration settings as 50 stacks, 1024 samples and 128 runs!");
                                     paramResult = PerformCommandWithParameters(channel.Receiver, CommandGroupEnum.MEASURE_SETTINGS,
-                                        CommandWithGroupsEnum.MEASURE_SETTINGS_STACKS, new uint[] { 50u });
+                                        CommandWithGroupsEnum.MEASURE_SETTINGS_STACKS, new uint[] { Constants.CalibrationValueStacks });
                                     if (paramResult.IsSuccess)
                                         paramResult = PerformCommandWithParameters(channel.Receiver, CommandGroupEnum.MEASURE_SETTINGS,
-                                                      CommandWithGroupsEnum.MEASURE_SETTINGS_TRANSMISSION_SAMPLES, new uint[] { 1024u });
+                                                      CommandWithGroupsEnum.MEASURE_SETTINGS_TRANSMISSION_SAMPLES, new uint[] { Constants.CalibrationValueSamples });
                                     if (paramResult.IsSuccess)
                                         paramResult = PerformCommandWithParameters(channel.Receiver, CommandGroupEnum.MEASURE_SETTINGS,
-                                            CommandWithGroupsEnum.MEASURE_SETTINGS_RUNS, new uint[] { 128u });
+                                            CommandWithGroupsEnum.MEASURE_SETTINGS_RUNS, new uint[] { Constants.CalibrationValueRuns });
                                     break;
                                 case 4:
                                     i = -1;

@@ -491,9 +491,9 @@ namespace ReceiverManager
             // repeat rate and the save apply to all receivers.
             if (ri.ReceiverProductionLine != ReceiverProductionLineEnum.Master)
             {
-                if (ri.Stacks != 512)
+                if (ri.Stacks != Constants.FactoryDefaultStacks)
                 {
-                    ri.Stacks = 512;
+                    ri.Stacks = Constants.FactoryDefaultStacks;
                     SetStacks(ri, ri.Stacks);
                 }
 

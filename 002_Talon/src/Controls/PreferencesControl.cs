@@ -216,14 +216,14 @@ namespace Talon.Controls
                     MeasureMode = (ReceiverConfigurationModeEnum)Properties.Settings.Default.ReceiverMode,
                     MissedTracesBeforeWarning = Properties.Settings.Default.MissedTracesInRowBeforeWarning,
                     WheelAndPositionDiff = Properties.Settings.Default.MaxiumDistanceDiffBetweenWheelAndGps,
-                    Depth17InMetric = Helper.LoadDefaultDepthForReceiverId(17),
-                    Depth45InMetric = Helper.LoadDefaultDepthForReceiverId(45),
-                    Depth80InMetric = Helper.LoadDefaultDepthForReceiverId(80),
-                    Depth160InMetric = Helper.LoadDefaultDepthForReceiverId(160),
-                    DefaultPointDistance17InMetric = Helper.LoadDefaultPointDistanceForReceiverId(17),
-                    DefaultPointDistance45InMetric = Helper.LoadDefaultPointDistanceForReceiverId(45),
-                    DefaultPointDistance80InMetric = Helper.LoadDefaultPointDistanceForReceiverId(80),
-                    DefaultPointDistance160InMetric = Helper.LoadDefaultPointDistanceForReceiverId(160),
+                    Depth17InMetric = Helper.LoadDefaultDepthForReceiverId(DefaultsPerReceiverId.RaptorIdOneCh17),
+                    Depth45InMetric = Helper.LoadDefaultDepthForReceiverId(DefaultsPerReceiverId.RaptorId45),
+                    Depth80InMetric = Helper.LoadDefaultDepthForReceiverId(DefaultsPerReceiverId.RaptorId80),
+                    Depth160InMetric = Helper.LoadDefaultDepthForReceiverId(DefaultsPerReceiverId.RaptorId160),
+                    DefaultPointDistance17InMetric = Helper.LoadDefaultPointDistanceForReceiverId(DefaultsPerReceiverId.RaptorIdOneCh17),
+                    DefaultPointDistance45InMetric = Helper.LoadDefaultPointDistanceForReceiverId(DefaultsPerReceiverId.RaptorId45),
+                    DefaultPointDistance80InMetric = Helper.LoadDefaultPointDistanceForReceiverId(DefaultsPerReceiverId.RaptorId80),
+                    DefaultPointDistance160InMetric = Helper.LoadDefaultPointDistanceForReceiverId(DefaultsPerReceiverId.RaptorId160),
                     EnableCloseButton = Properties.Settings.Default.EnableCloseButton,
                     MapProvider = (MapProviderEnum) Properties.Settings.Default.MapProvider,
                     MinimumDistanceBetweenPointsInMetric = Properties.Settings.Default.DefaultMinimumDistanceBetweenTwoPositions,
@@ -285,15 +285,15 @@ namespace Talon.Controls
 
                 // Depths and spacings are saved from the metric fields, whatever unit is on
                 // screen.
-                Helper.SaveDefaultMeasureDepthForReceiver(17, p.Depth17InMetric);
-                Helper.SaveDefaultMeasureDepthForReceiver(45, p.Depth45InMetric);
-                Helper.SaveDefaultMeasureDepthForReceiver(80, p.Depth80InMetric);
-                Helper.SaveDefaultMeasureDepthForReceiver(160, p.Depth160InMetric);
+                Helper.SaveDefaultMeasureDepthForReceiver(DefaultsPerReceiverId.RaptorIdOneCh17, p.Depth17InMetric);
+                Helper.SaveDefaultMeasureDepthForReceiver(DefaultsPerReceiverId.RaptorId45, p.Depth45InMetric);
+                Helper.SaveDefaultMeasureDepthForReceiver(DefaultsPerReceiverId.RaptorId80, p.Depth80InMetric);
+                Helper.SaveDefaultMeasureDepthForReceiver(DefaultsPerReceiverId.RaptorId160, p.Depth160InMetric);
 
-                Helper.SaveDefaultPointDistanceForReceiver(17, p.DefaultPointDistance17InMetric);
-                Helper.SaveDefaultPointDistanceForReceiver(45, p.DefaultPointDistance45InMetric);
-                Helper.SaveDefaultPointDistanceForReceiver(80, p.DefaultPointDistance80InMetric);
-                Helper.SaveDefaultPointDistanceForReceiver(160, p.DefaultPointDistance160InMetric);
+                Helper.SaveDefaultPointDistanceForReceiver(DefaultsPerReceiverId.RaptorIdOneCh17, p.DefaultPointDistance17InMetric);
+                Helper.SaveDefaultPointDistanceForReceiver(DefaultsPerReceiverId.RaptorId45, p.DefaultPointDistance45InMetric);
+                Helper.SaveDefaultPointDistanceForReceiver(DefaultsPerReceiverId.RaptorId80, p.DefaultPointDistance80InMetric);
+                Helper.SaveDefaultPointDistanceForReceiver(DefaultsPerReceiverId.RaptorId160, p.DefaultPointDistance160InMetric);
 
                 Properties.Settings.Default.EnableCloseButton = p.EnableCloseButton;
                 Properties.Settings.Default.MapProvider = (int) p.MapProvider;

@@ -708,11 +708,11 @@ namespace Talon.Controls
                     var s = new Size(1, Project.ReceiverList.Max(o => (o.SamplesToUse)));
                     if (Project.BitMode == 16)
                     {
-                        ThresholdLevelAtStartup = 4000;
+                        ThresholdLevelAtStartup = Constants.DefaultThresholdFor16bit;
                     }
                     else
                     {
-                        ThresholdLevelAtStartup = 100000000;
+                        ThresholdLevelAtStartup = Constants.DefaultThresholdFor32bit;
                     }
 
                     panelLayoutPanelTraces.MinimumSize = s;

@@ -169,11 +169,11 @@ namespace Talon.DialogBoxes
             // value does not reach the channels yet.
             if (ProjectData.BitMode == 16)
             {
-                spinEditThreshold.Value = 4000;
+                spinEditThreshold.Value = Constants.DefaultThresholdFor16bit;
             }
             else
             {
-                spinEditThreshold.Value = 100000000;
+                spinEditThreshold.Value = Constants.DefaultThresholdFor32bit;
             }
 
             traceViewControl1.ShowTimeZero = true;
