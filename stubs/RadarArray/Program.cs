@@ -91,6 +91,7 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Net;
 using System.Threading;
+using QuadaLor.Core;
 
 namespace RadarArray
 {
@@ -100,7 +101,7 @@ namespace RadarArray
         public List<uint> AntennaIds { get; } = new List<uint>();
         public string BindPrefix { get; set; } = "127.10";
         public IPAddress Broadcast { get; set; } = IPAddress.Parse("127.255.255.255");
-        public int Port { get; set; } = 1365;
+        public int Port { get; set; } = Constants.DefaultEthernetPort;
         public int Seconds { get; set; }
         public bool UntilStdinCloses { get; set; }
 

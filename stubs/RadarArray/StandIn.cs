@@ -285,7 +285,7 @@ namespace RadarArray
         /// </summary>
         public uint BatteryLevel(uint antennaId)
         {
-            var table = antennaId == 160 ? BatteryTable160 : BatteryTable0;
+            var table = antennaId == DefaultsPerReceiverId.RaptorId160 ? BatteryTable160 : BatteryTable0;
             var volts = BatteryVoltage();
             for (int i = 1; i < table.Length; i++)
             {
