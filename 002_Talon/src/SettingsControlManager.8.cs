@@ -362,7 +362,7 @@ namespace Talon
 					IReceiverInfo receiver = Project.ReceiverList[0];
 					// Only the exact text "ON" turns autostack on (size 1). Any other id,
 					// including null, sends 0.
-					uint autostackSetting = selectedItem.SelectedItemId == "ON" ? (uint)1 : (uint)0;
+					uint autostackSetting = selectedItem.SelectedItemId == "ON" ? 1u : 0u;
 					ReceiverManager.PerformCommandWithParameters(receiver, CommandGroupEnum.MEASURE_SETTINGS, CommandWithGroupsEnum.MEASURE_SETTINGS_AUTOSTACKS,
 						new[] { autostackSetting }, AnswerWaitModeEnum.Wait);
 					break;

@@ -274,7 +274,7 @@ namespace ReceiverManager
                                 {
                                     if (CoreService.TryConvertToDoubleFromInvariantCulture(arr[i], out double r))
                                         if (useRawCoordinates == false) //i.e minutes
-                                            posData.Latitude = ((int)((double)r / 100)) + ((double)(r - ((int)((double)r / 100) * 100)) / 60);
+                                            posData.Latitude = ((int)(r / 100)) + ((r - ((int)(r / 100) * 100)) / 60);
                                         else
                                             posData.Latitude = (r * factor);
                                     else
@@ -290,7 +290,7 @@ namespace ReceiverManager
                             case 4: //Longitude
                                 if (CoreService.TryConvertToDoubleFromInvariantCulture(arr[i], out double r2))
                                     if (useRawCoordinates == false) //i.e minutes
-                                        posData.Longitude = ((int)((double)r2 / 100)) + ((double)(r2 - ((int)((double)r2 / 100) * 100)) / 60);
+                                        posData.Longitude = ((int)(r2 / 100)) + ((r2 - ((int)(r2 / 100) * 100)) / 60);
                                     else
                                         posData.Longitude = (r2 * factor);
                                 else

@@ -306,7 +306,7 @@ namespace Talon.Controls
                         foundAtLeastOne = true;
                         // The last trace index is count - 1. For example, 1200 traces give a
                         // maximum of 1199.
-                        SetHorizontalScrollbarValues(0, (int) channelData.LastTracesNumber - 1,
+                        SetHorizontalScrollbarValues(0, channelData.LastTracesNumber - 1,
                             channelViews[i].TracesThatCanBeDisplayed);
                     }
 
@@ -786,7 +786,7 @@ namespace Talon.Controls
                 {
                     // The bar takes the first view's own position, so it stays in step with the
                     // traces drawn (a view pointed at new data starts at 0).
-                    SetHorizontalScrollbarValues(channelViews[0].HorizontalScrollPosition, (int) channelData.LastTracesNumber - 1,
+                    SetHorizontalScrollbarValues(channelViews[0].HorizontalScrollPosition, channelData.LastTracesNumber - 1,
                         channelViews[0].TracesThatCanBeDisplayed);
                 }
                 else

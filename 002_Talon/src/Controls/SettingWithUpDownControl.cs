@@ -133,7 +133,7 @@ namespace Talon.Controls
                     }
                     if (Project !=null && receiverId != 0)
                     {
-                        long adcFrequency = (long)0;
+                        long adcFrequency = 0;
                         uint runs = 0;
                         // Timing comes from the first connected receiver, then the receiver-type
                         // defaults, then the channel configuration.
@@ -169,7 +169,7 @@ namespace Talon.Controls
                             upDownNumericEdit.Properties.MaxValue = (decimal)maxValue;
                         }
                     }
-                    double increment = (double)0.1;
+                    double increment = 0.1;
                     if (depthScale == DepthScaleEnum.Depth)
                     {
                         this.upDownNumericEdit.Properties.Increment = (decimal)CoreService.ConvertToMeterOrFeetFromMeter(unitSystem, increment);

@@ -212,7 +212,7 @@ namespace Talon.DialogBoxes
 
 		private void CheckEditAutoUpdate_CheckedChanged(object sender, EventArgs e)
 		{
-			var check = (bool)((CheckEdit)sender).Checked;
+			var check = ((CheckEdit)sender).Checked;
 			if (check)
 			{
 				// Fires every 300 ms on a thread pool thread, not the UI thread.

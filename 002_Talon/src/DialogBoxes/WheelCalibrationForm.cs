@@ -315,13 +315,13 @@ namespace Talon.DialogBoxes
                 //Set wheel mode, set high precision if possible
                 _highPrecisionModeFactor = 1;
                 uint wheelMode1 = wheelMode == WheelMeasureModesEnum.OneWay
-                    ? (uint)2
-                    : (uint)0;
+                    ? 2u
+                    : 0u;
                
                 // The wheel mode parameter is sent first. High precision is only considered if
                 // this command succeeds.
                 var readResult = ReceiverManager.PerformCommandWithParameters(masterReceiver, CommandGroupEnum.TRIG_SETTINGS,
-                    CommandWithGroupsEnum.TRIG_SETTINGS_WHEEL_MODE, new uint[] {(uint) wheelMode1});
+                    CommandWithGroupsEnum.TRIG_SETTINGS_WHEEL_MODE, new uint[] {wheelMode1});
 
                 if (readResult.IsSuccess)
                 {
