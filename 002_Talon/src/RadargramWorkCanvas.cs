@@ -87,8 +87,7 @@ public class RadargramWorkCanvas
 
     public int GetXpositionForTrace( int traceNumber )
     {
-        int xPos = traceNumber - StartTraceNumber + StartXpositionForFirstTrace;
-        return xPos;
+        return traceNumber - StartTraceNumber + StartXpositionForFirstTrace;
     }
 
     /// <summary>

@@ -380,9 +380,7 @@ namespace Talon
                 #region Total Station
                 case "TotalStationConnectionSettings":
                     var comPort = CoreService.SerialPortSettingsForExternalAppliance == null ? Resources.NoneTextWithSymbols_Text : CoreService.SerialPortSettingsForExternalAppliance.ComPortName;
-                    string settings = string.Format("PC {0} ({1} {2})", comPort, CoreService.SerialPortSettingsForExternalAppliance == null ? "-" : CoreService.SerialPortSettingsForExternalAppliance.BaudRate.ToString(), Resources.baud_Text);
-
-                    return settings;
+                    return string.Format("PC {0} ({1} {2})", comPort, CoreService.SerialPortSettingsForExternalAppliance == null ? "-" : CoreService.SerialPortSettingsForExternalAppliance.BaudRate.ToString(), Resources.baud_Text);
                 case "TotalStationIncomingUnitSettings":
                     return string.Format("{0}", Project.UnitSystemForTotalStation);
 

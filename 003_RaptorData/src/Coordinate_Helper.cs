@@ -36,8 +36,7 @@ namespace RaptorData
         {
             // The argument order swaps to longitude first to match GetDistance. The altitudes are
             // accepted but not used.
-            var distance = GetDistance(longitude1, latitude1, longitude2, latitude2);  
-            return distance;
+            return GetDistance(longitude1, latitude1, longitude2, latitude2);
         }
 
         /// <summary>

@@ -969,8 +969,7 @@ namespace RaptorData
                     _logger.WriteLog(LogLevelEnum.Error, error, e);
                 }
             }
-            var succesful = string.IsNullOrEmpty(error);
-            return succesful;
+            return string.IsNullOrEmpty(error);
         }
 
         #endregion Methods

@@ -111,8 +111,7 @@ namespace QuadaLor.Core
                 rwl.EnterReadLock();
                 try
                 {
-                    T value = innerList[index];
-                    return value;
+                    return innerList[index];
                 }
                 finally
                 {

@@ -71,8 +71,7 @@ namespace Talon.Controls
             get
             {
                 var selectedMapObjectCode = simpleButtonType.Text;
-                MapObjectDefinition selected = CoreService.DefinedMapObjects.SingleOrDefault(o => o.FeatureCode == selectedMapObjectCode);
-                return selected;
+                return CoreService.DefinedMapObjects.SingleOrDefault(o => o.FeatureCode == selectedMapObjectCode);
             }
         }
 
