@@ -11,12 +11,12 @@ if ! command -v mono >/dev/null || ! command -v xvfb-run >/dev/null || ! command
     DEBIAN_FRONTEND=noninteractive apt-get install -y mono-complete libgdiplus xvfb xauth
 fi
 
-TALON=002_Talon/bin/Debug/net48/Talon.exe
+TALON=Talon/bin/Debug/net48/Talon.exe
 ARRAY=stubs/RadarArray/bin/Debug/net48/RadarArray.exe
 
 # Built when missing or older than a source or project file.
 if [ ! -f "$TALON" ] || [ ! -f "$ARRAY" ] || \
-   [ -n "$(find 00?_* stubs \( -name '*.cs' -o -name '*.csproj' -o -name '*.resx' \) -not -path '*/obj/*' -not -path '*/bin/*' -newer "$TALON" -print -quit)" ]; then
+   [ -n "$(find QuadaLor.Core RaptorData ReceiverManager CommonControls Talon stubs \( -name '*.cs' -o -name '*.csproj' -o -name '*.resx' \) -not -path '*/obj/*' -not -path '*/bin/*' -newer "$TALON" -print -quit)" ]; then
     dotnet build Talon.sln -c Debug -nologo -v q
 fi
 

@@ -1,4 +1,4 @@
-// Moved here from 004_ReceiverManager/src/MessageStringResource.Designer.cs (namespace ReceiverManager, internal),
+// Moved here from ReceiverManager/src/MessageStringResource.Designer.cs (namespace ReceiverManager, internal),
 // so that RaptorData and ReceiverManager share one class; keys RaptorData uses were added.
 namespace RaptorData {
     /// <summary>
