@@ -9,10 +9,10 @@
 // Writes one line per request to standard output. A serial may carry its receiver's antenna ID
 // after a colon (--serials 300,301:80,302); without one the ID is 160.
 //
-// WIRE CHOICES. The layouts come from ReceiverManager (004: ReceiverManager.Packets CreatePacket*,
+// WIRE CHOICES. The layouts come from ReceiverManager (ReceiverManager.Packets CreatePacket*,
 // .Sending Send*, .InitializationAndMessages InterpretMessage, .Queries ProcessAnswer,
 // .AnswerAndTraceProcessing ProcessAnswerNewStructure and ProcessMeasurementPacketNewStructure,
-// .ScanSteps ScanStep*) and the values from QuadaLor.Core (005:
+// .ScanSteps ScanStep*) and the values from QuadaLor.Core (
 // CommandGroupEnum, CommandWithGroupsEnum, CommandEnum, FrameTypeEnum). Where that code fixes
 // nothing, this stand-in chose as follows, and the ReceiverManager side must match:
 //  1. Addresses: receiver with serial s at <bind-prefix>.(s >> 8).(s & 255):port (300 -> 127.10.1.44),
