@@ -195,8 +195,8 @@ namespace Talon.Controls
             {
                 // Values are rounded to 4 decimals before being stored, so spurious decimal tails
                 // do not reach the configuration.
-                var x = Math.Round((double)upDownNumericEditXpos.Value / CoreService.ConvertToMeterOrFeetFromMeter(unitSystem, 1.0), 4);
-                var y = Math.Round((double)upDownNumericEditYpos.Value / CoreService.ConvertToMeterOrFeetFromMeter(unitSystem, 1.0), 4);
+                var x = Math.Round(CoreService.ConvertToMeterFromMeterOrFeet(unitSystem, (double)upDownNumericEditXpos.Value), 4);
+                var y = Math.Round(CoreService.ConvertToMeterFromMeterOrFeet(unitSystem, (double)upDownNumericEditYpos.Value), 4);
                 ChannelConfig?.SetPrismOffsetFromCenter(x, y);
                 Invalidate();
             }
@@ -206,8 +206,8 @@ namespace Talon.Controls
         {
             if (EnableEvents && ChannelConfig?.Count > 0)
             {
-                var x = Math.Round((double)upDownNumericEditXpos.Value / CoreService.ConvertToMeterOrFeetFromMeter(unitSystem, 1.0), 4);
-                var y = Math.Round((double)upDownNumericEditYpos.Value / CoreService.ConvertToMeterOrFeetFromMeter(unitSystem, 1.0), 4);
+                var x = Math.Round(CoreService.ConvertToMeterFromMeterOrFeet(unitSystem, (double)upDownNumericEditXpos.Value), 4);
+                var y = Math.Round(CoreService.ConvertToMeterFromMeterOrFeet(unitSystem, (double)upDownNumericEditYpos.Value), 4);
                 ChannelConfig?.SetPrismOffsetFromCenter(x, y);
                 Invalidate();
             }
