@@ -64,10 +64,6 @@ namespace RaptorData
                         }
                     }
                 }
-                catch (IOException ex)
-                {
-                    error = ex.Message;
-                }
                 catch (Exception ex)
                 {
                     error = ex.Message;
