@@ -180,14 +180,7 @@ namespace RaptorData
                 // pair.
                 lock (locksForTSindexes[sourceTotalStationSetupIndex])
                 {
-                    // Another source's transform may be cached meanwhile under the global lock.
-                    lock (TransformCheckLock)
-                    {
-                        if (CalculatedTransformHelpers.ContainsKey(sourceTotalStationSetupIndex))
-                        {
-                            transforms = CalculatedTransformHelpers[sourceTotalStationSetupIndex].FirstOrDefault(o => o.DestinationIndex == destTotalStationSetupIndex);
-                        }
-                    }
+                    transforms = GetCachedTransforms(sourceTotalStationSetupIndex, destTotalStationSetupIndex);
 
                     if (transforms == null)
                     {
@@ -209,6 +202,22 @@ namespace RaptorData
         }
 
         /// <summary>
+        /// The cached transform from source to destination, or null. Read under the global lock,
+        /// since another source's transform may be cached meanwhile.
+        /// </summary>
+        private TotalStationTransformPositionInfoList GetCachedTransforms(int sourceTotalStationSetupIndex, int destTotalStationSetupIndex)
+        {
+            lock (TransformCheckLock)
+            {
+                if (CalculatedTransformHelpers.ContainsKey(sourceTotalStationSetupIndex))
+                {
+                    return CalculatedTransformHelpers[sourceTotalStationSetupIndex].FirstOrDefault(o => o.DestinationIndex == destTotalStationSetupIndex);
+                }
+            }
+            return null;
+        }
+
+        /// <summary>
         /// Only uses the cache and never builds a transform: without an earlier successful
         /// CanConversionBeDoneBetweenSetups call the position comes back unchanged.
         /// </summary>
@@ -221,14 +230,7 @@ namespace RaptorData
 
             if (sourceTotalStationSetupIndex != destTotalStationSetupIndex)
             {
-                TotalStationTransformPositionInfoList transforms = null;
-                lock (TransformCheckLock)
-                {
-                    if (CalculatedTransformHelpers.ContainsKey(sourceTotalStationSetupIndex))
-                    {
-                        transforms = CalculatedTransformHelpers[sourceTotalStationSetupIndex].FirstOrDefault(o => o.DestinationIndex == destTotalStationSetupIndex);
-                    }
-                }
+                TotalStationTransformPositionInfoList transforms = GetCachedTransforms(sourceTotalStationSetupIndex, destTotalStationSetupIndex);
 
                 if (transforms != null)
                 {
@@ -254,14 +256,7 @@ namespace RaptorData
 
             if (sourceTotalStationSetupIndex != destTotalStationSetupIndex)
             {
-                TotalStationTransformPositionInfoList transforms = null;
-                lock (TransformCheckLock)
-                {
-                    if (CalculatedTransformHelpers.ContainsKey(sourceTotalStationSetupIndex))
-                    {
-                        transforms = CalculatedTransformHelpers[sourceTotalStationSetupIndex].FirstOrDefault(o => o.DestinationIndex == destTotalStationSetupIndex);
-                    }
-                }
+                TotalStationTransformPositionInfoList transforms = GetCachedTransforms(sourceTotalStationSetupIndex, destTotalStationSetupIndex);
 
                 if (transforms != null)
                 {

@@ -283,14 +283,7 @@ namespace ReceiverManager
                     // The count and _sentPackets entry added above are taken back, and the lock is
                     // released when nothing else is pending, so the next command is not blocked.
                     if (answerWaitMode != AnswerWaitModeEnum.SentToNonConnectedUnit)
-                    {
-                        _mutexAnswers.WaitOne();
-                        if (_sentPackets.Remove(packetNumber) && _cdeWaitAnswer.CurrentCount > 1)
-                            _cdeWaitAnswer.Signal();
-                        if (_sentPackets.Count == 0)
-                            ReleaseWaitToSend();
-                        _mutexAnswers.ReleaseMutex();
-                    }
+                        TakeBackFailedSend(_sentPackets, packetNumber);
                     return StatusMessageEnum.Other;
                 }
                 // Only the waiting modes block here. OKOrTimeout and NoWait return OK once the
@@ -460,14 +453,7 @@ namespace ReceiverManager
                     // duplicate, takes back the _cdeWaitAnswer count added above and releases the
                     // lock when nothing else is pending, so the next command is not blocked.
                     if (answerWaitMode != AnswerWaitModeEnum.SentToNonConnectedUnit)
-                    {
-                        _mutexAnswers.WaitOne();
-                        if (_sentPacketsNewStructure.Remove(sessionIdAsLong) && _cdeWaitAnswer.CurrentCount > 1)
-                            _cdeWaitAnswer.Signal();
-                        if (_sentPacketsNewStructure.Count == 0)
-                            ReleaseWaitToSend();
-                        _mutexAnswers.ReleaseMutex();
-                    }
+                        TakeBackFailedSend(_sentPacketsNewStructure, sessionIdAsLong);
                     return operationResult;
                 }
                 switch (answerWaitMode)
@@ -533,6 +519,21 @@ namespace ReceiverManager
                 }
             }
             return operationResult;
+        }
+
+        /// <summary>
+        /// Takes back what a command that could not be sent registered: its pending entry and its
+        /// answer count. The send lock is released when nothing else is pending, so the next
+        /// command is not blocked.
+        /// </summary>
+        private void TakeBackFailedSend<TKey>(Dictionary<TKey, CommandInfo> sentPackets, TKey key)
+        {
+            _mutexAnswers.WaitOne();
+            if (sentPackets.Remove(key) && _cdeWaitAnswer.CurrentCount > 1)
+                _cdeWaitAnswer.Signal();
+            if (sentPackets.Count == 0)
+                ReleaseWaitToSend();
+            _mutexAnswers.ReleaseMutex();
         }
 
         /// <summary>

@@ -828,10 +828,15 @@ namespace Talon.DialogBoxes
         /// </summary>
         protected override void OnFormClosed(FormClosedEventArgs e)
         {
+            DisposeUpdateTimer();
+            base.OnFormClosed(e);
+        }
+
+        private void DisposeUpdateTimer()
+        {
             updateTimer?.Stop();
             updateTimer?.Dispose();
             updateTimer = null;
-            base.OnFormClosed(e);
         }
 
         private void UpdateTimer_Elapsed(object sender, ElapsedEventArgs e)
@@ -870,11 +875,9 @@ namespace Talon.DialogBoxes
             {
                 components.Dispose();
             }
-            if (disposing && (updateTimer != null))
+            if (disposing)
             {
-                updateTimer.Stop();
-                updateTimer.Dispose();
-                updateTimer = null;
+                DisposeUpdateTimer();
             }
             base.Dispose(disposing);
         }
