@@ -12,8 +12,8 @@
 // WIRE CHOICES. The layouts come from ReceiverManager (ReceiverManager.Packets CreatePacket*,
 // .Sending Send*, .InitializationAndMessages InterpretMessage, .Queries ProcessAnswer,
 // .AnswerAndTraceProcessing ProcessAnswerNewStructure and ProcessMeasurementPacketNewStructure,
-// .ScanSteps ScanStep*) and the values from QuadaLor.Core (
-// CommandGroupEnum, CommandWithGroupsEnum, CommandEnum, FrameTypeEnum). Where that code fixes
+// .ScanSteps ScanStep*) and the values from QuadaLor.Core (CommandGroupEnum,
+// CommandWithGroupsEnum, CommandEnum, FrameTypeEnum). Where that code fixes
 // nothing, this stand-in chose as follows, and the ReceiverManager side must match:
 //  1. Addresses: receiver with serial s at <bind-prefix>.(s >> 8).(s & 255):port (300 -> 127.10.1.44),
 //     as GetIpFromSerialNumber builds it; one socket on <broadcast>:port takes the discovery

@@ -370,28 +370,24 @@ namespace Talon.Controls
             // afterwards; the order around the await matters.
             ReceiverManager.EnableKeepAliveChecks = false;
             var task = PerformUpgradeAsync(Convert.ToString(labelControlFile.Text));
-            // If PerformUpgradeAsync throws, keep-alive checks, the progress bar and the buttons
-            // are restored before the error is shown.
+            // If PerformUpgradeAsync throws, its error is shown as a failed upgrade, and keep-alive
+            // checks, the progress bar and the buttons are restored as after any upgrade.
+            Exception upgradeException = null;
             try
             {
                 await task;
             }
             catch (Exception ex)
             {
-                ReceiverManager.EnableKeepAliveChecks = true;
-                marqueeProgressBarControlUpdateProgress.Visible = false;
-                simpleButtonUpgrade.Enabled = true;
-                simpleButtonSelectFile.Enabled = true;
+                upgradeException = ex;
                 Logger.WriteLog(LogLevelEnum.Error, $"Error in upgrade:{ex.Message}", ex);
-                MessageBox.Show(ex.Message, Resources.FailedUpgrade_Text, MessageBoxButtons.OK, MessageBoxIcon.Error);
-                return;
             }
             ReceiverManager.EnableKeepAliveChecks = true;
             marqueeProgressBarControlUpdateProgress.Visible = false;
 
-            if (task.Result.IsError)
+            if (upgradeException != null || task.Result.IsError)
             {
-                MessageBox.Show(task.Result.Error, Resources.FailedUpgrade_Text, MessageBoxButtons.OK, MessageBoxIcon.Error);
+                MessageBox.Show(upgradeException?.Message ?? task.Result.Error, Resources.FailedUpgrade_Text, MessageBoxButtons.OK, MessageBoxIcon.Error);
             }
             else
             {
