@@ -3316,67 +3316,72 @@ namespace Talon.Controls
 
             if (Visible && _allCoordinatesProcessed)
             {
-                if (Interlocked.Increment(ref _lockGpsReceiveData) == 1)
+                try
                 {
-                    CoordPoint coordPoint;
-                    if (_mapMode == CoordinateSystemEnum.CartesianCoordinates)
+                    if (Interlocked.Increment(ref _lockGpsReceiveData) == 1)
                     {
-                        if (_centerCoordinateWhenUsingCartesianSystemForGpsData == null)
+                        CoordPoint coordPoint;
+                        if (_mapMode == CoordinateSystemEnum.CartesianCoordinates)
                         {
-                            _centerCoordinateWhenUsingCartesianSystemForGpsData = new CoordinateTraceInfo(0) { LongitudeOrX = obj.Longitude, LatitudeOrY = obj.Latitude };
+                            if (_centerCoordinateWhenUsingCartesianSystemForGpsData == null)
+                            {
+                                _centerCoordinateWhenUsingCartesianSystemForGpsData = new CoordinateTraceInfo(0) { LongitudeOrX = obj.Longitude, LatitudeOrY = obj.Latitude };
+                            }
+
+                            var position = ConvertFromGpsPositionToCartesian(_centerCoordinateWhenUsingCartesianSystemForGpsData, obj);
+                            coordPoint = new CartesianPoint { X = position.X, Y = position.Y };
+                        }
+                        else
+                        {
+                            coordPoint = new GeoPoint(obj.Latitude, obj.Longitude);
                         }
 
-                        var position = ConvertFromGpsPositionToCartesian(_centerCoordinateWhenUsingCartesianSystemForGpsData, obj);
-                        coordPoint = new CartesianPoint { X = position.X, Y = position.Y };
-                    }
-                    else
-                    {
-                        coordPoint = new GeoPoint(obj.Latitude, obj.Longitude);
-                    }
-
-                    // On the first geographic fix the virtual layer is anchored there, and the map
-                    // zooms to it when nothing else is drawn.
-                    if (_lastReceivedPositionForBearingCalculation == null && coordPoint is GeoPoint)
-                    {
-                        var state = AllLayersEmpty;
-                        SetVirtualLayer(true, coordPoint);
-                        if (state)
-                        { 
-                            ZoomExtent();
+                        // On the first geographic fix the virtual layer is anchored there, and the map
+                        // zooms to it when nothing else is drawn.
+                        if (_lastReceivedPositionForBearingCalculation == null && coordPoint is GeoPoint)
+                        {
+                            var state = AllLayersEmpty;
+                            SetVirtualLayer(true, coordPoint);
+                            if (state)
+                            { 
+                                ZoomExtent();
+                            }
                         }
+
+                        // The previous point is deep-cloned, because later code moves points in place
+                        // (for example the arrow offset).
+                        var prev = _lastReceivedPositionForBearingCalculation == null ? null : _lastReceivedPositionForBearingCalculation.DeepClone();
+
+                        var data = ProcessCoordinate(coordPoint, prev, _mapMode, null);
+
+                        _lastReceivedPosition = coordPoint;
+
+                        if (data.nextReceivedCoordinateForBearingCalculation != _lastReceivedPositionForBearingCalculation)
+                        {
+                            _lastReceivedPositionForBearingCalculation = data.nextReceivedCoordinateForBearingCalculation.DeepClone();
+                        }
+
+                        if (_currentSwath != null)
+                        {
+                            // Live fixes are drawn directly, so the fetch index skips ahead. A later
+                            // replay will not redraw them.
+                            _currentSwath.LastFetchedCoordinateIndex = Project.CoordinateCountReceived;
+                        }
+
+                        if (data.bearing >= 0)
+                        {
+                            _bearingFromReceivedPositions = data.bearing;
+                        }
+
+                        UpdateMapState(data.bearing, coordPoint);
                     }
-
-                    // The previous point is deep-cloned, because later code moves points in place
-                    // (for example the arrow offset).
-                    var prev = _lastReceivedPositionForBearingCalculation == null ? null : _lastReceivedPositionForBearingCalculation.DeepClone();
-
-                    var data = ProcessCoordinate(coordPoint, prev, _mapMode, null);
-
-                    _lastReceivedPosition = coordPoint;
-
-                    if (data.nextReceivedCoordinateForBearingCalculation != _lastReceivedPositionForBearingCalculation)
-                    {
-                        _lastReceivedPositionForBearingCalculation = data.nextReceivedCoordinateForBearingCalculation.DeepClone();
-                    }
-
-                    if (_currentSwath != null)
-                    {
-                        // Live fixes are drawn directly, so the fetch index skips ahead. A later
-                        // replay will not redraw them.
-                        _currentSwath.LastFetchedCoordinateIndex = Project.CoordinateCountReceived;
-                    }
-
-                    if (data.bearing >= 0)
-                    {
-                        _bearingFromReceivedPositions = data.bearing;
-                    }
-
-                    UpdateMapState(data.bearing, coordPoint);
                 }
-
-                // The decrement runs even when this call was skipped, so the counter returns to
-                // its previous value.
-                Interlocked.Decrement(ref _lockGpsReceiveData);
+                finally
+                {
+                    // The decrement runs even when this call was skipped or the handling failed, so
+                    // the counter returns to its previous value.
+                    Interlocked.Decrement(ref _lockGpsReceiveData);
+                }
             }
         }
 
