@@ -36,6 +36,7 @@ namespace Talon.Controls
     public List<IReceiverInfo> receivers;
     private int signalPosLock;
     private int timerCount;
+    private bool buttonHeld;
     #endregion
 
     #region|| Public Events ||
@@ -98,8 +99,8 @@ namespace Talon.Controls
     /// </summary>
     private void Timer_Elapsed(object sender, ElapsedEventArgs e)
     {
-      // The timer is stopped while a tick runs and restarted at the end. Ticks do not overlap, and
-      // the next one comes 100 ms after this one finishes.
+      // The timer is stopped while a tick runs and restarted at the end while the button is still
+      // held. Ticks do not overlap, and the next one comes 100 ms after this one finishes.
       timer.Enabled = false;
       if (receivers != null && receivers.Count > 0 && EnableEvents)
       {
@@ -124,7 +125,10 @@ namespace Talon.Controls
         }
         PerformSignalPositionAdjustment(increment);
       }
-      timer.Enabled = true;
+      lock (timer)
+      {
+        timer.Enabled = buttonHeld;
+      }
     }
 
     private void SimpleButtonSignalPosition_MouseDown(object sender, MouseEventArgs e)
@@ -142,13 +146,21 @@ namespace Talon.Controls
           ChangeType = ChangeTypeEnum.DownLarge;
         else
           ChangeType = ChangeTypeEnum.None;
-        timer.Enabled = true;
+        lock (timer)
+        {
+          buttonHeld = true;
+          timer.Enabled = true;
+        }
       }
     }
 
     private void SimpleButtonSignalPosition_MouseUp(object sender, MouseEventArgs e)
     {
-      timer.Enabled = false;
+      lock (timer)
+      {
+        buttonHeld = false;
+        timer.Enabled = false;
+      }
       // A press released before the first tick still moves one step. Once a tick has fired,
       // release adds nothing more.
       if (timerCount == 0)
@@ -177,7 +189,11 @@ namespace Talon.Controls
     {
       // Leaving the button ends the hold. With ChangeType at None, a later mouse up reports a step
       // of 0.
-      timer.Enabled = false;
+      lock (timer)
+      {
+        buttonHeld = false;
+        timer.Enabled = false;
+      }
       ChangeType = ChangeTypeEnum.None;
     }
   #endregion

@@ -102,5 +102,29 @@ namespace Talon.Tests.App
                     array.Kill();
             }
         }
+
+        [Fact]
+        public void FirstArrivalButton_ReleasedWhileAHeldStepIsSent_SendsNoMoreSteps()
+        {
+            var receiver = global::RaptorData.ProjectInfo.CreateReceiver(new System.Net.IPEndPoint(System.Net.IPAddress.Loopback, 1365));
+            using (var control = new FirstArrivalAdjustmentControl { Receivers = new List<IReceiverInfo> { receiver } })
+            {
+                var button = control.Controls.Find("simpleButtonDecreaseSmall", true).Single();
+                void Handler(string name, EventArgs e) => typeof(FirstArrivalAdjustmentControl).GetMethod(name, BindingFlags.NonPublic | BindingFlags.Instance).Invoke(control, new object[] { button, e });
+                var steps = 0;
+                // The button is released while the first step of the hold is being sent.
+                control.PropertyChanged += (s, e) =>
+                {
+                    if (Interlocked.Increment(ref steps) == 1)
+                        Handler("SimpleButtonSignalPosition_MouseUp", new MouseEventArgs(MouseButtons.Left, 1, 0, 0, 0));
+                };
+                Handler("FirstArrivalAdjustmentControl_Load", EventArgs.Empty);
+                Handler("SimpleButtonSignalPosition_MouseDown", new MouseEventArgs(MouseButtons.Left, 1, 0, 0, 0));
+                Thread.Sleep(1000);
+                Handler("SimpleButtonSignalPosition_MouseLeave", EventArgs.Empty);
+
+                Assert.Equal(1, steps);
+            }
+        }
     }
 }
