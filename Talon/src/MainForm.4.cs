@@ -460,7 +460,7 @@ public partial class MainForm : XtraForm, ICommandController, IProcessSettings, 
 				System.Version version2 = null;
 				try
 				{
-					XmlTextReader xmlTextReader = new XmlTextReader("http://updates.example/TalonIIVersion.xml");
+					XmlTextReader xmlTextReader = new XmlTextReader("https://updates.example/TalonIIVersion.xml");
 					xmlTextReader.DtdProcessing = DtdProcessing.Ignore;
 					xmlTextReader.XmlResolver = null;
 					xmlTextReader.MoveToContent();

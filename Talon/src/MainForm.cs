@@ -448,7 +448,7 @@ namespace Talon
         /// Address of the version file the update check reads (a URL or a file path): the
         /// environment variable TALON_UPDATE_URL, or this property.
         /// </summary>
-        public static string UpdateVersionFileAddress { get; set; } = Environment.GetEnvironmentVariable("TALON_UPDATE_URL") ?? "http://updates.example/TalonIIVersion.xml";
+        public static string UpdateVersionFileAddress { get; set; } = Environment.GetEnvironmentVariable("TALON_UPDATE_URL") ?? "https://updates.example/TalonIIVersion.xml";
 
         private async Task CheckForUpdatesAsync(bool showDialogOnlyForNewVersion)
         {
