@@ -296,11 +296,10 @@ namespace Talon.DialogBoxes
         private void TraceViewControl1_SelectedTraceViewChanged(object sender, SingleTraceViewControl e)
         {
             // Selecting a trace switches the adjustment to that one receiver and unchecks All
-            // channels.
+            // channels. The view is set first, as unchecking reads it for the receiver.
+            SelectedView = e;
             this.firstArrivalAdjustmentControl1.Receivers = new List<IReceiverInfo> { e.Receiver };
             checkEditAdjustAllChannels.Checked = false;
-
-            SelectedView = e;
         }
 
         private void CheckEditAdjustAllChannels_CheckedChanged(object sender, EventArgs e)

@@ -104,6 +104,31 @@ namespace Talon.Tests.App
         }
 
         [Fact]
+        public void TraceSelected_WithAllChannelsChecked_AdjustsThatTracesReceiver()
+        {
+            var directory = Path.Combine(Path.GetTempPath(), "TraceViewTests_" + Guid.NewGuid().ToString("N"));
+            try
+            {
+                var project = Talon.Tests.RaptorData.ProjectTests.NewProjectWithOneReceiver(directory, o => { });
+                using (var dialog = new TraceDialog())
+                {
+                    // All channels is checked when the dialog opens; the receiver's trace view is then selected.
+                    dialog.InitializeControl(project);
+                    var view = new SingleTraceViewControl();
+                    view.SetChannelSource(project.ReceiverList[0], 0, 0);
+                    typeof(TraceDialog).GetMethod("TraceViewControl1_SelectedTraceViewChanged", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(dialog, new object[] { null, view });
+
+                    var adjustment = All(dialog).OfType<FirstArrivalAdjustmentControl>().Single();
+                    Assert.Equal(new[] { project.ReceiverList[0] }, adjustment.Receivers);
+                }
+            }
+            finally
+            {
+                Directory.Delete(directory, true);
+            }
+        }
+
+        [Fact]
         public void FirstArrivalButton_ReleasedWhileAHeldStepIsSent_SendsNoMoreSteps()
         {
             var receiver = global::RaptorData.ProjectInfo.CreateReceiver(new System.Net.IPEndPoint(System.Net.IPAddress.Loopback, 1365));
