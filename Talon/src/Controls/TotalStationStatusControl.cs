@@ -158,9 +158,9 @@ namespace Talon.Controls {
         #region Events
         private void TotalStationManager_TotalStationStatusChangedEvent(TotalStationManager.ReceivedDataStatusEnum obj) {
             _totalStationStatus = obj;
-            // Only Unknown is reported as Ok; every other state, including Values, goes
-            // through the Warning branch.
-            SetStatus(obj == TotalStationManager.ReceivedDataStatusEnum.Unknown ? PositioningSystemStatusEnum.Ok : PositioningSystemStatusEnum.Warning);
+            // Only Values is reported as Ok; Unknown and ValuesLeftHand go through the Warning
+            // branch.
+            SetStatus(obj == TotalStationManager.ReceivedDataStatusEnum.Values ? PositioningSystemStatusEnum.Ok : PositioningSystemStatusEnum.Warning);
         }
 
         private void PosStatusManager_PositioningSystemStatusChanged(PositioningSystemStatusEnum obj) {

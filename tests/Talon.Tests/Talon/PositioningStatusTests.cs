@@ -9,6 +9,7 @@ using Talon.Controls;
 using Talon.Properties;
 using Xunit;
 using GpsManager = ReceiverManager.GpsManager;
+using TotalStationManager = ReceiverManager.TotalStationManager;
 
 namespace Talon.Tests.App
 {
@@ -71,6 +72,23 @@ namespace Talon.Tests.App
                 settings.DefaultGpsFixFilter = oldFilter;
                 settings.Save();
                 container.Dispose();
+            }
+        }
+
+        [Fact]
+        public void TotalStationStatus_PositionsReceived_ShowOkOrLeftHandSystem()
+        {
+            using (var control = new TotalStationStatusControl(null))
+            {
+                // A full position (lines 37 to 39), then a left-handed setup and a right-handed one.
+                foreach (var line in new[] { "37 6543210.123", "38 1234567.890", "39 12.345" })
+                    TotalStationManager.InterpretPositionString(TotalStationOutputFormatEnum.LeicaPseudoNmea, line, out _);
+                var status = control.Controls.Find("labelControlStatus", true).Single();
+                TotalStationManager.SetCoordinateOrientation(CoordinateOrientationForTotalStationEnum.LeftHanded);
+                Assert.Equal("Left hand system", status.Text);
+                TotalStationManager.SetCoordinateOrientation(CoordinateOrientationForTotalStationEnum.RightHanded);
+                Assert.Equal("OK", status.Text);
+                control.Close();
             }
         }
     }
