@@ -159,7 +159,7 @@ namespace Talon.DialogBoxes
                             case 5:
                                 // Success is also reported through SetError with NO_ERROR_OCCURED,
                                 // so its message reaches the message box after the await.
-                                if (string.IsNullOrEmpty(zipFileName))
+                                if (resultStatus.ReturnValue == null)
                                     resultStatus.SetError(ErrorCodesCommonEnum.GenericError, "Debug data NOT collected. No files found to collect data for!");
                                 else
                                     resultStatus.SetError(ErrorCodesCommonEnum.NoError, "Debug data collected successfully and saved in file " + zipFileName +

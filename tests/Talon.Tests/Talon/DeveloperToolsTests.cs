@@ -21,9 +21,10 @@ using Xunit;
 namespace Talon.Tests.App
 {
     /// <summary>
-    /// Developer tools: the debug levels chosen with Ctrl+D, the array debug form of Ctrl+Alt+Z and
-    /// the receiver type form of Ctrl+Alt+R, with the radar array stand-in (stubs/RadarArray) on
-    /// loopback, whose receiver 301 is of another antenna type (80) than 300 and 302 (160).
+    /// Developer tools: the debug levels chosen with Ctrl+D, the array debug form of Ctrl+Alt+Z, the
+    /// debug data collection of Ctrl+Alt+Q and the receiver type form of Ctrl+Alt+R, with the radar
+    /// array stand-in (stubs/RadarArray) on loopback, whose receiver 301 is of another antenna type
+    /// (80) than 300 and 302 (160).
     /// </summary>
     [Collection("Loopback receivers")]
     public class DeveloperToolsTests : IDisposable
@@ -148,6 +149,49 @@ namespace Talon.Tests.App
                 Pump(() => DateTime.Now > end);
                 Assert.Equal(afterClose, Reads());
             }
+        }
+
+        [Fact]
+        public void DebugDataCollection_WithNoFilesToCollect_ReportsThatNothingWasCollected()
+        {
+            // Ctrl+Alt+Q's form, with no log, GPS data, wheels or channel configurations (empty
+            // application folders of its own); its message is read and closed from the dialog's loop.
+            var folders = Directory.CreateDirectory(Path.Combine(Path.GetTempPath(), "DeveloperToolsTests_" + Guid.NewGuid().ToString("N"))).FullName;
+            var (oldConfig, oldData) = (Environment.GetEnvironmentVariable("XDG_CONFIG_HOME"), Environment.GetEnvironmentVariable("XDG_DATA_HOME"));
+            string message = null;
+            var ticks = 0;
+            try
+            {
+                Environment.SetEnvironmentVariable("XDG_CONFIG_HOME", folders);
+                Environment.SetEnvironmentVariable("XDG_DATA_HOME", folders);
+                Directory.CreateDirectory(Constants.FolderForChannelConfigurations);
+                using (var form = new CollectDebugDataForm())
+                using (var timer = new System.Windows.Forms.Timer { Interval = 50 })
+                {
+                    timer.Tick += (s, e) =>
+                    {
+                        var box = Application.OpenForms.Cast<Form>().FirstOrDefault(o => o.Visible && o.Text == "Debug data collection");
+                        if (box == null && ++ticks == 600)
+                            form.Close();
+                        if (box == null)
+                            return;
+                        timer.Stop();
+                        message = (string)box.GetType().GetField("msgbox_text", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(box);
+                        box.Close();
+                        form.BeginInvoke((Action)form.Close);
+                    };
+                    timer.Start();
+                    form.ShowDialog();
+                }
+            }
+            finally
+            {
+                Environment.SetEnvironmentVariable("XDG_CONFIG_HOME", oldConfig);
+                Environment.SetEnvironmentVariable("XDG_DATA_HOME", oldData);
+                Directory.Delete(folders, true);
+            }
+
+            Assert.Equal("Debug data NOT collected. No files found to collect data for!", message);
         }
 
         [Fact]
