@@ -698,9 +698,9 @@ namespace Talon
                         {
                             text += $"; Traces/second that will be used = {calculatedTracesPerSecond}";
                         }
-
-                        return text;
                     }
+
+                    return text;
                 }
 
                 return Resources.M_NoTraceDistanceFound_Text;

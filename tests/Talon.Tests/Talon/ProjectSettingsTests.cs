@@ -96,6 +96,25 @@ namespace Talon.Tests.App
         }
 
         /// <summary>
+        /// On an open project without swaths, triggered by time every 0.02 s with a channel
+        /// configuration of receiver type 160, the Acquire page's time interval guideline gives the
+        /// speed for the type's trace distance.
+        /// </summary>
+        [Fact]
+        public void OpenProject_TimeTriggerWithATraceDistance_AcquirePageGivesTheSpeedHint()
+        {
+            WithOpenProject((projectPage, project, services) =>
+            {
+                (project.TriggerSourceType, project.TriggerIntervalTime) = (TriggerSourceEnum.Time, 0.02);
+                project.ChannelConfiguration = new ChannelConfigurationForArray { ReceiverId = 160 };
+                ClickTile(projectPage, "AcquireOverviewSetting");
+                var page = Pump(() => All(projectPage).OfType<ContainerControlWithBackOk>().FirstOrDefault(o => o.Visible));
+                var speed = Utility.ConvertToSpeedFromKph(Constants.UnitSystem, Helper.LoadDefaultPointDistanceForReceiverId(160) * 50 * 3.6);
+                Assert.StartsWith($"{speed:N1}{Constants.SpeedUnitStringKphOrMph} = trace distance of ", All(page).OfType<BaseSettingControl>().Single(o => o.Identifier == "TimeInfo").CurrentValue);
+            });
+        }
+
+        /// <summary>
         /// On an open project without swaths, one click on the Acquire page's time window up button
         /// raises it by a whole number of samples on the Time scale and by 0.1 m on the Depth scale;
         /// the project's samples follow.
