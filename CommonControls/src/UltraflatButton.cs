@@ -28,7 +28,7 @@ namespace CommonControls
     {
         /// <summary>
         /// This same instance is handed to the painter, so changing SizeChangedWhenPressed takes
-        /// effect on the next paint without rebuilding the painter.
+        /// effect on the next paint.
         /// </summary>
         private ExtraSetting Settings = new ExtraSetting();
 
@@ -52,9 +52,9 @@ namespace CommonControls
 
         /// <summary>
         /// The painter array is static, so writing index 1 affects every control that uses that
-        /// slot. The painter made by the most recently constructed button, with its Settings,
-        /// replaces any earlier one. If the private field is renamed or removed, GetField returns
-        /// null and construction throws.
+        /// slot. Each button puts its painter, with its Settings, there when constructed and again
+        /// before it paints, so a button is drawn with its own Settings. If the private field is
+        /// renamed or removed, GetField returns null and construction throws.
         /// </summary>
         private void SetMyUltraFlatPainter()
         {
@@ -81,6 +81,12 @@ namespace CommonControls
         protected override void OnClick(EventArgs e)
         {
             base.OnClick(e);
+        }
+
+        protected override void OnPaint(System.Windows.Forms.PaintEventArgs e)
+        {
+            SetMyUltraFlatPainter();
+            base.OnPaint(e);
         }
 
     }

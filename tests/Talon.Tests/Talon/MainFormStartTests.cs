@@ -1,7 +1,9 @@
 using System;
 using System.Collections.Concurrent;
+using System.Drawing;
 using System.IO;
 using System.Linq;
+using System.Reflection;
 using System.Threading;
 using System.Windows.Forms;
 using Microsoft.Extensions.DependencyInjection;
@@ -83,6 +85,29 @@ namespace Talon.Tests.App
             {
                 Assert.NotNull(startScreen);
                 Assert.True(startScreen.Visible);
+                form.Close();
+                Application.DoEvents();
+            }
+        }
+
+        /// <summary>
+        /// The start screen's Open button, set to shrink its pressed frame, is drawn shrunk when
+        /// pressed (its background left in the corner), though New, made after it, is not set so.
+        /// </summary>
+        [Fact]
+        public void StartScreen_PressedButton_IsDrawnWithItsOwnSizeSetting()
+        {
+            using (var form = StartMainWindow(out var startScreen))
+            {
+                var open = startScreen.Controls.Find("simpleButtonOpenProject", true).OfType<global::CommonControls.UltraflatButton>().Single();
+                open.SizeChangedWhenPressed = true;
+                typeof(Control).GetMethod("OnMouseDown", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(open, new object[] { new MouseEventArgs(MouseButtons.Left, 1, 5, 5, 0) });
+                using (var bitmap = new Bitmap(open.Width, open.Height))
+                {
+                    using (var graphics = Graphics.FromImage(bitmap))
+                        typeof(Control).GetMethod("OnPaint", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(open, new object[] { new PaintEventArgs(graphics, open.ClientRectangle) });
+                    Assert.Equal(open.Appearance.BackColor.ToArgb(), bitmap.GetPixel(1, 1).ToArgb());
+                }
                 form.Close();
                 Application.DoEvents();
             }
