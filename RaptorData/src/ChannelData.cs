@@ -310,9 +310,12 @@ namespace RaptorData
             }
             else if (!manualTrigMeasureMode && _nextExpectedTraceNumber < traceData.TraceNumber)
             {
-                // A trace ahead of the expected number moves the counter past it, so the equality
-                // test below fails and that trace is not stored.
-                _nextExpectedTraceNumber = traceData.TraceNumber + 1;
+                // Each number skipped before a trace ahead of the expected one gets a blank
+                // placeholder, as a lost trace does, so the trace is stored at its own index.
+                while (_nextExpectedTraceNumber < traceData.TraceNumber)
+                {
+                    AddTrace(null, false);
+                }
             }
             else if (manualTrigMeasureMode)
             {

@@ -124,6 +124,17 @@ namespace Talon.Tests.RaptorData
         }
 
         [Fact]
+        public void TraceAheadOfTheExpectedNumberIsStoredAtItsNumber()
+        {
+            var channel = new ChannelData("A", 16, null, new Logger2(), 64, 1000);
+
+            foreach (var n in new uint[] { 1, 2, 5 })
+                channel.AddTrace(new TraceData(16, 64) { TraceNumber = n });
+
+            Assert.Equal(new uint[] { 1, 2, 3, 4, 5 }, channel.GetTraces(1, 5, out _, 1).Select(o => o.TraceNumber));
+        }
+
+        [Fact]
         public void SwathIsCombinedWithItsGpsPositions()
         {
             var directory = Path.Combine(_root, "Site");
