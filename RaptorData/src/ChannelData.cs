@@ -421,8 +421,9 @@ namespace RaptorData
             {
                 lastTrace = LastReceivedTrace;
             }
-            // traceNumber 0 selects the latest received trace.
-            return lastTrace.CalculateFirstArrivalPeak(threshold);
+            // traceNumber 0 selects the latest received trace. 0, the "not found" result, is
+            // returned when no trace is found.
+            return lastTrace?.CalculateFirstArrivalPeak(threshold) ?? 0;
         }
 
         public int[] CalculatePeakValues(uint traceNumber)

@@ -135,6 +135,14 @@ namespace Talon.Tests.RaptorData
         }
 
         [Fact]
+        public void FirstArrivalOfATraceNotReceivedIsNotFound()
+        {
+            var channel = new ChannelData("A", 16, null, new Logger2(), 64, 1000);
+
+            Assert.Equal(0, channel.CalculateFirstArrivalPeak(100, 7));
+        }
+
+        [Fact]
         public void SwathIsCombinedWithItsGpsPositions()
         {
             var directory = Path.Combine(_root, "Site");
