@@ -451,6 +451,7 @@ namespace RaptorData
             for (int i = 0; i < ArrayInformation.Count; i++)
             {
                 switchCondition = 0;
+                a = ArrayStatusEnum.AllOk;
                 while (a == ArrayStatusEnum.AllOk && switchCondition != -1)
                 {
                     //in case we need all receivers from a given array

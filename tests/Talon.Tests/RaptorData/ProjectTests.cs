@@ -254,5 +254,24 @@ namespace Talon.Tests.RaptorData
             Assert.Equal("There is only one connected receiver.\n", status.StatusMessage);
             Assert.Equal(ArrayStatusEnum.OnlyOneReceiver, Assert.Single(reported));
         }
+
+        [Fact]
+        public void VerifyArrayChecksEachArrayOnItsOwn()
+        {
+            var project = NewProject();
+            foreach (var array in new[] { 0, 1, 1 })
+            {
+                var receiver = ProjectInfo.CreateReceiver(new IPEndPoint(IPAddress.Loopback, 1365));
+                receiver.ArrayIndex = array;
+                receiver.HasSupportedFirmware = true;
+                project.Receivers.Add(receiver);
+            }
+            project.Receivers.ArrayInformation.Count = 2;
+
+            var statuses = project.VerifyArray(ReceiverConfigurationModeEnum.Normal, null).Select(o => o.ArrayStatus).ToArray();
+
+            // The second array has two receivers; it fails on the number of arrays, not on the first array's lone receiver.
+            Assert.Equal(new[] { ArrayStatusEnum.OnlyOneReceiver, ArrayStatusEnum.TooManyArraysDetected }, statuses);
+        }
     }
 }
