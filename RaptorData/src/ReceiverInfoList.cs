@@ -688,9 +688,10 @@ namespace RaptorData
                 arrayStatus[i] = a;
             }
 
-            if (a == ArrayStatusEnum.AllOk && !string.IsNullOrEmpty(DetectionError))
+            if (arrayStatus.All(o => o == ArrayStatusEnum.AllOk) && !string.IsNullOrEmpty(DetectionError))
             {
-                a = ArrayStatusEnum.OtherError;
+                for (int i = 0; i < arrayStatus.Length; i++)
+                    arrayStatus[i] = ArrayStatusEnum.OtherError;
             }
             return arrayStatus;
         }

@@ -117,6 +117,18 @@ namespace Talon.Tests.ReceiverManagerTests
             Assert.Equal(ReceiverProductionLineEnum.Master, receivers["127.10.1.44"].ReceiverProductionLine);
         }
 
+        [Fact]
+        public void DetectionErrorIsReportedForAnArrayThatPassesItsChecks()
+        {
+            Detect();
+            _project.ReceiverList.DetectionError = "Timeout when ending autodetection!";
+
+            var status = _project.VerifyArray(ReceiverConfigurationModeEnum.Normal, _manager).Single();
+
+            Assert.Equal(ArrayStatusEnum.OtherError, status.ArrayStatus);
+            Assert.Equal("Timeout when ending autodetection!\n", status.StatusMessage);
+        }
+
         /// <summary>
         /// The external GPS baud rate the master receiver holds, read from it as a scan reads it.
         /// </summary>
