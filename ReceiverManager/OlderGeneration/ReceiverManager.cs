@@ -1936,8 +1936,9 @@ namespace ReceiverManager
                         byte[] data = CreatePacketForReceiverCommand(65, new[] { subCommand},
                             out packetNumber);
                         if (!SendPacketToReceiver(data, Project.Receivers[i].IpEndPoint, packetNumber,
-                            CommandEnum.DO_TEST, subCommand, AnswerWaitModeEnum.DoNotWait, out res.Error))
+                            CommandEnum.DO_TEST, subCommand, AnswerWaitModeEnum.DoNotWait, out string sendError))
                         {
+                            res.Error = sendError;
                             res.SerialNumberOfReceiver = Project.Receivers[i].SerialNumberAsNumber;
                         }
                     }
@@ -1948,8 +1949,9 @@ namespace ReceiverManager
             {
                 var data = CreatePacketForReceiverCommand(65, new[] { subCommand }, out packetNumber);
                 if (!SendPacketToReceiver(data, Project.Receivers[Project.Receivers.MasterReceiverIndex].IpEndPoint, packetNumber,
-                    CommandEnum.DO_TEST, subCommand, AnswerWaitModeEnum.DoNotWait, out res.Error))
+                    CommandEnum.DO_TEST, subCommand, AnswerWaitModeEnum.DoNotWait, out string sendError))
                 {
+                    res.Error = sendError;
                     res.SerialNumberOfReceiver = this.Project.Receivers[Project.Receivers.MasterReceiverIndex].SerialNumberAsNumber;
                 }
             }

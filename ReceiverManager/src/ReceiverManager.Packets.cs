@@ -889,10 +889,10 @@ namespace ReceiverManager
                 {
                     result.SerialNumberOfReceiver = _project.ReceiverList[n].SerialNumberAsNumber;
                     result.SetError(ErrorCodesCommonEnum.GenericError, $"Error when sending command {CommandWithGroupsEnum.ARRAY_DETECTION_CONTROL} to {_project.ReceiverList[n].IpEndPoint.Address}");
-                    // After a send failure a stop command goes to the first receiver. Its result
-                    // replaces the error, so the loop continues when the stop succeeds.
+                    // After a send failure a stop command goes to the first receiver. The send
+                    // error is kept whatever the stop's result, so the loop ends here.
                     data = ByteOrderManager.ToBigEndian((uint)OrderDetectionCommands.StopModule);
-                    result = PerformCommand(_project.ReceiverList[0], CommandGroupEnum.SYSTEM, CommandWithGroupsEnum.ARRAY_DETECTION_CONTROL, AnswerWaitModeEnum.Wait, data);
+                    PerformCommand(_project.ReceiverList[0], CommandGroupEnum.SYSTEM, CommandWithGroupsEnum.ARRAY_DETECTION_CONTROL, AnswerWaitModeEnum.Wait, data);
                 }
 
                 n++;

@@ -3,6 +3,7 @@ using System.Diagnostics;
 using System.IO;
 using System.Linq;
 using System.Net;
+using System.Reflection;
 using System.Threading;
 using System.Threading.Tasks;
 using Xunit;
@@ -127,6 +128,20 @@ namespace Talon.Tests.ReceiverManagerTests
 
             Assert.Equal(ArrayStatusEnum.OtherError, status.ArrayStatus);
             Assert.Equal("Timeout when ending autodetection!\n", status.StatusMessage);
+        }
+
+        [Fact]
+        public void EndOfOrderDetectionThatCouldNotBeSentToAReceiverFailsNamingIt()
+        {
+            Detect();
+            // The link is on loopback: sending to a receiver at 10.10.1.47 fails at once.
+            _project.ReceiverList.Insert(1, ProjectInfo.CreateReceiver(new IPEndPoint(IPAddress.Parse("10.10.1.47"), Port)));
+
+            var result = (ResultStatus)typeof(global::ReceiverManager.ReceiverManager).GetMethod("EndOrderDetectionForReceivers", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(_manager, null);
+
+            // The error names the receiver the command could not be sent to.
+            Assert.True(result.IsError);
+            Assert.Contains("10.10.1.47", result.Error);
         }
 
         /// <summary>
