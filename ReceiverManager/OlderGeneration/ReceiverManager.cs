@@ -3662,14 +3662,14 @@ namespace ReceiverManager
                                             {
                                                 SendStatusEvent(LogLevelEnum.Error, ErrorCodeStartNumber, resStatus.Error);
                                                 error += resStatus.Error;
-                                                if (string.IsNullOrEmpty(error))
+                                            }
+                                            if (string.IsNullOrEmpty(error))
+                                            {
+                                                resStatus = SetAutoStacksForReceivers(true);
+                                                if (resStatus.Success != SuccessEnum.Success)
                                                 {
-                                                    resStatus = SetAutoStacksForReceivers(true);
-                                                    if (resStatus.Success != SuccessEnum.Success)
-                                                    {
-                                                        error = resStatus.Error;
-                                                        SendStatusEvent(LogLevelEnum.Error, ErrorCodeStartNumber, resStatus.Error);
-                                                    }
+                                                    error = resStatus.Error;
+                                                    SendStatusEvent(LogLevelEnum.Error, ErrorCodeStartNumber, resStatus.Error);
                                                 }
                                             }
                                         }

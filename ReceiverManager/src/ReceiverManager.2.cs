@@ -570,19 +570,19 @@ namespace ReceiverManager
                                             resultVerifyBracketsOnNormalScan.SetError(result);
                                             SendStatusEvent(LogLevelEnum.Error, _errorCodeStartNumber, result.Error);
                                             previousError += result.Error;
-                                            // Auto stacks are set only when the end-of-detection
-                                            // error is one that scanning accepts, and never in
-                                            // developer mode.
-                                            if (string.IsNullOrEmpty(previousError) || IsErrorForApprovedScanning(resultVerifyBracketsOnNormalScan))
+                                        }
+                                        // Auto stacks are set only when there is no error or
+                                        // the end-of-detection error is one that scanning
+                                        // accepts, and never in developer mode.
+                                        if (string.IsNullOrEmpty(previousError) || IsErrorForApprovedScanning(resultVerifyBracketsOnNormalScan))
+                                        {
+                                            if (!_project.DeveloperMode)
                                             {
-                                                if (!_project.DeveloperMode)
+                                                result = SetAutoStacksForReceivers();
+                                                if (result.IsError)
                                                 {
-                                                    result = SetAutoStacksForReceivers();
-                                                    if (result.IsError)
-                                                    {
-                                                        previousError = result.Error;
-                                                        SendStatusEvent(LogLevelEnum.Error, _errorCodeStartNumber, result.Error);
-                                                    }
+                                                    previousError = result.Error;
+                                                    SendStatusEvent(LogLevelEnum.Error, _errorCodeStartNumber, result.Error);
                                                 }
                                             }
                                         }

@@ -539,16 +539,16 @@ namespace ReceiverManager
                                         // earlier text is kept. Auto stacks are still set if
                                         // errorGroup counts the error as approved.
                                         strError += errorLocal.Error;
-                                        if (string.IsNullOrEmpty(strError) || IsErrorForApprovedScanning(errorGroup))
+                                    }
+                                    if (string.IsNullOrEmpty(strError) || IsErrorForApprovedScanning(errorGroup))
+                                    {
+                                        if (!_project.DeveloperMode)
                                         {
-                                            if (!_project.DeveloperMode)
+                                            errorLocal = SetAutoStacksForReceivers(null, true);
+                                            if (errorLocal.IsError)
                                             {
-                                                errorLocal = SetAutoStacksForReceivers(null, true);
-                                                if (errorLocal.IsError)
-                                                {
-                                                    strError = errorLocal.Error;
-                                                    SendStatusEvent(LogLevelEnum.Error, _errorCodeStartNumber, errorLocal.Error);
-                                                }
+                                                strError = errorLocal.Error;
+                                                SendStatusEvent(LogLevelEnum.Error, _errorCodeStartNumber, errorLocal.Error);
                                             }
                                         }
                                     }

@@ -144,6 +144,17 @@ namespace Talon.Tests.ReceiverManagerTests
             Assert.Contains("10.10.1.47", result.Error);
         }
 
+        [Fact]
+        public void DetectionSwitchesTheMastersAutoStacksOnAgain()
+        {
+            Detect();
+            _manager.PerformCommandWithParameters(_project.GetMasterReceiver(0), CommandGroupEnum.MEASURE_SETTINGS, CommandWithGroupsEnum.MEASURE_SETTINGS_AUTOSTACKS, new uint[] { 0 });
+
+            Detect();
+
+            Assert.Equal(1u, ((uint[])_manager.PerformCommand(_project.GetMasterReceiver(0), CommandGroupEnum.MEASURE_SETTINGS, CommandWithGroupsEnum.MEASURE_SETTINGS_AUTOSTACKS).ReturnValue)[0]);
+        }
+
         /// <summary>
         /// The external GPS baud rate the master receiver holds, read from it as a scan reads it.
         /// </summary>
