@@ -186,14 +186,13 @@ namespace ReceiverManager
                 foreach (IReceiverInfo ri in _project.Receivers)
                 {
                     bool commandNeedsToBeSend = false;
-                    // error is reset for every receiver, so only the last receiver that needed a
-                    // change decides the returned result.
-                    error = null;
+                    // The first receiver whose samples could not be set decides the returned
+                    // error; the later receivers are still set.
                     if (ri.SamplesToUse != _project.Samples)
                     {
                         commandNeedsToBeSend = true;
                         var result = PerformCommandWithParameters(ri, CommandGroupEnum.MEASURE_SETTINGS, CommandWithGroupsEnum.MEASURE_SETTINGS_TRANSMISSION_SAMPLES, parameters.ToArray());
-                        error = result.Error;
+                        error ??= result.Error;
                     }
 
                     if (commandNeedsToBeSend)

@@ -197,6 +197,18 @@ namespace Talon.Tests.ReceiverManagerTests
         }
 
         [Fact]
+        public void SamplesThatCouldNotBeSetOnAnEarlierReceiverFailTheProjectSettings()
+        {
+            Detect();
+            // Sending to a receiver at 10.10.1.47 fails; the receivers after it already have the project's samples.
+            _project.ReceiverList.Insert(1, ProjectInfo.CreateReceiver(new IPEndPoint(IPAddress.Parse("10.10.1.47"), Port)));
+
+            var assigned = (bool)typeof(global::ReceiverManager.ReceiverManager).GetMethod("CheckAndAssignProjectSettingsToReceivers", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(_manager, new object[] { null });
+
+            Assert.False(assigned);
+        }
+
+        [Fact]
         public async Task TracesOfAMeasureAreJoinedFromTheirFramesAndWrittenToTheSwath()
         {
             var directory = Path.Combine(Path.GetTempPath(), "ReceiverManagerTests_" + Guid.NewGuid().ToString("N"));
