@@ -58,13 +58,13 @@ namespace ReceiverManager
             CoreService.SerialPortSettingsForExternalAppliance.SerialSettingsChanged +=
                 SerialPortSettingsForExternalAppliance_SerialSettingsChanged;
 
+            _externalStatusChangedEvent = _eventAggregator.GetEvent<PositioningStatusChangedEvent>();
+
             // Runs the positioning-system change handler once. This starts listening for the
             // current project settings.
             _project_PropertyChangedEvent(nameof(_project.PositioningSystem));
 
             Subscribe();
-
-            _externalStatusChangedEvent = _eventAggregator.GetEvent<PositioningStatusChangedEvent>();
 
             _settingsService.PropertyChanged += SettingsService_PropertyChanged;
 

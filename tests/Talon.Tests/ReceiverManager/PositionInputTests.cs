@@ -1,5 +1,7 @@
 using System;
 using System.Collections.Generic;
+using System.Linq;
+using System.Net;
 using Xunit;
 using GpsManager = ReceiverManager.GpsManager;
 using TotalStationManager = ReceiverManager.TotalStationManager;
@@ -8,6 +10,7 @@ namespace Talon.Tests.ReceiverManagerTests
 {
     using global::Prism.Events;
     using global::QuadaLor.Core;
+    using global::QuadaLor.Core.NET.Events;
     using global::RaptorData;
     using global::ReceiverManager;
 
@@ -175,6 +178,25 @@ namespace Talon.Tests.ReceiverManagerTests
             Line("38 2.0");
             TotalStationManager.RaiseTotalStationDataReceivedEvent(Line("39 3.0"));
             Assert.Equal(2.0, project.ProjectStatus.LastReceivedTotalStationPosition.Longitude, 6);
+        }
+
+        [Fact]
+        public void ServiceStartedOnAProjectWithReceiversPublishesItsStatus()
+        {
+            ILogger logger = new Logger2();
+            var project = new ProjectInfo(logger, new ProjectFileDataHandler(logger), new EventAggregator());
+            project.GpsConnectionMethod = GpsConnectionMethodEnum.MasterReceiver;
+            project.PositioningSystem = PositioningSystemEnum.GPS;
+            project.Receivers.Add(ProjectInfo.CreateReceiver(new IPEndPoint(IPAddress.Parse("127.10.1.44"), 1365)));
+            var events = new EventAggregator();
+            var published = new List<PositioningSystemStatusEnum>();
+            events.GetEvent<PositioningStatusChangedEvent>().Subscribe(o => published.Add(o.Status));
+
+            var service = new PositioningSystemService(logger, project, events, new ProjectSettingsForTests());
+
+            // No position has come yet from the GPS through the master.
+            Assert.Equal(PositioningSystemStatusEnum.Failed, service.Status);
+            Assert.Equal(PositioningSystemStatusEnum.Failed, published.Last());
         }
     }
 }
