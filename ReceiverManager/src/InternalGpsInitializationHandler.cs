@@ -118,10 +118,11 @@ namespace ReceiverManager
             if (obj == nameof(IProject.PositioningSystem))
             {
                 _logger.WriteLog(LogLevelEnum.Info, $"Pos.service: Positioning system changed to {_project.PositioningSystem}");
-                // Selecting a non-internal system marks initialization done; selecting internal
-                // restarts the wait for data and status.
-                _hasDataBeenReceivedFromInternalGps = _isInitializationDone = _project.PositioningSystem != PositioningSystemEnum.GPS;
+                // Selecting a non-internal system marks initialization done after the check has
+                // released a held reset line; selecting internal restarts the wait for data and status.
+                _hasDataBeenReceivedFromInternalGps = _project.PositioningSystem != PositioningSystemEnum.GPS;
                 CheckAndManageProcessing();
+                _isInitializationDone = _hasDataBeenReceivedFromInternalGps;
             }
 
         }

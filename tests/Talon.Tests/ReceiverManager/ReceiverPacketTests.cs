@@ -2,6 +2,7 @@ using System;
 using System.Linq;
 using System.Net;
 using System.Net.Sockets;
+using System.Reflection;
 using System.Threading.Tasks;
 using Xunit;
 
@@ -126,6 +127,29 @@ namespace Talon.Tests.ReceiverManagerTests
             var reply = NewStructurePacket(0xAA, 0x01, 0, 0, 0, 42);
             _receiver.Send(reply, reply.Length, from);
             Assert.True((await command).IsSuccess);
+        }
+
+        [Fact]
+        public void ResetLineHeldWhileTheInternalGpsIsAwaitedIsReleasedWhenAnotherPositioningSystemIsChosen()
+        {
+            var project = (ProjectInfo)_manager.Project;
+            project.PositioningSystem = PositioningSystemEnum.GPS;
+            var positioning = new PositioningSystemService(new Logger2(), project, new EventAggregator(), new ProjectSettingsForTests());
+            project.Receivers.Add((ReceiverInfo)_receiverInfo);
+            project.Receivers.ArrayInformation.Count = 1;
+            project.Receivers.ArrayInformation[0].MasterReceiverIndex = 0;
+            new InternalGpsInitializationHandler(positioning, _manager, new Logger2(), new ProjectSettingsForTests { AllowMeasureWithoutPositioning = false });
+            // A scan has ended, and the internal GPS sends before it reports a state: the master is held in reset.
+            var scanStateChanged = (EventHandler<StateForScanningEnum>)typeof(global::ReceiverManager.ReceiverManager)
+                .GetField(nameof(_manager.ScanningStateChangedEvent), BindingFlags.NonPublic | BindingFlags.Instance).GetValue(_manager);
+            scanStateChanged(_manager, StateForScanningEnum.None);
+            GpsManager.AddInternalNmeaStringToLogBuffer("$GPGGA,123519.00,,,,,0,02,,,M,,M,,*47");
+            var request = Receive(out var from);
+            Assert.Equal(NewStructurePacket(0xAA, 0x24, 0, 0, 0, 1).Take(12), request);
+            _receiver.Send(request, request.Length, from); // the receiver echoes the value it took
+
+            project.PositioningSystem = PositioningSystemEnum.TotalStation;
+            Assert.Equal(NewStructurePacket(0xAA, 0x24, 0, 0, 0, 0).Take(12), Receive(out _));
         }
 
         [Fact]
