@@ -553,7 +553,7 @@ namespace ReceiverManager
                                     // Should set pending flag which causes the Receiver manager to wait for the pendign data.
                                     ri.Status.StopMeasurePending = true;
 
-                                    if(_project.ReceiverList[i].ProtocolStructureVersion == 2)
+                                    if(ri.ProtocolStructureVersion == 2)
                                     {
                                         // For protocol version 2 the lower of the two values is
                                         // used, or the other one if the lower is 0. For example, 0
