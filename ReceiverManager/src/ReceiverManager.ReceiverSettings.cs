@@ -425,7 +425,7 @@ namespace ReceiverManager
                     // set to 0.
                     if (ri.ExternalApplianceBaudRate != 0)
                     {
-                        PerformCommandWithParameters(ri, CommandGroupEnum.EXTERNAL_GPS, CommandWithGroupsEnum.EXTERNAL_GPS_BAUDRATE, new uint[] { (uint)baudRate});
+                        PerformCommandWithParameters(ri, CommandGroupEnum.EXTERNAL_GPS, CommandWithGroupsEnum.EXTERNAL_GPS_BAUDRATE, new uint[] { 0 });
                         ri.ExternalApplianceBaudRate = 0;
                     }
                 }

@@ -182,6 +182,22 @@ namespace Talon.Tests.ReceiverManagerTests
         }
 
         [Fact]
+        public void ConnectSwitchesOffTheGpsPortOfASlaveThatStillHasARate()
+        {
+            _project.GpsConnectionMethod = GpsConnectionMethodEnum.MasterReceiver;
+            _project.PositioningSystem = PositioningSystemEnum.GPS;
+            Assert.True(_arrayListening.Wait(20000), "the stand-in did not start");
+            // Receiver 301, a slave, still at the rate of a GPS it once carried.
+            var slave = ProjectInfo.CreateReceiver(new IPEndPoint(IPAddress.Parse("127.10.1.45"), Port));
+            slave.HasSupportedFirmware = true; // as a scan finds it
+            _manager.PerformCommandWithParameters(slave, CommandGroupEnum.EXTERNAL_GPS, CommandWithGroupsEnum.EXTERNAL_GPS_BAUDRATE, new uint[] { 4800 });
+
+            // Only the master takes the GPS's rate.
+            Detect();
+            Assert.Equal(0u, ((uint[])_manager.PerformCommand(slave, CommandGroupEnum.EXTERNAL_GPS, CommandWithGroupsEnum.EXTERNAL_GPS_BAUDRATE).ReturnValue)[0]);
+        }
+
+        [Fact]
         public void SamplesTheReceiverRefusesFailTheCommandAndTheNextCommandReadsItsOwnAnswer()
         {
             Detect();
