@@ -134,10 +134,9 @@ namespace ReceiverManager
             // The UTF-8 bytes of the sentence go in from offset 38. Encoded text longer than the
             // packet beyond offset 38 makes Array.Copy throw.
             Array.Copy(b1, 0, bytes, 38, b1.Length);
-            // The encoded length is swapped by ByteOrderManager before being written at offset 50.
-            // A sentence longer than 12 bytes runs from offset 38 past offset 50, and this length
-            // then overwrites its bytes 12 and 13.
-            Array.Copy(BitConverter.GetBytes(ByteOrderManager.Swap((ushort)b1.Length)), 0, bytes, 50, 2);
+            // The encoded length is swapped by ByteOrderManager before being written at offset 34,
+            // ahead of the sentence, where the GPS information frames carry it.
+            Array.Copy(BitConverter.GetBytes(ByteOrderManager.Swap((ushort)b1.Length)), 0, bytes, 34, 2);
             _sendPacketMethod(bytes,_endPoint, CommandEnum.Test_SendNmea);
             return string.IsNullOrEmpty(error);
         }

@@ -3,6 +3,7 @@ using System.Linq;
 using System.Net;
 using System.Net.Sockets;
 using System.Reflection;
+using System.Text;
 using System.Threading.Tasks;
 using Xunit;
 
@@ -173,6 +174,21 @@ namespace Talon.Tests.ReceiverManagerTests
             var result = await command;
             Assert.True(result.IsSuccess, result.Error);
             Assert.Equal(new uint[] { 7, 9 }, result.ReturnValue);
+        }
+
+        [Fact]
+        public void TestProviderSendsAnNmeaSentenceWholeWithItsLengthAheadOfIt()
+        {
+            const string nmea = "$GPGGA,123519.00,,,,,0,02,,,M,,M,,*47";
+            var flags = BindingFlags.NonPublic | BindingFlags.Instance;
+            var provider = (TalonTestProvider)Activator.CreateInstance(typeof(TalonTestProvider), flags, null, new object[] { new byte[534] }, null);
+            byte[] sent = null;
+            typeof(TalonTestProvider).GetField("_createPacketMethod", flags).SetValue(provider, (Func<ushort, uint[], byte[]>)((command, parameters) => (byte[])provider.PacketTemplate.Clone()));
+            typeof(TalonTestProvider).GetField("_sendPacketMethod", flags).SetValue(provider, (Func<byte[], IPEndPoint, CommandEnum, ResultStatus>)((packet, to, command) => { sent = packet; return null; }));
+
+            Assert.True(provider.SendNmeaString(nmea, out _));
+            // Read as a GPS information frame is read: its length at byte 34, the sentence from byte 38.
+            Assert.Equal(nmea, Encoding.UTF8.GetString(sent, 38, ByteOrderManager.ToUshort(sent, 34)));
         }
     }
 }
