@@ -583,7 +583,8 @@ namespace RaptorData
         {
             var result = new ResultStatus<IEnumerable<ITraceData>>();
             var list = GetTraces(startTraceNumber, endTraceNumber, out var error, 1);
-            if (string.IsNullOrEmpty(error))
+            // A range the buffer can't serve gives null without an error text, and is an error too.
+            if (string.IsNullOrEmpty(error) && list != null)
             {
                 result.ReturnValue = list.Cast<ITraceData>();
             }

@@ -135,6 +135,15 @@ namespace Talon.Tests.RaptorData
         }
 
         [Fact]
+        public void TracesOutsideTheBufferGiveAnErrorStatus()
+        {
+            var channel = new ChannelData("A", 16, null, new Logger2(), 64, 1000);
+            channel.AddTrace(new TraceData(16, 64) { TraceNumber = 1 });
+
+            Assert.True(channel.GetTraces(5u, 6u).IsError);
+        }
+
+        [Fact]
         public void FirstArrivalOfATraceNotReceivedIsNotFound()
         {
             var channel = new ChannelData("A", 16, null, new Logger2(), 64, 1000);
