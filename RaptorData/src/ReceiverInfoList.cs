@@ -348,6 +348,8 @@ namespace RaptorData
             for (int i = 0; i < Count && arrayStatus == ArrayStatusEnum.AllOk;i++)
             {
                 
+                // Each receiver runs all checks again, from the first one.
+                switchCondition = 0;
                 while (arrayStatus == ArrayStatusEnum.AllOk && switchCondition != -1)
                 {
                     switch (switchCondition)

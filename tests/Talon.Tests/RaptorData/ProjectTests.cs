@@ -282,5 +282,21 @@ namespace Talon.Tests.RaptorData
             // The second array has two receivers; it fails on the number of arrays, not on the first array's lone receiver.
             Assert.Equal(new[] { ArrayStatusEnum.OnlyOneReceiver, ArrayStatusEnum.TooManyArraysDetected }, statuses);
         }
+
+        [Fact]
+        public void OneReceiverModeChecksEveryReceiver()
+        {
+            var project = NewProject();
+            foreach (var antennaId in new uint[] { 45, 0 })
+            {
+                var receiver = ProjectInfo.CreateReceiver(new IPEndPoint(IPAddress.Loopback, 1365));
+                receiver.AntennaID = antennaId;
+                receiver.HasSupportedFirmware = true;
+                project.Receivers.Add(receiver);
+            }
+
+            Assert.False(project.Receivers.VerifyRequiredSettingsInOneReceiverMode(null, out var message));
+            Assert.Equal(MessageStringResource.WrongAntennaID_Text, message);
+        }
     }
 }
