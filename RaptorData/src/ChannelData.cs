@@ -813,7 +813,8 @@ namespace RaptorData
         {
             if (_channelDataManager != null)
             {
-                var result = WriteTraceResultEnum.Success;
+                // Stays Failed when the manager's write throws.
+                var result = WriteTraceResultEnum.Failed;
 
                 try
                 {
