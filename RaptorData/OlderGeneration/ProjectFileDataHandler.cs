@@ -2318,6 +2318,8 @@ namespace RaptorData
                     }
 
                 }
+
+                return true;
             }
 
             return false;

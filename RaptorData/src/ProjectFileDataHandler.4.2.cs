@@ -666,6 +666,7 @@ namespace RaptorData
                         _cachedTracesNumberAndTimeWritten.Clear();
                     }
                 }
+                return true;
             }
             return false;
         }

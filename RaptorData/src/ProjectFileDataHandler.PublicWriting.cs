@@ -691,6 +691,8 @@ namespace RaptorData
                         _cachedTracesNumberAndTimeWritten.Clear();
                     }
                 }
+
+                return true;
             }
 
             return false;

@@ -205,6 +205,19 @@ namespace Talon.Tests.RaptorData
         }
 
         [Fact]
+        public void TraceTimeTakenDuringAMeasureIsReportedAsWritten()
+        {
+            var project = NewProjectWithOneReceiver(Path.Combine(_root, "Site"), o => o.PositioningSystem = PositioningSystemEnum.GPS);
+            var dataManager = new ProjectFileDataHandler(new Logger2());
+            project.SetDataManager(dataManager);
+            project.CreateChannelConfigFromConnectedReceivers();
+            Assert.True(project.PrepareForMeasure(100, false, false, false, out var error), error);
+
+            Assert.True(dataManager.WriteTraceNumberAndTime(1, DateTime.Now));
+            project.CloseMeasure(100, true);
+        }
+
+        [Fact]
         public void UnreadableSettingsFileOrMissingSwathGivesAnError()
         {
             var directory = Path.Combine(_root, "Site");
