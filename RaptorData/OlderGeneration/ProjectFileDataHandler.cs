@@ -2100,6 +2100,7 @@ namespace RaptorData
                 File.Move(writingFileName, fileName);
             }
 
+            string featuresError = error;
             if (objectList != null && objectList.Count > 0)
             {
                 try // Ignore errors
@@ -2151,6 +2152,9 @@ namespace RaptorData
                 }
             }
 
+            // A failure of the features step is kept; the definitions step must not clear it.
+            if (!String.IsNullOrEmpty(featuresError))
+                error = featuresError;
             return String.IsNullOrEmpty(error);
         }
         
