@@ -142,9 +142,9 @@ namespace QuadaLor.Core
         public static byte[] ToLitteEndianUshort(ushort val)
         {
             byte[] data = BitConverter.GetBytes(val);
-            // The reversal is unconditional. On a little-endian host the result holds the high
-            // byte first.
-            Array.Reverse(data, 0, 2);
+            // The result holds the low byte first on any host.
+            if (!BitConverter.IsLittleEndian)
+                Array.Reverse(data, 0, 2);
             return data;
         }
         public static short ToShort(byte[] data, int index, bool incomingIsLittleEndian)

@@ -40,5 +40,11 @@ namespace Talon.Tests.Core
         {
             Assert.Equal(0x0A0B0C0Du, ByteOrderManager.ToUint32(new byte[] { 0xEE, 0x0A, 0x0B, 0x0C, 0x0D }, 1));
         }
+
+        [Fact]
+        public void ToLitteEndianUshort_PutsTheLeastSignificantByteFirst()
+        {
+            Assert.Equal(new byte[] { 0x34, 0x12 }, ByteOrderManager.ToLitteEndianUshort(0x1234));
+        }
     }
 }
