@@ -561,25 +561,23 @@ namespace ReceiverManager
                                                             if (_project.PositioningSystem == PositioningSystemEnum.GPS)
                                                             {
                                                                 _project.ProjectStatus.InternalGpsState = (InternalGpsStateEnum)ByteOrderManager.ToUint32(data, 20);
+                                                            }
 
+                                                            if (_detectedReceivers.ContainsKey(fromIp.Address))
+                                                            {
+                                                                var foundReceiverInfo = _detectedReceivers[fromIp.Address];
 
-                                                                if (_detectedReceivers.ContainsKey(fromIp.Address))
+                                                                if (foundReceiverInfo != null)
                                                                 {
-                                                                    var foundReceiverInfo = _detectedReceivers[fromIp.Address];
-
-                                                                    if (foundReceiverInfo != null)
+                                                                    foundReceiverInfo.Status.BatteryLevel = ByteOrderManager.ToUint32(data, 12);
+                                                                    // A battery level of 0 is stored but leaves the
+                                                                    // system battery level unchanged.
+                                                                    if (foundReceiverInfo.Status.BatteryLevel > 0)
                                                                     {
-                                                                        foundReceiverInfo.Status.BatteryLevel = ByteOrderManager.ToUint32(data, 12);
-                                                                        // A battery level of 0 is stored but leaves the
-                                                                        // system battery level unchanged.
-                                                                        if (foundReceiverInfo.Status.BatteryLevel > 0)
-                                                                        {
-                                                                            var voltage = GetBatteryVoltageFromBatteryLevel(foundReceiverInfo.AntennaID, foundReceiverInfo.Status.BatteryLevel);
-                                                                            BatteryLevelForSystem = CalculateBatteryLevelFromVoltage(voltage);
-                                                                        }
+                                                                        var voltage = GetBatteryVoltageFromBatteryLevel(foundReceiverInfo.AntennaID, foundReceiverInfo.Status.BatteryLevel);
+                                                                        BatteryLevelForSystem = CalculateBatteryLevelFromVoltage(voltage);
                                                                     }
                                                                 }
-
                                                             }
                                                         }
                                                     }

@@ -155,6 +155,20 @@ namespace Talon.Tests.ReceiverManagerTests
             Assert.Equal(1u, ((uint[])_manager.PerformCommand(_project.GetMasterReceiver(0), CommandGroupEnum.MEASURE_SETTINGS, CommandWithGroupsEnum.MEASURE_SETTINGS_AUTOSTACKS).ReturnValue)[0]);
         }
 
+        [Fact]
+        public void KeepAliveOfTheMasterGivesItsBatteryLevelWithATotalStation()
+        {
+            _project.PositioningSystem = PositioningSystemEnum.TotalStation;
+            Detect();
+            var master = _project.GetMasterReceiver(0);
+
+            _manager.SetKeepAliveMode(true);
+            for (int i = 0; i < 50 && master.Status.BatteryLevel == 0; i++)
+                Thread.Sleep(100);
+
+            Assert.NotEqual(0u, master.Status.BatteryLevel);
+        }
+
         /// <summary>
         /// The external GPS baud rate the master receiver holds, read from it as a scan reads it.
         /// </summary>
