@@ -588,9 +588,9 @@ namespace ReceiverManager
                 }
                 catch(Exception ex)
                 {
-                    // An exception is only logged. The result keeps whatever error was set before
-                    // it.
+                    // An exception fails the result, as the receivers after it were not stopped.
                     _logger.WriteLog(LogLevelEnum.Error, "Error in send stop command: " + ex.Message, ex);
+                    result.SetError(ErrorCodesCommonEnum.GenericError, "Error in send stop command: " + ex.Message);
                 }
             }
 

@@ -154,6 +154,28 @@ namespace Talon.Tests.ReceiverManagerTests
         }
 
         [Fact]
+        public async Task StopAnsweredWithoutTheDataStillDueFails()
+        {
+            var project = (ProjectInfo)_manager.Project;
+            project.Receivers.Add((ReceiverInfo)_receiverInfo);
+            project.Receivers.ArrayInformation.Count = 1;
+            project.Receivers.ArrayInformation[0].MasterReceiverIndex = 0;
+            _receiverInfo.HasSupportedFirmware = true; // as a scan finds it
+            _receiverInfo.Status.ConnectionStatus = ChannelStatusEnum.Connected;
+            ((ReceiverInfo)_receiverInfo).StatusObj.MeasureStartedSent = true;
+            var stop = Task.Run(() => (ResultStatus)typeof(global::ReceiverManager.ReceiverManager)
+                .GetMethod("SendStopCommandToReceivers", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(_manager, null));
+
+            var request = Receive(out var from);
+            Assert.Equal(NewStructurePacket(0x60, 0xCC).Take(8), request);
+            // The stop is acknowledged, but without the two values of the data still due.
+            var reply = NewStructurePacket(0x60, 0xCC);
+            _receiver.Send(reply, reply.Length, from);
+
+            Assert.True((await stop).IsError);
+        }
+
+        [Fact]
         public async Task OldStructureCommandIsMatchedByItsPacketNumber()
         {
             var command = Task.Run(() => _manager.PerformCommand(_receiverInfo, CommandEnum.GetClockChipPhase));
