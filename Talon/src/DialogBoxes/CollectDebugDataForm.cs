@@ -73,12 +73,13 @@ namespace Talon.DialogBoxes
                     var resultStatus = new ResultStatus<object>();
                     int state = 0;
 
-                    // Each case is one step, and state advances by one after every case. The loop
-                    // ends when lastError is set or state goes negative, so adding a step means
-                    // renumbering the cases after it.
-                    while (state >= 0 && string.IsNullOrEmpty(lastError))
+                    // Each case is one step, and state advances by one after every case. Once
+                    // lastError is set the steps left are skipped for the final one, which ends the
+                    // loop by making state negative, so adding a step means renumbering the cases
+                    // after it.
+                    while (state >= 0)
                     {
-                        switch (state)
+                        switch (string.IsNullOrEmpty(lastError) ? state : -1)
                         {
                             // Empty and/or create folder to collect debug files in
                             case 0:
@@ -96,8 +97,8 @@ namespace Talon.DialogBoxes
 
                             // Retrieve log file
                             case 1:
-                                // A failure here is reported through lastError. That ends the loop
-                                // and skips every later step, including log deletion.
+                                // A failure here is reported through lastError. That skips every
+                                // later step, including log deletion, for the final one.
                                 Logger.GetLastLogFile(folder, out lastError);
                                 break;
 
@@ -172,6 +173,8 @@ namespace Talon.DialogBoxes
                                 break;
 
                             default:
+                                if (!string.IsNullOrEmpty(lastError))
+                                    resultStatus.SetError(ErrorCodesCommonEnum.GenericError, "Debug data NOT collected. Error:" + lastError);
                                 SetControlText(statusText, $"Finished{(string.IsNullOrEmpty(lastError) ? "" : $" with error {lastError}")}");
                                 state = -1;
                                 break;

@@ -154,8 +154,31 @@ namespace Talon.Tests.App
         [Fact]
         public void DebugDataCollection_WithNoFilesToCollect_ReportsThatNothingWasCollected()
         {
-            // Ctrl+Alt+Q's form, with no log, GPS data, wheels or channel configurations (empty
-            // application folders of its own); its message is read and closed from the dialog's loop.
+            // No log, GPS data, wheels or channel configurations.
+            Assert.Equal("Debug data NOT collected. No files found to collect data for!", DebugDataCollectionMessage(folders => null));
+        }
+
+        [Fact]
+        public void DebugDataCollection_LogFileThatCannotBeCopied_ReportsTheError()
+        {
+            // The program's log file held open by another program that shares it with no one.
+            var message = DebugDataCollectionMessage(folders =>
+            {
+                var log = Path.Combine(folders, Assembly.GetEntryAssembly().GetName().Name, "log files", "log.txt");
+                Directory.CreateDirectory(Path.GetDirectoryName(log));
+                return new FileStream(log, FileMode.Create, FileAccess.ReadWrite, FileShare.None);
+            });
+
+            Assert.StartsWith("Debug data NOT collected. Error:", message);
+        }
+
+        /// <summary>
+        /// The message of Ctrl+Alt+Q's form, run with empty application folders of its own that
+        /// prepare fills first (what it returns is disposed after the form); the message is read and
+        /// closed from the dialog's loop.
+        /// </summary>
+        private static string DebugDataCollectionMessage(Func<string, IDisposable> prepare)
+        {
             var folders = Directory.CreateDirectory(Path.Combine(Path.GetTempPath(), "DeveloperToolsTests_" + Guid.NewGuid().ToString("N"))).FullName;
             var (oldConfig, oldData) = (Environment.GetEnvironmentVariable("XDG_CONFIG_HOME"), Environment.GetEnvironmentVariable("XDG_DATA_HOME"));
             string message = null;
@@ -165,6 +188,7 @@ namespace Talon.Tests.App
                 Environment.SetEnvironmentVariable("XDG_CONFIG_HOME", folders);
                 Environment.SetEnvironmentVariable("XDG_DATA_HOME", folders);
                 Directory.CreateDirectory(Constants.FolderForChannelConfigurations);
+                using (prepare(folders))
                 using (var form = new CollectDebugDataForm())
                 using (var timer = new System.Windows.Forms.Timer { Interval = 50 })
                 {
@@ -191,7 +215,7 @@ namespace Talon.Tests.App
                 Directory.Delete(folders, true);
             }
 
-            Assert.Equal("Debug data NOT collected. No files found to collect data for!", message);
+            return message;
         }
 
         [Fact]
