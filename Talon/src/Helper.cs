@@ -451,8 +451,8 @@ namespace Talon
 
                                         // The fifth field is the single-direction flag in both
                                         // versions. Version 2 files take their calibration type
-                                        // from the sixth field, and an unparsable type leaves the
-                                        // default.
+                                        // from the sixth field, and a missing or unparsable type
+                                        // leaves the default.
                                         if (parts.Length > 4)
                                         {
                                             if (bool.TryParse(parts[4], out var directional))
@@ -465,7 +465,7 @@ namespace Talon
                                             }
                                         }
 
-                                        if (version >= 2 && Enum.TryParse(parts[5], out WheelTriggerResolutionModes calibrationType))
+                                        if (version >= 2 && parts.Length > 5 && Enum.TryParse(parts[5], out WheelTriggerResolutionModes calibrationType))
                                         {
                                             wi.CalibrationType = calibrationType;
                                         }

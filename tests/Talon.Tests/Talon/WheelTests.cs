@@ -54,6 +54,19 @@ namespace Talon.Tests.App
         }
 
         [Fact]
+        public void VersionTwoRowWithoutCalibrationType_IsReadWithTheDefaultType()
+        {
+            Directory.CreateDirectory(_folder);
+            File.WriteAllText(Path.Combine(_folder, "wheels.cnf"), $"VERSION:2\n{Guid.NewGuid()}\tWheel\t512.25\t1\tTrue\n");
+
+            var wheels = Helper.LoadWheelConfigurations(_folder, out var error);
+
+            Assert.Null(error);
+            Assert.True(Assert.Single(wheels).OneDirectionalWheel);
+            Assert.Equal(WheelTriggerResolutionModes.Normal, wheels[0].CalibrationType);
+        }
+
+        [Fact]
         public void WheelSettingsPage_ShowsCalibrationPerMetreAndDirection()
         {
             // The settings pages resolve their services from Program.ServiceProvider, built as Main builds it.
