@@ -39,9 +39,12 @@ namespace Talon
 
                 case PositioningSystemEnum.TotalStation:
                     listControl.RemoveSetting("GpsConnectionTypeChannel");
+                    listControl.RemoveSetting("TotalStationConnectionSettings");
+                    listControl.RemoveSetting("ProjectTSFormat");
                     break;
 
                 case PositioningSystemEnum.GPS:
+                    listControl.RemoveSetting("GpsConnectionTypeChannel");
                     listControl.RemoveSetting("TotalStationConnectionSettings");
                     listControl.RemoveGroup("ProjectPositioningTotalStationIncomingFormatGroup");
                     break;

@@ -147,6 +147,31 @@ namespace Talon.Tests.App
         }
 
         /// <summary>
+        /// On an open project using a total station or a GPS, the positioning page's rows, shown
+        /// once more for the same system, are there once each.
+        /// </summary>
+        [Fact]
+        public void OpenProject_PositioningRowsShownAgainForTheSameSystem_AreThereOnce()
+        {
+            WithOpenProject((projectPage, project, services) =>
+            {
+                foreach (var (system, row) in new[] { (PositioningSystemEnum.TotalStation, "TotalStationConnectionSettings"), (PositioningSystemEnum.GPS, "GpsConnectionTypeChannel") })
+                {
+                    project.PositioningSystem = system;
+                    ClickTile(projectPage, "PositionOverviewSetting");
+                    var page = Pump(() => All(projectPage).OfType<ContainerControlWithBackOk>().FirstOrDefault(o => o.Visible));
+                    typeof(SettingsControlManager).GetMethod("ShowSettingsForPositioningSystem", BindingFlags.NonPublic | BindingFlags.Static).Invoke(null, new object[] { system, false });
+
+                    var rows = All(page).OfType<BaseSettingControl>().Select(o => o.Identifier).ToList();
+                    Assert.Contains(row, rows);
+                    Assert.Equal(rows.Distinct(), rows);
+                    page.Controls.Find("simpleButton1", true).OfType<Button>().Single().PerformClick();
+                    Pump(() => page.Parent == null);
+                }
+            });
+        }
+
+        /// <summary>
         /// With imperial units the editors show feet and store metres: one click on the up button
         /// of a line width of 1 m and of a time window on the Depth scale raises what is stored by
         /// the step shown (0.01 ft; 0.1 m in feet, with the project's samples that depth's).
