@@ -128,13 +128,17 @@ namespace Talon.DialogBoxes
                                 }
 
                                 // Every top-level file in the channel configuration folder is
-                                // copied under its own name.
+                                // copied under its own name. The folder is missing until a
+                                // configuration is saved.
                                 path = Path.Combine(Constants.FolderForChannelConfigurations);
                                 DirectoryInfo di2 = new DirectoryInfo(path);
-                                foreach (FileInfo fileInfo in di2.EnumerateFiles())
+                                if (di2.Exists)
                                 {
-                                    newFilePath = Path.Combine(folder, fileInfo.Name);
-                                    fileInfo.CopyTo(newFilePath);
+                                    foreach (FileInfo fileInfo in di2.EnumerateFiles())
+                                    {
+                                        newFilePath = Path.Combine(folder, fileInfo.Name);
+                                        fileInfo.CopyTo(newFilePath);
+                                    }
                                 }
                                 break;
 

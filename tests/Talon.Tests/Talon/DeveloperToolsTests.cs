@@ -187,14 +187,13 @@ namespace Talon.Tests.App
             {
                 Environment.SetEnvironmentVariable("XDG_CONFIG_HOME", folders);
                 Environment.SetEnvironmentVariable("XDG_DATA_HOME", folders);
-                Directory.CreateDirectory(Constants.FolderForChannelConfigurations);
                 using (prepare(folders))
                 using (var form = new CollectDebugDataForm())
                 using (var timer = new System.Windows.Forms.Timer { Interval = 50 })
                 {
                     timer.Tick += (s, e) =>
                     {
-                        var box = Application.OpenForms.Cast<Form>().FirstOrDefault(o => o.Visible && o.Text == "Debug data collection");
+                        var box = Application.OpenForms.Cast<Form>().FirstOrDefault(o => o.Visible && o != form);
                         if (box == null && ++ticks == 600)
                             form.Close();
                         if (box == null)
