@@ -569,7 +569,7 @@ namespace Talon.Controls
 
             if ((int)MainForm._debugLogLevel != 0 && (MainForm._debugLogLevel & DebugLoggingLevelsEnum.MapOperations) != 0)
             {
-                Logger.WriteLog(LogLevelEnum.Info, $"Map:Add GPS for current swath. Pos:{center}. Area points existing:{_currentSwath.AreaMapItem.Points.Count}");
+                Logger.WriteLog(LogLevelEnum.Info, $"Map:Add GPS for current swath. Pos:{center}. Area points existing:{_currentSwath.AreaMapItem?.Points.Count ?? 0}");
             }
             // ArraySizeAndPosition.Width is in millimetres. Half of it, in kilometres, is the
             // offset passed to OffsetGeoPoint. Example: 1200 mm gives 0.6 / 1000 = 0.0006.

@@ -121,6 +121,30 @@ namespace Talon.Tests.App
             return form;
         }
 
+        /// <summary>
+        /// The map view (as the switch-view key and button reach it), once both swaths are plotted.
+        /// </summary>
+        private static MapViewControl ShowMap(MainForm form)
+        {
+            typeof(MainForm).GetMethod("SetActiveView", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(form, new object[] { MainViewEnum.MapView });
+            return Pump(() => (MapViewControl)Field(form, "_mapViewControl"), o => ((System.Collections.ICollection)Field(o, "_swathsPlotted")).Count == 2);
+        }
+
+        /// <summary>
+        /// A GPS fix at the given number of about 1.1 m steps north of the first swath's start.
+        /// </summary>
+        private static PosData Fix(int step)
+            => new PosData(DateTime.UtcNow, PositioningSystemEnum.GPS) { Latitude = 59 + step * 0.00001, Longitude = 10.001, FixQuality = 4 };
+
+        /// <summary>
+        /// A map item of the swath being recorded (a public field of the map's private swath state).
+        /// </summary>
+        private static object CurrentSwathItem(MapViewControl map, string name)
+        {
+            var swath = Field(map, "_currentSwath");
+            return swath.GetType().GetField(name).GetValue(swath);
+        }
+
         [Fact]
         public void MapViewShowsTheSwaths_SwathListOpensTheSelectedSwath()
         {
@@ -187,6 +211,29 @@ namespace Talon.Tests.App
                 menu.HidePopup();
                 form.Close();
                 Application.DoEvents();
+            }
+        }
+
+        [Fact]
+        public void FirstFixOfTheCurrentSwath_WithMapDebugLogging_StartsTheSwath()
+        {
+            var level = MainForm._debugLogLevel;
+            try
+            {
+                using (var form = ContinueProject())
+                {
+                    var map = ShowMap(form);
+                    MainForm._debugLogLevel = DebugLoggingLevelsEnum.MapOperations;
+                    map.ShowCurrentSwath = true;
+                    map.AddCoordinateForCurrentSwath(Fix(0), -1);
+                    Assert.NotNull(CurrentSwathItem(map, "AreaMapItem"));
+                    form.Close();
+                    Application.DoEvents();
+                }
+            }
+            finally
+            {
+                MainForm._debugLogLevel = level;
             }
         }
     }
