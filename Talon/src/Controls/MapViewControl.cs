@@ -1404,9 +1404,10 @@ namespace Talon.Controls
                 foreach (var data in list)
                 {
                     var coordPoint = ConvertPointToCurrentCoordinateSystem(data);
-                    // last is never updated, so no bearing can come from this call. The returned
-                    // bearing stays -1 and these points only seed a new swath.
+                    // last moves on as for live fixes, so each point gets its bearing from the
+                    // replayed points before it.
                     var calc = ProcessCoordinate(coordPoint, last, _mapMode, null);
+                    last = calc.nextReceivedCoordinateForBearingCalculation;
                     if (calc.bearing >= 0)
                     {
                         _bearingFromReceivedPositions = calc.bearing;
@@ -1457,6 +1458,7 @@ namespace Talon.Controls
                         if (data != null && _currentSwath != null)
                         {
                             var calc = ProcessCoordinate(new CartesianPoint(data.Longitude, data.Latitude), last, _mapMode, ConvertTotalStationPositionToFirstSetup);
+                            last = calc.nextReceivedCoordinateForBearingCalculation;
 
                             AddCoordinateForCurrentSwath(new Position3D { X = data.Longitude, Y = data.Latitude, Z = data.Altitude },
                                 calc.bearing, true, lockTaken);                        

@@ -236,5 +236,21 @@ namespace Talon.Tests.App
                 MainForm._debugLogLevel = level;
             }
         }
+
+        [Fact]
+        public void BufferedFixesReplayed_AllGoIntoTheCurrentSwath()
+        {
+            using (var form = ContinueProject())
+            {
+                var map = ShowMap(form);
+                map.ShowCurrentSwath = true;
+                // As a map-mode change or a load replays the fixes the project buffered while measuring.
+                typeof(MapViewControl).GetMethod("AddCoordinateRangeForCurrentSwathGps", BindingFlags.Instance | BindingFlags.NonPublic)
+                    .Invoke(map, new object[] { Enumerable.Range(0, 5).Select(n => (IPosData)Fix(n)).ToList(), false });
+                Assert.Equal(5, ((DevExpress.XtraMap.MapPolyline)CurrentSwathItem(map, "PositionCenterLineMapItem")).Points.Count);
+                form.Close();
+                Application.DoEvents();
+            }
+        }
     }
 }
