@@ -275,8 +275,8 @@ namespace Talon.Controls
 
         /// <summary>
         /// Switching mode invalidates everything in the old coordinate kind: cached viewport, last
-        /// position, local origin and all vector items. Everything is then reloaded in the new
-        /// system.
+        /// position and bearing reference, local origin and all vector items. Everything is then
+        /// reloaded in the new system.
         /// </summary>
         public CoordinateSystemEnum MapMode
         {
@@ -294,7 +294,7 @@ namespace Talon.Controls
 
                     _viewportArea = null;
 
-                    _lastReceivedPosition = null;
+                    _lastReceivedPosition = _lastReceivedPositionForBearingCalculation = null;
 
                     _centerCoordinateWhenUsingCartesianSystemForGpsData = null;
 

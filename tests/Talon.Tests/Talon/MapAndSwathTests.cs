@@ -252,5 +252,24 @@ namespace Talon.Tests.App
                 Application.DoEvents();
             }
         }
+
+        [Fact]
+        public void MapModeChangedToCartesianAfterAGpsFix_LaterFixesGiveABearing()
+        {
+            using (var form = ContinueProject())
+            {
+                var map = ShowMap(form);
+                var received = typeof(MapViewControl).GetMethod("GpsManager_GpsDataReceivedEvent", BindingFlags.Instance | BindingFlags.NonPublic);
+                received.Invoke(map, new object[] { Fix(0) });
+                // As a project-directory change does with the blank map button checked.
+                map.MapMode = CoordinateSystemEnum.CartesianCoordinates;
+                received.Invoke(map, new object[] { Fix(1) });
+                received.Invoke(map, new object[] { Fix(2) });
+                // North is 90 degrees from the X axis.
+                Assert.Equal(90, (double)Field(map, "_bearingFromReceivedPositions"), 0);
+                form.Close();
+                Application.DoEvents();
+            }
+        }
     }
 }
