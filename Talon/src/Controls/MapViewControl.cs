@@ -3070,6 +3070,7 @@ namespace Talon.Controls
                         if (Project.PositioningSystem == PositioningSystemEnum.None)
                         {
                             XtraMessageBox.Show(QuadaLor.Language.Resources.M_NoPositioningSystemActive_Text, QuadaLor.Language.Resources.PositionSystem_Text, MessageBoxButtons.OK, MessageBoxIcon.Warning);
+                            success = false;
                         }
                         else if(CoreService.DefinedMapObjects != null && CoreService.DefinedMapObjects.Count > 0)
                         {
@@ -3103,6 +3104,7 @@ namespace Talon.Controls
                         else
                         {
                             XtraMessageBox.Show(QuadaLor.Language.Resources.M_NoSurfaceFeaturesDefined_Text, QuadaLor.Language.Resources.SurfaceFeatures_Text, MessageBoxButtons.OK, MessageBoxIcon.Error);
+                            success = false;
                         }
 
                         break;

@@ -254,6 +254,32 @@ namespace Talon.Tests.App
         }
 
         [Fact]
+        public void AddMapItemWithNoSurfaceFeatures_WarnsAndKeepsTheMapButtons()
+        {
+            using (var form = ContinueProject())
+            using (var answer = new System.Windows.Forms.Timer { Interval = 50 })
+            {
+                var map = ShowMap(form);
+                var defined = CoreService.DefinedMapObjects.ToList();
+                CoreService.DefinedMapObjects.Clear();
+                try
+                {
+                    answer.Tick += (s, e) => Application.OpenForms.Cast<Form>().FirstOrDefault(o => o.Visible && o.Text == QuadaLor.Language.Resources.SurfaceFeatures_Text)?.Close();
+                    answer.Start();
+                    typeof(MapViewControl).GetMethod("WindowsUIButtonPanel1_ButtonClick", BindingFlags.Instance | BindingFlags.NonPublic)
+                        .Invoke(map, new object[] { map, new DevExpress.XtraBars.Docking2010.ButtonEventArgs(new DevExpress.XtraBars.Docking2010.WindowsUIButton { Tag = "AddMapItem" }) });
+                }
+                finally
+                {
+                    CoreService.DefinedMapObjects.AddRange(defined);
+                }
+                Assert.True(map.Controls.Find("windowsUIButtonPanel1", true).Single().Enabled);
+                form.Close();
+                Application.DoEvents();
+            }
+        }
+
+        [Fact]
         public void MapModeChangedToCartesianAfterAGpsFix_LaterFixesGiveABearing()
         {
             using (var form = ContinueProject())
