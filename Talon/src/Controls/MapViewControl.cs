@@ -992,116 +992,122 @@ namespace Talon.Controls
                                 List<CoordinateTraceInfo> coordinates;
                                 var count = 0;
                                 mapControl?.SuspendRender();
-                                foreach (var swathNumber in newSwaths)
+                                try
                                 {
-                                    var coordinatesResult = Project.OpenCoordinateAndTraceInfoForSwath(swathNumber, out var referenceTotalStationPointIndex, out var errors);
+                                    foreach (var swathNumber in newSwaths)
+                                    {
+                                        var coordinatesResult = Project.OpenCoordinateAndTraceInfoForSwath(swathNumber, out var referenceTotalStationPointIndex, out var errors);
 
-                                    if (coordinatesResult != null)
-                                    {
-                                        coordinates = coordinatesResult.Cast<CoordinateTraceInfo>().ToList();
-                                    }
-                                    else
-                                    {
-                                        coordinates = null;
-                                    }
-
-                                    // For the very first swath, the virtual layer is centred on
-                                    // that swath's first coordinate, so the map has an extent
-                                    // around the data.
-                                    if (_swathsPlotted.Count == 0 && coordinates != null && coordinates.Count > 0)
-                                    {
-                                        CoordPoint center = null;
-                                        switch (Project.PositioningSystem)
+                                        if (coordinatesResult != null)
                                         {
-                                            case PositioningSystemEnum.TotalStation:
-                                                center = new CartesianPoint(coordinates[0].LongitudeOrX, coordinates[0].LatitudeOrY);
-                                                break;
-
-                                            case PositioningSystemEnum.GPS:
-                                                center = new GeoPoint(coordinates[0].LatitudeOrY, coordinates[0].LongitudeOrX);
-                                                break;
+                                            coordinates = coordinatesResult.Cast<CoordinateTraceInfo>().ToList();
+                                        }
+                                        else
+                                        {
+                                            coordinates = null;
                                         }
 
-                                        SetVirtualLayer(true, center);
-                                    }
-
-                                    // Swaths without a reference setup index report a negative
-                                    // value and are treated as belonging to setup 0.
-                                    if (referenceTotalStationPointIndex < 0)
-                                    {
-                                        referenceTotalStationPointIndex = 0;
-                                    }
-
-                                    if (!string.IsNullOrEmpty(errors))
-                                    {
-                                        Logger.WriteLog(LogLevelEnum.Error, $"Could not plot swath {swathNumber} in map view. Error:{errors}");
-                                        continue;
-                                    }
-                                    if (coordinates != null && coordinates.Count > 1)
-                                    {
-                                        switch (Project.PositioningSystem)
+                                        // For the very first swath, the virtual layer is centred on
+                                        // that swath's first coordinate, so the map has an extent
+                                        // around the data.
+                                        if (_swathsPlotted.Count == 0 && coordinates != null && coordinates.Count > 0)
                                         {
-                                            case PositioningSystemEnum.TotalStation:
-
-                                                // 0.02 is the minimum point spacing in metres (2
-                                                // cm), the same as the threshold AddSwath uses for
-                                                // GPS swaths.
-                                                var normalizedCoordinates = FilterAndConvertCoordinates(coordinates, referenceTotalStationPointIndex, 0.02);
-                                                if (normalizedCoordinates != null && normalizedCoordinates.Count > 1)
-                                                {
-                                                    AddSwathForTotalStation(swathNumber, normalizedCoordinates);
-                                                }
-                                                break;
-
-                                            case PositioningSystemEnum.GPS:
-                                                if (_mapMode == CoordinateSystemEnum.GPS)
-                                                {
-                                                    AddSwath(swathNumber, coordinates);
-                                                }
-                                                else
-                                                {
-                                                    // A GPS swath on the blank map is converted to
-                                                    // metres around the shared origin. The first swath's
-                                                    // first coordinate sets that origin when none
-                                                    // exists.
-                                                    if (_centerCoordinateWhenUsingCartesianSystemForGpsData == null)
-                                                    {
-                                                        _centerCoordinateWhenUsingCartesianSystemForGpsData = coordinates[0];
-                                                    }
-                                                    var positions = ConvertFromGpsPositionsToCartesian(_centerCoordinateWhenUsingCartesianSystemForGpsData, coordinates);
-                                                    if (positions != null && positions.Count > 1)
-                                                    {
-                                                        AddSwathForTotalStation(swathNumber, positions);
-                                                    }
-                                                }
-
-                                                break;
-                                        }
-                                        var markers = Project.OpenMarkers(swathNumber);
-                                        if (markers != null && markers.Count > 0)
-                                        {
-                                            foreach (var marker in markers)
+                                            CoordPoint center = null;
+                                            switch (Project.PositioningSystem)
                                             {
-                                                var foundCoord = CoreService.GetCoordinateForTraceNumber(marker.TraceNumber, coordinates);
-                                                if (foundCoord != null)
+                                                case PositioningSystemEnum.TotalStation:
+                                                    center = new CartesianPoint(coordinates[0].LongitudeOrX, coordinates[0].LatitudeOrY);
+                                                    break;
+
+                                                case PositioningSystemEnum.GPS:
+                                                    center = new GeoPoint(coordinates[0].LatitudeOrY, coordinates[0].LongitudeOrX);
+                                                    break;
+                                            }
+
+                                            SetVirtualLayer(true, center);
+                                        }
+
+                                        // Swaths without a reference setup index report a negative
+                                        // value and are treated as belonging to setup 0.
+                                        if (referenceTotalStationPointIndex < 0)
+                                        {
+                                            referenceTotalStationPointIndex = 0;
+                                        }
+
+                                        if (!string.IsNullOrEmpty(errors))
+                                        {
+                                            Logger.WriteLog(LogLevelEnum.Error, $"Could not plot swath {swathNumber} in map view. Error:{errors}");
+                                            continue;
+                                        }
+                                        if (coordinates != null && coordinates.Count > 1)
+                                        {
+                                            switch (Project.PositioningSystem)
+                                            {
+                                                case PositioningSystemEnum.TotalStation:
+
+                                                    // 0.02 is the minimum point spacing in metres (2
+                                                    // cm), the same as the threshold AddSwath uses for
+                                                    // GPS swaths.
+                                                    var normalizedCoordinates = FilterAndConvertCoordinates(coordinates, referenceTotalStationPointIndex, 0.02);
+                                                    if (normalizedCoordinates != null && normalizedCoordinates.Count > 1)
+                                                    {
+                                                        AddSwathForTotalStation(swathNumber, normalizedCoordinates);
+                                                    }
+                                                    break;
+
+                                                case PositioningSystemEnum.GPS:
+                                                    if (_mapMode == CoordinateSystemEnum.GPS)
+                                                    {
+                                                        AddSwath(swathNumber, coordinates);
+                                                    }
+                                                    else
+                                                    {
+                                                        // A GPS swath on the blank map is converted to
+                                                        // metres around the shared origin. The first swath's
+                                                        // first coordinate sets that origin when none
+                                                        // exists.
+                                                        if (_centerCoordinateWhenUsingCartesianSystemForGpsData == null)
+                                                        {
+                                                            _centerCoordinateWhenUsingCartesianSystemForGpsData = coordinates[0];
+                                                        }
+                                                        var positions = ConvertFromGpsPositionsToCartesian(_centerCoordinateWhenUsingCartesianSystemForGpsData, coordinates);
+                                                        if (positions != null && positions.Count > 1)
+                                                        {
+                                                            AddSwathForTotalStation(swathNumber, positions);
+                                                        }
+                                                    }
+
+                                                    break;
+                                            }
+                                            var markers = Project.OpenMarkers(swathNumber);
+                                            if (markers != null && markers.Count > 0)
+                                            {
+                                                foreach (var marker in markers)
                                                 {
-                                                    AddMapObject(new MapObject(MapObjectDefinition.MarkerType.FeatureCode, "Marker")
-                                                    { Positions = new List<Position3D> { new Position3D(foundCoord.TraceNumber, foundCoord.LongitudeOrX, foundCoord.LatitudeOrY, foundCoord.AltitudeOrZ) } });
+                                                    var foundCoord = CoreService.GetCoordinateForTraceNumber(marker.TraceNumber, coordinates);
+                                                    if (foundCoord != null)
+                                                    {
+                                                        AddMapObject(new MapObject(MapObjectDefinition.MarkerType.FeatureCode, "Marker")
+                                                        { Positions = new List<Position3D> { new Position3D(foundCoord.TraceNumber, foundCoord.LongitudeOrX, foundCoord.LatitudeOrY, foundCoord.AltitudeOrZ) } });
+                                                    }
                                                 }
                                             }
-                                        }
 
+                                        }
+                                        else
+                                        {
+                                            // Swaths with fewer than two coordinates are still
+                                            // recorded as plotted, so they are not reopened on every
+                                            // load.
+                                            _swathsPlotted.Add(new SwathPathInfo(swathNumber, Project.ProjectStatus.Swath));
+                                        }
+                                        ++count;
                                     }
-                                    else
-                                    {
-                                        // Swaths with fewer than two coordinates are still
-                                        // recorded as plotted, so they are not reopened on every
-                                        // load.
-                                        _swathsPlotted.Add(new SwathPathInfo(swathNumber, Project.ProjectStatus.Swath));
-                                    }
-                                    ++count;
                                 }
-                                mapControl.ResumeRender();
+                                finally
+                                {
+                                    mapControl.ResumeRender();
+                                }
                             });
 
                             if ((int)MainForm._debugLogLevel != 0 && (MainForm._debugLogLevel & DebugLoggingLevelsEnum.MapOperations) != 0)
