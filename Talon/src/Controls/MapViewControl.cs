@@ -1154,19 +1154,26 @@ namespace Talon.Controls
                             try
                             {
                                 // The loop runs on a worker thread, so suspending and resuming the
-                                // control go through Invoke. An exception in AddMapObject skips
-                                // the resume call.
+                                // control go through Invoke. The resume call also runs when
+                                // AddMapObject throws; the objects not shown yet are tried again on
+                                // the next load.
                                 mapControl.Invoke(new MethodInvoker(() => mapControl.SuspendRender()));
-                                foreach (var mapObject in notShownObjects)
+                                try
                                 {
-                                    AddMapObject(Project.MapObjects[mapObject]);
+                                    foreach (var mapObject in notShownObjects)
+                                    {
+                                        AddMapObject(Project.MapObjects[mapObject]);
+                                    }
                                 }
-                                mapControl.Invoke(new MethodInvoker(() => mapControl.ResumeRender()));
+                                finally
+                                {
+                                    mapControl.Invoke(new MethodInvoker(() => mapControl.ResumeRender()));
+                                }
 
                             }
-                            catch
+                            catch (Exception ex)
                             {
-
+                                Logger.WriteLog(LogLevelEnum.Error, "Map error:" + ex.Message, ex);
                             }
                         });
                     }
