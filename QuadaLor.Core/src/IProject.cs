@@ -226,6 +226,11 @@ namespace QuadaLor.Core
         void CreateOrUpdateChannelDataForReceivers(bool removeUnused = true, bool channelsLoaded = false);
 
         /// <summary>
+        /// Removes the last map object and writes the remaining ones to the project; false with an error message if the write fails.
+        /// </summary>
+        bool DeleteMapObject(out string error);
+
+        /// <summary>
         /// Deletes the given swaths from disk; false with an error message if any deletion fails.
         /// </summary>
         bool DeleteSwath(List<ISwath> swathsToDelete, out string error);

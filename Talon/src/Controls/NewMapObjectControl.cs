@@ -380,13 +380,17 @@ namespace Talon.Controls
         }
 
         /// <summary>
-        /// Only the last shape of the selected type is removed from the map. The project itself is
-        /// not touched here.
+        /// The last shape of the selected type is removed from the map. With removeFromProject, the
+        /// last object saved in the project is removed from it too.
         /// </summary>
         private void RemoveLastObjectFromMap(bool removeFromProject = false)
         {
             MapObjectBeingAdded = null;
             this.MapProvider.DeleteLastMapObject(SelectedMapObject.MapObjectType);
+            if (removeFromProject && Project.MapObjects.Count > 0)
+            {
+                Project.DeleteMapObject(out _);
+            }
         }
 
         /// <summary>

@@ -196,6 +196,54 @@ namespace Talon.Tests.App
             }
         }
 
+        /// <summary>
+        /// The map view's surface-feature tool on a project with two saved objects: the question of
+        /// the remove-last-object button answered Yes takes the last one out of the project, so the
+        /// project opened again has only the first.
+        /// </summary>
+        [Fact]
+        public void SurfaceFeatureTool_RemoveLastObjectAnsweredYes_RemovesItFromTheProject()
+        {
+            var definitions = CoreService.DefinedMapObjects.ToList();
+            try
+            {
+                using (var form = ContinueProject())
+                {
+                    CoreService.SetMapObjectDefinitions(new[] { new MapObjectDefinition("TREE", MapObjectTypeEnum.Point) });
+                    var project = (IProject)Field(form, "_project");
+                    foreach (var name in new[] { "Oak", "Elm" })
+                        Assert.True(project.AddMapObject(new MapObject("TREE", name) { Positions = { new Position3D(0, 10, 59, 0) } }, out var error), error);
+                    typeof(MainForm).GetMethod("SetActiveView", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(form, new object[] { MainViewEnum.MapView });
+                    var map = Pump(() => (MapViewControl)Field(form, "_mapViewControl"), o => o.Visible);
+                    map.StartNewMapObjectTool();
+                    var tool = (NewMapObjectControl)Field(map, "_toolControl");
+                    using (var answer = new System.Windows.Forms.Timer { Interval = 50 })
+                    {
+                        answer.Tick += (s, e) =>
+                        {
+                            var question = Application.OpenForms.Cast<Form>().FirstOrDefault(o => o.Visible && o.Text == QuadaLor.Language.Resources.DeleteItem_Text);
+                            if (question != null)
+                                question.DialogResult = DialogResult.Yes;
+                        };
+                        answer.Start();
+                        typeof(NewMapObjectControl).GetMethod("SimpleButtonRemoveLastObject_Click", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(tool, new object[] { tool, EventArgs.Empty });
+                    }
+
+                    Assert.Equal("Oak", Assert.Single(project.MapObjects.TheList).ObjectName);
+                    form.Close();
+                    Application.DoEvents();
+                }
+
+                var reopened = ProjectTests.NewProject();
+                Assert.True(reopened.SetProjectDirectory(_directory, true).IsSuccess);
+                Assert.Equal("Oak", Assert.Single(reopened.MapObjects.TheList).ObjectName);
+            }
+            finally
+            {
+                CoreService.SetMapObjectDefinitions(definitions);
+            }
+        }
+
         [Fact]
         public void CombineSwathsButton_OpensItsMenu_CurrentSwathItemOffWhileNoSwathIsOpen()
         {
