@@ -101,6 +101,9 @@ namespace Talon.Controls
         public void LoadData(ChannelConfigListViewModel channelConfig)
         {
             ChannelConfig = channelConfig;
+            // A configuration loaded anew is laid out and shown again, even with the same channel
+            // count and width.
+            lastDrawnChannelCount = -1;
             loadComplete = true;
             RefreshData();
         }
@@ -114,9 +117,9 @@ namespace Talon.Controls
 
             if (ChannelConfig != null)
             {
-                // Layout is only rebuilt when the channel count or control width changes. Other
-                // changes to the configuration do not recompute rcArray, the antenna counts or the
-                // edit values here.
+                // Layout is only rebuilt when a configuration is loaded or the channel count or
+                // control width changes. Other changes to the configuration do not recompute
+                // rcArray, the antenna counts or the edit values here.
                 if (ChannelConfig.Count != lastDrawnChannelCount || Width != lastUsedWidth)
                 {
                     // A NaN separation leaves the centre at the origin, so the X edit then shows

@@ -237,6 +237,37 @@ namespace Talon.Tests.App
             }
         }
 
+        /// <summary>
+        /// The prism position editor loaded with a second configuration of as many channels, its
+        /// prism 0.5 m ahead: an X typed in keeps that configuration's Y.
+        /// </summary>
+        [Fact]
+        public void PrismPosition_SecondConfigurationOfAsManyChannels_KeepsItsYWhenXIsEdited()
+        {
+            ProgramContainer.Shared();
+            ChannelConfigListViewModel Configuration(double y)
+            {
+                var model = new ChannelConfigListViewModel(new global::RaptorData.ChannelConfigurationForArray { ReceiverId = 45u, ArrayPlacementType = ArrayPlacementTypeEnum.EvenlySpaced });
+                model.SetReceiverCount(2);
+                model.SetPrismOffsetFromCenter(0, y);
+                return model;
+            }
+            var second = Configuration(0.5);
+            using (var form = new Form { Size = new Size(400, 700) })
+            {
+                var editor = new SettingWithPositionCenterControl();
+                form.Controls.Add(editor);
+                form.Show();
+                editor.LoadData(Configuration(0));
+                editor.LoadData(second);
+                editor.Controls.Find("upDownNumericEditXpos", true).OfType<global::CommonControls.UpDownNumericEdit>().Single().Value = 0.1m;
+
+                Assert.Equal(0.1, second.PrismOffsetFromCentre.X, 3);
+                Assert.Equal(0.5, second.PrismOffsetFromCentre.Y, 3);
+                form.Close();
+            }
+        }
+
             [Fact]
         public void Preferences_ClosedMenu_SavesTheEditedValueToTheSettings()
         {
