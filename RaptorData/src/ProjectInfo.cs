@@ -1525,6 +1525,19 @@ namespace RaptorData
                                                 else if (!string.IsNullOrEmpty(warning))
                                                     mapObjectError += $"Map object {mapObject.ObjectName} warning: {warning}\n";
                                             }
+                                            else if (combineInfo.OrderOfCoordinatesyxz && mapObject.FeatureCode != Constants.MapObjectFeatureCodeForMarkers)
+                                            {
+                                                // An object on the reference setup needs no
+                                                // transform, only the swap the swath positions
+                                                // get. Markers are taken from those positions,
+                                                // so they are swapped already.
+                                                for (int i = 0; i < mapObject.Positions.Count; i++)
+                                                {
+                                                    var swap = mapObject.Positions[i].X;
+                                                    mapObject.Positions[i].X = mapObject.Positions[i].Y;
+                                                    mapObject.Positions[i].Y = swap;
+                                                }
+                                            }
                                         }
                                         break;
                                 }

@@ -170,6 +170,48 @@ namespace Talon.Tests.RaptorData
             Assert.Equal(tracesCombined * 2 * 64 * 2, new FileInfo(Path.Combine(project.CombinedDirectory, "Site_001.ipr")).Length);
         }
 
+        /// <summary>
+        /// A total-station swath measured from the first setup, with a map object measured from it
+        /// too, combined in the order Y X Z: the object's X and Y are swapped as the swath's are.
+        /// </summary>
+        [Fact]
+        public void TotalStationMapObjectOfTheReferenceSetupIsSwappedAsTheSwathIs()
+        {
+            var directory = Path.Combine(_root, "Site");
+            var project = NewProjectWithOneReceiver(directory, o =>
+            {
+                o.TriggerSourceType = TriggerSourceEnum.Time;
+                o.TriggerIntervalTime = 0.1;
+                o.PositioningSystem = PositioningSystemEnum.TotalStation;
+            });
+            project.CreateChannelConfigFromConnectedReceivers();
+            Assert.True(project.PrepareForMeasure(100, false, false, false, out var error), error);
+            project.MeasureStarted();
+            // The stop is pending from the start, so each reading goes to the file at once.
+            project.Receivers[0].SetStopPending(10, 10);
+            var traces = Enumerable.Range(1, 10).Select(n =>
+            {
+                var trace = new TraceData(16, project.Samples) { TraceNumber = (uint)n };
+                project.GetChannelDataInternal(0).AddTrace(trace);
+                project.GetChannelDataInternal(1).AddTrace(new TraceData(trace));
+                project.ProjectStatus.CurrentTracePosition = n;
+                project.ExternalPositionReceived(new PosData(DateTime.Now, PositioningSystemEnum.TotalStation) { Longitude = 100 + n, Latitude = 200 });
+                return trace;
+            }).ToList();
+            project.WriteData(0, traces, 0);
+            project.WriteData(0, traces.Select(o => new TraceData(o)).ToList(), 1);
+            Assert.True(project.AddMapObject(new MapObject("TREE", "Oak") { Positions = { new Position3D(0, 105, 201, 0) } }, out error), error);
+            project.MeasureStopped();
+            Assert.True(project.CloseMeasure(100, true).IsSuccess);
+
+            var result = project.CreateCombinedDataAsync(new ProjectInfo.CombineDataInfo(1, CoordinateSystemEnum.CartesianCoordinates) { OrderOfCoordinatesyxz = true }, null).Result;
+
+            Assert.True(result.IsSuccess, result.Error);
+            // Trace 5 at X 105, Y 200 and the object at X 105, Y 201: both written Y first.
+            Assert.Contains("5 200.000000 105.000000 0.000000", File.ReadAllLines(Path.Combine(project.CombinedDirectory, "Site_001_G01.pos")));
+            Assert.Equal("201\t105\t0", File.ReadAllLines(Path.Combine(project.CombinedDirectory, "Site.pobj"))[3]);
+        }
+
         [Fact]
         public void TotalStationReadingsBeforeTheFirstTraceMakeNoPositionOfTheSwath()
         {
