@@ -947,8 +947,8 @@ namespace RaptorData
         /// <summary>
         /// Writes combined output for one swath or all swaths, working on them in parallel. Each
         /// worker runs the steps in order: positions, header, trace data, trace/time data, markers.
-        /// The first error stops that swath. Afterwards the map objects and markers are converted
-        /// to the output system and saved.
+        /// The first error stops that swath. Afterwards the map objects are converted to the output
+        /// system and saved with the markers, which are taken from the converted swath positions.
         /// </summary>
         public async Task<ResultStatus> CreateCombinedDataAsync(CombineDataInfo combineInfo, Action<ResultStatus> callbackForEachSwath, string combinedPath = null)
         {
@@ -1453,7 +1453,9 @@ namespace RaptorData
                                         switch (combineInfo.OutputPositionSystem)
                                         {
                                             case CoordinateSystemEnum.CartesianCoordinates:
-                                                foreach (var mapObject in mapObjectList.TheList)
+                                                // Markers are taken from the swath positions,
+                                                // which are converted already.
+                                                foreach (var mapObject in mapObjectList.TheList.Where(o => o.FeatureCode != Constants.MapObjectFeatureCodeForMarkers))
                                                 {
                                                     for (int i = 0; i < mapObject.Positions.Count; i++)
                                                     {
@@ -1465,7 +1467,7 @@ namespace RaptorData
                                                 }
                                                 break;
                                             case CoordinateSystemEnum.UTM:
-                                                foreach (var mapObject in mapObjectList.TheList)
+                                                foreach (var mapObject in mapObjectList.TheList.Where(o => o.FeatureCode != Constants.MapObjectFeatureCodeForMarkers))
                                                 {
                                                     for (int i = 0; i < mapObject.Positions.Count; i++)
                                                     {

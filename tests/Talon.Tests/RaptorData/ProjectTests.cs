@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using System.IO;
 using System.Linq;
 using System.Net;
@@ -168,6 +169,30 @@ namespace Talon.Tests.RaptorData
             // Traces from the first to the last positioned one, both channels, 64 samples of 2 bytes.
             var tracesCombined = int.Parse(positions.Last().Split('\t', ' ')[0]) - int.Parse(positions[1].Split('\t', ' ')[0]) + 1;
             Assert.Equal(tracesCombined * 2 * 64 * 2, new FileInfo(Path.Combine(project.CombinedDirectory, "Site_001.ipr")).Length);
+        }
+
+        /// <summary>
+        /// The GPS swath with its marker at trace 5, combined to local or UTM coordinates: the
+        /// marker is written where the swath's position at trace 5 is.
+        /// </summary>
+        [Theory]
+        [InlineData(CoordinateSystemEnum.CartesianCoordinates)]
+        [InlineData(CoordinateSystemEnum.UTM)]
+        public void GpsMarkerIsWrittenAtTheSwathPositionOfItsTrace(CoordinateSystemEnum outputSystem)
+        {
+            var directory = Path.Combine(_root, "Site");
+            MeasureOneSwath(directory);
+            var project = NewProject();
+            Assert.True(project.SetProjectDirectory(directory, true).IsSuccess);
+
+            var result = project.CreateCombinedDataAsync(new ProjectInfo.CombineDataInfo(1, outputSystem), null).Result;
+
+            Assert.True(result.IsSuccess, result.Error);
+            var trace5 = File.ReadAllLines(Path.Combine(project.CombinedDirectory, "Site_001_G01.pos")).Single(o => o.StartsWith("5 ")).Split(' ');
+            var objects = File.ReadAllLines(Path.Combine(project.CombinedDirectory, "Site.pobj"));
+            var marker = objects[Array.IndexOf(objects, "Marker\tMarker") + 1].Split('\t');
+            for (int i = 0; i < 3; i++)
+                Assert.Equal(double.Parse(trace5[i + 1], CultureInfo.InvariantCulture), double.Parse(marker[i], CultureInfo.InvariantCulture), 5);
         }
 
         /// <summary>
