@@ -1502,7 +1502,9 @@ namespace RaptorData
                                                 mapObject.TotalStationSetupIndex = 0;
                                             }
 
-                                            if (mapObject.TotalStationSetupIndex != referenceTotalStationPositionIndex)
+                                            // Markers are taken from the swath positions, which
+                                            // are in the reference setup already.
+                                            if (mapObject.TotalStationSetupIndex != referenceTotalStationPositionIndex && mapObject.FeatureCode != Constants.MapObjectFeatureCodeForMarkers)
                                             {
                                                 string warning;
                                                 if (totalStationSetups.CanConversionBeDoneBetweenSetups(mapObject.TotalStationSetupIndex, referenceTotalStationPositionIndex, out warning))

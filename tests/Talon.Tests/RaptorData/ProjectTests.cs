@@ -237,6 +237,49 @@ namespace Talon.Tests.RaptorData
             Assert.Equal("201\t105\t0", File.ReadAllLines(Path.Combine(project.CombinedDirectory, "Site.pobj"))[3]);
         }
 
+        /// <summary>
+        /// A total-station swath measured from the second setup (sharing points 1 and 2 with the
+        /// first), with a marker at trace 5, combined in the order Y X Z: the marker is written
+        /// where the swath's position at trace 5 is.
+        /// </summary>
+        [Fact]
+        public void TotalStationMarkerOfTheSecondSetupIsWrittenAtTheSwathPositionOfItsTrace()
+        {
+            var directory = Path.Combine(_root, "Site");
+            var project = NewProjectWithOneReceiver(directory, o =>
+            {
+                o.TriggerSourceType = TriggerSourceEnum.Time;
+                o.TriggerIntervalTime = 0.1;
+                o.PositioningSystem = PositioningSystemEnum.TotalStation;
+            });
+            project.TotalStationSetups = new TotalStationSetupList { TotalStationSetupFileTests.Setup(1, 2), TotalStationSetupFileTests.Setup(1, 2) };
+            Assert.True(project.WriteTotalStationSetups(out var error), error);
+            project.CreateChannelConfigFromConnectedReceivers();
+            Assert.True(project.PrepareForMeasure(100, false, false, false, out error), error);
+            project.MeasureStarted();
+            project.Receivers[0].SetStopPending(10, 10);
+            var traces = Enumerable.Range(1, 10).Select(n =>
+            {
+                var trace = new TraceData(16, project.Samples) { TraceNumber = (uint)n };
+                project.GetChannelDataInternal(0).AddTrace(trace);
+                project.GetChannelDataInternal(1).AddTrace(new TraceData(trace));
+                project.ProjectStatus.CurrentTracePosition = n;
+                project.ExternalPositionReceived(new PosData(DateTime.Now, PositioningSystemEnum.TotalStation) { Longitude = 100 + n, Latitude = 200 });
+                return trace;
+            }).ToList();
+            project.WriteData(0, traces, 0);
+            project.WriteData(0, traces.Select(o => new TraceData(o)).ToList(), 1);
+            project.AddMarker(new MarkerInfo(5) { Type = 1 });
+            project.MeasureStopped();
+            Assert.True(project.CloseMeasure(100, true).IsSuccess);
+
+            var result = project.CreateCombinedDataAsync(new ProjectInfo.CombineDataInfo(-1, CoordinateSystemEnum.CartesianCoordinates) { OrderOfCoordinatesyxz = true }, null).Result;
+
+            Assert.True(result.IsSuccess, result.Error);
+            Assert.Contains("5 200.000000 105.000000 0.000000", File.ReadAllLines(Path.Combine(project.CombinedDirectory, "Site_001_G02.pos")));
+            Assert.Equal("200\t105\t0", File.ReadAllLines(Path.Combine(project.CombinedDirectory, "Site.pobj"))[3]);
+        }
+
         [Fact]
         public void TotalStationReadingsBeforeTheFirstTraceMakeNoPositionOfTheSwath()
         {

@@ -17,7 +17,7 @@ namespace Talon.Tests.RaptorData
 
         public void Dispose() => Directory.Delete(_directory, true);
 
-        private static TotalStationSetup Setup(params int[] ids)
+        internal static TotalStationSetup Setup(params int[] ids)
             => new TotalStationSetup(ids.Select(o => (ITotalStationReferencePoint)new TotalStationReferencePoint { ID = o, X = 10 * o }).ToList());
 
         [Fact]
