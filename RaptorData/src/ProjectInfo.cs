@@ -966,7 +966,9 @@ namespace RaptorData
 
                     if (combineInfo.Swath > 0)
                     {
-                        swathList.Add(new SwathInfo(combineInfo.Swath));
+                        // Read as for all swaths, so a total-station swath keeps the setup it was
+                        // measured from; a swath whose info can't be read is combined as before.
+                        swathList.Add(DataManager.GetSwaths(combineInfo.Swath, true)?.FirstOrDefault() ?? new SwathInfo(combineInfo.Swath));
                     }
                     else
                     {

@@ -100,6 +100,42 @@ namespace Talon.Tests.RaptorData
             return traces;
         }
 
+        /// <summary>
+        /// Creates a total-station project in the directory with setup 1 (points 1 and 2) and the
+        /// second setup given, and measures swath 1 from the second: ten traces at X 101 to 110,
+        /// Y 200, doing what is given while measuring.
+        /// </summary>
+        private static ProjectInfo MeasureTotalStationSwath(string directory, TotalStationSetup second, Action<ProjectInfo> whileMeasuring)
+        {
+            var project = NewProjectWithOneReceiver(directory, o =>
+            {
+                o.TriggerSourceType = TriggerSourceEnum.Time;
+                o.TriggerIntervalTime = 0.1;
+                o.PositioningSystem = PositioningSystemEnum.TotalStation;
+            });
+            project.TotalStationSetups = new TotalStationSetupList { TotalStationSetupFileTests.Setup(1, 2), second };
+            Assert.True(project.WriteTotalStationSetups(out var error), error);
+            project.CreateChannelConfigFromConnectedReceivers();
+            Assert.True(project.PrepareForMeasure(100, false, false, false, out error), error);
+            project.MeasureStarted();
+            project.Receivers[0].SetStopPending(10, 10);
+            var traces = Enumerable.Range(1, 10).Select(n =>
+            {
+                var trace = new TraceData(16, project.Samples) { TraceNumber = (uint)n };
+                project.GetChannelDataInternal(0).AddTrace(trace);
+                project.GetChannelDataInternal(1).AddTrace(new TraceData(trace));
+                project.ProjectStatus.CurrentTracePosition = n;
+                project.ExternalPositionReceived(new PosData(DateTime.Now, PositioningSystemEnum.TotalStation) { Longitude = 100 + n, Latitude = 200 });
+                return trace;
+            }).ToList();
+            project.WriteData(0, traces, 0);
+            project.WriteData(0, traces.Select(o => new TraceData(o)).ToList(), 1);
+            whileMeasuring(project);
+            project.MeasureStopped();
+            Assert.True(project.CloseMeasure(100, true).IsSuccess);
+            return project;
+        }
+
         [Fact]
         public void ProjectIsCreatedMeasuredClosedAndReadBack()
         {
@@ -245,39 +281,32 @@ namespace Talon.Tests.RaptorData
         [Fact]
         public void TotalStationMarkerOfTheSecondSetupIsWrittenAtTheSwathPositionOfItsTrace()
         {
-            var directory = Path.Combine(_root, "Site");
-            var project = NewProjectWithOneReceiver(directory, o =>
-            {
-                o.TriggerSourceType = TriggerSourceEnum.Time;
-                o.TriggerIntervalTime = 0.1;
-                o.PositioningSystem = PositioningSystemEnum.TotalStation;
-            });
-            project.TotalStationSetups = new TotalStationSetupList { TotalStationSetupFileTests.Setup(1, 2), TotalStationSetupFileTests.Setup(1, 2) };
-            Assert.True(project.WriteTotalStationSetups(out var error), error);
-            project.CreateChannelConfigFromConnectedReceivers();
-            Assert.True(project.PrepareForMeasure(100, false, false, false, out error), error);
-            project.MeasureStarted();
-            project.Receivers[0].SetStopPending(10, 10);
-            var traces = Enumerable.Range(1, 10).Select(n =>
-            {
-                var trace = new TraceData(16, project.Samples) { TraceNumber = (uint)n };
-                project.GetChannelDataInternal(0).AddTrace(trace);
-                project.GetChannelDataInternal(1).AddTrace(new TraceData(trace));
-                project.ProjectStatus.CurrentTracePosition = n;
-                project.ExternalPositionReceived(new PosData(DateTime.Now, PositioningSystemEnum.TotalStation) { Longitude = 100 + n, Latitude = 200 });
-                return trace;
-            }).ToList();
-            project.WriteData(0, traces, 0);
-            project.WriteData(0, traces.Select(o => new TraceData(o)).ToList(), 1);
-            project.AddMarker(new MarkerInfo(5) { Type = 1 });
-            project.MeasureStopped();
-            Assert.True(project.CloseMeasure(100, true).IsSuccess);
+            var project = MeasureTotalStationSwath(Path.Combine(_root, "Site"), TotalStationSetupFileTests.Setup(1, 2), o => o.AddMarker(new MarkerInfo(5) { Type = 1 }));
 
             var result = project.CreateCombinedDataAsync(new ProjectInfo.CombineDataInfo(-1, CoordinateSystemEnum.CartesianCoordinates) { OrderOfCoordinatesyxz = true }, null).Result;
 
             Assert.True(result.IsSuccess, result.Error);
             Assert.Contains("5 200.000000 105.000000 0.000000", File.ReadAllLines(Path.Combine(project.CombinedDirectory, "Site_001_G02.pos")));
             Assert.Equal("200\t105\t0", File.ReadAllLines(Path.Combine(project.CombinedDirectory, "Site.pobj"))[3]);
+        }
+
+        /// <summary>
+        /// The same swath, the second setup lying 5 m on in X, with a map object of that setup:
+        /// combining the swath alone writes the object as combining all swaths does.
+        /// </summary>
+        [Fact]
+        public void TotalStationSwathOfTheSecondSetupCombinedAloneIsCombinedAsWithAllSwaths()
+        {
+            var second = new TotalStationSetup { new TotalStationReferencePoint { ID = 1, X = 15 }, new TotalStationReferencePoint { ID = 2, X = 25 } };
+            var project = MeasureTotalStationSwath(Path.Combine(_root, "Site"), second,
+                o => Assert.True(o.AddMapObject(new MapObject(1, "TREE", "Oak") { Positions = { new Position3D(0, 105, 201, 0) } }, out _)));
+
+            var all = project.CreateCombinedDataAsync(new ProjectInfo.CombineDataInfo(-1, CoordinateSystemEnum.CartesianCoordinates), null, Path.Combine(_root, "All")).Result;
+            var alone = project.CreateCombinedDataAsync(new ProjectInfo.CombineDataInfo(1, CoordinateSystemEnum.CartesianCoordinates), null, Path.Combine(_root, "Alone")).Result;
+
+            Assert.True(all.IsSuccess && alone.IsSuccess, all.Error + alone.Error);
+            Assert.Equal("105\t201\t0", File.ReadAllLines(Path.Combine(_root, "All", "Site.pobj"))[3]);
+            Assert.Equal(File.ReadAllLines(Path.Combine(_root, "All", "Site.pobj")), File.ReadAllLines(Path.Combine(_root, "Alone", "Site.pobj")));
         }
 
         [Fact]
