@@ -1227,7 +1227,7 @@ namespace RaptorData
                                                                                 // transformed into the reference setup. This needs
                                                                                 // common reference points; otherwise the swath
                                                                                 // fails.
-                                                                                if (totalStationSetups.CanConversionBeDoneBetweenSetups(referenceTotalStationPositionIndex, x.TotalStationSetupIndex, out localError))
+                                                                                if (totalStationSetups.CanConversionBeDoneBetweenSetups(x.TotalStationSetupIndex, referenceTotalStationPositionIndex, out localError))
                                                                                 {
                                                                                     // Transform each trace position
                                                                                     for (int i = 0; i < calculatedCoordinateListAndProperties.CoordinateTraceList.Count; i++)

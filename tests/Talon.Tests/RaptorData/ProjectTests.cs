@@ -102,8 +102,7 @@ namespace Talon.Tests.RaptorData
 
         /// <summary>
         /// Creates a total-station project in the directory with setup 1 (points 1 and 2) and the
-        /// second setup given, and measures swath 1 from the second: ten traces at X 101 to 110,
-        /// Y 200, doing what is given while measuring.
+        /// second setup given, if any, and measures swath 1 from the last of them.
         /// </summary>
         private static ProjectInfo MeasureTotalStationSwath(string directory, TotalStationSetup second, Action<ProjectInfo> whileMeasuring)
         {
@@ -113,10 +112,22 @@ namespace Talon.Tests.RaptorData
                 o.TriggerIntervalTime = 0.1;
                 o.PositioningSystem = PositioningSystemEnum.TotalStation;
             });
-            project.TotalStationSetups = new TotalStationSetupList { TotalStationSetupFileTests.Setup(1, 2), second };
+            project.TotalStationSetups = new TotalStationSetupList { TotalStationSetupFileTests.Setup(1, 2) };
+            if (second != null)
+                project.TotalStationSetups.Add(second);
             Assert.True(project.WriteTotalStationSetups(out var error), error);
             project.CreateChannelConfigFromConnectedReceivers();
-            Assert.True(project.PrepareForMeasure(100, false, false, false, out error), error);
+            MeasureTotalStationSwath(project, whileMeasuring);
+            return project;
+        }
+
+        /// <summary>
+        /// Measures the project's next swath from its last setup: ten traces at X 101 to 110, Y 200,
+        /// doing what is given while measuring.
+        /// </summary>
+        private static void MeasureTotalStationSwath(ProjectInfo project, Action<ProjectInfo> whileMeasuring)
+        {
+            Assert.True(project.PrepareForMeasure(100, false, false, false, out var error), error);
             project.MeasureStarted();
             project.Receivers[0].SetStopPending(10, 10);
             var traces = Enumerable.Range(1, 10).Select(n =>
@@ -133,7 +144,6 @@ namespace Talon.Tests.RaptorData
             whileMeasuring(project);
             project.MeasureStopped();
             Assert.True(project.CloseMeasure(100, true).IsSuccess);
-            return project;
         }
 
         [Fact]
@@ -307,6 +317,24 @@ namespace Talon.Tests.RaptorData
             Assert.True(all.IsSuccess && alone.IsSuccess, all.Error + alone.Error);
             Assert.Equal("105\t201\t0", File.ReadAllLines(Path.Combine(_root, "All", "Site.pobj"))[3]);
             Assert.Equal(File.ReadAllLines(Path.Combine(_root, "All", "Site.pobj")), File.ReadAllLines(Path.Combine(_root, "Alone", "Site.pobj")));
+        }
+
+        /// <summary>
+        /// Swath 1 measured from the first setup, then swath 2 from a second setup lying 5 m on in
+        /// X: combining all swaths moves swath 2 into the first setup.
+        /// </summary>
+        [Fact]
+        public void TotalStationSwathOfALaterSetupIsMovedIntoTheFirstSetup()
+        {
+            var project = MeasureTotalStationSwath(Path.Combine(_root, "Site"), null, _ => { });
+            project.TotalStationSetups.Add(new TotalStationSetup { new TotalStationReferencePoint { ID = 1, X = 15 }, new TotalStationReferencePoint { ID = 2, X = 25 } });
+            Assert.True(project.WriteTotalStationSetups(out var error), error);
+            MeasureTotalStationSwath(project, _ => { });
+
+            var result = project.CreateCombinedDataAsync(new ProjectInfo.CombineDataInfo(-1, CoordinateSystemEnum.CartesianCoordinates), null).Result;
+
+            Assert.True(result.IsSuccess, result.Error);
+            Assert.Contains("5 100.000000 200.000000 0.000000", File.ReadAllLines(Path.Combine(project.CombinedDirectory, "Site_002_G01.pos")));
         }
 
         [Fact]
