@@ -129,6 +129,7 @@ namespace Talon.Tests.RaptorData
         {
             Assert.True(project.PrepareForMeasure(100, false, false, false, out var error), error);
             project.MeasureStarted();
+            // The stop is pending from the start, so each reading goes to the file at once.
             project.Receivers[0].SetStopPending(10, 10);
             var traces = Enumerable.Range(1, 10).Select(n =>
             {
@@ -248,32 +249,8 @@ namespace Talon.Tests.RaptorData
         [Fact]
         public void TotalStationMapObjectOfTheReferenceSetupIsSwappedAsTheSwathIs()
         {
-            var directory = Path.Combine(_root, "Site");
-            var project = NewProjectWithOneReceiver(directory, o =>
-            {
-                o.TriggerSourceType = TriggerSourceEnum.Time;
-                o.TriggerIntervalTime = 0.1;
-                o.PositioningSystem = PositioningSystemEnum.TotalStation;
-            });
-            project.CreateChannelConfigFromConnectedReceivers();
-            Assert.True(project.PrepareForMeasure(100, false, false, false, out var error), error);
-            project.MeasureStarted();
-            // The stop is pending from the start, so each reading goes to the file at once.
-            project.Receivers[0].SetStopPending(10, 10);
-            var traces = Enumerable.Range(1, 10).Select(n =>
-            {
-                var trace = new TraceData(16, project.Samples) { TraceNumber = (uint)n };
-                project.GetChannelDataInternal(0).AddTrace(trace);
-                project.GetChannelDataInternal(1).AddTrace(new TraceData(trace));
-                project.ProjectStatus.CurrentTracePosition = n;
-                project.ExternalPositionReceived(new PosData(DateTime.Now, PositioningSystemEnum.TotalStation) { Longitude = 100 + n, Latitude = 200 });
-                return trace;
-            }).ToList();
-            project.WriteData(0, traces, 0);
-            project.WriteData(0, traces.Select(o => new TraceData(o)).ToList(), 1);
-            Assert.True(project.AddMapObject(new MapObject("TREE", "Oak") { Positions = { new Position3D(0, 105, 201, 0) } }, out error), error);
-            project.MeasureStopped();
-            Assert.True(project.CloseMeasure(100, true).IsSuccess);
+            var project = MeasureTotalStationSwath(Path.Combine(_root, "Site"), null,
+                o => Assert.True(o.AddMapObject(new MapObject("TREE", "Oak") { Positions = { new Position3D(0, 105, 201, 0) } }, out var error), error));
 
             var result = project.CreateCombinedDataAsync(new ProjectInfo.CombineDataInfo(1, CoordinateSystemEnum.CartesianCoordinates) { OrderOfCoordinatesyxz = true }, null).Result;
 
