@@ -1432,22 +1432,6 @@ namespace RaptorData
                                 else
                                     mapObjectList = new MapObjectList();
 
-                                if (task.Result.ReturnValue != null && ((object)task.Result.ReturnValue).GetType().IsGenericType && ((List<object>)task.Result.ReturnValue).Count > 0)
-                                {
-                                    // Marker map objects need a definition. It is added to the
-                                    // shared list the first time markers are combined.
-                                    var mapObjectDefForMarkers = CoreService.DefinedMapObjects.SingleOrDefault(o => o.FeatureCode == Constants.MapObjectFeatureCodeForMarkers);
-                                    if (mapObjectDefForMarkers == null)
-                                    {
-                                        mapObjectDefForMarkers = new MapObjectDefinition(Constants.MapObjectFeatureCodeForMarkers, MapObjectTypeEnum.Point);
-                                        CoreService.DefinedMapObjects.Add(mapObjectDefForMarkers);
-                                    }
-
-                                    foreach (var list in (List<object>)task.Result.ReturnValue)
-                                        foreach (var item in (List<MapObject>)list)
-                                            mapObjectList.AddObject(item);
-                                }
-
                                 switch (PositioningSystem)
                                 {
                                     case PositioningSystemEnum.GPS:
@@ -1455,9 +1439,7 @@ namespace RaptorData
                                         switch (combineInfo.OutputPositionSystem)
                                         {
                                             case CoordinateSystemEnum.CartesianCoordinates:
-                                                // Markers are taken from the swath positions,
-                                                // which are converted already.
-                                                foreach (var mapObject in mapObjectList.TheList.Where(o => o.FeatureCode != Constants.MapObjectFeatureCodeForMarkers))
+                                                foreach (var mapObject in mapObjectList.TheList)
                                                 {
                                                     for (int i = 0; i < mapObject.Positions.Count; i++)
                                                     {
@@ -1469,7 +1451,7 @@ namespace RaptorData
                                                 }
                                                 break;
                                             case CoordinateSystemEnum.UTM:
-                                                foreach (var mapObject in mapObjectList.TheList.Where(o => o.FeatureCode != Constants.MapObjectFeatureCodeForMarkers))
+                                                foreach (var mapObject in mapObjectList.TheList)
                                                 {
                                                     for (int i = 0; i < mapObject.Positions.Count; i++)
                                                     {
@@ -1504,9 +1486,7 @@ namespace RaptorData
                                                 mapObject.TotalStationSetupIndex = 0;
                                             }
 
-                                            // Markers are taken from the swath positions, which
-                                            // are in the reference setup already.
-                                            if (mapObject.TotalStationSetupIndex != referenceTotalStationPositionIndex && mapObject.FeatureCode != Constants.MapObjectFeatureCodeForMarkers)
+                                            if (mapObject.TotalStationSetupIndex != referenceTotalStationPositionIndex)
                                             {
                                                 string warning;
                                                 if (totalStationSetups.CanConversionBeDoneBetweenSetups(mapObject.TotalStationSetupIndex, referenceTotalStationPositionIndex, out warning))
@@ -1531,12 +1511,11 @@ namespace RaptorData
                                                 else if (!string.IsNullOrEmpty(warning))
                                                     mapObjectError += $"Map object {mapObject.ObjectName} warning: {warning}\n";
                                             }
-                                            else if (combineInfo.OrderOfCoordinatesyxz && mapObject.FeatureCode != Constants.MapObjectFeatureCodeForMarkers)
+                                            else if (combineInfo.OrderOfCoordinatesyxz)
                                             {
                                                 // An object on the reference setup needs no
                                                 // transform, only the swap the swath positions
-                                                // get. Markers are taken from those positions,
-                                                // so they are swapped already.
+                                                // get.
                                                 for (int i = 0; i < mapObject.Positions.Count; i++)
                                                 {
                                                     var swap = mapObject.Positions[i].X;
@@ -1546,6 +1525,24 @@ namespace RaptorData
                                             }
                                         }
                                         break;
+                                }
+
+                                if (task.Result.ReturnValue != null && ((object)task.Result.ReturnValue).GetType().IsGenericType && ((List<object>)task.Result.ReturnValue).Count > 0)
+                                {
+                                    // Markers are taken from the swath positions, which are in the
+                                    // output system already, so they join after the conversion.
+                                    // Marker map objects need a definition. It is added to the
+                                    // shared list the first time markers are combined.
+                                    var mapObjectDefForMarkers = CoreService.DefinedMapObjects.SingleOrDefault(o => o.FeatureCode == Constants.MapObjectFeatureCodeForMarkers);
+                                    if (mapObjectDefForMarkers == null)
+                                    {
+                                        mapObjectDefForMarkers = new MapObjectDefinition(Constants.MapObjectFeatureCodeForMarkers, MapObjectTypeEnum.Point);
+                                        CoreService.DefinedMapObjects.Add(mapObjectDefForMarkers);
+                                    }
+
+                                    foreach (var list in (List<object>)task.Result.ReturnValue)
+                                        foreach (var item in (List<MapObject>)list)
+                                            mapObjectList.AddObject(item);
                                 }
 
                                 DataManager.WriteObjectFeatures(mapObjectList, true, out resError);
